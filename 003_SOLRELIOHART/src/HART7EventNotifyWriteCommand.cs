@@ -1,0 +1,81 @@
+using System;
+using SOLRELIO.Util;
+using SOLRELIO.Data;
+using SOLRELIO.Common;
+using SOLRELIO.Network;
+
+namespace SOLRELIO.HART
+{
+   /// <summary>
+   /// Switches event notification with a read-modify-write of bit 0 of the EventStatus item in the
+   /// data source.
+   /// </summary>
+   public class HART7EventNotifyWriteCommand : HartCommand
+    {
+
+        public HART7EventNotifyWriteCommand(ILogger logger)
+            : base(logger)
+        {
+        }
+
+        public HART7EventNotifyWriteCommand(IDataSource dataSource, HartCommandDefinition tag, HartConfiguration config, IChannel channel, ILogger logger)
+            : base(dataSource, tag, config, channel, logger)
+        {
+        }
+
+        public override StatusCode Write(OperationContext context, ItemValueCollection itemsToWrite, out ItemResultCollection resultCollection, out DiagnosticInfoCollection diagnosticInfo)
+        {
+            // validate arguments.
+            Guard.ArgumentNotNull(context, "context");
+            Guard.CollectionNotNullOrEmpty(itemsToWrite, "itemsToWrite");
+
+             // initialize output parameters.
+            resultCollection = new ItemResultCollection();
+
+            diagnosticInfo = null;
+            ItemValueResultCollection eventStatus = new ItemValueResultCollection();
+            ItemCollection item = new ItemCollection();
+            item.Add(new Item("EventStatus"));
+            StatusCode statusCode =  _HartDataSource.Read(context, item, out eventStatus, out diagnosticInfo);
+            // Only bit 0 changes; the other bits are written back as read. With 0x06 read, a
+            // nonzero request writes 0x07 and a zero request writes 0x06.
+            int bitPos = 1;
+
+            ItemValueCollection value = new ItemValueCollection();
+            ItemValue itemValue = new ItemValue();
+            itemValue.Name = "EventStatus";
+            
+            // Only the first item's value is used. Zero clears the bit; any other value sets it.
+            if(Convert.ToInt16(itemsToWrite[0].Value) == 0)
+            {
+                itemValue.Value = (Convert.ToInt32(eventStatus[0].Value) & ~(bitPos));
+            }
+            else
+            {
+                itemValue.Value = (Convert.ToInt32(eventStatus[0].Value) | bitPos);
+            }
+            value.Add(itemValue);
+            // The write status replaces the read status.
+            statusCode = _HartDataSource.Write(context, value, out resultCollection, out diagnosticInfo);
+
+            return statusCode;
+        }
+
+        /// <summary>
+        /// Wraps the single item in a collection and delegates. result and diagnosticInfo stay
+        /// empty, and Good is returned whatever the inner write reports.
+        /// </summary>
+        public override StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo)
+        {
+            ItemValueCollection value = new ItemValueCollection();
+            value.Add(itemToWrite);
+            StatusCode statusCode = StatusCode.Good;
+            result = new ItemResult();
+            diagnosticInfo = new DiagnosticInfo();
+            ItemResultCollection collectionresult = new ItemResultCollection();
+            DiagnosticInfoCollection diagnosticInfoCollection = new DiagnosticInfoCollection();
+            Write(context, value, out collectionresult, out diagnosticInfoCollection);
+            return statusCode;
+        }
+    }
+}

@@ -1,0 +1,148 @@
+using System;
+
+using SOLRELIO.Common;
+using SOLRELIO.Configuration;
+using SOLRELIO.Network;
+using SOLRELIO.Data;
+using SOLRELIO.Util;
+using SOLRELIO.Xml;
+
+namespace SOLRELIO.HART
+{
+    /// <summary>
+    /// Reads register values by name. Each name's configured property string gives a data type and
+    /// address, which are written to the device before ModbusDataValue is read back.
+    /// </summary>
+    public class ReadModbusItemsOverHartCommand : HartCommand
+    {
+        #region Constructors
+        public ReadModbusItemsOverHartCommand(ILogger logger)
+            : base(logger)
+        {
+        }
+
+        public ReadModbusItemsOverHartCommand(IDataSource dataSource, HartCommandDefinition tag, HartConfiguration config, IChannel channel, ILogger logger)
+            : base(dataSource, tag, config, channel, logger)
+        {
+        }
+
+        #endregion
+
+        #region Public
+        #region Read
+
+        public override StatusCode Write(OperationContext context, ItemValueCollection itemsToWrite, out ItemResultCollection resultCollection, out DiagnosticInfoCollection diagnosticInfo)
+        {
+            Guard.ArgumentNotNull(context, "context");
+            Guard.CollectionNotNullOrEmpty(itemsToWrite, "itemsToWrite");
+
+            StatusCode status = StatusCode.Good;
+            resultCollection = new ItemResultCollection();
+            diagnosticInfo = null;
+
+            foreach (ItemValue item in itemsToWrite)
+            {
+                ItemResult result = new ItemResult(new ItemIdentifier(item.Name));
+                resultCollection.Add(result);
+            }
+            // Request parameters follow _Tag.Request order, each taking the value of the written
+            // item with the same name.
+            foreach (HartParameterTag paramTag in _Tag.Request)
+            {
+                ItemValue readItem = null;
+                HartParameter p = null;
+                if (itemsToWrite.Contains(paramTag.Name))
+                {
+                    readItem = itemsToWrite[paramTag.Name];
+                    p = new HartParameter(paramTag.Name, paramTag.Length, paramTag.DataType);
+                }
+                if (readItem != null)
+                {
+                    p.Value = readItem.Value;
+                }
+                _Request.Parameters.Add(p);
+            }
+            foreach (HartParameterTag paramTag in _Tag.Reply)
+            {
+                HartParameter p = new HartParameter(paramTag.Name, paramTag.Length, paramTag.DataType);
+                _Response.Parameters.Add(p);
+            }
+
+            // If ExecuteCommand throws, the exception is logged and the status set before the call
+            // is returned.
+            try
+            {
+                status = ExecuteCommand(context);
+            }
+            catch (Exception err)
+            {
+                _Log.Exception("Exception Captured", err);
+            }
+            return status;
+        }
+
+        public override StatusCode Read(OperationContext context, ItemCollection itemsToRead, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfo)
+        {
+            Guard.ArgumentNotNull(context, "context");
+            Guard.CollectionNotNullOrEmpty(itemsToRead, "itemsToRead");
+
+            StatusCode status = new StatusCode(StatusCodes.Good);
+            values = new ItemValueResultCollection();
+            diagnosticInfo = new DiagnosticInfoCollection();
+
+            // ExtendedReply entries, with their configured values, serve here only as a name
+            // lookup for the requested items.
+            foreach (HartParameterTag paramTag in _Tag.ExtendedReply)
+            {
+                HartParameter p = new HartParameter(paramTag.Name, paramTag.Length, paramTag.DataType, paramTag.Value);
+                _Request.Parameters.Add(p);                
+            }
+
+            foreach (Item i in itemsToRead)
+            {
+                HartParameter p = _Request.Parameters.Find(i.Name);
+                if (p != null)
+                {
+                    // The value is a property string. Its DataType and ModbusAddress entries are
+                    // also stored into the ModbusHartDataType and ModbusStartingAddress
+                    // configuration items.
+                    NamedProperties nps = NamedProperties.Split((string)p.Value);
+
+                    ItemValueCollection itemsToWrite = new ItemValueCollection();
+                    VariableDefinition modbusHartDataType = _Configuration.GetDataItemDefinition("ModbusHartDataType");
+                    modbusHartDataType.Value = nps.GetValueAsString("DataType");
+                    VariableDefinition modbusStartingAddress = _Configuration.GetDataItemDefinition("ModbusStartingAddress");
+                    modbusStartingAddress.Value = nps.GetValueAsString("ModbusAddress");
+                                       
+                    ItemValue item = new ItemValue(new ItemIdentifier("ModbusHartDataType"));
+                    item.Value = modbusHartDataType.Value;
+                    itemsToWrite.Add(item);
+
+                    item = new ItemValue(new ItemIdentifier("ModbusStartingAddress"));
+                    item.Value = modbusStartingAddress.Value;
+                    itemsToWrite.Add(item);
+
+                    ItemResultCollection resultCollection = null;
+                    // The write comes first so that the following read of ModbusDataValue refers
+                    // to the type and address just set. status and diagnosticInfo hold the outcome
+                    // of the last write.
+                    status = Write(context, itemsToWrite, out resultCollection, out diagnosticInfo);
+
+                    ItemValueResult modbusDataValue = null;
+                    DiagnosticInfo hostDiagnosticInfo = null;
+                    _HartDataSource.Read(context, new Item("ModbusDataValue"), out modbusDataValue, out hostDiagnosticInfo);
+
+                    // Names not found in ExtendedReply get no result.
+                    ItemValueResult result = new ItemValueResult(new ItemIdentifier(i.Name));
+                    result.Value = modbusDataValue.Value;
+                    values.Add(result);
+
+                }
+            }
+
+            return status;
+        }
+        #endregion
+        #endregion
+    }
+}

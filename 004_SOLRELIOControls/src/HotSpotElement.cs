@@ -1,0 +1,2 @@
+using SOLRELIO.Controls;
+using System.Collections.ObjectModel;

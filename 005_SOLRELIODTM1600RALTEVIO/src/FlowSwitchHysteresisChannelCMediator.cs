@@ -1,0 +1,112 @@
+using System;
+using System.Linq;
+
+using SOLRELIO.Client;
+using SOLRELIO.Common;
+using SOLRELIO.Data;
+using SOLRELIO.DeviceUI.Mediators;
+using SOLRELIO.UI;
+using NLog;
+using System.Windows.Controls;
+using System.Xml.Serialization;
+using System.Windows;
+
+namespace SOLRELIO.DTM1600RALTEVIO
+{
+    /// <summary>
+    /// Converts channel C flow-rate switch hysteresis between the device fraction and the percent
+    /// shown on screen.
+    /// </summary>
+    class FlowSwitchHysteresisChannelCMediator : WidgetMediatorBase
+    
+    {
+        public FlowSwitchHysteresisChannelCMediator(string name, IWidgetController dataConfiguration, WidgetDefinition widgetDefinition, Logger logger)
+            : base(name, dataConfiguration, widgetDefinition, logger) 
+        {
+            _Log = logger;
+        }
+
+     public override void BeforeWriteItems(object source, WriteItemsEventArgs eventArgs)
+        {
+            base.BeforeWriteItems(source, eventArgs);
+            // Only the channel C hysteresis entry is scaled; other items in the write pass through
+            // unchanged.
+            foreach (var itemValue in eventArgs.ItemValueCollection)
+            {
+                if (itemValue.Name == "FlowRateSwitchHysteresis_ChannelC")
+                {
+                    Single value = 0;
+                    // Text that does not parse as a Single is sent as entered, without scaling.
+                    if (Single.TryParse(itemValue.Value.ToString(), out value))
+                    {
+                        // Percent to device fraction: 12.5 entered on screen is written as 0.125.
+                        itemValue.Value = value / 100;
+                    }
+                }
+            }
+
+        }
+
+         public override void DeviceValueChanged(object sender, DataItemEventArgs eventArgs)
+        {
+            base.DeviceValueChanged(sender, eventArgs);
+            // Each device change re-reads the value so the display always holds the converted
+            // percent.
+            if (eventArgs.Item.Name == "FlowRateSwitchHysteresis_ChannelC")
+            {
+                ItemCollection itemsToRead = new ItemCollection();
+                itemsToRead.Add(new Item("FlowRateSwitchHysteresis_ChannelC"));
+                _DeviceWidget.AsyncIO.ReadAsync(new OperationContext(), itemsToRead, (ReadResponse readResponse) =>
+                    {
+
+                        if ((_DeviceWidget != null) && (_DeviceWidget.Device != null) && (readResponse != null))
+                        {
+                            // A missing or null result is logged and the displayed value stays as
+                            // it was.
+                            if (readResponse.ResultCollection != null && readResponse.ResultCollection.Contains("FlowRateSwitchHysteresis_ChannelC") && readResponse.ResultCollection["FlowRateSwitchHysteresis_ChannelC"].Value != null)
+                            {
+                                DataItem item = _DeviceWidget.GetItem(eventArgs.Item.Name);
+                                if (item != null)
+                                {
+                                    item.SetValue(GetConvertedValueToDisplay(readResponse.ResultCollection["FlowRateSwitchHysteresis_ChannelC"].Value));
+                                    // Clearing IsHot marks the converted value as not a pending
+                                    // user edit.
+                                    item.IsHot = false;
+                                }
+                            }
+                            else
+                            {
+                                _Log.Error("FlowSwitchHysteresisMediator :: Failed to get Flow Rate Switch Hysteresis Value");
+                            }
+                        }
+                        return; 
+                    });
+            }
+         }
+
+        /// <summary>
+        /// Device fraction to display percent, for example 0.125 becomes "12.50000".
+        /// </summary>
+        private string GetConvertedValueToDisplay(object value)
+        {    
+            string displayValue = string.Empty;
+            try
+            {
+                Single ReadValue;
+                // A value that does not parse yields an empty string, not the raw value.
+                if (Single.TryParse(value.ToString(), out ReadValue))
+                {
+                    ReadValue = ReadValue * 100;
+                     displayValue = string.Format("{0:0.00000}", ReadValue);
+                }
+                return displayValue;
+            }
+            catch (Exception ex)
+            {
+                _Log.Error("CommunicationHartMediator :: GetConvertedValueToDisplay: Exception Captured" + ex);
+                displayValue = value.ToString();
+            }
+            return displayValue;
+        }
+    }
+}

@@ -1,0 +1,57 @@
+using System.Windows;
+using SOLRELIO.Common;
+using SOLRELIO.UI;
+using SOLRELIO.Data;
+using SOLRELIO.Configuration;
+using SOLRELIO.Client;
+using SOLRELIO.DeviceUI;
+using SOLRELIO.DTM;
+using NLog;
+using SOLRELIO.DTM1600RALTEVIO.UI;
+
+namespace SOLRELIO.DTM1600RALTEVIO
+{
+    /// <summary>
+    /// Opens the restore-factory-zero screen modally while the calling widget is deactivated.
+    /// </summary>
+    internal class RestoreFactoryZeroOperation : OperationBase ,SOLRELIO.Common.IOperation
+    {
+        #region Constructor
+        public RestoreFactoryZeroOperation(IWidgetController deviceDataConfiguration, Logger logger)
+            : base(deviceDataConfiguration, logger)
+        {
+        }
+        #endregion Constructor
+        #region Private Methods
+
+        public bool Execute()
+        {
+
+            if (Device == null)
+            {
+                _Log.Error("RestoreFactoryZeroOperation :: Execute : Device is Null");
+                return false;
+            }
+
+            // The widget is deactivated before the modal opens so that it does not act while the
+            // popup is showing.
+            if (_DeviceWidget != null && _DeviceWidget.Widget != null)
+            {
+                _DeviceWidget.Widget.DeactivateWidget();
+            }
+            Device.LaunchUseCase("RestoreFactoryZeroCalibrationWidget", PopupType.Modal);
+
+            if (_DeviceWidget != null && _DeviceWidget.Widget != null)
+            {
+                _DeviceWidget.Widget.ActivateWidget();
+                // Returns true only when a widget was there to reactivate; the launch itself does
+                // not change the result.
+                return true;
+            }
+            return false;
+        }
+#endregion Private Methods
+
+
+    }
+}

@@ -1,0 +1,48 @@
+using SOLRELIO.DeviceUI;
+using SOLRELIO.UI;
+using NLog;
+
+namespace SOLRELIO.DTM1600RALTEVIO
+{
+    /// <summary>
+    /// ShowLast20Results operation class for Device operations
+    /// </summary>
+    internal class ShowLast20ResultsOperation : OperationBase
+    {
+        /// <summary>
+        /// Initializes a new instance of the ShowLast20ResultsOperation class.
+        /// </summary>
+        public ShowLast20ResultsOperation(IWidgetController deviceDataConfiguration, Logger logger)
+            : base(deviceDataConfiguration, logger)
+        {
+
+        }
+
+        /// <summary>
+        /// Opens the last results screen as a popup, with the host widget deactivated around the
+        /// launch. Returns true only when the widget was present to reactivate.
+        /// </summary>
+        public bool Execute()
+        {
+            if (Device == null)
+            {
+                _Log.Error("ShowLast20ResultsOperation :: Execute : Device is Null");
+                return false;
+            }
+
+            if (_DeviceWidget != null && _DeviceWidget.Widget != null)
+            {
+                _DeviceWidget.Widget.DeactivateWidget();
+            }
+            // The host widget is reactivated only after this call returns.
+            Device.LaunchUseCase("ShowLast20ResultsWidgetSet", Common.PopupType.Popup);
+
+            if (_DeviceWidget != null && _DeviceWidget.Widget != null)
+            {
+                _DeviceWidget.Widget.ActivateWidget();
+                return true;
+            }
+            return false;
+        }
+    }
+}

@@ -1,0 +1,71 @@
+using SOLRELIO.Client;
+using SOLRELIO.Common;
+using SOLRELIO.Data;
+using SOLRELIO.DeviceUI;
+using SOLRELIO.DTM;
+using SOLRELIO.UI;
+using NLog;
+using System;
+using System.Text;
+using System.Windows;
+
+namespace SOLRELIO.DTM1600RALTEVIO
+{
+    /// <summary>
+    /// Asks the user to confirm, then writes false to StartTotalization so all totalizers on the
+    /// device stop.
+    /// </summary>
+    internal class StopTotalsOperation : OperationBase, IOperation
+    {
+        public  StopTotalsOperation(IWidgetController deviceDataConfiguration, Logger logger)
+            : base(deviceDataConfiguration, logger)
+        {
+        }
+
+        #region Methods
+
+        /// <summary>
+        /// Executes the required code after selecting in the device tree
+        /// </summary>
+        public  bool Execute()
+        {
+            bool result = false;
+            // The resource provider is needed for the dialog texts, so any missing piece aborts
+            // before the user is asked.
+            if (Device == null || _DeviceWidget == null || _DeviceWidget.ResourceProvider == null)
+            {
+                _Log.Error("StopTotalsOperation :: Execute : Device is Null");
+                return false;
+            }
+
+            // Cancel is the default button, so pressing Enter does not stop the totalizers by
+            // accident.
+            SOLRELIOMessageBoxResults results = Device.ShowUserDialog(_DeviceWidget.ResourceProvider.GetString("res_StopAllTotalizer"), _DeviceWidget.ResourceProvider.GetString("StopAllTotals"), SOLRELIOMessageBoxButtons.OKCancel, MessageBoxImage.Asterisk, SOLRELIOMessageBoxDefaultButton.Button2/*Cancel*/, true);
+
+            // Bring the parent window back to the front after the dialog closes.
+            if (_DeviceWidget.ParentWindow != null)
+            {
+                IntPtr hWnd = DTMPopupWindow.GetWindowHandle(_DeviceWidget.ParentWindow);
+                DTMPopupWindow.SetForegroundWindow(hWnd);
+            }
+
+            if (results == SOLRELIOMessageBoxResults.OK)
+            {
+                //create itemvalueCollection
+                ItemValueCollection itemList = new ItemValueCollection();
+                // Stopping uses the same item as starting, with false instead of true.
+                itemList.Add(new ItemValue("StartTotalization", false));
+
+                //passing write callback method name as a Lambda expression
+                Device.WriteAsync(new OperationContext() { Priority = OperationPriority.High }, itemList, delegate(WriteResponse writeCallback)
+                {
+                    // A missing response or an error status counts as failure.
+                    result = (writeCallback == null || StatusCode.IsError(writeCallback.Status.Code)) ? false : true;
+                });
+            }
+            return result;
+        }
+
+        #endregion
+    }
+}

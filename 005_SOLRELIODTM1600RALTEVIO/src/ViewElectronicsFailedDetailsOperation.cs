@@ -1,0 +1,47 @@
+using SOLRELIO.DeviceUI;
+using SOLRELIO.Common;
+using NLog;
+using SOLRELIO.Data;
+using SOLRELIO.UI;
+
+namespace SOLRELIO.DTM1600RALTEVIO {
+  /// <summary>
+  /// Shows the electronics-failed alert details in a modeless panel.
+  /// </summary>
+  class ViewElectronicsFailedDetailsOperation : OperationBase, IOperation {
+
+    #region Constructors
+
+    public ViewElectronicsFailedDetailsOperation(IWidgetController deviceDataConfiguration, Logger logger)
+      : base(deviceDataConfiguration, logger) {
+     
+    }
+    #endregion
+
+   
+    public bool Execute() {
+
+      if (Device == null) {
+        _Log.Error("ViewElectronicsFailedDetailsOperation :: Execute : Device is Null");
+        return false;
+      }
+
+
+      // The host widget is deactivated before the launch and reactivated afterwards, so the launch
+      // happens between the two.
+      if (_DeviceWidget != null && _DeviceWidget.Widget != null) {
+        _DeviceWidget.Widget.DeactivateWidget();
+      }
+
+      Device.LaunchUseCase("AlertConditionElectronicsFailedWidget", PopupType.Modeless);
+
+
+      // Without a host widget the panel still opens, but the result is false.
+      if (_DeviceWidget != null && _DeviceWidget.Widget != null) {
+        _DeviceWidget.Widget.ActivateWidget();
+        return true;
+      }
+      return false;
+    }
+  }
+}

@@ -1,0 +1,46 @@
+using SOLRELIO.DeviceUI;
+using SOLRELIO.Common;
+using NLog;
+using SOLRELIO.Data;
+using SOLRELIO.UI;
+
+namespace SOLRELIO.DTM1600RALTEVIO {
+  /// <summary>
+  /// Shows the output-saturated alert details in a modeless panel.
+  /// </summary>
+  class ViewOutputSaturatedDetailsOperation : OperationBase, IOperation {
+
+    #region Constructors
+
+    public ViewOutputSaturatedDetailsOperation(IWidgetController deviceDataConfiguration, Logger logger)
+      : base(deviceDataConfiguration, logger) {
+     
+    }
+    #endregion
+
+   
+    public bool Execute() {
+
+      if (Device == null) {
+        _Log.Error("ViewOutputSaturatedDetailsOperation :: Execute : Device is Null");
+        return false;
+      }
+
+
+      // The host widget is deactivated before the launch and reactivated after it.
+      if (_DeviceWidget != null && _DeviceWidget.Widget != null) {
+        _DeviceWidget.Widget.DeactivateWidget();
+      }
+
+      Device.LaunchUseCase("AlertConditionOutputSaturatedWidget", PopupType.Modeless);
+
+
+      // Without a host widget the panel still opens, but the result is false.
+      if (_DeviceWidget != null && _DeviceWidget.Widget != null) {
+        _DeviceWidget.Widget.ActivateWidget();
+        return true;
+      }
+      return false;
+    }
+  }
+}

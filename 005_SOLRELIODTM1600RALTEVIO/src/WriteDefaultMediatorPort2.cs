@@ -1,0 +1,50 @@
+namespace SOLRELIO.DTM1600RALTEVIO
+{
+    using System.Text;
+    using SOLRELIO.Client;
+    using SOLRELIO.Controls;
+    using SOLRELIO.Data;
+    using SOLRELIO.DeviceUI.Mediators;
+    using SOLRELIO.DTM;
+    using SOLRELIO.UI;
+    using NLog;
+
+    using SOLRELIO.Common;
+
+    /// <summary>
+    /// This class initilizes UI widget with default value of related data item 
+    /// </summary>
+    public class WriteDefaultMediatorPort2 : WidgetMediatorBase
+    {
+
+        #region Constructors
+        public WriteDefaultMediatorPort2(string name, IWidgetController dataConfiguration, WidgetDefinition widgetDefinition, Logger logger)
+            : base(name, dataConfiguration, widgetDefinition, logger)
+        {
+            _Log = logger;
+        }
+        #endregion
+
+        #region Public Methods
+        /// <summary>
+        /// Fills ChannelBPort2 with the localized default label for this port.
+        /// </summary>
+        public override void Initialize()
+        {
+            // Without a widget there is nothing to fill, so base initialization is skipped as
+            // well.
+            if (_DeviceWidget == null)
+            {
+                return;
+            }
+            base.Initialize();
+            string ingaBP2 = Device.ResourceProvider.GetString("res_EThernetChannelBPort2");
+            _DeviceWidget.SetUserValue("ChannelBPort2", ingaBP2);
+            // Clearing the hot mark keeps the filled-in default from counting as an edit the user
+            // made.
+            _DeviceWidget.ClearHotItem("ChannelBPort2");
+        }
+        #endregion Public methods
+    }
+
+}

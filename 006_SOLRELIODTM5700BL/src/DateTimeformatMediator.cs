@@ -1,0 +1,232 @@
+using System;
+using System.Linq;
+using SOLRELIO.DeviceUI.Common;
+using SOLRELIO.Data;
+using SOLRELIO.UI;
+using SOLRELIO.Client;
+using SOLRELIO.DeviceUI.Mediators;
+using SOLRELIO.Util;
+using SOLRELIO.Common;
+
+namespace SOLRELIO.DTM5700BL
+{
+    /// <summary>
+    /// Same slot-walking scheme as Last20ResultsTableMediator, limited to run number, abort code
+    /// and start time. The start time is written both to the source Bit items and to the BitX row.
+    /// </summary>
+    internal class DateTimeformatMediator : WidgetMediatorBase, IWidgetMediator
+    {
+        private int LastRunNumber;
+        private int LastRunNumberIndex;
+        /// <summary>
+        /// Slot of the newest run, kept after LastRunNumberIndex is reset so its time can be
+        /// restored at the end.
+        /// </summary>
+        private int LastRunIndex;
+        private int lastIndex = 0;
+        private int currentIndex = 0;
+        private int previousIndex = 0;
+        private DateTime _DateTimelast;
+       
+        public DateTimeformatMediator(string name, IWidgetController dataConfiguration, WidgetDefinition widgetDefinition, ILogger logger)
+            : base(name, dataConfiguration, widgetDefinition, logger)
+        {
+            _Log = logger;
+        }
+
+        public override void AfterSubscribe(object sender, SubscriptionEvent eventArgs)
+        {
+            base.AfterSubscribe(sender, eventArgs);
+
+            ItemValueResultCollection responses = ((ResultValueItemsEventArgs)eventArgs).Response.ResultCollection;
+
+            if (responses == null || responses.Count == 0)
+            {
+                // An empty callback is only logged. Since the indexes do not advance, no slot is
+                // skipped.
+                _Log.Error("DateTimeformatMediator :: AfterSubscribe : responses is null.");
+                return;
+            }
+
+            if (responses.Contains("LastMVRunIndexNumber") && ((ItemValue)responses["LastMVRunIndexNumber"]).Value != null)
+            {
+                LastRunNumberIndex = Convert.ToInt32(((ItemValue)responses["LastMVRunIndexNumber"]).Value);
+                DiagnosticInfoCollection d = null;
+                ItemCollection items = new ItemCollection();
+                string ItemStr = "FCFVDatalog_RunNumber_Bit" + LastRunNumberIndex;
+                items.Add(new Item { Name = ItemStr });
+                ItemValueResultCollection icol = base.Device.ReadSync(new OperationContext { Priority = OperationPriority.High }, items, out d);
+
+                if (icol != null && icol.Contains(ItemStr))
+                {
+                    LastRunNumber = Convert.ToInt32(((ItemValue)icol[ItemStr]).Value);
+                    LastRunIndex = LastRunNumberIndex;
+                }
+                if (LastRunNumber <= 20)
+                {
+                    LastRunNumberIndex = 0;
+                    currentIndex = 0;
+                    previousIndex = 0;
+                }
+                else
+                {
+                    currentIndex = 19 - LastRunNumberIndex;
+                }
+            }
+            else
+            {
+                if (LastRunNumber <= 20 && lastIndex >= LastRunNumber)
+                    return;
+                
+                string key = string.Format("{0}{1}", "FCFVDatalog_RunNumber_Bit", lastIndex.ToString());
+
+                if (responses.Contains(key) && ((ItemValue)responses[key]).Value != null)
+                {
+                    setValue("FCFVDatalog_RunNumber_BitX" + currentIndex.ToString(), responses[key]);
+                }
+
+                key = string.Format("{0}{1}", "FCFVDatalog_AbortCode_Bit", lastIndex.ToString());
+                if (responses.Contains(key) && ((ItemValue)responses[key]).Value != null)
+                {
+                    setValue("FCFVDatalog_AbortCode_BitX" + currentIndex.ToString(), responses[key]);
+                }
+
+                key = string.Format("{0}{1}", "FCFVDatalog_TimeInitiated_Bit", lastIndex.ToString());
+                if (responses.Contains(key) && ((ItemValue)responses[key]).Value != null)
+                {
+                    if (responses.Contains("FCFVDatalog_TimeInitiated_Bit0") || responses.Contains("FCFVDatalog_TimeInitiated_Bit1") || responses.Contains("FCFVDatalog_TimeInitiated_Bit2") || responses.Contains("FCFVDatalog_TimeInitiated_Bit3") || responses.Contains("FCFVDatalog_TimeInitiated_Bit4")
+                    || responses.Contains("FCFVDatalog_TimeInitiated_Bit5") || responses.Contains("FCFVDatalog_TimeInitiated_Bit6") || responses.Contains("FCFVDatalog_TimeInitiated_Bit7") || responses.Contains("FCFVDatalog_TimeInitiated_Bit8") || responses.Contains("FCFVDatalog_TimeInitiated_Bit9")
+                    || responses.Contains("FCFVDatalog_TimeInitiated_Bit10") || responses.Contains("FCFVDatalog_TimeInitiated_Bit11") || responses.Contains("FCFVDatalog_TimeInitiated_Bit12") || responses.Contains("FCFVDatalog_TimeInitiated_Bit13") || responses.Contains("FCFVDatalog_TimeInitiated_Bit14")
+                    || responses.Contains("FCFVDatalog_TimeInitiated_Bit15") || responses.Contains("FCFVDatalog_TimeInitiated_Bit16") || responses.Contains("FCFVDatalog_TimeInitiated_Bit17") || responses.Contains("FCFVDatalog_TimeInitiated_Bit18") || responses.Contains("FCFVDatalog_TimeInitiated_Bit19"))
+                    {
+                        // All twenty source items must exist before any is written. If one is
+                        // missing, the whole slot is abandoned without advancing lastIndex.
+                        DataItem TestItem1 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit0");
+                        DataItem TestItem2 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit1");
+                        DataItem TestItem3 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit2");
+                        DataItem TestItem4 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit3");
+                        DataItem TestItem5 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit4");
+                        DataItem TestItem6 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit5");
+                        DataItem TestItem7 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit6");
+                        DataItem TestItem8 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit7");
+                        DataItem TestItem9 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit8");
+                        DataItem TestItem10 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit9");
+                        DataItem TestItem11 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit10");
+                        DataItem TestItem12 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit11");
+                        DataItem TestItem13 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit12");
+                        DataItem TestItem14 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit13");
+                        DataItem TestItem15 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit14");
+                        DataItem TestItem16 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit15");
+                        DataItem TestItem17 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit16");
+                        DataItem TestItem18 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit17");
+                        DataItem TestItem19 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit18");
+                        DataItem TestItem20 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit19");
+
+                        if (TestItem1 == null || TestItem2 == null || TestItem3 == null || TestItem4 == null || TestItem5 == null || TestItem6 == null || TestItem7 == null || TestItem8 == null || TestItem9 == null || TestItem10 == null
+                            ||TestItem11 == null || TestItem12 == null || TestItem13 == null || TestItem14 == null || TestItem15 == null || TestItem16 == null || TestItem17 == null || TestItem18 == null || TestItem19 == null || TestItem20 == null)
+                        {
+                            _Log.Error("DateTimeformatMediator :: AfterSubscribe : Verification value is null.");
+                            return;
+                        }
+                        long ll;
+                        long.TryParse(((ItemValue)responses[key]).Value.ToString(), out ll);
+                        DateTime dt = FromUnixTime(ll);
+
+                        // Keeps the newest run's time so it can be written again after slot 19 is
+                        // reached.
+                        if (LastRunIndex == lastIndex)
+                        {
+                            _DateTimelast = FromUnixTime(ll);
+                        }
+                        // Every source Bit item gets this slot's date, so after each callback all
+                        // twenty hold the most recently processed time.
+                        TestItem1.Value = dt;
+                        TestItem2.Value = dt;
+                        TestItem3.Value = dt;
+                        TestItem4.Value = dt;
+                        TestItem5.Value = dt;
+                        TestItem6.Value = dt;
+                        TestItem7.Value = dt;
+                        TestItem8.Value = dt;
+                        TestItem9.Value = dt;
+                        TestItem10.Value = dt;
+                        TestItem11.Value = dt;
+                        TestItem12.Value = dt;
+                        TestItem13.Value = dt;
+                        TestItem14.Value = dt;
+                        TestItem15.Value = dt;
+                        TestItem16.Value = dt;
+                        TestItem17.Value = dt;
+                        TestItem18.Value = dt;
+                        TestItem19.Value = dt;
+                        TestItem20.Value = dt;
+
+                        // Unlike the other fields, the time row is indexed by lastIndex, not
+                        // currentIndex, so it ignores the wrap offset.
+                        setDate("FCFVDatalog_TimeInitiated_BitX" + lastIndex.ToString(), dt);
+                        // Slot 19 is the last write of the pass. The newest run's own Bit item is
+                        // then set back to its saved time, because the loop above left every Bit
+                        // item holding slot 19's time.
+                        if (lastIndex == 19)
+                        {
+                            setDate("FCFVDatalog_TimeInitiated_Bit" + LastRunIndex.ToString(), _DateTimelast);
+                        }
+                    }
+                    else
+                    {
+                        setValue("FCFVDatalog_TimeInitiated_Bit19" + currentIndex.ToString(), responses[key]);
+                    }
+
+
+                }
+
+                // The indexes advance even when the time key was absent.
+                lastIndex++;
+                LastRunNumberIndex++;
+
+
+                if (LastRunNumberIndex > 19)
+                {
+                    LastRunNumberIndex = 0;
+                }
+
+                currentIndex++;
+                if (currentIndex > 19)
+                {
+                    currentIndex = 0;
+                }
+            }
+
+           
+        }
+
+        private void setValue(string desName, ItemValueResult itemValue)
+        {
+            if (_DeviceWidget != null)
+            {
+                DataItem DesItem = _DeviceWidget.GetItem(desName);
+                if (DesItem != null)
+                {
+                    DesItem.SetDeviceValue(new SOLRELIO.Data.ItemValueResult { Name = desName, Value = itemValue.Value });
+                }
+            }
+        }
+
+        #region Function for Date Time Format
+        private DateTime FromUnixTime(long unixTime)
+        {
+            var epoch = new DateTime(1970, 1, 1, 0, 0, 0, 0);
+            return epoch.AddSeconds(unixTime);
+        }
+
+        private void setDate(string desName, DateTime itemValue)
+        {
+            DataItem DesItem = _DeviceWidget.GetItem(desName);
+            if (DesItem != null)
+            {
+                DesItem.SetDeviceValue(new SOLRELIO.Data.ItemValueResult { Name = desName, Value = itemValue });
+            }
+        }
+        #endregion
+    }
+}

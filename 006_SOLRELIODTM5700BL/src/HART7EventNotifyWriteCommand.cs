@@ -1,0 +1,86 @@
+using System;
+using SOLRELIO.HART;
+using SOLRELIO.Network;
+using SOLRELIO.Data;
+using SOLRELIO.Common;
+using SOLRELIO.Util;
+
+
+namespace SOLRELIO.DTM5700BL
+{
+    /// <summary>
+    /// Custom HART7 implementation for the event notify write command. Sets or clears the notification bit of the event status.
+    /// </summary>
+    public class HART7EventNotifyWriteCommand : HartCommand
+    {
+        public HART7EventNotifyWriteCommand(IDataSource dataSource, HartCommandDefinition tag, HartConfiguration config, IChannel channel, ILogger logger) : base(dataSource, tag, config, channel, logger) { }
+
+        public override StatusCode Write(OperationContext context, ItemValueCollection itemsToWrite, out ItemResultCollection resultCollection, out DiagnosticInfoCollection diagnosticInfo)
+        {
+            Guard.ArgumentNotNull(context, "context");
+            Guard.CollectionNotNullOrEmpty(itemsToWrite, "itemsToWrite");
+
+            StatusCode status = StatusCode.Good;
+            resultCollection = new ItemResultCollection();
+            diagnosticInfo = null;
+            ItemValueResultCollection readResult = new ItemValueResultCollection();
+            ItemCollection readItem = new ItemCollection();
+
+            readItem.Add(new Item("EventStatus"));
+
+            // Read the current event status first, so the write below changes only bit 0 and keeps
+            // the other bits as the device reports them.
+            base._HartDataSource.Read(context, readItem, out readResult, out diagnosticInfo);
+
+            int changeToHex = 0x01;
+
+            ItemValueCollection writeItem = new ItemValueCollection();
+
+            ItemValue addItem = new ItemValue();
+            addItem.Name = "EventStatus";
+            // Only the first item's value is used: zero clears bit 0, any other value sets it. For
+            // example, status 0x06 with value 1 gives 0x07, and 0x07 with value 0 gives 0x06.
+            if (Convert.ToInt16(itemsToWrite[0].Value) == 0)
+            {
+                addItem.Value = Convert.ToInt32(readResult[0].Value) & ~changeToHex;
+            }
+            else
+            {
+                addItem.Value = Convert.ToInt32(readResult[0].Value) | changeToHex;
+            }
+            writeItem.Add(addItem);
+
+
+            ItemResultCollection resultForWriteItem;
+            status = base._HartDataSource.Write(context, writeItem, out resultForWriteItem, out diagnosticInfo);
+            // Every requested item gets the same status, the one from the single EventStatus
+            // write.
+            foreach (ItemValue item in itemsToWrite)
+            {
+                ItemResult result = new ItemResult(new ItemIdentifier(item.Name));
+                result.StatusCode = status;
+                resultCollection.Add(result);
+            }
+
+            return status;
+        }
+
+        /// <summary>
+        /// Wraps the one item in a collection and delegates to the collection overload.
+        /// </summary>
+        public override StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo)
+        {
+            ItemValueCollection itemsToWrite = new ItemValueCollection();
+            itemsToWrite.Add(itemToWrite);
+            StatusCode status = StatusCode.Good;
+            result = new ItemResult();
+            diagnosticInfo = new DiagnosticInfo();
+            ItemResultCollection resultCollection = new ItemResultCollection();
+            DiagnosticInfoCollection diagInfo = new DiagnosticInfoCollection();
+
+            this.Write(context, itemsToWrite, out resultCollection, out diagInfo);
+            
+            return status;
+        } 
+    }
+}

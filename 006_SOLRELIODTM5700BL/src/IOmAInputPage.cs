@@ -1,0 +1,122 @@
+using SOLRELIO.Common;
+using SOLRELIO.Client;
+using SOLRELIO.Data;
+using SOLRELIO.Controls;
+using SOLRELIO.DTM;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
+using System.Windows;
+
+namespace SOLRELIO.DTM5700BL
+{
+    /// <summary>
+    /// This class act as a controller for "I/O.mA Input.Last" page.  
+    /// Use below API's for customization.
+    /// - OnNext and OnCancel which is called when Next and Cancel buttons are clicked respectively.
+    /// - Validate Method
+    /// - Enter and Exit methods which are called during page load and unload
+    ///</summary>
+    internal class IOmAInputPage : MethodPage
+    {
+        #region /* Constructor */
+
+        public IOmAInputPage(ILogger logger): base(logger)
+        {
+            _Log = logger;
+        }
+        #endregion
+
+        #region /* Override Functions */
+        public override void OnNext(LoadNextCallback callback)
+        {
+            if (Controller == null || Controller.Device == null || Wizard == null)
+            {
+                _Log.Error("IOmAInputPage :: OnNext :Verification value is Null");
+                return;
+            }
+
+            if (Controller.IsInValidHotItemsExist())
+            {
+                Controller.Device.ShowUserDialog("res_CharacterDoesNotMatchInputMask", "res_ApplicationTitle", SOLRELIOMessageBoxButtons.Ok, System.Windows.MessageBoxImage.Warning, SOLRELIOMessageBoxDefaultButton.Button1, false);
+                if (Controller.ParentWindow != null)
+                {
+                    var handle = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
+                    DTMPopupWindow.SetForegroundWindow(handle);
+                }
+                Wizard.SetButtonState(MethodPageButtonState.All & ~MethodPageButtonState.Next);
+                return;
+            }
+
+            // The channel E path is queued before any write. A failed write replaces it with the
+            // abort flow through RemoveAllPages.
+            if (Controller.Device.IsFeatureEnabled("IsChannelELicensed"))
+                Wizard.AddMethodPath("ChannelEFlow");
+            else
+                Wizard.AddMethodPath("ChannelENotLicensedFlow");
+
+            if (Controller.IsDirty)
+            {
+                Controller.AsyncIO.WriteHotItemsAsync(OperationPriority.AboveNormal
+                                                    , (writeResponse) =>
+                                                    {
+                        if (Controller == null || Controller.Device == null)
+                        {
+                            _Log.Error("IOmAInputPage :: OnNext :Verification value is Null");
+                            return;
+                        }
+                        // A null response adds the abort path here and again in the else branch,
+                        // so the callback is invoked twice.
+                        if(writeResponse == null)
+                        {
+                            if (Wizard != null)
+                            {
+                                Wizard.RemoveAllPages();
+                                Wizard.AddMethodPath("Process_Abort_Flow");
+                                callback();
+                            }
+                        }
+                        if (writeResponse != null && StatusCode.IsGood(writeResponse.Status))
+                            {
+                            Wizard.SetButtonState(MethodPageButtonState.Next | MethodPageButtonState.Previous | MethodPageButtonState.Cancel);
+                            Controller.ClearAllHotItems();
+                            callback();
+                        }
+                            else
+                            {
+                                if (writeResponse != null && Controller != null && StatusCode.IsError(writeResponse.Status) && Controller.HandleErrorWarningMessages(writeResponse))
+                                {
+                                    if (Controller.ParentWindow != null)
+                                    {
+                                        var handle = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
+                                        DTMPopupWindow.SetForegroundWindow(handle);
+                                    }
+                                }
+                                if (Wizard != null)
+                                {
+                                    Wizard.RemoveAllPages();
+                                    Wizard.AddMethodPath("Process_Abort_Flow");
+                                    callback();
+                                }
+                            }
+                        }
+                    );
+            }
+            else
+            {
+                Wizard.SetButtonState(MethodPageButtonState.Next | MethodPageButtonState.Previous | MethodPageButtonState.Cancel);
+                callback();
+            }
+        }
+
+        public override void OnCancel(LoadCancelCallback callback)
+        {
+            base.OnCancel(callback);
+            Wizard.IsCustomMethodAbort = true;
+            Wizard.RemoveAllPages();
+            Wizard.AddMethodPath("CancelFlow");
+            callback();
+        }
+
+        #endregion
+    } //End of Class
+} //End of NameSpace

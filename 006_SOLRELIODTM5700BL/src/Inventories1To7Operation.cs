@@ -1,0 +1,56 @@
+using SOLRELIO.Common;
+using SOLRELIO.DeviceUI;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
+
+namespace SOLRELIO.DTM5700BL
+{
+    /// <summary>
+    /// Contains the Operation Related Code to Characterize 5700 device
+    /// </summary>
+    internal class Inventories1To7Operation : OperationBase
+    {
+        /// <summary>
+        /// DeviceDataConfiguration contains DTM CommDTM , Parent Window, ResourceProvider etc properties
+        /// </summary>
+        /// <param name="deviceDataConfiguration">DeviceDataConfiguration</param>
+        /// <param name="logger">Logger to Log the messages to Log Files</param>
+        public Inventories1To7Operation(IWidgetController deviceDataConfiguration, ILogger logger)
+            : base(deviceDataConfiguration, logger)
+        {
+
+        }
+
+        /// <summary>
+        /// Mapped with DTM.xml Inventories1To7Operation contains the logic to execute what is to be performed when user performs Inventories1To7Operation.
+        /// </summary>
+        /// <returns>True/False</returns>
+        public bool Execute()
+        {
+            // Without a device nothing is deactivated or launched, and false is returned.
+            if (Device == null)
+            {
+                _Log.Error("Inventories1To7Operation :: Execute : Device is Null");
+                return false;
+            }
+
+            if (null != _DeviceWidget && null != _DeviceWidget.Widget)
+            {
+                // The calling widget is deactivated while the inventory window is launched and
+                // reactivated right after.
+                _DeviceWidget.Widget.DeactivateWidget();
+            }
+
+            Device.LaunchUseCase("Inventory1_7Widget", PopupType.Modeless);
+
+            // With no widget to reactivate the window is still launched, but false is returned.
+            if (null != _DeviceWidget && null != _DeviceWidget.Widget)
+            {
+                _DeviceWidget.Widget.ActivateWidget();
+                return true;
+            }
+            else
+                return false;
+        }
+    }
+}

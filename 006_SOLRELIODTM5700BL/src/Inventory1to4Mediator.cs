@@ -1,0 +1,100 @@
+using System;
+using SOLRELIO.DeviceUI.Mediators;
+using SOLRELIO.UI;
+using SOLRELIO.Common;
+using SOLRELIO.Util;
+using SOLRELIO.Client;
+using SOLRELIO.Client.Events;
+using SOLRELIO.Data;
+using Controls;
+using System.Windows;
+using SOLRELIO.DTM5700;
+
+namespace SOLRELIO.DTM5700BL
+{
+    /// <summary>
+    /// Same button logic as InventoryMediator, limited to inventories 1 to 4 for the widget that
+    /// shows only those.
+    /// </summary>
+    class Inventory1to4Mediator : WidgetMediatorBase
+    {
+        public Inventory1to4Mediator(string name, IWidgetController dataConfiguration, WidgetDefinition widgetDefinition, ILogger logger)
+            : base(name, dataConfiguration, widgetDefinition, logger)
+        {
+            _Log = logger;
+        }
+
+        /// <summary>
+        /// Recomputed after both reads and subscription so the buttons follow the current run
+        /// state.
+        /// </summary>
+        public override void AfterReadItems(object source, ResultValueItemsEventArgs eventArgs)
+        {
+            base.AfterReadItems(source, eventArgs);
+            ShowProgressOfInventory();
+        }
+        public override void AfterSubscribe(object sender, SubscriptionEvent eventArgs)
+        {
+            base.AfterSubscribe(sender, eventArgs);
+            ShowProgressOfInventory();
+        }
+
+        private void ShowProgressOfInventory()
+        {
+
+            ShowInProgress("StartStopInventory1", "StartInventory1", "StopInventory1");
+            ShowInProgress("StartStopInventory2", "StartInventory2", "StopInventory2");
+            ShowInProgress("StartStopInventory3", "StartInventory3", "StopInventory3");
+            ShowInProgress("StartStopInventory4", "StartInventory4", "StopInventory4");
+           
+        }
+        /// <summary>
+        /// A run state of 1 means running: start is disabled, and stop is enabled unless secure
+        /// mode is on. Other values enable start and disable stop.
+        /// </summary>
+        private void ShowInProgress(string variableName, string enableControl, string disableControl)
+        {
+            DataItem item = _DeviceWidget.GetItem(variableName);
+            // Convert.ToInt16 throws if the value is not numeric or lies outside the short range.
+            if (item != null && item.Value != null && Convert.ToInt16(item.Value) == 1)
+            {
+                EnableOrDisableControl(enableControl, false);
+                // Secure mode disables stop as well, so a running inventory cannot be stopped
+                // here.
+                if (Device.IsFeatureEnabled("IsSecureModeEnabled"))
+                {
+                    _Log.Debug("Inventory1to4Mediator :: ShowInProgress : IsSecureModeEnabled value is TRUE");
+                    EnableOrDisableControl(disableControl, false);
+                }
+                else
+                {
+                    _Log.Debug("Inventory1to4Mediator :: ShowInProgress : IsSecureModeEnabled value is FALSE");
+                    EnableOrDisableControl(disableControl, true);
+                }
+            }
+            else if (item == null || item.Value == null)
+            {
+                _Log.Debug("Inventory1to4Mediator :: ShowInProgress :verification value is NULL");
+            }
+            else
+            {
+                EnableOrDisableControl(enableControl, true);
+                EnableOrDisableControl(disableControl, false);
+            }
+        }
+
+        /// <summary>
+        /// Missing controls are skipped with a debug log rather than raising an error.
+        /// </summary>
+        private void EnableOrDisableControl(string controlName, bool value)
+        {
+            IControl control = _DeviceWidget.GetControl(controlName);
+            if (control == null)
+            {
+                _Log.Debug("Inventory1to4Mediator :: EnableOrDisableControl :verification value is NULL");
+                return;
+            }
+            control.Enabled = value;
+        }
+    }
+}

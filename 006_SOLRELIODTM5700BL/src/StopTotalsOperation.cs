@@ -1,0 +1,70 @@
+using System;
+using System.Windows;
+using SOLRELIO.Client;
+using SOLRELIO.Common;
+using SOLRELIO.Data;
+using SOLRELIO.DeviceUI;
+using SOLRELIO.DTM;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
+
+namespace SOLRELIO.DTM5700BL
+{
+    /// <summary>
+    /// Contains the Operation Related Code to Characterize 5700 device
+    /// </summary>
+    internal class StopTotalsOperation : OperationBase
+    {
+        /// <summary>
+        /// DeviceDataConfiguration contains DTM CommDTM , Parent Window, ResourceProvider etc properties
+        /// </summary>
+        /// <param name="deviceDataConfiguration">DeviceDataConfiguration</param>
+        /// <param name="logger">Logger to Log the messages to Log Files</param>
+        public StopTotalsOperation(IWidgetController deviceDataConfiguration, ILogger logger)
+            : base(deviceDataConfiguration, logger)
+        {
+
+        }
+
+        /// <summary>
+        /// Mapped with DTM.xml StopTotalsOperation contains the logic to execute what is to be performed when user performs StopTotalsOperation.
+        /// </summary>
+        /// <returns>True/False</returns>
+        public bool Execute()
+        {
+            bool result = false;
+            // The resource provider supplies the dialog texts, so a missing one fails the same way
+            // as a missing device.
+            if (Device == null || null == _DeviceWidget || null == _DeviceWidget.ResourceProvider)
+            {
+                _Log.Error("StartTotalsOperation :: Execute : Device is Null");
+                return false;
+            }
+            // The stop command is written only after the user confirms. Button2, the second of the
+            // OK/Cancel pair, is passed as the preselected default.
+            var view = Device.ShowUserDialog(_DeviceWidget.ResourceProvider.GetString("res_StopAllTotalizer"), _DeviceWidget.ResourceProvider.GetString("StopAllTotals"),  SOLRELIOMessageBoxButtons.OKCancel, MessageBoxImage.Asterisk, SOLRELIOMessageBoxDefaultButton.Button2, true);
+            // Brings the parent window back to the front once the dialog has closed, on both OK
+            // and Cancel.
+            if (_DeviceWidget.ParentWindow != null)
+            {
+                IntPtr windowHandle = DTMPopupWindow.GetWindowHandle(_DeviceWidget.ParentWindow);
+                DTMPopupWindow.SetForegroundWindow(windowHandle);
+            }
+            // Any answer other than OK returns false and writes nothing.
+            if (view == SOLRELIOMessageBoxResults.OK)
+            {
+                ItemValueCollection requestObjects = new ItemValueCollection();
+                requestObjects.Add(new ItemValue("StopTotalization", true));
+                Device.WriteAsync(
+                    new OperationContext() {Priority = DevicePriority.High},
+                    requestObjects,
+                    writeCallback =>
+                        {
+                            // Success requires a callback whose status code is not an error.
+                            result = writeCallback != null && !StatusCode.IsError(writeCallback.Status.Code);
+                        });
+            }
+            return result;
+        }
+    }
+}

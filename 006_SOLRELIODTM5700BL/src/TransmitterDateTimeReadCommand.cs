@@ -1,0 +1,103 @@
+using System;
+using SOLRELIO.Common;
+using SOLRELIO.Data;
+using SOLRELIO.DTM5700;
+using SOLRELIO.HART;
+using SOLRELIO.Network;
+using SOLRELIO.Util;
+
+namespace SOLRELIO.DTM5700BL
+{
+  /// <summary>
+  /// Reads the transmitter clock and returns the date and time as DateTime values built from the
+  /// day, month, year and time counter.
+  /// </summary>
+  public class TransmitterDateTimeReadCommand : SimpleReadHartCommand
+  {
+    public TransmitterDateTimeReadCommand(IDataSource dataSource, HartCommandDefinition tag, HartConfiguration config, IChannel channel, ILogger logger)
+      : base(dataSource, tag, config, channel, logger)
+    {
+      _Response.Parameters = GetReadParameterCollection();
+      _Log = logger;
+    }
+
+    public override StatusCode Read(OperationContext context, ItemCollection itemsToRead, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfo)
+    {
+      Guard.ArgumentNotNull(context, "context");
+      Guard.CollectionNotNullOrEmpty(itemsToRead, "itemsToRead");
+      StatusCode rv = StatusCode.Good;
+      values = new ItemValueResultCollection();
+      diagnosticInfo = null;
+
+      // Every requested item gets an entry before the command runs, so the date and time items
+      // exist even when the device sends no such fields.
+      foreach (Item item in itemsToRead)
+        values.Add(new ItemValueResult(item.Name));
+
+      rv = base.ExecuteCommand(context);
+      
+      int day = -1;
+      int month = -1;
+      int year = -1;
+      double tr = -1;
+      foreach (HartParameter prm in _Response.Parameters)
+      {
+        if (prm != null)
+        {
+          ItemValueResult iv = new ItemValueResult();
+          iv.Name = prm.Name;
+          if (prm.Name == "Day")
+          {
+            day = Convert.ToInt16(prm.Value);
+          }
+          else if (prm.Name == "Month")
+          {
+            month = Convert.ToInt16(prm.Value);
+          }
+          else if (prm.Name == "Year")
+          {
+            // The device year counts from 1900, so a raw 124 gives 2024.
+            year = 1900 + Convert.ToInt16(prm.Value);
+          }
+          else if (prm.Name == "current_time")
+          {
+            tr = Convert.ToDouble(prm.Value);
+          }
+          else
+          {
+            iv.Value = prm.Value;
+            values.Add(iv);
+          }
+        }
+      }
+
+      foreach (var val in values)
+      {
+        // Built for every value, so a missing or out-of-range day, month or year (still -1) throws
+        // here and ends the read.
+        DateTime temp = new DateTime(year, month, day);
+        if (val.Name == "current_date")
+        {
+          val.Value = temp;
+        }
+
+        try
+        {
+          if (val.Name == "current_time")
+          {
+            // The counter ticks 32000 times a second, so 1,600,000 gives 50 seconds past midnight,
+            // 00:00:50.
+            tr = tr / 32000;
+            DateTime temp2 = temp.AddSeconds(tr);
+            val.Value = temp2;
+          }
+        }
+        catch (Exception)
+        {
+          _Log.Error("Invalid Command Defination");
+        }
+      }
+      return rv;
+    }
+  }
+}

@@ -1,0 +1,162 @@
+using System;
+using SOLRELIO.Client;
+using SOLRELIO.Common;
+using SOLRELIO.Controls;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
+using SOLRELIO.Data;
+using SOLRELIO.DTM;
+
+namespace SOLRELIO.DTMOrion
+{
+    /// <summary>
+    /// This method page for Temperature Calibration method
+    /// </summary>    
+    internal class SlopeCalibration : MethodPage
+    {
+        /// <summary>
+        /// Temperature Output Value
+        /// </summary>
+        private float TempOutput;
+      
+        /// <summary>
+        /// Initializes a new instance of the SlopeCalibration class.
+        /// </summary>
+        /// <param name="logger">logger reference</param>
+        public SlopeCalibration(ILogger logger)
+            : base(logger)
+        {
+        }
+
+        /// <summary>
+        /// next
+        /// </summary>
+        /// <param name="callback">callback function</param>
+        public override void OnNext(LoadNextCallback callback)
+        {
+            if (Controller == null || Controller.Device == null)
+            {
+                return;
+            }
+
+            DataItem AltusCompatibleTempCalSlope = Controller.GetItem("AltusCompatibleTempCalSlope");
+            // If the item is missing or has no value, TempOutput keeps its previous value, which
+            // starts at 0, and that value is written.
+            if (AltusCompatibleTempCalSlope != null && AltusCompatibleTempCalSlope.Value != null)
+            {
+                // Any invalid hot item blocks the write, but the message shown is this item's
+                // validation error.
+                bool isInvalid = Controller.IsInValidHotItemsExist();
+
+                if (isInvalid == true)
+                {
+                    Controller.Device.ShowUserDialog(AltusCompatibleTempCalSlope.ValidationError, "DTMName", SOLRELIOMessageBoxButtons.OK, System.Windows.MessageBoxImage.Error, SOLRELIOMessageBoxDefaultButton.Default, false);
+                    if (Controller.ParentWindow != null)
+                    {
+                        IntPtr hWin = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
+                        DTMPopupWindow.SetForegroundWindow(hWin);
+                    }
+
+                    // Next is turned back on so the user can correct the value and try again; the
+                    // callback is not called.
+                    Wizard.SetButtonState(MethodPageButtonState.Next);
+                    return;
+                }
+
+                // A UserValue that fails to parse writes 0, because TryParse sets its out value to
+                // 0 on failure.
+                float.TryParse(AltusCompatibleTempCalSlope.UserValue.ToString(), out TempOutput);
+            }
+
+            // Only Cancel is enabled while the write is pending, which stops a second Next from
+            // starting another calibration.
+            Wizard.SetButtonState(MethodPageButtonState.Cancel);
+            ItemValueCollection itemlist = new ItemValueCollection();
+            itemlist.Add(new ItemValue("PerformTempSlopeCal", 1));
+            ItemValue ItemValue1 = new ItemValue { Name = "AltusCompatibleTempCalSlope", Value = TempOutput };
+            itemlist.Add(ItemValue1);
+            // This write uses a default OperationContext, while the offset page sets Priority 1.
+            Controller.AsyncIO.WriteAsync(new OperationContext(), itemlist, delegate(SOLRELIO.Client.WriteResponse writeResponse)
+            {
+                if (Controller == null || Controller.Device == null)
+                {
+                    return;
+                }
+
+                // Next is turned back on before the status is checked, so it is available on both
+                // success and error.
+                Wizard.SetButtonState(MethodPageButtonState.Next);
+                if (writeResponse != null && StatusCode.IsGood(writeResponse.Status))
+                {
+                    // If write is successful and the calibration is sucessful
+                    ItemCollection itemsToRead = new ItemCollection();
+                    // A good write only means it was accepted; whether the calibration failed is
+                    // read back from the device.
+                    itemsToRead.Add(new Item("8_CalibrationFailure"));
+                    Controller.AsyncIO.ReadAsync(new OperationContext(), itemsToRead, delegate(SOLRELIO.Client.ReadResponse readResponse)
+                    {
+                        if (Controller == null || Controller.Device == null || readResponse == null)
+                        {
+                            return;
+                        }
+
+                        if (readResponse.ResultCollection != null)
+                        {
+                            bool dataCalibrationFailure = Convert.ToBoolean(readResponse.ResultCollection["8_CalibrationFailure"].Value);
+
+                            // If the value of Calibration Failure is true, then setting the button state & stoping the execution of the method.
+                            if (dataCalibrationFailure)
+                            {
+                                Controller.PublishState("StopZeroCalibrationState");
+                                Controller.PublishState("EnableState");
+                                Controller.ExecuteEvent("Task7PartialStatus");
+                            }
+                            else
+                            {
+                                Controller.ExecuteEvent("Task7SucessStatus");
+                                Controller.PublishState("CalibrationSucessState");
+                                Controller.PublishState("EnableState");
+                            }
+                        }                        
+                    });
+
+                    // The wizard moves on without waiting for the failure read; its result only
+                    // updates states and events later.
+                    callback.Invoke();
+                }
+                else if (writeResponse != null && StatusCode.IsError(writeResponse.Status))
+                {
+                    bool RefreshParent = Controller.HandleErrorWarningMessages(writeResponse);
+                    if (RefreshParent == true && Controller.ParentWindow != null)
+                    {
+                        IntPtr hWin = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
+                        DTMPopupWindow.SetForegroundWindow(hWin);
+                    }
+
+                    if (Wizard != null)
+                    {
+                        Wizard.RemoveAllPages();
+                        Wizard.AddMethodPath("Process_Abort_Flow");
+                        callback.Invoke();
+                    }
+                }
+
+                // This runs on every path, including a successful write.
+                _Log.Debug("SlopeCalibration :: Slope Calibration: Write Failed for AltusCompatibleTempCalSlope");
+            });
+        }
+
+        /// <summary>
+        /// cancel
+        /// </summary>
+        /// <param name="callback">callback function</param>
+        public override void OnCancel(LoadCancelCallback callback)
+        {
+            // All queued pages are cleared before the cancel path, so none of the calibration
+            // steps run after a cancel.
+            Wizard.RemoveAllPages();
+            Wizard.AddMethodPath("CancelFlow");
+            callback.Invoke();
+        }
+    }
+}

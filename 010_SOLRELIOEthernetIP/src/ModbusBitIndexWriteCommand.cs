@@ -1,0 +1,167 @@
+using System;
+using System.Collections;
+using SOLRELIO.Common;
+using SOLRELIO.Configuration;
+using SOLRELIO.Core;
+using SOLRELIO.Data;
+using SOLRELIO.Network;
+using SOLRELIO.Util;
+using NLog;
+
+namespace SOLRELIO.EthernetIP
+{
+	/// <summary>
+	/// Writes individual bits of one register block: current device values are read first so bits
+	/// not being written keep their present state.
+	/// </summary>
+	public class ModbusBitIndexWriteCommand : ModbusWriteCommand
+	{
+		public ModbusBitIndexWriteCommand(IDataSource dataSource, ModbusCommandDefinition tag, EthernetIPConfiguration config, IChannel channel, Logger logger)
+			: base(dataSource, tag, config, channel, logger)
+		{
+			IsWriteCommand = true;
+		}
+
+		public override StatusCode Write(OperationContext context, ItemValueCollection itemsToWrite, out ItemResultCollection resultCollection, out DiagnosticInfoCollection diagnosticInfo)
+		{
+			Guard.ArgumentNotNull(context, "context");
+			Guard.CollectionNotNullOrEmpty(itemsToWrite, "itemsToWrite");
+			StatusCode returnValue = StatusCode.Good;
+			resultCollection = new ItemResultCollection();
+			diagnosticInfo = new DiagnosticInfoCollection();
+			foreach (ItemValue itemValue in itemsToWrite)
+			{
+				ItemResult item = new ItemResult(new ItemIdentifier(itemValue.Name));
+				resultCollection.Add(item);
+			}
+			ItemCollection itemCollection = new ItemCollection();
+			foreach (Parameter param in _Request)
+			{
+				Parameter parameter = _Request.Find((IParameter x) => x.Name == param.Name);
+				Item item2 = new Item(new ItemIdentifier(param.Name));
+				itemCollection.Add(item2);
+			}
+			if (itemCollection.Count > 0)
+			{
+				ItemValueResultCollection values = null;
+				DiagnosticInfoCollection diagnosticInfo2 = null;
+				// Only when the read succeeds are device values merged in; on a failed read the
+				// command still executes with whatever values the parameters already hold.
+				if (StatusCode.IsGood(_EthernetIPDataSource.Read(context, itemCollection, out values, out diagnosticInfo2)))
+				{
+					foreach (Parameter request in _Request)
+					{
+						if (values.Contains(request.Name))
+						{
+							request.Value = ((ItemValue)values[request.Name]).Value;
+						}
+						if (itemsToWrite.Contains(request.Name))
+						{
+							// Requested values are applied after the device values, so a name
+							// present in both takes the written value.
+							request.Value = itemsToWrite[request.Name].Value;
+						}
+					}
+				}
+			}
+			return ExecuteCommand();
+		}
+
+		public override byte[] Pack()
+		{
+			if (_Request == null || _Request.Count == 0)
+			{
+				_Log.Debug("EthernetIPCommand::Pack: Request is NULL. Returning Null.");
+				return null;
+			}
+			// Four header bytes precede the data: two for the zero-based start address and two for
+			// the count.
+			int num = 4;
+			ModbusParameter modbusParameter = _Request[0] as ModbusParameter;
+			int startAddress = modbusParameter.StartAddress;
+			byte[] array = new byte[modbusParameter.Length + num];
+			// StartAddress is treated as one-based; a StartAddress of 0 makes the subtraction
+			// negative and Convert.ToUInt16 throws OverflowException.
+			Array.Copy(BitConverter.GetBytes(Convert.ToUInt16(startAddress - 1)), 0, array, 0, 2);
+			// Bit locations send Length as the count; register locations send Length bytes rounded
+			// up to 16-bit words, so a Length of 5 gives 3.
+			Array.Copy(BitConverter.GetBytes(Convert.ToUInt16((modbusParameter.LocationType == LocationType.CoilOutputBit || modbusParameter.LocationType == LocationType.InputBit) ? modbusParameter.Length : ((int)Math.Ceiling((decimal)modbusParameter.Length / new decimal(2))))), 0, array, 2, 2);
+			BitArray bits = new BitArray(PackUtil.PackCIP(modbusParameter, _Log, 1));
+			bool skip = false;
+			foreach (ModbusParameter request in _Request)
+			{
+				if (skip)
+				{
+					skip = true;
+					continue;
+				}
+				if (request.Value != null)
+				{
+					// Each parameter's Position picks the bit to set; parameters with a null Value
+					// leave the bit as packed from the first parameter.
+					bits[request.Position] = Convert.ToBoolean(request.Value);
+				}
+			}
+			byte[] array2 = BitArrayToByteArray(bits, 0, bits.Length);
+			if (modbusParameter.Length > 2)
+			{
+				Array.Reverse(array2);
+			}
+			byte[] array3 = new byte[array2.Length];
+			for (int i = 0; i < array2.Length; i++)
+			{
+				int num2;
+				if (modbusParameter.Length > 2)
+				{
+					// For blocks longer than two bytes, adjacent byte pairs are swapped after the
+					// reversal, so index 0 goes to 1 and 1 goes to 0.
+					num2 = ((i % 2 == 0) ? (i + 1) : (i - 1));
+				}
+				else
+				{
+					num2 = i;
+				}
+				array3[num2] = array2[i];
+			}
+			Array.Copy(array3, 0, array, num, array3.Length);
+			return array;
+		}
+
+		private byte[] BitArrayToByteArray(BitArray bits, int startIndex, int count)
+		{
+			int num = 8;
+			if (count % 8 != 0)
+			{
+				num++;
+			}
+			// With count 16 the group size stays 8 and two bytes are produced; with count 12 it
+			// becomes 9, giving two bytes.
+			int num2 = count / num;
+			if (count % num > 0)
+			{
+				num2++;
+			}
+			byte[] array = new byte[num2];
+			byte b = 0;
+			byte b2 = 1;
+			int num3 = 0;
+			for (int i = startIndex; i - startIndex < count; i++)
+			{
+				if (bits[i])
+				{
+					b += b2;
+				}
+				if ((i + 1) % num == 0)
+				{
+					array[num3] = b;
+					num3++;
+					b = 0;
+					b2 = 1;
+					continue;
+				}
+				b2 *= 2;
+			}
+			return array;
+		}
+	}
+}

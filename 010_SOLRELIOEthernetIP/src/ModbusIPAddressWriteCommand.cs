@@ -1,0 +1,118 @@
+using System;
+using System.Net;
+using SOLRELIO.Common;
+using SOLRELIO.Core;
+using SOLRELIO.Data;
+using SOLRELIO.Network;
+using SOLRELIO.Util;
+using NLog;
+
+namespace SOLRELIO.EthernetIP
+{
+	/// <summary>
+	/// Writes IPv4 addresses into registers, one octet per 16-bit word, and reads the remaining
+	/// parameters from the device.
+	/// </summary>
+	internal class ModbusIPAddressWriteCommand : ModbusWriteCommand
+	{
+		public ModbusIPAddressWriteCommand(IDataSource dataSource, ModbusCommandDefinition tag, EthernetIPConfiguration config, IChannel channel, Logger logger)
+			: base(dataSource, tag, config, channel, logger)
+		{
+			IsWriteCommand = true;
+		}
+
+		/// <summary>
+		/// The single-item overload wraps the item in a collection and returns only the first
+		/// result and diagnostic.
+		/// </summary>
+		public override StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo)
+		{
+			Guard.ArgumentNotNull(context, "context");
+			Guard.ArgumentNotNull(itemToWrite, "itemToWrite");
+			StatusCode returnValue = StatusCode.Good;
+			result = null;
+			diagnosticInfo = null;
+			ItemValueCollection itemValueCollection = new ItemValueCollection();
+			ItemResultCollection resultCollection = new ItemResultCollection();
+			DiagnosticInfoCollection diagnosticInfo2 = new DiagnosticInfoCollection();
+			itemValueCollection.Add(itemToWrite);
+			StatusCode result2 = Write(context, itemValueCollection, out resultCollection, out diagnosticInfo2);
+			if (resultCollection != null && resultCollection.Count > 0)
+			{
+				result = resultCollection[0];
+			}
+			if (diagnosticInfo2 != null && diagnosticInfo2.Count > 0)
+			{
+				diagnosticInfo = diagnosticInfo2[0];
+			}
+			return result2;
+		}
+
+		public override StatusCode Write(OperationContext context, ItemValueCollection itemsToWrite, out ItemResultCollection resultCollection, out DiagnosticInfoCollection diagnosticInfo)
+		{
+			Guard.ArgumentNotNull(context, "context");
+			Guard.CollectionNotNullOrEmpty(itemsToWrite, "itemsToWrite");
+			StatusCode returnValue = StatusCode.Good;
+			resultCollection = new ItemResultCollection();
+			diagnosticInfo = new DiagnosticInfoCollection();
+			foreach (ItemValue itemValue in itemsToWrite)
+			{
+				ItemResult item = new ItemResult(new ItemIdentifier(itemValue.Name));
+				resultCollection.Add(item);
+			}
+			ItemCollection itemCollection = new ItemCollection();
+			foreach (Parameter param in _Request)
+			{
+				object obj = null;
+				IParameter parameter = null;
+				if (itemsToWrite.Contains(param.Name))
+				{
+					obj = itemsToWrite[param.Name].Value;
+					parameter = _Request.Find((IParameter x) => x.Name == param.Name);
+				}
+				else
+				{
+					parameter = _Request.Find((IParameter x) => x.Name == param.Name);
+					Item item2 = new Item(new ItemIdentifier(param.Name));
+					itemCollection.Add(item2);
+				}
+				// A value that does not parse as an address leaves the parameter unchanged, and it
+				// is also not read back from the device.
+				if (obj != null && IPAddress.TryParse(obj.ToString(), out var address))
+				{
+					byte[] addressBytes = address.GetAddressBytes();
+					byte[] value = new byte[8]
+					{
+						0,
+						addressBytes[0],
+						0,
+						addressBytes[1],
+						0,
+						addressBytes[2],
+						0,
+						addressBytes[3]
+					};
+					parameter.Value = value;
+				}
+			}
+			// Only parameters not being written are read, so a parsed address is never overwritten
+			// by the device value.
+			if (itemCollection.Count > 0)
+			{
+				ItemValueResultCollection values = null;
+				DiagnosticInfoCollection diagnosticInfo2 = null;
+				if (StatusCode.IsGood(_EthernetIPDataSource.Read(context, itemCollection, out values, out diagnosticInfo2)))
+				{
+					foreach (Parameter request in _Request)
+					{
+						if (values.Contains(request.Name))
+						{
+							request.Value = ((ItemValue)values[request.Name]).Value;
+						}
+					}
+				}
+			}
+			return ExecuteCommand();
+		}
+	}
+}

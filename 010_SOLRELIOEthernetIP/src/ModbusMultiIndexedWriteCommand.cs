@@ -1,0 +1,80 @@
+using SOLRELIO.Common;
+using SOLRELIO.Configuration;
+using SOLRELIO.Core;
+using SOLRELIO.Data;
+using SOLRELIO.Network;
+using SOLRELIO.Util;
+using NLog;
+
+namespace SOLRELIO.EthernetIP
+{
+	/// <summary>
+	/// Writes one value to a two-dimensional table: the configured row and column are written
+	/// first, then the value goes to the read item.
+	/// </summary>
+	public class ModbusMultiIndexedWriteCommand : ModbusWriteCommand
+	{
+		public ModbusMultiIndexedWriteCommand(IDataSource dataSource, ModbusCommandDefinition tag, EthernetIPConfiguration config, IChannel channel, Logger logger)
+			: base(dataSource, tag, config, channel, logger)
+		{
+		}
+
+		public override StatusCode Write(OperationContext context, ItemValueCollection itemsToWrite, out ItemResultCollection resultCollection, out DiagnosticInfoCollection diagnosticInfo)
+		{
+			Guard.ArgumentNotNull(context, "context");
+			Guard.CollectionNotNullOrEmpty(itemsToWrite, "itemsToWrite");
+			StatusCode returnValue = StatusCode.Good;
+			resultCollection = new ItemResultCollection();
+			diagnosticInfo = new DiagnosticInfoCollection();
+			foreach (ItemValue itemValue in itemsToWrite)
+			{
+				ItemResult item = new ItemResult(new ItemIdentifier(itemValue.Name));
+				resultCollection.Add(item);
+			}
+			ItemCollection itemCollection = new ItemCollection();
+			foreach (Parameter request in _Request)
+			{
+				if (itemsToWrite.Contains(request.Name))
+				{
+					ModbusMultiIndexDefinition modbusMultiIndexDefinition = _Tag as ModbusMultiIndexDefinition;
+					ElementDefinition elementDefinition = modbusMultiIndexDefinition.GetElement("DataItem") as ElementDefinition;
+					if (elementDefinition == null)
+					{
+						// A missing DataItem only logs the command name and skips the write; the
+						// Good status set at entry is kept.
+						_Log.Error(base.Name);
+					}
+					if (elementDefinition != null)
+					{
+						ModbusCommandDefinition dataItemDefinition = _Configuration.GetDataItemDefinition(elementDefinition.Value);
+						ElementDefinition elementDefinition2 = dataItemDefinition.GetElement("ReadItem") as ElementDefinition;
+						ElementDefinition elementDefinition3 = dataItemDefinition.GetElement("WriteRowItem") as ElementDefinition;
+						ElementDefinition elementDefinition4 = dataItemDefinition.GetElement("WriteColumnItem") as ElementDefinition;
+						ModbusCommandDefinition dataItemDefinition2 = _Configuration.GetDataItemDefinition(elementDefinition2.Value);
+						ModbusCommandDefinition dataItemDefinition3 = _Configuration.GetDataItemDefinition(elementDefinition3.Value);
+						ModbusCommandDefinition dataItemDefinition4 = _Configuration.GetDataItemDefinition(elementDefinition4.Value);
+						ItemValueCollection itemValueCollection = new ItemValueCollection();
+						itemValueCollection.Add(new ItemValue(dataItemDefinition3.Name, modbusMultiIndexDefinition.Row));
+						// Row and column go in one write call so both are set before the value is
+						// written.
+						itemValueCollection.Add(new ItemValue(dataItemDefinition4.Name, modbusMultiIndexDefinition.Column));
+						ItemResultCollection results = null;
+						DiagnosticInfoCollection diagnosticInfo2 = null;
+						returnValue = _EthernetIPDataSource.Write(context, itemValueCollection, out results, out diagnosticInfo2);
+						// A failed row or column write skips the value write and its status is
+						// returned.
+						if (StatusCode.IsGood(returnValue))
+						{
+							ItemValueCollection itemValueCollection2 = new ItemValueCollection();
+							itemValueCollection2.Add(new ItemValue(dataItemDefinition2.Name, itemsToWrite[request.Name].Value));
+							returnValue = _EthernetIPDataSource.Write(context, itemValueCollection2, out results, out diagnosticInfo2);
+						}
+					}
+				}
+			}
+			// With several requested parameters only the status of the last write sequence is
+			// returned.
+			return returnValue;
+		}
+	}
+}

@@ -1,0 +1,17 @@
+using System;
+
+using SOLRELIO.Configuration;
+
+namespace SOLRELIO.EthernetIP
+{
+    /// <summary>
+    /// Adds no members to ElementDefinition.
+    /// </summary>
+    [Serializable]
+    public class ResponseDefinition : ElementDefinition
+    {
+        #region Public Methods
+
+        #endregion Public Methods
+    }
+}

@@ -1,0 +1,38 @@
+using SOLRELIO.Localization;
+using SOLRELIO.Util;
+using System;
+
+namespace SOLRELIO.Localization
+{
+   public class StringFormatter : FormatterBase, IValueFormatter
+   {
+       public StringFormatter(ILogger logger)
+           : base(logger)
+       {
+           _Log = logger;
+           
+       }
+
+
+       public string Format(object value, string formatString)
+       {
+           try
+           {
+               if (value != null)
+               {
+                   // The second ToString has no effect.
+                   return value.ToString().ToString();
+               }
+               else
+               {
+                   return "";
+               }
+           }
+           catch (Exception ex)
+           {
+               _Log.Exception(string.Format("PrecisionFormatter :: Initialize: Exception Captured"), ex);
+           }
+           return string.Empty;
+       }
+   }
+}

@@ -1,0 +1,56 @@
+using System;
+using SOLRELIO.Common;
+using SOLRELIO.Configuration;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
+using SOLRELIO.DeviceUI;
+using SOLRELIO.Data;
+
+namespace SOLRELIO.OrionGDMBL
+{
+    /// <summary>
+    /// Runs one of two density simulation routines, neither with a popup. The panel's
+    /// EnableSimulationMode value decides which one.
+    /// </summary>
+    internal class SimulateDensityOperation : OperationBase
+    {
+        public SimulateDensityOperation(IWidgetController deviceDataConfiguration, ILogger logger) : base(deviceDataConfiguration, logger) { }
+
+        public bool Execute()
+        {
+            if (Device == null)
+            {
+                _Log.Error("SimulateDensityOperation :: Execute : Device is Null");
+                return false;
+            }
+            if (_DeviceWidget != null && _DeviceWidget.Widget != null)
+            {
+                _DeviceWidget.Widget.DeactivateWidget();
+            }
+
+            DataItem item = (_DeviceWidget as WidgetController).BindableItemCollection["EnableSimulationMode"] as DataItem;
+            // A missing or unset flag returns false, and no routine is launched.
+            if (item == null || item.DeviceValue == null)
+            {
+                return false;
+            }
+
+            // Convert.ToBoolean gives 1 to true and 0 to false, and likewise for "True" and
+            // "False". Any other string throws FormatException.
+            if (Convert.ToBoolean(item.DeviceValue))
+            {
+                Device.LaunchUseCase("SimulateDensityMethod", PopupType.None);
+            }
+            else
+            {
+                Device.LaunchUseCase("SimulatePrimaryPurposeDensityMethod", PopupType.None);
+            }
+            if (_DeviceWidget != null && _DeviceWidget.Widget != null)
+            {
+                _DeviceWidget.Widget.ActivateWidget();
+                return true;
+            }
+            return false;
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using SOLRELIO.Common;
+using SOLRELIO.DeviceUI;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
+
+
+namespace SOLRELIO.OrionGDMBL
+{
+    /// <summary>
+    /// Menu action that opens the temperature calibration method in a soft popup while the device
+    /// widget is inactive.
+    /// </summary>
+    class TemperatureCalibrationOperation : OperationBase, IOperation
+    {
+
+        public TemperatureCalibrationOperation(IWidgetController deviceDataConfiguration, ILogger logger)
+            : base(deviceDataConfiguration, logger)
+        {
+            _Log = logger;
+        }
+
+        public bool Execute()
+        {
+            if ((null == Device))
+            {
+                _Log.Error("TemperatureCalibrationOperation :: Execute : Device is Null");
+                return false;
+            }
+
+            if (null != _DeviceWidget && null != _DeviceWidget.Widget)
+            {
+                _DeviceWidget.Widget.DeactivateWidget();
+            }
+
+            // The widget is deactivated before the launch and reactivated after it returns.
+            Device.LaunchUseCase("TemperatureCalibrationMethod", PopupType.Soft);
+            if (null != _DeviceWidget && null != _DeviceWidget.Widget)
+            {
+                _DeviceWidget.Widget.ActivateWidget();
+                return true;
+            }
+            // Returns false whenever there is no widget, even though the method was still
+            // launched.
+            return false;
+        }
+    }
+}

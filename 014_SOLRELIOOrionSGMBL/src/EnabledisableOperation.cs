@@ -1,0 +1,69 @@
+using System.Windows;
+using System.Windows.Threading;
+using SOLRELIO.Device;
+using SOLRELIO.Common;
+using SOLRELIO.DeviceUI;
+using SOLRELIO.UI;
+using SOLRELIO.Data;
+using SOLRELIO.SOLRELIOApp;
+using SOLRELIO.SOLRELIOApp.Util;
+using SOLRELIO.Util;
+using SOLRELIO.SOLRELIOApp.Sim;
+using SOLRELIO.Main;
+using SOLRELIO.Controls;
+
+namespace SOLRELIO.OrionSGMBL
+{
+   /// <summary>
+   /// Menu action that shows the "EnableDisableAppWidgetSet" use case as a tabbed popup.
+   /// </summary>
+   internal class EnabledisableOperation : OperationBase, IOperation
+    {
+        public EnabledisableOperation(IWidgetController deviceDataConfiguration, ILogger logger)
+            : base(deviceDataConfiguration, logger)
+        {
+
+        }
+
+        #region IOperation implementation...
+
+       
+        public bool Execute()
+        {
+            // A missing device is logged and returns false early, so the view is never left
+            // deactivated.
+            if (Device == null)
+            {
+                _Log.Error("EnabledisableOperation :: Execute : Device is Null");
+                return false;
+            }
+            if (_DeviceWidget != null)
+            {
+                var widget = _DeviceWidget.Widget;
+                if (widget != null)
+                {
+                   widget.DeactivateWidget();
+                }
+            }
+
+
+
+            // The view is paused before this call and resumed after it returns.
+            Device.LaunchUseCase("EnableDisableAppWidgetSet", PopupType.TABULARPOPUP);
+
+            if (_DeviceWidget != null)
+            {
+                var widget = _DeviceWidget.Widget;
+                if (widget != null)
+                {
+                  
+                    widget.ActivateWidget();
+                    return true;
+                }
+            }
+            // Reached when there is no widget, even though the popup was launched.
+            return false;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,69 @@
+using System.Windows;
+using System.Windows.Threading;
+using SOLRELIO.Device;
+using SOLRELIO.Common;
+using SOLRELIO.DeviceUI;
+using SOLRELIO.UI;
+using SOLRELIO.Data;
+using SOLRELIO.SOLRELIOApp;
+using SOLRELIO.SOLRELIOApp.Util;
+using SOLRELIO.Util;
+using SOLRELIO.SOLRELIOApp.Sim;
+using SOLRELIO.Main;
+using SOLRELIO.Controls;
+
+namespace SOLRELIO.OrionSGMBL
+{
+   /// <summary>
+   /// Menu action that shows the "ConfigMatrixWidgetSet" use case as a tabbed popup.
+   /// </summary>
+   internal class ViewConfigureMatrixOperation : OperationBase, IOperation
+    {
+        public ViewConfigureMatrixOperation(IWidgetController deviceDataConfiguration, ILogger logger)
+            : base(deviceDataConfiguration, logger)
+        {
+
+        }
+
+        #region IOperation implementation...
+
+        
+        public bool Execute()
+        {
+            // Without a device, nothing is deactivated or launched; the error is logged and false
+            // is returned.
+            if (Device == null)
+            {
+                _Log.Error("ViewConfigureMatrixOperation :: Execute : Device is Null");
+                return false;
+            }
+            if (_DeviceWidget != null)
+            {
+                var widget = _DeviceWidget.Widget;
+                if (widget != null)
+                {
+                   widget.DeactivateWidget();
+                }
+            }
+
+          
+
+            // The current view is deactivated before this call and reactivated after it.
+            Device.LaunchUseCase("ConfigMatrixWidgetSet", PopupType.TABULARPOPUP);
+
+            if (_DeviceWidget != null)
+            {
+                var widget = _DeviceWidget.Widget;
+                if (widget != null)
+                {
+                  
+                    widget.ActivateWidget();
+                    return true;
+                }
+            }
+            // False here only signals a missing widget; the popup has still run.
+            return false;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,68 @@
+using System.Windows;
+using System.Windows.Threading;
+using SOLRELIO.Device;
+using SOLRELIO.Common;
+using SOLRELIO.DeviceUI;
+using SOLRELIO.UI;
+using SOLRELIO.Data;
+using SOLRELIO.SOLRELIOApp;
+using SOLRELIO.SOLRELIOApp.Util;
+using SOLRELIO.Util;
+using SOLRELIO.SOLRELIOApp.Sim;
+using SOLRELIO.Main;
+using SOLRELIO.Controls;
+
+namespace SOLRELIO.OrionSGMBL
+{
+   /// <summary>
+   /// Menu action that shows the "SetupCompressibilityWidgetSet" use case as a tabbed popup.
+   /// </summary>
+   internal class ViewsetupcompressOperation : OperationBase, IOperation
+    {
+        public ViewsetupcompressOperation(IWidgetController deviceDataConfiguration, ILogger logger)
+            : base(deviceDataConfiguration, logger)
+        {
+
+        }
+
+        #region IOperation implementation...
+
+        
+        public bool Execute()
+        {
+            // A null device is logged and returns false before any widget state changes.
+            if (Device == null)
+            {
+                _Log.Error("ViewsetupcompressOperation :: Execute : Device is Null");
+                return false;
+            }
+            if (_DeviceWidget != null)
+            {
+                var widget = _DeviceWidget.Widget;
+                if (widget != null)
+                {
+                   widget.DeactivateWidget();
+                }
+            }
+
+          
+
+            // The view is deactivated before this call and reactivated after it.
+            Device.LaunchUseCase("SetupCompressibilityWidgetSet", PopupType.TABULARPOPUP);
+
+            if (_DeviceWidget != null)
+            {
+                var widget = _DeviceWidget.Widget;
+                if (widget != null)
+                {
+                  
+                    widget.ActivateWidget();
+                    return true;
+                }
+            }
+            // Returned when no widget exists, even though the popup has run.
+            return false;
+        }
+        #endregion
+    }
+}

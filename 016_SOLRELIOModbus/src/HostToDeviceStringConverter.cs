@@ -1,0 +1,36 @@
+using System;
+using System.Text;
+
+using SOLRELIO.Data;
+using System.IO;
+using SOLRELIO.Common; //for StatusCode
+using SOLRELIO.Util;
+
+
+namespace SOLRELIO.Modbus
+{
+    public class HostToDeviceStringConverter : HostToDeviceConverter, IHostToDeviceConverter
+    {
+        public HostToDeviceStringConverter(IModbusDataSource dataSource, SOLRELIO.Util.ILogger logger)
+            : base(dataSource, logger)
+        {
+             
+        }
+
+        public void Convert(ModbusItemValue modbusItem, ref MemoryStream memStream)
+        {
+            //Assumption : String will not be more tahn length  
+            var converted = new ASCIIEncoding().GetBytes(System.Convert.ToString(modbusItem.Value));
+
+            memStream.Write(converted, 0, converted.Length);
+            //will pad out with nulls
+            if (converted.Length < modbusItem.Tag.Length)
+            {
+                for (int i = converted.Length; i < modbusItem.Tag.Length; i++)
+                {
+                    memStream.WriteByte((byte)0);
+                }
+            }
+        }
+    }
+}
