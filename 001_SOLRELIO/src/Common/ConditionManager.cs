@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Linq.Expressions;
-using NLog;
 using SOLRELIO.Network;
 using SOLRELIO.Configuration;
 using SOLRELIO.Client;
@@ -29,7 +28,7 @@ namespace SOLRELIO.Common
 
         private string _ConditionSectionName = "conditionSection";
 
-        protected Logger _Log = LogManager.GetCurrentClassLogger();
+        protected ILogger _Log = new Util.Logger(NLog.LogManager.GetCurrentClassLogger());
 
         #endregion
 
@@ -39,7 +38,7 @@ namespace SOLRELIO.Common
         /// Constructor to jsut initialize the conditionManager
         /// </summary>
         /// <param name="Device"></param>
-        public ConditionManager(IDevice Device, Logger logger)
+        public ConditionManager(IDevice Device, ILogger logger)
         {
             this._Log = logger;
             this._ItemsToRead = new ItemCollection();
@@ -261,9 +260,7 @@ namespace SOLRELIO.Common
                 return null ;
             }
             string verificationState = variable.Value.ToString();
-            // Both sides are typed object, so Expression.Equal compares references, not string
-            // contents.
-            Expression expression = Expression.Equal(Expression.Constant(expressionDefn.PreCondition), Expression.Constant((object)verificationState));
+            Expression expression = Expression.Equal(Expression.Constant(Convert.ToString(expressionDefn.PreCondition)), Expression.Constant(verificationState));
             return expression;
         }
 

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.IO;
-using NLog;
 using SOLRELIO.Configuration;
-using SOLRELIO.Network;
 using SOLRELIO.Util;
 
 /// <summary>Namespace defining the Configuration classes</summary>
@@ -22,7 +19,7 @@ namespace SOLRELIO.Configuration
         /// <param name="name"></param>
         /// <param name="configuration"></param>
         /// <param name="logger"></param>
-        public SmartParserSection(string name, IConfiguration configuration, Logger logger)
+        public SmartParserSection(string name, IConfiguration configuration, ILogger logger)
             : base(name, configuration, logger)
         {
             // The base constructor may already set a logger; this replaces the field initializer's
@@ -641,7 +638,7 @@ namespace SOLRELIO.Configuration
         /// <summary>
         /// Instance of Logger for the SectionParserBase class
         /// </summary>
-        protected Logger _Log = LogManager.GetCurrentClassLogger();    
+        protected ILogger _Log = new Util.Logger(NLog.LogManager.GetCurrentClassLogger());    
         #endregion
     }
 }

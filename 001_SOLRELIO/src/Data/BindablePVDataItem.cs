@@ -7,7 +7,6 @@ using SOLRELIO.Core;
 using SOLRELIO.Localization;
 using SOLRELIO.Network;
 using SOLRELIO.Util;
-using NLog;
 
 namespace SOLRELIO.Data
 {
@@ -31,7 +30,7 @@ namespace SOLRELIO.Data
         /// <param name="device"></param>
         /// <param name="stringProvider"></param>
         /// <param name="logger"></param>
-        public BindablePVDataItem(VariableDefinition dataItemDefinition,IDevice device, IResourceProvider stringProvider, Logger logger)
+        public BindablePVDataItem(VariableDefinition dataItemDefinition,IDevice device, IResourceProvider stringProvider, ILogger logger)
             : base(dataItemDefinition, device, stringProvider, logger)
         {
             _BindableItemCollection = new DataItemCollection();
@@ -79,7 +78,7 @@ namespace SOLRELIO.Data
                 // match.
                 if (enumeration.Value == null || itemValueResult.Value == null)
                 {
-                    _Log.Error("Enumeration item value missing");
+                    _Logger.Error("Enumeration item value missing");
                     return;
                 }
 
@@ -88,7 +87,7 @@ namespace SOLRELIO.Data
                     VariableDefinition unitTagDefinition = _Device.GetVariableDefinition(enumeration.Name);
                     if (unitTagDefinition == null)
                     {
-                        _Log.Error("Not able to find the unit tag");
+                        _Logger.Error("Not able to find the unit tag");
                         return;
                     }
                     object data=null;
@@ -162,7 +161,7 @@ namespace SOLRELIO.Data
                         }
                         catch (Exception ex)
                         {
-                            _Log.Error("SetValue Exception occured" + ex);
+                            _Logger.Error("SetValue Exception occured" + ex);
                         }
                     }
 
@@ -176,7 +175,7 @@ namespace SOLRELIO.Data
             }
             catch (Exception ex)
             {
-                _Log.Error("Error in SetValue " + ex);
+                _Logger.Error("Error in SetValue " + ex);
             }
             // Value and Text are notified even after a logged failure, so bindings always refresh.
             OnPropertyChanged("Value");

@@ -8,7 +8,6 @@ using SOLRELIO.Core;
 using SOLRELIO.Localization;
 using SOLRELIO.Network;
 using SOLRELIO.Util;
-using NLog;
 
 namespace SOLRELIO.Data
 {
@@ -26,10 +25,10 @@ namespace SOLRELIO.Data
         /// <param name="device"></param>
         /// <param name="stringProvider"></param>
         /// <param name="logger"></param>
-        public BindablePVLabelDataItem(VariableDefinition dataItemDefinition, IDevice device, IResourceProvider stringProvider, Logger logger)
+        public BindablePVLabelDataItem(VariableDefinition dataItemDefinition, IDevice device, IResourceProvider stringProvider, ILogger logger)
             : base(dataItemDefinition, device, stringProvider, logger)
         {
-            _Log = logger;
+            _Logger = logger;
         }
 
         /// <summary>
@@ -42,7 +41,7 @@ namespace SOLRELIO.Data
             {
                 if (enumeration.Value == null || itemValueResult.Value == null)
                 {
-                    _Log.Error("Enumeration item value missing");
+                    _Logger.Error("Enumeration item value missing");
                     return;
                 }
                 int value=0 ;

@@ -8,7 +8,7 @@ using SOLRELIO.Configuration;
 using SOLRELIO.Core;
 using SOLRELIO.Localization;
 using SOLRELIO.Network;
-using NLog;
+using SOLRELIO.Util;
 
 namespace SOLRELIO.Data
 {
@@ -132,10 +132,10 @@ namespace SOLRELIO.Data
         /// <param name="dataItemDefinition">VariableDefinition Instance</param>
         /// <param name="device">IDevice Instance</param>
         /// <param name="stringProvider">IResourceProvider Instance</param>
-        public DataItemBase(VariableDefinition dataItemDefinition, IDevice device, IResourceProvider stringProvider, Logger logger)
+        public DataItemBase(VariableDefinition dataItemDefinition, IDevice device, IResourceProvider stringProvider, ILogger logger)
             : base(logger)
         {
-            _Log = logger;
+            _Logger = logger;
             Definition = dataItemDefinition;
             _Device = device;
             // Subscribes to language changes on the device's provider; Dispose removes it. The
@@ -266,7 +266,7 @@ namespace SOLRELIO.Data
                 }
                 catch (Exception ex)
                 {
-                    _Log.Error("Terminal Image Could not found" + ex);
+                    _Logger.Error("Terminal Image Could not found" + ex);
                     _UserValue = null;
                 }
 
@@ -494,7 +494,7 @@ namespace SOLRELIO.Data
             }
             catch (Exception ex)
             {
-                _Log.Error("Property changed" + ex);
+                _Logger.Error("Property changed" + ex);
             }
         }
 

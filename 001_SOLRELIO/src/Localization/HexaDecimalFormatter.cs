@@ -1,4 +1,4 @@
-using NLog;
+using SOLRELIO.Util;
 using System;
 using System.Text.RegularExpressions;
 
@@ -22,7 +22,7 @@ namespace SOLRELIO.Localization
         ///  Hexadecimal Number
         /// </summary>
         /// <remarks></remarks>
-        public HexaDecimalFormatter(Logger logger) : base(logger)
+        public HexaDecimalFormatter(ILogger logger) : base(logger)
         {
             _Log = logger;
         }

@@ -18,7 +18,7 @@ namespace SOLRELIO.Util
         /// reverses the little-endian BitConverter output, then copies the first param.Length
         /// bytes, so Length must not exceed the type's own size or Array.Copy throws.
         /// </summary>
-        public static Byte[] Pack(Parameter param,Logger logger)
+        public static Byte[] Pack(Parameter param, ILogger logger)
         {
             // Replaces the shared static logger, so the last caller's logger is used by every
             // later call in this class.
@@ -170,7 +170,7 @@ namespace SOLRELIO.Util
         /// swapped 16-bit words, and floatdoublebyteorder picks an entry 0-3 for float or 0-7 for
         /// double.
         /// </summary>
-        public static Byte[] PackCIP(Parameter param, Logger logger, int floatdoublebyteorder = 1)
+        public static Byte[] PackCIP(Parameter param, ILogger logger, int floatdoublebyteorder = 1)
         {
             _Log = logger;
 
@@ -308,7 +308,7 @@ namespace SOLRELIO.Util
         /// </summary>
         /// <param name="dataBuffer">The data buffer in which the value is located</param>
         /// <param name="param">The parameter that needs to be updated with the received parameter from the data buffer</param>
-        public static object Unpack(byte[] dataBuffer, Parameter param, Logger logger)
+        public static object Unpack(byte[] dataBuffer, Parameter param, ILogger logger)
         {
             // Replaces the shared static logger, as Pack does.
             _Log = logger;
@@ -469,7 +469,7 @@ namespace SOLRELIO.Util
         /// </summary>
         /// <param name="dataBuffer">The data buffer in which the value is located</param>
         /// <param name="param">The parameter that needs to be updated with the received parameter from the data buffer</param>
-        public static object UnpackCIP(byte[] dataBuffer, Parameter param, Logger logger, int floatdoublebyteorder = 1)
+        public static object UnpackCIP(byte[] dataBuffer, Parameter param, ILogger logger, int floatdoublebyteorder = 1)
         {
             _Log = logger;
 
@@ -597,7 +597,7 @@ namespace SOLRELIO.Util
         }
 
 
-        private static Logger _Log = LogManager.GetCurrentClassLogger();
+        private static ILogger _Log = new Logger(LogManager.GetCurrentClassLogger());
 
         /// <summary>
         /// Each entry holds one byte index per byte position, taken from the low byte upward. The

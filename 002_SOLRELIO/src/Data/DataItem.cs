@@ -15,7 +15,7 @@ namespace SOLRELIO.Data
     /// Entries that differ from the instrument are flagged through IsHot, and WPF can show
     /// validation errors through IDataErrorInfo.
     /// </summary>
-    public class DataItem : DataItemBase, IDataErrorInfo
+    public class DataItem : DataItemBase, IDataErrorInfo, IDataItem
     {
         #region Fields
 

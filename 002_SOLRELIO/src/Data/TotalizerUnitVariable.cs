@@ -42,7 +42,7 @@ namespace SOLRELIO.Data
 
         public TotalizerUnitVariable(VariableDefinition dataItemDefinition, IDevice device, IResourceProvider stringProvider, ILogger logger) : base(dataItemDefinition, device, stringProvider, logger)
         {
-            ay = logger;
+            _Logger = logger;
             _DataItemDef = dataItemDefinition;
             _StringProvider = stringProvider;
             _device = device;

@@ -18,7 +18,6 @@ using SOLRELIO.DataAccess;
 using SOLRELIO.Network;
 using SOLRELIO.Windows;
 using SOLRELIO.UI;
-using SOLRELIO.Facility;
 using SOLRELIO.Localization;
 using SOLRELIO.Feature;
 
@@ -77,7 +76,7 @@ namespace SOLRELIO.Client
         #region Constructors
         public ClientFDADevice(IDPIContainer container, IDataSource dataSource, ILogger logger ):base(container,dataSource,logger)
         {
-            ar = logger; 
+            _Logger = logger; 
             this.WidgetCollection = new DeviceWidgetCollection();
             _PublishChangeNotificationQueue = new Queue<IVariable>();
             _EnableIfdictionary = new MultiDictionary<string, IControl>(false);
@@ -557,7 +556,7 @@ namespace SOLRELIO.Client
                         {
                             if (_EnableIfdictionary.Contains(feature, control) && !_EnableIfdictionary.Remove(feature, control))
                             {
-                                ar.Debug(string.Format("ClientFDADevice::RemoveControl: Failed to remove the Control {0} from the Enable If dictionary", control.Definition.Name));
+                                _Logger.Debug(string.Format("ClientFDADevice::RemoveControl: Failed to remove the Control {0} from the Enable If dictionary", control.Definition.Name));
                             }
                         }
                     }
@@ -575,7 +574,7 @@ namespace SOLRELIO.Client
                         {
                             if (_VisibleIfdictionary.Contains(feature, control) && !_VisibleIfdictionary.Remove(feature, control))
                             {
-                                ar.Debug(string.Format("ClientFDADevice::RemoveControl: Failed to remove the Control {0} from the Visible If dictionary", control.Definition.Name));
+                                _Logger.Debug(string.Format("ClientFDADevice::RemoveControl: Failed to remove the Control {0} from the Visible If dictionary", control.Definition.Name));
                             }
                         }
                     }
@@ -593,7 +592,7 @@ namespace SOLRELIO.Client
                         {
                             if (_IncludeIfdictionary.Contains(feature, control) && !_IncludeIfdictionary.Remove(feature, control))
                             {
-                                ar.Debug(string.Format("ClientFDADevice::RemoveControl: Failed to remove the Control {0} from the Include If dictionary", control.Definition.Name));
+                                _Logger.Debug(string.Format("ClientFDADevice::RemoveControl: Failed to remove the Control {0} from the Include If dictionary", control.Definition.Name));
                             }
                         }
                     }
@@ -616,13 +615,13 @@ namespace SOLRELIO.Client
                 VariableDefinition bindableDataItemDefinition = this.GetVariableDefinition(dataItemName);
                 if (bindableDataItemDefinition == null)
                 {
-                    ar.Error("Could not found data item definition for " + dataItemName);
+                    _Logger.Error("Could not found data item definition for " + dataItemName);
                     return null;
                 }
                 Type type = FDADeviceConfiguration.GetConfigElementType(bindableDataItemDefinition.TypeOf);
 
                 CompactContainer container = new CompactContainer();
-                container.AddComponentInstance("logger", typeof(ILogger), ar);
+                container.AddComponentInstance("logger", typeof(ILogger), _Logger);
                 container.AddComponentInstance("dataItemDefinition", typeof(VariableDefinition), bindableDataItemDefinition);
                 container.AddComponentInstance("device", typeof(IDevice), this);
                 container.AddComponentInstance("stringProvider", typeof(SOLRELIO.Localization.IResourceProvider), this.ResourceProvider);
@@ -633,7 +632,7 @@ namespace SOLRELIO.Client
                 }
                 catch (Exception ex)
                 {
-                    ar.Exception("Error while creating BindableDataItem: " + dataItemName, ex);
+                    _Logger.Exception("Error while creating BindableDataItem: " + dataItemName, ex);
                 }
 
                 return bindableDataItem as DataItem;
@@ -648,7 +647,7 @@ namespace SOLRELIO.Client
         {
             if (this.FeatureManager == null)
             {
-                _FeatureManager = new FeatureManager(this, ar);
+                _FeatureManager = new FeatureManager(this, _Logger);
             }
             _FeatureManager.InitializeFeatures();
         }
@@ -748,13 +747,13 @@ namespace SOLRELIO.Client
         {
             try
             {
-                _Deviceconfiguration = new DeviceConfiguration(this.TypeLoader, ar);
-                ar.Info("Loading Device Configuration " + _DeviceConfigurationPath);
+                _Deviceconfiguration = new DeviceConfiguration(this.TypeLoader, _Logger);
+                _Logger.Info("Loading Device Configuration " + _DeviceConfigurationPath);
                 _Deviceconfiguration.Load(_DeviceConfigurationPath);
             }
             catch (System.Exception ex)
             {
-                ar.Exception("Failed to load device application configuration file" + _DeviceConfigurationPath,
+                _Logger.Exception("Failed to load device application configuration file" + _DeviceConfigurationPath,
                     ex);
             }
         }
@@ -873,7 +872,7 @@ namespace SOLRELIO.Client
             }
             catch (Exception ex)
             {
-                ar.Fatal(" Exception in Variable Change " + ex.Message);
+                _Logger.Fatal(" Exception in Variable Change " + ex.Message);
             }
         }
 
@@ -899,7 +898,7 @@ namespace SOLRELIO.Client
                         if (type != null)
                         {
                             IValueFormatter valueFormatter =
-                                Activator.CreateInstance(type, ar)
+                                Activator.CreateInstance(type, _Logger)
                                 as IValueFormatter;
                             if (valueFormatter != null)
                             {
@@ -914,7 +913,7 @@ namespace SOLRELIO.Client
             }
             else
             {
-                ar.Info("ClientFDADevice::InitializeFormatters: No formatter section defined.");
+                _Logger.Info("ClientFDADevice::InitializeFormatters: No formatter section defined.");
             }
         }
 
@@ -1020,7 +1019,7 @@ namespace SOLRELIO.Client
 
                                 if (returnedEnum != null)
                                 {
-                                    enumDataValue = new EnumItem(returnedEnum.Name, returnedEnum.Value, returnedEnum.Label, ar);
+                                    enumDataValue = new EnumItem(returnedEnum.Name, returnedEnum.Value, returnedEnum.Label, _Logger);
                                 }
                             }
                         }
@@ -1100,7 +1099,7 @@ namespace SOLRELIO.Client
             }
             catch (Exception e)
             {
-                ar.Exception("Error _DataSource.Read " + itemsToRead.ToString(), e);
+                _Logger.Exception("Error _DataSource.Read " + itemsToRead.ToString(), e);
             }
 
             //Update the Variable
@@ -1125,6 +1124,17 @@ namespace SOLRELIO.Client
             }
 
             return statusCode;
+        }
+
+        /// <summary>
+        /// Reads the items and returns their results.
+        /// </summary>
+        public ItemValueResultCollection ReadSync(OperationContext context, ItemCollection itemsToRead,
+            out DiagnosticInfoCollection diagnosticInfoCollection)
+        {
+            ItemValueResultCollection valueResultCollection;
+            Read(context, itemsToRead, out valueResultCollection, out diagnosticInfoCollection);
+            return valueResultCollection;
         }
 
         /// <summary>
@@ -1158,12 +1168,12 @@ namespace SOLRELIO.Client
             catch (ArgumentOutOfRangeException ex)
             {
                 statusCode = new StatusCode(5102);
-                ar.Exception("Error while reading items " + itemsToRead.ToString(), ex);
+                _Logger.Exception("Error while reading items " + itemsToRead.ToString(), ex);
             }
             catch (Exception ex)
             {
                 statusCode = StatusCode.Bad;
-                ar.Exception("Error while reading items " + itemsToRead.ToString(), ex);
+                _Logger.Exception("Error while reading items " + itemsToRead.ToString(), ex);
             }
 
             return statusCode;
@@ -1260,7 +1270,7 @@ namespace SOLRELIO.Client
                     }
                     else
                     {
-                        ar.Error("ClientFDADevice:ReadAsync.Response is null");
+                        _Logger.Error("ClientFDADevice:ReadAsync.Response is null");
                     }
                 }
                 catch (System.Exception)
@@ -1434,7 +1444,7 @@ namespace SOLRELIO.Client
                 }
                 catch (Exception ex)
                 {
-                    ar.Exception("error while removing subscription", ex);
+                    _Logger.Exception("error while removing subscription", ex);
                 }
             }
         }
@@ -1549,13 +1559,13 @@ namespace SOLRELIO.Client
                         }
                         catch (Exception ex)
                         {
-                            ar.Exception("Terminal Image Could not found", ex);
+                            _Logger.Exception("Terminal Image Could not found", ex);
                         }
                     }
                 }
                 catch (Exception exception)
                 {
-                    ar.Exception("Exception Captured in Subscription Thread", exception);
+                    _Logger.Exception("Exception Captured in Subscription Thread", exception);
                 }
                 finally
                 {
@@ -1588,6 +1598,20 @@ namespace SOLRELIO.Client
             {
                 return _Formatters["Generic"];
             }
+        }
+
+        /// <summary>
+        /// Formats a value with the named formatter; an empty name or a null value gives an empty string.
+        /// </summary>
+        public string GetFormattedText(string formatterType, object value, string formatString)
+        {
+            if (string.IsNullOrEmpty(formatterType) || value == null)
+            {
+                return string.Empty;
+            }
+
+            IValueFormatter formatter = GetFormatter(formatterType);
+            return formatter == null ? string.Empty : formatter.Format(value, formatString);
         }
 
         /// <summary>
@@ -1789,7 +1813,7 @@ namespace SOLRELIO.Client
         {
             if (ConditionManager == null)
             {
-                ar.Error(
+                _Logger.Error(
                     "ConditionManager is NULL and IsConditionValid called for Name : " + name);
                 return false;
             }

@@ -15,9 +15,16 @@ namespace SOLRELIO.Client
 
 
 
+        /// <summary>
+        /// XmlSerializer creates the item through this constructor when it loads one.
+        /// </summary>
+        public DownloadDataItem()
+        {
+        }
+
         public DownloadDataItem(SOLRELIO.Util.ILogger logger) : base(logger)
         {
-            ar = logger;
+            _Logger = logger;
         }
 
 

@@ -153,6 +153,22 @@ namespace SOLRELIO.Common
             }
             
         }
+        public static StatusCode None
+        {
+            get { return new StatusCode(0); }
+        }
+        public static StatusCode BadNotSupported
+        {
+            get { return new StatusCode(5103); }
+        }
+        public static StatusCode BadUnexpectedError
+        {
+            get { return new StatusCode(5105); }
+        }
+        public static StatusCode Bad_NotReadable
+        {
+            get { return new StatusCode(5107); }
+        }
         public static bool IsGood(StatusCode code)
         {
             return (code.Code == 0);

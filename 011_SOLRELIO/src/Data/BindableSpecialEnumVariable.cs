@@ -12,7 +12,7 @@ namespace SOLRELIO.Data
         public BindableSpecialEnumVariable(VariableDefinition dataItemDefinition, IDevice device, IResourceProvider stringProvider, ILogger logger)
             : base(dataItemDefinition, device, stringProvider, logger)
         {
-            ar = logger;
+            _Logger = logger;
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace SOLRELIO.Data
                          // added stay in the list.
                          if(_ResourceProvider==null)
                          {
-                             ar.Error("BindableSpecialEnumVariable :: Resource Provider is Null");
+                             _Logger.Error("BindableSpecialEnumVariable :: Resource Provider is Null");
                              return;
                          }
 
@@ -106,7 +106,7 @@ namespace SOLRELIO.Data
                         }
 
                         
-                        EnumItem enumItem = new EnumItem(eid.Name, value, text, ar);
+                        EnumItem enumItem = new EnumItem(eid.Name, value, text, _Logger);
 
                         AddEnumItem(enumItem);
                     }

@@ -11,7 +11,7 @@ namespace SOLRELIO.Data
         public BindableUnitDataItem(VariableDefinition dataItemDefinition, IDevice device, IResourceProvider stringProvider, ILogger logger)
             : base(dataItemDefinition, device, stringProvider, logger)
         {
-            ar = logger;
+            _Logger = logger;
         }
 
         public override string GetFormatedText()

@@ -17,7 +17,7 @@ namespace SOLRELIO.Data
         public ConditionalEnumDataItem(VariableDefinition dataItemDefinition, IDevice device, IResourceProvider stringProvider, ILogger logger)
             : base(dataItemDefinition, device, stringProvider, logger)
         {
-            ar = logger;
+            _Logger = logger;
         }
 
         public override void RefreshEnumItems()
@@ -110,7 +110,7 @@ namespace SOLRELIO.Data
 
                                 text += _ResourceProvider.GetString(eid.Label);
 
-                                EnumItem enumItem = new EnumItem(eid.Name, value, text, ar);
+                                EnumItem enumItem = new EnumItem(eid.Name, value, text, _Logger);
 
                                 enumItem.EnumItemDefinition = eid;
                                 AddEnumItem(enumItem);

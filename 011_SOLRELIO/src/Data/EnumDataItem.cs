@@ -26,7 +26,7 @@ namespace SOLRELIO.Data
         public EnumDataItem(VariableDefinition dataItemDefinition, IDevice device, IResourceProvider stringProvider, ILogger logger)
             : base(dataItemDefinition, device, stringProvider, logger)
         {
-            ar = logger;
+            _Logger = logger;
             Enumeration = new Enumeration();
 
             if (!string.IsNullOrEmpty(Definition.Enum))
@@ -354,7 +354,7 @@ namespace SOLRELIO.Data
             }
             catch (Exception e)
             {
-                ar.Exception("Error while formatting", e);
+                _Logger.Exception("Error while formatting", e);
             }
 
             // This is reached when no item matches, or after an exception, so the raw value is
@@ -388,7 +388,7 @@ namespace SOLRELIO.Data
                 {
                      if (Enumeration == null)
                      {
-                         ar.Error("EnumDataItem :: SetValue :: Enumeration is Null");
+                         _Logger.Error("EnumDataItem :: SetValue :: Enumeration is Null");
                          return;
                      }
                     //if its Value
@@ -434,7 +434,7 @@ namespace SOLRELIO.Data
                         }
                         catch (Exception exception)
                         {
-                            ar.Exception("SetValue Exception occured", exception);
+                            _Logger.Exception("SetValue Exception occured", exception);
                         }
 
                     }
@@ -450,7 +450,7 @@ namespace SOLRELIO.Data
             }
             catch (Exception e)
             {
-                ar.Exception("Error in SetValue ", e);
+                _Logger.Exception("Error in SetValue ", e);
             }
             
             OnPropertyChanged("Value");
@@ -569,7 +569,7 @@ namespace SOLRELIO.Data
             }
             catch (Exception ex)
             {
-                ar.Exception("error while setting user value ", ex);
+                _Logger.Exception("error while setting user value ", ex);
             }
 
             OnPropertyChanged("Value");
@@ -583,7 +583,7 @@ namespace SOLRELIO.Data
             _UserValue = value;
             // This builds a standalone item that is not part of Enumeration, so Contains checks on
             // it will fail.
-            CurrentEnumDataValue = new EnumItem(value.ToString(), value, ar);
+            CurrentEnumDataValue = new EnumItem(value.ToString(), value, _Logger);
             OnPropertyChanged("Value");
         }
 
@@ -603,7 +603,7 @@ namespace SOLRELIO.Data
             }
             catch (Exception e)
             {
-                ar.Exception("Exception in SetDeviceValue", e);
+                _Logger.Exception("Exception in SetDeviceValue", e);
             }
         }
         
@@ -634,7 +634,7 @@ namespace SOLRELIO.Data
                 }
                 catch (Exception e)
                 {
-                    ar.Exception("Exception Captured in SetCurrentEnumItem()", e);
+                    _Logger.Exception("Exception Captured in SetCurrentEnumItem()", e);
                 }
             }
         }
@@ -663,7 +663,7 @@ namespace SOLRELIO.Data
                     Value = null;
                     // The ?? applies to the whole concatenation, so it never substitutes for a
                     // null message.
-                    ar.Exception("Exception Captured in " + ex.Message ?? "", ex);
+                    _Logger.Exception("Exception Captured in " + ex.Message ?? "", ex);
                 }
 
                 SetDeviceValueInternal(itemValueResult.Value);
@@ -793,7 +793,7 @@ namespace SOLRELIO.Data
 
                         text += _ResourceProvider.GetString(eid.Label);
 
-                        EnumItem enumItem = new EnumItem(eid.Name, value, text, ar);
+                        EnumItem enumItem = new EnumItem(eid.Name, value, text, _Logger);
 
                         enumItem.EnumItemDefinition = eid;
                         // Items already present are skipped, so refreshing without clearing first
@@ -908,7 +908,7 @@ namespace SOLRELIO.Data
         {
             if (_EnumerationDefinition == null)
             {
-                ar.Error("EnumDataItem :: SetEnumCurrentDataItem : _EnumerationDefinition is Null");
+                _Logger.Error("EnumDataItem :: SetEnumCurrentDataItem : _EnumerationDefinition is Null");
                 return;
             }
             EnumItemDefinition enumItem = _EnumerationDefinition.GetItemMatchingValue(value);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using SOLRELIO.Util;
 using SOLRELIO.Common;
-using SOLRELIO.Util.Serialization;
 
 namespace SOLRELIO.Data
 {

@@ -38,10 +38,12 @@ namespace SOLRELIO.Data
     //     Converts a collection of items to an array of items.
     //
     // Returns:
-    //     An array of Item objects.
-    public Item[] ToArray()
+    //     An array of ItemResult objects.
+    public ItemResult[] ToArray()
     {
-      return this.ToArray();
+      ItemResult[] array = new ItemResult[Count];
+      CopyTo(array, 0);
+      return array;
     }
   }
 }

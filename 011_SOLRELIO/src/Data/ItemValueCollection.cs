@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using SOLRELIO.Configuration;
-using SOLRELIO.Logger;
 using SOLRELIO.Common;
 using System.Collections.ObjectModel;
 

@@ -3,7 +3,6 @@ using SOLRELIO.Network;
 using System;
 using System.Linq;
 using System.Text;
-using Microsoft.Practices.Unity;
 using SOLRELIO.Common;
 
 namespace SOLRELIO.Data

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections;
-using SOLRELIO.Logger;
 
 namespace SOLRELIO.Data
 {

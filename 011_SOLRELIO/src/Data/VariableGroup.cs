@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SOLRELIO.Logger;
 
 namespace SOLRELIO.Data
 {

@@ -6,7 +6,6 @@ using SOLRELIO.Util;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 
 namespace SOLRELIO.Localization
 {
@@ -39,7 +38,7 @@ namespace SOLRELIO.Localization
                 }
             }
 
-            Device.ReadAsync(new OperationContext { Priority = ThreadPriority.BelowNormal },
+            Device.ReadAsync(new OperationContext { Priority = OperationPriority.BelowNormal },
                 itemCollection,
                 delegate(ReadResponse readResponse)
                 {

@@ -170,6 +170,11 @@ namespace SOLRELIO.Network
         /// <summary>
         /// Time interval between two successive read calls in milli seconds
         /// </summary>
+        /// <summary>
+        /// Set by a data source after it wrote to the device itself.
+        /// </summary>
+        public bool IsSameHost { get; set; }
+
         public int ReadDelay { get; set; }
 
         /// <summary>
@@ -386,6 +391,32 @@ namespace SOLRELIO.Network
             return statusCode;
         }
 
+
+        /// <summary>
+        /// Writes the items, one result and one diagnostic slot per item. The data sources of the
+        /// drivers override this form or the collection form.
+        /// </summary>
+        public virtual StatusCode Write(OperationContext context,
+                                    ItemValueCollection itemsToWrite,
+                                    ref ItemResult[] results,
+                                    ref DiagnosticInfo[] diagnosticInfos)
+        {
+            ItemResultCollection resultCollection = null;
+            DiagnosticInfoCollection diagnosticCollection = null;
+
+            StatusCode statusCode = Write(context, itemsToWrite, out resultCollection, out diagnosticCollection);
+
+            if (resultCollection != null)
+            {
+                results = resultCollection.ToArray();
+            }
+
+            if (diagnosticCollection != null)
+            {
+                diagnosticInfos = diagnosticCollection.ToArray();
+            }
+            return statusCode;
+        }
 
         /// <summary>
         /// Load FDA configuration information from the configuration xml file

@@ -133,5 +133,12 @@ namespace SOLRELIO.UI
         {
             return SOLRELIOTaskStatus.Pending;
         }
+
+        /// <summary>
+        /// The base task holds nothing to release; a task that does overrides this.
+        /// </summary>
+        public virtual void Dispose()
+        {
+        }
     }
 }

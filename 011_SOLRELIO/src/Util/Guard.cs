@@ -62,7 +62,7 @@ namespace SOLRELIO.Util
         /// <summary>
         /// Stops at the first missing key and reports only that key.
         /// </summary>
-        public static void ExpectedKeysPresentInDictionary(IDictionary argumentValue, string argumentName, object[] expectedKeys)
+        public static void ExpectedKeysPresentInDictionary(IDictionary argumentValue, string argumentName, params object[] expectedKeys)
         {
             foreach (object expectedKey in expectedKeys)
             {

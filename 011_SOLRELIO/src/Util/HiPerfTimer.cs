@@ -1,5 +1,5 @@
 using System.ComponentModel;
-using System.Runtime.InteropServices;
+using System.Diagnostics;
 using System.Threading;
 
 namespace SOLRELIO.Util
@@ -17,11 +17,10 @@ namespace SOLRELIO.Util
 
         private bool _TimerSet;
         
-        [DllImport("Kernel32.dll")]
-        private static extern bool QueryPerformanceCounter(out long lpPerformanceCount);
+        // The performance counter through Stopwatch, which reads it on Windows and has it elsewhere too.
+        private static bool QueryPerformanceCounter(out long lpPerformanceCount) { lpPerformanceCount = Stopwatch.GetTimestamp(); return true; }
         
-        [DllImport("Kernel32.dll")]
-        private static extern bool QueryPerformanceFrequency(out long lpFrequency);
+        private static bool QueryPerformanceFrequency(out long lpFrequency) { lpFrequency = Stopwatch.Frequency; return true; }
         
         /// <summary>
         /// Throws Win32Exception when the performance counter is unavailable.

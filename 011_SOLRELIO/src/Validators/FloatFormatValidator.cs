@@ -43,9 +43,7 @@ namespace SOLRELIO.Validators
 
                     decimalLength = decimalLength.TrimEnd(new char[] { 'f', 'F' });
 
-                    // The "||" in the pattern creates an empty alternative, so the regex matches
-                    // any input.
-                    string strRegEx = "^[-+]?[0-9]{0," + totalLength + "}(\\\\.[0-9]{0," + decimalLength + "}?)||(\\\\.)?$";
+                    string strRegEx = "^[-+]?[0-9]{0," + totalLength + "}(\\.[0-9]{0," + decimalLength + "})?$";
 
                     Regex regex = new Regex(strRegEx);
                     ValueIsVaild = regex.IsMatch(value.ToString());

@@ -5,7 +5,6 @@ using SOLRELIO.Configuration;
 using SOLRELIO.Localization;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
-using NLog;
 
 namespace SOLRELIO.DeviceUI.Mediators
 {
@@ -14,7 +13,7 @@ namespace SOLRELIO.DeviceUI.Mediators
     /// </summary>
     public class RelationMediator : WidgetMediatorBase
     {
-        public RelationMediator(string name, IWidgetController dataConfiguration, WidgetDefinition widgetDefinition, Logger logger)
+        public RelationMediator(string name, IWidgetController dataConfiguration, WidgetDefinition widgetDefinition, ILogger logger)
             : base(name, dataConfiguration, widgetDefinition, logger)
         {
         }

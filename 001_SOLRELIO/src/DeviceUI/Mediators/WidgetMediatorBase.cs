@@ -5,7 +5,7 @@ using SOLRELIO.Data;
 using SOLRELIO.Localization;
 using SOLRELIO.Network;
 using SOLRELIO.UI;
-using NLog;
+using SOLRELIO.Util;
 
 namespace SOLRELIO.DeviceUI.Mediators
 {
@@ -49,7 +49,7 @@ namespace SOLRELIO.DeviceUI.Mediators
             }
         }
 
-        public Logger Logger
+        public ILogger Logger
         {
             get { return _Log; }
             set { _Log = value; }
@@ -71,18 +71,26 @@ namespace SOLRELIO.DeviceUI.Mediators
         /// This default logger is replaced by the one passed to the constructor, even when that one
         /// is null.
         /// </summary>
-        protected Logger _Log = LogManager.GetCurrentClassLogger();
+        protected ILogger _Log = new Util.Logger(NLog.LogManager.GetCurrentClassLogger());
 
         /// <summary>
         /// Constructor
         /// </summary>
         /// <param name="name">name of the mediator</param>
-        public WidgetMediatorBase(string name, IWidgetController dataConfiguration, WidgetDefinition widgetDefinition, Logger logger)
+        public WidgetMediatorBase(string name, IWidgetController dataConfiguration, WidgetDefinition widgetDefinition, ILogger logger)
         {
             _Log = logger;
             _Name = name;
             _WidgetDefinition = widgetDefinition;
             _DeviceWidget = dataConfiguration;
+        }
+
+        /// <summary>
+        /// Constructor for mediators that pass an NLog logger.
+        /// </summary>
+        public WidgetMediatorBase(string name, IWidgetController dataConfiguration, WidgetDefinition widgetDefinition, NLog.Logger logger)
+            : this(name, dataConfiguration, widgetDefinition, new Util.Logger(logger))
+        {
         }
 
         /// <summary>

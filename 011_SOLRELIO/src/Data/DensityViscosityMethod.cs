@@ -1,0 +1,10 @@
+namespace SOLRELIO.Data
+{
+    /// <summary>
+    /// Viscosity method of the density meter.
+    /// </summary>
+    public enum DensityViscosityMethod
+    {
+        UseDynViscReferTemp = 1
+    }
+}

@@ -1,0 +1,9 @@
+namespace SOLRELIO.Infrastructure
+{
+    /// <summary>
+    /// Who published a widget event (WidgetInfo.PublishOwner).
+    /// </summary>
+    public enum PublishType
+    {
+    }
+}

@@ -1,0 +1,16 @@
+namespace SOLRELIO.UI
+{
+    /// <summary>
+    /// The state of a SOLRELIOTask.
+    /// </summary>
+    public enum SOLRELIOTaskStatus
+    {
+        Unknown,
+        NotExist,
+        Pending,
+        InProgress,
+        Paused,
+        Stoped,
+        Aborted
+    }
+}

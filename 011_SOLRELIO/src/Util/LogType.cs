@@ -1,0 +1,13 @@
+namespace SOLRELIO.Util
+{
+    /// <summary>
+    /// Where a Logger writes. The parts spell the file kind differently; all spellings are one member.
+    /// </summary>
+    public enum LogType
+    {
+        File,
+        FILE = File,
+        LOGFILE = File,
+        FileLog = File
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the FDT frame's interop interfaces (Jigfdt), with only the members this tree uses,
+// written from the callers.
+namespace Jigfdt.Fdt100
+{
+    public interface IDtmActiveXInformation
+    {
+        string GetActiveXGuid(string functionCall);
+        string GetActiveXProgId(string functionCall);
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the FDT frame's interop interfaces (Jigfdt), with only the members this tree uses,
+// written from the callers.
+namespace Jigfdt.Fdt100
+{
+    public interface IDtmDiagnosis
+    {
+        bool Compare();
+        bool InitCompare(string systemTag);
+        bool ReleaseCompare();
+        bool Verify();
+    }
+}

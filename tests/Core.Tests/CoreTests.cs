@@ -1,0 +1,128 @@
+using System;
+using System.IO;
+using System.Linq;
+using SOLRELIO.Client;
+using SOLRELIO.Common;
+using SOLRELIO.Core;
+using SOLRELIO.Feature;
+using SOLRELIO.Localization;
+using SOLRELIO.Util;
+using SOLRELIO.Validators;
+using Xunit;
+
+namespace Core.Tests
+{
+    public class CoreTests
+    {
+        static readonly ILogger Log = new Logger(NLog.LogManager.GetLogger("Core.Tests"));
+
+        static string Data(string name)
+        {
+            return Path.Combine(Path.GetDirectoryName(typeof(CoreTests).Assembly.Location), "data", "Core.Tests", name);
+        }
+
+        [Fact]
+        public void Formatters_TruncateFloatsAndFormatIntegers()
+        {
+            Assert.Equal("1.23", new FloatFormatter(Log).Format(1.239, "0.00"));
+            Assert.Equal(string.Empty, new FloatFormatter(Log).Format(1.239, ""));
+            Assert.Equal("0x1A", new HexaFormatter(Log).Format(26, "X"));
+        }
+
+        [Fact]
+        public void Validators_CheckRangesLengthsAndFormats()
+        {
+            IValidator range = new IntRangeValidator { Definition = new RangeValidatorDefinition { minValue = "1", maxValue = "10" } };
+            Assert.True(range.isValid("10"));
+            Assert.False(range.isValid("11"));
+            Assert.False(range.isValid("abc"));
+
+            IValidator length = new StringLengthValidator { Definition = new LengthValidatorDefinition { minLength = 1, maxLength = 3 } };
+            Assert.True(length.isValid("abc"));
+            Assert.False(length.isValid("abcd"));
+
+            IValidator format = new FloatFormatValidator { Definition = new FormatValidatorDefinition { format = "5.2f" } };
+            Assert.True(format.isValid("12.34"));
+            Assert.False(format.isValid("12.345"));
+        }
+
+        class Feature : FeatureBase, IFeature
+        {
+            readonly bool _Enabled;
+            public Feature(bool enabled) : base("", "", null, Log) { _Enabled = enabled; }
+            public override void InitializeFeature() { }
+            public bool IsFeatureEnabled(string name) { return _Enabled; }
+        }
+
+        [Fact]
+        public void FeatureExpressions_CombineFeaturesWithAndOrNot()
+        {
+            FeatureManager manager = new FeatureManager(null, Log);
+            manager._FeatureDictionary["A"] = new Feature(true);
+            manager._FeatureDictionary["B"] = new Feature(false);
+            manager._FeatureDictionary["C"] = new Feature(false);
+
+            Assert.True(manager.IsFeatureSetMatch("A And Not B"));
+            Assert.False(manager.IsFeatureSetMatch("B Or Not A"));
+            Assert.True(manager.IsFeatureSetMatch("C Or A"));
+            Assert.False(manager.IsFeatureSetMatch("Unknown"));
+        }
+
+        [Fact]
+        public void Configuration_AddsRefinesRemovesAndInsertsTemplates()
+        {
+            FDADeviceConfiguration configuration = new FDADeviceConfiguration(new TypeLoader(null, Log), Log);
+            Assert.True(configuration.Load(Data("config.xml")));
+
+            Assert.Equal(new[] { "Density", "MassFlow" }, configuration.GetSection("variableSection").Children.Select(c => c.Name).ToArray());
+            FDAVariableDefinition massFlow = configuration.GetDataItemTag("MassFlow");
+            Assert.Equal("Float", massFlow.DataType);
+            Assert.True(massFlow.IsCacheable);
+            Assert.Equal("MassFlowUnit", ((PropertyDefinition)massFlow.GetElement("StdUnit")).Value);
+            Assert.Equal("100.5", ((RangeValidatorDefinition)configuration.GetValidators("MassFlow")[0]).maxValue);
+            Assert.Equal("res_Density", configuration.GetDataItemTag("Density").Label);
+            Assert.Null(configuration.GetDataItemTag("Gone"));
+
+            Assert.True(configuration.Load(Data("refine.xml")));
+            Assert.Equal("res_MassFlow2", configuration.GetDataItemTag("MassFlow").Label);
+            Assert.False(configuration.Load(Data("missing.xml")));
+        }
+
+        [Fact]
+        public void PackUtil_PacksBigEndianAndCipInBothByteOrders()
+        {
+            Parameter value = new Parameter { DataType = "Float", Length = 4, Value = 1.5f };
+            byte[] packed = PackUtil.Pack(value, Log);
+            Assert.Equal(new byte[] { 0x3F, 0xC0, 0x00, 0x00 }, packed);
+            Assert.Equal(1.5f, Convert.ToSingle(PackUtil.Unpack(packed, value, Log)));
+
+            Parameter word = new Parameter { DataType = "UInt16", Length = 2, Value = 0x1234 };
+            Assert.Equal(new byte[] { 0x34, 0x12 }, PackUtil.PackCIP(word, Log));
+            Assert.Equal(0x1234, Convert.ToInt32(PackUtil.UnpackCIP(new byte[] { 0x34, 0x12 }, word, Log)));
+
+            byte[] cipFloat = PackUtil.PackCIP(value, Log);
+            Assert.Equal(1.5f, Convert.ToSingle(PackUtil.UnpackCIP(cipFloat, value, Log)));
+            Assert.Equal(1.5f, Convert.ToSingle(PackUtil.UnpackCIP(PackUtil.PackCIP(value, Log, 0), value, Log, 0)));
+        }
+
+        [Fact]
+        public void DataItems_AreSavedToAndLoadedFromFiles()
+        {
+            string upload = Path.GetTempFileName();
+            string download = Path.GetTempFileName();
+            try
+            {
+                new UploadDataItem { name = "MassFlow" }.SaveToFile(upload);
+                Assert.Equal("MassFlow", UploadDataItem.LoadFromFile(upload).name);
+
+                new DownloadDataItem(Log) { name = "Density" }.SaveToFile(download);
+                Assert.Equal("Density", DownloadDataItem.LoadFromFile(download).name);
+            }
+            finally
+            {
+                File.Delete(upload);
+                File.Delete(download);
+            }
+        }
+    }
+}
