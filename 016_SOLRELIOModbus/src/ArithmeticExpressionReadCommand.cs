@@ -34,7 +34,7 @@ namespace SOLRELIO.Modbus
             foreach (var itemToRead in itemsToRead)
             {
                 ItemValueResult resultItemValue = null;
-                DiagnosticInfo diagnosticInfo = new DiagnosticInfo() { StatusCode = (int)Common.StatusCode.Bad };
+                DiagnosticInfo diagnosticInfo = new DiagnosticInfo() { StatusCode = Common.StatusCode.Bad.Code };
 
                 try
                 {
@@ -65,7 +65,7 @@ namespace SOLRELIO.Modbus
                     // Only ConfigurationException is caught here. Any other exception leaves the
                     // loop, but the finally block still records the entry first.
                     diagnosticInfo = cfgEx.DiagnosticInfo;//this retrievies the right definition of the exception
-                    resultItemValue = new ItemValueResult() { StatusCode = (int)Common.StatusCode.Bad, Name = itemToRead.Name };
+                    resultItemValue = new ItemValueResult() { StatusCode = Common.StatusCode.Bad.Code, Name = itemToRead.Name };
                     _Log.Exception("Problem Reading value in itemsToRead as set as Configuration", cfgEx);
                 }
                 finally
@@ -319,7 +319,7 @@ namespace SOLRELIO.Modbus
         /// </summary>
         protected override ItemValueResult RunExpression(ExpressionDefinition expressionDefinition)
         {
-            ItemValueResult resultItemValue = new ItemValueResult() { StatusCode = (int)Common.StatusCode.Good, Timestamp = DateTime.Now, TimestampSpecified = true, QualitySpecified = false };
+            ItemValueResult resultItemValue = new ItemValueResult() { StatusCode = Common.StatusCode.Good.Code, Timestamp = DateTime.Now, TimestampSpecified = true, QualitySpecified = false };
             try
             {
                 Expression expr = BuildExpression(expressionDefinition);
@@ -339,7 +339,7 @@ namespace SOLRELIO.Modbus
             catch (Exception exp)
             {
                 _Log.Exception("Problem in Build or Run Expression :", exp);
-                resultItemValue.StatusCode = (int)Common.StatusCode.Bad;
+                resultItemValue.StatusCode = Common.StatusCode.Bad.Code;
             }
 
             return resultItemValue;

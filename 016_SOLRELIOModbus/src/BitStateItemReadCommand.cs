@@ -1,12 +1,10 @@
 using System;
 using System.Linq;
 using SOLRELIO.Common;
-using SOLRELIO.Custom.Common;
 using SOLRELIO.Configuration;
 using SOLRELIO.DataAccess;
 using SOLRELIO.Data;
 using SOLRELIO.Network;
-using SOLRELIO.Plot;
 using SOLRELIO.Util;
 using SOLRELIO.Core;
 

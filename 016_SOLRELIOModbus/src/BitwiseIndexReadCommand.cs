@@ -4,7 +4,6 @@ using SOLRELIO.Common;
 using SOLRELIO.Configuration;
 using SOLRELIO.Data;
 using SOLRELIO.Util;
-using SOLRELIO.Modbus.DataType;
 
 namespace SOLRELIO.Modbus
 {

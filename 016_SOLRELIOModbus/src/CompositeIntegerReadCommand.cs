@@ -170,7 +170,7 @@ namespace SOLRELIO.Modbus
         {
             var  itemData = itemValueResult.Value != null ? (itemValueResult.Value as byte[]) : null;
 
-            if (itemValueResult.Tag.LocationType != LocationTypes.DiscreteInputs)
+            if (itemValueResult.Tag.LocationType != LocationType.InputBit)
             {
                 if (itemData != null)
                 {

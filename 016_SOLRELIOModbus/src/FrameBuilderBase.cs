@@ -19,10 +19,9 @@ namespace SOLRELIO.Modbus
         public FrameBuilderBase(IModbusDataSource dataSource)
         {
             _DataSource = dataSource;
-            // Coil and input bit both read with code 1 here, and input registers read with 4.
             LocationReadFunctionCodeMap[LocationType.Coil] = 1;
             LocationReadFunctionCodeMap[LocationType.HoldingRegister] = 3;
-            LocationReadFunctionCodeMap[LocationType.InputBit] = 1;
+            LocationReadFunctionCodeMap[LocationType.InputBit] = 2;
             LocationReadFunctionCodeMap[LocationType.InputRegister] = 4;
 
             // Only coils and holding registers can be written, each with a single-item write code;

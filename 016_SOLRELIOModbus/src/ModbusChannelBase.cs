@@ -31,7 +31,7 @@ namespace SOLRELIO.Modbus
         protected bool _ThreadStarted = false;
 
         protected IEnumerator<ModbusFrameState> _FrameEnum = null;
-        protected ModbusMasterRequestState _SendState = null;
+        protected ModbusMasterRequestState _SendState = ModbusMasterRequestState.None;
 
         /// <summary>
         /// Receive positions are offsets into _DataBuffer and must stay within MaxBuffSize.

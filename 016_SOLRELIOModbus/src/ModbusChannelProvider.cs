@@ -35,7 +35,7 @@ namespace SOLRELIO.Modbus
          
                     // The channel type comes from the channel definition that matches
                     // CONNECTION_TYPE.
-                    channel = Activator.CreateInstance(solrelioApplication.TypeLoader.LoadType(channelDefinition.Type)) as SOLRELIO.Network.IChannel;
+                    channel = Activator.CreateInstance(solrelioApplication.TypeLoader.LoadType(channelDefinition.Type), new Logger(NLog.LogManager.GetCurrentClassLogger())) as SOLRELIO.Network.IChannel;
                     channel.Initialize(connectionProperties);
                     channel.Name = channelIdentity.UniqueKey;
 

@@ -264,6 +264,12 @@ namespace SOLRELIO.Modbus
                         // propagate.
                         requestFrame = this._ReadFrameBuilder.BuildFrame(Address, itemList);
                         returnStatus = Read(context, requestFrame, out responseFrame, out diagnosticInfo);
+                        foreach (ModbusItem item in itemList)
+                        {
+                            int index = resultCollection.IndexOf(item.Tag.Name);
+                            resultCollection[index].StatusCode = returnStatus;
+                            infoCollection[index] = diagnosticInfo;
+                        }
                         // returnStatus is overwritten by every frame, so the caller sees the
                         // status of the last frame read. An earlier failed frame does not show in
                         // it.
@@ -439,6 +445,26 @@ namespace SOLRELIO.Modbus
             {
                 _Log.Exception("ModbusDataSource :: Write : Exception while writing ", ex);
                 result.StatusCode = new StatusCode(StatusCode.Bad.Code);
+            }
+            return returnStatus;
+        }
+
+        /// <summary>
+        /// Writes the items in one multiple-write frame (FC 15 or 16), so they must follow one
+        /// another in one table, starting with the first item; each item gets the frame's status.
+        /// </summary>
+        public StatusCode Write(OperationContext context, ModbusItemValueCollection itemCollection, out ModbusItemResultCollection resultCollection, out DiagnosticInfoCollection infoCollection)
+        {
+            resultCollection = new ModbusItemResultCollection();
+            infoCollection = new DiagnosticInfoCollection();
+            ModbusFrame requestFrame = _WriteFrameBuilder.BuildFrame(Address, itemCollection);
+            ModbusFrame responseFrame = null;
+            DiagnosticInfo diagnosticInfo = null;
+            StatusCode returnStatus = Write(context, requestFrame, out responseFrame, out diagnosticInfo);
+            foreach (ModbusItemValue item in itemCollection)
+            {
+                resultCollection.Add(new ModbusItemResult(item.Tag, returnStatus) { RequestFrame = requestFrame, ResponseFrame = responseFrame });
+                infoCollection.Add(diagnosticInfo);
             }
             return returnStatus;
         }
@@ -641,6 +667,7 @@ namespace SOLRELIO.Modbus
                 // IModbusDataSource so that the target type's constructor can receive it.
                 CompactContainer container = new CompactContainer();
                 container.AddComponentInstance(this.ToString(), typeof(IModbusDataSource), this);
+                container.AddComponentInstance("logger", typeof(ILogger), _Log);
                 container.AddComponent("type", readCommandDefinition.TargetType);
 
                 IReadCommand readCommand = container.Resolve<IReadCommand>("type");
@@ -698,6 +725,7 @@ namespace SOLRELIO.Modbus
             {
                 CompactContainer container = new CompactContainer();
                 container.AddComponentInstance(this.ToString(), typeof(IModbusDataSource), this);
+                container.AddComponentInstance("logger", typeof(ILogger), _Log);
                 container.AddComponent("type", writeCommandDefinition.TargetType);
 
                 IWriteCommand writeCommand = container.Resolve<IWriteCommand>("type");

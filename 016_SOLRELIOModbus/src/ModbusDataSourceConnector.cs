@@ -2,7 +2,7 @@ using System;
 using System.Xml.Serialization;
 using SOLRELIO.Common;
 using SOLRELIO.Configuration;
-using DPI.Core;
+using SOLRELIO.Core;
 using SOLRELIO.Network;
 using SOLRELIO.Util;
 
@@ -72,7 +72,7 @@ namespace SOLRELIO.Modbus
                 return diagnosticInfo;
             }
             //Create Device definition
-            var deviceDefinition = DPIApplication.DeviceRegistry.GetDeviceDefinition(identity);
+            var deviceDefinition = SOLRELIOApplication.DeviceRegistry.GetDeviceDefinition(identity);
             // The registry has to know the device model described by the connection properties,
             // otherwise the connect stops here.
             if (deviceDefinition == null)
@@ -81,7 +81,7 @@ namespace SOLRELIO.Modbus
                 return diagnosticInfo;
             }
             //Initialize the Channel
-            if (ChannelFactory.GetChannel(new OperationContext(),ConnectionProperties, DPIApplication, out diagnosticInfo) == null)
+            if (ChannelFactory.GetChannel(new OperationContext(),ConnectionProperties, SOLRELIOApplication, out diagnosticInfo) == null)
             {
                 // Only a channel failure records its diagnostic in the collection; the other
                 // failure paths only log.
@@ -99,14 +99,14 @@ namespace SOLRELIO.Modbus
                 return diagnosticInfo;
             }
             //Load Configuration
-            var deviceConfiguration = new ModbusDeviceConfiguration(dataSourceDefinition.ConfigurationPath, DPIApplication.TypeLoader, _Log);
+            var deviceConfiguration = new ModbusDeviceConfiguration(dataSourceDefinition.ConfigurationPath, SOLRELIOApplication.TypeLoader, _Log);
             if (deviceConfiguration == null)
             {
                 _Log.Error(string.Format("ModbusDataSourceConnector::ConnectDevice: Failed to get ModbusDeviceConfiguration for the device {0}.", identity.DeviceModel));
                 return diagnosticInfo;
             }
             //Load Data Source type
-            var dataSource = Activator.CreateInstance(DPIApplication.TypeLoader.LoadType(dataSourceDefinition.Type), new object[] { DPIApplication }) as ModbusDataSource;
+            var dataSource = Activator.CreateInstance(SOLRELIOApplication.TypeLoader.LoadType(dataSourceDefinition.Type), new object[] { SOLRELIOApplication, _Log }) as ModbusDataSource;
             if (dataSource == null)
             {
                 _Log.Error(string.Format("ModbusDataSourceConnector::ConnectDevice: Failed to initialize ModbusDataSource for the device {0}.", identity.DeviceModel));

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using SOLRELIO.Util;
 using SOLRELIO.Common;
 using SOLRELIO.Network;
-using DPI.Core;
+using SOLRELIO.Core;
 
 namespace SOLRELIO.Modbus
 {
@@ -62,7 +62,7 @@ namespace SOLRELIO.Modbus
 
             //Initialize the Channel
             DiagnosticInfo diagnosticInfo = null;
-            if (ChannelFactory.GetChannel(new OperationContext(),ConnectionProperties, DPIApplication, out diagnosticInfo) == null)
+            if (ChannelFactory.GetChannel(new OperationContext(),ConnectionProperties, SOLRELIOApplication, out diagnosticInfo) == null)
             {
                 _Log.Error(string.Format("ModbusDeviceFinder::Find: Failed to Initialize the channel for the type {0}", ConnectionProperties["CONNECTION_TYPE"]));
                 ErrorCollection.Add(diagnosticInfo);
@@ -71,7 +71,7 @@ namespace SOLRELIO.Modbus
             }
 
             var connectionType = ConnectionProperties["CONNECTION_TYPE"];
-            ChannelDefinition channelDefinition = DPIApplication.DeviceRegistry.GetChannelDefinition(connectionType);
+            ChannelDefinition channelDefinition = SOLRELIOApplication.DeviceRegistry.GetChannelDefinition(connectionType);
             if (channelDefinition == null)
             {
                 _Log.Error(string.Format("ModbusDeviceFinder::Find: Failed to Initialize the ChannelDefinition for the type {0}", ConnectionProperties["CONNECTION_TYPE"]));
@@ -81,7 +81,7 @@ namespace SOLRELIO.Modbus
 
             // The probing data source type comes from the channel definition, not from a device
             // definition, because no device is known yet.
-            var modbusDataSource = System.Activator.CreateInstance(DPIApplication.TypeLoader.LoadType(channelDefinition.DeviceFinderDataSourceType)) as IModbusDataSource;
+            var modbusDataSource = System.Activator.CreateInstance(SOLRELIOApplication.TypeLoader.LoadType(channelDefinition.DeviceFinderDataSourceType), SOLRELIOApplication, _Log) as IModbusDataSource;
             if (modbusDataSource == null)
             {
                 _Log.Error("ModbusDeviceFinder::Find: Failed to Initialize ModbusDataSource");

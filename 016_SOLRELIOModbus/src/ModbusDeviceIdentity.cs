@@ -29,7 +29,7 @@ namespace SOLRELIO.Modbus
                 SoftwareRevision = -1;
 
             DeviceID = "device://" + Dns.GetHostName() + "/" + ConnectionType + "/";
-            if (ConnectionType == "dpi.modbus.serial.tcp" && ContainsKey("IPADDRESS"))
+            if (ConnectionType == "solrelio.modbus.serial.tcp" && ContainsKey("IPADDRESS"))
                 DeviceID = DeviceID + this["IPADDRESS"] + "/";
             DeviceID = DeviceID + Port + "/" + Address;
         }

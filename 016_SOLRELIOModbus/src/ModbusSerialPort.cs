@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.ComponentModel;
 using System.IO;
-using SOLRELIO.Common.NamedProperty;
 using SOLRELIO.Core;
 
 namespace SOLRELIO.Modbus

@@ -163,7 +163,7 @@ namespace SOLRELIO.Modbus
                     if (!this.HasRequiredData(1))
                         return FrameProcessStatus.NotEnoughData;
 
-                    this._ResponseFrame.DataCount = (Int16)this._DataBuffer[this._ProcessCursorPosition];
+                    this._ResponseFrame.DataCount = this._DataBuffer[this._ProcessCursorPosition];
                     this._ProcessCursorPosition++;
 
                     // move to the next state.
@@ -197,7 +197,7 @@ namespace SOLRELIO.Modbus
                     this._ResponseFrame.CheckSum = (Int32)ModbusHelper.ConvertRtuToInt(this._DataBuffer, this._ProcessCursorPosition, 2);
                     this._ProcessCursorPosition += 2;
                     // some checks needs to be done
-                    if (((byte[])this.CurrentRequest.Data)[1] != this._ResponseFrame.FunctionCode)
+                    if (((byte[])this.CurrentRequest.Data)[1] != (this._ResponseFrame.FunctionCode & 0x7F))
                     {
                         // error state
                         return FrameProcessStatus.Error;

@@ -99,7 +99,7 @@ namespace SOLRELIO.Modbus
             // The data source type is loaded by name from the channel definition, so any type
             // implementing IModbusDataSource can be plugged in through configuration.
             var type = SOLRELIOApplication.TypeLoader.LoadType(channelDefinition.DeviceFinderDataSourceType);
-            IModbusDataSource source = Activator.CreateInstance(type) as IModbusDataSource;
+            IModbusDataSource source = Activator.CreateInstance(type, SOLRELIOApplication, _Log) as IModbusDataSource;
             if (source == null)
             {
                 _Log.Error("ModbusTCPDeviceFinder::Find: Failed to Initialize ModbusDataSource");

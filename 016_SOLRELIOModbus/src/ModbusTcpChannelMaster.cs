@@ -6,7 +6,6 @@ using System.Threading;
 using SOLRELIO.Common;
 using SOLRELIO.DataAccess;
 using SOLRELIO.Network;
-using SOLRELIO.Custom.Common;
 using SOLRELIO.Util;
 
 namespace SOLRELIO.Modbus
@@ -577,7 +576,7 @@ namespace SOLRELIO.Modbus
                         }
 
                         // Skip data byte read
-                        if ((_ResponseFrame.FunctionCode == FunctionCode.FUNCTION_WRITE_SINGLE_COIL) || (_ResponseFrame.FunctionCode == FunctionCode.FUNCTION_WRITE_SINGLE_REGISTER))
+                        if ((_ResponseFrame.FunctionCode == ModbusFunctionCode.WriteSingleCoil) || (_ResponseFrame.FunctionCode == ModbusFunctionCode.WriteSingleRegister))
                         {
                             // The write-single echo carries a fixed 2-byte value, so DataCount is
                             // set here instead of from a byte count.
@@ -689,8 +688,8 @@ namespace SOLRELIO.Modbus
                 case ModbusFrameState.CheckByte:
                     byte[] request = CurrentRequest.Data as byte[];
                     // Index 7 is the function code after the 6-byte MBAP header and unit id; an
-                    // exception reply (code | 0x80) also fails this check and is retried.
-                    if (request[7] != _ResponseFrame.FunctionCode)
+                    // exception reply (code | 0x80) answers the same function.
+                    if (request[7] != (_ResponseFrame.FunctionCode & 0x7F))
                     {
                         _FrameState = ModbusFrameState.Error;
                         return FrameProcessStatus.Error;

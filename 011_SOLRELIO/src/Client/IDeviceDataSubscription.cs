@@ -7,7 +7,7 @@ namespace SOLRELIO.Client
     /// PublishingInterval seconds (or once, with isUpdateOnce), raising DeviceSubscriptionEvent
     /// with the values read.
     /// </summary>
-    public interface IDeviceDataSubscription
+    public interface IDeviceDataSubscription : System.IDisposable
     {
         string Name { get; }
 

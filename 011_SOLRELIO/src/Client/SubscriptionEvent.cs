@@ -6,15 +6,13 @@ namespace SOLRELIO.Client
     /// <summary>
     /// Raised by a subscription with the values it has read from the device.
     /// </summary>
-    public class SubscriptionEvent : EventArgs
+    public class SubscriptionEvent : ResultValueItemsEventArgs
     {
         public SubscriptionEvent(ReadResponse response, IDevice device)
+            : base(response)
         {
-            Response = response;
             Device = device;
         }
-
-        public ReadResponse Response { get; private set; }
 
         public IDevice Device { get; private set; }
     }

@@ -60,6 +60,14 @@ namespace SOLRELIO.Common
         }
 
         /// <summary>
+        /// Returns the value of the item with this name.
+        /// </summary>
+        public int GetItemValue(string name)
+        {
+            return System.Convert.ToInt32(GetItemMatchingName(name).Value);
+        }
+
+        /// <summary>
         /// Returns the Value of the named property of the item that has this value, e.g. the
         /// density given under the item of a gas type; null when the item or property is missing.
         /// </summary>

@@ -9,6 +9,8 @@ namespace SOLRELIO.Core
     {
         protected ILogger _Log;
 
+        public string Name { get; set; }
+
         protected Command(ILogger logger)
         {
             _Log = logger;

@@ -9,6 +9,8 @@ namespace SOLRELIO.Core
 
         string Group { get; }
 
+        string DataType { get; }
+
         object Value { get; set; }
 
         int Length { get; }

@@ -1076,7 +1076,7 @@ namespace SOLRELIO.Network
 
             ItemResult[] results = new ItemResult[] { new ItemResult(new ItemIdentifier(itemToWrite.Name)) };
 
-            DiagnosticInfo[] diagnosticInfos = null;
+            DiagnosticInfo[] diagnosticInfos = new DiagnosticInfo[1];
 
             statusCode = Write(context, collection, ref results, ref diagnosticInfos);
 
