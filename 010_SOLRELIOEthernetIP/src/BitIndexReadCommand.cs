@@ -1,6 +1,7 @@
 using System;
 
 using NLog;
+using Logger = NLog.Logger;
 
 using SOLRELIO.Core;
 using SOLRELIO.Network;

@@ -8,6 +8,7 @@ using SOLRELIO.Common;
 using SOLRELIO.Data;
 using SOLRELIO.Util;
 using NLog;
+using Logger = NLog.Logger;
 
 namespace SOLRELIO.EthernetIP
 {    

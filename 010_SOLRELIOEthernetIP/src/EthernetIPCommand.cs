@@ -6,6 +6,7 @@ using SOLRELIO.Common;
 using SOLRELIO.Data;
 using SOLRELIO.Network;
 using NLog;
+using Logger = NLog.Logger;
 using SOLRELIO.Util;
 using SOLRELIO.Configuration;
 
@@ -34,28 +35,39 @@ namespace SOLRELIO.EthernetIP
             set;
         }
 
-        public abstract StatusCode Write(
+        /// <summary>
+        /// Each command class overrides the forms it serves; the others are not supported.
+        /// </summary>
+        public virtual StatusCode Write(
             OperationContext context,
             ItemValueCollection itemsToWrite,
             out ItemResultCollection results,
-            out DiagnosticInfoCollection diagnosticInfo);
+            out DiagnosticInfoCollection diagnosticInfo)
+        {
+            throw new NotSupportedException();
+        }
 
-        public abstract StatusCode Read(
+        public virtual StatusCode Read(
            OperationContext context,
            ItemCollection itemsToRead,
            out ItemValueResultCollection values,
-           out DiagnosticInfoCollection diagnosticInfo);
+           out DiagnosticInfoCollection diagnosticInfo)
+        {
+            throw new NotSupportedException();
+        }
 
-        public abstract StatusCode Write(
+        public virtual StatusCode Write(
             OperationContext context,
             ItemValue itemToWrite,
             out ItemResult result,
-            out DiagnosticInfo diagnosticInfo);
+            out DiagnosticInfo diagnosticInfo)
+        {
+            throw new NotSupportedException();
+        }
 
         public EthernetIPCommand( Logger logger ) : base( logger )
         {
             IsWriteCommand = false;
-            _Log = logger;
             _Request = new RequestParameterCollection();
             _Response = new ResponseParameterCollection();
         }
@@ -163,7 +175,7 @@ namespace SOLRELIO.EthernetIP
                 //
                 if (!Unpack(result.Response.Data))
                 {
-                    statusCode = StatusCode.Bad_UnexpectedError;
+                    statusCode = StatusCode.BadUnexpectedError;
                     return statusCode;
                 }
                 // Success returns the channel's own status code, not plain Good.

@@ -9,6 +9,7 @@ using SOLRELIO.Network;
 using SOLRELIO.Util;
 using InversionOfControl;
 using NLog;
+using Logger = NLog.Logger;
 
 namespace SOLRELIO.EthernetIP
 {
@@ -97,6 +98,7 @@ namespace SOLRELIO.EthernetIP
         #region Private Variables
 
         private string _ConfigPath;
+        private new Logger _Log;
         private IDataSource _DataSource;
         /// <summary>
         /// Gets or sets the data source.

@@ -26,21 +26,25 @@ namespace SOLRELIO.EthernetIP
         /// </summary>
         private int _FailCount = 0;
 
+        protected new NLog.Logger _Log;
+
         public EthernetIPDataSource(NLog.Logger logger)
-            : base(logger)
+            : base(new SOLRELIO.Util.Logger(logger))
         {
             _Log = logger;
         }
 
         public EthernetIPDataSource(IDPIApplication solrelioApplication, NLog.Logger logger)
-            : base(solrelioApplication, logger)
+            : base(solrelioApplication, new SOLRELIO.Util.Logger(logger))
         {
+            _Log = logger;
             _CommunicationStatus = (int)DataSourceCommunicationStatus.NotInitialized;
         }
 
         public EthernetIPDataSource(NamedProperties connectionProperties, IDPIApplication solrelioApplication, NLog.Logger logger)
-            : base(connectionProperties, solrelioApplication, logger)
+            : base(connectionProperties, solrelioApplication, new SOLRELIO.Util.Logger(logger))
         {
+            _Log = logger;
             Guard.CollectionNotNullOrEmpty(connectionProperties, "connectionProperties");
 
             _CommunicationStatus = (int)DataSourceCommunicationStatus.NotInitialized;

@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using SOLRELIO;
 using NLog;
+using Logger = NLog.Logger;
 using SOLRELIO.Configuration;
 using SOLRELIO.Core;
 using SOLRELIO.Network;

@@ -1,6 +1,7 @@
 using System;
 using SOLRELIO.Common;
 using SOLRELIO.Configuration;
+using SOLRELIO.Util;
 using System.Collections.ObjectModel;
 
 namespace SOLRELIO.EthernetIP

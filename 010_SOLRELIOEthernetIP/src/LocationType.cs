@@ -28,7 +28,12 @@ namespace SOLRELIO.EthernetIP
         /// <summary>
         /// Not one of the four Modbus tables.
         /// </summary>
-        Complex = 4
+        Complex = 4,
+
+        /// <summary>
+        /// The coil table under the name the write commands use.
+        /// </summary>
+        CoilOutputBit = Coil
     }
 
     /// <summary>

@@ -1,12 +1,12 @@
 using System;
 using NLog;
+using Logger = NLog.Logger;
 using SOLRELIO.Common;
 using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.Network;
 using SOLRELIO.Util;
 using System.Linq;
-using SOLRELIO.Logging;
 
 namespace SOLRELIO.EthernetIP
 {

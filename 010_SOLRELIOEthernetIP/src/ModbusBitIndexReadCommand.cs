@@ -4,6 +4,7 @@ using SOLRELIO.Data;
 using SOLRELIO.Network;
 using SOLRELIO.Util;
 using NLog;
+using Logger = NLog.Logger;
 using System;
 using System.Collections;
 using System.Linq;

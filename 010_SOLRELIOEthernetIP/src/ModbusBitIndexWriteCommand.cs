@@ -7,6 +7,7 @@ using SOLRELIO.Data;
 using SOLRELIO.Network;
 using SOLRELIO.Util;
 using NLog;
+using Logger = NLog.Logger;
 
 namespace SOLRELIO.EthernetIP
 {
@@ -90,7 +91,7 @@ namespace SOLRELIO.EthernetIP
 			bool skip = false;
 			foreach (ModbusParameter request in _Request)
 			{
-				if (skip)
+				if (!skip)
 				{
 					skip = true;
 					continue;

@@ -5,6 +5,7 @@ using SOLRELIO.Data;
 using SOLRELIO.Network;
 using SOLRELIO.Util;
 using NLog;
+using Logger = NLog.Logger;
 using System.Linq;
 
 

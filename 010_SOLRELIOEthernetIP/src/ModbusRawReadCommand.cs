@@ -1,11 +1,11 @@
 using System.Linq;
 using NLog;
+using Logger = NLog.Logger;
 using SOLRELIO.Common;
 using SOLRELIO.Core;
 using SOLRELIO.Util;
 using SOLRELIO.Network;
 using SOLRELIO.Data;
-using SOLRELIO.Logging;
 
 namespace SOLRELIO.EthernetIP
 {

@@ -10,6 +10,7 @@ using SOLRELIO.Core;
 using SOLRELIO.Util;
 using SOLRELIO.Network;
 using NLog;
+using Logger = NLog.Logger;
 
 namespace SOLRELIO.EthernetIP
 {

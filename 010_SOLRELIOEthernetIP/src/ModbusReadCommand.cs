@@ -1,5 +1,6 @@
 using System.Linq;
 using NLog;
+using Logger = NLog.Logger;
 using SOLRELIO.Common;
 using SOLRELIO.Core;
 using SOLRELIO.Util;

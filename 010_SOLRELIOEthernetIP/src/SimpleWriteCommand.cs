@@ -6,6 +6,7 @@ using SOLRELIO.Network;
 using SOLRELIO.Util;
 using SOLRELIO.Data;
 using NLog;
+using Logger = NLog.Logger;
 
 namespace SOLRELIO.EthernetIP
 {
