@@ -8,6 +8,11 @@ namespace SOLRELIO.Common
     {
         #region Preference Constants
         public const string PreferenceFileName = "PreferenceSetting.xml";
+
+        /// <summary>
+        /// The software revision above which the V1 configurations are loaded.
+        /// </summary>
+        public const int SoftwareRevision17 = 17;
         /// <summary>
         /// COM Port name.
         /// </summary>

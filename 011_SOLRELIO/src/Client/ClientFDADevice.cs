@@ -456,8 +456,12 @@ namespace SOLRELIO.Client
             }
         }
 
+       /// <summary>
+       /// msgImage is a System.Windows.MessageBoxImage, taken as object so that the device class loads
+       /// on a runtime without WPF.
+       /// </summary>
        public virtual SOLRELIO.Common.SOLRELIOMessageBoxResults ShowUserDialog(string msgContent, string title, 
-           SOLRELIO.Common.SOLRELIOMessageBoxButtons msgBoxBtn, System.Windows.MessageBoxImage msgImage,
+           SOLRELIO.Common.SOLRELIOMessageBoxButtons msgBoxBtn, object msgImage,
            SOLRELIO.Common.SOLRELIOMessageBoxDefaultButton defaultBtn, Boolean localizedString = false)
        {
            SOLRELIO.Common.SOLRELIOMessageBoxResults result = 
@@ -467,13 +471,13 @@ namespace SOLRELIO.Client
            {
                result = SOLRELIO.Windows.SOLRELIOMessageBox.Show(
                            msgContent, ResourceProvider.GetString(title),
-                           msgBoxBtn, msgImage);
+                           msgBoxBtn, (System.Windows.MessageBoxImage)msgImage);
            }
            else
            {
                result = SOLRELIO.Windows.SOLRELIOMessageBox.Show(
                            ResourceProvider.GetString(msgContent), ResourceProvider.GetString(title), 
-                           msgBoxBtn, msgImage);
+                           msgBoxBtn, (System.Windows.MessageBoxImage)msgImage);
            }
            
            return result;

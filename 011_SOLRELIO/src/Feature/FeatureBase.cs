@@ -10,7 +10,7 @@ namespace SOLRELIO.Feature
     /// Base for a device feature: it holds the name, value, device and logger, and raises
     /// FeatureChanged.
     /// </summary>
-    public abstract class FeatureBase
+    public abstract class FeatureBase : IFeature
     {
         #region Members
         protected bool _IsInitialized;
@@ -24,7 +24,28 @@ namespace SOLRELIO.Feature
 
         #region Properties
 
-        public abstract void InitializeFeature();
+        /// <summary>
+        /// Reads the feature from the device; features that only override Read are initialized by it.
+        /// </summary>
+        public virtual void InitializeFeature()
+        {
+            Read();
+        }
+
+        public virtual void Read()
+        {
+        }
+
+        public virtual bool IsFeatureEnabled(string name)
+        {
+            return false;
+        }
+
+        protected string _Name
+        {
+            get { return _FeatureName; }
+            set { _FeatureName = value; }
+        }
 
         public bool IsInitialized
         {
@@ -54,6 +75,11 @@ namespace SOLRELIO.Feature
             _Device = device;
             _FeatureName = name;
         }
+
+        public FeatureBase(string name, IDevice device, ILogger logger)
+            : this(name, null, device, logger)
+        {
+        }
         #endregion
 
         #region Public Methods
@@ -68,6 +94,14 @@ namespace SOLRELIO.Feature
 
 
         #region Protected Methods
+        /// <summary>
+        /// A feature read from the device tells its listeners, as a change does.
+        /// </summary>
+        protected void OnFeatureInitialized(string featureName)
+        {
+            OnFeatureChanged(featureName);
+        }
+
         protected void OnFeatureChanged(string featureName)
         {
             OnFeatureChanged(new FeatureChangedEventArgs(featureName));

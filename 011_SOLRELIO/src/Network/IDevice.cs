@@ -156,7 +156,7 @@ namespace SOLRELIO.Network
         bool LaunchUseCase(string useCaseName, PopupType popupType = PopupType.None);
 
         SOLRELIOMessageBoxResults ShowUserDialog(string msgContent, string title,
-            SOLRELIOMessageBoxButtons msgBoxBtn, System.Windows.MessageBoxImage msgImage,
+            SOLRELIOMessageBoxButtons msgBoxBtn, object msgImage,
             SOLRELIOMessageBoxDefaultButton defaultBtn, Boolean localizedString = false);
 
         #endregion

@@ -12,7 +12,7 @@ namespace SOLRELIO.DeviceUI.Mediators
     /// <summary>
     /// Represents the Basic widget mediator base class. All the runtime logic must be derived from this class
     /// </summary>
-    public class WidgetMediatorBase : IDisposable
+    public class WidgetMediatorBase : IWidgetMediator, IDisposable
     {
         /// <summary>
         /// _Name Name of this mediator
@@ -91,6 +91,18 @@ namespace SOLRELIO.DeviceUI.Mediators
         public WidgetMediatorBase(string name, IWidgetController dataConfiguration, WidgetDefinition widgetDefinition, NLog.Logger logger)
             : this(name, dataConfiguration, widgetDefinition, new Util.Logger(logger))
         {
+        }
+
+        /// <summary>
+        /// Rebuilds the enum list of the widget's item of this name, when it is an enum item.
+        /// </summary>
+        protected void RefreshEnumItems(string itemName)
+        {
+            EnumDataItem item = _DeviceWidget == null ? null : _DeviceWidget.GetItem(itemName) as EnumDataItem;
+            if (item != null)
+            {
+                item.RefreshEnumItems();
+            }
         }
 
         /// <summary>
