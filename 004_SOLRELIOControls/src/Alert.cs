@@ -6,7 +6,6 @@ namespace SOLRELIO.Controls
     using SOLRELIO.Network;
     using System;
     using System.Collections.Generic;
-    using SOLRELIO.Controls.Localization;
 
     /// <summary>
     /// Equality and ordering both use Name only, so two alerts from different definitions with the

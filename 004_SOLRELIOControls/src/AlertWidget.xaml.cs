@@ -1,6 +1,5 @@
 using SOLRELIO.Common;
 using SOLRELIO.Data;
-using SOLRELIO.UI.ResourceInterface;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,16 +10,8 @@ using System.Windows.Threading;
 using SOLRELIO.Client;
 using SOLRELIO.Configuration;
 using SOLRELIO.Network;
-using SOLRELIO.Diagnostics.Reporting;
-using SOLRELIO.UI.Diagnostic;
 using SOLRELIO.UI;
-using SOLRELIO.UI.RoleResponsibilityInterface;
-using SOLRELIO.Network.NetTcp;
-using SOLRELIO.UI.Converters;
-using SOLRELIO.UI.SOLRELIOControls;
 using SOLRELIO.Localization;
-using SOLRELIO.Security;
-using SOLRELIO.Common.Events;
 
 namespace SOLRELIO.Controls
 {

@@ -8,7 +8,6 @@ using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.Localization;
 using SOLRELIO.UI;
-using SOLRELIO.UI.Converters;
 
 namespace SOLRELIO.Controls
 {

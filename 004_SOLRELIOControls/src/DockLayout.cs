@@ -4,6 +4,7 @@ using SOLRELIO.Configuration;
 using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.Localization;
+using SOLRELIO.Network;
 using SOLRELIO.UI;
 using System;
 using System.Collections.Generic;

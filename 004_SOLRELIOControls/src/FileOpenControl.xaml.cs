@@ -119,7 +119,7 @@ namespace SOLRELIO.Controls
 
             // The file dialog can change the process working directory, so it is reset to the
             // application path whether or not a file was chosen.
-            System.IO.Directory.SetCurrentDirectory(Device.Pakage.AppplicationPath);
+            System.IO.Directory.SetCurrentDirectory(Device.Package.ApplicationPath);
         
 
         }

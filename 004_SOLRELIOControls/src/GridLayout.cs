@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Documents;
-using System.Windows.Forms;
 using System.Windows.Input;
 using SOLRELIO.Common;
 using SOLRELIO.Configuration;
@@ -16,7 +15,7 @@ using RowDefinition = System.Windows.Controls.RowDefinition;
 
 namespace SOLRELIO.Controls
 {
-    public class GridLayout : Grid, IControlEx
+    public class GridLayout : Grid, IControl, IContainerControl, IControlEx
     {
         #region Accessors
 

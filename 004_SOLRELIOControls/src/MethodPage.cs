@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Dynamic;
 
 using SOLRELIO.Common;
 using SOLRELIO.Client;
-using SOLRELIO.Core.Threading;
 using SOLRELIO.UI;
-using SOLRELIO.Data;
+using SOLRELIO.Util;
 
 namespace SOLRELIO.Controls
 {
@@ -29,6 +27,12 @@ namespace SOLRELIO.Controls
 
         public IWizardContainer WizardContainer { get; set; }
 
+        /// <summary>
+        /// The logger the page was built with, as its part passes it: an NLog.Logger (pages of the
+        /// NLog family) or an ILogger (the others); each page calls it as the type it knows.
+        /// </summary>
+        protected dynamic _Log;
+
         #endregion Properties and Variables
 
         #region Begin IMethodPage
@@ -37,6 +41,18 @@ namespace SOLRELIO.Controls
         {
             _PageSubscriptions = new List<IDeviceDataSubscription>();
             _PageMediators = new List<IWidgetMediator>();
+        }
+
+        public MethodPage(ILogger logger)
+            : this()
+        {
+            _Log = logger;
+        }
+
+        public MethodPage(NLog.Logger logger)
+            : this()
+        {
+            _Log = logger;
         }
 
         /// <summary>
@@ -99,6 +115,15 @@ namespace SOLRELIO.Controls
 
         public virtual void OnCancel()
         {
+        }
+
+        /// <summary>
+        /// Like OnNext: the base page lets the cancel go on at once.
+        /// </summary>
+        public virtual void OnCancel(LoadCancelCallback callback)
+        {
+            OnCancel();
+            callback();
         }
 
         public virtual void OnFinish()

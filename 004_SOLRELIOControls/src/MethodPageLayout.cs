@@ -6,7 +6,6 @@ using System.Windows.Threading;
 
 using SOLRELIO.UI;
 using SOLRELIO.Data;
-using SOLRELIO.Core.Threading;
 using SOLRELIO.Common;
 using SOLRELIO.Network;
 using SOLRELIO.Localization;

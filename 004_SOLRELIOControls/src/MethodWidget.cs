@@ -141,9 +141,9 @@ namespace SOLRELIO.Controls
                         // shown; it serves only to get the flow.
                         MethodPageNameDefinition pageName = defaultMethodPath.Children.First() as MethodPageNameDefinition;
                         MethodPageDefinition definition = MethodWidgetDefinition.View.GetElement(pageName.Name) as MethodPageDefinition;
-                        Type type = TypeLoader.LoadType(definition.Type);
+                        Type type = Device.TypeLoader.LoadType(definition.Type);
 
-                        IMethodPage methodOptionFlow = Activator.CreateInstance(type) as IMethodPage;
+                        IMethodPage methodOptionFlow = LoggedInstance.Create(type, Device.Logger) as IMethodPage;
                         methodOptionFlow.Controller = this.Controller;
 
                         GenericCallback callback2 = new GenericCallback(
@@ -407,8 +407,8 @@ namespace SOLRELIO.Controls
 
                 if (!string.IsNullOrEmpty(newPage.Value.Definition.Type))
                 {
-                    Type type = TypeLoader.LoadType(newPage.Value.Definition.Type);
-                    newPage.Value.Page = Activator.CreateInstance(type) as IMethodPage;
+                    Type type = Device.TypeLoader.LoadType(newPage.Value.Definition.Type);
+                    newPage.Value.Page = LoggedInstance.Create(type, Device.Logger) as IMethodPage;
                 }
                 else
                 {
@@ -546,6 +546,11 @@ namespace SOLRELIO.Controls
                     btnCancel.IsEnabled = false;
                     break;
                 default:
+                    // Any other state names the buttons that are enabled.
+                    btnNext.IsEnabled = (state & MethodPageButtonState.Next) != 0;
+                    btnBack.IsEnabled = (state & MethodPageButtonState.Back) != 0;
+                    btnCancel.IsEnabled = (state & MethodPageButtonState.Cancel) != 0;
+                    btnFinish.IsEnabled = (state & MethodPageButtonState.Finish) != 0;
                     break;
             }
 
@@ -620,10 +625,14 @@ namespace SOLRELIO.Controls
         {
             if (_CurrentPage != null && _CurrentPage.Value != null && _CurrentPage.Value.Page != null)
             {
-                _CurrentPage.Value.Page.OnCancel();
-
+                _CurrentPage.Value.Page.OnCancel(LoadCancelCallbackHandler);
+                return;
             }
+            LoadCancelCallbackHandler();
+        }
 
+        public void LoadCancelCallbackHandler()
+        {
             // A custom abort returns to the first page; otherwise an aborted method moves to the
             // next page and any other cancel jumps to the IsLast page.
             if (_IsCustomMethodAbort)

@@ -291,7 +291,7 @@ namespace SOLRELIO.Controls
                                             ItemValueResultCollection readValues =
                                                     Controller.Device.ReadSync(
                                                                                    new OperationContext() { Priority = 1 },
-                                                                                   dataItemList, ref diagnostics);
+                                                                                   dataItemList, out diagnostics);
 
                                             if (readValues != null && readValues.Count > 0 &&
                                                 readValues.Contains(unitDataItemDef.Name))
@@ -378,7 +378,7 @@ namespace SOLRELIO.Controls
                                             ItemValueResultCollection readValues2 =
                                                 Controller.Device.ReadSync(
                                                                                new OperationContext() { Priority = 1 },
-                                                                               dataItemList, ref diagnostics2);
+                                                                               dataItemList, out diagnostics2);
 
                                             if (readValues2 != null && readValues2.Count > 0 &&
                                                 readValues2.Contains(unitDataItemDef.Name))

@@ -79,6 +79,19 @@ namespace SOLRELIO.Controls
             base.Close();
         }
 
+        /// <summary>
+        /// Moves the bar to the value (screens call it from their timers, off the UI thread).
+        /// </summary>
+        public void SetValue(int value)
+        {
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.Invoke(new Action(() => { Progress.Value = value; }));
+                return;
+            }
+            Progress.Value = value;
+        }
+
         #endregion
     }
 }

@@ -6,7 +6,6 @@ using SOLRELIO.UI;
 using SOLRELIO.Data;
 using SOLRELIO.Localization;
 using SOLRELIO.Network;
-using SOLRELIO.UI.Converters;
 
 namespace SOLRELIO.Controls
 {

@@ -9,7 +9,6 @@ using SOLRELIO.Controls;
 using SOLRELIO.Client;
 using SOLRELIO.Core;
 using System.Windows.Controls;
-using SOLRELIO.ProductManager.ComFacade;
 using System.Windows.Markup;
 using System.ComponentModel;
 using System.Windows.Input;

@@ -6,7 +6,6 @@ using System.Windows.Threading;
 using SOLRELIO.Common;
 using SOLRELIO.Data;
 using System.Windows.Controls.Primitives;
-using SOLRELIO.Exceptions;
 using SOLRELIO.Core;
 using SOLRELIO.Client;
 using System.ComponentModel;

@@ -11,7 +11,6 @@ using SOLRELIO.UI;
 using SOLRELIO.Network;
 using SOLRELIO.Configuration;
 using SOLRELIO.Common;
-using SOLRELIO.Events.Client;
 
 
 namespace SOLRELIO.Controls

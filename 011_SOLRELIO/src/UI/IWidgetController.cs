@@ -30,7 +30,7 @@ namespace SOLRELIO.UI
 
         string SessionID { get; }
 
-        IWidgetAsyncIO AsyncIO { get; }
+        IAsyncIO AsyncIO { get; }
 
         DeviceDataSubscriptionCollection WidgetSubscriptions { get; }
 

@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// The tests build wizard pages the way MethodWidget does (LoggedInstance).
+[assembly: InternalsVisibleTo("Controls.Tests")]
