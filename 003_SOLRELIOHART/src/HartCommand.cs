@@ -333,7 +333,7 @@ namespace SOLRELIO.HART
                 // BitConverter output is little-endian on this platform; after reversing, bytes 2
                 // and 3 of the int are the low 16 bits in most-significant-first order.
                 Array.Reverse(testBytes);    // reverse because we need to send the most significant byte first, after 0x1f
-                Array.Copy(testBytes, 0, dataBuffer, 1, 2);    // copy command number to the 2nd and 3rd bytes
+                Array.Copy(testBytes, 2, dataBuffer, 1, 2);    // copy command number to the 2nd and 3rd bytes
                 paramOffset = 3;
             }
             else
@@ -401,11 +401,12 @@ namespace SOLRELIO.HART
         #endregion
         #region Abstract Methods
 
-        public abstract StatusCode Write(OperationContext context, ItemValueCollection itemsToWrite, out ItemResultCollection results, out DiagnosticInfoCollection diagnosticInfo);
+        // Each command overrides the forms it serves; a form it does not serve is not supported.
+        public virtual StatusCode Write(OperationContext context, ItemValueCollection itemsToWrite, out ItemResultCollection results, out DiagnosticInfoCollection diagnosticInfo) { results = null; diagnosticInfo = null; return StatusCode.BadNotSupported; }
 
-        public abstract StatusCode Read(OperationContext context, ItemCollection itemsToRead, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfo);
+        public virtual StatusCode Read(OperationContext context, ItemCollection itemsToRead, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfo) { values = null; diagnosticInfo = null; return StatusCode.BadNotSupported; }
 
-        public abstract StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo);
+        public virtual StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo) { result = null; diagnosticInfo = null; return StatusCode.BadNotSupported; }
 
         #endregion
 

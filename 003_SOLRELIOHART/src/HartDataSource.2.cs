@@ -3,7 +3,6 @@ using SOLRELIO.Configuration;
 using SOLRELIO.Data;
 using SOLRELIO.Network;
 using SOLRELIO.Util;
-using SOLRELIO.Network.Modbus;
 
 namespace SOLRELIO.HART
 {

@@ -715,6 +715,9 @@ namespace SOLRELIO.HART
                         //merge the write results into the actual item values.
                         foreach (var item in itemsForCommand)
                         {
+                            // A command may add items of its own (SeverityWriteHartCommand adds the
+                            // alarm index); only the caller's items have results.
+                            if (!results.Contains(item.Name)) continue;
                             ItemResult itemResult = results[item.Name];
                             itemResult.StatusCode = tmpState;
                             if (StatusCode.IsGood(tmpState))
@@ -823,6 +826,7 @@ namespace SOLRELIO.HART
                         //merge the write results into the actual item values.
                         foreach (var itemValue in itemsForCommand)
                         {
+                            if (!itemsToWrite.Contains(itemValue.Name)) continue;
                             var item = itemsToWrite[itemValue.Name];
 
                             var index = itemsToWrite.IndexOf(item);

@@ -185,13 +185,13 @@ namespace SOLRELIO.HART
 
 
             HartConfiguration configuration = new HartConfiguration(dataSourceDefinition.ConfigurationPath,
-                                         this.SOLRELIOApplication.TypeLoader, this.SOLRELIOApplication.Device.Logger);
+                                         this.SOLRELIOApplication.TypeLoader, _Log);
 
             // The configured type must derive from HartDataSource for the cast below to yield an
             // object.
             Type dataSrcType = this.SOLRELIOApplication.TypeLoader.LoadType(dataSourceDefinition.Type);
 
-            HartDataSource dataSource = Activator.CreateInstance(dataSrcType) as HartDataSource;
+            HartDataSource dataSource = Activator.CreateInstance(dataSrcType, deviceIdentity, this.SOLRELIOApplication, _Log) as HartDataSource;
 
             // Identity, definitions and configuration path are all assigned before Initialize is
             // called.

@@ -327,8 +327,8 @@ namespace SOLRELIO.HART
                         // read trancation
                         statusCode = _DataSource.Read(operationContext,
                                                                 deviceTagItem,
-                                                                ref result,
-                                                                ref diagnosticInfo);
+                                                                out result,
+                                                                out diagnosticInfo);
 
                         // If the tag read fails, DeviceTag is left as it was and no tag is stored.
                         if (StatusCode.IsGood(statusCode) && result != null && result.Value != null)
@@ -417,7 +417,7 @@ namespace SOLRELIO.HART
 
                     if (type != null)
                     {
-                        _DataSource = Activator.CreateInstance(type) as IHartDataSource;
+                        _DataSource = Activator.CreateInstance(type, this.ConnectionProperties, this.SOLRELIOApplication, _Log) as IHartDataSource;
 
                         HartDataSource hartDataSource = _DataSource as HartDataSource;
 

@@ -1,5 +1,4 @@
 using System;
-using SOLRELIO.Communication;
 using SOLRELIO.Common;
 using SOLRELIO.Network;
 using SOLRELIO.Util;

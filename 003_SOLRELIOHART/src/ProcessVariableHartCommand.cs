@@ -5,7 +5,6 @@ using SOLRELIO.Configuration;
 using SOLRELIO.Network;
 using SOLRELIO.Data;
 using SOLRELIO.Util;
-using SOLRELIO.Xml;
 
 namespace SOLRELIO.HART
 {

@@ -4,7 +4,6 @@ namespace SOLRELIO.HART
     using SOLRELIO.Common;
     using SOLRELIO.Configuration;
     using SOLRELIO.Data;
-    using SOLRELIO.HART.Common.Server;
     using SOLRELIO.Network;
     using SOLRELIO.Util;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SOLRELIO.Common;
-using SOLRELIO.Configuration.Device;
 using SOLRELIO.Data;
 using SOLRELIO.Network;
 using SOLRELIO.Util;

@@ -4,7 +4,6 @@ using SOLRELIO.Configuration;
 using SOLRELIO.Data;
 using SOLRELIO.Util;
 using SOLRELIO.Network;
-using SOLRELIO.Network.Modbus;
 
 namespace SOLRELIO.HART
 {

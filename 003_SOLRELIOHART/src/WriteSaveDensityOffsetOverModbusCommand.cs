@@ -4,10 +4,8 @@ namespace SOLRELIO.HART
     using SOLRELIO.Common;
     using SOLRELIO.Configuration;
     using SOLRELIO.Data;
-    using SOLRELIO.HART.Common.Server;
     using SOLRELIO.Network;
     using SOLRELIO.Util;
-    using SOLRELIO.HART.Commands;
 
     /// <summary>
     /// Writes the save density offset value

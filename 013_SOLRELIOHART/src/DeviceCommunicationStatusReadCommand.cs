@@ -7,7 +7,6 @@ using SOLRELIO.Data;
 using SOLRELIO.Network;
 using SOLRELIO.Util;
 using System.Configuration;
-using SOLRELIO.Configuration.Schema.Structures;
 
 namespace SOLRELIO.HART
 {

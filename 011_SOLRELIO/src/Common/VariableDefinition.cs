@@ -27,6 +27,12 @@ namespace SOLRELIO.Common
         public string Description { get; set; }
 
         /// <summary>
+        /// The variable holding the status of this one.
+        /// </summary>
+        [ConfigXMLField("status")]
+        public string Status { get; set; }
+
+        /// <summary>
         /// Name of the variable that holds this variable's unit.
         /// </summary>
         [ConfigXMLField("unit")]

@@ -157,9 +157,9 @@ namespace SOLRELIO.Configuration
         /// <summary>
         /// Children in document order.
         /// </summary>
-        public IEnumerable<IConfigurationElement> GetChildren()
+        public ReadOnlyObservableConfigurationElementCollection GetChildren()
         {
-            return _Children;
+            return Children;
         }
 
         public int GetElementCount()

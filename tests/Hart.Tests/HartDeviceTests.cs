@@ -1,0 +1,238 @@
+using System;
+using System.Collections.Generic;
+using Jigfdt.Fdt100;
+using SOLRELIO.Common;
+using SOLRELIO.Data;
+using SOLRELIO.HART;
+using SOLRELIO.Network;
+using StandIns.FdtFrame;
+using StandIns.Hart;
+using Xunit;
+
+namespace Hart.Tests
+{
+    /// <summary>
+    /// Scan, connect, read and write through the HART finder, connector, data source, commands
+    /// and channel, with the HART device stand-in at the other end of the line.
+    /// </summary>
+    public class HartDeviceTests : IDisposable
+    {
+        private readonly HartTestHost _Host = new HartTestHost();
+        private readonly HartDevice _Device;
+        private readonly List<IDataSource> _DataSources = new List<IDataSource>();
+
+        public HartDeviceTests()
+        {
+            HartDeviceSettings settings = new HartDeviceSettings
+            {
+                PollingAddress = 2,
+                ManufacturerId = 0x26,
+                DeviceType = 81,
+                DeviceId = 0x0A0B0C,
+                SoftwareRevision = 7,
+                CommandConfigPath = HartTestHost.CommandConfigPath
+            };
+            settings.IndexedBy["AlarmSeverityCode"] = new[] { "AlarmIndexCode" };
+            settings.IndexedBy["ModbusDataValue"] = new[] { "ModbusOverHartStartingAddress" };
+            settings.Variables["DeviceTag"] = "STANDIN";
+            settings.Variables["Descriptor"] = "DENSITY METER";
+            settings.Variables["DeviceDate"] = new DateTime(2020, 1, 15);
+            settings.Variables["PVUnitCode"] = 92;
+            settings.Variables["PrimaryVariable"] = 998.25f;
+            settings.Variables["PolledVariableCode1"] = 53;
+            settings.Variables["PolledVariableCode2"] = 251;
+            settings.Variables["DEN_PolledVariable_Code3"] = 251;
+            settings.Variables["DEN_PolledVariable_Code4"] = 251;
+            _Device = new HartDevice(settings);
+        }
+
+        public void Dispose()
+        {
+            // Disconnecting ends each data source's request thread.
+            foreach (IDataSource dataSource in _DataSources)
+            {
+                dataSource.Disconnect();
+            }
+            _Device.Dispose();
+        }
+
+        private NamedProperties SerialProperties()
+        {
+            string port = "LINE-" + Guid.NewGuid();
+            LineHartChannel.Attach(port, _Device.Connect);
+            NamedProperties properties = new NamedProperties();
+            properties["CONNECTION_TYPE"] = SOLRELIO.Common.ConnectionType.BEL202;
+            properties["PORT"] = port;
+            properties["BAUDRATE"] = "1200";
+            properties["PARITY"] = "Odd";
+            properties["STOP_BITS"] = "1";
+            properties["TOGGLES_RTS"] = "false";
+            return properties;
+        }
+
+        private IDataSourceConnector Connect(NamedProperties properties)
+        {
+            IDataSourceConnector connector = ChannelFactory.GetDeviceConnector(properties, _Host);
+            connector.Initialize(properties);
+            connector.Connect();
+            if (connector.DataSource != null)
+            {
+                _DataSources.Add(connector.DataSource);
+            }
+            return connector;
+        }
+
+        private HartDataSource ConnectAtAddress2()
+        {
+            NamedProperties properties = SerialProperties();
+            properties["ADDRESS"] = "2";
+            IDataSourceConnector connector = Connect(properties);
+            Assert.True(connector.IsConnected);
+            return (HartDataSource)connector.DataSource;
+        }
+
+        private static object Read(HartDataSource dataSource, string name)
+        {
+            ItemCollection items = new ItemCollection();
+            items.Add(new Item(name));
+            ItemValueResultCollection values;
+            DiagnosticInfoCollection diagnostics;
+            StatusCode status = dataSource.Read(new OperationContext(), items, out values, out diagnostics);
+            Assert.True(StatusCode.IsGood(status), "read " + name + ": " + status);
+            return values[name].Value;
+        }
+
+        private static StatusCode Write(HartDataSource dataSource, string name, object value)
+        {
+            ItemValueCollection items = new ItemValueCollection();
+            items.Add(new ItemValue(name) { Value = value });
+            ItemResultCollection results;
+            DiagnosticInfoCollection diagnostics;
+            return dataSource.Write(new OperationContext(), items, out results, out diagnostics);
+        }
+
+        [Fact]
+        public void ScanFindsTheDeviceAndConnects()
+        {
+            NamedProperties properties = SerialProperties();
+            properties["ADDRESS_SET"] = "0-3";
+
+            IDataSourceConnector connector = Connect(properties);
+
+            Assert.True(connector.IsConnected);
+            HartDataSource dataSource = Assert.IsType<HartDataSource>(connector.DataSource);
+            Assert.Equal(2, dataSource.Address);
+            Assert.Equal(81, connector.Identity.DeviceTypeCode);
+            Assert.Equal(0x26, connector.Identity.VendorCode);
+            Assert.Equal(7, connector.Identity.SoftwareRevision);
+            Assert.Equal("STANDIN", connector.Identity.DeviceTag);
+            Assert.Equal("StandInTransmitter", connector.Identity.DeviceModel);
+            Assert.Equal(998.25f, Read(dataSource, "PrimaryVariable"));
+        }
+
+        [Fact]
+        public void WrittenTagIsReadBackAndTheOtherFieldsKept()
+        {
+            HartDataSource dataSource = ConnectAtAddress2();
+
+            Assert.True(StatusCode.IsGood(Write(dataSource, "DeviceTag", "FT-101")));
+
+            Assert.Equal("FT-101", Read(dataSource, "DeviceTag"));
+            Assert.Equal("FT-101", _Device.GetVariable("DeviceTag"));
+            Assert.Equal("DENSITY METER", _Device.GetVariable("Descriptor"));
+        }
+
+        [Fact]
+        public void SeverityIsWrittenAndReadAtTheAlarmIndex()
+        {
+            HartDataSource dataSource = ConnectAtAddress2();
+
+            Assert.True(StatusCode.IsGood(Write(dataSource, "AlarmIndexCode", 3)));
+            Assert.True(StatusCode.IsGood(Write(dataSource, "AlarmSeverityCode", 2)));
+
+            Assert.Equal(2L, _Device.GetVariable("AlarmSeverityCode", new Dictionary<string, object> { { "AlarmIndexCode", 3 } }));
+            Assert.Equal(0L, _Device.GetVariable("AlarmSeverityCode", new Dictionary<string, object> { { "AlarmIndexCode", 1 } }));
+            Assert.Equal((byte)2, Read(dataSource, "AlarmSeverityCode"));
+        }
+
+        [Fact]
+        public void DeviceStatusIsTheFirstActiveStateOfTheAlerts()
+        {
+            HartDataSource dataSource = ConnectAtAddress2();
+            _Device.SetVariable("DeviceSpecificStatus1", 0x04);
+
+            Assert.Equal(true, Read(dataSource, "AlertProcessOutOfRange"));
+            Assert.Equal("Maintenance", Read(dataSource, "DeviceStatus"));
+
+            _Device.SetVariable("DeviceSpecificStatus0", 0x01);
+            Assert.Equal("Failed", Read(dataSource, "DeviceStatus"));
+        }
+
+        [Fact]
+        public void TemperatureMovesToTheWrittenPollingSlot()
+        {
+            HartDataSource dataSource = ConnectAtAddress2();
+
+            Assert.True(StatusCode.IsGood(Write(dataSource, "TemperaturePollingSlot", 2)));
+
+            Assert.Equal(2, Read(dataSource, "TemperaturePollingSlot"));
+            Assert.Equal(251L, _Device.GetVariable("PolledVariableCode1"));
+            Assert.Equal(53L, _Device.GetVariable("DEN_PolledVariable_Code3"));
+        }
+
+        [Fact]
+        public void ModbusRegisterIsWrittenAndReadOverHart()
+        {
+            HartDataSource dataSource = ConnectAtAddress2();
+
+            Assert.True(StatusCode.IsGood(Write(dataSource, "DensityOffset", 1.25f)));
+
+            Assert.Equal(1.25f, _Device.GetVariable("ModbusDataValue", new Dictionary<string, object> { { "ModbusOverHartStartingAddress", 2001 } }));
+            Assert.Equal(1.25f, Read(dataSource, "DensityOffset"));
+        }
+
+        [Fact]
+        public void ResponseCodeTheTableMarksAsErrorGivesBadStatus()
+        {
+            HartDataSource dataSource = ConnectAtAddress2();
+            _Device.SetResponseCode(18, 32);
+
+            StatusCode status = Write(dataSource, "DeviceTag", "FT-102");
+
+            Assert.True(StatusCode.IsError(status));
+            Assert.Equal(32, status.Code);
+            Assert.Equal("res_device_busy", status.Message);
+            Assert.Equal("STANDIN", _Device.GetVariable("DeviceTag"));
+        }
+
+        [Fact]
+        public void WriteProtectedDeviceGivesBadStatus()
+        {
+            HartDataSource dataSource = ConnectAtAddress2();
+            _Device.SetResponseCode(18, 7);
+
+            StatusCode status = Write(dataSource, "DeviceTag", "FT-103");
+
+            Assert.True(StatusCode.IsError(status));
+            Assert.Equal("res_in_write_protect_mode", status.Message);
+        }
+
+        [Fact]
+        public void DtmChannelPassesTransactionsToTheFrame()
+        {
+            string key = "DTM-" + Guid.NewGuid();
+            ObjectRegistry.RegisterComponentInstance(key, typeof(IFdtCommunication), new HartCommunication(_Device));
+            NamedProperties properties = new NamedProperties();
+            properties["CONNECTION_TYPE"] = SOLRELIO.Common.ConnectionType.HARTDTM;
+            properties["PORT"] = key;
+            properties["ADDRESS"] = "2";
+            properties["BAUDRATE"] = "1200";
+            properties["STOP_BITS"] = "1";
+
+            IDataSourceConnector connector = Connect(properties);
+
+            Assert.True(connector.IsConnected);
+            Assert.Equal(998.25f, Read((HartDataSource)connector.DataSource, "PrimaryVariable"));
+        }
+    }
+}
