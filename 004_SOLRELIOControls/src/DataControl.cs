@@ -17,6 +17,11 @@ namespace SOLRELIO.Controls
     /// </summary>
     public class DataControl : Control
     {
+        /// <summary>
+        /// The log the product controls derived from this one write to (this part's NLog logger).
+        /// </summary>
+        protected SOLRELIO.Util.ILogger _Log = new SOLRELIO.Util.Logger(Log.Logger);
+
         #region PublicProperties
         /// <summary>
         /// Initializes a new instance of the DataControl class.

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
@@ -12,9 +13,19 @@ namespace SOLRELIO.Controls
     /// </summary>
     public partial class StatusControl : UserControl, IDisposable
     {
+        private IDPIPackage _Package;
+
         public StatusControl()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Keeps the package whose icon files (Error.ico, Edit.ico, onload.ico, onread.ico) SetStatus shows.
+        /// </summary>
+        public void Initialize(IDPIPackage package)
+        {
+            _Package = package;
         }
 
         /// <summary>
@@ -59,7 +70,17 @@ namespace SOLRELIO.Controls
             BitmapImage image = new BitmapImage();
             image.BeginInit();
             image.CacheOption = BitmapCacheOption.None;
-            image.UriSource = new Uri(fileName);
+            // With a package, the icon is the package's file of that name, read while loading.
+            Stream stream = _Package == null ? null : _Package.GetFileStream(Path.GetFileName(fileName));
+            if (stream != null)
+            {
+                image.CacheOption = BitmapCacheOption.OnLoad;
+                image.StreamSource = stream;
+            }
+            else
+            {
+                image.UriSource = new Uri(fileName);
+            }
             image.EndInit();
             // Freezing makes the bitmap read-only and usable across threads; it must come after
             // EndInit.
@@ -79,6 +100,7 @@ namespace SOLRELIO.Controls
             if (disposable)
             {
                 StatusImage.Source = null;
+                _Package = null;
             }
         }
         #endregion

@@ -7,6 +7,8 @@ namespace SOLRELIO.DTM5700
     using System.Windows;
     using System.Windows.Forms;
     using System.Windows.Threading;
+    using SOLRELIO.Common;
+    using SOLRELIO.Controls;
     using SOLRELIO.Core;
     using SOLRELIO.DTM;
     using SOLRELIO.HARTDTM;
@@ -258,7 +260,7 @@ namespace SOLRELIO.DTM5700
                 ParameterizeView customView = containerHost.ContentView as ParameterizeView;
                 if (customView != null && customView.ViewModel != null && customView.ViewModel.SelectedPopupLanucher != null && customView.ViewModel.SelectedPopupLanucher is MethodOverlayWidget)
                 {
-                    SOLRELIOMessageBoxResult msgResult = _DPIUIApplication.Device.ShowUserDialog("res_MethodProgress", "res_ApplicationTitle", SOLRELIOMessageBoxButtons.Ok, MessageBoxImage.Asterisk, SOLRELIOMessageBoxDefaultButton.Button1, false);
+                    SOLRELIOMessageBoxResults msgResult = _DPIUIApplication.Device.ShowUserDialog("res_MethodProgress", "res_ApplicationTitle", SOLRELIOMessageBoxButtons.Ok, MessageBoxImage.Asterisk, SOLRELIOMessageBoxDefaultButton.Button1, false);
                     return releaseStatus;
                 }               
             }
@@ -274,7 +276,7 @@ namespace SOLRELIO.DTM5700
                        ParameterizeView customView = containerHost.ContentView as ParameterizeView;
                        if (customView != null && customView.ViewModel != null && customView.ViewModel.SelectedPopupLanucher != null && customView.ViewModel.SelectedPopupLanucher is MethodOverlayWidget)
                        {
-                           SOLRELIOMessageBoxResult msgResult = _DPIUIApplication.Device.ShowUserDialog("res_MethodProgress", "res_ApplicationTitle", SOLRELIOMessageBoxButtons.Ok, MessageBoxImage.Asterisk, SOLRELIOMessageBoxDefaultButton.Button1, false);
+                           SOLRELIOMessageBoxResults msgResult = _DPIUIApplication.Device.ShowUserDialog("res_MethodProgress", "res_ApplicationTitle", SOLRELIOMessageBoxButtons.Ok, MessageBoxImage.Asterisk, SOLRELIOMessageBoxDefaultButton.Button1, false);
                            methodInProgress = true;
                            return;
                        }

@@ -63,7 +63,7 @@ namespace SOLRELIO.DTM5700
             if (_SOLRELIOApplication != null)
             {
                 // The application returns a numeric code, which is cast directly to StatusCode.
-                returnValue = (StatusCode)_SOLRELIOApplication.ReadSync(context, request, ref response, ref diagInfo);
+                returnValue = (StatusCode)_SOLRELIOApplication.ReadSync(context, request, out response, out diagInfo);
             }
             else
             {
@@ -90,7 +90,7 @@ namespace SOLRELIO.DTM5700
             if (_SOLRELIOApplication != null)
             {
                 // Same forwarding and Bad default as ReadSync, applied to writes.
-                returnValue = (StatusCode)_SOLRELIOApplication.WriteSync(context, request, ref response, ref diagInfo);
+                returnValue = (StatusCode)_SOLRELIOApplication.WriteSync(context, request, out response, out diagInfo);
             }
             else
             {
@@ -117,7 +117,7 @@ namespace SOLRELIO.DTM5700
             diagInfo = string.Empty;
             if (_SOLRELIOApplication != null)
             {
-                returnValue = (StatusCode)_SOLRELIOApplication.ReadDispatcherSync(context, request, ref response, ref diagInfo);
+                returnValue = (StatusCode)_SOLRELIOApplication.ReadDispatcherSync(context, request, out response, out diagInfo);
             }
             else
             {

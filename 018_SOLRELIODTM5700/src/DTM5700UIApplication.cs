@@ -12,6 +12,7 @@ using SOLRELIO.Network;
 using SOLRELIO.Client;
 using SOLRELIO.Data;
 using SOLRELIO.Common;
+using SOLRELIO.Controls;
 namespace SOLRELIO.DTM5700
 {
     /// <summary>

@@ -31,9 +31,9 @@ namespace SOLRELIO.DTM5700
         public Device5700ConfigDTM()
         {
             ////Set the DTM base path
-            _DTMPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
-            // CodeBase is a URI; after GetDirectoryName it begins with "file:\", which is removed
-            // to leave a plain file system path.
+            _DTMPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            // Location is a plain file system path (the CodeBase URI kept a "file:" prefix, which
+            // under Mono is not "file:\"); a "file:\" prefix would still be removed.
             if (_DTMPath.Contains("file:\\"))
             {
                 _DTMPath = _DTMPath.Replace("file:\\", "");
@@ -47,7 +47,7 @@ namespace SOLRELIO.DTM5700
         {
             // The same "file:\" stripping as in the constructor, so logConfig.xml is resolved next
             // to the assembly.
-            string configPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            string configPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             if (configPath.Contains("file:\\"))
             {
                 configPath = configPath.Replace("file:\\", "");

@@ -993,15 +993,17 @@ namespace SOLRELIO.UI
             {
                 return false;
             }
-            IOperation operation = LoggedInstance.Create(type, DeviceLogger, this) as IOperation;
-            SOLRELIO.DeviceUI.OperationBase operationBase = operation as SOLRELIO.DeviceUI.OperationBase;
+            object created = LoggedInstance.Create(type, DeviceLogger, this);
+            IOperation operation = created as IOperation;
+            SOLRELIO.DeviceUI.OperationBase operationBase = created as SOLRELIO.DeviceUI.OperationBase;
             if (operationBase != null)
             {
                 operationBase.Device = _Device;
                 operationBase.Name = definition.Name;
                 operationBase.OperationDefinition = definition;
             }
-            return operation != null && operation.Execute();
+            // An operation on OperationBase that does not list IOperation runs through its public Execute().
+            return operation != null ? operation.Execute() : operationBase != null && (bool)type.GetMethod("Execute", Type.EmptyTypes).Invoke(created, null);
         }
 
         /// <summary>

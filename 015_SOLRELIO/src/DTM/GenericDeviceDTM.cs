@@ -48,6 +48,11 @@ namespace SOLRELIO.DTM
         /// </summary>
         protected NLog.Logger d = NLog.LogManager.GetCurrentClassLogger();
 
+        /// <summary>
+        /// The product DTM's logger, created by its InitializeLogger.
+        /// </summary>
+        protected SOLRELIO.Util.ILogger _Log;
+
  
 
         //--------------------------------------------------------------------
@@ -106,7 +111,9 @@ namespace SOLRELIO.DTM
         }
         bool IDtm.SetLanguage(int languageId)
         {
-            return _DtmBase.IDtm_SetLanguage(languageId);
+            bool result = _DtmBase.IDtm_SetLanguage(languageId);
+            OnLanguageChanged(languageId);
+            return result;
         }
         string IDtm.GetFunctions(string operationPhaseXML)
         {
@@ -924,6 +931,12 @@ namespace SOLRELIO.DTM
             _DtmBase.RefreshItem(name,value);
         }
 
+
+        public bool ExpireCache() { return _DtmBase.ExpireCache(); }
+        public bool ExpireCacheParameters(string parameters) { return _DtmBase.ExpireCacheParameters(parameters); }
+        public void ExpireAllCachedAndFeatures() { _DtmBase.ExpireAllCachedAndFeatures(); }
+        public bool IsFeatureRefreshed() { return _DtmBase.IsFeatureRefreshed(); }
+        public void ReadFeature(string featureName) { _DtmBase.ReadFeature(featureName); }
 
         public void CancelRequests(string sessionID)
         {

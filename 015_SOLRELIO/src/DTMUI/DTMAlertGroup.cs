@@ -4,7 +4,7 @@ using System;
 using System.Linq;
 using System.Windows;
 
-namespace SOLRELIO.DTM5700BL
+namespace SOLRELIO
 {
     public class DTMAlertGroup : SOLRELIOBase
     {

@@ -1,19 +1,19 @@
 using System;
 using System.Collections.ObjectModel;
 
-namespace SOLRELIO.DTM1600RALTEVIO
+namespace SOLRELIO
 {
     /// <summary>
     /// Groups are keyed by GroupName.
     /// </summary>
     public class DTMAlertGroupCollection : KeyedCollection<String, DTMAlertGroup>, IDisposable
     {
-        protected NLog.Logger _Log = NLog.LogManager.GetCurrentClassLogger();
+        protected SOLRELIO.Util.ILogger _Log = new SOLRELIO.Util.Logger(NLog.LogManager.GetCurrentClassLogger());
 
         /// <summary>
         /// This logger is handed to every group that AddDTMAlertToGroup creates.
         /// </summary>
-        public DTMAlertGroupCollection(NLog.Logger logger)
+        public DTMAlertGroupCollection(SOLRELIO.Util.ILogger logger)
         {
             this._Log = logger;
         }

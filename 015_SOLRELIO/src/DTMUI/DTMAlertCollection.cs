@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Collections.ObjectModel;
 
-namespace SOLRELIO.DTM1600RALTEVIO
+namespace SOLRELIO
 {
     /// <summary>
     /// Alerts are keyed by Name, so adding a second alert with an existing name throws

@@ -7,7 +7,7 @@ using SOLRELIO.DTM;
 using SOLRELIO.Configuration;
 using SOLRELIO.Controls;
 
-namespace SOLRELIO.DTM1600RALTEVIO
+namespace SOLRELIO
 {
     /// <summary>
     /// Identity is the Name alone. Equals, GetHashCode and CompareTo all read only Name, so two
@@ -19,7 +19,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
         /// The constructor that takes a device replaces this class logger with the one passed in.
         /// The single-argument constructor keeps this one.
         /// </summary>
-        protected NLog.Logger _Log = NLog.LogManager.GetCurrentClassLogger();
+        protected SOLRELIO.Util.ILogger _Log = new SOLRELIO.Util.Logger(NLog.LogManager.GetCurrentClassLogger());
 
         protected PropertyChangedEventHandler _PropertyChanged;
 
@@ -48,7 +48,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
         /// is given and the device knows that widget. Otherwise AlertContent stays null. This
         /// constructor does not copy the widget name into AdditionalInfoWidget.
         /// </summary>
-        public DTMAlert(DTMAlertDefinition alertDefinition, SOLRELIO.Network.IDevice device, NLog.Logger logger)
+        public DTMAlert(DTMAlertDefinition alertDefinition, SOLRELIO.Network.IDevice device, SOLRELIO.Util.ILogger logger)
         {
             this._Log = logger;
             this.Definition = alertDefinition;
