@@ -12,7 +12,9 @@ namespace SOLRELIO.Controls
         Wave,
         Line,
         TextUnit,
-        Plain
+        Plain,
+        TextOnly,
+        Standard
     }
     #endregion
 }

@@ -276,6 +276,13 @@ namespace SOLRELIO.Controls
 
         }
         /// <summary>
+        /// The text of the Combobox, read on the UI thread.
+        /// </summary>
+        public string GetComboText()
+        {
+            return this.Dispatcher.CheckAccess() ? Combo.Text : (string)this.Dispatcher.Invoke(new Func<string>(GetComboText));
+        }
+        /// <summary>
         /// Makes the Combobox Editable.
         /// </summary>
         /// <param name="IsEditable">Editable.</param>

@@ -1,12 +1,10 @@
 using System;
-using SOLRELIO.Methods;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
 using System.Windows.Forms;
 using SOLRELIO.Common;
-using SOLRELIO.Data.Tools;
 namespace SOLRELIO.DTM5700BL
 {
     /// <summary>

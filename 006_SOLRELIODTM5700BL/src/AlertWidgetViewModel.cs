@@ -25,7 +25,7 @@ namespace SOLRELIO.DTM5700BL
             : base(logger)
         {
             //initialize collections
-            _GroupCollection = new DTMAlertGroupCollection(_Log);
+            _GroupCollection = new DTMAlertGroupCollection(_Logger);
         }
         #endregion
 

@@ -3,7 +3,6 @@ using SOLRELIO.Util;
 using SOLRELIO.Controls;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.UI;
-using SOLRELIO.UI.Controls;
 
 namespace SOLRELIO.DTM5700BL
 {

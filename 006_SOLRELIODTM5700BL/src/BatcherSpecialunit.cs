@@ -5,7 +5,6 @@ using SOLRELIO.UI;
 using SOLRELIO.Data;
 using SOLRELIO.Util;
 using SOLRELIO.Client;
-using SOLRELIO.DTM5700;
 
 namespace SOLRELIO.DTM5700BL
 {

@@ -4,9 +4,7 @@ using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.Controls;
-using SOLRELIO.DTM5700;
 using SOLRELIO.Data;
-using SOLRELIO.Hart.Controls;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 

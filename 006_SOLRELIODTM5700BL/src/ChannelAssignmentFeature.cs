@@ -171,7 +171,7 @@ namespace SOLRELIO.DTM5700BL
                 {
                     ItemValueResult result = new ItemValueResult(var.Name);
                     result.Value = args.Value;
-                    result.StatusCode = StatusCode.GOOD;
+                    result.StatusCode = StatusCode.Good;
                     _Log.Debug("Channel Value Change update " + var.Name + " : Value " + result.Value);
                     ItemValueResultCollection resultCollection = new ItemValueResultCollection();
                     resultCollection.Add(result);

@@ -55,7 +55,7 @@ namespace SOLRELIO.DTM5700BL
 
             // The read completes asynchronously, so the page may already be cancelled or torn down
             // when the callback runs; every member is re-checked inside it.
-            Controller.AsyncIO.ReadAsync(new OperationContext() { Priority = PriorityLevel.High, SessionID = Controller.SessionID }, readItemNames, delegate(ReadResponse readResponse)
+            Controller.AsyncIO.ReadAsync(new OperationContext() { Priority = OperationPriority.High, SessionID = Controller.SessionID }, readItemNames, delegate(ReadResponse readResponse)
             {
                 // When the mode cannot be read, Next is still enabled so the user can pick a mode
                 // by hand instead of being stuck on the page.

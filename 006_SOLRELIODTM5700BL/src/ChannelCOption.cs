@@ -3,7 +3,6 @@ using SOLRELIO.Common;
 using SOLRELIO.Configuration;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
-using SOLRELIO.DD.Common;
 using SOLRELIO.DTM;
 using SOLRELIO.UI;
 using SOLRELIO.Util;

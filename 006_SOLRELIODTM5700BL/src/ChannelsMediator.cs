@@ -3,8 +3,6 @@ using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
 using SOLRELIO.DeviceUI.Mediators;
-using SOLRELIO.DeviceUI.UI.View;
-using SOLRELIO.FDA;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 

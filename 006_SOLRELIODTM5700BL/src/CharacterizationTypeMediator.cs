@@ -5,7 +5,6 @@ using SOLRELIO.Controls;
 using SOLRELIO.DeviceUI;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.Data;
-using SOLRELIO.Hart.Controls;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 

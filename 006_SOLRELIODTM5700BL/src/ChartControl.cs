@@ -10,7 +10,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using ChartDirector;
-using SOLRELIO.Runtime;
 
 using SOLRELIO.Client;
 using SOLRELIO.Common;
@@ -561,7 +560,7 @@ namespace SOLRELIO.DTM5700BL
             {
                 return;
             }
-            else if (this.Device.DeviceCommunicationStatus != DeviceCommunicationState.Disconnected)
+            else if (this.Device.DeviceCommunicationStatus != CommunicationStatus.Offline)
             {
                 if (this.Definition is ChartControlDefinition)
                 {

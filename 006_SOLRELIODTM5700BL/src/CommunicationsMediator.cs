@@ -4,7 +4,6 @@ using SOLRELIO.Data;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.UI;
 using SOLRELIO.Client;
-using SOLRELIO.DeviceUI.Mediators.Events;
 using SOLRELIO.Util;
 using SOLRELIO.Common;
 

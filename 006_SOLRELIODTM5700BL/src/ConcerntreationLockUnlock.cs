@@ -1,9 +1,7 @@
 using System;
 using Client = SOLRELIO.Client;
 using Common = SOLRELIO.Common;
-using Device = SOLRELIO.Device;
 using DeviceUI = SOLRELIO.DeviceUI;
-using DeviceServices = SOLRELIO.DeviceServices;
 using Data = SOLRELIO.Data;
 using UI = SOLRELIO.UI;
 using Util = SOLRELIO.Util;
@@ -158,7 +156,7 @@ namespace SOLRELIO.DTM5700BL
 
             // Reads the flag from the device instead of the widget, because at subscription time
             // the widget may not hold the value yet.
-            _DeviceWidget.AsyncIO.ReadAsync(new Common.OperationContext { Priority = Common.Priority.Normal, SessionID = _DeviceWidget.SessionID },
+            _DeviceWidget.AsyncIO.ReadAsync(new Common.OperationContext { Priority = Common.OperationPriority.Normal, SessionID = _DeviceWidget.SessionID },
             itemCol,
             (Client.ReadResponse readResponse) =>
             {

@@ -1,7 +1,6 @@
 using System;
 using Client = SOLRELIO.Client;
 using Common = SOLRELIO.Common;
-using Device = SOLRELIO.Device;
 using Data = SOLRELIO.Data;
 using UI = SOLRELIO.UI;
 using Util = SOLRELIO.Util;
@@ -53,7 +52,7 @@ namespace SOLRELIO.DTM5700BL
             itemCol.Add(new Data.Item("WorldAreaCode"));
 
             // The area code is read from the device on each call instead of taken from the widget.
-            _DeviceWidget.AsyncIO.ReadAsync(new Common.OperationContext { Priority = Common.Priority.Normal, SessionID = _DeviceWidget.SessionID },
+            _DeviceWidget.AsyncIO.ReadAsync(new Common.OperationContext { Priority = Common.OperationPriority.Normal, SessionID = _DeviceWidget.SessionID },
             itemCol,
             (Client.ReadResponse readResponse) =>
             {

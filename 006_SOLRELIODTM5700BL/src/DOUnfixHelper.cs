@@ -57,7 +57,7 @@ namespace SOLRELIO.DTM5700BL
                 return;
             }
             // Urgent priority puts this write ahead of normal hot-item writes.
-            Controller.AsyncIO.WriteAsync(new OperationContext { Priority = Priority.Urgent }, hotItem, (writeResponse) =>
+            Controller.AsyncIO.WriteAsync(new OperationContext { Priority = OperationPriority.Highest }, hotItem, (writeResponse) =>
                 {
                     // A null response or controller returns without calling the callback, so the
                     // caller gets neither true nor false.

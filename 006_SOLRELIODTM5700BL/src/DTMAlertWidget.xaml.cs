@@ -165,7 +165,7 @@ namespace SOLRELIO.DTM5700BL
                 // are checked again before use.
                 if (Device == null || Controller == null) return;
 
-                if (writeResponse.Status.Code == ResponseStatusCode.Good)
+                if (writeResponse.Status.Code == StatusCode.Good.Code)
                 {
                     Device.ShowUserDialog("res_AcknowledgeAllAlarmsMsg", "res_Alerts",
                         SOLRELIOMessageBoxButtons.OK,

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using SOLRELIO.DeviceUI.Common;
 using SOLRELIO.Data;
 using SOLRELIO.UI;
 using SOLRELIO.Client;

@@ -1,6 +1,5 @@
 using Client = SOLRELIO.Client;
 using Common = SOLRELIO.Common;
-using Device = SOLRELIO.Device;
 using Data = SOLRELIO.Data;
 using DeviceUI = SOLRELIO.DeviceUI;
 using UI = SOLRELIO.UI;
@@ -65,7 +64,7 @@ namespace SOLRELIO.DTM5700BL
             Data.ItemCollection itemCol = new Data.ItemCollection();
             itemCol.Add(new Data.Item("SensorTypeCode"));
 
-            _DeviceWidget.AsyncIO.ReadAsync(new Common.OperationContext { Priority = Common.Priority.Normal, SessionID = _DeviceWidget.SessionID },
+            _DeviceWidget.AsyncIO.ReadAsync(new Common.OperationContext { Priority = Common.OperationPriority.Normal, SessionID = _DeviceWidget.SessionID },
             itemCol,
             (Client.ReadResponse readResponse) =>
             {

@@ -1,9 +1,7 @@
 using System;
 using Client = SOLRELIO.Client;
 using Common = SOLRELIO.Common;
-using DeviceServices = SOLRELIO.DeviceServices;
 using Data = SOLRELIO.Data;
-using Device = SOLRELIO.Device;
 using UI = SOLRELIO.UI;
 using Util = SOLRELIO.Util;
 using System.Diagnostics.CodeAnalysis;
@@ -51,7 +49,7 @@ namespace SOLRELIO.DTM5700BL
             itemCol.Add(new Data.Item("EnhancedDensityMode"));
 
             // The density mode is read from the device, not taken from the widget.
-            _DeviceWidget.AsyncIO.ReadAsync(new Common.OperationContext { Priority = Common.Priority.Normal, SessionID = _DeviceWidget.SessionID },
+            _DeviceWidget.AsyncIO.ReadAsync(new Common.OperationContext { Priority = Common.OperationPriority.Normal, SessionID = _DeviceWidget.SessionID },
             itemCol,
             (Client.ReadResponse readResponse) =>
             {

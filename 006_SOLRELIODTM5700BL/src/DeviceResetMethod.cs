@@ -8,7 +8,6 @@ using System.Text;
 using SOLRELIO.DTM;
 using System.Windows;
 using SOLRELIO.Client;
-using SOLRELIO.Data.HART;
 
 namespace SOLRELIO.DTM5700BL
 {

@@ -6,7 +6,6 @@ using SOLRELIO.UI;
 using SOLRELIO.Util;
 using System;
 using System.Linq;
-using Log = SOLRELIO.Util.Log;
 
 namespace SOLRELIO.DTM5700BL
 {
@@ -135,7 +134,7 @@ namespace SOLRELIO.DTM5700BL
                     return;
                 }
 
-                Controller.AsyncIO.WriteAsync(new OperationContext { Priority = SOLRELIO.Client.OperationPriority.High }, WritemValue, delegate (WriteResponse writeResponse)
+                Controller.AsyncIO.WriteAsync(new OperationContext { Priority = SOLRELIO.Common.OperationPriority.High }, WritemValue, delegate (WriteResponse writeResponse)
                 {
                     if (Controller == null || Controller.Device == null)
                     {

@@ -4,17 +4,10 @@ using SOLRELIO.Data;
 using SOLRELIO.Common;
 using SOLRELIO.Util;
 using SOLRELIO.DeviceUI.Mediators;
-using SOLRELIO.WidgetModels;
 using SOLRELIO.Client;
-using SOLRELIO.DTM5700;
-using SOLRELIO.DTM5700HART;
-using SOLRELIO.Controls.UnitForm;
 using System.Windows;
 using System.Windows.Controls;
 
-using SOLRELIO.DTM5700BL.BL;
-using Mediator = SOLRELIO.DTM5700BL.BL.Mediator;
-using Controls;
 
 namespace SOLRELIO.DTM5700BL
 {

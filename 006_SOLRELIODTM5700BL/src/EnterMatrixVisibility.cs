@@ -1,9 +1,7 @@
 using System;
 using Client = SOLRELIO.Client;
 using Common = SOLRELIO.Common;
-using DeviceServices = SOLRELIO.DeviceServices;
 using Data = SOLRELIO.Data;
-using Device = SOLRELIO.Device;
 using UI = SOLRELIO.UI;
 using Util = SOLRELIO.Util;
 using SOLRELIO.DeviceUI.Mediators;
@@ -54,7 +52,7 @@ namespace SOLRELIO.DTM5700BL
             Data.ItemCollection itemCol = new Data.ItemCollection();
             itemCol.Add(new Data.Item("EnableLockedEDCurves"));
             itemCol.Add(new Data.Item("EnhancedDensityMode"));
-            _DeviceWidget.AsyncIO.ReadAsync(new Common.OperationContext { Priority = Common.Priority.Normal, SessionID = _DeviceWidget.SessionID },
+            _DeviceWidget.AsyncIO.ReadAsync(new Common.OperationContext { Priority = Common.OperationPriority.Normal, SessionID = _DeviceWidget.SessionID },
             itemCol,
             (Client.ReadResponse readResponse) =>
             {

@@ -4,7 +4,6 @@ using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.Data;
-using SOLRELIO.Hart.Controls;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 

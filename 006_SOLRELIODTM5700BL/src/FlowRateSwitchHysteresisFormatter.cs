@@ -1,35 +1,22 @@
 namespace SOLRELIO.DTM5700BL
 {
     using System;
-    using SOLRELIO.Common;
     using SOLRELIO.Data;
     using SOLRELIO.Localization;
-    using SOLRELIO.Network;
     using SOLRELIO.Util;
 
     /// <summary>
     /// This class is responsible for formatting the flow rate switch hysteresis as a percentage
     /// </summary>
-    public class FlowRateSwitchHysteresisFormatter : FormatterBase
+    public class FlowRateSwitchHysteresisFormatter : FormatterBase, IValueFormatter
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="FlowRateSwitchHysteresisFormatter" /> class.
         /// </summary>
-        /// <param name="device">The device.</param>
-        /// <param name="definition">The definition.</param>
         /// <param name="logger">The logger.</param>
-        public FlowRateSwitchHysteresisFormatter(IDevice device, FormatterDefinition definition, ILogger logger)
-            : base(device, definition, logger)
+        public FlowRateSwitchHysteresisFormatter(ILogger logger)
+            : base(logger)
         {
-        }
-
-        /// <summary>
-        /// This method marks the formatter as initialized
-        /// </summary>
-        public override void InitializeFormatter()
-        {
-            this._IsInitialized = true;
-            this.OnFormatterInitialized();
         }
 
         /// <summary>
@@ -38,7 +25,7 @@ namespace SOLRELIO.DTM5700BL
         /// <param name="value">The value to format</param>
         /// <param name="formatString">The format string</param>
         /// <returns>The formatted value</returns>
-        public override string Format(object value, string formatString)
+        public string Format(object value, string formatString)
         {
             try
             {

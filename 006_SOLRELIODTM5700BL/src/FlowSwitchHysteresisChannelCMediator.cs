@@ -7,7 +7,6 @@ using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 
-using SOLRELIO.FDA;
 using SOLRELIO.Data;
 using SOLRELIO.Controls;
 

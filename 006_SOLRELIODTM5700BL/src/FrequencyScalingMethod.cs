@@ -1,6 +1,5 @@
 using SOLRELIO.Common;
 using SOLRELIO.Data;
-using SOLRELIO.DTM5700DTM;
 using SOLRELIO.DTM5700DTM.Enums;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.UI;

@@ -3,7 +3,6 @@ using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Data;
 using SOLRELIO.DeviceUI.Mediators;
-using SOLRELIO.DeviceUI.Mediators.Events;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 

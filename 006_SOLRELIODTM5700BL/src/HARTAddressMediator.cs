@@ -1,4 +1,3 @@
-using SOLRELIO.Hart.Controls;
 using SOLRELIO.Controls;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.UI;

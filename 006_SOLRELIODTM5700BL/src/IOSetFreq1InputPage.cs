@@ -50,7 +50,7 @@ namespace SOLRELIO.DTM5700BL {
             // the user can correct it, and callback is not called.
             if (Controller.IsInValidHotItemsExist())  {
                 Controller.Device.ShowUserDialog("res_CharacterDoesNotMatchInputMask",
-                    "res_ApplicationTitle");
+                    "res_ApplicationTitle", SOLRELIOMessageBoxButtons.OK, System.Windows.MessageBoxImage.Exclamation, SOLRELIOMessageBoxDefaultButton.Button1, false);
                 if (Controller.ParentWindow != null) {
                     IntPtr handle = SOLRELIO.DTM.DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
                     SOLRELIO.DTM.DTMPopupWindow.SetForegroundWindow(handle);

@@ -8,7 +8,6 @@ namespace SOLRELIO.DTM5700BL
     using SOLRELIO.DTM;
     using SOLRELIO.UI;
     using SOLRELIO.Util;
-    using SOLRELIO.Xml;
 
     /// <summary>
     /// Class used to handle IO Option - Frequency Output Option

@@ -5,7 +5,6 @@ namespace SOLRELIO.DTM5700BL
     using SOLRELIO.Data;
     using SOLRELIO.DTM;
     using SOLRELIO.Util;
-    using SOLRELIO.Xml;
     using SOLRELIO.UI;
     using SOLRELIO.Client;
     using SOLRELIO.Common;

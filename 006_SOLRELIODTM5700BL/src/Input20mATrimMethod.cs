@@ -4,7 +4,6 @@ using SOLRELIO.Controls;
 using SOLRELIO.Data;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
-using Log = SOLRELIO.Util.Log;
 namespace SOLRELIO.DTM5700BL
 {
     /// <summary>
@@ -71,7 +70,7 @@ namespace SOLRELIO.DTM5700BL
                 return;
             }
 
-            Controller.AsyncIO.WriteAsync(new OperationContext { Priority = SOLRELIO.Client.OperationPriority.High }, WritemValue, delegate (WriteResponse writeResponse)
+            Controller.AsyncIO.WriteAsync(new OperationContext { Priority = SOLRELIO.Common.OperationPriority.High }, WritemValue, delegate (WriteResponse writeResponse)
             {
                 if (Controller == null || Controller.Device == null)
                 {

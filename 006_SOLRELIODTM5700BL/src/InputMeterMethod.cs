@@ -4,7 +4,6 @@ using SOLRELIO.UI;
 using SOLRELIO.Util;
 using SOLRELIO.Client;
 using SOLRELIO.Data;
-using Log = SOLRELIO.Util.Log;
 
 namespace SOLRELIO.DTM5700BL
 {

@@ -5,7 +5,6 @@ using SOLRELIO.Util;
 using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Data;
-using SOLRELIO.DTM.PropertyComponents;
 using SOLRELIO.DTM;
 
 namespace SOLRELIO.DTM5700BL

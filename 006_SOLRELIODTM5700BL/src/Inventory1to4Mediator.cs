@@ -4,11 +4,8 @@ using SOLRELIO.UI;
 using SOLRELIO.Common;
 using SOLRELIO.Util;
 using SOLRELIO.Client;
-using SOLRELIO.Client.Events;
 using SOLRELIO.Data;
-using Controls;
 using System.Windows;
-using SOLRELIO.DTM5700;
 
 namespace SOLRELIO.DTM5700BL
 {

@@ -6,10 +6,8 @@ using SOLRELIO.Util;
 using SOLRELIO.Data;
 using SOLRELIO.Core;
 using SOLRELIO.Client;
-using SOLRELIO.Factory;
 using SOLRELIO.Common;
 using SOLRELIO.Network;
-using SOLRELIO.Device.DeviceManager;
 #endregion
 
 namespace SOLRELIO.DTM5700BL

@@ -5,7 +5,6 @@ using SOLRELIO.UI;
 using SOLRELIO.Util;
 using SOLRELIO.Common;
 using SOLRELIO.Data;
-using SOLRELIO.Base;
 
 using SOLRELIO.DeviceUI.Mediators;
 using System.Windows;

@@ -5,7 +5,6 @@ using SOLRELIO.Controls;
 using SOLRELIO.Data;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.UI;
-using SOLRELIO.UI.Controls;
 
 
 namespace SOLRELIO.DTM5700BL

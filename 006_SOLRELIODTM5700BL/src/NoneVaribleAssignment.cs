@@ -1,4 +1,3 @@
-using SOLRELIO.DTM5700DTM;
 using SOLRELIO.DTM5700DTM.Enums;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.UI;

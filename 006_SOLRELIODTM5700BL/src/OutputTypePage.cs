@@ -1,6 +1,5 @@
 using System;
 using SOLRELIO.Common;
-using SOLRELIO.Common.Service;
 using SOLRELIO.Configuration;
 using SOLRELIO.Controls;
 using SOLRELIO.Core;

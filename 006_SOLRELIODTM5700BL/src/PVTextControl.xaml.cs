@@ -12,7 +12,6 @@ using SOLRELIO.Common;
 using SOLRELIO.Client;
 using SOLRELIO.Localization;
 using SOLRELIO.Data;
-using SOLRELIO.Data.HART;
 using SOLRELIO.Configuration;
 using SOLRELIO.Controls;
 

@@ -3,11 +3,8 @@ using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
 using SOLRELIO.DeviceUI.Mediators;
-using SOLRELIO.DeviceUI.UI.View;
-using SOLRELIO.FDA;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
-using SOLRELIO.DeviceUI.Device;
 
 namespace SOLRELIO.DTM5700BL
 {

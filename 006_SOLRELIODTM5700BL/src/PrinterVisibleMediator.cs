@@ -4,7 +4,6 @@ using SOLRELIO.Util;
 using SOLRELIO.Controls;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.UI;
-using SOLRELIO.UI.Controls;
 using System.Windows;
 
 namespace SOLRELIO.DTM5700BL

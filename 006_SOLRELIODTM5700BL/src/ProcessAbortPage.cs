@@ -4,7 +4,6 @@ using SOLRELIO.Common;
 using SOLRELIO.Configuration;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
-using SOLRELIO.Widgets;
 
 using System.Windows;
 namespace SOLRELIO.DTM5700BL

@@ -1,6 +1,5 @@
 using SOLRELIO.Util;
 using SOLRELIO.Controls;
-using Log = SOLRELIO.Util.Log;
 using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Data;

@@ -475,6 +475,87 @@ namespace SOLRELIO.DTM5700BL
         }
 
         /// <summary>
+        /// Follows the process variable the bound item selects. Changes may arrive off the UI thread; the handler
+        /// re-enters itself on the grid's dispatcher. Only a change of the selected name does work: the label (with
+        /// its totalizer or inventory prefix) and unit are shown, the value is read once and replayed into the gauge,
+        /// and a new subscription polls the variable's lower and upper limit items and its unit item (the limits
+        /// then arrive through _GaugeLimitSubscription_DeviceSubscriptionEvent). A variable without limit items
+        /// keeps the 0-100 scale.
+        /// </summary>
+        private void dataItem_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (!PVGrid.Dispatcher.CheckAccess())
+            {
+                PVGrid.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    new dataItem_PropertyChangedDelegate(dataItem_PropertyChanged), sender, new object[] { e });
+                return;
+            }
+
+            var enumDataItem = sender as EnumDataItem;
+            if (enumDataItem == null || enumDataItem.CurrentEnumDataValue == null || enumDataItem.CurrentEnumDataValue.Text == null
+                || _CurrentPvName == enumDataItem.CurrentEnumDataValue.Name || Controller == null || Controller.Device == null)
+            {
+                return;
+            }
+
+            _CurrentPvName = enumDataItem.CurrentEnumDataValue.Name;
+            PVLabelText = GetPrefixLabel(_CurrentPvName) + Device.ResourceProvider.GetString(enumDataItem.CurrentEnumDataValue.Text);
+
+            var valueItems = new SOLRELIO.Data.ItemCollection();
+            valueItems.Add(new Item(_CurrentPvName));
+            string pvName = _CurrentPvName;
+            Controller.AsyncIO.ReadAsync(new OperationContext() { Priority = OperationPriority.High }, valueItems, delegate (ReadResponse readResponse)
+            {
+                if (readResponse == null || readResponse.ResultCollection == null || !readResponse.ResultCollection.Contains(pvName)
+                    || readResponse.ResultCollection[pvName].Value == null)
+                {
+                    return;
+                }
+                double.TryParse(readResponse.ResultCollection[pvName].Value.ToString(), out _CurrenValue);
+                PVGaugeValue = _CurrenValue.ToString();
+                ValueChanged(_CurrenValue);
+            });
+
+            if (_GaugeLimitSubscription != null)
+            {
+                _Dispather.DeviceSubscriptionEvent -= _GaugeLimitSubscription_DeviceSubscriptionEvent;
+                Controller.Device.RemoveSubscription(_GaugeLimitSubscription);
+                _GaugeLimitSubscription.Dispose();
+                _GaugeLimitSubscription = null;
+            }
+
+            var definition = Device.GetVariableDefinition(_CurrentPvName);
+            _LowerLimitItemName = (definition != null) ? definition.LowerLimit : null;
+            _UpperLimitItemName = (definition != null) ? definition.UpperLimit : null;
+            _UnitVariable = (definition != null) ? definition.Unit : null;
+
+            var unitItem = string.IsNullOrEmpty(_UnitVariable) ? null : Controller.GetOrCreateBindableDataItem(_UnitVariable);
+            _CurrentUnit = (unitItem != null && unitItem.Text != null) ? unitItem.Text : string.Empty;
+            PVUnitText = _CurrentUnit;
+
+            if (string.IsNullOrEmpty(_LowerLimitItemName) || string.IsNullOrEmpty(_UpperLimitItemName))
+            {
+                SetMinimumGaugeRange();
+                return;
+            }
+
+            _SubscriptionName = Guid.NewGuid().ToString();
+            _GaugeLimitSubscription = new DeviceDataIntervalSubscription(_SubscriptionName, Controller.Device);
+            _Dispather = new UIDispatcher(_GaugeLimitSubscription);
+            _GaugeLimitSubscription.AddItem(new Item(_LowerLimitItemName));
+            _GaugeLimitSubscription.AddItem(new Item(_UpperLimitItemName));
+            if (!string.IsNullOrEmpty(_UnitVariable))
+            {
+                _GaugeLimitSubscription.AddItem(new Item(_UnitVariable));
+            }
+            _Dispather.DeviceSubscriptionEvent += _GaugeLimitSubscription_DeviceSubscriptionEvent;
+            _GaugeLimitSubscription.PublishingInterval = 10;
+            _GaugeLimitSubscription.Priority = 0;
+            Controller.Device.AddSubscription(_GaugeLimitSubscription);
+            _GaugeLimitSubscription.Subscribe();
+        }
+
+        /// <summary>
         /// Maps a totalizer or inventory item name to its localized prefix. Names must match
         /// exactly as spelled here. Unknown names, an empty name, or a missing device or resource
         /// provider give an empty string.

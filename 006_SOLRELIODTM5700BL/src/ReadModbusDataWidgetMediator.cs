@@ -6,18 +6,11 @@ using SOLRELIO.Common;
 using SOLRELIO.Data;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
-using SOLRELIO.Util.Extensions;
-using SOLRELIO.Util.Logging;
-using SOLRELIO.Util.Threading;
 
 using SOLRELIO.Controls;
-using SOLRELIO.Attributes;
 
-using SOLRELIO.DeviceUI.Providers;
-using SOLRELIO.DeviceUI.Services;
 using SOLRELIO.DeviceUI.Mediators;
 
-using SOLRELIO.DTM5700DTM;
 using SOLRELIO.DTM5700DTM.Enums;
 
 

@@ -58,7 +58,7 @@ namespace SOLRELIO.DTM5700BL
                 // A single ResetAllInventories item covers every inventory.
                 requestObjects.Add(new ItemValue("ResetAllInventories", true));
                 Device.WriteAsync(
-                    new OperationContext() {Priority = DevicePriority.High},
+                    new OperationContext() {Priority = OperationPriority.High},
                     requestObjects,
                     writeCallback =>
                         {

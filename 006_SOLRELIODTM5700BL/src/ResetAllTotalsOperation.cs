@@ -57,7 +57,7 @@ namespace SOLRELIO.DTM5700BL
                 ItemValueCollection requestObjects = new ItemValueCollection();
                 requestObjects.Add(new ItemValue("ResetAllTotals", true));
                 Device.WriteAsync(
-                    new OperationContext() {Priority = DevicePriority.High},
+                    new OperationContext() {Priority = OperationPriority.High},
                     requestObjects,
                     writeCallback =>
                         {

@@ -111,7 +111,7 @@ namespace SOLRELIO.DTM5700BL
             if (view == SOLRELIOMessageBoxResults.OK)
             {
                 Device.WriteAsync(
-                    new OperationContext() {Priority = DevicePriority.High},
+                    new OperationContext() {Priority = OperationPriority.High},
                     requestObjects,
                     writeCallback =>
                         {

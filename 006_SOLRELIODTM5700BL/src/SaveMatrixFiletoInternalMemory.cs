@@ -5,7 +5,6 @@ using SOLRELIO.Data;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 using System;
-using Log = SOLRELIO.Util.Log;
 
 namespace SOLRELIO.DTM5700BL
 {
@@ -63,7 +62,7 @@ namespace SOLRELIO.DTM5700BL
                         {
                             return;
                         }
-                        Controller.AsyncIO.WriteAsync(new OperationContext { Priority = SOLRELIO.Client.OperationPriority.High }, writeItems, delegate (WriteResponse writeResponse)
+                        Controller.AsyncIO.WriteAsync(new OperationContext { Priority = SOLRELIO.Common.OperationPriority.High }, writeItems, delegate (WriteResponse writeResponse)
                         {
                             if (Controller == null || Wizard == null || writeResponse == null)
                             {
@@ -109,7 +108,7 @@ namespace SOLRELIO.DTM5700BL
             writeItems.Add(new ItemValue("ConfigFileType", 5));
             writeItems.Add(new ItemValue("DiagnosticCode", 12));
 
-            Controller.AsyncIO.WriteAsync(new OperationContext { Priority = SOLRELIO.Client.OperationPriority.High }, writeItems, delegate (WriteResponse writeResponse)
+            Controller.AsyncIO.WriteAsync(new OperationContext { Priority = SOLRELIO.Common.OperationPriority.High }, writeItems, delegate (WriteResponse writeResponse)
             {
                 if (Controller == null || writeResponse == null || Wizard == null)
                 {

@@ -70,7 +70,7 @@ namespace SOLRELIO.DTM5700BL
                 if (Controller.IsDirty)
                 {
                     //To write data and proceed
-                    Controller.AsyncIO.WriteHotItemsAsync(Priority.Normal, (writeCompleted) =>
+                    Controller.AsyncIO.WriteHotItemsAsync(OperationPriority.Normal, (writeCompleted) =>
                     {
                         // The controller or wizard may be gone by the time the write completes, so
                         // they are checked again here.

@@ -49,7 +49,7 @@ namespace SOLRELIO.DTM5700BL
             // With no pending edits the write is skipped and only the progress pause runs.
             if (hotItem != null && hotItem.Count > 0)
             {
-                Controller.AsyncIO.WriteHotItemsAsync(Priority.Normal, (writeCallback) =>
+                Controller.AsyncIO.WriteHotItemsAsync(OperationPriority.Normal, (writeCallback) =>
                 {
                     // A null response stops here with neither the pause nor the callback, so the
                     // page waits.

@@ -55,7 +55,7 @@ namespace SOLRELIO.DTM5700BL
             // With no pending edits the write is skipped and only the progress pause runs.
             if (hotItem != null && hotItem.Count > 0)
             {
-                Controller.AsyncIO.WriteHotItemsAsync(Priority.Normal, (writeCallback) =>
+                Controller.AsyncIO.WriteHotItemsAsync(OperationPriority.Normal, (writeCallback) =>
                 {
                     if (writeCallback == null)
                     {

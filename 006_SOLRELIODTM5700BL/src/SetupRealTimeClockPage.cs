@@ -118,7 +118,7 @@ namespace SOLRELIO.DTM5700BL
                 if (Controller.IsDirty)
                 {
                     //To write data and proceed
-                    Controller.AsyncIO.WriteHotItemsAsync(Priority.Normal, (writeCompleted) =>
+                    Controller.AsyncIO.WriteHotItemsAsync(OperationPriority.Normal, (writeCompleted) =>
                     {
                         if (Controller == null || Controller.Device == null || Wizard == null)
                         {

@@ -6,7 +6,6 @@ using SOLRELIO.HART;
 using SOLRELIO.Network;
 using SOLRELIO.Data;
 using SOLRELIO.Common;
-using SOLRELIO.DataSource;
 using SOLRELIO.Util;
 
 namespace SOLRELIO.DTM5700BL

@@ -1,4 +1,5 @@
 using System;
+using SOLRELIO.Client;
 using SOLRELIO.Data;
 using System.Windows;
 using SOLRELIO.Common;

@@ -154,7 +154,7 @@ namespace SOLRELIO.DTM5700BL
                                                     + Controller.Device.ResourceProvider.GetString(rejectedResponse.StatusCode.Message);
 
                             Controller.Device.ShowUserDialog(dialogMessage, "res_ApplicationTitle",
-                                SOLRELIOMessageBoxButtons.OK, MessageBoxImage.Error, SOLRELIOMessageBoxDefaultButton.Button1, isLogDialog: true);
+                                SOLRELIOMessageBoxButtons.OK, MessageBoxImage.Error, SOLRELIOMessageBoxDefaultButton.Button1, localizedString: true);
 
                             if (Controller.ParentWindow != null)
                             {

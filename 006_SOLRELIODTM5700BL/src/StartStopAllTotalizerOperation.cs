@@ -126,7 +126,7 @@ namespace SOLRELIO.DTM5700BL
             // The single start or stop item is written at high priority. Success requires a
             // callback whose status code is not an error.
             Device.WriteAsync(
-               new OperationContext() { Priority = DevicePriority.High },
+               new OperationContext() { Priority = OperationPriority.High },
                requestObjects,
                writeCallback =>
                {

@@ -57,7 +57,7 @@ namespace SOLRELIO.DTM5700BL
                 requestObjects.Add(new ItemValue("StartTotalization", true));
 
                 Device.WriteAsync(
-                   new OperationContext() { Priority = DevicePriority.High },
+                   new OperationContext() { Priority = OperationPriority.High },
                    requestObjects,
                    writeCallback =>
                    {

@@ -56,7 +56,7 @@ namespace SOLRELIO.DTM5700BL
                 ItemValueCollection requestObjects = new ItemValueCollection();
                 requestObjects.Add(new ItemValue("StopTotalization", true));
                 Device.WriteAsync(
-                    new OperationContext() {Priority = DevicePriority.High},
+                    new OperationContext() {Priority = OperationPriority.High},
                     requestObjects,
                     writeCallback =>
                         {

@@ -11,10 +11,10 @@ using SOLRELIO.Client;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
 using SOLRELIO.Configuration;
-using SOLRELIO.Logging;
 using SOLRELIO.UI;
 using SOLRELIO.Localization;
 using System.Windows.Controls.Primitives;
+using Control = System.Windows.Controls.Control;
 
 namespace SOLRELIO.DTM5700BL
 {

@@ -1,6 +1,5 @@
 using SOLRELIO.Common;
 using SOLRELIO.Client;
-using SOLRELIO.Customization;
 using SOLRELIO.Data;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.UI;
@@ -180,7 +179,7 @@ namespace SOLRELIO.DTM5700BL
 			itemCollection.Add(new Item("Totalizer7Devicelabel"));
 
 			OperationContext context = new OperationContext();
-			context.Priority = PriorityLevel.Low;
+			context.Priority = OperationPriority.Low;
 			context.SessionID = _DeviceWidget.SessionID;
 
 			// Read the totalizer labels from the device
@@ -324,7 +323,7 @@ namespace SOLRELIO.DTM5700BL
 			OperationContext context = new OperationContext();
 			// Low priority keeps this name read from delaying other device traffic in the same
 			// session.
-			context.Priority = PriorityLevel.Low;
+			context.Priority = OperationPriority.Low;
             context.SessionID = _DeviceWidget.SessionID;
 			
 			// Read the totalizer labels from the device
@@ -415,7 +414,7 @@ namespace SOLRELIO.DTM5700BL
             itemCollection.Add(new Item("Totalizer7Devicelabel"));
 
             OperationContext context = new OperationContext();
-            context.Priority = PriorityLevel.Low;
+            context.Priority = OperationPriority.Low;
             context.SessionID = _DeviceWidget.SessionID;
 
             // Read the totalizer labels from the device

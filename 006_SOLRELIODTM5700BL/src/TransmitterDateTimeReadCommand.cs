@@ -1,7 +1,6 @@
 using System;
 using SOLRELIO.Common;
 using SOLRELIO.Data;
-using SOLRELIO.DTM5700;
 using SOLRELIO.HART;
 using SOLRELIO.Network;
 using SOLRELIO.Util;

@@ -6,7 +6,6 @@ using SOLRELIO.UI;
 using SOLRELIO.Data;
 using SOLRELIO.Common;
 using SOLRELIO.DTM;
-using SOLRELIO.DTM.ViewModels;
 using SOLRELIO.Util;
 
 namespace SOLRELIO.DTM5700BL

@@ -5,7 +5,6 @@ using SOLRELIO.UI;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.Util;
 using SOLRELIO.Controls;
-using SOLRELIO.Base;
 
 namespace SOLRELIO.DTM5700BL
 {

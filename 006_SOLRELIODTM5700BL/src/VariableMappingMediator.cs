@@ -7,7 +7,6 @@ using SOLRELIO.Util;
 using System;
 using System.Linq;
 using SOLRELIO.Controls;
-using SOLRELIO.Base;
 
 namespace SOLRELIO.DTM5700BL
 {

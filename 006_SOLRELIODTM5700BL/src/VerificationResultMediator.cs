@@ -47,7 +47,7 @@ namespace SOLRELIO.DTM5700BL
             ItemCollection collection = new ItemCollection();
             collection.Add(new Item("LastMVRunIndexNumber"));
 
-            _DeviceWidget.AsyncIO.ReadAsync(new OperationContext() { Priority = Priority.Normal, SessionID = _DeviceWidget.SessionID }, collection,
+            _DeviceWidget.AsyncIO.ReadAsync(new OperationContext() { Priority = OperationPriority.Normal, SessionID = _DeviceWidget.SessionID }, collection,
                 delegate(ReadResponse readResponse)
                 {
                     // The callback can run after the widget has been released, so the widget and
@@ -201,7 +201,7 @@ namespace SOLRELIO.DTM5700BL
                 ItemCollection collection = new ItemCollection();
                 collection.Add(new Item("StiffnessLimitSetpoint"));
 
-                _DeviceWidget.AsyncIO.ReadAsync(new OperationContext() { Priority = Priority.Normal, SessionID = _DeviceWidget.SessionID }, collection,
+                _DeviceWidget.AsyncIO.ReadAsync(new OperationContext() { Priority = OperationPriority.Normal, SessionID = _DeviceWidget.SessionID }, collection,
                     delegate(ReadResponse readResponse)
                     {
                         if (_DeviceWidget == null || _DeviceWidget.Device == null || readResponse == null)
@@ -377,7 +377,7 @@ namespace SOLRELIO.DTM5700BL
             collection.Add(new Item("StiffnessOutOfLimitsRPO"));
             collection.Add(new Item("AbortCode"));
 
-            _DeviceWidget.AsyncIO.ReadAsync(new OperationContext() { Priority = Priority.Normal, SessionID = _DeviceWidget.SessionID }, collection,
+            _DeviceWidget.AsyncIO.ReadAsync(new OperationContext() { Priority = OperationPriority.Normal, SessionID = _DeviceWidget.SessionID }, collection,
                  delegate(ReadResponse readResponse)
                  {
                      if (_DeviceWidget == null || _DeviceWidget.Device == null || readResponse == null)

@@ -2,8 +2,6 @@
 
 using SOLRELIO.Util;
 using SOLRELIO.UI;
-using SOLRELIO.Widgets;
-using SOLRELIO.Device;
 using SOLRELIO.Common;
 using SOLRELIO.Data;
 

@@ -4,7 +4,6 @@ using SOLRELIO.Controls;
 using SOLRELIO.Data;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.UI;
-using SOLRELIO.UI.Controls;
 using System;
 
 

@@ -3,12 +3,9 @@ using SOLRELIO.UI;
 using SOLRELIO.Common;
 using SOLRELIO.Util;
 using SOLRELIO.Client;
-using SOLRELIO.Client.Events;
 using SOLRELIO.Data;
 using SOLRELIO.Controls;
-using Controls;
 using System.Windows;
-using SOLRELIO.DTM5700;
 
 namespace SOLRELIO.DTM5700BL
 {

@@ -2,13 +2,10 @@ using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
-using SOLRELIO.DeviceUI.Device;
 using SOLRELIO.DeviceUI.Mediators;
-using SOLRELIO.DeviceUI.UI.View;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 
-using SOLRELIO.FDA;
 
 namespace SOLRELIO.DTM5700BL
 {

@@ -2,8 +2,6 @@ using SOLRELIO.Client;
 using SOLRELIO.Data;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.UI;
-using SOLRELIO.UI.AsyncIO;
-using SOLRELIO.UI.Designer;
 using SOLRELIO.Util;
 using System;
 

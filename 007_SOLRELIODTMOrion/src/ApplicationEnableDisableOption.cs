@@ -8,7 +8,6 @@ using SOLRELIO.Client;
 using SOLRELIO.Util;
 using SOLRELIO.UI;
 using SOLRELIO.DTM;
-using SOLRELIO.Orion;
 using SOLRELIO.Common;
 using SOLRELIO.Data;
 using System.Windows.Forms;

@@ -3,7 +3,6 @@ using SOLRELIO.Controls;
 using SOLRELIO.Client;
 using SOLRELIO.Util;
 using SOLRELIO.UI;
-using SOLRELIO.Orion;
 using SOLRELIO.Common;
 using SOLRELIO.Data;
 

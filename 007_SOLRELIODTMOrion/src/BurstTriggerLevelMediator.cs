@@ -7,6 +7,7 @@ using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.DTM;
 using SOLRELIO.Util;
 using SOLRELIO.Network;
+using SOLRELIO.UI;
 namespace SOLRELIO.DTMOrion
 {
     /// <summary>

@@ -1,5 +1,4 @@
 using SOLRELIO.Client;
-using SOLRELIO.Client.Events;
 using SOLRELIO.Common;
 using SOLRELIO.Data;
 using SOLRELIO.DeviceUI.Mediators;

@@ -1,14 +1,10 @@
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.UI;
-using SOLRELIO.DTM.ViewModels;
 using SOLRELIO.Util;
 using SOLRELIO.Client;
-using SOLRELIO.UI.AsyncIO;
-using SOLRELIO.UI.AsyncIO.XmlRpcLibrary;
 using SOLRELIO.Data;
 using SOLRELIO.DTM;
 using SOLRELIO.Common;
-using SOLRELIO.DTM.DataAccess;
 using System;
 using WinForms = System.Windows.Forms;
 

@@ -24,7 +24,6 @@ namespace SOLRELIO.DTMOrion
 	using SOLRELIO.DTM;
 	using SOLRELIO.Client;
 
-	using SOLRELIO.Controls.SDK;
 	using SOLRELIO.Controls;
 	#endregion Namespace
 	/// <summary>
@@ -505,8 +504,8 @@ namespace SOLRELIO.DTMOrion
 							_ChartAxisLimitSubscription.AddItem(new SOLRELIO.Data.Item(_UpperLimitItemName));
 							// The limit items are polled on the slow interval but with high
 							// priority.
-							_ChartAxisLimitSubscription.PublishingInterval = (uint)TimeInterval.Slow;
-							_ChartAxisLimitSubscription.Priority = (int)Priority.High;
+							_ChartAxisLimitSubscription.PublishingInterval = (int)TimeInterval.Slow;
+							_ChartAxisLimitSubscription.Priority = OperationPriority.High;
 							this.Controller.Device.AddSubscription(this._ChartAxisLimitSubscription);
 							UIDispatcher dispatcher = new UIDispatcher(this._ChartAxisLimitSubscription);
 							dispatcher.DeviceSubscriptionEvent += new DeviceSubscriptionEventDelegate(ChartAxisLimitSubscription_DeviceSubscriptionEvent);
@@ -699,7 +698,7 @@ namespace SOLRELIO.DTMOrion
 				}
 
 				//Get the data from device polling
-				if (this.Device.DeviceCommunicationStatus != DeviceCommunicationStatus.Aborted)
+				if (this.Device.DeviceCommunicationStatus != CommunicationStatus.Offline)
 				{
 					ChartControlDefinition definition = this.Definition as ChartControlDefinition;
 					if (definition == null)

@@ -1,21 +1,12 @@
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.UI;
-using SOLRELIO.DTM.ViewModels;
 using SOLRELIO.Util;
 using SOLRELIO.Client;
-using SOLRELIO.UI.AsyncIO;
-using SOLRELIO.UI.AsyncIO.XmlRpcLibrary;
 using SOLRELIO.Data;
 using SOLRELIO.DTM;
 using SOLRELIO.Common;
-using SOLRELIO.DTM.DataAccess;
-using SOLRELIO.Client.AsyncIO.XmlRpcLibrary;
-using SOLRELIO.UI.Designer;
-using SOLRELIO.UI.Controls;
 using System;
 using WinForms = System.Windows.Forms;
-using SOLRELIO.DTM.Common.Util;
-using SOLRELIO.Client.AsyncIO;
 using SOLRELIO.Controls;
 
 namespace SOLRELIO.DTMOrion

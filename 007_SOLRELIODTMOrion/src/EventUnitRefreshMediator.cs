@@ -3,7 +3,6 @@ using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
 using SOLRELIO.DeviceUI.Mediators;
-using SOLRELIO.DTM.Common.Util;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 

@@ -4,7 +4,6 @@ using SOLRELIO.UI;
 using SOLRELIO.Client;
 using SOLRELIO.DTMOrion;
 using SOLRELIO.Data;
-using SOLRELIO.UI.AsyncIO;
 using SOLRELIO.Controls;
 using SOLRELIO.Util;
 

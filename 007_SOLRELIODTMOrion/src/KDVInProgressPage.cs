@@ -1,4 +1,5 @@
 using SOLRELIO.Client;
+using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
 using SOLRELIO.UI;

@@ -1,10 +1,6 @@
 using SOLRELIO.Client;
-using SOLRELIO.Client.Xml;
 using SOLRELIO.Common;
-using SOLRELIO.Device;
-using SOLRELIO.Device.Widget;
 using SOLRELIO.DeviceUI;
-using SOLRELIO.DeviceUI.Controls;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.Util;
 using SOLRELIO.Controls;
@@ -345,7 +341,7 @@ namespace SOLRELIO.DTMOrion
             DTMPopupWindow dtmPopupWindow = window as DTMPopupWindow;
             if (dtmPopupWindow != null)
             {
-               dtmPopupWindow.SetForegroundWindow();
+               DTMPopupWindow.SetForegroundWindow(DTMPopupWindow.GetWindowHandle(dtmPopupWindow));
             }
          }
       }

@@ -81,15 +81,15 @@ namespace SOLRELIO.DTMOrion
                     if (item != null)
                     {
                         int vCode = -1;
-                        // item.Value.Value is dereferenced without a null check, so a missing
+                        // item.Value is dereferenced without a null check, so a missing
                         // value throws instead of being logged.
-                        if (int.TryParse(item.Value.Value.ToString(), out vCode))
+                        if (int.TryParse(item.Value.ToString(), out vCode))
                         {
                             devId.VendorCode = vCode;
                         }
                         else
                         {
-                            this._Log.Error(string.Format("OrionDeviceFinder :: Find : Failed to convert Vendor Code value {0} ", item.Value.Value.ToString()));
+                            this._Log.Error(string.Format("OrionDeviceFinder :: Find : Failed to convert Vendor Code value {0} ", item.Value.ToString()));
                         }
                     }
                     else
@@ -101,13 +101,13 @@ namespace SOLRELIO.DTMOrion
                     if (item != null)
                     {
                         int dType = -1;
-                        if (int.TryParse(item.Value.Value.ToString(), out dType))
+                        if (int.TryParse(item.Value.ToString(), out dType))
                         {
                             devId.DeviceTypeCode = dType;
                         }
                         else
                         {
-                            this._Log.Error(string.Format("OrionDeviceFinder :: Find : Failed to convert Device Type Code value {0} ", item.Value.Value.ToString()));
+                            this._Log.Error(string.Format("OrionDeviceFinder :: Find : Failed to convert Device Type Code value {0} ", item.Value.ToString()));
                         }
                     }
                     else
@@ -119,13 +119,13 @@ namespace SOLRELIO.DTMOrion
                     if (item != null)
                     {
                         int tempSRVal = -1;
-                        if (int.TryParse(item.Value.Value.ToString(), out tempSRVal))
+                        if (int.TryParse(item.Value.ToString(), out tempSRVal))
                         {
                             devId.SoftwareRevision = tempSRVal;
                         }
                         else
                         {
-                            this._Log.Error(string.Format("OrionDeviceFinder :: Find : Failed to convert Software Revision value {0} ", item.Value.Value.ToString()));
+                            this._Log.Error(string.Format("OrionDeviceFinder :: Find : Failed to convert Software Revision value {0} ", item.Value.ToString()));
                         }
                     }
 
@@ -148,13 +148,13 @@ namespace SOLRELIO.DTMOrion
                         if (item != null)
                         {
                             int tempBoardType = -1;
-                            if (int.TryParse(item.Value.Value.ToString(), out tempBoardType))
+                            if (int.TryParse(item.Value.ToString(), out tempBoardType))
                             {
                                 devId.BoardType = tempBoardType;
                             }
                             else
                             {
-                                this._Log.Error(string.Format("OrionDeviceFinder :: Find : Failed to convert Option BoardCode value {0} ", item.Value.Value.ToString()));
+                                this._Log.Error(string.Format("OrionDeviceFinder :: Find : Failed to convert Option BoardCode value {0} ", item.Value.ToString()));
                             }
                         }
 
@@ -169,13 +169,13 @@ namespace SOLRELIO.DTMOrion
                                 if (item != null)
                                 {
                                     int tempDeviceType = -1;
-                                    if (int.TryParse(item.Value.Value.ToString(), out tempDeviceType))
+                                    if (int.TryParse(item.Value.ToString(), out tempDeviceType))
                                     {
                                         devId.DeviceType = tempDeviceType.ToString();
                                     }
                                     else
                                     {
-                                        this._Log.Error(string.Format("OrionDeviceFinder :: Find : Failed to convert Gas Measurement value {0} ", item.Value.Value.ToString()));
+                                        this._Log.Error(string.Format("OrionDeviceFinder :: Find : Failed to convert Gas Measurement value {0} ", item.Value.ToString()));
                                     }
                                 }
                             }
@@ -185,13 +185,13 @@ namespace SOLRELIO.DTMOrion
                                 if (item != null)
                                 {
                                     int tempDeviceType = -1;
-                                    if (int.TryParse(item.Value.Value.ToString(), out tempDeviceType))
+                                    if (int.TryParse(item.Value.ToString(), out tempDeviceType))
                                     {
                                         devId.DeviceType = tempDeviceType.ToString();
                                     }
                                     else
                                     {
-                                        this._Log.Error(string.Format("OrionDeviceFinder :: Find : Failed to convert Fork Type value {0} ", item.Value.Value.ToString()));
+                                        this._Log.Error(string.Format("OrionDeviceFinder :: Find : Failed to convert Fork Type value {0} ", item.Value.ToString()));
                                     }
                                 }
 

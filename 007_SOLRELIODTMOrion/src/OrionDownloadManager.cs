@@ -2,7 +2,6 @@ using SOLRELIO.Common;
 using SOLRELIO.Data;
 using SOLRELIO.DTM;
 using SOLRELIO.HARTDTM;
-using SOLRELIO.OrionHARTDTM;
 using SOLRELIO.Util;
 using System;
 using System.Collections.Generic;
@@ -161,7 +160,7 @@ namespace SOLRELIO.DTMOrion
                         
                         // Values are first read from the offline data set, then written to the
                         // device under function 1231 with priority 1.
-                        if (StatusCode.IsGood(_Dtm.Read(new DTMOperationContext(), downItems, ref itemValues, ref diagInfo)))
+                        if (StatusCode.IsGood(_Dtm.Read(new DTMOperationContext(), downItems, out itemValues, out diagInfo)))
                         {
                             if (itemValues != null)
                             {
@@ -190,7 +189,7 @@ namespace SOLRELIO.DTMOrion
 
                                 // A failed write marks the whole download failed but the loop goes
                                 // on with the next group.
-                                if (StatusCode.IsError(_Dtm.Write(opContext, downItemValues, ref itemResults, ref diagInfo)))
+                                if (StatusCode.IsError(_Dtm.Write(opContext, downItemValues, out itemResults, out diagInfo)))
                                 {
                                     isFailed = true;
                                     // When the DTM is being released the method reports finished

@@ -1,7 +1,6 @@
 using SOLRELIO.DTM;
 using SOLRELIO.DTM.Parsers;
 using SOLRELIO.HARTDTM;
-using SOLRELIO.OrionHARTDTM;
 using SOLRELIO.Util;
 using System;
 

@@ -1,7 +1,6 @@
 using SOLRELIO.Common;
 using SOLRELIO.DTM;
 using SOLRELIO.HARTDTM;
-using SOLRELIO.OrionHARTDTM;
 using SOLRELIO.Util;
 
 namespace SOLRELIO.DTMOrion

@@ -1,10 +1,6 @@
 using SOLRELIO.Client;
-using SOLRELIO.Client.Xml;
 using SOLRELIO.Common;
-using SOLRELIO.Device;
-using SOLRELIO.Device.Widget;
 using SOLRELIO.DeviceUI;
-using SOLRELIO.DeviceUI.Controls;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.Util;
 using SOLRELIO.Controls;

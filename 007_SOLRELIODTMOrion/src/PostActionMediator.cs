@@ -6,8 +6,6 @@ namespace SOLRELIO.DTMOrion
     using SOLRELIO.Controls;
     using SOLRELIO.Core;
     using SOLRELIO.Data;
-    using SOLRELIO.DeviceUI.Controls;
-    using SOLRELIO.DeviceUI.Core;
     using SOLRELIO.DeviceUI.Mediators;
     using SOLRELIO.DTM;
     using SOLRELIO.UI;
@@ -36,7 +34,7 @@ namespace SOLRELIO.DTMOrion
                 DTMPopupWindow dtmPopupParent = window as DTMPopupWindow;
                 if (dtmPopupParent != null)
                 {
-                    dtmPopupParent.SetForegroundWindow();
+                    DTMPopupWindow.SetForegroundWindow(DTMPopupWindow.GetWindowHandle(dtmPopupParent));
                 }
             }
         }

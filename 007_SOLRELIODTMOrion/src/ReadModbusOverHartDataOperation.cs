@@ -44,7 +44,7 @@ namespace SOLRELIO.DTMOrion
             }
 
             int startAddr = -1;
-            string strAddr = txt.Text;
+            string strAddr = txt.Text.Text;
             // The typed text is only checked for being an integer; the value written below comes
             // from the data item, not from this parsed number.
             if (!Int32.TryParse(strAddr, out startAddr))

@@ -183,7 +183,7 @@ namespace SOLRELIO.DTMOrion
                 }
                 catch (Exception ex)
                 {
-                    _Log.Fatal("BindableViscosityUnitDataItem :: FormatText : " + ex.Message);
+                    _Logger.Fatal("BindableViscosityUnitDataItem :: FormatText : " + ex.Message);
                 }
                 // A value with no matching enumeration entry is shown as its raw number.
                 return itemvalue;

@@ -82,7 +82,7 @@ namespace SOLRELIO.DTMOrion
             if (Controller.IsInValidHotItemsExist())
             {
                 // The dialog result is ignored; the user only acknowledges the invalid entry.
-                SOLRELIO.Common.SOLRELIOMessageBoxResult solreLioInvalidMAMessage = Controller.Device.ShowUserDialog("res_CharacterDoesNotMatchInputMask", "res_ApplicationTitle",
+                SOLRELIO.Common.SOLRELIOMessageBoxResults solreLioInvalidMAMessage = Controller.Device.ShowUserDialog("res_CharacterDoesNotMatchInputMask", "res_ApplicationTitle",
                    SOLRELIOMessageBoxButtons.OK,
                    System.Windows.MessageBoxImage.Warning,
                    SOLRELIOMessageBoxDefaultButton.Button1,

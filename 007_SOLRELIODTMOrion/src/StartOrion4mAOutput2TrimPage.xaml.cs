@@ -91,7 +91,7 @@ namespace SOLRELIO.DTMOrion
             {
                 // The dialog result is not read; the user can only acknowledge and correct the
                 // entry.
-                SOLRELIO.Common.SOLRELIOMessageBoxResult solreLioInvalidMAMessage = Controller.Device.ShowUserDialog("res_CharacterDoesNotMatchInputMask", "res_ApplicationTitle",
+                SOLRELIO.Common.SOLRELIOMessageBoxResults solreLioInvalidMAMessage = Controller.Device.ShowUserDialog("res_CharacterDoesNotMatchInputMask", "res_ApplicationTitle",
                    SOLRELIOMessageBoxButtons.OK,
                    System.Windows.MessageBoxImage.Warning,
                    SOLRELIOMessageBoxDefaultButton.Button1,

@@ -86,7 +86,7 @@ namespace SOLRELIO.DTMOrion
             }
         }
 
-        public override void OnCancel(LoadCancelCallback callback)
+        public override void OnCancel(SOLRELIO.UI.LoadCancelCallback callback)
         {
             Wizard.IsMethodAborted = false;
             Wizard.RemoveCurrentMethodPath();

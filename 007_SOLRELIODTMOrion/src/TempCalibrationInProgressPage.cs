@@ -76,7 +76,7 @@ namespace SOLRELIO.DTMOrion
 
             // Enable Subscription and start the subscribing
             _CalInProgressDataSubscription.PublishingInterval = 2;
-            _CalInProgressDataSubscription.Priority = MessagePriority.NonCyclic;
+            _CalInProgressDataSubscription.Priority = OperationPriority.Normal;
             // The subscription is registered with the device before it is started.
             Controller.Device.AddSubscription(_CalInProgressDataSubscription);
             _CalInProgressDataSubscription.Subscribe();

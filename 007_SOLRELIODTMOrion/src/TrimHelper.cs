@@ -175,7 +175,7 @@ namespace SOLRELIO.DTMOrion
                 // Read at low priority because it only gates the trim UI and does not change the
                 // device.
                 Controller.AsyncIO.ReadAsync(
-                        new OperationContext { Priority = (ReadWritePriority)AsyncIOPriority.Low, },
+                        new OperationContext { Priority = OperationPriority.Low, },
                         items,
                         delegate(ReadResponse readResponse)
                         {

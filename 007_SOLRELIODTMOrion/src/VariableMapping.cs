@@ -4,7 +4,6 @@ using SOLRELIO.DTM;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 using SOLRELIO.Client;
-using SOLRELIO.Common.Method;
 using System;
 using System.Diagnostics;
 

@@ -42,7 +42,7 @@ namespace SOLRELIO.DTMOrion
             }
 
             int modbusStartingAddress = -1;
-            string modbusStartingAddressTxt = slaveAddress.Text;
+            string modbusStartingAddressTxt = slaveAddress.Text.Text;
             // The entry is only checked to be an integer here; the values written are read from
             // the bound data items below.
             if (!int.TryParse(modbusStartingAddressTxt, out modbusStartingAddress))

@@ -7,7 +7,6 @@ using SOLRELIO.UI;
 using SOLRELIO.Util;
 
 using ILogger = SOLRELIO.Util.ILogger;
-using DeviceWidget = SOLRELIO.Widgets.DeviceWidget;
 
 namespace SOLRELIO.DTMOrion
 {

@@ -3,10 +3,8 @@ using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
-using SOLRELIO.Override;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
-using SOLRELIO.Widgets;
 
 using LoadCancelCallback = SOLRELIO.UI.LoadCancelCallback;
 

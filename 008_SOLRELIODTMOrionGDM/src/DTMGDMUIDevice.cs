@@ -131,6 +131,10 @@ namespace SOLRELIO.DTMOrionGDM
                         }
 
                     }
+                    else
+                    {
+                        base.LaunchUseCase(useCaseName, popupType);
+                    }
                 }
                 else
                 {

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Windows.Forms;
 using Jigfdt.Fdt100;
 
 using SOLRELIO.Common;
@@ -35,7 +34,7 @@ namespace SOLRELIO.DTMOrionGDM
         /// </summary>
         public GeneratedDeviceDTM() :  base()
         {
-            _DTMPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            _DTMPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
             if (_DTMPath.Contains("file:\\"))
             {
@@ -48,8 +47,9 @@ namespace SOLRELIO.DTMOrionGDM
 
         protected override void InitializeLogger()
         {
-            string codeBase = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
-            // codeBase is returned in "file:\\" format. Need to remove that
+            string codeBase = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            // Location is a plain path (the CodeBase URI kept a "file:" prefix, which under Mono is
+            // not "file:\\"); a "file:\\" prefix would still be removed
 
             if (codeBase.Contains("file:\\"))
             {

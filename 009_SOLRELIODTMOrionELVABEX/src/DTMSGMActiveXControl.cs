@@ -64,7 +64,7 @@ namespace SOLRELIO.DTMOrionELVABEX
         /// </summary>
         public void OnOnlineStateChanged(bool state)
         {
-            if (this.m_OrionUIApplication == null || m_OrionUIApplication.FunctionID != (int)SOLRELIO.Common.FunctionalityDefinition.OnlineParameterization_Control)
+            if (this.m_OrionUIApplication == null || m_OrionUIApplication.FunctionID != 1231)
                 return;
                 if (this._CtrlHost != null)
                 {
@@ -74,9 +74,8 @@ namespace SOLRELIO.DTMOrionELVABEX
                         _ctrlHost.OnOnlineStateChanged(state);
                     }
                 }
-                // The device status is updated even when no container is hosted yet. true maps to
-                // COMM_OK and false to NO_COMMUNICATION.
-                this.m_OrionUIApplication.Device.DeviceCommunicationStatus = state ? SOLRELIO.DTM.DeviceCommStatus.COMM_OK : SOLRELIO.DTM.DeviceCommStatus.NO_COMMUNICATION;
+                // The device status is updated even when no container is hosted yet.
+                this.m_OrionUIApplication.Device.DeviceCommunicationStatus = state ? SOLRELIO.Common.CommunicationStatus.Online : SOLRELIO.Common.CommunicationStatus.Offline;
         }
 
         public void OnLanguageChanged(int languageID)

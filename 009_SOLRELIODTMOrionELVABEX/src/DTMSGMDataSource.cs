@@ -54,7 +54,7 @@ namespace SOLRELIO.DTMOrionELVABEX
             response = string.Empty;
             diagInfo = string.Empty;
             if (_SOLRELIOApplication != null)
-                result = (StatusCode)_SOLRELIOApplication.ReadSync(context, request, ref response, ref diagInfo);
+                result = (StatusCode)_SOLRELIOApplication.ReadSync(context, request, out response, out diagInfo);
             else
                 _Log.Error("DTMSGMDataSource::ReadSync: SOLRELIOApplication pointer is NULL.");
             return result;
@@ -67,7 +67,7 @@ namespace SOLRELIO.DTMOrionELVABEX
             diagInfo = string.Empty;
             if (_SOLRELIOApplication != null)
             {
-                result = (StatusCode)_SOLRELIOApplication.WriteSync(context, request, ref response, ref diagInfo);
+                result = (StatusCode)_SOLRELIOApplication.WriteSync(context, request, out response, out diagInfo);
             }
             else
                 _Log.Error("DTMSGMDataSource::WriteSync: SOLRELIOApplication pointer is NULL.");
@@ -84,7 +84,7 @@ namespace SOLRELIO.DTMOrionELVABEX
             diagInfo = string.Empty;
             if (_SOLRELIOApplication != null)
             {
-                result = (StatusCode)_SOLRELIOApplication.ReadDispatcherSync(context, request, ref response, ref diagInfo);
+                result = (StatusCode)_SOLRELIOApplication.ReadDispatcherSync(context, request, out response, out diagInfo);
             }
             else
                 _Log.Error("DTMSGMDataSource::ReadDispatcherSync: SOLRELIOApplication pointer is NULL.");

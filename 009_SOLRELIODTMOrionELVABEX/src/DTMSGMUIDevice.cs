@@ -100,6 +100,9 @@ namespace SOLRELIO.DTMOrionELVABEX
                                         }
                                     }
                                     break;
+                                default:
+                                    base.LaunchUseCase(useCaseName, popupType);
+                                    break;
                             }
                         }
                         else

@@ -9,7 +9,6 @@ using SOLRELIO.DTM;
 using SOLRELIO.Core;
 using SOLRELIO.Util;
 using SOLRELIO.Common;
-using SOLRELIO.Controls;
 using Jigfdt.Fdt100;
 using Util = SOLRELIO.Util;
 using System.Reflection;
@@ -26,19 +25,19 @@ namespace SOLRELIO.DTMOrionELVABEX
     [ProgId("SOLRELIO.DTMOrionELVABEX.GeneratedDeviceDTM")]
     [ClassInterface(ClassInterfaceType.None)]
     #endregion
-    public class GeneratedDeviceDTM : GenericDeviceDTM2
+    public class GeneratedDeviceDTM : GenericDeviceDTM2, ISGMDeviceDtm
     {
         #region Constructor
 
         /// <summary>
-        /// Works out the folder this assembly was loaded from; CodeBase is a URI, so
-        /// Path.GetDirectoryName leaves a "file:\" prefix that has to be stripped before the path
-        /// is usable on disk.
+        /// Works out the folder this assembly was loaded from; Location is a plain path (the CodeBase
+        /// URI kept a "file:" prefix, which under Mono is not "file:\"); a "file:\" prefix would
+        /// still be stripped.
         /// </summary>
         public GeneratedDeviceDTM()
         {
             _Log.Debug("GeneratedDeviceDTM Constructor.");
-            _DTMPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            _DTMPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
             // Only a local "file:" codebase carries this prefix; any other path is kept as it is.
             if (_DTMPath.Contains(@"file:\"))
@@ -56,9 +55,9 @@ namespace SOLRELIO.DTMOrionELVABEX
         /// </summary>
         protected override void InitializeLogger()
         {
-            // Same CodeBase prefix stripping as in the constructor, repeated here because it may
+            // Same prefix stripping as in the constructor, repeated here because it may
             // run before _DTMPath is set.
-            string exeFolderForConfig = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            string exeFolderForConfig = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             if (exeFolderForConfig.Contains(@"file:\"))
             {
                 exeFolderForConfig = exeFolderForConfig.Replace(@"file:\", "");

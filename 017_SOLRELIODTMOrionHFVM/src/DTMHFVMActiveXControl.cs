@@ -118,7 +118,7 @@ namespace SOLRELIO.DTMOrionHFVM
             }
             // The device status is updated after the hosted view has been told, so the view reacts
             // before the status changes.
-            _DPIUIApplication.Device.DeviceCommunicationStatus = state ? (int)DeviceCommunicationStatus.Online : (int)DeviceCommunicationStatus.Offline;
+            _DPIUIApplication.Device.DeviceCommunicationStatus = state ? CommunicationStatus.Online : CommunicationStatus.Offline;
         }
 
         /// <summary>

@@ -1,18 +1,15 @@
 using System;
 using SOLRELIO.Common;
 using SOLRELIO.DTM;
-using SOLRELIO.Configuration.XML.Dictionary;
 using System.Reflection;
 using SOLRELIO.Network;
 using System.Windows.Forms;
 using SOLRELIO.Util;
 using SOLRELIO.UI;
-using SOLRELIO.ComponentResourceManager;
 using SOLRELIO.Core;
 using SOLRELIO.Configuration;
 using SOLRELIO.Controls;
 using Jigfdt.Fdt100;
-using SOLRELIO.OrionHFVMControls.DTM;
 
 namespace SOLRELIO.DTMOrionHFVM
 {

@@ -12,8 +12,6 @@ using System.Windows.Interop;
 using System.Windows;
 using SOLRELIO.Controls;
 using SOLRELIO.Configuration;
-using SOLRELIO.ComponentResourceManager;
-using SOLRELIO.OrionHFVMControls.DTM;
 
 namespace SOLRELIO.DTMOrionHFVM
 {
@@ -95,8 +93,9 @@ namespace SOLRELIO.DTMOrionHFVM
                                 w.Launch(useCaseName);
                             }
                             break;
-                        // Other popup types open nothing, and the method still returns true.
+                        // Other popup types go to the UI framework's launch (method window, dialog or window).
                         default:
+                            base.LaunchUseCase(useCaseName, popupType);
                             break;
                     }
                     

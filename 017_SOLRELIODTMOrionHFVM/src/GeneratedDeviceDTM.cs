@@ -27,9 +27,9 @@ namespace SOLRELIO.DTMOrionHFVM
         public GeneratedDeviceDTM()
         {
             _Log.Debug("GeneratedDeviceDTM Constructor.");
-            // Same CodeBase handling as in the ActiveX control: the "file:\" prefix is removed to
-            // get a plain directory.
-            _DTMPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+            // Location is a plain directory path (the CodeBase URI, as in the ActiveX control, kept a
+            // "file:" prefix, which under Mono is not "file:\"); a "file:\" prefix would still be removed.
+            _DTMPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
             if (_DTMPath.Contains("file:\\"))
             {
                 _DTMPath = _DTMPath.Replace("file:\\", "");
@@ -42,7 +42,7 @@ namespace SOLRELIO.DTMOrionHFVM
         /// 
         protected override void InitializeLogger()
         {
-            string dtmPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+            string dtmPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
             if (dtmPath.Contains("file:\\"))
             {
                 dtmPath = dtmPath.Replace("file:\\", "");

@@ -1825,6 +1825,11 @@ namespace SOLRELIO.Client
         }
         #endregion//IsConditionValid
 
+        /// <summary>
+        /// Set while the FRP wizard has started a meter verification.
+        /// </summary>
+        public bool FRPSetLaunched { get; set; }
+
         #endregion//Other Device Functions
 
         #region IUserRole

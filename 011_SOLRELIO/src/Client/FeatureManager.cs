@@ -276,6 +276,7 @@ namespace SOLRELIO.Client
             // type's constructor can ask for any of these.
             CompactContainer container = new CompactContainer();
             container.AddComponentInstance(typeof(ILogger).ToString(), typeof(ILogger), _Log);
+            container.AddComponentInstance(typeof(NLog.Logger).ToString(), typeof(NLog.Logger), NLog.LogManager.GetLogger(featureType.FullName));
             container.AddComponentInstance("Name", typeof(string), featureDefinition.Name == null ? string.Empty : featureDefinition.Name);
             container.AddComponentInstance("Value", typeof(string), featureDefinition.Value == null ? string.Empty : featureDefinition.Value);
             container.AddComponentInstance(_Device.ToString(), typeof(IDevice), _Device);

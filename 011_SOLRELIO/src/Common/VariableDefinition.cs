@@ -27,6 +27,12 @@ namespace SOLRELIO.Common
         public string Description { get; set; }
 
         /// <summary>
+        /// Whether the item is read again after it is written.
+        /// </summary>
+        [ConfigXMLField("updateOnWrite")]
+        public bool UpdateOnWrite { get; set; }
+
+        /// <summary>
         /// The variable holding the status of this one.
         /// </summary>
         [ConfigXMLField("status")]

@@ -19,12 +19,21 @@ namespace SOLRELIO.DeviceUI
             get;
             set;
         }
-        protected ILogger _Log;
+        /// <summary>
+        /// The logger the operation was made with: an ILogger, or the NLog.Logger of an NLog-family operation.
+        /// </summary>
+        protected dynamic _Log;
 
         public OperationBase(IWidgetController deviceDataConfiguration, ILogger logger)
         {
             _Log = logger;
             _DeviceWidget = deviceDataConfiguration;
+        }
+
+        public OperationBase(IWidgetController deviceDataConfiguration, NLog.Logger logger)
+            : this(deviceDataConfiguration, new Util.Logger(logger))
+        {
+            _Log = logger;
         }
         /// <summary>
         /// Throws when Device is null, because the provider comes from the device.
@@ -62,8 +71,16 @@ namespace SOLRELIO.DeviceUI
         }
         public ILogger Logger
         {
-            get { return _Log; }
+            get { return _Log as ILogger ?? (_Log == null ? null : new Util.Logger((NLog.Logger)_Log)); }
             set { _Log = value; }
+        }
+
+        /// <summary>
+        /// Runs the operation; an operation overrides this or declares its own Execute.
+        /// </summary>
+        public virtual bool Execute()
+        {
+            return false;
         }
 
         public virtual bool DeathByStupidity()

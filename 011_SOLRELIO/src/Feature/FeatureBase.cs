@@ -80,6 +80,11 @@ namespace SOLRELIO.Feature
             : this(name, null, device, logger)
         {
         }
+
+        public FeatureBase(string value, IDevice device, NLog.Logger logger)
+            : this(null, value, device, new Logger(logger))
+        {
+        }
         #endregion
 
         #region Public Methods

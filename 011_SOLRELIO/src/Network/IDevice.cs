@@ -139,6 +139,8 @@ namespace SOLRELIO.Network
 
         bool IsConditionValid(string name);
 
+        bool FRPSetLaunched { get; set; }
+
         void RegisterControlWithRule(IControl control);
 
         void RemoveControl(IControl control);

@@ -1,9 +1,7 @@
 using SOLRELIO.CIPDTM;
 using SOLRELIO.Core;
 using SOLRELIO.Common;
-using System.Windows.Forms;
 using SOLRELIO.DTM;
-using SOLRELIO.DTM1600E.Config;
 using NLog;
 using SOLRELIO.Network;
 

@@ -1,7 +1,6 @@
 using System;
 using SOLRELIO.DTM;
 using NLog;
-using SOLRELIO.CustomExceptions;
 using SOLRELIO.Network;
 using SOLRELIO.Common;
 

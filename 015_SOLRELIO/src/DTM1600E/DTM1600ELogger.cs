@@ -1,5 +1,4 @@
 using NLog;
-using SOLRELIO.CustomException;
 
 namespace SOLRELIO.DTM1600E
 {

@@ -5,9 +5,8 @@ using NLog;
 using SOLRELIO.UI;
 using SOLRELIO.Core;
 using SOLRELIO.Network;
-using SOLRELIO.RC.Common;
 using SOLRELIO.DTM;
-using SOLRELIO.DTM.Utilities;
+using SOLRELIO.Controls;
 
 namespace SOLRELIO.DTM1600E
 {
@@ -374,13 +373,10 @@ namespace SOLRELIO.DTM1600E
 
             return result;
         }
-        public override bool SetApplicationData(string parameterName, string parameterValue)
+        public override void SetApplicationData(string parameterName, string parameterValue)
         {
-            bool result = false;
             if (_DtmBO != null)
-                result = _DtmBO.SetApplicationData(parameterName, parameterValue);
-
-            return result;
+                _DtmBO.SetApplicationData(parameterName, parameterValue);
         }
     }
 }

@@ -1,10 +1,8 @@
 using SOLRELIO.UI;
 using SOLRELIO.Network;
-using SOLRELIO.RC.Common;
 using SOLRELIO.Client;
 using SOLRELIO.Common;
 using NLog;
-using SOLRELIO.DTM.Utilities;
 
 
 namespace SOLRELIO.DTM1600E

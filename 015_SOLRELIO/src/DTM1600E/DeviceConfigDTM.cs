@@ -4,15 +4,10 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
-using System.Windows.Forms;
 using SOLRELIO.Common;
-using SOLRELIO.Constants;
 using SOLRELIO.Core;
-using SOLRELIO.CustomException;
-using SOLRELIO.CustomExceptions;
 using SOLRELIO.DTM;
 using SOLRELIO.DTM1600;
-using SOLRELIO.DTM1600E.BusinessLogic;
 using SOLRELIO.Network;
 using SOLRELIO.Util;
 using Jigfdt.Fdt100;
@@ -45,9 +40,9 @@ namespace SOLRELIO.DTM1600E
 
         public DeviceConfigDTM()
         {
-            // CodeBase is a URI-style path, so GetDirectoryName leaves a "file:\" prefix that has
-            // to be stripped before the path can serve as the package root.
-            _DTMPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+            // Location is a plain file system path (the CodeBase URI kept a "file:" prefix, which
+            // under Mono is not "file:\"); a "file:\" prefix would still be stripped.
+            _DTMPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
             //CodeBase cotains file:\\ prefix, which cannot be used to create root path. So remove it.
             if (_DTMPath.Contains("file:\\"))
             {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using SOLRELIO.Network;
 using SOLRELIO.Common;
 using SOLRELIO.Data;
-using SOLRELIO.CustomExceptions;
 using SOLRELIO.Client;
 using NLog;
 
@@ -41,12 +40,20 @@ namespace SOLRELIO.DTM1600E
 
 
         public EthernetIPConfigChangeManager(IDevice device, int monitorInterval, Logger logger)
-            : base(device, monitorInterval, logger)
+            : base(device, monitorInterval, new SOLRELIO.Util.Logger(logger))
         {
         }
 
 
-        public override Dictionary<string, ItemCollection> GetConfigParameterList()
+        /// <summary>
+        /// The change counters the base watches: the trigger parameters of the map.
+        /// </summary>
+        public override List<string> GetConfigParameterList()
+        {
+            return new List<string>(GetConfigParameterMap().Keys);
+        }
+
+        public Dictionary<string, ItemCollection> GetConfigParameterMap()
         {
             // regenerate the configuration enabling parameters cache based on the new firmware version.
             Dictionary<string, ItemCollection> configParamList = new Dictionary<string, ItemCollection>();
@@ -69,10 +76,10 @@ namespace SOLRELIO.DTM1600E
         }
 
 
-        public override List<string> GetFeatureParameterList()
+        public List<string> GetFeatureParameterList()
         {
             // This returns the live list itself, so callers that modify it also change what
-            // GetConfigParameterList builds.
+            // GetConfigParameterMap builds.
             return _Features;
         }
     }

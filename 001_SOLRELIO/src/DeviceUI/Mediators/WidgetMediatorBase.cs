@@ -51,7 +51,7 @@ namespace SOLRELIO.DeviceUI.Mediators
 
         public ILogger Logger
         {
-            get { return _Log; }
+            get { return _Log as ILogger ?? (_Log == null ? null : new Util.Logger((NLog.Logger)_Log)); }
             set { _Log = value; }
         }
 
@@ -71,7 +71,7 @@ namespace SOLRELIO.DeviceUI.Mediators
         /// This default logger is replaced by the one passed to the constructor, even when that one
         /// is null.
         /// </summary>
-        protected ILogger _Log = new Util.Logger(NLog.LogManager.GetCurrentClassLogger());
+        protected dynamic _Log = new Util.Logger(NLog.LogManager.GetCurrentClassLogger());
 
         /// <summary>
         /// Constructor
@@ -91,6 +91,7 @@ namespace SOLRELIO.DeviceUI.Mediators
         public WidgetMediatorBase(string name, IWidgetController dataConfiguration, WidgetDefinition widgetDefinition, NLog.Logger logger)
             : this(name, dataConfiguration, widgetDefinition, new Util.Logger(logger))
         {
+            _Log = logger;
         }
 
         /// <summary>

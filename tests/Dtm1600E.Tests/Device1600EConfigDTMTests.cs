@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using SOLRELIO.Client;
+using SOLRELIO.DTM;
+using SOLRELIO.DTM1600E;
+using Xunit;
+
+namespace Dtm1600E.Tests
+{
+    public class Device1600EConfigDTMTests
+    {
+        private static KeyValuePair<string, string>[] Value(string name, string value)
+        {
+            return new[] { new KeyValuePair<string, string>(name, value) };
+        }
+
+        [Fact]
+        public void SavedDtmLoadsWithItsDataSetAndUploadFlag()
+        {
+            string bag = Path.Combine(Path.GetTempPath(), "Dtm1600E-" + Guid.NewGuid() + ".xml");
+            try
+            {
+                using (var frame = new Dtm1600EFrame())
+                {
+                    frame.Start();
+                    Assert.True(frame.Session.Connect());
+                    Assert.True(frame.Session.Upload());
+                    frame.Session.Release();
+                    frame.Session.Save(bag);
+                }
+
+                using (var frame = new Dtm1600EFrame("register.20=92"))
+                {
+                    frame.Start(bag);
+                    Assert.True(frame.Session.Connect());
+                    Assert.Equal("91", frame.Session.Read("DensityUnitCode")["DensityUnitCode"]);
+                    Assert.True(frame.Session.Download());
+                    Assert.Equal(91, frame.Register(Dtm1600EFrame.DensityUnitCodeRegister));
+                }
+            }
+            finally
+            {
+                File.Delete(bag);
+            }
+        }
+
+        [Fact]
+        public void ProductCode78AboveRevision130GoesOnlineWithTheV1Configuration()
+        {
+            using (var frame = new Dtm1600EFrame())
+            {
+                frame.Start();
+                Assert.True(frame.Session.Connect());
+                Assert.True(frame.Session.Container.Online);
+                Assert.Contains("EnhancedDensityMode", frame.Session.GetItemList());
+            }
+        }
+
+        [Fact]
+        public void Revision130KeepsTheV0Configuration()
+        {
+            using (var frame = new Dtm1600EFrame("register.14=130"))
+            {
+                frame.Start();
+                Assert.True(frame.Session.Connect());
+                Assert.DoesNotContain("EnhancedDensityMode", frame.Session.GetItemList());
+            }
+        }
+
+        [Fact]
+        public void AnotherProductCodeIsRefusedWithItsMessage()
+        {
+            using (var frame = new Dtm1600EFrame("productCode=77"))
+            {
+                frame.Start();
+                Assert.False(frame.Session.Connect());
+                Assert.False(frame.Session.Container.Online);
+                Assert.Contains(frame.Session.Container.Messages, m => m.Contains("product code 77") && m.Contains("not supported"));
+            }
+        }
+
+        [Fact]
+        public void UploadedItemsAreReadAndAWriteIsReadBack()
+        {
+            using (var frame = new Dtm1600EFrame())
+            {
+                frame.Start();
+                Assert.True(frame.Session.Connect());
+                Assert.True(frame.Session.Upload());
+                Assert.Equal("91", frame.Session.Read("DensityUnitCode")["DensityUnitCode"]);
+
+                var result = frame.Session.Write(Value("PressureUnitCode", "7"));
+
+                Assert.Equal("Good", result["PressureUnitCode"]);
+                Assert.Equal(7, frame.Register(Dtm1600EFrame.PressureUnitCodeRegister));
+                Assert.Equal("7", frame.Session.Read("PressureUnitCode")["PressureUnitCode"]);
+            }
+        }
+
+        [Fact]
+        public void DownloadIsRefusedBeforeAnUploadAndRunsAfterOne()
+        {
+            using (var frame = new Dtm1600EFrame())
+            {
+                frame.Start();
+                Assert.True(frame.Session.Connect());
+                Assert.False(frame.Session.Download());
+                Assert.Contains(frame.Session.Container.Messages, m => m.Contains("before the parameters have been uploaded"));
+
+                Assert.True(frame.Session.Upload());
+                frame.SetRegister(Dtm1600EFrame.DensityUnitCodeRegister, 95);
+                Assert.True(frame.Session.Download());
+                Assert.Equal(91, frame.Register(Dtm1600EFrame.DensityUnitCodeRegister));
+            }
+        }
+
+        [Fact]
+        public void AChangeOfTheChangeCounterIsNoticed()
+        {
+            using (var frame = new Dtm1600EFrame())
+            using (var changed = new ManualResetEventSlim())
+            {
+                frame.Start();
+                Assert.True(frame.Session.Connect());
+
+                // The DTM's device watched as the 1600E's device of the user interface is (DTM1600EUIDevice: its
+                // subscription thread runs the manager's subscription), with a one second monitor interval.
+                var device = (ClientFDADevice)((GenericDeviceDTM)frame.Session.Dtm).DtmBase.SOLRELIOApp.Device;
+                var manager = new EthernetIPConfigChangeManager(device, 1, NLog.LogManager.GetLogger("Dtm1600E.Tests"));
+                device.InitializeConfigChangeManager(manager);
+                manager.DeviceConfigurtionChanged += () => { changed.Set(); return true; };
+                device.InitializeSubscriptionThread();
+                try
+                {
+                    Assert.False(changed.Wait(2500));
+                    frame.SetRegister(Dtm1600EFrame.ResetConfigChangedRegister, 1);
+                    Assert.True(changed.Wait(10000));
+                }
+                finally
+                {
+                    manager.Dispose();
+                }
+            }
+        }
+
+        [Fact]
+        public void ReleasedDtmIsOfflineAndRefusesAnUpload()
+        {
+            using (var frame = new Dtm1600EFrame())
+            {
+                frame.Start();
+                Assert.True(frame.Session.Connect());
+
+                Assert.True(frame.Session.Release());
+
+                Assert.False(frame.Session.Container.Online);
+                Assert.False(frame.Session.Upload());
+            }
+        }
+    }
+}

@@ -1,0 +1,173 @@
+using System;
+using System.IO;
+using SOLRELIO.DTMOrionELVABEX;
+using Xunit;
+
+namespace Orion.Tests
+{
+    public class OrionDtmTests
+    {
+        private static void AssertRefused(OrionFrame frame)
+        {
+            frame.Start();
+            Assert.False(frame.Session.Connect());
+            Assert.False(frame.Session.Container.Online);
+            Assert.Contains(frame.Session.Container.Messages, m => m.Contains("manufacturer 38, device type 90") && m.Contains("not supported"));
+        }
+
+        [Fact]
+        public void GdmRunsFromTheFramesStart()
+        {
+            using (var frame = OrionFrame.Gdm("softwareRevision=17"))
+            {
+                frame.Start();
+                Assert.True(frame.Session.Connect());
+                Assert.True(frame.Session.Container.Online);
+                Assert.DoesNotContain("DEN_DensityOffset", frame.Session.GetItemList());
+
+                Assert.False(frame.Session.Download());
+                Assert.Contains(frame.Session.Container.Messages, m => m.Contains("before the parameters have been uploaded"));
+
+                Assert.True(frame.Session.Upload());
+                var values = frame.Session.Read("DeviceTag", "DampingValue");
+                Assert.Equal("ORION1", values["DeviceTag"]);
+                Assert.Equal("2.5", values["DampingValue"]);
+
+                Assert.Equal("Good", frame.Write("DampingValue", "3.5")["DampingValue"]);
+                Assert.Equal(3.5f, frame.Session.Device.GetVariable("DampingValue"));
+                Assert.Equal("3.5", frame.Session.Read("DampingValue")["DampingValue"]);
+
+                Assert.True(frame.Session.Release());
+                Assert.False(frame.Session.Container.Online);
+            }
+        }
+
+        [Fact]
+        public void ElvabexRunsFromTheFramesStartWithTheV1ConfigurationAboveRevision17()
+        {
+            using (var frame = OrionFrame.Elvabex("softwareRevision=18"))
+            {
+                frame.Start();
+                Assert.IsAssignableFrom<ISGMDeviceDtm>(frame.Session.Dtm);
+                Assert.True(frame.Session.Connect());
+                Assert.Contains("DEN_DensityOffset", frame.Session.GetItemList());
+                Assert.False(frame.Session.Download());
+
+                Assert.True(frame.Session.Upload());
+                Assert.Equal("0.25", frame.Session.Read("DEN_DensityOffset")["DEN_DensityOffset"]);
+
+                Assert.Equal("Good", frame.Write("DEN_DensityOffset", "0.5")["DEN_DensityOffset"]);
+                Assert.Equal(0.5f, frame.Session.Device.GetVariable("DEN_DensityOffset"));
+                Assert.Equal("0.5", frame.Session.Read("DEN_DensityOffset")["DEN_DensityOffset"]);
+
+                Assert.True(frame.Session.Release());
+                Assert.False(frame.Session.Container.Online);
+            }
+        }
+
+        [Fact]
+        public void HfvmRunsFromTheFramesStart()
+        {
+            using (var frame = OrionFrame.Hfvm())
+            {
+                frame.Start();
+                Assert.True(frame.Session.Connect());
+                Assert.False(frame.Session.Download());
+
+                Assert.True(frame.Session.Upload());
+                Assert.Equal("DENSITY", frame.Session.Read("Descriptor")["Descriptor"]);
+
+                Assert.Equal("Good", frame.Write("Descriptor", "VISCOSITY")["Descriptor"]);
+                Assert.Equal("VISCOSITY", frame.Session.Device.GetVariable("Descriptor"));
+                Assert.Equal("VISCOSITY", frame.Session.Read("Descriptor")["Descriptor"]);
+
+                Assert.True(frame.Session.Release());
+                Assert.False(frame.Session.Container.Online);
+            }
+        }
+
+        [Fact]
+        public void GdmRefusesAForkBoard()
+        {
+            using (var frame = OrionFrame.Gdm("var.OptionBoardCode=22"))
+            {
+                AssertRefused(frame);
+            }
+        }
+
+        [Fact]
+        public void ElvabexRefusesTheGasDensityType()
+        {
+            using (var frame = OrionFrame.Elvabex("var.GasMeasurementType=0"))
+            {
+                AssertRefused(frame);
+            }
+        }
+
+        [Fact]
+        public void HfvmRefusesAGasBoard()
+        {
+            using (var frame = OrionFrame.Hfvm("var.OptionBoardCode=21", "var.GasMeasurementType=2"))
+            {
+                AssertRefused(frame);
+            }
+        }
+
+        [Fact]
+        public void HfvmRefusesAForkTypeItDoesNotServe()
+        {
+            using (var frame = OrionFrame.Hfvm("var.ForkType=1"))
+            {
+                AssertRefused(frame);
+            }
+        }
+
+        [Fact]
+        public void AFailedUploadBlocksTheDownloadAgain()
+        {
+            using (var frame = OrionFrame.Hfvm())
+            {
+                frame.Start();
+                Assert.True(frame.Session.Connect());
+                Assert.True(frame.Session.Upload());
+
+                frame.Session.Device.SetResponseCode(15, 64);
+                Assert.False(frame.Session.Upload());
+                frame.Session.Device.ClearResponseCode(15);
+
+                Assert.False(frame.Session.Download());
+                Assert.Contains(frame.Session.Container.Messages, m => m.Contains("before the parameters have been uploaded"));
+            }
+        }
+
+        [Fact]
+        public void SavedDtmKeepsItsUploadFlagAndDataSet()
+        {
+            string bag = Path.Combine(Path.GetTempPath(), "Orion-" + Guid.NewGuid() + ".xml");
+            try
+            {
+                using (var frame = OrionFrame.Gdm())
+                {
+                    frame.Start();
+                    Assert.True(frame.Session.Connect());
+                    Assert.True(frame.Session.Upload());
+                    frame.Session.Release();
+                    frame.Session.Save(bag);
+                }
+
+                using (var frame = OrionFrame.Gdm("var.DampingValue=7"))
+                {
+                    frame.Start(bag);
+                    Assert.True(frame.Session.Connect());
+                    Assert.Equal("2.5", frame.Session.Read("DampingValue")["DampingValue"]);
+                    Assert.True(frame.Session.Download());
+                    Assert.Equal(2.5f, frame.Session.Device.GetVariable("DampingValue"));
+                }
+            }
+            finally
+            {
+                File.Delete(bag);
+            }
+        }
+    }
+}
