@@ -1,8 +1,6 @@
 using SOLRELIO.Client;
 using SOLRELIO.Common;
-using SOLRELIO.Common.Extensions;
 using SOLRELIO.Data;
-using SOLRELIO.DeviceUI.Methods;
 using SOLRELIO.UI;
 using SOLRELIO.Controls;
 using SOLRELIO.DTM;

@@ -2,6 +2,7 @@ using NLog;
 using SOLRELIO.UI;
 using SOLRELIO.Data;
 using SOLRELIO.DeviceUI.Mediators;
+using SOLRELIO.Client;
 
 namespace SOLRELIO.DTM1600RALTEVIO
 {

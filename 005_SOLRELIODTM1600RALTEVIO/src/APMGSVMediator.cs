@@ -8,7 +8,6 @@ namespace SOLRELIO.DTM1600RALTEVIO
     using SOLRELIO.Controls;
     using System.Windows;
     using System.Windows.Controls;
-    using SOLRELIO.DTM.UI;
     using NLog;
 
     /// <summary>

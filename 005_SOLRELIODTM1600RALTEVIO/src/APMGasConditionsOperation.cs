@@ -2,7 +2,6 @@ using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
-using SOLRELIO.DTM.UI;
 using SOLRELIO.UI;
 using NLog;
 using System;

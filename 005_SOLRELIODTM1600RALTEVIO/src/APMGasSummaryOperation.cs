@@ -2,12 +2,10 @@ namespace SOLRELIO.DTM1600RALTEVIO
 {
     using System;
     using SOLRELIO.Client;
-    using SOLRELIO.Client.Wpf;
     using SOLRELIO.Common;
     using SOLRELIO.Controls;
     using SOLRELIO.Data;
     using SOLRELIO.UI;
-    using SOLRELIO.Wizard;
     using NLog;
 
     /// <summary>

@@ -3,8 +3,6 @@ using SOLRELIO.Data;
 using SOLRELIO.DTM;
 using SOLRELIO.UI;
 using SOLRELIO.DeviceUI.Mediators;
-using SOLRELIO.DeviceUI.Methods;
-using SOLRELIO.Common.Delta;
 using SOLRELIO.Controls;
 using SOLRELIO.Common;
 

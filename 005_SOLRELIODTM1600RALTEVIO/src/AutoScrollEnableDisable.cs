@@ -5,7 +5,6 @@ using SOLRELIO.Common;
 using SOLRELIO.Data;
 using SOLRELIO.Client;
 using SOLRELIO.DTM;
-using SOLRELIO.Convert;
 
 
 

@@ -32,10 +32,10 @@ namespace SOLRELIO.DTM1600RALTEVIO
             if (!IsLabelUpdated)
             {
                 IsLabelUpdated = true;
-                RefreshEnumItems1("ContractTotal1");
-                RefreshEnumItems1("ContractTotal2");
-                RefreshEnumItems1("ContractTotal3");
-                RefreshEnumItems1("ContractTotal4");
+                RefreshEnumItems("ContractTotal1");
+                RefreshEnumItems("ContractTotal2");
+                RefreshEnumItems("ContractTotal3");
+                RefreshEnumItems("ContractTotal4");
             }
         }
 
@@ -91,10 +91,10 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     eventArgs.Item.DeviceValue != null &&
                     eventArgs.Item.Value != eventArgs.Item.DeviceValue)
                 {
-                    RefreshEnumItems1("ContractTotal1");
-                    RefreshEnumItems1("ContractTotal2");
-                    RefreshEnumItems1("ContractTotal3");
-                    RefreshEnumItems1("ContractTotal4");
+                    RefreshEnumItems("ContractTotal1");
+                    RefreshEnumItems("ContractTotal2");
+                    RefreshEnumItems("ContractTotal3");
+                    RefreshEnumItems("ContractTotal4");
                 }
             }
         }

@@ -15,6 +15,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using SOLRELIO.UI;
 
 namespace SOLRELIO.DTM1600RALTEVIO
 {
@@ -150,9 +151,9 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 {
                     return;
                 }
-                if (writeResponse.Status.Code == StatusCode.Good)
+                if (writeResponse.Status.Code == StatusCode.Good.Code)
                 {
-                    this.Device.ShowUserDialog(message: "res_AcknowledgeAllAlarmsMsg", title: "res_Alerts", buttons: SOLRELIOMessageBoxButtons.OK, image: System.Windows.MessageBoxImage.Asterisk, defaultButton: SOLRELIOMessageBoxDefaultButton.Button1, modal: false);
+                    this.Device.ShowUserDialog("res_AcknowledgeAllAlarmsMsg", "res_Alerts", SOLRELIOMessageBoxButtons.OK, System.Windows.MessageBoxImage.Asterisk, SOLRELIOMessageBoxDefaultButton.Button1, false);
                     if (this.Controller.ParentWindow != null)
                     {
                         // Brings the parent window back to the front once the non-modal

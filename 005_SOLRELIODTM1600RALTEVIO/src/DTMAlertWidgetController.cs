@@ -5,7 +5,6 @@ using SOLRELIO.Data;
 using SOLRELIO.Network;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
-using NLog;
 
 namespace SOLRELIO.DTM1600RALTEVIO
 {
@@ -24,7 +23,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
         #region CTOR
 
-        public DTMAlertWidgetController(IDevice device, NLog.Logger logger) : base(device, logger)
+        public DTMAlertWidgetController(IDevice device, ILogger logger) : base(device)
         {
         }
 

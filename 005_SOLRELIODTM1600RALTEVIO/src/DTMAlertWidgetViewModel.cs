@@ -1,6 +1,5 @@
 using SOLRELIO.Core;
 using SOLRELIO.Data;
-using NLog;
 
 namespace SOLRELIO.DTM1600RALTEVIO
 {
@@ -29,13 +28,13 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 this.OnPropertyChanged("GroupCollection");
             }
         }
-        protected NLog.Logger _Log = LogManager.GetCurrentClassLogger();
+        protected SOLRELIO.Util.ILogger _Log;
         #endregion Properties
 
         /// <summary>
         /// The passed logger replaces the class logger and is handed to the group collection.
         /// </summary>
-        public DTMAlertWidgetViewModel(NLog.Logger logger)
+        public DTMAlertWidgetViewModel(SOLRELIO.Util.ILogger logger)
             : base(logger)
         {
             _Log = logger;

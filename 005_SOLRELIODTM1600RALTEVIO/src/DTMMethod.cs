@@ -6,7 +6,6 @@ using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Configuration;
 using SOLRELIO.Controls;
-using SOLRELIO.DE.Workflow;
 using SOLRELIO.DTM;
 using SOLRELIO.UI;
 using NLog;
@@ -16,7 +15,6 @@ using Item = SOLRELIO.Data.Item;
 using ItemCollection = SOLRELIO.Data.ItemCollection;
 using ItemValue = SOLRELIO.Data.ItemValue;
 using ItemValueCollection = SOLRELIO.Data.ItemValueCollection;
-using TextBand = SOLRELIO.Data.TextBand;
 
 namespace SOLRELIO.DTM1600RALTEVIO
 {	

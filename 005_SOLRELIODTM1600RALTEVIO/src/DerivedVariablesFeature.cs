@@ -203,6 +203,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
         bool IFeature.IsInitialized
         {
             get { return base.IsInitialized; }
+            set { base.IsInitialized = value; }
         }
 
         event FeatureChangedDelegate IFeature.FeatureChanged

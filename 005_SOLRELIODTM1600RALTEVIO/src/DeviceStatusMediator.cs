@@ -8,7 +8,6 @@ using SOLRELIO.Data;
 using SOLRELIO.UI;
 
 using SOLRELIO.DeviceUI.Mediators;
-using SOLRELIO.DeviceWidgets.Common;
 using NLog;
 using Logger = NLog.Logger;
 

@@ -1,12 +1,10 @@
 using System;
 using System.Threading;
 using SOLRELIO.Common;
-using SOLRELIO.Common.Extensions;
 using SOLRELIO.Data;
 using SOLRELIO.DTM;
 using SOLRELIO.UI;
 using SOLRELIO.DeviceUI.Mediators;
-using SOLRELIO.DeviceUI.Methods;
 using SOLRELIO.Controls;
 
 namespace SOLRELIO.DTM1600RALTEVIO

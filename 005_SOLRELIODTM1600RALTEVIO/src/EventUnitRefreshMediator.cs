@@ -1,10 +1,10 @@
 using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
-using SOLRELIO.DeviceUI.ExceptionHandling;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.UI;
 using NLog;
+using SOLRELIO.Client;
 
 namespace SOLRELIO.DTM1600RALTEVIO
 {

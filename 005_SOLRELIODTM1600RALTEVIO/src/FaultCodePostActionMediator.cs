@@ -6,9 +6,7 @@ using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.DTM;
 using SOLRELIO.UI;
 using NLog;
-using SOLRELIO.DTM1600RALTEVIO.DataConfigurations;
 using System.Windows;
-using SOLRELIO.Controls.Base;
 
 
 namespace SOLRELIO.DTM1600RALTEVIO

@@ -3,7 +3,6 @@ using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Core;
 using SOLRELIO.Data;
-using SOLRELIO.EventLog;
 using SOLRELIO.Feature;
 using SOLRELIO.Network;
 using NLog;
@@ -211,6 +210,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
         bool SOLRELIO.Feature.IFeature.IsInitialized
         {
             get { return base.IsInitialized; }
+            set { base.IsInitialized = value; }
         }
 
         event FeatureChangedDelegate SOLRELIO.Feature.IFeature.FeatureChanged

@@ -7,7 +7,6 @@ using SOLRELIO.Data;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.UI;
 using NLog;
-using System.Windows.Controls;
 using System.Xml.Serialization;
 using System.Windows;
 

@@ -9,7 +9,6 @@ namespace SOLRELIO.DTM1600RALTEVIO
     using System;
     using System.Windows;
     using System.Windows.Controls;
-    using SOLRELIO.DTM.UI;
     using NLog;
 
     /// <summary>

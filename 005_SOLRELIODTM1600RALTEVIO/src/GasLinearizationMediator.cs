@@ -4,25 +4,25 @@ using System.Linq;
 using System.Text;
 using System.Timers;
 using SOLRELIO.Common;
+using SOLRELIO.Core;
 using System.Windows;
 using SOLRELIO.Client;
 using SOLRELIO.UI;
 using SOLRELIO.DeviceUI;
 using SOLRELIO.Data;
-using SOLRELIO.DTM.API;
 using Microsoft.Win32;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.Controls;
 using System.Threading;
 using SOLRELIO.DTM;
 using System.Text.RegularExpressions;
-using SOLRELIO.EthernetIp;
 
 namespace SOLRELIO.DTM1600RALTEVIO
 {
     public class GasLinearizationMediator : WidgetMediatorBase
     {
         private bool _IsInitialized;
+        private SOLRELIO.Network.IDevice _Device { get { return Device; } }
         ItemValueResultCollection correctionItemResults;
 
         DiagnosticInfoCollection diagnosticResults;
@@ -461,7 +461,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                         if (device.Value != null && _LinearizationDictionary.ContainsKey(device.Name))
                         {
                             string itemName = _LinearizationDictionary[item.Name];
-                            Single itemValue = val * (Single)-.01;
+                            Single itemValue = val * (Single)(-.01);
                             if (StatusCode.IsError(_Device.Write(itemName, itemValue)))
                             {
                                 isErrorFound = true;

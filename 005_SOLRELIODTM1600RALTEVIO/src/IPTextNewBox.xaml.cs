@@ -16,7 +16,6 @@ using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.EthernetIP;
 using SOLRELIO.Validators;
-using IPAddressControlLib;
 using NLog;
 
 

@@ -6,7 +6,6 @@ using SOLRELIO.DTM;
 using System.Windows;
 using SOLRELIO.Data;
 using SOLRELIO.UI;
-using SOLRELIO.Languages;
 
 namespace SOLRELIO.DTM1600RALTEVIO
 {

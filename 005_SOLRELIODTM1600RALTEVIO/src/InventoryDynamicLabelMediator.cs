@@ -3,8 +3,6 @@ using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
 using SOLRELIO.DeviceUI.Mediators;
-using SOLRELIO.DeviceUI.Needles;
-using SOLRELIO.DeviceUI.UiServices;
 using SOLRELIO.UI;
 using NLog;
 using System;
@@ -56,7 +54,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
             // The callback runs once the read finishes, which can be after the widget has been
             // released.
-            _DeviceWidget.AsyncIO.ReadAsync(new SOLRELIO.Common.OperationContext { Priority = default(OperationPriority) }, items, delegate(ReadResponse readResponse)
+            _DeviceWidget.AsyncIO.ReadAsync(new SOLRELIO.Common.OperationContext { Priority = default(int) }, items, delegate(ReadResponse readResponse)
             {
                 // The check is repeated here because _DeviceWidget may have changed while the read
                 // was pending.
@@ -178,7 +176,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
             // Uses the same default priority and the same seven tags as the read in
             // AfterSubscribe.
-            _DeviceWidget.AsyncIO.ReadAsync(new SOLRELIO.Common.OperationContext { Priority = default(OperationPriority) }, items, delegate(ReadResponse readResponse)
+            _DeviceWidget.AsyncIO.ReadAsync(new SOLRELIO.Common.OperationContext { Priority = default(int) }, items, delegate(ReadResponse readResponse)
             {
                 // The device can go away while the read is in flight, so it is checked again
                 // before use.

@@ -76,6 +76,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
         bool IFeature.IsInitialized
         {
             get { return base.IsInitialized; }
+            set { base.IsInitialized = value; }
         }
 
         event FeatureChangedDelegate IFeature.FeatureChanged
@@ -226,6 +227,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
         bool IFeature.IsInitialized
         {
             get { return base.IsInitialized; }
+            set { base.IsInitialized = value; }
         }
 
         event FeatureChangedDelegate IFeature.FeatureChanged
@@ -365,6 +367,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
         bool IFeature.IsInitialized
         {
             get { return base.IsInitialized; }
+            set { base.IsInitialized = value; }
         }
 
         event FeatureChangedDelegate IFeature.FeatureChanged
@@ -474,6 +477,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
         bool IFeature.IsInitialized
         {
             get { return base.IsInitialized; }
+            set { base.IsInitialized = value; }
         }
 
         event FeatureChangedDelegate IFeature.FeatureChanged

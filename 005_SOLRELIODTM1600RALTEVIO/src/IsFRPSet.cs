@@ -97,6 +97,7 @@ namespace SOLRELIO.DTM1600RALTEVIO {
 		#region IFeature
 		bool SOLRELIO.Feature.IFeature.IsInitialized {
 			get { return base.IsInitialized; }
+			set { base.IsInitialized = value; }
 		}
 
 		event SOLRELIO.Feature.FeatureChangedDelegate SOLRELIO.Feature.IFeature.FeatureChanged {

@@ -125,6 +125,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
         bool IFeature.IsInitialized
         {
             get { return base.IsInitialized; }
+            set { base.IsInitialized = value; }
         }
 
         event FeatureChangedDelegate IFeature.FeatureChanged
@@ -251,6 +252,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
         bool IFeature.IsInitialized
         {
             get { return base.IsInitialized; }
+            set { base.IsInitialized = value; }
         }
 
         event FeatureChangedDelegate IFeature.FeatureChanged
@@ -369,6 +371,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
         bool IFeature.IsInitialized
         {
             get { return base.IsInitialized; }
+            set { base.IsInitialized = value; }
         }
 
         event FeatureChangedDelegate IFeature.FeatureChanged
@@ -484,6 +487,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
         bool IFeature.IsInitialized
         {
             get { return base.IsInitialized; }
+            set { base.IsInitialized = value; }
         }
 
         event FeatureChangedDelegate IFeature.FeatureChanged

@@ -14,6 +14,11 @@ namespace SOLRELIO.DTM1600RALTEVIO
         private static Dictionary<string, Dictionary<int, Tuple<float, UnitConversionMethod>>> UnitConversionTables =
                                      new Dictionary<string, Dictionary<int, Tuple<float, UnitConversionMethod>>>();
 
+        static MmiUtility()
+        {
+            InitalizeUnitTables();
+        }
+
         #region conversion for data formatting
 
         /// <summary>

@@ -6,7 +6,6 @@ namespace SOLRELIO.DTM1600RALTEVIO
     using SOLRELIO.Controls;
     using SOLRELIO.Data;
     using SOLRELIO.DeviceUI.Mediators;
-    using SOLRELIO.Extensions;
     using SOLRELIO.UI;
     using NLog;
 

@@ -5,6 +5,7 @@ using SOLRELIO.EthernetIP;
 using SOLRELIO.Network;
 using SOLRELIO.Util;
 using NLog;
+using Logger = NLog.Logger;
 using System;
 using System.Linq;
 

@@ -4,6 +4,7 @@ using System.Linq;
 using SOLRELIO.Network;
 using SOLRELIO.EthernetIP;
 using NLog;
+using Logger = NLog.Logger;
 using SOLRELIO.Data;
 using SOLRELIO.Core;
 using SOLRELIO.Util;

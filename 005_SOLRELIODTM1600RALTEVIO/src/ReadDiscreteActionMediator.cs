@@ -5,7 +5,6 @@ using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.UI;
 using NLog;
 using System.Windows.Threading;
-using System.Windows.Controls;
 using System.Xml.Serialization;
 using SOLRELIO.Controls;
 

@@ -1,6 +1,5 @@
 using SOLRELIO.Controls;
 using SOLRELIO.UI;
-using SOLRELIO.Common.RuleEngine;
 using NLog;
 using SOLRELIO.Common;
 using SOLRELIO.Data;

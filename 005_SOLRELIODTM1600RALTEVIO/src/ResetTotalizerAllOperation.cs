@@ -11,7 +11,6 @@ using SOLRELIO.Client;
 using SOLRELIO.DeviceUI;
 using SOLRELIO.DTM;
 using NLog;
-using SOLRELIO.DTM1600RALTEVIO.UI;
 
 namespace SOLRELIO.DTM1600RALTEVIO
 {

@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using SOLRELIO.DeviceUI.Mediators;
-using SOLRELIO.Enumerations;
 using NLog;
 using System.Windows;
 using SOLRELIO.Client;

@@ -1,5 +1,4 @@
 using SOLRELIO.DeviceUI.Mediators;
-using SOLRELIO.Enumerations;
 using NLog;
 using System;
 using System.Windows;

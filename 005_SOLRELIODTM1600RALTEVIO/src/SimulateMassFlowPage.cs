@@ -2,7 +2,6 @@ using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
-using SOLRELIO.DTM1600RALTEVIO.Methods;
 namespace SOLRELIO.DTM1600RALTEVIO
 {
     using SOLRELIO.DTM;

@@ -4,7 +4,7 @@ using SOLRELIO.Data;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.UI;
 using NLog;
-using System.Windows.Controls;
+using SOLRELIO.Controls;
 using System.Xml.Serialization;
 
 namespace SOLRELIO.DTM1600RALTEVIO

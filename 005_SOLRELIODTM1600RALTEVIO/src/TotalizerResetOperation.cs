@@ -3,7 +3,6 @@ using SOLRELIO.UI;
 using NLog;
 using SOLRELIO.Common;
 using SOLRELIO.Client;
-using SOLRELIO.Communication;
 using System.Windows;
 using SOLRELIO.DTM;
 using System.Windows.Interop;

@@ -3,11 +3,9 @@ namespace SOLRELIO.DTM1600RALTEVIO
     using System;
     using System.Windows;
     using SOLRELIO.Client;
-    using SOLRELIO.Client.Wpf;
     using SOLRELIO.Common;
     using SOLRELIO.Data;
     using SOLRELIO.DeviceUI.Mediators;
-    using SOLRELIO.Extensions;
     using SOLRELIO.UI;
     using NLog;
 

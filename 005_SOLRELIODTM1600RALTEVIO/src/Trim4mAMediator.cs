@@ -4,12 +4,9 @@ namespace SOLRELIO.DTM1600RALTEVIO
     using System.Windows;
     using System.Windows.Controls;
     using SOLRELIO.Client;
-    using SOLRELIO.Client.Wpf;
     using SOLRELIO.Common;
-    using SOLRELIO.Controls.DataControls;
     using SOLRELIO.Data;
     using SOLRELIO.DeviceUI.Mediators;
-    using SOLRELIO.Extensions;
     using SOLRELIO.UI;
     using NLog;
 

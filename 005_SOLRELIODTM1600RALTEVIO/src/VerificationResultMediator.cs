@@ -3,7 +3,6 @@ using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
-using SOLRELIO.DeviceUI.ExceptionHandling;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.UI;
 using NLog;

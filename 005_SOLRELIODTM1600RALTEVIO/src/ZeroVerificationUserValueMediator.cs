@@ -1,10 +1,8 @@
 using SOLRELIO.Common;
-using SOLRELIO.Common.Extensions;
 using SOLRELIO.Data;
 using SOLRELIO.DTM;
 using SOLRELIO.UI;
 using SOLRELIO.DeviceUI.Mediators;
-using SOLRELIO.DeviceUI.Methods;
 using SOLRELIO.Controls;
 
 namespace SOLRELIO.DTM1600RALTEVIO

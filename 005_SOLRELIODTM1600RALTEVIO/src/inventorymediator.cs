@@ -5,7 +5,6 @@ namespace SOLRELIO.DTM1600RALTEVIO
     using SOLRELIO.Common;
     using SOLRELIO.Data;
     using SOLRELIO.DeviceUI.Mediators;
-    using SOLRELIO.Extensions;
     using SOLRELIO.UI;
     using NLog;
 

@@ -3,12 +3,12 @@ using System.Linq;
 using SOLRELIO.Common;
 using SOLRELIO.Data;
 using SOLRELIO.UI;
-using System.Windows.Controls;
 using SOLRELIO.Controls;
 using System.Windows;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.Client;
 using SOLRELIO.Util;
+using SOLRELIO.DTM;
 
 namespace SOLRELIO.OrionGDMBL
 {
@@ -38,7 +38,7 @@ namespace SOLRELIO.OrionGDMBL
                 if (_DeviceWidget.ParentWindow != null)
                 {
                     IntPtr hWnd = DTMPopupWindow.GetWindowHandle(_DeviceWidget.ParentWindow);
-                    SOLRELIO.Controls.DTMPopupWindow.SetForegroundWindow(hWnd);
+                    SOLRELIO.DTM.DTMPopupWindow.SetForegroundWindow(hWnd);
                 }
                 // Units and trigger values are refreshed only once the device confirms the write,
                 // so a failed write leaves them matching the old code.

@@ -3,6 +3,7 @@ using SOLRELIO.Controls;
 using SOLRELIO.DeviceUI;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
+using SOLRELIO.DTM;
 
 
 namespace SOLRELIO.OrionGDMBL

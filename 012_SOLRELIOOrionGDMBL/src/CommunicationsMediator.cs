@@ -1,7 +1,6 @@
 using System;
 using SOLRELIO.Data;
 using SOLRELIO.UI;
-using System.Windows.Controls;
 using SOLRELIO.Controls;
 using System.Windows;
 using SOLRELIO.DeviceUI.Mediators;

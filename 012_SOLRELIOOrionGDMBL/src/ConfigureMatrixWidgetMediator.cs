@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using SOLRELIO.Data;
 using SOLRELIO.UI;
-using System.Windows.Controls;
 using SOLRELIO.Controls;
 using System.Windows;
 using SOLRELIO.DeviceUI.Mediators;

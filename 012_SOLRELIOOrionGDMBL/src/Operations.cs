@@ -1,20 +1,14 @@
 using System;
 
-using SOLRELIO.Orion.PlugIns;
-using SOLRELIO.Orion.Common;
-using SOLRELIO.Orion.Forms;
 using SOLRELIO.Util;
 using System.Windows;
 using SOLRELIO.Common;
-using SOLRELIO.Orion.PlugIns.Internal;
-using SOLRELIO.Orion.GDMControls;
-using SOLRELIO.Orion.GDMControls.Internal;
 using SOLRELIO.Configuration;
-using SOLRELIO.Configuration.Api;
 using SOLRELIO.UI;
-using SOLRELIO.Util.Diagnostics;
 using SOLRELIO.DeviceUI;
 using SOLRELIO.Controls;
+using SOLRELIO.DTMOrion;
+using SOLRELIO.DTM;
 
 
 

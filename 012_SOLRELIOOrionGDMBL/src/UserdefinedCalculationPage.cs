@@ -5,6 +5,7 @@ using SOLRELIO.UI;
 using SOLRELIO.Util;
 using System;
 using System.Windows;
+using SOLRELIO.DTM;
 
 namespace SOLRELIO.OrionGDMBL
 {

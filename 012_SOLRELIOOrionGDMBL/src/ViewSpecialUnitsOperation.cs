@@ -1,20 +1,8 @@
-using SOLRELIO.LIS.Common.Tools;
-using SOLRELIO.Orion.COMMON;
-using SOLRELIO.Orion.Core;
-using SOLRELIO.Orion.Entities;
-using SOLRELIO.Orion.UI;
-using SOLRELIO.Orion.UI.Masters;
-using SOLRELIO.Orion.UI.Dashboard;
-using SOLRELIO.Orion.IDL;
-using SOLRELIO.Orion.ZALROTEC.UI;
 
-using SOLRELIO.Orion.UI.Shells;
 using System.Windows.Controls;
-using SOLRELIO.Orion.UI.Controls;
 using SOLRELIO.Common;
 using SOLRELIO.DeviceUI;
 using SOLRELIO.UI;
-using SOLRELIO.Orion;
 using SOLRELIO.Util;
 
 namespace SOLRELIO.OrionGDMBL

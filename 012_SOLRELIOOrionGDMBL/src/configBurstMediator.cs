@@ -1,6 +1,5 @@
 using SOLRELIO.Data;
 using SOLRELIO.UI;
-using System.Windows.Controls;
 using SOLRELIO.Controls;
 using System.Windows;
 using SOLRELIO.DeviceUI.Mediators;

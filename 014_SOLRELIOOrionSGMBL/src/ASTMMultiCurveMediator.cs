@@ -6,8 +6,6 @@ using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
 using System.Windows;
-using SOLRELIO.GraphicalControls.Internal;
-using SOLRELIO.GraphicalControls;
 using SOLRELIO.Client;
 
 

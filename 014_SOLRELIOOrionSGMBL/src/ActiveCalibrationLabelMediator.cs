@@ -2,9 +2,9 @@ using System;
 using SOLRELIO.UI;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.Util;
-using SOLRELIO.OrionELVABEX.Util;
 using SOLRELIO.Client;
 using System.Windows;
+using SOLRELIO.Common;
 
 namespace SOLRELIO.OrionSGMBL
 {

@@ -8,6 +8,7 @@ namespace SOLRELIO.OrionSGMBL
     using SOLRELIO.UI;
     using SOLRELIO.Util;
     using SOLRELIO.Client;
+using SOLRELIO.DTM;
 
     /// <summary>
     /// Picks the outputs flow from channel B's type assignment before the page is shown.
@@ -34,7 +35,7 @@ namespace SOLRELIO.OrionSGMBL
             SOLRELIO.Common.DiagnosticInfoCollection diagnostics;
 
             //UI flow layout, it should be blocking call.
-            readData = this.Controller.Device.ReadSync(new SOLRELIO.Common.OperationContext() { Priority = Device.Priority.Medium,
+            readData = this.Controller.Device.ReadSync(new SOLRELIO.Common.OperationContext() { Priority = OperationPriority.Normal,
                 SessionID = this.Controller.SessionID }, itemCollection, out diagnostics);
 
             if (readData != null && readData.Contains("OutputChannelBTypeAssignment"))
@@ -177,7 +178,7 @@ namespace SOLRELIO.OrionSGMBL
                     this.Controller.Device.ShowUserDialog("res_Warning_set_to_nearest_possible_value", "res_ApplicationTitle", SOLRELIOMessageBoxButtons.OK, MessageBoxImage.Warning, SOLRELIOMessageBoxDefaultButton.Button1, false);
                 }
 
-                this.Controller.AsyncIO.WriteAsync(new SOLRELIO.Common.OperationContext() { Priority = Device.Priority.High }, hotItems, delegate(SOLRELIO.Client.WriteResponse writeResponse)
+                this.Controller.AsyncIO.WriteAsync(new SOLRELIO.Common.OperationContext() { Priority = OperationPriority.High }, hotItems, delegate(SOLRELIO.Client.WriteResponse writeResponse)
                 {
                     if ((this.Controller == null) || this.Controller.Device == null)
                     {

@@ -5,6 +5,7 @@ using SOLRELIO.Data;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 using System;
+using SOLRELIO.DTM;
 
 namespace SOLRELIO.OrionSGMBL
 {

@@ -9,6 +9,7 @@ using SOLRELIO.Data;
 using SOLRELIO.Client;
 using SOLRELIO.Controls;
 using System.Windows;
+using SOLRELIO.DTM;
 
 namespace SOLRELIO.OrionSGMBL
 {

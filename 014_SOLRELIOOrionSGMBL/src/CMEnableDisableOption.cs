@@ -8,6 +8,7 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Windows;
+using SOLRELIO.DTM;
 
 namespace SOLRELIO.OrionSGMBL
 {
@@ -75,7 +76,7 @@ namespace SOLRELIO.OrionSGMBL
             valuesToWrite.Add(new ItemValue("ConcentrationMeasurementFeature_Hart", lblCMFeature));
 
             // The write is sent at high priority, unlike the petroleum page.
-            Controller.AsyncIO.WriteAsync(new OperationContext() { Priority = Operation.High }, valuesToWrite, (writeResponse) =>
+            Controller.AsyncIO.WriteAsync(new OperationContext() { Priority = OperationPriority.High }, valuesToWrite, (writeResponse) =>
             {
                 if (Controller == null || Controller.Device == null)
                 {

@@ -7,6 +7,7 @@ using SOLRELIO.Data;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 using System;
+using SOLRELIO.DTM;
 
 #endregion
 namespace SOLRELIO.OrionSGMBL

@@ -79,7 +79,7 @@ namespace SOLRELIO.OrionSGMBL
                 if (null == this._DeviceWidget || null == myItem)
                     return;
 
-                if (this._DeviceWidget.GetControlList(myItem) != null)
+                if (this._DeviceWidget.GetControl(myItem) != null)
                 {
                     // The control is assumed to be a TextControl; any other type would make
                     // control null at the Visible assignment.

@@ -6,6 +6,7 @@ using SOLRELIO.UI;
 using SOLRELIO.Util;
 using System;
 using System.Linq;
+using SOLRELIO.DTM;
 
 namespace SOLRELIO.OrionSGMBL
 {
@@ -39,7 +40,7 @@ namespace SOLRELIO.OrionSGMBL
             itemCollection.Add(new Item("OutputChannelATypeAssignment"));
             itemCollection.Add(new Item("OutputChannelBTypeAssignment"));
 
-            Controller.AsyncIO.ReadAsync(new OperationContext() { Priority = Operation.High }, itemCollection, (readResponse) =>
+            Controller.AsyncIO.ReadAsync(new OperationContext() { Priority = OperationPriority.High }, itemCollection, (readResponse) =>
             {
                 if (Controller == null || Controller.Device == null || readResponse == null || readResponse.ResultCollection == null)
                     return;

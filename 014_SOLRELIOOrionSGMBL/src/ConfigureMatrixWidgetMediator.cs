@@ -6,7 +6,6 @@ using SOLRELIO.UI;
 using SOLRELIO.Util;
 using System;
 using System.Windows;
-using System.Windows.Controls;
 
 
 namespace SOLRELIO.OrionSGMBL
@@ -44,7 +43,7 @@ namespace SOLRELIO.OrionSGMBL
             }
             ItemCollection itemCollection = new ItemCollection();
             itemCollection.Add(new Item("EnhancedDensityMode"));
-            _DeviceWidget.AsyncIO.ReadAsync(new OperationContext() { Priority = DataItemPriority.Normal }, itemCollection, (readResponse) =>
+            _DeviceWidget.AsyncIO.ReadAsync(new OperationContext() { Priority = OperationPriority.Normal }, itemCollection, (readResponse) =>
             {
                 // The callback can run after the widget has been closed, so the widget and device
                 // are checked again before any control is touched.

@@ -43,7 +43,7 @@ namespace SOLRELIO.OrionSGMBL
             item.Add(new Item("14_CalibrationInProgress"));
             ItemValueResultCollection result = null;
             DiagnosticInfoCollection diagnosticInfoCollection;
-            result = Controller.Device.ReadSync(new OperationContext { Priority = (ushort)ExecutionPriority.Medium, SessionID = Controller.SessionID }, item, out diagnosticInfoCollection);
+            result = Controller.Device.ReadSync(new OperationContext { Priority = OperationPriority.Normal, SessionID = Controller.SessionID }, item, out diagnosticInfoCollection);
             if (result != null && result.Contains("14_CalibrationInProgress") && result["14_CalibrationInProgress"].Value != null)
             {
                 if (Convert.ToBoolean(result["14_CalibrationInProgress"].Value))
@@ -66,7 +66,7 @@ namespace SOLRELIO.OrionSGMBL
                     ItemValueCollection itemsToWrite = new ItemValueCollection();                   
                     // Writing 0 stops the calibration that the start page began by writing 1.
                     itemsToWrite.Add(new ItemValue("StartCalibrationOnCalGas", 0));
-                    Controller.AsyncIO.WriteAsync(context1: new OperationContext { Priority = (ushort)ExecutionPriority.Low },
+                    Controller.AsyncIO.WriteAsync(context1: new OperationContext { Priority = (ushort)OperationPriority.Low },
                         items: itemsToWrite,
                         callback: new DeviceWriteCallback((writeCallback) =>
                         {
@@ -132,7 +132,7 @@ namespace SOLRELIO.OrionSGMBL
                 }
                 ItemCollection itemCollection = new ItemCollection();
                 itemCollection.Add(new Item("CalibrationType"));
-                Controller.AsyncIO.ReadAsync(context1: new OperationContext { Priority = (ushort)ExecutionPriority.Medium },
+                Controller.AsyncIO.ReadAsync(context1: new OperationContext { Priority = OperationPriority.Normal },
                     items: itemCollection,
                     callback: new DeviceReadCallback((readResponse) =>
                     {

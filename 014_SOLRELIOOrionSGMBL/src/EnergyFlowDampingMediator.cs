@@ -2,7 +2,6 @@ using System;
 using SOLRELIO.UI;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.Util;
-using SOLRELIO.OrionELVABEX.Util;
 using SOLRELIO.Common;
 using SOLRELIO.DeviceUI;
 using SOLRELIO.Client;

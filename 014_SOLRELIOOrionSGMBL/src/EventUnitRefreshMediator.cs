@@ -7,15 +7,11 @@ namespace SOLRELIO.OrionSGMBL
     using SOLRELIO.Controls;
     using SOLRELIO.Client;
     using SOLRELIO.Common;
-    using SOLRELIO.Common.Collections;
     using SOLRELIO.Configuration;
     using SOLRELIO.Data;
     using SOLRELIO.DeviceUI;
     using SOLRELIO.DeviceUI.Mediators;
-    using SOLRELIO.OrionSGMBL.Commands;
-    using SOLRELIO.OrionSGMBL.Common;
     using SOLRELIO.UI;
-    using SOLRELIO.Text;
     using SOLRELIO.Util;
 
     #endregion

@@ -5,14 +5,12 @@ namespace SOLRELIO.OrionSGMBL
     using System;
     using SOLRELIO.Client;
     using SOLRELIO.Common;
-    using SOLRELIO.Common.Collections;
     using SOLRELIO.Controls;
     using SOLRELIO.Data;
     using SOLRELIO.DeviceUI;
     using SOLRELIO.DeviceUI.Mediators;
     using SOLRELIO.UI;
     using SOLRELIO.Util;
-    using OrionSGMBL.Common;
 
     #endregion
 

@@ -6,7 +6,6 @@ namespace SOLRELIO.OrionSGMBL
 
     using SOLRELIO.Client;
     using SOLRELIO.Common;
-    using SOLRELIO.Common.Collections;
     using SOLRELIO.Configuration;
     using SOLRELIO.Data;
     using SOLRELIO.Controls;
@@ -14,9 +13,7 @@ namespace SOLRELIO.OrionSGMBL
     using SOLRELIO.DeviceUI.Mediators;
     using SOLRELIO.UI;
     using SOLRELIO.Util;
-    using SOLRELIO.Text;
 
-    using OrionSGMBL.Common;
 
     #endregion
     internal class FaultActionMediator : WidgetMediatorBase, IWidgetMediator, IDisposable

@@ -5,7 +5,6 @@ namespace SOLRELIO.OrionSGMBL
     using System;
     using SOLRELIO.Client;
     using SOLRELIO.Common;
-    using SOLRELIO.Common.Collections;
     using SOLRELIO.Configuration;
     using SOLRELIO.Data;
     using SOLRELIO.Controls;
@@ -13,9 +12,8 @@ namespace SOLRELIO.OrionSGMBL
     using SOLRELIO.DeviceUI.Mediators;
     using SOLRELIO.UI;
     using SOLRELIO.Util;
-    using SOLRELIO.Text;
+using SOLRELIO.DTM;
 
-    using OrionSGMBL.Common;
     #endregion
 
     /// <summary>

@@ -4,6 +4,7 @@ using SOLRELIO.Data;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
+using SOLRELIO.Client;
 
 namespace SOLRELIO.OrionSGMBL
 {

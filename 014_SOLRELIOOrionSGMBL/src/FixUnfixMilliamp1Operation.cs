@@ -6,6 +6,8 @@ using SOLRELIO.Data;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 using SOLRELIO.Controls;
+using SOLRELIO.DTMOrion;
+using SOLRELIO.DTM;
 
 namespace SOLRELIO.OrionSGMBL
 {

@@ -8,6 +8,8 @@ namespace SOLRELIO.OrionSGMBL
     using SOLRELIO.UI;
 
     using System.Windows;
+using SOLRELIO.DTMOrion;
+using SOLRELIO.DTM;
 
     /// <summary>
     /// Class for the fix unfix milliAmp2 operation for the OrionELVABEX.

@@ -2,13 +2,13 @@ namespace SOLRELIO.OrionSGMBL
 {
     using System;
     using System.Windows;
-    using SOLRELIO.Auxillary.DeviceCommand;
     using SOLRELIO.Client;
     using SOLRELIO.Common;
     using SOLRELIO.Controls;
     using SOLRELIO.Data;
     using SOLRELIO.UI;
     using SOLRELIO.Util;
+using SOLRELIO.DTM;
 
     /// <summary>
     /// Wizard page that makes the device identify itself by reading the LocateDevice item.

@@ -6,6 +6,7 @@ using SOLRELIO.DeviceUI;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
+using SOLRELIO.Common;
 
 namespace SOLRELIO.OrionSGMBL
 {

@@ -7,6 +7,7 @@ namespace SOLRELIO.OrionSGMBL
     using SOLRELIO.UI;
     using SOLRELIO.Util;
     using System;
+using SOLRELIO.DTM;
 
     /// <summary>
     /// Wizard page that writes the edited site altitude to the meter before the wizard may move on.
@@ -35,7 +36,7 @@ namespace SOLRELIO.OrionSGMBL
             {
                 // Only the items edited on this page are written; if nothing changed the write is
                 // skipped entirely.
-                this.Controller.AsyncIO.WriteHotItemsAsync(SOLRELIO.Client.Device.Priority.Medium, delegate (SOLRELIO.Client.WriteResponse writeCompleted)
+                this.Controller.AsyncIO.WriteHotItemsAsync(OperationPriority.Normal, delegate (SOLRELIO.Client.WriteResponse writeCompleted)
                 {
                     if ((this.Controller == null) || this.Controller.Device == null || writeCompleted == null)
                     {

@@ -3,7 +3,6 @@ using System.Text;
 using SOLRELIO.UI;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.Util;
-using SOLRELIO.OrionELVABEX.Util;
 using SOLRELIO.Common;
 using SOLRELIO.Data;
 using SOLRELIO.DeviceUI;

@@ -10,6 +10,7 @@ namespace SOLRELIO.OrionSGMBL
     using System.Text;
     using SOLRELIO.Client;
     using System.Windows;
+using SOLRELIO.DTM;
 
     /// <summary>
     /// Wizard page that polls DEN_HealthCheckResult until the health check leaves the in-progress
@@ -116,7 +117,7 @@ namespace SOLRELIO.OrionSGMBL
             _KDVHealthdataSubscription.AddItem(new SOLRELIO.Data.Item("DEN_HealthCheckResult"));
             uiDispatcher.DeviceSubscriptionEvent += KDVHealthCheck_SubscriptionEvent;
             _KDVHealthdataSubscription.PublishingInterval = 10;
-            _KDVHealthdataSubscription.Priority = Device.Priority.High;
+            _KDVHealthdataSubscription.Priority = OperationPriority.High;
             this.Controller.Device.AddSubscription(_KDVHealthdataSubscription);
             _KDVHealthdataSubscription.Subscribe();
         }
@@ -241,7 +242,7 @@ namespace SOLRELIO.OrionSGMBL
             this.Controller.Device.RemoveSubscription(_KDVHealthdataSubscription);
             ItemValueCollection valueCollection = new ItemValueCollection();
             valueCollection.Add(new ItemValue("DEN_StartHealthCheck", 0));
-            this.Controller.AsyncIO.WriteAsync(new SOLRELIO.Common.OperationContext() { Priority = Device.Priority.High }, valueCollection, delegate(SOLRELIO.Client.WriteResponse writeResponse)
+            this.Controller.AsyncIO.WriteAsync(new SOLRELIO.Common.OperationContext() { Priority = OperationPriority.High }, valueCollection, delegate(SOLRELIO.Client.WriteResponse writeResponse)
             {
                 if ((this.Controller == null) || this.Controller.Device == null)
                 {

@@ -1,12 +1,12 @@
 using SOLRELIO.UI;
 using SOLRELIO.Common;
-using SOLRELIO.OrionELVABEXControls;
 using SOLRELIO.Client;
 using SOLRELIO.Util;
 using System.Windows;
 using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
+using SOLRELIO.DTM;
 
 namespace SOLRELIO.OrionSGMBL
 {
@@ -37,7 +37,7 @@ namespace SOLRELIO.OrionSGMBL
                 // ignored.
                 DTMPopupWindow dtmPopupWindow = window as DTMPopupWindow;
                 if (dtmPopupWindow != null)
-                    dtmPopupWindow.SetForegroundWindow();
+                    DTMPopupWindow.SetForegroundWindow(DTMPopupWindow.GetWindowHandle(dtmPopupWindow));
             }
         }
 

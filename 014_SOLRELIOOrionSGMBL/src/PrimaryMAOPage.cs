@@ -6,6 +6,7 @@ using SOLRELIO.Util;
 using System;
 using System.Windows;
 using SOLRELIO.Common;
+using SOLRELIO.DTM;
 
 namespace SOLRELIO.OrionSGMBL
 {

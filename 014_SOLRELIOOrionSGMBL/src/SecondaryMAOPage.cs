@@ -8,6 +8,7 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using SOLRELIO.Common;
+using SOLRELIO.DTM;
 
 namespace SOLRELIO.OrionSGMBL
 {

@@ -8,6 +8,7 @@ using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
+using SOLRELIO.DTM;
 
 #endregion 
 

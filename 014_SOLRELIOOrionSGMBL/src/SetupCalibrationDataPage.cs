@@ -6,6 +6,7 @@ using SOLRELIO.Util;
 using SOLRELIO.Data;
 using SOLRELIO.Client;
 using SOLRELIO.Common;
+using SOLRELIO.DTM;
 
 namespace SOLRELIO.OrionSGMBL
 {

@@ -7,6 +7,7 @@ using SOLRELIO.Client;
 using SOLRELIO.Data;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
+using SOLRELIO.DTM;
  
 namespace SOLRELIO.OrionSGMBL
 {

@@ -110,7 +110,7 @@ namespace SOLRELIO.OrionSGMBL
             itemsToWrite.Add(new ItemValue("StartCalibrationOnCalGas", 1));
             // The callback runs asynchronously; the page flow only advances once the device
             // answers.
-            Controller.AsyncIO.WriteAsync(context1: new OperationContext { Priority = (ushort)ExecutionPriority.Low },
+            Controller.AsyncIO.WriteAsync(context1: new OperationContext { Priority = (ushort)OperationPriority.Low },
                         items: itemsToWrite,
                         callback: new DeviceWriteCallback((writeCallback) =>
                         {
@@ -158,7 +158,7 @@ namespace SOLRELIO.OrionSGMBL
             itemsToWrite.Add(new Item("14_CalibrationInProgress"));            
             ItemValueResultCollection result = null;
             DiagnosticInfoCollection diagnosticInfoCollection;
-            result = Controller.Device.ReadSync(new OperationContext { Priority = (ushort)ExecutionPriority.Medium, SessionID = Controller.SessionID }, itemsToWrite, out diagnosticInfoCollection);
+            result = Controller.Device.ReadSync(new OperationContext { Priority = OperationPriority.Normal, SessionID = Controller.SessionID }, itemsToWrite, out diagnosticInfoCollection);
                         
             // If the read fails or returns no value, the callback is never invoked and the page
             // stays where it is.

@@ -7,6 +7,7 @@ using SOLRELIO.Data;
 using System.Threading;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
+using SOLRELIO.DTM;
 
 #endregion
 namespace SOLRELIO.OrionSGMBL

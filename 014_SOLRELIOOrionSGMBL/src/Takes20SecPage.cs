@@ -10,6 +10,7 @@ namespace SOLRELIO.OrionSGMBL
     using System.Linq;
     using System.Text;
     using System.Windows;
+using SOLRELIO.DTM;
 
     /// <summary>
     /// Wizard page that starts the health check by writing 1 to DEN_StartHealthCheck.
@@ -35,7 +36,7 @@ namespace SOLRELIO.OrionSGMBL
             if (this.Controller.Device != null)
             {
                 _Log.Debug("Takes20SecPage :: StartKDVOperation : Writing 1 to DEN_StartHealthCheck");
-                this.Controller.AsyncIO.WriteAsync(new SOLRELIO.Common.OperationContext() { Priority = Device.Priority.High }, valueCollection, delegate(SOLRELIO.Client.WriteResponse writeResponse)
+                this.Controller.AsyncIO.WriteAsync(new SOLRELIO.Common.OperationContext() { Priority = OperationPriority.High }, valueCollection, delegate(SOLRELIO.Client.WriteResponse writeResponse)
                 {
                     if ((this.Controller == null) || this.Controller.Device == null)
                     {

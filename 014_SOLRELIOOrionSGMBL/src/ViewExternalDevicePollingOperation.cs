@@ -1,15 +1,10 @@
 using System.Windows;
 using System.Windows.Threading;
-using SOLRELIO.Device;
 using SOLRELIO.Common;
 using SOLRELIO.DeviceUI;
 using SOLRELIO.UI;
 using SOLRELIO.Data;
-using SOLRELIO.SOLRELIOApp;
-using SOLRELIO.SOLRELIOApp.Util;
 using SOLRELIO.Util;
-using SOLRELIO.SOLRELIOApp.Sim;
-using SOLRELIO.Main;
 using SOLRELIO.Controls;
 
 namespace SOLRELIO.OrionSGMBL

@@ -7,6 +7,7 @@ using SOLRELIO.Controls;
 using SOLRELIO.Util;
 using SOLRELIO.UI;
 using SOLRELIO.Data;
+using SOLRELIO.DTM;
 
 #endregion
 

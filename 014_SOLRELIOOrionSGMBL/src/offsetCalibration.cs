@@ -5,6 +5,7 @@ using SOLRELIO.Data;
 using SOLRELIO.Common;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
+using SOLRELIO.DTM;
 
 namespace SOLRELIO.OrionSGMBL
 {
@@ -46,7 +47,7 @@ namespace SOLRELIO.OrionSGMBL
                     if (Controller.ParentWindow != null)
                     {
                         // Brings the parent window to the front again after the dialog.
-                        IntPtr handle = SOLRELIO.Controls.DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
+                        IntPtr handle = SOLRELIO.DTM.DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
                         DTMPopupWindow.SetForegroundWindow(handle);
                     }
                     Wizard.SetButtonState(MethodPageButtonState.OK);
@@ -69,7 +70,7 @@ namespace SOLRELIO.OrionSGMBL
             itemsToWrite.Add(new ItemValue("PerformTempOffsetCal", 1));
             itemsToWrite.Add(new ItemValue { Name = "AltusCompatibleTempCalOffset", Value = TempOutput });           
 
-            Controller.AsyncIO.WriteAsync(context1: new OperationContext { Priority = (ushort)ExecutionPriority.Medium },
+            Controller.AsyncIO.WriteAsync(context1: new OperationContext { Priority = OperationPriority.Normal },
                                         items: itemsToWrite,
                                         callback: new DeviceWriteCallback((writeResponse) =>
                                         {
@@ -122,7 +123,7 @@ namespace SOLRELIO.OrionSGMBL
                                                 {
                                                     if (Controller.ParentWindow != null)
                                                     {
-                                                        IntPtr handle = SOLRELIO.Controls.DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
+                                                        IntPtr handle = SOLRELIO.DTM.DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
                                                         DTMPopupWindow.SetForegroundWindow(handle);
                                                     }
                                                 }

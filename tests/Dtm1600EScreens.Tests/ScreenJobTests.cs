@@ -1,0 +1,140 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using SOLRELIO.Common;
+using SOLRELIO.DeviceUI;
+using SOLRELIO.DTM1600RALTEVIO;
+using SOLRELIO.EthernetIP;
+using SOLRELIO.Util;
+using Xunit;
+
+namespace Dtm1600EScreens.Tests
+{
+    /// <summary>
+    /// Jobs of the 1600E screens followed as far as they run without WPF: the classes of the screens built by the type
+    /// names of their configuration, as the widget controller and the feature manager build them, on the 1600E client
+    /// device whose EtherNet/IP data source reaches the CIP device stand-in.
+    /// </summary>
+    public class ScreenJobTests : IDisposable
+    {
+        private readonly ScreenDevice _Device = new ScreenDevice();
+
+        public void Dispose()
+        {
+            _Device.Dispose();
+        }
+
+        /// <summary>
+        /// Runs the operation of that name of the main widget as WidgetController.ExecuteOperation does: its type loaded
+        /// by name, built with (controller, NLog logger), given the device, its name and definition, then executed.
+        /// </summary>
+        private bool ExecuteOperation(string name)
+        {
+            DeviceConfiguration configuration = new DeviceConfiguration(_Device.TypeLoader, ScreenDevice.Log);
+            Assert.True(configuration.Load(_Device.Package.GetFileAbsoultePath("DTM1600EUI.xml")));
+            OperationDefinition definition = configuration.GetWidgetDefinition("DTM1600EMain").GetElement("Operations").GetElement(name) as OperationDefinition;
+            Type type = _Device.TypeLoader.LoadType(definition.Type);
+            ConstructorInfo constructor = type.GetConstructors().Single(c => c.GetParameters().Last().ParameterType == typeof(NLog.Logger));
+            OperationBase operation = (OperationBase)constructor.Invoke(new object[] { null, NLog.LogManager.GetLogger(type.Name) });
+            operation.Device = _Device.ClientDevice;
+            operation.Name = definition.Name;
+            operation.OperationDefinition = definition;
+            IOperation asOperation = operation as IOperation;
+            return asOperation != null ? asOperation.Execute() : (bool)type.GetMethod("Execute", Type.EmptyTypes).Invoke(operation, null);
+        }
+
+        private static bool Eventually(Func<bool> condition)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.Elapsed > TimeSpan.FromSeconds(10))
+                    return false;
+                Thread.Sleep(50);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Device printer: the abort-print operation of the configuration writes true to the device's AbortPrint.
+        /// </summary>
+        [Fact]
+        public void TheAbortPrintOperationWritesTheDevice()
+        {
+            Assert.Equal(0, _Device.Registers("AbortPrint", 1)[0]);
+
+            Assert.True(ExecuteOperation("AbortPrintOperation"));
+
+            Assert.Equal(1, _Device.Registers("AbortPrint", 1)[0]);
+        }
+
+        /// <summary>
+        /// Feature licensing: a licence feature of the screens answers from the device's licence codes, each licence by
+        /// its own bit (the permanent code here holds only the channel B bit); a licence no feature of the screens
+        /// answers stays off.
+        /// </summary>
+        [Fact]
+        public void ALicenceIsOnlyGrantedByItsBitInTheDevicesLicenceCode()
+        {
+            _Device.SetRegisters("FeatureKeyCodePermanentLicense", 0x0002, 0x0000);
+
+            _Device.ClientDevice.InitializeFeatures();
+
+            Assert.True(Eventually(() => _Device.ClientDevice.IsFeatureEnabled("IsChannelBLicensed")));
+            Assert.False(_Device.ClientDevice.IsFeatureEnabled("IsCMFeatureLicensed"));
+            Assert.False(_Device.ClientDevice.IsFeatureEnabled("IsChannelCLicensed"));
+        }
+
+        /// <summary>
+        /// Display password (EtherNet/IP command of the screens): the one setting is written and read as the device's two
+        /// password flags, the menu password taking priority.
+        /// </summary>
+        [Fact]
+        public void TheDisplayPasswordSettingIsWrittenAndReadAsTheTwoPasswordFlags()
+        {
+            Assert.True(StatusCode.IsGood(_Device.ClientDevice.Write("OfflineDisplayMenuPassword", (ushort)1)));
+            Assert.Equal(1, _Device.Registers("EnableDisplayOfflinePassword", 1)[0]);
+            Assert.Equal(0, _Device.Registers("EnableOfflineMenuPassword", 1)[0]);
+
+            _Device.SetRegisters("EnableOfflineMenuPassword", 1);
+            Assert.Equal(2, _Device.ClientDevice.ReadValue<int>("OfflineDisplayMenuPassword"));
+        }
+
+        /// <summary>
+        /// Assemblies: the slot mediator of the assembly widget (built by its type name from the widget's mediators) names
+        /// the command whose register is the slot's number; a switch (Bool) at that register names none.
+        /// </summary>
+        [Fact]
+        public void AnAssemblySlotNamesTheCommandAtItsRegister()
+        {
+            DeviceConfiguration configuration = new DeviceConfiguration(_Device.TypeLoader, ScreenDevice.Log);
+            Assert.True(configuration.Load(_Device.Package.GetFileAbsoultePath("DTM1600EUI.xml")));
+            WidgetDefinition widget = configuration.GetWidgetDefinition("ConfigurationSlot1WidgetSet").GetElement("ConfigurationSlot1Widget") as WidgetDefinition;
+            WidgetMediatorDefinition definition = widget.GetElement("Mediators").GetElement("ConfigurationSlotMediator") as WidgetMediatorDefinition;
+            Type type = _Device.TypeLoader.LoadType(definition.Type);
+            ConfigurationSlotMediator mediator = (ConfigurationSlotMediator)Activator.CreateInstance(type, definition.Name, null, widget, NLog.LogManager.GetLogger(type.Name));
+            // As InitializeSubscription does with the widget's device.
+            mediator._ModbusConfiguration = new EthernetIPConfiguration("1600EthernetV0.xml", _Device.TypeLoader, NLog.LogManager.GetLogger(type.Name));
+
+            Assert.Equal("ConfigFileType", mediator.GetDataItemDefinitionAddress(ScreenDevice.RegisterOf("ConfigFileType")).Name);
+            Assert.Null(mediator.GetDataItemDefinitionAddress(ScreenDevice.RegisterOf("AbortPrint")));
+        }
+
+        /// <summary>
+        /// Unit conversion of the screens: an offset unit (Kelvin) goes to the native unit by adding its bias and back by
+        /// taking it off; the API gravity formula keeps its pole and its 9999 clamp; a code without a conversion passes.
+        /// </summary>
+        [Fact]
+        public void UnitConversionsFollowTheirTableMethod()
+        {
+            Assert.Equal(26.85, MmiUtility.ConvertToCommon(UnitConversionType.FROM_COMMON_TO_NATIVE, 35, 300, "TemperatureConversion"), 3);
+            Assert.Equal(300, MmiUtility.ConvertToCommon(UnitConversionType.User, 35, 26.85, "TemperatureConversion"), 3);
+            Assert.Equal(0.0, MmiUtility.ConvertToCommon(UnitConversionType.FROM_COMMON_TO_NATIVE, 104, -131.5, "DensityConversion"));
+            Assert.Equal(9999, MmiUtility.ConvertToCommon(UnitConversionType.User, 104, 0.001, "DensityConversion"));
+            Assert.Equal(42.0, MmiUtility.ConvertToCommon(UnitConversionType.User, 100, 42.0, "DensityConversion"));
+            Assert.Equal(212.0, MmiUtility.ConvertToUnit("TemperatureUnitCode1", 100, (int)Unit_Code.TU_CELSIUS), 3);
+        }
+    }
+}

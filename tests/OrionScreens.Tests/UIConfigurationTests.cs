@@ -1,0 +1,195 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using SOLRELIO.Common;
+using SOLRELIO.Configuration;
+using SOLRELIO.Core;
+using SOLRELIO.DeviceUI;
+using SOLRELIO.DTM;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
+using Xunit;
+
+namespace OrionScreens.Tests
+{
+    /// <summary>
+    /// The UI configuration each Orion DTM ships (UIConfiguration.xml in its package) as its UI device loads it:
+    /// every type it names is a compiled class of the kind its element needs (loaded by name through the package's
+    /// type loader, as WidgetController and MethodWidget load them, without building any), every use case the
+    /// screens launch is one of its widgets, every method path a wizard page adds is a path of that wizard, every
+    /// control a page, mediator or operation looks up is a control of its widget and every widget item it reads
+    /// (GetItem) is bound by a control of its widget.
+    /// </summary>
+    public class UIConfigurationTests
+    {
+        internal static readonly ILogger Log = new Logger(NLog.LogManager.GetLogger("OrionScreens.Tests"));
+
+        /// <summary>
+        /// (package, assembly of its screens, or null when only 007's are used).
+        /// </summary>
+        public static readonly string[][] Packages =
+        {
+            new[] { "SOLRELIO.OrionGDMPackage", "SOLRELIO.OrionGDMBL" },
+            new[] { "SOLRELIO.OrionELVABEXPackage", "SOLRELIO.OrionSGMBL" },
+            new[] { "SOLRELIO.OrionHFVMPackage", null },
+        };
+
+        internal static DeviceConfiguration Load(string package, string file, Func<ITypeLoader, DeviceConfiguration> create = null)
+        {
+            DTMPackage dtmPackage = new DTMPackage(new AssemblyPackageInformation(package, "1.0.0.0", string.Empty, AppDomain.CurrentDomain.BaseDirectory), Log);
+            TypeLoader typeLoader = new TypeLoader(dtmPackage, Log);
+            DeviceConfiguration configuration = new DeviceConfiguration(typeLoader, Log);
+            Assert.True(configuration.Load(package + "/" + file), package + "/" + file);
+            return configuration;
+        }
+
+        private static IEnumerable<ElementDefinition> Descendants(IConfigurationElement element)
+        {
+            foreach (IConfigurationElement child in ((ConfigurationElement)element).Children)
+            {
+                if (child is ElementDefinition)
+                {
+                    yield return (ElementDefinition)child;
+                }
+                foreach (ElementDefinition grandChild in Descendants(child))
+                {
+                    yield return grandChild;
+                }
+            }
+        }
+
+        [Fact]
+        public void EachDtmsUIConfigurationNamesCompiledClassesAndEveryUseCasePathAndControlOfItsScreens()
+        {
+            List<string> problems = new List<string>();
+            foreach (string[] package in Packages)
+            {
+                DeviceConfiguration configuration = Load(package[0], "UIConfiguration.xml");
+                Section widgets = configuration.GetSection("widgetSection");
+                Assert.NotNull(widgets);
+                List<WidgetDefinition> all = widgets.Children.OfType<WidgetDefinition>().ToList();
+                Assert.False(all[0] is MethodWidgetDefinition, package[0] + ": the first widget is the main view");
+
+                HashSet<string> launched = new HashSet<string>();
+                if (package[1] != null)
+                {
+                    foreach (Type type in LoadableTypes(Assembly.Load(package[1])))
+                    {
+                        launched.UnionWith(CalledWith.Strings(type, "LaunchUseCase"));
+                    }
+                }
+                foreach (WidgetDefinition widget in all)
+                {
+                    List<ElementDefinition> elements = Descendants(widget).ToList();
+                    HashSet<string> controls = new HashSet<string>(elements.OfType<ControlDefinition>().Select(c => c.Name));
+                    HashSet<string> items = new HashSet<string>(elements.OfType<ControlDefinition>().Select(c => c.DataItem).Where(i => i != null));
+                    foreach (ElementDefinition element in elements.Where(e => !string.IsNullOrEmpty(e.Type)))
+                    {
+                        Type type = configuration.TypeLoader.LoadType(element.Type);
+                        string where = package[0] + " " + widget.Name + "/" + element.Name + ": " + element.Type;
+                        if (type == null || !OfItsKind(element, type))
+                        {
+                            problems.Add(where + " is not a compiled class of its kind");
+                            continue;
+                        }
+                        launched.UnionWith(CalledWith.Strings(type, "LaunchUseCase"));
+                        foreach (string control in CalledWith.Strings(type, "GetControl").Where(c => !controls.Contains(c)))
+                        {
+                            problems.Add(where + " looks up the control " + control + " its widget lacks");
+                        }
+                        foreach (string item in CalledWith.Strings(type, "GetItem").Where(i => !items.Contains(i)))
+                        {
+                            problems.Add(where + " reads the widget's item " + item + " no control of its widget binds");
+                        }
+                        MethodWidgetDefinition method = widget as MethodWidgetDefinition;
+                        if (method != null && element is MethodPageDefinition)
+                        {
+                            foreach (string path in CalledWith.Strings(type, "AddMethodPath").Where(p => Path(method, p) == null))
+                            {
+                                problems.Add(where + " adds the method path " + path + " its wizard lacks");
+                            }
+                        }
+                    }
+                    foreach (ButtonDefinition button in elements.OfType<ButtonDefinition>())
+                    {
+                        if (button.ActionType == "UseCase")
+                        {
+                            launched.Add(button.Action);
+                        }
+                        else if (button.ActionType == "Operation" && !(widget.GetElement("Operations") is ElementDefinition operations && operations.ContainsElement(button.Action)))
+                        {
+                            problems.Add(package[0] + " " + widget.Name + ": the button " + button.Name + " runs no operation of its widget");
+                        }
+                    }
+                    if (widget is MethodWidgetDefinition wizard)
+                    {
+                        CheckWizard(package[0], wizard, problems);
+                    }
+                }
+                foreach (string useCase in launched.Where(u => configuration.GetWidgetDefinition(u) == null))
+                {
+                    problems.Add(package[0] + ": the use case " + useCase + " is launched but is no widget");
+                }
+            }
+            Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
+        }
+
+        private static void CheckWizard(string package, MethodWidgetDefinition wizard, List<string> problems)
+        {
+            string start = string.IsNullOrEmpty(wizard.DefaultMethodPath) ? "OptionFlow" : wizard.DefaultMethodPath;
+            if (Path(wizard, start) == null)
+            {
+                problems.Add(package + " " + wizard.Name + ": no path " + start + " to start with");
+            }
+            foreach (ElementDefinition path in ((ElementDefinition)wizard.GetElement("methodPaths")).Children.OfType<ElementDefinition>())
+            {
+                foreach (ElementDefinition page in path.Children.OfType<ElementDefinition>().Where(p => !(wizard.View.GetElement(p.Name) is MethodPageDefinition)))
+                {
+                    problems.Add(package + " " + wizard.Name + ": the path " + path.Name + " names the page " + page.Name + " its view lacks");
+                }
+            }
+        }
+
+        private static ElementDefinition Path(MethodWidgetDefinition wizard, string name)
+        {
+            ElementDefinition paths = wizard.GetElement("methodPaths") as ElementDefinition;
+            return paths == null ? null : paths.GetElement(name) as ElementDefinition;
+        }
+
+        /// <summary>
+        /// An operation is an OperationBase with a public bool Execute(), a mediator a WidgetMediatorBase, a page a
+        /// MethodPage (read from the metadata: under Mono a class with WPF fields loads by name but can't be built).
+        /// </summary>
+        private static bool OfItsKind(ElementDefinition element, Type type)
+        {
+            if (element is OperationDefinition)
+            {
+                return CalledWith.IsA(type, typeof(OperationBase).FullName)
+                    && CalledWith.Definition(type).Methods.Any(m => m.Name == "Execute" && m.IsPublic && !m.HasParameters && m.ReturnType.FullName == "System.Boolean");
+            }
+            if (element is WidgetMediatorDefinition)
+            {
+                return CalledWith.IsA(type, typeof(SOLRELIO.DeviceUI.Mediators.WidgetMediatorBase).FullName);
+            }
+            if (element is MethodPageDefinition)
+            {
+                return CalledWith.IsA(type, typeof(SOLRELIO.Controls.MethodPage).FullName);
+            }
+            return false;
+        }
+
+        internal static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException exception)
+            {
+                // The XAML controls (WPF base classes) do not load under Mono; nothing of theirs is named by a configuration.
+                return exception.Types.Where(t => t != null);
+            }
+        }
+    }
+}
