@@ -11,8 +11,9 @@ using Xunit;
 namespace Dtm1600EScreens.Tests
 {
     /// <summary>
-    /// The 1600E UI configuration and the client additions of the screens, read from the 1600E package as the UI device
-    /// reads them (DTMPackage, TypeLoader, DeviceConfiguration), against what the screens' assembly declares and launches.
+    /// The 1600E UI configuration and the client configuration with the screens' items, read from the 1600E package as
+    /// the UI device reads them (DTMPackage, TypeLoader, DeviceConfiguration), against what the screens' assembly
+    /// declares and launches.
     /// </summary>
     public class ScreenConfigurationTests
     {
@@ -103,12 +104,12 @@ namespace Dtm1600EScreens.Tests
         }
 
         /// <summary>
-        /// The client additions load over nothing else: each feature class they name is a feature of the screens'
-        /// assembly, and every item they define reaches the device through a command of the screens' EtherNet/IP
+        /// The DTM's client configuration with the screens' items: each feature class it names is a feature of the
+        /// screens' assembly, and every item it defines reaches the device through a command of the DTM's EtherNet/IP
         /// command configuration.
         /// </summary>
         [Fact]
-        public void EveryFeatureOfTheClientAdditionsIsAFeatureClassAndEveryItemHasACommand()
+        public void EveryFeatureOfTheClientConfigurationIsAFeatureClassAndEveryItemHasACommand()
         {
             using (ScreenDevice device = new ScreenDevice())
             {
@@ -121,12 +122,10 @@ namespace Dtm1600EScreens.Tests
                         problems.Add(feature.Name + ": " + feature.Type);
                 }
 
-                HashSet<string> commands = new HashSet<string>(XDocument.Load(Path.Combine(ScreenDevice.BinFolder, "1600EthernetV0.xml"))
+                HashSet<string> commands = new HashSet<string>(XDocument.Load(Path.Combine(ScreenDevice.BinFolder, ScreenDevice.PackageName, "EthernetIP1600E_V0.xml"))
                     .Descendants("commandSection").Elements().Select(command => (string)command.Attribute("name")));
-                HashSet<string> theDtms = new HashSet<string> { "DensityUnitCode", "TemperatureUnitCode1", "PressureUnitCode", "ResetConfigChanged",
-                    "FloatingPointByteOrder", "DoublePrecisionOrder", "SensorTypeCode", "Model700SoftwareRevision" };
                 problems.AddRange(configuration.GetSection("variableSection").Children.Select(variable => variable.Name)
-                    .Where(name => !commands.Contains(name) && !theDtms.Contains(name)).Select(name => "item " + name + " has no command"));
+                    .Where(name => !commands.Contains(name)).Select(name => "item " + name + " has no command"));
 
                 Assert.Empty(problems);
                 Assert.Equal("IsChannelBLicensed", configuration.GetSection("featureSection").GetElement("IsChannelBLicensed").Name);

@@ -18,8 +18,8 @@ namespace Dtm1600EScreens.Tests
     /// <summary>
     /// The client device of the 1600E built as the 1600E DTM builds it (CIPDTMApplication.CreateDevice/Connect): a
     /// ClientFDADevice over an EtherNet/IP data source on the EtherNet/IP DTM channel, whose frame communication reaches a
-    /// CIP device stand-in (the 1600E's identity). Its client configuration is the screens' additions
-    /// (FDAScreens1600E.xml) and its data source's command configuration the screens' 1600EthernetV0.xml.
+    /// CIP device stand-in (the 1600E's identity), with the DTM's client configuration (FDADevice_V0.xml, which holds the
+    /// screens' items) and its data source's command configuration (EthernetIP1600E_V0.xml, which holds their commands).
     /// </summary>
     internal sealed class ScreenDevice : IDPIApplication, IDisposable
     {
@@ -46,14 +46,14 @@ namespace Dtm1600EScreens.Tests
             properties["CONNECTION_TYPE"] = "solrelio.dtm.ethernetip";
             _DataSource = new EthernetIPDataSource(properties, this, NLog.LogManager.GetLogger("Dtm1600EScreens.Tests"))
             {
-                ConfigurationPath = "1600EthernetV0.xml"
+                ConfigurationPath = PackageName + "/EthernetIP1600E_V0.xml"
             };
             _DataSource.Initialize(_Channel);
             DiagnosticInfo diagnosticInfo;
             _Channel.Connect(out diagnosticInfo);
 
             ClientDevice = new ClientFDADevice(_Container, _DataSource, Log);
-            ClientDevice.FDADeviceConfigurationPath = PackageName + "/FDAScreens1600E.xml";
+            ClientDevice.FDADeviceConfigurationPath = PackageName + "/FDADevice_V0.xml";
             ClientDevice.InitializeDeviceConfiguration();
             ClientDevice.DeviceCommunicationStatus = CommunicationStatus.Online;
         }
@@ -90,11 +90,11 @@ namespace Dtm1600EScreens.Tests
         }
 
         /// <summary>
-        /// The first register of the item in the screens' command configuration (one-based, as configured).
+        /// The first register of the item in the data source's command configuration (one-based, as configured).
         /// </summary>
         public static int RegisterOf(string itemName)
         {
-            XElement command = XDocument.Load(Path.Combine(BinFolder, "1600EthernetV0.xml"))
+            XElement command = XDocument.Load(Path.Combine(BinFolder, PackageName, "EthernetIP1600E_V0.xml"))
                 .Descendants("commandSection").Elements()
                 .First(element => (string)element.Attribute("name") == itemName);
             return (int)command.Attribute("address");

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
+using Jigfdt.Fdt100;
+using StandIns.FdtFrame;
 using Xunit;
 
 namespace Dtm5700.Tests
@@ -98,6 +101,25 @@ namespace Dtm5700.Tests
                 Assert.Equal("Good", result["DampingValue"]);
                 Assert.Equal(3.25f, frame.Session.Device.GetVariable("DampingValue"));
                 Assert.Equal("3.25", frame.Session.Read("DampingValue")["DampingValue"]);
+            }
+        }
+
+        [Fact]
+        public void AnItemOfTheScreensIsWrittenToTheDeviceAndReadBack()
+        {
+            using (var frame = new Dtm5700Frame())
+            {
+                frame.Start();
+                Assert.True(frame.Session.Connect());
+
+                var result = frame.Session.Write(new[] { new System.Collections.Generic.KeyValuePair<string, string>("SNS_LowDensityCutoff", "1.5") });
+
+                Assert.Equal("Good", result["SNS_LowDensityCutoff"]);
+                Assert.Equal(1.5f, frame.Session.Device.GetVariable("SNS_LowDensityCutoff"));
+                ((IDtmSingleDeviceDataAccess)frame.Session.Dtm).ReadRequest("screens", "<ItemSelectionList><ItemSelection name=\"SNS_LowDensityCutoff\" /></ItemSelectionList>");
+                XElement item = XElement.Parse(frame.Session.Container.WaitResponse("screens", FrameSession.Timeout)).Element("Item");
+                Assert.Equal("Good", (string)item.Attribute("status"));
+                Assert.Equal("1.5", (string)item.Attribute("value"));
             }
         }
 

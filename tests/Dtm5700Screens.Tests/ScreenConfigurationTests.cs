@@ -95,15 +95,15 @@ namespace Dtm5700Screens.Tests
         }
 
         /// <summary>
-        /// The client additions load over nothing else: each feature and formatter class they name is a class of
-        /// its assembly of the right kind.
+        /// The DTM's client configuration with the screens' items: each feature and formatter class it names is a
+        /// class of its assembly of the right kind.
         /// </summary>
         [Fact]
-        public void EveryFeatureAndFormatterOfTheClientAdditionsResolves()
+        public void EveryFeatureAndFormatterOfTheClientConfigurationResolves()
         {
             DTMPackage package = Package();
             Configuration configuration = new Configuration(new TypeLoader(package, Logger), Logger);
-            Assert.True(configuration.Load(package.GetFileAbsoultePath("FDAScreens5700.xml")));
+            Assert.True(configuration.Load(package.GetFileAbsoultePath("FDADevice_V0.xml")));
 
             List<string> problems = new List<string>();
             foreach (FeatureDefinition feature in configuration.GetSection("featureSection").Children.OfType<FeatureDefinition>())
@@ -120,12 +120,12 @@ namespace Dtm5700Screens.Tests
         /// loaded by name, created with the logger, given its definition): the hysteresis fraction is shown as percent.
         /// </summary>
         [Fact]
-        public void TheHysteresisFormatterOfTheClientAdditionsShowsPercent()
+        public void TheHysteresisFormatterOfTheClientConfigurationShowsPercent()
         {
             DTMPackage package = Package();
             TypeLoader typeLoader = new TypeLoader(package, Logger);
             Configuration configuration = new Configuration(typeLoader, Logger);
-            Assert.True(configuration.Load(package.GetFileAbsoultePath("FDAScreens5700.xml")));
+            Assert.True(configuration.Load(package.GetFileAbsoultePath("FDADevice_V0.xml")));
 
             FormatterDefinition definition = configuration.GetSection("formatterSection").GetElement("FlowRateSwitchHysteresisFormatter") as FormatterDefinition;
             IValueFormatter formatter = Activator.CreateInstance(typeLoader.LoadType(definition.Type), Logger) as IValueFormatter;

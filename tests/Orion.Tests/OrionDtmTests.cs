@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Xml.Linq;
+using Jigfdt.Fdt100;
 using SOLRELIO.DTMOrionELVABEX;
+using StandIns.FdtFrame;
 using Xunit;
 
 namespace Orion.Tests
@@ -83,6 +86,23 @@ namespace Orion.Tests
 
                 Assert.True(frame.Session.Release());
                 Assert.False(frame.Session.Container.Online);
+            }
+        }
+
+        [Fact]
+        public void AnItemOfTheScreensIsWrittenToTheDeviceAndReadBack()
+        {
+            using (var frame = OrionFrame.Gdm())
+            {
+                frame.Start();
+                Assert.True(frame.Session.Connect());
+
+                Assert.Equal("Good", frame.Write("SNS_LowDensityCutoff", "1.5")["SNS_LowDensityCutoff"]);
+                Assert.Equal(1.5f, frame.Session.Device.GetVariable("SNS_LowDensityCutoff"));
+                ((IDtmSingleDeviceDataAccess)frame.Session.Dtm).ReadRequest("screens", "<ItemSelectionList><ItemSelection name=\"SNS_LowDensityCutoff\" /></ItemSelectionList>");
+                XElement item = XElement.Parse(frame.Session.Container.WaitResponse("screens", FrameSession.Timeout)).Element("Item");
+                Assert.Equal("Good", (string)item.Attribute("status"));
+                Assert.Equal("1.5", (string)item.Attribute("value"));
             }
         }
 

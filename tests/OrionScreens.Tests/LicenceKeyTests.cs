@@ -10,7 +10,7 @@ namespace OrionScreens.Tests
 {
     /// <summary>
     /// The licence features of the Orion screens (API, ED, CustodyTransfer) as the DTM's client device answers them:
-    /// built by FeatureManager from the featureSection the screens' client configuration adds, they answer from the
+    /// built by FeatureManager from the featureSection of the DTM's client configuration, they answer from the
     /// feature key the device holds, so a key without the bit keeps the licensed screens closed.
     /// </summary>
     public class LicenceKeyTests
@@ -20,7 +20,7 @@ namespace OrionScreens.Tests
             DTMPackage package = new DTMPackage(new AssemblyPackageInformation("SOLRELIO.OrionHFVMPackage", "1.0.0.0", string.Empty, AppDomain.CurrentDomain.BaseDirectory), UIConfigurationTests.Log);
             RecordingDevice device = new RecordingDevice { TypeLoader = new TypeLoader(package, UIConfigurationTests.Log) };
             device.FDAConfiguration = new FDADeviceConfiguration(device.TypeLoader, UIConfigurationTests.Log);
-            Assert.True(device.FDAConfiguration.Load("SOLRELIO.OrionHFVMPackage/FDAScreensHFVM.xml"));
+            Assert.True(device.FDAConfiguration.Load("SOLRELIO.OrionHFVMPackage/FDADevice_V0.xml"));
             device.Values["FeatureKeyCode"] = featureKey;
             FeatureManager features = new FeatureManager(device.Device, UIConfigurationTests.Log);
             features.InitializeFeatures();

@@ -11,18 +11,11 @@ using System.Windows.Forms.Integration;
 using SOLRELIO.DTM1600;
 using SOLRELIO.DTM;
 using SOLRELIO.Core;
-using SOLRELIO.Collections;
-using SOLRELIO.Constants;
-using SOLRELIO.CustomException;
 using SOLRELIO.Client;
 using System.Windows;
 using SOLRELIO.Common;
-using SOLRELIO.DTM.MVVM;
-using SOLRELIO.DTM.View;
-using Widget.Controls;
-using Widget.Controls.DataModel;
 using SOLRELIO.Network;
-using SOLRELIO.DTM1600E.BusinessLogic;
+using SOLRELIO.Controls;
 
 namespace SOLRELIO.DTM1600E
 {
