@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using Jigfdt.Fdt100;
+using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Data;
 using SOLRELIO.HART;
 using SOLRELIO.Network;
+using SOLRELIO.Core;
 using StandIns.FdtFrame;
 using StandIns.Hart;
 using Xunit;
@@ -12,7 +15,7 @@ using Xunit;
 namespace Hart.Tests
 {
     /// <summary>
-    /// Scan, connect, read and write through the HART finder, connector, data source, commands
+    /// Scan, connect, read and write (also through the request queue and cache) with the HART finder, connector, data source, commands
     /// and channel, with the HART device stand-in at the other end of the line.
     /// </summary>
     public class HartDeviceTests : IDisposable
@@ -109,6 +112,29 @@ namespace Hart.Tests
             ItemResultCollection results;
             DiagnosticInfoCollection diagnostics;
             return dataSource.Write(new OperationContext(), items, out results, out diagnostics);
+        }
+
+        private static IAsyncResult QueueRead(HartDataSource dataSource, int priority, string sessionID, string name, BlockingCollection<string> answers)
+        {
+            return dataSource.ReadAsync(new OperationContext { Priority = priority, SessionID = sessionID }, new Item(name),
+                response => answers.Add(name + "=" + (StatusCode.IsGood(response.Status) ? response.ResultCollection[name].Value : "Bad")));
+        }
+
+        private static IAsyncResult QueueWrite(HartDataSource dataSource, int priority, string sessionID, string name, object value, BlockingCollection<string> answers)
+        {
+            return dataSource.WriteAsync(new OperationContext { Priority = priority, SessionID = sessionID }, new ItemValue(name) { Value = value },
+                response => answers.Add(name + ":=" + value + (StatusCode.IsGood(response.Status) ? " Good" : " Bad")));
+        }
+
+        private static string[] Take(BlockingCollection<string> answers, int count)
+        {
+            string[] taken = new string[count];
+            for (int i = 0; i < count; i++)
+            {
+                Assert.True(answers.TryTake(out taken[i], 10000), "no answer " + i);
+            }
+            Assert.Empty(answers);
+            return taken;
         }
 
         [Fact]
@@ -215,6 +241,69 @@ namespace Hart.Tests
 
             Assert.True(StatusCode.IsError(status));
             Assert.Equal("res_in_write_protect_mode", status.Message);
+        }
+
+        [Fact]
+        public void QueuedRequestsAreServedLowestPriorityFirst()
+        {
+            HartDataSource dataSource = ConnectAtAddress2();
+            BlockingCollection<string> answers = new BlockingCollection<string>();
+
+            // The request thread is busy in the first read's callback while the others queue up.
+            dataSource.ReadAsync(new OperationContext(), new Item("PrimaryVariable"), response =>
+            {
+                QueueRead(dataSource, OperationPriority.Low, null, "Descriptor", answers);
+                QueueRead(dataSource, OperationPriority.Normal, null, "DeviceTag", answers);
+                QueueWrite(dataSource, OperationPriority.Highest, null, "DeviceTag", "FT-104", answers);
+            });
+
+            Assert.Equal(new[] { "DeviceTag:=FT-104 Good", "DeviceTag=FT-104", "Descriptor=DENSITY METER" }, Take(answers, 3));
+        }
+
+        [Fact]
+        public void CancelledSessionLosesItsQueuedReadsAndACancelledWriteIsNotSent()
+        {
+            HartDataSource dataSource = ConnectAtAddress2();
+            BlockingCollection<string> answers = new BlockingCollection<string>();
+            IAsyncResult droppedRead = null;
+
+            dataSource.ReadAsync(new OperationContext(), new Item("PrimaryVariable"), response =>
+            {
+                droppedRead = QueueRead(dataSource, OperationPriority.Normal, "S1", "Descriptor", answers);
+                QueueRead(dataSource, OperationPriority.Normal, "S2", "PrimaryVariable", answers);
+                QueueWrite(dataSource, OperationPriority.Normal, "S1", "DeviceTag", "FT-105", answers);
+                dataSource.CancelRequest(QueueWrite(dataSource, OperationPriority.Normal, "S2", "Descriptor", "GONE", answers));
+                dataSource.CancelRequests("S1");
+            });
+
+            // The session's queued write still runs; its read is dropped unanswered.
+            Assert.Equal(new[] { "PrimaryVariable=998.25", "DeviceTag:=FT-105 Good", "Descriptor:=GONE Bad" }, Take(answers, 3));
+            Assert.True(droppedRead.IsCompleted);
+            Assert.Equal("FT-105", _Device.GetVariable("DeviceTag"));
+            Assert.Equal("DENSITY METER", _Device.GetVariable("Descriptor"));
+        }
+
+        [Fact]
+        public void CacheableItemIsAnsweredFromTheCacheUntilExpired()
+        {
+            // With the application's device present, the data source loads the client configuration
+            // (HartTestClient.xml), which marks DeviceTag cacheable.
+            _Host.RegisterInstance<IDPIPackage>(_Host);
+            _Host.Device = new ClientFDADevice(_Host, null, _Host.Log);
+            HartDataSource dataSource = ConnectAtAddress2();
+            Assert.Equal("STANDIN", Read(dataSource, "DeviceTag"));
+            _Device.SetVariable("DeviceTag", "TAG-2");
+            _Device.SetVariable("Descriptor", "DESC-2");
+
+            Assert.Equal("STANDIN", Read(dataSource, "DeviceTag"));
+            Assert.Equal("DESC-2", Read(dataSource, "Descriptor"));
+
+            dataSource.ExpireCachedData(new[] { "DeviceTag" });
+            Assert.Equal("TAG-2", Read(dataSource, "DeviceTag"));
+
+            _Device.SetVariable("DeviceTag", "TAG-3");
+            dataSource.ExpireAllCachedData();
+            Assert.Equal("TAG-3", Read(dataSource, "DeviceTag"));
         }
 
         [Fact]

@@ -12,8 +12,8 @@ namespace Hart.Tests
     /// <summary>
     /// The part of the hosting application the HART driver uses: the device registry (the HART
     /// part's channel entries plus the test's device definition), a type loader over the output
-    /// folder and a container holding the registry. No device is loaded yet (Device is null), as
-    /// when a device is being connected.
+    /// folder and a container holding the registry. No device is loaded yet (Device is null, unless a
+    /// test sets it), as when a device is being connected.
     /// </summary>
     internal sealed class HartTestHost : IDPIApplication, IDPIPackage, IDPIContainer
     {
@@ -43,7 +43,7 @@ namespace Hart.Tests
 
         public DeviceRegistry DeviceRegistry { get; private set; }
 
-        public IDevice Device { get { return null; } }
+        public IDevice Device { get; set; }
 
         public bool ExpireAllCachedData() { return true; }
 
