@@ -1,7 +1,6 @@
 using System;
 using Jigfdt.Fdt100;
 using NLog;
-using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Core;
 using SOLRELIO.DTM;
@@ -62,18 +61,7 @@ namespace SOLRELIO.CIPDTM
             _EthernetDataSource.DeviceDefinition = _DeviceDefinition;
             _EthernetDataSource.ConfigurationPath = dataSourceDefinition.ConfigurationPath;
 
-            Type deviceType = string.IsNullOrEmpty(clientDefinition.Type) ? typeof(ClientFDADevice) : _TypeLoader.LoadType(clientDefinition.Type);
-            ClientFDADevice device = deviceType == null ? null : Activator.CreateInstance(deviceType, _Container, _EthernetDataSource, base._Log) as ClientFDADevice;
-            if (device == null)
-            {
-                _Log.Error("CIPDTMApplication::CreateDevice: cannot create the client device " + clientDefinition.Type);
-                return false;
-            }
-            device.FDADeviceConfigurationPath = clientDefinition.ConfigurationPath;
-            device.InitializeDeviceConfiguration();
-            device.DeviceCommunicationStatus = CommunicationStatus.Offline;
-            _Device = device;
-            return true;
+            return CreateClientDevice(clientDefinition, _EthernetDataSource);
         }
 
         /// <summary>

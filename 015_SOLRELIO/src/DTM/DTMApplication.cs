@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Jigfdt.Fdt100;
+using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Configuration;
 using SOLRELIO.Core;
@@ -136,6 +138,26 @@ namespace SOLRELIO.DTM
         /// Builds the device of _DeviceDefinition with its (not yet connected) data source.
         /// </summary>
         protected abstract bool CreateDevice();
+
+        /// <summary>
+        /// Builds the client device of the registry's client definition on the data source, with its
+        /// FDA configuration, offline until the protocol application connects; false when it can't be created.
+        /// </summary>
+        protected bool CreateClientDevice(ClientDeviceDefinition clientDefinition, IDataSource dataSource)
+        {
+            Type deviceType = string.IsNullOrEmpty(clientDefinition.Type) ? typeof(ClientFDADevice) : _TypeLoader.LoadType(clientDefinition.Type);
+            ClientFDADevice device = deviceType == null ? null : Activator.CreateInstance(deviceType, _Container, dataSource, _Log) as ClientFDADevice;
+            if (device == null)
+            {
+                _Log.Error(GetType().Name + "::CreateDevice: cannot create the client device " + clientDefinition.Type);
+                return false;
+            }
+            device.FDADeviceConfigurationPath = clientDefinition.ConfigurationPath;
+            device.InitializeDeviceConfiguration();
+            device.DeviceCommunicationStatus = CommunicationStatus.Offline;
+            _Device = device;
+            return true;
+        }
 
         public abstract bool SetCommunication(IFdtCommunication communication);
 

@@ -1,6 +1,5 @@
 using System;
 using Jigfdt.Fdt100;
-using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Core;
 using SOLRELIO.DTM;
@@ -54,18 +53,7 @@ namespace SOLRELIO.HARTDTM
             _HartDataSource.DeviceDefinition = _DeviceDefinition;
             _HartDataSource.ConfigurationPath = dataSourceDefinition.ConfigurationPath;
 
-            Type deviceType = string.IsNullOrEmpty(clientDefinition.Type) ? typeof(ClientFDADevice) : _TypeLoader.LoadType(clientDefinition.Type);
-            ClientFDADevice device = deviceType == null ? null : Activator.CreateInstance(deviceType, _Container, _HartDataSource, _Log) as ClientFDADevice;
-            if (device == null)
-            {
-                _Log.Error("HartDTMApplication::CreateDevice: cannot create the client device " + clientDefinition.Type);
-                return false;
-            }
-            device.FDADeviceConfigurationPath = clientDefinition.ConfigurationPath;
-            device.InitializeDeviceConfiguration();
-            device.DeviceCommunicationStatus = CommunicationStatus.Offline;
-            _Device = device;
-            return true;
+            return CreateClientDevice(clientDefinition, _HartDataSource);
         }
 
         /// <summary>
