@@ -50,28 +50,12 @@ namespace SOLRELIO.DTM5700BL
         }
 
         /// <summary>
-        /// Labels the controls with the unit of the variable that the variable-code item assigns: the selected
-        /// entry names the variable, the variable's definition names its unit item, and that item's selected
-        /// entry gives the label. When any of these is missing the label is empty, which SetUnitText treats as
-        /// no unit.
+        /// Labels the controls with the unit of the variable that the variable-code item assigns
+        /// (empty: no unit).
         /// </summary>
         private void HandlePVUnit(string variableCodeItemName, string[] controls)
         {
-            string pvUnitText = string.Empty;
-            EnumDataItem variableCode = _DeviceWidget.GetItem(variableCodeItemName) as EnumDataItem;
-            if (variableCode != null && variableCode.CurrentEnumDataValue != null)
-            {
-                VariableDefinition variableDefinition = Device.GetVariableDefinition(variableCode.CurrentEnumDataValue.Name);
-                if (variableDefinition != null && !string.IsNullOrEmpty(variableDefinition.Unit))
-                {
-                    EnumDataItem unit = _DeviceWidget.GetItem(variableDefinition.Unit) as EnumDataItem;
-                    if (unit != null && unit.CurrentEnumDataValue != null && unit.CurrentEnumDataValue.EnumItemDefinition != null)
-                    {
-                        pvUnitText = unit.CurrentEnumDataValue.EnumItemDefinition.Label;
-                    }
-                }
-            }
-            SetUnitText(controls, pvUnitText);
+            SetUnitText(controls, GetPVUnitText(variableCodeItemName));
         }
 
         /// <summary>

@@ -95,6 +95,29 @@ namespace SOLRELIO.DeviceUI.Mediators
         }
 
         /// <summary>
+        /// The unit label (a resource key, as the controls' SetUnitLabel takes it) of the variable that a
+        /// variable-code item selects: the selected entry of that item names the variable, the
+        /// variable's definition names its unit item, and that item's selected entry gives the label.
+        /// Empty when any of these is missing.
+        /// </summary>
+        protected string GetPVUnitText(string variableCodeItemName)
+        {
+            EnumDataItem variableCode = _DeviceWidget == null ? null : _DeviceWidget.GetItem(variableCodeItemName) as EnumDataItem;
+            if (variableCode == null || variableCode.CurrentEnumDataValue == null)
+            {
+                return string.Empty;
+            }
+            VariableDefinition variableDefinition = Device.GetVariableDefinition(variableCode.CurrentEnumDataValue.Name);
+            if (variableDefinition == null || string.IsNullOrEmpty(variableDefinition.Unit))
+            {
+                return string.Empty;
+            }
+            EnumDataItem unit = _DeviceWidget.GetItem(variableDefinition.Unit) as EnumDataItem;
+            return (unit != null && unit.CurrentEnumDataValue != null && unit.CurrentEnumDataValue.EnumItemDefinition != null)
+                ? unit.CurrentEnumDataValue.EnumItemDefinition.Label : string.Empty;
+        }
+
+        /// <summary>
         /// Rebuilds the enum list of the widget's item of this name, when it is an enum item.
         /// </summary>
         protected void RefreshEnumItems(string itemName)
