@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using Shared;
 using SOLRELIO.Common;
 using SOLRELIO.Configuration;
 using SOLRELIO.Core;
@@ -19,9 +20,9 @@ namespace Dtm1600EScreens.Tests
     {
         private const string ScreensAssembly = "SOLRELIO.DTM1600RALTEVIO";
 
-        private static ScreenAssembly Screens()
+        private static string ScreensFile()
         {
-            return ScreenAssembly.Of(Path.Combine(ScreenDevice.BinFolder, ScreensAssembly + ".dll"));
+            return Path.Combine(ScreenDevice.BinFolder, ScreensAssembly + ".dll");
         }
 
         private static DeviceConfiguration LoadUIConfiguration(out IDPIPackage package)
@@ -38,7 +39,7 @@ namespace Dtm1600EScreens.Tests
         private static IList<string> BasesOf(IDPIPackage package, string typeName)
         {
             string[] parts = typeName.Split(',');
-            return parts.Length < 2 ? null : ScreenAssembly.Of(package.GetFileAbsoultePath(parts[1].Trim()) + ".dll").BasesOf(parts[0].Trim());
+            return parts.Length < 2 ? null : ScreenMetadata.BasesOf(package.GetFileAbsoultePath(parts[1].Trim()) + ".dll", parts[0].Trim());
         }
 
         /// <summary>
@@ -54,7 +55,7 @@ namespace Dtm1600EScreens.Tests
             DeviceConfiguration configuration = LoadUIConfiguration(out package);
             List<string> problems = new List<string>();
 
-            List<string> launched = Screens().LaunchedUseCases.ToList();
+            List<string> launched = ScreenMetadata.Strings(ScreensFile(), "LaunchUseCase").ToList();
             Assert.Contains("InputsOutputsMethod", launched);
             problems.AddRange(launched.Where(name => configuration.GetWidgetDefinition(name) == null).Select(name => "use case " + name));
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Shared;
 using SOLRELIO.Common;
 using SOLRELIO.Configuration;
 using SOLRELIO.Core;
@@ -17,6 +18,17 @@ namespace Dtm5700Screens.Tests
     /// </summary>
     public class ScreenConfigurationTests
     {
+        /// <summary>
+        /// The simple name of the direct base class of "Namespace.Class, Assembly" in the package's assembly of that name,
+        /// or null when it declares no such class.
+        /// </summary>
+        private static string BaseOf(IDPIPackage package, string typeName)
+        {
+            string[] parts = typeName.Split(',');
+            IList<string> bases = parts.Length < 2 ? null : ScreenMetadata.BasesOf(package.GetFileAbsoultePath(parts[1].Trim()) + ".dll", parts[0].Trim());
+            return bases == null ? null : bases.FirstOrDefault() ?? string.Empty;
+        }
+
         private const string PackageName = "SOLRELIO.DTM5700Package";
 
         private static readonly ILogger Logger = new Logger(NLog.LogManager.GetLogger("Dtm5700Screens.Tests"));
@@ -82,7 +94,7 @@ namespace Dtm5700Screens.Tests
             };
             foreach (ElementDefinition typed in Descendants(configuration).OfType<ElementDefinition>().Where(e => !string.IsNullOrEmpty(e.Type)))
             {
-                string baseName = TypeCatalog.BaseOf(package, typed.Type);
+                string baseName = BaseOf(package, typed.Type);
                 if (baseName == null)
                     problems.Add(typed.Name + ": type " + typed.Type + " not found");
                 else if (expectedBase.ContainsKey(typed.GetType().Name) && baseName != expectedBase[typed.GetType().Name])
@@ -108,7 +120,7 @@ namespace Dtm5700Screens.Tests
             List<string> problems = new List<string>();
             foreach (FeatureDefinition feature in configuration.GetSection("featureSection").Children.OfType<FeatureDefinition>())
             {
-                if (TypeCatalog.BaseOf(package, feature.Type) != "FeatureBase")
+                if (BaseOf(package, feature.Type) != "FeatureBase")
                     problems.Add(feature.Name + ": " + feature.Type);
             }
             Assert.Empty(problems);

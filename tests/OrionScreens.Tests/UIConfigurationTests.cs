@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Shared;
 using SOLRELIO.Common;
 using SOLRELIO.Configuration;
 using SOLRELIO.Core;
@@ -76,7 +77,7 @@ namespace OrionScreens.Tests
                 {
                     foreach (Type type in LoadableTypes(Assembly.Load(package[1])))
                     {
-                        launched.UnionWith(CalledWith.Strings(type, "LaunchUseCase"));
+                        launched.UnionWith(ScreenMetadata.Strings(type, "LaunchUseCase"));
                     }
                 }
                 foreach (WidgetDefinition widget in all)
@@ -93,19 +94,19 @@ namespace OrionScreens.Tests
                             problems.Add(where + " is not a compiled class of its kind");
                             continue;
                         }
-                        launched.UnionWith(CalledWith.Strings(type, "LaunchUseCase"));
-                        foreach (string control in CalledWith.Strings(type, "GetControl").Where(c => !controls.Contains(c)))
+                        launched.UnionWith(ScreenMetadata.Strings(type, "LaunchUseCase"));
+                        foreach (string control in ScreenMetadata.Strings(type, "GetControl").Where(c => !controls.Contains(c)))
                         {
                             problems.Add(where + " looks up the control " + control + " its widget lacks");
                         }
-                        foreach (string item in CalledWith.Strings(type, "GetItem").Where(i => !items.Contains(i)))
+                        foreach (string item in ScreenMetadata.Strings(type, "GetItem").Where(i => !items.Contains(i)))
                         {
                             problems.Add(where + " reads the widget's item " + item + " no control of its widget binds");
                         }
                         MethodWidgetDefinition method = widget as MethodWidgetDefinition;
                         if (method != null && element is MethodPageDefinition)
                         {
-                            foreach (string path in CalledWith.Strings(type, "AddMethodPath").Where(p => Path(method, p) == null))
+                            foreach (string path in ScreenMetadata.Strings(type, "AddMethodPath").Where(p => Path(method, p) == null))
                             {
                                 problems.Add(where + " adds the method path " + path + " its wizard lacks");
                             }
@@ -165,16 +166,16 @@ namespace OrionScreens.Tests
         {
             if (element is OperationDefinition)
             {
-                return CalledWith.IsA(type, typeof(OperationBase).FullName)
-                    && CalledWith.Definition(type).Methods.Any(m => m.Name == "Execute" && m.IsPublic && !m.HasParameters && m.ReturnType.FullName == "System.Boolean");
+                return ScreenMetadata.IsA(type, typeof(OperationBase).FullName)
+                    && ScreenMetadata.Definition(type).Methods.Any(m => m.Name == "Execute" && m.IsPublic && !m.HasParameters && m.ReturnType.FullName == "System.Boolean");
             }
             if (element is WidgetMediatorDefinition)
             {
-                return CalledWith.IsA(type, typeof(SOLRELIO.DeviceUI.Mediators.WidgetMediatorBase).FullName);
+                return ScreenMetadata.IsA(type, typeof(SOLRELIO.DeviceUI.Mediators.WidgetMediatorBase).FullName);
             }
             if (element is MethodPageDefinition)
             {
-                return CalledWith.IsA(type, typeof(SOLRELIO.Controls.MethodPage).FullName);
+                return ScreenMetadata.IsA(type, typeof(SOLRELIO.Controls.MethodPage).FullName);
             }
             return false;
         }
