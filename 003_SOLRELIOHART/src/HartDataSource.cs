@@ -643,13 +643,11 @@ namespace SOLRELIO.HART
             results = new ItemResultCollection();
             Dictionary<string, List<string>> itemGroups = new Dictionary<string, List<string>>();
 
-            // Every result starts Good, so items that belong to a command the configuration cannot
-            // find are reported Good without being written.
             foreach (var item in itemsToWrite)
             {
                 ItemResult itemResult = new ItemResult();
                 itemResult.Name = item.Name;
-                itemResult.StatusCode = StatusCode.Good;
+                itemResult.StatusCode = StatusCode.Bad;
                 results.Add(itemResult);
             }
 
@@ -665,8 +663,7 @@ namespace SOLRELIO.HART
                     }
                     HartParamInfo info = _Configuration.GetWriteCommandNameForItem(item.Name);
 
-                    // One item with no write command stops the whole write before anything is
-                    // sent, and the results remain at their Good defaults.
+                    // One item with no write command stops the whole write before anything is sent.
                     if (info == null)
                     {
                         return StatusCode.Bad;
@@ -761,7 +758,7 @@ namespace SOLRELIO.HART
                 {
                     ItemResult itemResult = new ItemResult();
                     itemResult.Name = item.Name;
-                    itemResult.StatusCode = StatusCode.Good;
+                    itemResult.StatusCode = StatusCode.Bad;
                     results[index] = itemResult;
                 }
             }

@@ -30,16 +30,13 @@ namespace SOLRELIO.DTMOrionELVABEX
         #region Constructor
 
         /// <summary>
-        /// Works out the folder this assembly was loaded from; Location is a plain path (the CodeBase
-        /// URI kept a "file:" prefix, which under Mono is not "file:\"); a "file:\" prefix would
-        /// still be stripped.
+        /// Works out the folder this assembly was loaded from.
         /// </summary>
         public GeneratedDeviceDTM()
         {
             _Log.Debug("GeneratedDeviceDTM Constructor.");
             _DTMPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
-            // Only a local "file:" codebase carries this prefix; any other path is kept as it is.
             if (_DTMPath.Contains(@"file:\"))
             {
                 _DTMPath = _DTMPath.Replace(@"file:\", "");

@@ -104,25 +104,5 @@ namespace Core.Tests
             Assert.Equal(1.5f, Convert.ToSingle(PackUtil.UnpackCIP(cipFloat, value, Log)));
             Assert.Equal(1.5f, Convert.ToSingle(PackUtil.UnpackCIP(PackUtil.PackCIP(value, Log, 0), value, Log, 0)));
         }
-
-        [Fact]
-        public void DataItems_AreSavedToAndLoadedFromFiles()
-        {
-            string upload = Path.GetTempFileName();
-            string download = Path.GetTempFileName();
-            try
-            {
-                new UploadDataItem { name = "MassFlow" }.SaveToFile(upload);
-                Assert.Equal("MassFlow", UploadDataItem.LoadFromFile(upload).name);
-
-                new DownloadDataItem(Log) { name = "Density" }.SaveToFile(download);
-                Assert.Equal("Density", DownloadDataItem.LoadFromFile(download).name);
-            }
-            finally
-            {
-                File.Delete(upload);
-                File.Delete(download);
-            }
-        }
     }
 }

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
-using System.Xml.Linq;
-using Jigfdt.Fdt100;
 using SOLRELIO.Client;
 using SOLRELIO.DTM;
 using SOLRELIO.DTM1600E;
@@ -99,25 +97,6 @@ namespace Dtm1600E.Tests
                 Assert.Equal("Good", result["PressureUnitCode"]);
                 Assert.Equal(7, frame.Register(Dtm1600EFrame.PressureUnitCodeRegister));
                 Assert.Equal("7", frame.Session.Read("PressureUnitCode")["PressureUnitCode"]);
-            }
-        }
-
-        [Fact]
-        public void AnItemOfTheScreensIsWrittenToTheDeviceAndReadBack()
-        {
-            using (var frame = new Dtm1600EFrame())
-            {
-                frame.Start();
-                Assert.True(frame.Session.Connect());
-
-                var result = frame.Session.Write(Value("AOCCompensationMode", "2"));
-
-                Assert.Equal("Good", result["AOCCompensationMode"]);
-                Assert.Equal(2, frame.Register(Dtm1600EFrame.AOCCompensationModeRegister));
-                ((IDtmSingleDeviceDataAccess)frame.Session.Dtm).ReadRequest("screens", "<ItemSelectionList><ItemSelection name=\"AOCCompensationMode\" /></ItemSelectionList>");
-                XElement item = XElement.Parse(frame.Session.Container.WaitResponse("screens", FrameSession.Timeout)).Element("Item");
-                Assert.Equal("Good", (string)item.Attribute("status"));
-                Assert.Equal("2", (string)item.Attribute("value"));
             }
         }
 

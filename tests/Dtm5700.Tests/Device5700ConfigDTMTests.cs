@@ -105,21 +105,20 @@ namespace Dtm5700.Tests
         }
 
         [Fact]
-        public void AnItemOfTheScreensIsWrittenToTheDeviceAndReadBack()
+        public void AWriteOfTheLicenceCodeIsRefusedAndTheDeviceKeepsItsCode()
         {
             using (var frame = new Dtm5700Frame())
             {
                 frame.Start();
                 Assert.True(frame.Session.Connect());
 
-                var result = frame.Session.Write(new[] { new System.Collections.Generic.KeyValuePair<string, string>("SNS_LowDensityCutoff", "1.5") });
+                var result = frame.Session.Write(new[] { new System.Collections.Generic.KeyValuePair<string, string>("FeatureKeyCodeLicense", "65536") });
 
-                Assert.Equal("Good", result["SNS_LowDensityCutoff"]);
-                Assert.Equal(1.5f, frame.Session.Device.GetVariable("SNS_LowDensityCutoff"));
-                ((IDtmSingleDeviceDataAccess)frame.Session.Dtm).ReadRequest("screens", "<ItemSelectionList><ItemSelection name=\"SNS_LowDensityCutoff\" /></ItemSelectionList>");
-                XElement item = XElement.Parse(frame.Session.Container.WaitResponse("screens", FrameSession.Timeout)).Element("Item");
-                Assert.Equal("Good", (string)item.Attribute("status"));
-                Assert.Equal("1.5", (string)item.Attribute("value"));
+                Assert.NotEqual("Good", result["FeatureKeyCodeLicense"]);
+                Assert.Equal(0L, frame.Session.Device.GetVariable("FeatureKeyCodeLicense"));
+                ((IDtmSingleDeviceDataAccess)frame.Session.Dtm).ReadRequest("licence", "<ItemSelectionList><ItemSelection name=\"FeatureKeyCodeLicense\" /></ItemSelectionList>");
+                XElement item = XElement.Parse(frame.Session.Container.WaitResponse("licence", FrameSession.Timeout)).Element("Item");
+                Assert.Equal("0", (string)item.Attribute("value"));
             }
         }
 

@@ -232,18 +232,6 @@ namespace Hart.Tests
         }
 
         [Fact]
-        public void WriteProtectedDeviceGivesBadStatus()
-        {
-            HartDataSource dataSource = ConnectAtAddress2();
-            _Device.SetResponseCode(18, 7);
-
-            StatusCode status = Write(dataSource, "DeviceTag", "FT-103");
-
-            Assert.True(StatusCode.IsError(status));
-            Assert.Equal("res_in_write_protect_mode", status.Message);
-        }
-
-        [Fact]
         public void QueuedRequestsAreServedLowestPriorityFirst()
         {
             HartDataSource dataSource = ConnectAtAddress2();

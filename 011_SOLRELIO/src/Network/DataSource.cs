@@ -168,13 +168,13 @@ namespace SOLRELIO.Network
         }
 
         /// <summary>
-        /// Time interval between two successive read calls in milli seconds
-        /// </summary>
-        /// <summary>
         /// Set by a data source after it wrote to the device itself.
         /// </summary>
         public bool IsSameHost { get; set; }
 
+        /// <summary>
+        /// Time interval between two successive read calls in milli seconds
+        /// </summary>
         public int ReadDelay { get; set; }
 
         /// <summary>

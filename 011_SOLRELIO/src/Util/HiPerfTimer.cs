@@ -22,9 +22,6 @@ namespace SOLRELIO.Util
         
         private static bool QueryPerformanceFrequency(out long lpFrequency) { lpFrequency = Stopwatch.Frequency; return true; }
         
-        /// <summary>
-        /// Throws Win32Exception when the performance counter is unavailable.
-        /// </summary>
         public HiPerfTimer()
         {
             this._StartTime = 0L;

@@ -40,10 +40,7 @@ namespace SOLRELIO.DTM1600E
 
         public DeviceConfigDTM()
         {
-            // Location is a plain file system path (the CodeBase URI kept a "file:" prefix, which
-            // under Mono is not "file:\"); a "file:\" prefix would still be stripped.
             _DTMPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
-            //CodeBase cotains file:\\ prefix, which cannot be used to create root path. So remove it.
             if (_DTMPath.Contains("file:\\"))
             {
                 _DTMPath = _DTMPath.Replace("file:\\", "");
