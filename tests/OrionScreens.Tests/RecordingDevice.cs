@@ -23,7 +23,14 @@ namespace OrionScreens.Tests
         public FDADeviceConfiguration FDAConfiguration;
         public ITypeLoader TypeLoader;
 
-        public RecordingDevice() : base(typeof(IDevice))
+        public RecordingDevice() : this(typeof(IDevice))
+        {
+        }
+
+        /// <summary>
+        /// The same answers behind another interface with these members (a data source: IDataSource).
+        /// </summary>
+        public RecordingDevice(Type proxied) : base(proxied)
         {
         }
 

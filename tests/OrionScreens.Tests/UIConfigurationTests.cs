@@ -2,12 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Xml.Linq;
 using Shared;
+using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Configuration;
 using SOLRELIO.Core;
 using SOLRELIO.DeviceUI;
 using SOLRELIO.DTM;
+using SOLRELIO.Network;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 using Xunit;
@@ -19,8 +22,10 @@ namespace OrionScreens.Tests
     /// every type it names is a compiled class of the kind its element needs (loaded by name through the package's
     /// type loader, as WidgetController and MethodWidget load them, without building any), every use case the
     /// screens launch is one of its widgets, every method path a wizard page adds is a path of that wizard, every
-    /// control a page, mediator or operation looks up is a control of its widget and every widget item it reads
-    /// (GetItem) is bound by a control of its widget.
+    /// control a page, mediator or operation looks up is a control of its widget and every item it reads, writes or
+    /// handles is bound by a control of its widget; every widget and page view is a layout holding its controls, the
+    /// last page of a path is marked unless its code goes on into a further path, and every bound item is a variable
+    /// of the DTM's client configuration with its data type and a read command in its HART configuration.
     /// </summary>
     public class UIConfigurationTests
     {
@@ -60,13 +65,27 @@ namespace OrionScreens.Tests
             }
         }
 
+        /// <summary>
+        /// The paths a wizard takes on cancel or abort; a page that adds only these ends its own path.
+        /// </summary>
+        private static readonly string[] CancelPaths = { "CancelFlow", "Process_Abort_Flow", "ProcessAbortFlow", "SafeCancelFlow", "SafeFlow", "AbortedFlow" };
+
+        /// <summary>
+        /// The licence code and the licensed feature flags (FeatureKeyHandler): read only.
+        /// </summary>
+        private static readonly string[] LicenceItems = { "FeatureKeyCode", "PetroleumMeasurementFeature_Hart", "ConcentrationMeasurementFeature_Hart" };
+
         [Fact]
-        public void EachDtmsUIConfigurationNamesCompiledClassesAndEveryUseCasePathAndControlOfItsScreens()
+        public void EachDtmsUIConfigurationNamesCompiledClassesAndEveryUseCasePathControlAndItemOfItsScreens()
         {
             List<string> problems = new List<string>();
             foreach (string[] package in Packages)
             {
                 DeviceConfiguration configuration = Load(package[0], "UIConfiguration.xml");
+                FDADeviceConfiguration client = new FDADeviceConfiguration(configuration.TypeLoader, Log);
+                Assert.True(client.Load(package[0] + "/FDADevice_V0.xml"));
+                XElement[] commands = XDocument.Load(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, package[0], "HARTOrion_V0.xml"))
+                    .Descendants("commandSection").Elements().ToArray();
                 Section widgets = configuration.GetSection("widgetSection");
                 Assert.NotNull(widgets);
                 List<WidgetDefinition> all = widgets.Children.OfType<WidgetDefinition>().ToList();
@@ -80,11 +99,24 @@ namespace OrionScreens.Tests
                         launched.UnionWith(ScreenMetadata.Strings(type, "LaunchUseCase"));
                     }
                 }
+                HashSet<string> bound = new HashSet<string>();
                 foreach (WidgetDefinition widget in all)
                 {
                     List<ElementDefinition> elements = Descendants(widget).ToList();
                     HashSet<string> controls = new HashSet<string>(elements.OfType<ControlDefinition>().Select(c => c.Name));
                     HashSet<string> items = new HashSet<string>(elements.OfType<ControlDefinition>().Select(c => c.DataItem).Where(i => i != null));
+                    bound.UnionWith(items);
+                    IEnumerable<ElementDefinition> views = widget is MethodWidgetDefinition
+                        ? elements.OfType<MethodPageDefinition>().Select(p => p.View)
+                        : new[] { (ElementDefinition)widget.GetElement("View") };
+                    foreach (ElementDefinition view in views)
+                    {
+                        LayoutDefinition layout = view == null ? null : view.Children.FirstOrDefault() as LayoutDefinition;
+                        if (layout == null || !layout.Children.OfType<ControlDefinition>().Any(c => !(c is ButtonDefinition) || widget == all[0]))
+                        {
+                            problems.Add(package[0] + " " + widget.Name + "/" + (view == null ? "?" : ((ElementDefinition)view.Parent).Name) + ": no layout of controls first in its view");
+                        }
+                    }
                     foreach (ElementDefinition element in elements.Where(e => !string.IsNullOrEmpty(e.Type)))
                     {
                         Type type = configuration.TypeLoader.LoadType(element.Type);
@@ -99,9 +131,9 @@ namespace OrionScreens.Tests
                         {
                             problems.Add(where + " looks up the control " + control + " its widget lacks");
                         }
-                        foreach (string item in ScreenMetadata.Strings(type, "GetItem").Where(i => !items.Contains(i)))
+                        foreach (string item in ScreenMetadata.ItemNames(type).Where(i => !items.Contains(i)))
                         {
-                            problems.Add(where + " reads the widget's item " + item + " no control of its widget binds");
+                            problems.Add(where + " uses the item " + item + " no control of its widget binds");
                         }
                         MethodWidgetDefinition method = widget as MethodWidgetDefinition;
                         if (method != null && element is MethodPageDefinition)
@@ -125,29 +157,82 @@ namespace OrionScreens.Tests
                     }
                     if (widget is MethodWidgetDefinition wizard)
                     {
-                        CheckWizard(package[0], wizard, problems);
+                        CheckWizard(package[0], wizard, configuration.TypeLoader, problems);
                     }
                 }
                 foreach (string useCase in launched.Where(u => configuration.GetWidgetDefinition(u) == null))
                 {
                     problems.Add(package[0] + ": the use case " + useCase + " is launched but is no widget");
                 }
+                foreach (string item in bound.Union(LicenceItems))
+                {
+                    VariableDefinition variable = client.GetSection("variableSection").GetElement(item) as VariableDefinition;
+                    Func<string, bool> carries = part => commands.Any(c => c.Elements(part).Elements().Any(p => (string)p.Attribute("name") == item));
+                    if (variable == null || string.IsNullOrEmpty(variable.DataType) || !carries("Reply"))
+                    {
+                        problems.Add(package[0] + ": the item " + item + " is no variable with a data type and a HART read command");
+                    }
+                    else if (LicenceItems.Contains(item) && (variable.Access != "Read" || carries("Request")))
+                    {
+                        problems.Add(package[0] + ": the licence item " + item + " can be written");
+                    }
+                }
             }
             Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
         }
 
-        private static void CheckWizard(string package, MethodWidgetDefinition wizard, List<string> problems)
+        /// <summary>
+        /// A control binds its item through the client device (ClientFDADevice.CreateBindableDataItem): the item's
+        /// variable names through its element type the data item class the device builds (the special viscosity unit's
+        /// reads its unit items from the data source, which answers nothing here).
+        /// </summary>
+        [Fact]
+        public void TheClientDeviceBuildsTheDataItemOfEveryBoundControl()
+        {
+            foreach (string[] package in Packages)
+            {
+                DTMContainer container = new DTMContainer();
+                container.RegisterInstance<SOLRELIO.Localization.IResourceProvider>(new SOLRELIO.Localization.ResourceProvider(Log));
+                container.RegisterInstance<IDPIPackage>(new DTMPackage(new AssemblyPackageInformation(package[0], "1.0.0.0", string.Empty, AppDomain.CurrentDomain.BaseDirectory), Log));
+                IDataSource dataSource = (IDataSource)new RecordingDevice(typeof(IDataSource)).GetTransparentProxy();
+                ClientFDADevice device = new ClientFDADevice(container, dataSource, Log) { FDADeviceConfigurationPath = package[0] + "/FDADevice_V0.xml" };
+                device.InitializeDeviceConfiguration();
+                Section widgets = Load(package[0], "UIConfiguration.xml").GetSection("widgetSection");
+                foreach (string item in widgets.Children.SelectMany(w => Descendants(w)).OfType<ControlDefinition>().Select(c => c.DataItem).Where(i => i != null).Distinct())
+                {
+                    Assert.True(device.CreateBindableDataItem(item) != null, package[0] + ": no data item for " + item);
+                }
+            }
+        }
+
+        private static void CheckWizard(string package, MethodWidgetDefinition wizard, ITypeLoader loader, List<string> problems)
         {
             string start = string.IsNullOrEmpty(wizard.DefaultMethodPath) ? "OptionFlow" : wizard.DefaultMethodPath;
             if (Path(wizard, start) == null)
             {
                 problems.Add(package + " " + wizard.Name + ": no path " + start + " to start with");
             }
+            else if (start == "OptionFlow")
+            {
+                // The first page of OptionFlow picks the path (MethodPage.GetFlow calls back with its name).
+                MethodPageDefinition picker = wizard.View.GetElement(Path(wizard, start).Children.OfType<ElementDefinition>().First().Name) as MethodPageDefinition;
+                Type type = picker == null ? null : loader.LoadType(picker.Type);
+                foreach (string path in type == null ? new string[0] : ScreenMetadata.Strings(type, "Invoke").Where(p => !p.Contains(" ") && Path(wizard, p) == null))
+                {
+                    problems.Add(package + " " + wizard.Name + ": " + picker.Name + " picks the path " + path + " its wizard lacks");
+                }
+            }
             foreach (ElementDefinition path in ((ElementDefinition)wizard.GetElement("methodPaths")).Children.OfType<ElementDefinition>())
             {
                 foreach (ElementDefinition page in path.Children.OfType<ElementDefinition>().Where(p => !(wizard.View.GetElement(p.Name) is MethodPageDefinition)))
                 {
                     problems.Add(package + " " + wizard.Name + ": the path " + path.Name + " names the page " + page.Name + " its view lacks");
+                }
+                MethodPageDefinition last = wizard.View.GetElement(path.Children.OfType<ElementDefinition>().Last().Name) as MethodPageDefinition;
+                Type type = last == null ? null : loader.LoadType(last.Type);
+                if (last != null && !last.IsLast && (type == null || ScreenMetadata.Strings(type, "AddMethodPath").All(p => CancelPaths.Contains(p))))
+                {
+                    problems.Add(package + " " + wizard.Name + ": the path " + path.Name + " ends on the page " + last.Name + " that is not marked last");
                 }
             }
         }

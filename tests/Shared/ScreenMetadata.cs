@@ -146,5 +146,77 @@ namespace Shared
                 }
             }
         }
+
+        private static readonly string[] ControllerItemMembers =
+        {
+            "GetItem", "GetValue", "SetValue", "SetUserValue", "GetItemValue", "SetHotItem", "ClearHotItem", "GetOrCreateBindableDataItem",
+            "EnableItem", "DisableItem", "EnableItems", "DisableItems", "ShowItem", "HideItem", "EnableOrDisableItems", "ShowOrHideItems"
+        };
+
+        private static readonly string[] ItemTypes = { "Item", "ItemValue", "ItemIdentifier", "ItemResult", "ItemValueResult", "DataItem", "DataItemBase" };
+
+        /// <summary>
+        /// The item names the class, and the helper classes it creates, reads, writes or handles: the literals given to
+        /// new Item(..), new ItemValue(..) or ItemValue.Name, to the widget controller's item members (GetItem, SetValue,
+        /// EnableItems, ...), looked up in a result collection (Contains, this[..]) or compared with an item's Name.
+        /// </summary>
+        public static IEnumerable<string> ItemNames(Type type)
+        {
+            TypeDefinition definition = Definition(type);
+            List<string> found = new List<string>();
+            List<TypeDefinition> types = new List<TypeDefinition> { definition };
+            for (int i = 0; i < types.Count; i++)
+            {
+                foreach (MethodDefinition method in types[i].Methods.Concat(types[i].NestedTypes.SelectMany(n => n.Methods)).Where(m => m.HasBody))
+                {
+                    IList<Instruction> code = method.Body.Instructions;
+                    for (int at = 0; at < code.Count; at++)
+                    {
+                        MethodReference created = code[at].OpCode == OpCodes.Newobj ? (MethodReference)code[at].Operand : null;
+                        TypeDefinition helper = created == null ? null : Resolve(created.DeclaringType);
+                        if (helper != null && !types.Contains(helper) && helper.BaseType != null && helper.BaseType.FullName == "System.Object"
+                            && !helper.Name.Contains("<") && helper.Module.Assembly.Name.Name != "SOLRELIO")
+                        {
+                            types.Add(helper);
+                        }
+                        if (code[at].OpCode == OpCodes.Ldstr && IsItemUse(code, at))
+                        {
+                            found.Add((string)code[at].Operand);
+                        }
+                    }
+                }
+            }
+            return found.Distinct();
+        }
+
+        /// <summary>
+        /// The literal at the index is an item name: the first call after it (past the building of a string array) takes
+        /// it as one, or it is compared with an item's Name.
+        /// </summary>
+        private static bool IsItemUse(IList<Instruction> code, int at)
+        {
+            int next = at + 1;
+            while (next < code.Count && (code[next].OpCode.Code == Code.Ldstr || code[next].OpCode.Code == Code.Dup || code[next].OpCode.Code == Code.Newarr
+                || code[next].OpCode.Code == Code.Stelem_Ref || code[next].OpCode.Code == Code.Box || code[next].OpCode.Name.StartsWith("ldc.")))
+            {
+                next++;
+            }
+            MethodReference call = next < code.Count && (code[next].OpCode == OpCodes.Call || code[next].OpCode == OpCodes.Callvirt || code[next].OpCode == OpCodes.Newobj)
+                ? (MethodReference)code[next].Operand : null;
+            if (call == null)
+            {
+                return false;
+            }
+            string owner = call.DeclaringType.Name;
+            if (call.Name == "op_Equality")
+            {
+                MethodReference before = at > 0 && (code[at - 1].OpCode == OpCodes.Call || code[at - 1].OpCode == OpCodes.Callvirt) ? (MethodReference)code[at - 1].Operand : null;
+                return next == at + 1 && before != null && before.Name == "get_Name" && ItemTypes.Contains(before.DeclaringType.Name);
+            }
+            return (call.Name == ".ctor" && (owner == "Item" || owner == "ItemValue"))
+                || (call.Name == "set_Name" && ItemTypes.Contains(owner))
+                || (owner == "IWidgetController" && ControllerItemMembers.Contains(call.Name))
+                || (owner == "KeyedCollection`2" && (call.Name == "Contains" || call.Name == "get_Item") && next == at + 1);
+        }
     }
 }
