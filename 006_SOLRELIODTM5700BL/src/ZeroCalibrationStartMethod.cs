@@ -46,10 +46,9 @@ namespace SOLRELIO.DTM5700BL
                 if (writeCallback != null && StatusCode.IsGood((StatusCode)writeCallback.Status.Code))
                 {
                     HandleVisible();
-                    // The path is added before the callback so that the wizard loads StartPage
-                    // next.
+                    // The path is added before the timer's callback, so that the wizard loads
+                    // StartPage next.
                     Wizard.AddMethodPath("StartPage");
-                    callback();
                     Wizard.SetButtonState(MethodPageButtonState.Disabled);
                 }
                 else

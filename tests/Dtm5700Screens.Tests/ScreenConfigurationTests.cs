@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Shared;
+using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Configuration;
 using SOLRELIO.Core;
+using SOLRELIO.Data;
 using SOLRELIO.DTM;
 using SOLRELIO.Localization;
 using SOLRELIO.Util;
@@ -13,25 +17,17 @@ using Xunit;
 namespace Dtm5700Screens.Tests
 {
     /// <summary>
-    /// The 5700 UI configuration and the client configuration additions of the screens, read from the 5700 package as
-    /// the DTM reads them (DTMPackage, TypeLoader, DeviceConfiguration).
+    /// The 5700 UI configuration and the client and HART configurations of the screens' items, read from the 5700 package
+    /// as the DTM reads them (DTMPackage, TypeLoader, DeviceConfiguration); the screens' classes are read from their
+    /// assembly's metadata (most can't be loaded under Mono).
     /// </summary>
     public class ScreenConfigurationTests
     {
-        /// <summary>
-        /// The simple name of the direct base class of "Namespace.Class, Assembly" in the package's assembly of that name,
-        /// or null when it declares no such class.
-        /// </summary>
-        private static string BaseOf(IDPIPackage package, string typeName)
-        {
-            string[] parts = typeName.Split(',');
-            IList<string> bases = parts.Length < 2 ? null : ScreenMetadata.BasesOf(package.GetFileAbsoultePath(parts[1].Trim()) + ".dll", parts[0].Trim());
-            return bases == null ? null : bases.FirstOrDefault() ?? string.Empty;
-        }
-
         private const string PackageName = "SOLRELIO.DTM5700Package";
 
         private static readonly ILogger Logger = new Logger(NLog.LogManager.GetLogger("Dtm5700Screens.Tests"));
+
+        private static readonly string[] GenericWritePages = { "WriteMethod", "WriteMethod1", "WriteMethod2", "WriteMethod3" };
 
         private static DTMPackage Package()
         {
@@ -45,65 +41,183 @@ namespace Dtm5700Screens.Tests
             return configuration;
         }
 
+        private static Configuration LoadClientConfiguration(DTMPackage package)
+        {
+            Configuration configuration = new Configuration(new TypeLoader(package, Logger), Logger);
+            Assert.True(configuration.Load(package.GetFileAbsoultePath("FDADevice_V0.xml")));
+            return configuration;
+        }
+
         /// <summary>
-        /// Every use case the configuration names (widgets, alert details and links) is a widget; every method widget's
-        /// default path and every path's pages exist; every class named by type (pages, operations, mediators) is a
-        /// class of its assembly with the base class its place needs.
+        /// The assembly file and full class name of "Namespace.Class, Assembly".
+        /// </summary>
+        private static string[] ClassOf(IDPIPackage package, string typeName)
+        {
+            string[] parts = typeName.Split(',');
+            return new[] { package.GetFileAbsoultePath(parts[1].Trim()) + ".dll", parts[0].Trim() };
+        }
+
+        /// <summary>
+        /// Every use case the screens launch is a widget. Each widget (a widget nested in a layout is one of its own) and each
+        /// wizard holds, in its layouts, every control its mediators, operations and pages look up (GetControl) and a
+        /// control bound to every item they read from it (GetItem); every class it names is a class of its assembly with
+        /// the base its place needs; no widget or page is empty (a layout with controls as its view's first child); every
+        /// path a page adds is a path of its wizard, no path holds only generic write pages that bind nothing, and every
+        /// path ends on a page that adds another path or on the page marked last.
         /// </summary>
         [Fact]
-        public void EveryUseCaseAndTypeOfTheUIConfigurationResolves()
+        public void EachScreenHoldsWhatItsCodeLooksUpAndEachWizardWalksToItsLastPage()
         {
             DTMPackage package = Package();
             DeviceConfiguration configuration = LoadUIConfiguration(package);
-            Section widgets = configuration.GetSection("widgetSection");
+            List<WidgetDefinition> widgets = configuration.GetSection("widgetSection").Children.OfType<WidgetDefinition>().ToList();
             List<string> problems = new List<string>();
-
-            foreach (WidgetDefinition widget in widgets.Children.OfType<WidgetDefinition>())
-            {
-                MethodWidgetDefinition method = widget as MethodWidgetDefinition;
-                if (method != null)
-                {
-                    ElementDefinition paths = method.GetElement("methodPaths") as ElementDefinition;
-                    foreach (IConfigurationElement path in paths.Children)
-                    {
-                        foreach (IConfigurationElement page in path.Children)
-                        {
-                            if (!(method.View.GetElement(page.Name) is MethodPageDefinition))
-                                problems.Add(widget.Name + ": page " + page.Name + " of path " + path.Name);
-                        }
-                    }
-                    if (!paths.ContainsElement(method.DefaultMethodPath))
-                        problems.Add(widget.Name + ": default path " + method.DefaultMethodPath);
-                }
-            }
-
-            foreach (DTMAlertGroupDefinition group in configuration.GetSection("dtmAlertSection").Children.OfType<DTMAlertGroupDefinition>())
-            {
-                foreach (DTMAlertDefinition alert in group.Children.OfType<DTMAlertDefinition>())
-                {
-                    IEnumerable<string> useCases = alert.Children.Select(link => link.Name).Concat(new[] { alert.AdditionalInfoWidget });
-                    foreach (string useCase in useCases.Where(name => configuration.GetWidgetDefinition(name) == null))
-                        problems.Add("alert " + alert.Name + ": use case " + useCase);
-                }
-            }
+            Assert.False(widgets[0] is MethodWidgetDefinition);
 
             Dictionary<string, string> expectedBase = new Dictionary<string, string>
             {
                 { typeof(MethodPageDefinition).Name, "MethodPage" }, { typeof(OperationDefinition).Name, "OperationBase" },
                 { typeof(WidgetMediatorDefinition).Name, "WidgetMediatorBase" }
             };
-            foreach (ElementDefinition typed in Descendants(configuration).OfType<ElementDefinition>().Where(e => !string.IsNullOrEmpty(e.Type)))
+            foreach (WidgetDefinition widget in widgets.SelectMany(Scopes))
             {
-                string baseName = BaseOf(package, typed.Type);
-                if (baseName == null)
-                    problems.Add(typed.Name + ": type " + typed.Type + " not found");
-                else if (expectedBase.ContainsKey(typed.GetType().Name) && baseName != expectedBase[typed.GetType().Name])
-                    problems.Add(typed.Name + ": " + typed.Type + " derives from " + baseName);
+                List<ElementDefinition> own = Own(widget).ToList();
+                HashSet<string> controls = new HashSet<string>(own.OfType<ControlDefinition>().Select(c => c.Name));
+                HashSet<string> items = new HashSet<string>(own.OfType<ControlDefinition>().Select(c => c.DataItem).Where(i => i != null));
+                MethodWidgetDefinition wizard = widget as MethodWidgetDefinition;
+                ElementDefinition paths = wizard == null ? null : wizard.GetElement("methodPaths") as ElementDefinition;
+
+                foreach (ElementDefinition typed in own.Where(e => !string.IsNullOrEmpty(e.Type)))
+                {
+                    string[] type = ClassOf(package, typed.Type);
+                    IList<string> bases = ScreenMetadata.BasesOf(type[0], type[1]);
+                    string where = widget.Name + "/" + typed.Name + " (" + type[1] + ")";
+                    if (bases == null || (expectedBase.ContainsKey(typed.GetType().Name) && !bases.Contains(expectedBase[typed.GetType().Name])))
+                    {
+                        problems.Add(where + ": not a class of its kind");
+                        continue;
+                    }
+                    problems.AddRange(ScreenMetadata.Strings(type[0], type[1], "GetControl").Where(c => !controls.Contains(c)).Select(c => where + " looks up the control " + c));
+                    problems.AddRange(ScreenMetadata.Strings(type[0], type[1], "GetItem").Where(i => !items.Contains(i)).Select(i => where + " reads the item " + i + " no control binds"));
+                    if (typed is MethodPageDefinition)
+                    {
+                        problems.AddRange(ScreenMetadata.Strings(type[0], type[1], "AddMethodPath").Where(p => !paths.ContainsElement(p)).Select(p => where + " adds the path " + p));
+                    }
+                }
+                foreach (ButtonDefinition button in own.OfType<ButtonDefinition>().Where(b => b.ActionType == "Operation"))
+                {
+                    ElementDefinition operations = widget.GetElement("Operations") as ElementDefinition;
+                    if (operations == null || !operations.ContainsElement(button.Action))
+                        problems.Add(widget.Name + "/" + button.Name + " runs no operation of its widget");
+                }
+
+                if (wizard == null)
+                {
+                    if (IsEmpty(widget))
+                        problems.Add(widget.Name + " is empty");
+                    continue;
+                }
+                List<MethodPageDefinition> pages = wizard.View.Children.OfType<MethodPageDefinition>().ToList();
+                problems.AddRange(pages.Where(IsEmpty).Select(p => widget.Name + "/" + p.Name + " is an empty page"));
+                if (!paths.ContainsElement(wizard.DefaultMethodPath))
+                    problems.Add(widget.Name + ": no default path " + wizard.DefaultMethodPath);
+                foreach (ElementDefinition path in paths.Children.OfType<ElementDefinition>())
+                {
+                    List<MethodPageDefinition> walk = path.Children.Select(p => wizard.View.GetElement(p.Name) as MethodPageDefinition).ToList();
+                    if (walk.Count == 0 || walk.Contains(null))
+                    {
+                        problems.Add(widget.Name + "/" + path.Name + " names a page its wizard lacks");
+                        continue;
+                    }
+                    if (walk.All(p => GenericWritePages.Contains(ClassOf(package, p.Type)[1].Split('.').Last()) && !Bound(p).Any()))
+                        problems.Add(widget.Name + "/" + path.Name + " holds only a placeholder page");
+                    MethodPageDefinition last = walk.Last();
+                    string[] lastClass = ClassOf(package, last.Type);
+                    if (!last.IsLast && !ScreenMetadata.Calls(lastClass[0], lastClass[1], "AddMethodPath"))
+                        problems.Add(widget.Name + "/" + path.Name + " ends on " + last.Name + ", neither the last page nor one that goes on");
+                }
             }
 
-            Assert.Empty(problems);
-            Assert.NotNull(configuration.GetWidgetDefinition("HARTCommunicationsWidgetSet"));
-            Assert.IsType<MethodWidgetDefinition>(configuration.GetWidgetDefinition("ChannelAMethod"));
+            HashSet<string> widgetNames = new HashSet<string>(widgets.Select(w => w.Name));
+            string screens = package.GetFileAbsoultePath("SOLRELIO.DTM5700BL") + ".dll";
+            IEnumerable<string> launched = ScreenMetadata.Strings(screens, "LaunchUseCase")
+                .Concat(widgets.SelectMany(w => Own(w)).OfType<ButtonDefinition>().Where(b => b.ActionType == "UseCase").Select(b => b.Action));
+            foreach (DTMAlertDefinition alert in configuration.GetSection("dtmAlertSection").Children.OfType<DTMAlertGroupDefinition>().SelectMany(g => g.Children.OfType<DTMAlertDefinition>()))
+                launched = launched.Concat(alert.Children.Select(link => link.Name)).Concat(new[] { alert.AdditionalInfoWidget });
+            problems.AddRange(launched.Distinct().Where(u => !widgetNames.Contains(u)).Select(u => "the use case " + u + " is no widget"));
+
+            Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
+            Assert.IsType<MethodWidgetDefinition>(configuration.GetWidgetDefinition("PerformAutoZeroCalibrationWidget"));
+        }
+
+        /// <summary>
+        /// Every item a control of the screens binds (and every alert) is a variable of the client configuration with a data
+        /// type; each one the device holds has a read command and, unless it is read only, a write command in both HART
+        /// command configurations, whose numbers are unique; the licence codes are read only and no command writes them.
+        /// </summary>
+        [Fact]
+        public void EveryScreenItemIsAClientVariableWithItsHartCommands()
+        {
+            DTMPackage package = Package();
+            DeviceConfiguration ui = LoadUIConfiguration(package);
+            Section variables = LoadClientConfiguration(package).GetSection("variableSection");
+            IEnumerable<string> bound = ui.GetSection("widgetSection").Children.SelectMany(Descendants).OfType<ControlDefinition>()
+                .Select(c => c.DataItem).Where(i => i != null)
+                .Concat(ui.GetSection("dtmAlertSection").Children.SelectMany(Descendants).OfType<DTMAlertDefinition>().Select(a => a.Name));
+            List<string> problems = new List<string>();
+            foreach (string file in new[] { "HART5700_V0.xml", "HART5700_V1.xml" })
+            {
+                List<XElement> commands = XDocument.Load(package.GetFileAbsoultePath(file)).Descendants("commandSection").Elements()
+                    .Where(c => (string)c.Attribute("typeof") == "HartCommand").ToList();
+                problems.AddRange(commands.Where(c => c.Attribute("number") != null).GroupBy(c => (string)c.Attribute("number"))
+                    .Where(g => g.Count() > 1).Select(g => file + ": command number " + g.Key + " is used twice"));
+                Func<string, string, bool> has = (item, access) => commands.Any(c => (string)c.Attribute("access") == access
+                    && c.Element(access == "Read" ? "Reply" : "Request").Elements().Any(p => (string)p.Attribute("name") == item));
+                foreach (string item in bound.Distinct())
+                {
+                    VariableDefinition variable = variables.GetElement(item) as VariableDefinition;
+                    if (variable == null || string.IsNullOrEmpty(variable.DataType))
+                    {
+                        problems.Add(item + " is no client variable with a data type");
+                        continue;
+                    }
+                    if (variable.Source == "Screen")
+                        continue;
+                    if (!has(item, "Read"))
+                        problems.Add(file + ": no command reads " + item);
+                    if (variable.Access != "Read" && !has(item, "ReadWrite"))
+                        problems.Add(file + ": no command writes " + item);
+                }
+                foreach (string licence in new[] { "FeatureKeyCodeLicense", "FeatureKeyCodePermanentLicense" })
+                {
+                    if (((VariableDefinition)variables.GetElement(licence)).Access != "Read" || has(licence, "ReadWrite"))
+                        problems.Add(file + ": the licence code " + licence + " can be written");
+                }
+            }
+            Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
+        }
+
+        /// <summary>
+        /// A control binds its item through the client device (CreateBindableDataItem): the item's element type gives its
+        /// class, so an output's variable code is an enumerated item whose value selects its code (DampingMediator and the
+        /// other output mediators read CurrentEnumDataValue) and a damping value a plain item.
+        /// </summary>
+        [Fact]
+        public void TheClientDeviceCreatesTheItemsTheControlsBind()
+        {
+            DTMContainer container = new DTMContainer();
+            container.RegisterInstance<IDPIPackage>(Package());
+            ClientFDADevice device = new ClientFDADevice(container, null, Logger) { ResourceProvider = new ResourceProvider(Logger) };
+            device.FDADeviceConfigurationPath = PackageName + "/FDADevice_V0.xml";
+            device.InitializeDeviceConfiguration();
+
+            EnumDataItem code = device.CreateBindableDataItem("PrimaryMAOVariableCode") as EnumDataItem;
+            Assert.NotNull(code);
+            code.SetValue((byte)1);
+            Assert.Equal("1", code.CurrentEnumDataValue.Value.ToString());
+            DataItem damping = device.CreateBindableDataItem("AddedDampingOnPrimaryMaOutput");
+            Assert.NotNull(damping);
+            Assert.IsNotType<EnumDataItem>(damping);
         }
 
         /// <summary>
@@ -114,13 +228,13 @@ namespace Dtm5700Screens.Tests
         public void EveryFeatureAndFormatterOfTheClientConfigurationResolves()
         {
             DTMPackage package = Package();
-            Configuration configuration = new Configuration(new TypeLoader(package, Logger), Logger);
-            Assert.True(configuration.Load(package.GetFileAbsoultePath("FDADevice_V0.xml")));
-
+            Configuration configuration = LoadClientConfiguration(package);
             List<string> problems = new List<string>();
             foreach (FeatureDefinition feature in configuration.GetSection("featureSection").Children.OfType<FeatureDefinition>())
             {
-                if (BaseOf(package, feature.Type) != "FeatureBase")
+                string[] type = ClassOf(package, feature.Type);
+                IList<string> bases = ScreenMetadata.BasesOf(type[0], type[1]);
+                if (bases == null || bases.FirstOrDefault() != "FeatureBase")
                     problems.Add(feature.Name + ": " + feature.Type);
             }
             Assert.Empty(problems);
@@ -148,6 +262,33 @@ namespace Dtm5700Screens.Tests
             Assert.Equal("", formatter.Format(null, null));
         }
 
+        /// <summary>
+        /// The widget and every widget nested in its layouts (each has its own controller).
+        /// </summary>
+        private static IEnumerable<WidgetDefinition> Scopes(WidgetDefinition widget)
+        {
+            yield return widget;
+            foreach (WidgetDefinition nested in Descendants(widget).OfType<WidgetDefinition>())
+                yield return nested;
+        }
+
+        /// <summary>
+        /// The elements of a widget that are not inside a widget nested in it.
+        /// </summary>
+        private static IEnumerable<ElementDefinition> Own(IConfigurationElement element)
+        {
+            foreach (IConfigurationElement child in element.Children)
+            {
+                if (child is ElementDefinition)
+                    yield return (ElementDefinition)child;
+                if (!(child is WidgetDefinition))
+                {
+                    foreach (ElementDefinition grandChild in Own(child))
+                        yield return grandChild;
+                }
+            }
+        }
+
         private static IEnumerable<IConfigurationElement> Descendants(IConfigurationElement element)
         {
             foreach (IConfigurationElement child in element.Children)
@@ -156,6 +297,21 @@ namespace Dtm5700Screens.Tests
                 foreach (IConfigurationElement descendant in Descendants(child))
                     yield return descendant;
             }
+        }
+
+        /// <summary>
+        /// A widget or page is empty without a layout holding controls as its view's first child.
+        /// </summary>
+        private static bool IsEmpty(ElementDefinition widgetOrPage)
+        {
+            ElementDefinition view = widgetOrPage.ContainsElement("View") ? widgetOrPage.GetElement("View") as ElementDefinition : null;
+            LayoutDefinition layout = view == null ? null : view.Children.FirstOrDefault() as LayoutDefinition;
+            return layout == null || layout.Children.Count == 0;
+        }
+
+        private static IEnumerable<string> Bound(MethodPageDefinition page)
+        {
+            return Descendants(page).OfType<ControlDefinition>().Select(c => c.DataItem).Where(i => i != null);
         }
     }
 }

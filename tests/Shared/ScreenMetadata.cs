@@ -88,6 +88,27 @@ namespace Shared
         }
 
         /// <summary>
+        /// The literals passed to the method by the class of that full name in the assembly file (none when there is no such
+        /// class): for classes that can't be loaded under Mono.
+        /// </summary>
+        public static IEnumerable<string> Strings(string file, string fullName, string methodName)
+        {
+            TypeDefinition type = Definition(file, fullName);
+            return type == null ? Enumerable.Empty<string>() : Strings(new[] { type }, methodName);
+        }
+
+        /// <summary>
+        /// The class of that full name calls a method of that name (whatever its arguments, e.g. AddMethodPath with a path
+        /// given by an enum value).
+        /// </summary>
+        public static bool Calls(string file, string fullName, string methodName)
+        {
+            TypeDefinition type = Definition(file, fullName);
+            return type != null && new[] { type }.Concat(type.NestedTypes).SelectMany(t => t.Methods).Where(m => m.HasBody)
+                .SelectMany(m => m.Body.Instructions).Any(i => (i.OpCode == OpCodes.Call || i.OpCode == OpCodes.Callvirt) && ((MethodReference)i.Operand).Name == methodName);
+        }
+
+        /// <summary>
         /// The literals passed to the method by any class of the assembly file.
         /// </summary>
         public static IEnumerable<string> Strings(string file, string methodName)
