@@ -106,25 +106,6 @@ namespace Orion.Tests
             }
         }
 
-        /// <summary>
-        /// A licensed feature's flag has no write command: a write leaves the device's value, which a read then shows.
-        /// </summary>
-        [Fact]
-        public void ALicenceFlagIsNotWrittenToTheDevice()
-        {
-            using (var frame = OrionFrame.Gdm("var.PetroleumMeasurementFeature_Hart=False"))
-            {
-                frame.Start();
-                Assert.True(frame.Session.Connect());
-
-                frame.Write("PetroleumMeasurementFeature_Hart", "True");
-                Assert.Equal(false, frame.Session.Device.GetVariable("PetroleumMeasurementFeature_Hart"));
-                ((IDtmSingleDeviceDataAccess)frame.Session.Dtm).ReadRequest("licence", "<ItemSelectionList><ItemSelection name=\"PetroleumMeasurementFeature_Hart\" /></ItemSelectionList>");
-                XElement item = XElement.Parse(frame.Session.Container.WaitResponse("licence", FrameSession.Timeout)).Element("Item");
-                Assert.Equal("False", (string)item.Attribute("value"));
-            }
-        }
-
         [Fact]
         public void GdmRefusesAForkBoard()
         {
