@@ -262,9 +262,11 @@ namespace SOLRELIO.EthernetIP
             parameterList.Add(tag);
 
             // The same parameter object is registered in both maps, so a lookup by item name
-            // resolves to this command for both reads and writes.
+            // resolves to this command for both reads and writes; a command with an empty
+            // writeCommand has no write and is not found for writing.
             _ReadParamCmdMap.Add(tag, cmdItemTag.Name); //update in map
-            _WriteParamCmdMap.Add(tag, cmdItemTag.Name); //update in map
+            if (!string.IsNullOrEmpty(readCommandTag.WriteCommand))
+                _WriteParamCmdMap.Add(tag, cmdItemTag.Name); //update in map
 
             //Add all params in ReadCommand
             if (cmdItemTag.Children != null)

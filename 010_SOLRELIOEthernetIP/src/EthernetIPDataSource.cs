@@ -314,6 +314,7 @@ namespace SOLRELIO.EthernetIP
                     if (string.IsNullOrEmpty(cmdName))
                     {
                         _Log.Error(string.Format("EthernetIPDataSource::Write: Item {0} not available", itmValue.Name));
+                        status = StatusCode.Bad;
                         continue;
                     }
 
@@ -401,6 +402,7 @@ namespace SOLRELIO.EthernetIP
                     if (string.IsNullOrEmpty(cmdName))
                     {
                         _Log.Error(string.Format("EthernetIPDataSource::Write: Item {0} not available", itmValue.Name));
+                        status = StatusCode.Bad;
                         continue;
                     }
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Shared;
 using SOLRELIO.Common;
@@ -14,11 +15,17 @@ namespace Dtm1600EScreens.Tests
     /// <summary>
     /// The 1600E UI configuration and the client configuration with the screens' items, read from the 1600E package as
     /// the UI device reads them (DTMPackage, TypeLoader, DeviceConfiguration), against what the screens' assembly
-    /// declares and launches.
+    /// declares, launches and looks up by name.
     /// </summary>
     public class ScreenConfigurationTests
     {
         private const string ScreensAssembly = "SOLRELIO.DTM1600RALTEVIO";
+
+        /// <summary>
+        /// The methods whose literal argument names a control, and those whose literal argument names an item.
+        /// </summary>
+        private static readonly string[] ControlLookups = { "GetControl", "ShowLayout", "HideLayout", "ShowGroup", "HideGroup" };
+        private static readonly string[] ItemUses = { "GetItem", "get_Item", "Contains", "ReadValue", "Write", "GetOrCreateVariable", ".ctor", "set_Name" };
 
         private static string ScreensFile()
         {
@@ -42,10 +49,15 @@ namespace Dtm1600EScreens.Tests
             return parts.Length < 2 ? null : ScreenMetadata.BasesOf(package.GetFileAbsoultePath(parts[1].Trim()) + ".dll", parts[0].Trim());
         }
 
+        private static IEnumerable<string> Strings(string typeName, IEnumerable<string> methods, string skip = null)
+        {
+            return methods.SelectMany(method => ScreenMetadata.Strings(ScreensFile(), typeName.Split(',')[0].Trim(), method, skip)).Distinct();
+        }
+
         /// <summary>
-        /// Every use case the screens launch by name is a widget of the configuration, as are the alerts' details and
-        /// links and the use cases operations launch by their value; every method widget's first path and every path's
-        /// pages exist; every class named by type (pages, operations, mediators) is a class of its assembly with the base
+        /// Every use case the screens launch by name is a widget of the configuration, as are the alerts' links and the
+        /// use cases operations launch by their value, and the alert groups the function check details look up by name
+        /// are there; every class named by type (pages, operations, mediators) is a class of its assembly with the base
         /// class its place needs.
         /// </summary>
         [Fact]
@@ -59,26 +71,14 @@ namespace Dtm1600EScreens.Tests
             Assert.Contains("InputsOutputsMethod", launched);
             problems.AddRange(launched.Where(name => configuration.GetWidgetDefinition(name) == null).Select(name => "use case " + name));
 
-            Section widgets = configuration.GetSection("widgetSection");
-            foreach (MethodWidgetDefinition method in widgets.Children.OfType<MethodWidgetDefinition>())
+            Section alerts = configuration.GetSection("dtmAlertSection");
+            foreach (DTMAlertDefinition alert in alerts.Children.SelectMany(group => group.Children).OfType<DTMAlertDefinition>())
             {
-                ElementDefinition paths = method.GetElement("methodPaths") as ElementDefinition;
-                foreach (IConfigurationElement path in paths.Children)
-                {
-                    problems.AddRange(path.Children.Where(page => !(method.View.GetElement(page.Name) is MethodPageDefinition))
-                        .Select(page => method.Name + ": page " + page.Name + " of path " + path.Name));
-                }
-                if (!paths.ContainsElement(method.DefaultMethodPath))
-                {
-                    problems.Add(method.Name + ": first path " + method.DefaultMethodPath);
-                }
+                problems.AddRange(alert.Children.Select(link => link.Name).Where(name => configuration.GetWidgetDefinition(name) == null)
+                    .Select(name => "alert " + alert.Name + ": use case " + name));
             }
-
-            foreach (DTMAlertDefinition alert in configuration.GetSection("dtmAlertSection").Children.SelectMany(group => group.Children).OfType<DTMAlertDefinition>())
-            {
-                IEnumerable<string> useCases = alert.Children.Select(link => link.Name).Concat(new[] { alert.AdditionalInfoWidget });
-                problems.AddRange(useCases.Where(name => configuration.GetWidgetDefinition(name) == null).Select(name => "alert " + alert.Name + ": use case " + name));
-            }
+            problems.AddRange(new[] { "a", "b", "c", "d", "e", "f", "g", "z" }.Where(letter => !alerts.ContainsElement("FunctionCheckFailed" + letter))
+                .Select(letter => "alert group FunctionCheckFailed" + letter));
 
             foreach (OperationDefinition operation in Descendants(configuration).OfType<OperationDefinition>().Where(o => o.Type.Contains("ViewAPMTrendsOperation")))
             {
@@ -100,18 +100,110 @@ namespace Dtm1600EScreens.Tests
                     problems.Add(typed.Name + ": " + typed.Type + " derives from " + string.Join(", ", bases));
             }
 
-            Assert.Empty(problems);
-            Assert.IsType<MethodWidgetDefinition>(configuration.GetWidgetDefinition("TrimmA3OutputMethod"));
+            Assert.True(problems.Count == 0, string.Join("\n", problems));
         }
 
         /// <summary>
-        /// The DTM's client configuration with the screens' items: each feature class it names is a feature of the
-        /// screens' assembly, and every item it defines reaches the device through a command of the DTM's EtherNet/IP
-        /// command configuration.
+        /// Each widget and each wizard page shows a layout (the View's first child) with controls; each holds the
+        /// controls its classes (mediators, operations, page) look up by name and a control bound to each item their
+        /// code names (a page's lookups may be met by another page of its wizard, whose controller they share).
         /// </summary>
         [Fact]
-        public void EveryFeatureOfTheClientConfigurationIsAFeatureClassAndEveryItemHasACommand()
+        public void EveryWidgetAndPageHoldsTheControlsAndItemsItsCodeLooksUp()
         {
+            IDPIPackage package;
+            DeviceConfiguration configuration = LoadUIConfiguration(out package);
+            HashSet<string> variables;
+            using (ScreenDevice device = new ScreenDevice())
+            {
+                variables = new HashSet<string>(device.ClientDevice.FDADeviceConfiguration.GetSection("variableSection").Children.Select(v => v.Name));
+            }
+            List<string> problems = new List<string>();
+
+            foreach (ControlDefinition widget in Descendants(configuration.GetSection("widgetSection")).OfType<WidgetDefinition>().Where(w => w.TypeOf != "AlertsConditionWidget"))
+            {
+                MethodWidgetDefinition wizard = widget as MethodWidgetDefinition;
+                List<ControlDefinition> views = wizard == null ? new List<ControlDefinition> { widget } : wizard.View.Children.OfType<ControlDefinition>().ToList();
+                List<ControlDefinition> controls = views.SelectMany(Controls).ToList();
+                foreach (ControlDefinition view in views)
+                {
+                    ElementDefinition layout = view.GetElement("View") == null ? null : view.GetElement("View").Children.FirstOrDefault() as LayoutDefinition;
+                    if (layout == null || !layout.Children.Any())
+                    {
+                        problems.Add(widget.Name + "/" + view.Name + ": no layout with controls");
+                    }
+                    IEnumerable<string> types = new[] { view.Type }.Concat(new[] { "Mediators", "Operations" }.Where(view.ContainsElement)
+                        .SelectMany(e => view.GetElement(e).Children.Cast<ElementDefinition>().Select(c => c.Type))).Where(t => !string.IsNullOrEmpty(t));
+                    List<ControlDefinition> held = wizard == null ? Controls(view).ToList() : controls;
+                    foreach (string type in types)
+                    {
+                        problems.AddRange(Strings(type, ControlLookups).Where(name => held.All(c => c.Name != name))
+                            .Select(name => widget.Name + "/" + view.Name + ": control " + name + " of " + type));
+                        problems.AddRange(Strings(type, ItemUses).Where(variables.Contains).Where(name => held.All(c => c.DataItem != name))
+                            .Select(name => widget.Name + "/" + view.Name + ": item " + name + " of " + type));
+                    }
+                }
+            }
+
+            Assert.True(problems.Count == 0, string.Join("\n", problems));
+        }
+
+        /// <summary>
+        /// A wizard starts with a path it holds; every path holds pages of its View and ends at the page marked last, or
+        /// at a page whose code (outside its cancel) goes on with another path of the wizard than the one every page takes
+        /// when its write fails (Process_Abort_Flow); every path its pages add is there.
+        /// </summary>
+        [Fact]
+        public void EveryWizardPathRunsThroughItsPagesToTheLastPage()
+        {
+            IDPIPackage package;
+            DeviceConfiguration configuration = LoadUIConfiguration(out package);
+            List<string> problems = new List<string>();
+
+            foreach (MethodWidgetDefinition wizard in configuration.GetSection("widgetSection").Children.OfType<MethodWidgetDefinition>())
+            {
+                ElementDefinition paths = wizard.GetElement("methodPaths") as ElementDefinition;
+                if (!paths.ContainsElement(wizard.DefaultMethodPath))
+                {
+                    problems.Add(wizard.Name + ": first path " + wizard.DefaultMethodPath);
+                }
+                foreach (IConfigurationElement path in paths.Children)
+                {
+                    List<MethodPageDefinition> pages = path.Children.Select(page => wizard.View.GetElement(page.Name) as MethodPageDefinition).ToList();
+                    if (pages.Count == 0 || pages.Contains(null))
+                    {
+                        problems.Add(wizard.Name + ": pages of path " + path.Name);
+                        continue;
+                    }
+                    MethodPageDefinition last = pages.Last();
+                    if (!last.IsLast && !Strings(last.Type, new[] { "AddMethodPath" }, "OnCancel").Any(p => p != "Process_Abort_Flow" && paths.ContainsElement(p)))
+                    {
+                        problems.Add(wizard.Name + ": path " + path.Name + " ends at " + last.Name);
+                    }
+                }
+                foreach (MethodPageDefinition page in wizard.View.Children.OfType<MethodPageDefinition>())
+                {
+                    problems.AddRange(Strings(page.Type, new[] { "AddMethodPath" }).Where(name => !paths.ContainsElement(name))
+                        .Select(name => wizard.Name + ": path " + name + " of page " + page.Name));
+                }
+            }
+
+            Assert.True(problems.Count == 0, string.Join("\n", problems));
+            Assert.True(((MethodPageDefinition)((MethodWidgetDefinition)configuration.GetWidgetDefinition("FactoryResetMethod")).View.GetElement("DonePage")).IsLast);
+        }
+
+        /// <summary>
+        /// The client configuration with the screens' items: each feature class it names is a feature of the screens'
+        /// assembly; every item the screens' code reads or writes by name, and every item a control binds, is a
+        /// variable; a device variable is read (and, unless read only, written) through a command of the type its
+        /// variable has; the licence codes are read only, with no write command; the download list holds written device
+        /// parameters.
+        /// </summary>
+        [Fact]
+        public void EveryItemOfTheScreensIsAVariableWithItsTypeAndCommands()
+        {
+            IDPIPackage package;
+            DeviceConfiguration ui = LoadUIConfiguration(out package);
             using (ScreenDevice device = new ScreenDevice())
             {
                 FDADeviceConfiguration configuration = device.ClientDevice.FDADeviceConfiguration;
@@ -123,23 +215,69 @@ namespace Dtm1600EScreens.Tests
                         problems.Add(feature.Name + ": " + feature.Type);
                 }
 
-                HashSet<string> commands = new HashSet<string>(XDocument.Load(Path.Combine(ScreenDevice.BinFolder, ScreenDevice.PackageName, "EthernetIP1600E_V0.xml"))
-                    .Descendants("commandSection").Elements().Select(command => (string)command.Attribute("name")));
-                problems.AddRange(configuration.GetSection("variableSection").Children.Select(variable => variable.Name)
-                    .Where(name => !commands.Contains(name)).Select(name => "item " + name + " has no command"));
+                Dictionary<string, VariableDefinition> variables = configuration.GetSection("variableSection").Children.OfType<VariableDefinition>().ToDictionary(v => v.Name);
+                Dictionary<string, XElement> commands = XDocument.Load(Path.Combine(ScreenDevice.BinFolder, ScreenDevice.PackageName, "EthernetIP1600E_V0.xml"))
+                    .Descendants("commandSection").Elements().ToDictionary(command => (string)command.Attribute("name"));
 
-                Assert.Empty(problems);
-                Assert.Equal("IsChannelBLicensed", configuration.GetSection("featureSection").GetElement("IsChannelBLicensed").Name);
+                IEnumerable<string> named = ScreenMetadata.Module(ScreensFile()).Types.Select(t => t.FullName)
+                    .SelectMany(t => Strings(t, new[] { "GetItem", "ReadValue", "Write", "GetOrCreateVariable", "set_Name" })
+                        .Concat(ScreenMetadata.Strings(ScreensFile(), t, ".ctor")));
+                IEnumerable<string> bound = Descendants(ui).OfType<ControlDefinition>().Select(c => c.DataItem).Where(i => !string.IsNullOrEmpty(i));
+                problems.AddRange(named.Concat(bound).Where(name => Regex.IsMatch(name, @"^\w+$") && !variables.ContainsKey(name)).Distinct()
+                    .Select(name => "item " + name + " is no variable"));
+
+                Dictionary<string, string> commandType = new Dictionary<string, string> { { "Boolean", "Bool" }, { "String", "Packed" } };
+                foreach (VariableDefinition variable in variables.Values.Where(v => v.Source != "Screen"))
+                {
+                    XElement command;
+                    if (!commands.TryGetValue(variable.Name, out command))
+                    {
+                        problems.Add("item " + variable.Name + " has no command");
+                        continue;
+                    }
+                    string type = commandType.ContainsKey(variable.DataType) ? commandType[variable.DataType] : variable.DataType;
+                    int length = variable.DataType == "Float" || variable.DataType == "UInt32" ? 4 : variable.DataType == "String" ? 8 : 2;
+                    if ((string)command.Attribute("dataType") != type || (int)command.Attribute("length") != length)
+                        problems.Add("item " + variable.Name + " (" + variable.DataType + ") has a command of " + (string)command.Attribute("dataType"));
+                    bool written = (string)command.Attribute("writeCommand") != string.Empty;
+                    if (written ? variable.Name.StartsWith("FeatureKeyCode") : variable.Access != "Read")
+                        problems.Add("item " + variable.Name + (written ? " is a licence code written" : " has no write command"));
+                }
+
+                IEnumerable<string> download = configuration.GetSection("downloadSection").Children.SelectMany(group => group.Children).Select(item => item.Name);
+                problems.AddRange(download.Where(name => !variables.ContainsKey(name) || variables[name].Access != "ReadWrite" || variables[name].Value == null
+                    || (string)commands[name].Attribute("writeCommand") == string.Empty).Select(name => "download item " + name));
+
+                Assert.True(problems.Count == 0, string.Join("\n", problems));
+                Assert.Equal("Float", variables["AddedDampingOnPrimaryMaOutput"].DataType);
+                Assert.Contains("AddedDampingOnPrimaryMaOutput", download);
             }
+        }
+
+        /// <summary>
+        /// The controls of a widget or page: its View's descendants, without those of the widgets it holds.
+        /// </summary>
+        private static IEnumerable<ControlDefinition> Controls(ControlDefinition view)
+        {
+            IConfigurationElement root = view.GetElement("View");
+            return root == null ? Enumerable.Empty<ControlDefinition>() : Descendants(root, e => !(e is WidgetDefinition)).OfType<ControlDefinition>();
         }
 
         private static IEnumerable<IConfigurationElement> Descendants(IConfigurationElement element)
         {
+            return Descendants(element, e => true);
+        }
+
+        private static IEnumerable<IConfigurationElement> Descendants(IConfigurationElement element, System.Func<IConfigurationElement, bool> into)
+        {
             foreach (IConfigurationElement child in element.Children)
             {
                 yield return child;
-                foreach (IConfigurationElement descendant in Descendants(child))
-                    yield return descendant;
+                if (into(child))
+                {
+                    foreach (IConfigurationElement descendant in Descendants(child, into))
+                        yield return descendant;
+                }
             }
         }
     }

@@ -7,6 +7,7 @@ using SOLRELIO.Common;
 using SOLRELIO.Core;
 using SOLRELIO.DTM;
 using SOLRELIO.EthernetIP;
+using SOLRELIO.Localization;
 using SOLRELIO.Network;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
@@ -19,7 +20,8 @@ namespace Dtm1600EScreens.Tests
     /// The client device of the 1600E built as the 1600E DTM builds it (CIPDTMApplication.CreateDevice/Connect): a
     /// ClientFDADevice over an EtherNet/IP data source on the EtherNet/IP DTM channel, whose frame communication reaches a
     /// CIP device stand-in (the 1600E's identity), with the DTM's client configuration (FDADevice_V0.xml, which holds the
-    /// screens' items) and its data source's command configuration (EthernetIP1600E_V0.xml, which holds their commands).
+    /// screens' items) and its data source's command configuration (EthernetIP1600E_V0.xml, which holds their commands), and
+    /// the package's texts.
     /// </summary>
     internal sealed class ScreenDevice : IDPIApplication, IDisposable
     {
@@ -38,6 +40,10 @@ namespace Dtm1600EScreens.Tests
             Package = NewPackage();
             TypeLoader = new TypeLoader(Package, Log);
             _Container.RegisterInstance<IDPIPackage>(Package);
+            // As DTMApplication.Initialize: the texts of the package, which the client device's data items use.
+            ResourceProvider resources = new ResourceProvider(Log) { Package = Package };
+            resources.SetCurrentUICulture(DTMApplication.DefaultCulture);
+            _Container.RegisterInstance<IResourceProvider>(resources);
 
             Cip = new CipDevice(new CipDeviceSettings { VendorId = 57, ProductCode = 78, MajorRevision = 1, MinorRevision = 31 });
             _Channel = new EthernetIPDtmChannel(Log) { Communication = new CipCommunication(Cip), Name = "solrelio.dtm.ethernetip" };

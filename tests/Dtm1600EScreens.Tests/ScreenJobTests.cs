@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using SOLRELIO.Common;
+using SOLRELIO.Data;
 using SOLRELIO.DeviceUI;
 using SOLRELIO.DTM1600RALTEVIO;
 using SOLRELIO.EthernetIP;
@@ -71,13 +72,20 @@ namespace Dtm1600EScreens.Tests
         }
 
         /// <summary>
-        /// Feature licensing: a licence feature of the screens answers from the device's licence codes, each licence by
-        /// its own bit (the permanent code here holds only the channel B bit); a licence no feature of the screens
-        /// answers stays off.
+        /// Feature licensing: the licence codes are read only (a write of one is refused, the item and the write, and
+        /// leaves the device's code); a licence feature of the screens answers from the device's licence codes, each
+        /// licence by its own bit (the permanent code here holds only the channel B bit); a licence no feature of the
+        /// screens answers stays off.
         /// </summary>
         [Fact]
         public void ALicenceIsOnlyGrantedByItsBitInTheDevicesLicenceCode()
         {
+            ItemResultCollection results;
+            DiagnosticInfoCollection diagnostics;
+            ItemValueCollection licence = new ItemValueCollection { new ItemValue("FeatureKeyCodeLicense", 0xFFFFFFFFu) };
+            Assert.False(StatusCode.IsGood(_Device.ClientDevice.Write(new OperationContext(), licence, out results, out diagnostics)));
+            Assert.False(StatusCode.IsGood(results["FeatureKeyCodeLicense"].StatusCode));
+            Assert.Equal(new ushort[] { 0, 0 }, _Device.Registers("FeatureKeyCodeLicense", 2));
             _Device.SetRegisters("FeatureKeyCodePermanentLicense", 0x0002, 0x0000);
 
             _Device.ClientDevice.InitializeFeatures();
@@ -85,6 +93,37 @@ namespace Dtm1600EScreens.Tests
             Assert.True(Eventually(() => _Device.ClientDevice.IsFeatureEnabled("IsChannelBLicensed")));
             Assert.False(_Device.ClientDevice.IsFeatureEnabled("IsCMFeatureLicensed"));
             Assert.False(_Device.ClientDevice.IsFeatureEnabled("IsChannelCLicensed"));
+        }
+
+        /// <summary>
+        /// Damping (a control of the main widget binds the item as a data item of the client device): 2.5 s is written
+        /// to the device as a float and read back.
+        /// </summary>
+        [Fact]
+        public void ADampingOf2Point5SecondsIsWrittenAndReadBack()
+        {
+            Assert.IsType<DataItem>(_Device.ClientDevice.CreateBindableDataItem("AddedDampingOnPrimaryMaOutput"));
+
+            Assert.True(StatusCode.IsGood(_Device.ClientDevice.Write("AddedDampingOnPrimaryMaOutput", 2.5f)));
+
+            Assert.NotEqual(new ushort[] { 0, 0 }, _Device.Registers("AddedDampingOnPrimaryMaOutput", 2));
+            Assert.Equal(2.5f, _Device.ClientDevice.ReadValue<float>("AddedDampingOnPrimaryMaOutput"));
+        }
+
+        /// <summary>
+        /// The wizards' device items: factory restore writes RestoreFactoryConfiguration (its Yes/No choice is an item of
+        /// the page, not of the device), AOC calibration reads start_aoc.
+        /// </summary>
+        [Fact]
+        public void TheFactoryRestoreAndAocCalibrationItemsReachTheDevice()
+        {
+            Assert.False(_Device.ClientDevice.CreateBindableDataItem("Yes").IsDeviceItem);
+
+            Assert.True(StatusCode.IsGood(_Device.ClientDevice.Write("RestoreFactoryConfiguration", true)));
+            _Device.SetRegisters("start_aoc", 1);
+
+            Assert.Equal(1, _Device.Registers("RestoreFactoryConfiguration", 1)[0]);
+            Assert.Equal(1, _Device.ClientDevice.ReadValue<int>("start_aoc"));
         }
 
         /// <summary>
@@ -111,7 +150,8 @@ namespace Dtm1600EScreens.Tests
         {
             DeviceConfiguration configuration = new DeviceConfiguration(_Device.TypeLoader, ScreenDevice.Log);
             Assert.True(configuration.Load(_Device.Package.GetFileAbsoultePath("DTM1600EUI.xml")));
-            WidgetDefinition widget = configuration.GetWidgetDefinition("ConfigurationSlot1WidgetSet").GetElement("ConfigurationSlot1Widget") as WidgetDefinition;
+            WidgetDefinition widget = configuration.GetWidgetDefinition("ConfigurationSlot1WidgetSet").GetElement("View").Children.Single()
+                .GetElement("ConfigurationSlot1Widget") as WidgetDefinition;
             WidgetMediatorDefinition definition = widget.GetElement("Mediators").GetElement("ConfigurationSlotMediator") as WidgetMediatorDefinition;
             Type type = _Device.TypeLoader.LoadType(definition.Type);
             ConfigurationSlotMediator mediator = (ConfigurationSlotMediator)Activator.CreateInstance(type, definition.Name, null, widget, NLog.LogManager.GetLogger(type.Name));

@@ -96,6 +96,26 @@ namespace Shared
             return module == null ? Enumerable.Empty<string>() : Strings(module.Types, methodName);
         }
 
+        /// <summary>
+        /// The literals passed to the method by the class of that name in the assembly file (its nested classes
+        /// included), outside the methods of the class named skip (and their lambdas).
+        /// </summary>
+        public static IEnumerable<string> Strings(string file, string fullName, string methodName, string skip = null)
+        {
+            TypeDefinition type = Definition(file, fullName);
+            List<string> found = new List<string>();
+            for (Queue<TypeDefinition> types = new Queue<TypeDefinition>(type == null ? new TypeDefinition[0] : new[] { type }); types.Count > 0; )
+            {
+                TypeDefinition t = types.Dequeue();
+                t.NestedTypes.ToList().ForEach(types.Enqueue);
+                foreach (MethodDefinition method in t.Methods.Where(m => m.HasBody && (skip == null || m.Name != skip && !m.Name.Contains("<" + skip + ">"))))
+                {
+                    Scan(method.Body, methodName, found);
+                }
+            }
+            return found.Distinct();
+        }
+
         private static IEnumerable<string> Strings(IEnumerable<TypeDefinition> types, string methodName)
         {
             List<string> found = new List<string>();
