@@ -18,7 +18,6 @@ namespace Dtm1600E.Tests
         public const int ResetConfigChangedRegister = 10;
         public const int DensityUnitCodeRegister = 20;
         public const int PressureUnitCodeRegister = 22;
-        public const int AOCCompensationModeRegister = 1001;
 
         public readonly StringWriter Output = new StringWriter();
         public readonly FrameSession Session;

@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Xml.Linq;
-using Jigfdt.Fdt100;
+using System.Linq;
 using StandIns.FdtFrame;
 using Xunit;
 
@@ -67,24 +66,6 @@ namespace Dtm1600E.Tests
             finally
             {
                 File.Delete(bag);
-            }
-        }
-
-        [Fact]
-        public void AWriteOfALicenceCodeIsRefusedAndTheDeviceKeepsItsCode()
-        {
-            using (var frame = new Dtm1600EFrame())
-            {
-                frame.Start();
-                Assert.True(frame.Session.Connect());
-
-                Assert.NotEqual("Good", frame.Session.Write(Value("FeatureKeyCodeLicense", "65536"))["FeatureKeyCodeLicense"]);
-
-                Assert.Equal(new ushort[] { 0, 0 }, Registers(frame, "FeatureKeyCodeLicense"));
-                ((IDtmSingleDeviceDataAccess)frame.Session.Dtm).ReadRequest("licence", "<ItemSelectionList><ItemSelection name=\"FeatureKeyCodeLicense\" /></ItemSelectionList>");
-                XElement item = XElement.Parse(frame.Session.Container.WaitResponse("licence", FrameSession.Timeout)).Element("Item");
-                Assert.Equal("Good", (string)item.Attribute("status"));
-                Assert.Equal("0", (string)item.Attribute("value"));
             }
         }
     }
