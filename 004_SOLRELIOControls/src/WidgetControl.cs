@@ -115,11 +115,17 @@ namespace SOLRELIO.Controls
         }
 
         /// <summary>
-        /// A widget that is not on top (e.g. while a popup it launched is open) takes no input.
+        /// A widget that is not on top (e.g. while a popup it launched is open) takes no input; on
+        /// top again, its mediators are told.
         /// </summary>
         public virtual void ActivateWidget()
         {
             Enabled = true;
+            WidgetController controller = Controller as WidgetController;
+            if (controller != null)
+            {
+                controller.OnWidgetActivate();
+            }
         }
 
         public virtual void DeactivateWidget()
@@ -182,10 +188,16 @@ namespace SOLRELIO.Controls
         }
 
         /// <summary>
-        /// Unregisters the widget from its device and tells the listeners it is closed.
+        /// Tells the mediators, unregisters the widget from its device and tells the listeners it is
+        /// closed.
         /// </summary>
         public virtual void Close()
         {
+            WidgetController controller = Controller as WidgetController;
+            if (controller != null)
+            {
+                controller.BeforeCloseWidget();
+            }
             if (Device != null && Controller != null)
             {
                 Device.RemoveWidget(Controller);

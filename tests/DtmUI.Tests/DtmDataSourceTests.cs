@@ -1,22 +1,20 @@
 using SOLRELIO.Common;
+using SOLRELIO.Core;
 using SOLRELIO.Data;
-using SOLRELIO.DTM;
-using SOLRELIO.Util;
+using SOLRELIO.DTM5700;
 using Xunit;
 
 namespace DtmUI.Tests
 {
     /// <summary>
-    /// DTMDataSource when the DTM's answer is not the values asked for.
+    /// The 5700's data source (DTMDataSource) when the DTM's answer is not the values asked for.
     /// </summary>
     public class DtmDataSourceTests
     {
-        private static readonly ILogger Log = new Logger(NLog.LogManager.GetLogger("DtmUI.Tests"));
-
         [Fact]
         public void AnAnswerOfTheDtmThatCannotBeReadIsBad()
         {
-            using (DTMDataSource dataSource = new DTMDataSource(new UnexpectedAnswerApplication(), Log))
+            using (DTM5700DataSource dataSource = new DTM5700DataSource(new UnexpectedAnswerApplication(), UIDeviceTests.Log))
             {
                 ItemCollection items = new ItemCollection();
                 items.Add(new Item("DampingValue"));
@@ -28,12 +26,12 @@ namespace DtmUI.Tests
         }
 
         /// <summary>
-        /// A UI application whose DTM answers a read with a good status and XML of another kind.
+        /// The 5700's UI application whose DTM answers a read with a good status and XML of another kind.
         /// </summary>
-        private class UnexpectedAnswerApplication : TestUIApplication
+        private class UnexpectedAnswerApplication : DTM5700UIApplication
         {
             public UnexpectedAnswerApplication()
-                : base(null, Log)
+                : base(null, UIDeviceTests.Log, "invoke-1", new AssemblyPackageInformation("SOLRELIO.DTM5700Package", "1.0.0.0", string.Empty, System.AppDomain.CurrentDomain.BaseDirectory))
             {
             }
 

@@ -8,6 +8,7 @@ using SOLRELIO.Configuration;
 using SOLRELIO.Controls;
 using SOLRELIO.Data;
 using SOLRELIO.DeviceUI.Mediators;
+using SOLRELIO.DTM;
 using SOLRELIO.Localization;
 using SOLRELIO.Network;
 using SOLRELIO.Util;
@@ -18,7 +19,10 @@ namespace SOLRELIO.UI
     /// The controller behind a widget. It holds the widget's bindable data items (created through
     /// the device by name), its controls (added by the control factory), its mediators and its
     /// subscriptions. Items the user changed are hot until written; reads and writes go through
-    /// the device, and values read (by a refresh or a subscription) are put into the items.
+    /// the device, and values read (by a refresh or a subscription) are put into the items. What
+    /// the device answers reaches the widget on its dispatcher (the thread the controller was made
+    /// on, the widget's), and the mediators are told at each point: subscription set up, user and
+    /// device changes, before and after a write, after a read, widget activated and closing.
     /// </summary>
     public class WidgetController : IWidgetController, IAsyncIO, IDisposable
     {
@@ -30,6 +34,7 @@ namespace SOLRELIO.UI
         private readonly DeviceDataSubscriptionCollection _WidgetSubscriptions = new DeviceDataSubscriptionCollection();
         private readonly Dictionary<string, object> _Objects = new Dictionary<string, object>();
         private readonly object _ItemLock = new object();
+        private readonly UIDispatcher _Dispatcher = new UIDispatcher(null);
         private IDeviceDataSubscription _Subscription;
         private bool _Disposed;
 
@@ -147,14 +152,19 @@ namespace SOLRELIO.UI
         }
 
         /// <summary>
-        /// Subscribes the widget's items: the device reads them again and again and OnSubscribe
-        /// puts the values into the items. Items created later join this subscription.
+        /// Subscribes the widget's items (after the mediators' InitializeSubscription): the device
+        /// reads them again and again and OnSubscribe puts the values into the items. Items created
+        /// later join this subscription.
         /// </summary>
         public void Subscribe()
         {
             if (_Device == null || _Subscription != null)
             {
                 return;
+            }
+            foreach (WidgetMediatorBase mediator in Mediators())
+            {
+                mediator.InitializeSubscription();
             }
             IDeviceDataSubscription subscription = _Device.CreateSubscription(Name + ":" + _SessionID, _SessionID);
             foreach (Item item in GetItemsToReadCollection())
@@ -230,7 +240,7 @@ namespace SOLRELIO.UI
 
         private void OnDeviceSubscriptionEvent(object sender, SubscriptionEvent eventArgs)
         {
-            OnSubscribe(eventArgs);
+            OnWidgetThread(() => OnSubscribe(eventArgs));
         }
 
         /// <summary>
@@ -259,6 +269,28 @@ namespace SOLRELIO.UI
 
         public virtual void OnWidgetHotStateChanged()
         {
+        }
+
+        /// <summary>
+        /// The widget came on top.
+        /// </summary>
+        public void OnWidgetActivate()
+        {
+            foreach (WidgetMediatorBase mediator in Mediators())
+            {
+                mediator.OnWidgetActivate();
+            }
+        }
+
+        /// <summary>
+        /// The widget is about to close.
+        /// </summary>
+        public void BeforeCloseWidget()
+        {
+            foreach (WidgetMediatorBase mediator in Mediators())
+            {
+                mediator.BeforeCloseWidget();
+            }
         }
 
         #endregion
@@ -306,6 +338,25 @@ namespace SOLRELIO.UI
             {
                 _Mediators.Remove(mediator);
             }
+        }
+
+        private IEnumerable<WidgetMediatorBase> Mediators()
+        {
+            return _Mediators.OfType<WidgetMediatorBase>().ToList();
+        }
+
+        /// <summary>
+        /// Runs what the device answered on the widget's dispatcher, unless the widget is gone by then.
+        /// </summary>
+        private void OnWidgetThread(Action action)
+        {
+            _Dispatcher.Invoke(() =>
+            {
+                if (!_Disposed)
+                {
+                    action();
+                }
+            });
         }
 
         #endregion
@@ -604,11 +655,7 @@ namespace SOLRELIO.UI
             {
                 return StatusCode.Bad;
             }
-            ItemResultCollection results;
-            DiagnosticInfoCollection diagnosticInfos;
-            StatusCode status = _Device.Write(new OperationContext() { SessionID = _SessionID }, items, out results, out diagnosticInfos);
-            ClearHotItems(results);
-            return status;
+            return Write(items);
         }
 
         /// <summary>
@@ -620,12 +667,60 @@ namespace SOLRELIO.UI
             {
                 return;
             }
-            ItemResult result;
-            DiagnosticInfo diagnosticInfo;
-            StatusCode status = _Device.Write(new OperationContext() { SessionID = _SessionID }, item.GetWritableValue(), out result, out diagnosticInfo);
-            if (StatusCode.IsGood(status))
+            ItemValueCollection items = new ItemValueCollection();
+            items.Add(item.GetWritableValue());
+            Write(items);
+        }
+
+        /// <summary>
+        /// Writes through the device, the mediators told before and after.
+        /// </summary>
+        private StatusCode Write(ItemValueCollection items)
+        {
+            BeforeWriteItems(items);
+            ItemResultCollection results;
+            DiagnosticInfoCollection diagnosticInfos;
+            StatusCode status = _Device.Write(new OperationContext() { SessionID = _SessionID }, items, out results, out diagnosticInfos);
+            AfterWriteItems(results);
+            return status;
+        }
+
+        /// <summary>
+        /// The mediators may change what is written.
+        /// </summary>
+        private void BeforeWriteItems(ItemValueCollection items)
+        {
+            foreach (WidgetMediatorBase mediator in Mediators())
             {
-                ClearHotItem(item.Name);
+                mediator.BeforeWriteItems(this, new WriteItemsEventArgs(items));
+            }
+        }
+
+        /// <summary>
+        /// The items written with success are no longer hot; then the mediators are told.
+        /// </summary>
+        private void AfterWriteItems(ItemResultCollection results)
+        {
+            ClearHotItems(results);
+            foreach (WidgetMediatorBase mediator in Mediators())
+            {
+                mediator.AfterWriteItems(this, new ResultItemsEventArgs(results));
+            }
+        }
+
+        /// <summary>
+        /// Puts the values read into the items, then tells the mediators.
+        /// </summary>
+        private void AfterReadItems(ReadResponse response)
+        {
+            if (response == null)
+            {
+                return;
+            }
+            UpdateItemsValue(response.ResultCollection, response.DiagnosticInfoColleciton);
+            foreach (WidgetMediatorBase mediator in Mediators())
+            {
+                mediator.AfterReadItems(this, new ResultValueItemsEventArgs(response));
             }
         }
 
@@ -638,8 +733,8 @@ namespace SOLRELIO.UI
             }
             ItemValueResultCollection results;
             DiagnosticInfoCollection diagnosticInfos;
-            _Device.Read(new OperationContext() { SessionID = _SessionID }, items, out results, out diagnosticInfos);
-            UpdateItemsValue(results, diagnosticInfos);
+            StatusCode status = _Device.Read(new OperationContext() { SessionID = _SessionID }, items, out results, out diagnosticInfos);
+            AfterReadItems(new ReadResponse(status, results, diagnosticInfos));
         }
 
         public void RefreshAsync()
@@ -658,13 +753,7 @@ namespace SOLRELIO.UI
             {
                 return;
             }
-            _Device.ReadAsync(new OperationContext() { Priority = priority, SessionID = _SessionID }, items, response =>
-            {
-                if (response != null)
-                {
-                    UpdateItemsValue(response.ResultCollection, response.DiagnosticInfoColleciton);
-                }
-            });
+            _Device.ReadAsync(new OperationContext() { Priority = priority, SessionID = _SessionID }, items, response => OnWidgetThread(() => AfterReadItems(response)));
         }
 
         public IAsyncResult ReadAsync(OperationContext context, ItemCollection items, DeviceReadCallback callback)
@@ -673,17 +762,14 @@ namespace SOLRELIO.UI
             {
                 context.SessionID = _SessionID;
             }
-            return _Device.ReadAsync(context, items, response =>
+            return _Device.ReadAsync(context, items, response => OnWidgetThread(() =>
             {
-                if (response != null)
-                {
-                    UpdateItemsValue(response.ResultCollection, response.DiagnosticInfoColleciton);
-                }
+                AfterReadItems(response);
                 if (callback != null)
                 {
                     callback(response);
                 }
-            });
+            }));
         }
 
         public IAsyncResult WriteAsync(OperationContext context, ItemValueCollection items, DeviceWriteCallback callback)
@@ -692,17 +778,18 @@ namespace SOLRELIO.UI
             {
                 context.SessionID = _SessionID;
             }
-            return _Device.WriteAsync(context, items, response =>
+            BeforeWriteItems(items);
+            return _Device.WriteAsync(context, items, response => OnWidgetThread(() =>
             {
                 if (response != null)
                 {
-                    ClearHotItems(response.ResultCollection);
+                    AfterWriteItems(response.ResultCollection);
                 }
                 if (callback != null)
                 {
                     callback(response);
                 }
-            });
+            }));
         }
 
         /// <summary>

@@ -141,7 +141,8 @@ namespace SOLRELIO.DTM
 
         /// <summary>
         /// Builds the client device of the registry's client definition on the data source, with its
-        /// FDA configuration, offline until the protocol application connects; false when it can't be created.
+        /// FDA configuration and the features of its featureSection (read again from the device once the
+        /// DTM is online), offline until the protocol application connects; false when it can't be created.
         /// </summary>
         protected bool CreateClientDevice(ClientDeviceDefinition clientDefinition, IDataSource dataSource)
         {
@@ -154,6 +155,7 @@ namespace SOLRELIO.DTM
             }
             device.FDADeviceConfigurationPath = clientDefinition.ConfigurationPath;
             device.InitializeDeviceConfiguration();
+            device.InitializeFeatures();
             device.DeviceCommunicationStatus = CommunicationStatus.Offline;
             _Device = device;
             return true;

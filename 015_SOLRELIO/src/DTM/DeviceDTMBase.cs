@@ -595,8 +595,8 @@ namespace SOLRELIO.DTM
         /// <summary>
         /// Connects through the frame's communication and lets the application validate the device:
         /// a supported device (also one of another software revision, with a warning to the user)
-        /// takes the DTM online; a device that cannot be identified or is another device is refused
-        /// with its message and the DTM disconnects.
+        /// takes the DTM online, its features reading the device; a device that cannot be identified
+        /// or is another device is refused with its message and the DTM disconnects.
         /// </summary>
         protected virtual bool HandleInitialization()
         {
@@ -642,6 +642,15 @@ namespace SOLRELIO.DTM
             _DeviceIdentity = identity;
             SoftwarRevision = identity.SoftwareRevision;
             _SOLRELIOApp.SetApplicationData("SoftwareRevision", identity.SoftwareRevision.ToString(CultureInfo.InvariantCulture));
+
+            // The features, built with the client device while no device was reachable, read the
+            // device's codes again.
+            ClientFDADevice device = _SOLRELIOApp.Device as ClientFDADevice;
+            if (device != null)
+            {
+                device.ExpireAllCachedAndFeatures();
+                device.InitializeFeatures();
+            }
             SetOnlineState(true);
             return true;
         }

@@ -289,13 +289,14 @@ namespace SOLRELIO.DTM1600E
         public delegate void InvokeDelegate();
 
         /// <summary>
-        /// Called through BeginInvoke from Init. The configuration function gets the 1600E-specific
-        /// container, and every other function gets the generic one.
+        /// Called through BeginInvoke from Init. The configuration and online functions get the
+        /// 1600E-specific container (the 1600E screens' templates), and every other function gets the
+        /// generic one.
         /// </summary>
         public void InvokeMethod()
         {
             IContainerHost containerHost = null;
-            if (_DPIUIApplication.FunctionID == FunctionIdConfiguration)
+            if (_DPIUIApplication.FunctionID == FunctionIdConfiguration || _DPIUIApplication.FunctionID == FunctionIdOnlineStatus)
             {
                 // Assumes _DPIUIApplication is a DTM1600EUIApplication, which Init guarantees;
                 // otherwise the cast yields null and the member access throws.

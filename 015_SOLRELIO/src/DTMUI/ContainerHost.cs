@@ -8,7 +8,7 @@ namespace SOLRELIO.Controls
 {
     /// <summary>
     /// The WPF content of a DTM's ActiveX control (hosted in its SOLRELIOElementHost): it holds the
-    /// templates of the controls (SOLRELIO.Controls' ControlTemplates and "DTMWidget", the widget of a
+    /// templates of the controls (SOLRELIO.Controls' ControlTemplates and "Widget", the DTMWidget of a
     /// use case, found through the device's DtmDeviceControlFactory, since an ActiveX has no WPF
     /// application to hold them) and the view of the function the control was opened for, a
     /// ParameterizeView on the UI application's device.
@@ -54,7 +54,7 @@ namespace SOLRELIO.Controls
             {
                 _Log.Exception("ContainerHost::Initialize: cannot load the control templates", ex);
             }
-            Resources["DTMWidget"] = new DataTemplate { VisualTree = new FrameworkElementFactory(typeof(DTMWidget)) };
+            Resources["Widget"] = new DataTemplate { VisualTree = new FrameworkElementFactory(typeof(DTMWidget)) };
 
             if (_Application == null || _Application.Device == null)
             {

@@ -10,9 +10,10 @@ namespace SOLRELIO.DTM
 {
     /// <summary>
     /// A window of the DTM showing one use case (a widget of the UI configuration), built by the
-    /// device's control factory when the window loads. Launch shows it modally (it is closed when
-    /// Launch returns); a widget asking to close closes the window. The static members bring a
-    /// screen's window back to the front after a message box (GetWindowHandle, SetForegroundWindow).
+    /// device's control factory when the window loads, and activated. Launch shows it modally (it is
+    /// closed when Launch returns); a widget asking to close closes the window. The static members
+    /// bring a screen's window back to the front after a message box (GetWindowHandle,
+    /// SetForegroundWindow).
     /// </summary>
     public class DTMPopupWindow : DeviceWidgetWindow
     {
@@ -74,6 +75,7 @@ namespace SOLRELIO.DTM
             if (_Widget != null)
             {
                 _Widget.RequestCloseWidget += WidgetRequestClose;
+                _Widget.ActivateWidget();
             }
         }
 
@@ -81,6 +83,20 @@ namespace SOLRELIO.DTM
         {
             _Widget.RequestCloseWidget -= WidgetRequestClose;
             Close();
+        }
+
+        /// <summary>
+        /// The widget is closed (its mediators told, its controller unregistered from the device)
+        /// before the window lets it go.
+        /// </summary>
+        protected override void Dispose(bool disposable)
+        {
+            IControl widget = _Widget as IControl;
+            if (disposable && widget != null)
+            {
+                widget.Close();
+            }
+            base.Dispose(disposable);
         }
     }
 }

@@ -43,6 +43,7 @@ namespace SOLRELIO.Controls
             _MethodWidget.RequestCloseWidget += MethodWidgetRequestClose;
             Content = _MethodWidget;
             _MethodWidget.ChooseOrLoadMethodPath(result => { });
+            _MethodWidget.ActivateWidget();
         }
 
         /// <summary>

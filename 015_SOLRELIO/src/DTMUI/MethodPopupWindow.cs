@@ -38,6 +38,7 @@ namespace SOLRELIO.DTM
             _MethodWidget.RequestCloseWidget += MethodRequestClose;
             Content = _MethodWidget;
             _MethodWidget.ChooseOrLoadMethodPath(result => { });
+            _MethodWidget.ActivateWidget();
             ShowDialog();
             return true;
         }

@@ -7,7 +7,8 @@ namespace Dtm5700.Tests
 {
     /// <summary>
     /// A frame session with the 5700 DTM and a HART device stand-in of the 5700's identity (manufacturer 38,
-    /// device type 0x73, software revision 14) unless the test gives other settings.
+    /// device type 0x73, software revision 14) unless the test gives other settings. Shared by the 5700 DTM tests
+    /// and the DTM user interface tests (linked into both projects).
     /// </summary>
     internal sealed class Dtm5700Frame : IDisposable
     {
