@@ -226,7 +226,7 @@ namespace Dtm1600EScreens.Tests
                 problems.AddRange(named.Concat(bound).Where(name => Regex.IsMatch(name, @"^\w+$") && !variables.ContainsKey(name)).Distinct()
                     .Select(name => "item " + name + " is no variable"));
 
-                Dictionary<string, string> commandType = new Dictionary<string, string> { { "Boolean", "Bool" }, { "String", "Packed" } };
+                Dictionary<string, string> commandType = new Dictionary<string, string> { { "String", "Packed" } };
                 foreach (VariableDefinition variable in variables.Values.Where(v => v.Source != "Screen"))
                 {
                     XElement command;
