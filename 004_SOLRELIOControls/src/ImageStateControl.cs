@@ -17,9 +17,9 @@ namespace SOLRELIO.Controls
 {
     /// <summary>
     /// Shows one image chosen from its configured ImageDefinition children by matching the data
-    /// item's current value.
+    /// item's current value, or the state the screens' code sets (IStatusControl).
     /// </summary>
-    public class ImageStateControl : DataControl
+    public class ImageStateControl : DataControl, IStatusControl
     { 
         public Image Icon = new Image();
         public ImageStateControl()
@@ -156,14 +156,21 @@ namespace SOLRELIO.Controls
         }
 
         /// <summary>
-        /// Runs on the data item's thread, so changes to the image are sent to the UI thread. Each
-        /// child whose Value equals the value's string form sets the image and Tag; if several
-        /// match, the last one wins.
+        /// Runs on the data item's thread; shows the state named by the value's string form.
         /// </summary>
         public virtual void DataItem_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (DataItem == null || DataItem.DeviceValue == null)
                 return;
+            SetStatus(DataItem.DeviceValue.ToString());
+        }
+
+        /// <summary>
+        /// Changes to the image are sent to the UI thread. Each child whose Value equals the status
+        /// sets the image and Tag; if several match, the last one wins.
+        /// </summary>
+        public void SetStatus(string status)
+        {
             ImageStateDefinition Config = Definition as ImageStateDefinition;
             if (Config == null)
                 return;
@@ -176,7 +183,7 @@ namespace SOLRELIO.Controls
                 {
                     if (!String.IsNullOrEmpty(ctlConfig.Value))
                     {
-                        if (DataItem.DeviceValue.ToString() == ctlConfig.Value)
+                        if (status == ctlConfig.Value)
                         {
                             if (this.Dispatcher.CheckAccess())
                             {

@@ -118,12 +118,16 @@ namespace SOLRELIO.Controls
         }
 
         /// <summary>
-        /// Like OnNext: the base page lets the cancel go on at once.
+        /// The base page lets the cancel go on at once only for a page that doesn't handle it here
+        /// itself: a page that overrides this sets its cancel path and calls back on its own.
         /// </summary>
         public virtual void OnCancel(LoadCancelCallback callback)
         {
             OnCancel();
-            callback();
+            if (GetType().GetMethod("OnCancel", new[] { typeof(LoadCancelCallback) }).DeclaringType == typeof(MethodPage))
+            {
+                callback();
+            }
         }
 
         public virtual void OnFinish()

@@ -152,6 +152,9 @@ namespace SOLRELIO.Controls
                                  AddMethodPath(callbackPath.ToString());
                                  Controller.Initialize();
                                  BuildLayout();
+                                 // The first page's items (and those of later pages, as they are
+                                 // built) are read by the widget's subscription.
+                                 Controller.Subscribe();
                                  // Here BuildLayout runs before the button state, and the first
                                  // page may set its own state on Enter; in the else branch the
                                  // order is reversed.
@@ -168,6 +171,7 @@ namespace SOLRELIO.Controls
                     Controller.Initialize();
                     SetButtonState(MethodPageButtonState.ShowNext);
                     BuildLayout();
+                    Controller.Subscribe();
                     callback(null);
                 }
 

@@ -151,6 +151,34 @@ namespace Dtm5700Screens.Tests
         }
 
         /// <summary>
+        /// Every element type the widgets of the shipped UI configurations (5700 and Orion) use is built by the control
+        /// factory (DtmDeviceControlFactory): from the class its type section entry names (objectType, a class of its
+        /// assembly), else from a template of SOLRELIO.Controls' ControlTemplates.xaml or the host's "Widget"; or it only
+        /// describes its widget (view, mediators, operations, method paths).
+        /// </summary>
+        [Fact]
+        public void EveryElementTypeOfTheShippedScreensHasATemplate()
+        {
+            XNamespace x = "http://schemas.microsoft.com/winfx/2006/xaml";
+            HashSet<string> templates = new HashSet<string>(XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ControlTemplates.xaml"))
+                .Root.Elements().Select(t => (string)t.Attribute(x + "Key"))) { "Widget", "View", "Mediators", "Mediator", "Operations", "Operation", "methodPaths", "MethodPath", "Page" };
+            List<string> problems = new List<string>();
+            foreach (string file in new[] { PackageName + "/UI5700.xml", "SOLRELIO.OrionGDMPackage/UIConfiguration.xml", "SOLRELIO.OrionELVABEXPackage/UIConfiguration.xml", "SOLRELIO.OrionHFVMPackage/UIConfiguration.xml" })
+            {
+                XElement root = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file)).Root;
+                Dictionary<string, string> objectTypes = root.Element("configurationElementTypeSection").Elements("add").ToDictionary(a => (string)a.Attribute("name"), a => (string)a.Attribute("objectType"));
+                foreach (string type in root.Element("widgetSection").Descendants().Select(e => e.Name.LocalName).Distinct())
+                {
+                    string objectType = objectTypes.ContainsKey(type) ? objectTypes[type] : null;
+                    string[] objectClass = objectType == null ? null : ClassOf(Package(), objectType);
+                    if (objectType != null ? ScreenMetadata.BasesOf(objectClass[0], objectClass[1]) == null : !templates.Contains(type))
+                        problems.Add(file + ": no template for " + type);
+                }
+            }
+            Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
+        }
+
+        /// <summary>
         /// Every item a control of the screens binds (and every alert) is a variable of the client configuration with a data
         /// type; each one the device holds has a read command and, unless it is read only, a write command in both HART
         /// command configurations, whose numbers are unique; the licence codes are read only and no command writes them.

@@ -299,7 +299,8 @@ namespace SOLRELIO.UI
 
         /// <summary>
         /// Creates the mediator of the definition's type (constructor name, controller, widget
-        /// definition, logger), initializes it and keeps it.
+        /// definition, logger), initializes it, tells it of the widget's items added so far and
+        /// keeps it.
         /// </summary>
         public IWidgetMediator RegisterMediator(WidgetMediatorDefinition definition)
         {
@@ -318,6 +319,10 @@ namespace SOLRELIO.UI
             {
                 mediatorBase.Device = _Device;
                 mediatorBase.Initialize();
+                foreach (DataItem item in DataItems())
+                {
+                    mediatorBase.DataItemAdded(this, new DataItemEventArgs(item));
+                }
             }
             IWidgetMediator mediator = created as IWidgetMediator;
             RegisterMediator(mediator);
@@ -373,13 +378,14 @@ namespace SOLRELIO.UI
 
         /// <summary>
         /// The widget's item of that name; the first call creates it through the device and, once
-        /// the widget is subscribed, adds it to the widget's subscription.
+        /// the widget is subscribed, adds it to the widget's subscription, then tells the mediators.
         /// </summary>
         public DataItem GetOrCreateBindableDataItem(string name)
         {
+            DataItem item;
             lock (_ItemLock)
             {
-                DataItem item = GetItem(name);
+                item = GetItem(name);
                 if (item != null || _Device == null || string.IsNullOrEmpty(name))
                 {
                     return item;
@@ -396,8 +402,12 @@ namespace SOLRELIO.UI
                 {
                     _Subscription.AddItem(item.GetItemToRead());
                 }
-                return item;
             }
+            foreach (WidgetMediatorBase mediator in Mediators())
+            {
+                mediator.DataItemAdded(this, new DataItemEventArgs(item));
+            }
+            return item;
         }
 
         private void OnUserChangedDataItem(object sender, DataItemEventArgs e)

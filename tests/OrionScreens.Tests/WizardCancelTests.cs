@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using SOLRELIO.Common;
+using SOLRELIO.Controls;
+using SOLRELIO.UI;
+using Xunit;
+
+namespace OrionScreens.Tests
+{
+    /// <summary>
+    /// Cancel on a wizard page (MethodWidget.OnMethodCancel calls the page's OnCancel with the wizard's go-on): a page
+    /// that sets its own cancel path (the GDM's VariableMapping page, built by its type name as MethodWidget builds it)
+    /// goes on once, after setting it; a page without its own cancel goes on at once.
+    /// </summary>
+    public class WizardCancelTests
+    {
+        private class Steps : List<string>, IWizard
+        {
+            public bool IsMethodAborted { get; set; }
+            public bool IsCustomMethodAbort { get; set; }
+            public void AddMethodPath(string pathName) { Add(pathName); }
+            public void RemoveCurrentMethodPath() { }
+            public void RemoveMethodPath(string name) { }
+            public void RemovePage(string name) { }
+            public void RemoveAllPages() { }
+            public void SetButtonState(MethodPageButtonState state) { }
+        }
+
+        [Fact]
+        public void CancelGoesOnOnceAfterThePageSetsItsCancelPath()
+        {
+            MethodWidgetDefinition wizard = (MethodWidgetDefinition)UIConfigurationTests.Load("SOLRELIO.OrionGDMPackage", "UIConfiguration.xml").GetWidgetDefinition("VariableMapping");
+            Type type = Type.GetType(((MethodPageDefinition)wizard.View.GetElement("VariableMapping")).Type);
+            IMethodPage page = (IMethodPage)Activator.CreateInstance(type, UIConfigurationTests.Log);
+            Steps steps = new Steps();
+            page.Wizard = steps;
+            page.OnCancel(() => steps.Add("go on"));
+            new MethodPage { Wizard = steps }.OnCancel(() => steps.Add("go on"));
+            Assert.Equal(new[] { "CancelFlow", "go on", "go on" }, steps.ToArray());
+        }
+    }
+}
