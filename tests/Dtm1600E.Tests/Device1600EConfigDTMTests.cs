@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 using System.Threading;
 using SOLRELIO.Client;
 using SOLRELIO.DTM;
@@ -158,6 +160,56 @@ namespace Dtm1600E.Tests
 
                 Assert.False(frame.Session.Container.Online);
                 Assert.False(frame.Session.Upload());
+            }
+        }
+
+        /// <summary>
+        /// The one-based holding register of the item in the 1600E's EtherNet/IP command configuration.
+        /// </summary>
+        private static int RegisterOf(string itemName)
+        {
+            return (int)XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SOLRELIO.DTM1600EPackage", "EthernetIP1600E_V0.xml"))
+                .Descendants("commandSection").Elements().First(command => (string)command.Attribute("name") == itemName).Attribute("address");
+        }
+
+        private static ushort[] Registers(Dtm1600EFrame frame, string itemName)
+        {
+            int address = RegisterOf(itemName);
+            return new[] { frame.Register(address), frame.Register(address + 1) };
+        }
+
+        [Fact]
+        public void AScreenParameterIsEditedOfflineInTheDataSetAndDownloaded()
+        {
+            string bag = Path.Combine(Path.GetTempPath(), "Dtm1600E-" + Guid.NewGuid() + ".xml");
+            try
+            {
+                using (var frame = new Dtm1600EFrame())
+                {
+                    frame.Start();
+                    Assert.True(frame.Session.Connect());
+                    Assert.True(frame.Session.Upload());
+                    frame.Session.Release();
+                    frame.Session.Save(bag);
+                }
+
+                using (var frame = new Dtm1600EFrame())
+                {
+                    frame.Start(bag);
+                    Assert.Equal("Good", frame.Session.Write(Value("AddedDampingOnPrimaryMaOutput", "2.5"))["AddedDampingOnPrimaryMaOutput"]);
+                    Assert.Equal("2.5", frame.Session.Read("AddedDampingOnPrimaryMaOutput")["AddedDampingOnPrimaryMaOutput"]);
+
+                    Assert.True(frame.Session.Connect());
+                    Assert.True(frame.Session.Download());
+                    Assert.Equal("Good", frame.Session.Write(Value("AddedDampingOnSecondaryMaOutput", "2.5"))["AddedDampingOnSecondaryMaOutput"]);
+
+                    Assert.NotEqual(new ushort[] { 0, 0 }, Registers(frame, "AddedDampingOnPrimaryMaOutput"));
+                    Assert.Equal(Registers(frame, "AddedDampingOnSecondaryMaOutput"), Registers(frame, "AddedDampingOnPrimaryMaOutput"));
+                }
+            }
+            finally
+            {
+                File.Delete(bag);
             }
         }
     }

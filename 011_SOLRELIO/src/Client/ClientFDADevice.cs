@@ -32,6 +32,7 @@ namespace SOLRELIO.Client
          #region Fields
 
         private SOLRELIO.Data.VariableCollection _VariableCollection = new VariableCollection();
+        private readonly object _VariableLock = new object();
 
         protected volatile bool _Isstopped;
 
@@ -1642,22 +1643,26 @@ namespace SOLRELIO.Client
         {
             IVariable variable = null;
 
-            if (HasVariable(name))
+            // Features create their variables here while the data source's callbacks do the same.
+            lock (_VariableLock)
             {
-                variable = GetVariable(name);
-                if (variable != null)
+                if (HasVariable(name))
                 {
-                    variable.Initialize();
-                }
+                    variable = GetVariable(name);
+                    if (variable != null)
+                    {
+                        variable.Initialize();
+                    }
 
-                return variable;
-            }
-            else
-            {
-                variable = new Variable(name, this);
-                variable.Initialize();
-                this.AddVariable(variable);
-                return variable;
+                    return variable;
+                }
+                else
+                {
+                    variable = new Variable(name, this);
+                    variable.Initialize();
+                    this.AddVariable(variable);
+                    return variable;
+                }
             }
         }
 
