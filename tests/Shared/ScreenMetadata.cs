@@ -84,17 +84,7 @@ namespace Shared
 
         public static IEnumerable<string> Strings(Type type, string methodName)
         {
-            return Strings(new[] { Definition(type) }, methodName);
-        }
-
-        /// <summary>
-        /// The literals passed to the method by the class of that full name in the assembly file (none when there is no such
-        /// class): for classes that can't be loaded under Mono.
-        /// </summary>
-        public static IEnumerable<string> Strings(string file, string fullName, string methodName)
-        {
-            TypeDefinition type = Definition(file, fullName);
-            return type == null ? Enumerable.Empty<string>() : Strings(new[] { type }, methodName);
+            return Strings(type.Assembly.Location, type.FullName, methodName);
         }
 
         /// <summary>
@@ -114,12 +104,13 @@ namespace Shared
         public static IEnumerable<string> Strings(string file, string methodName)
         {
             ModuleDefinition module = Module(file);
-            return module == null ? Enumerable.Empty<string>() : Strings(module.Types, methodName);
+            return module == null ? Enumerable.Empty<string>() : module.Types.SelectMany(t => Strings(file, t.FullName, methodName)).Distinct();
         }
 
         /// <summary>
         /// The literals passed to the method by the class of that name in the assembly file (its nested classes
-        /// included), outside the methods of the class named skip (and their lambdas).
+        /// included; none when there is no such class: for classes that can't be loaded under Mono), outside the methods
+        /// of the class named skip (and their lambdas).
         /// </summary>
         public static IEnumerable<string> Strings(string file, string fullName, string methodName, string skip = null)
         {
@@ -132,22 +123,6 @@ namespace Shared
                 foreach (MethodDefinition method in t.Methods.Where(m => m.HasBody && (skip == null || m.Name != skip && !m.Name.Contains("<" + skip + ">"))))
                 {
                     Scan(method.Body, methodName, found);
-                }
-            }
-            return found.Distinct();
-        }
-
-        private static IEnumerable<string> Strings(IEnumerable<TypeDefinition> types, string methodName)
-        {
-            List<string> found = new List<string>();
-            foreach (TypeDefinition definition in types)
-            {
-                foreach (TypeDefinition t in new[] { definition }.Concat(definition.NestedTypes))
-                {
-                    foreach (MethodDefinition method in t.Methods.Where(m => m.HasBody))
-                    {
-                        Scan(method.Body, methodName, found);
-                    }
                 }
             }
             return found.Distinct();
