@@ -542,6 +542,7 @@ namespace SOLRELIO.Controls
                     btnBack.Visibility = Visibility.Collapsed;
                     btnNext.Visibility = Visibility.Collapsed;
                     btnFinish.Visibility = Visibility.Visible;
+                    btnFinish.IsEnabled = true;
                     btnCancel.Visibility = Visibility.Visible;
                     btnCancel.IsEnabled = false;
                     break;
@@ -554,7 +555,7 @@ namespace SOLRELIO.Controls
                     btnNext.IsEnabled = (state & MethodPageButtonState.Next) != 0;
                     btnBack.IsEnabled = (state & MethodPageButtonState.Back) != 0;
                     btnCancel.IsEnabled = (state & MethodPageButtonState.Cancel) != 0;
-                    btnFinish.IsEnabled = (state & MethodPageButtonState.Finish) != 0;
+                    btnFinish.IsEnabled = (state & MethodPageButtonState.FinishButton) != 0;
                     break;
             }
 

@@ -188,11 +188,12 @@ namespace SOLRELIO.Controls
         }
 
         /// <summary>
-        /// Tells the mediators, unregisters the widget from its device and tells the listeners it is
-        /// closed.
+        /// Closes the widgets its layout holds, tells the mediators, unregisters the widget from its
+        /// device and tells the listeners it is closed.
         /// </summary>
         public virtual void Close()
         {
+            CloseNestedWidgets(ControlList);
             WidgetController controller = Controller as WidgetController;
             if (controller != null)
             {
@@ -205,6 +206,25 @@ namespace SOLRELIO.Controls
             if (_WidgetClosed != null)
             {
                 _WidgetClosed(this, EventArgs.Empty);
+            }
+        }
+
+        private static void CloseNestedWidgets(ControlCollection controls)
+        {
+            if (controls == null)
+            {
+                return;
+            }
+            foreach (IControl control in controls)
+            {
+                if (control is IWidget)
+                {
+                    control.Close();
+                }
+                else if (control is IContainerControl)
+                {
+                    CloseNestedWidgets(((IContainerControl)control).ControlList);
+                }
             }
         }
 

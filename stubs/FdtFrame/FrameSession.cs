@@ -1,7 +1,7 @@
 // Stands in for an FDT frame driving one DTM instance: it creates the DTM by its ProgId, initializes or loads it,
-// gives it its environment, language and communication (to a device stand-in), asks it to go online, opens its user
-// interface control, asks it to upload, read, write and download, for its parameters and the device status,
-// releases it and saves it, as a frame does, and prints each step and what came back.
+// gives it its environment, allows its private dialogs, gives it its language and communication (to a device stand-in),
+// asks it to go online, opens its user interface control, asks it to upload, read, write and download, for its parameters
+// and the device status, releases it and saves it, as a frame does, and prints each step and what came back.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -164,6 +164,14 @@ namespace StandIns.FdtFrame
         {
             string deviceType = _Settings.Get("deviceType", string.Empty);
             return Step("IDtm.InitNew " + deviceType, () => ((IDtm)Dtm).InitNew(deviceType));
+        }
+
+        /// <summary>
+        /// Allows the DTM its private dialogs (windows of its own), as a frame does once the DTM is initialized.
+        /// </summary>
+        public bool PrivateDialogEnabled()
+        {
+            return Step("IDtm.PrivateDialogEnabled true", () => ((IDtm)Dtm).PrivateDialogEnabled(true));
         }
 
         public bool SetLanguage()
@@ -372,6 +380,7 @@ namespace StandIns.FdtFrame
             Environment();
             if (!loaded)
                 InitNew();
+            PrivateDialogEnabled();
             SetLanguage();
             GetInformation();
             SetCommunication();

@@ -4,11 +4,12 @@ namespace SOLRELIO.UI
 {
     /// <summary>
     /// The state of the wizard buttons a page asks for. The value is a set of flags naming the
-    /// buttons that are enabled (Next, Back, Cancel, Finish); pages combine them, e.g.
+    /// buttons that are enabled (Next, Back, Cancel, FinishButton); pages combine them, e.g.
     /// Next | Previous | Cancel, or All &amp; ~Next. The named states are such sets under the names
     /// the pages of the different parts use: the "all usable" states enable every button, the
     /// busy states none, and a name that tells the buttons (NextDisabled, EnableOnlyPrevious,
-    /// Enable_Cancel = Next and Cancel ...) stands for just those. ShowNext, ShowBack,
+    /// Enable_Cancel = Next and Cancel ...) stands for just those; a page that has shown its result
+    /// (Finish, PreviousAndCancel) keeps Next, which leads to the pages its path adds. ShowNext, ShowBack,
     /// ShowFinish and ShowNextNoFinish are the layouts of the wizard itself (they also show or
     /// hide Back, Next and Finish); ShowBackNoNext and ShowNothing are layouts of their own.
     /// Help, Save, Write, OK, YesEnabled and OpenInBackground name buttons the wizard does not
@@ -21,7 +22,7 @@ namespace SOLRELIO.UI
         Next = 0x1,
         Back = 0x2,
         Cancel = 0x4,
-        Finish = 0x8,
+        FinishButton = 0x8,
         Help = 0x10,
         Save = 0x20,
         Write = 0x40,
@@ -31,14 +32,17 @@ namespace SOLRELIO.UI
         ShowBackNoNext = 0x400,
         ShowNothing = 0x800,
 
-        All = Next | Back | Cancel | Finish,
+        All = Next | Back | Cancel | FinishButton,
 
         // Layouts of the wizard.
         ShowNext = Next | Cancel,
         ShowBack = Back | Next | Cancel,
-        ShowFinish = Finish,
+        ShowFinish = FinishButton,
         ShowNextNoFinish = Cancel,
         ShowCancel = Cancel,
+
+        // The page's work is done: Next goes on to what its path added; the last page shows Finish.
+        Finish = Next | FinishButton,
 
         // Other names of the single buttons.
         Previous = Back,
@@ -133,14 +137,14 @@ namespace SOLRELIO.UI
         DonotChangeOnNext = Next | Cancel,
 
         // Other sets named by their buttons.
-        NextAndCancelDisabled = Back | Finish,
-        DisablePreviousAndNext = Cancel | Finish,
+        NextAndCancelDisabled = Back | FinishButton,
+        DisablePreviousAndNext = Cancel | FinishButton,
         HideMethodCancelFinish = Next | Back,
-        PreviousAndCancel = Back | Cancel,
+        PreviousAndCancel = Back | Next | Cancel,
         PreviousNextAndCancel = Back | Next | Cancel,
         Back_Next_Cancel = Back | Next | Cancel,
         BACK_NEXT = Back | Next,
-        NextFinish = Next | Finish,
-        FinishOnly = Finish
+        NextFinish = Next | FinishButton,
+        FinishOnly = FinishButton
     }
 }

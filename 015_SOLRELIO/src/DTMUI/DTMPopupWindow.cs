@@ -10,10 +10,10 @@ namespace SOLRELIO.DTM
 {
     /// <summary>
     /// A window of the DTM showing one use case (a widget of the UI configuration), built by the
-    /// device's control factory when the window loads, and activated. Launch shows it modally (it is
-    /// closed when Launch returns); a widget asking to close closes the window. The static members
-    /// bring a screen's window back to the front after a message box (GetWindowHandle,
-    /// SetForegroundWindow).
+    /// device's control factory when the window loads, and activated; its widget's controller holds
+    /// the window under "myWindow". Launch shows it modally (it is closed when Launch returns); a
+    /// widget asking to close closes the window. The static members bring a screen's window back to
+    /// the front after a message box (GetWindowHandle, SetForegroundWindow).
     /// </summary>
     public class DTMPopupWindow : DeviceWidgetWindow
     {
@@ -74,6 +74,8 @@ namespace SOLRELIO.DTM
             base.WindowLoaded(sender, e);
             if (_Widget != null)
             {
+                // The screens' Cancel (CancelOperation) closes the window its widget holds here.
+                ((IControl)_Widget).Controller.SetObject("myWindow", this);
                 _Widget.RequestCloseWidget += WidgetRequestClose;
                 _Widget.ActivateWidget();
             }
