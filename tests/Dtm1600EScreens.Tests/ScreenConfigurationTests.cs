@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -26,6 +27,7 @@ namespace Dtm1600EScreens.Tests
         /// </summary>
         private static readonly string[] ControlLookups = { "GetControl", "ShowLayout", "HideLayout", "ShowGroup", "HideGroup" };
         private static readonly string[] ItemUses = { "GetItem", "get_Item", "Contains", "ReadValue", "Write", "GetOrCreateVariable", ".ctor", "set_Name" };
+        private static readonly string[] NamedItems = { "GetItem", "ReadValue", "Write", "GetOrCreateVariable", "set_Name", ".ctor" };
 
         private static string ScreensFile()
         {
@@ -120,32 +122,97 @@ namespace Dtm1600EScreens.Tests
             }
             List<string> problems = new List<string>();
 
-            foreach (ControlDefinition widget in Descendants(configuration.GetSection("widgetSection")).OfType<WidgetDefinition>().Where(w => w.TypeOf != "AlertsConditionWidget"))
+            foreach (View view in Views(configuration))
             {
-                MethodWidgetDefinition wizard = widget as MethodWidgetDefinition;
-                List<ControlDefinition> views = wizard == null ? new List<ControlDefinition> { widget } : wizard.View.Children.OfType<ControlDefinition>().ToList();
-                List<ControlDefinition> controls = views.SelectMany(Controls).ToList();
-                foreach (ControlDefinition view in views)
+                ElementDefinition layout = view.Definition.GetElement("View") == null ? null : view.Definition.GetElement("View").Children.FirstOrDefault() as LayoutDefinition;
+                if (layout == null || !layout.Children.Any())
                 {
-                    ElementDefinition layout = view.GetElement("View") == null ? null : view.GetElement("View").Children.FirstOrDefault() as LayoutDefinition;
-                    if (layout == null || !layout.Children.Any())
-                    {
-                        problems.Add(widget.Name + "/" + view.Name + ": no layout with controls");
-                    }
-                    IEnumerable<string> types = new[] { view.Type }.Concat(new[] { "Mediators", "Operations" }.Where(view.ContainsElement)
-                        .SelectMany(e => view.GetElement(e).Children.Cast<ElementDefinition>().Select(c => c.Type))).Where(t => !string.IsNullOrEmpty(t));
-                    List<ControlDefinition> held = wizard == null ? Controls(view).ToList() : controls;
-                    foreach (string type in types)
-                    {
-                        problems.AddRange(Strings(type, ControlLookups).Where(name => held.All(c => c.Name != name))
-                            .Select(name => widget.Name + "/" + view.Name + ": control " + name + " of " + type));
-                        problems.AddRange(Strings(type, ItemUses).Where(variables.Contains).Where(name => held.All(c => c.DataItem != name))
-                            .Select(name => widget.Name + "/" + view.Name + ": item " + name + " of " + type));
-                    }
+                    problems.Add(view.Where + ": no layout with controls");
+                }
+                foreach (string type in view.Types)
+                {
+                    problems.AddRange(Strings(type, ControlLookups).Where(name => view.Held.All(c => c.Name != name))
+                        .Select(name => view.Where + ": control " + name + " of " + type));
+                    problems.AddRange(Strings(type, ItemUses).Where(variables.Contains).Where(name => view.Held.All(c => c.DataItem != name))
+                        .Select(name => view.Where + ": item " + name + " of " + type));
                 }
             }
 
             Assert.True(problems.Count == 0, string.Join("\n", problems));
+        }
+
+        /// <summary>
+        /// The names the screens' classes look up without writing them at the call (held in fields or arrays, returned, or
+        /// given to a helper's argument) are where the literal ones are: each widget and page holds the controls its
+        /// classes look up so and a control bound to each item of the client configuration they name so; every item
+        /// they read or write so is a variable.
+        /// </summary>
+        [Fact]
+        public void EveryWidgetAndPageHoldsTheNamesItsCodePassesThroughFieldsArraysAndHelpers()
+        {
+            IDPIPackage package;
+            DeviceConfiguration configuration = LoadUIConfiguration(out package);
+            HashSet<string> variables;
+            using (ScreenDevice device = new ScreenDevice())
+            {
+                variables = new HashSet<string>(device.ClientDevice.FDADeviceConfiguration.GetSection("variableSection").Children.Select(v => v.Name));
+            }
+            NameFlow flow = ScreenMetadata.Flow(ScreensFile());
+            Func<IEnumerable<string>, Func<NameFlow.Use, bool>> lookups = names => u => names.Contains(u.Call.Name) && !u.Created;
+            List<string> problems = new List<string>();
+            foreach (View view in Views(configuration))
+            {
+                foreach (string type in view.Types.Select(t => t.Split(',')[0].Trim()))
+                {
+                    problems.AddRange(ScreenRules.Missing(flow, type, view.Widget, lookups(ControlLookups), name => view.Held.Any(c => c.Name == name))
+                        .Select(name => view.Where + ": control " + name + " of " + type));
+                    problems.AddRange(ScreenRules.Missing(flow, type, view.Widget, lookups(ItemUses), name => !variables.Contains(name) || view.Held.Any(c => c.DataItem == name))
+                        .Select(name => view.Where + ": item " + name + " of " + type));
+                }
+            }
+            foreach (Mono.Cecil.TypeDefinition type in ScreenMetadata.Module(ScreensFile()).Types)
+            {
+                problems.AddRange(ScreenRules.Missing(flow, type.FullName, null, lookups(NamedItems), name => !Regex.IsMatch(name, @"^\w+$") || variables.Contains(name))
+                    .Select(name => "item " + name + " of " + type.FullName + " is no variable"));
+            }
+            Assert.True(problems.Count == 0, string.Join("\n", problems.Distinct()));
+        }
+
+        /// <summary>
+        /// Each control a class of a widget or page looks up and casts to a kind (as IPTextNewBox, a member of one) is of
+        /// that kind (the class its element type builds is that type or derives from it); an item whose Checked it reads is
+        /// bound by a control that sets Checked.
+        /// </summary>
+        [Fact]
+        public void EveryControlTheScreensCastIsOfThatKind()
+        {
+            IDPIPackage package;
+            DeviceConfiguration configuration = LoadUIConfiguration(out package);
+            Dictionary<string, Mono.Cecil.TypeDefinition> classes = ElementClasses(package);
+            List<string> problems = new List<string>();
+            foreach (View view in Views(configuration))
+            {
+                problems.AddRange(view.Types.SelectMany(type => ScreenRules.KindProblems(ScreenMetadata.Flow(ScreensFile()), type.Split(',')[0].Trim(), view.Widget, view.Held, classes)).Select(p => view.Where + ": " + p));
+            }
+            Assert.True(problems.Count == 0, string.Join("\n", problems.Distinct()));
+        }
+
+        /// <summary>
+        /// The enumerations the screens name (GetEnumeration) are in the client configuration; the items they cast as
+        /// EnumDataItem and those of the SelectControls are EnumVariables of its enumerations.
+        /// </summary>
+        [Fact]
+        public void EveryEnumerationAndEnumeratedItemOfTheScreensIsInTheClientConfiguration()
+        {
+            IDPIPackage package;
+            DeviceConfiguration configuration = LoadUIConfiguration(out package);
+            using (ScreenDevice device = new ScreenDevice())
+            {
+                IEnumerable<string> problems = ScreenRules.EnumerationProblems(ScreenMetadata.Flow(ScreensFile()),
+                    ScreenRules.Configured(package.GetFileAbsoultePath("DTM1600EUI.xml"), ScreenDevice.PackageName + "/FDADevice_V0.xml").ToList(), device.ClientDevice.FDADeviceConfiguration,
+                    Descendants(configuration.GetSection("widgetSection")).OfType<ControlDefinition>().ToList(), ElementClasses(package));
+                Assert.True(!problems.Any(), string.Join("\n", problems));
+            }
         }
 
         /// <summary>
@@ -219,9 +286,7 @@ namespace Dtm1600EScreens.Tests
                 Dictionary<string, XElement> commands = XDocument.Load(Path.Combine(ScreenDevice.BinFolder, ScreenDevice.PackageName, "EthernetIP1600E_V0.xml"))
                     .Descendants("commandSection").Elements().ToDictionary(command => (string)command.Attribute("name"));
 
-                IEnumerable<string> named = ScreenMetadata.Module(ScreensFile()).Types.Select(t => t.FullName)
-                    .SelectMany(t => Strings(t, new[] { "GetItem", "ReadValue", "Write", "GetOrCreateVariable", "set_Name" })
-                        .Concat(ScreenMetadata.Strings(ScreensFile(), t, ".ctor")));
+                IEnumerable<string> named = ScreenMetadata.Module(ScreensFile()).Types.Select(t => t.FullName).SelectMany(t => Strings(t, NamedItems));
                 IEnumerable<string> bound = Descendants(ui).OfType<ControlDefinition>().Select(c => c.DataItem).Where(i => !string.IsNullOrEmpty(i));
                 problems.AddRange(named.Concat(bound).Where(name => Regex.IsMatch(name, @"^\w+$") && !variables.ContainsKey(name)).Distinct()
                     .Select(name => "item " + name + " is no variable"));
@@ -252,6 +317,40 @@ namespace Dtm1600EScreens.Tests
                 Assert.Equal("Float", variables["AddedDampingOnPrimaryMaOutput"].DataType);
                 Assert.Contains("AddedDampingOnPrimaryMaOutput", download);
             }
+        }
+
+        /// <summary>
+        /// A widget, or a page of a wizard, with the classes it names (its page class, mediators, operations) and the
+        /// controls they find (a page's: those of every page of its wizard, whose controller they share).
+        /// </summary>
+        private sealed class View
+        {
+            public string Where, Widget;
+            public ControlDefinition Definition;
+            public List<string> Types;
+            public List<ControlDefinition> Held;
+        }
+
+        private static IEnumerable<View> Views(DeviceConfiguration configuration)
+        {
+            foreach (ControlDefinition widget in Descendants(configuration.GetSection("widgetSection")).OfType<WidgetDefinition>().Where(w => w.TypeOf != "AlertsConditionWidget"))
+            {
+                MethodWidgetDefinition wizard = widget as MethodWidgetDefinition;
+                List<ControlDefinition> views = wizard == null ? new List<ControlDefinition> { widget } : wizard.View.Children.OfType<ControlDefinition>().ToList();
+                List<ControlDefinition> controls = views.SelectMany(Controls).ToList();
+                foreach (ControlDefinition view in views)
+                {
+                    List<string> types = new[] { view.Type }.Concat(new[] { "Mediators", "Operations" }.Where(view.ContainsElement)
+                        .SelectMany(e => view.GetElement(e).Children.Cast<ElementDefinition>().Select(c => c.Type))).Where(t => !string.IsNullOrEmpty(t)).ToList();
+                    yield return new View { Where = widget.Name + "/" + view.Name, Widget = widget.Name, Definition = view, Types = types, Held = wizard == null ? Controls(view).ToList() : controls };
+                }
+            }
+        }
+
+        private static Dictionary<string, Mono.Cecil.TypeDefinition> ElementClasses(IDPIPackage package)
+        {
+            return ScreenRules.ElementClasses(package.GetFileAbsoultePath("DTM1600EUI.xml"), "ControlTemplates.xaml", "SOLRELIO.Controls.dll",
+                "DTM1600EControlTemplates.xaml", ScreensAssembly + ".dll");
         }
 
         /// <summary>

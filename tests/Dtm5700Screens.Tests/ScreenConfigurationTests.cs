@@ -151,6 +151,74 @@ namespace Dtm5700Screens.Tests
         }
 
         /// <summary>
+        /// The names the screens' classes look up without writing them at the call (held in fields or arrays, returned, or
+        /// given to a helper's argument) are where the literal ones are: each widget or wizard holds every control its
+        /// mediators, operations and pages look up so (GetControl) and a control bound to every item they read so (GetItem).
+        /// </summary>
+        [Fact]
+        public void EachScreenHoldsTheNamesItsCodePassesThroughFieldsArraysAndHelpers()
+        {
+            DTMPackage package = Package();
+            NameFlow flow = ScreenMetadata.Flow(package.GetFileAbsoultePath("SOLRELIO.DTM5700BL") + ".dll");
+            List<string> problems = new List<string>();
+            foreach (WidgetDefinition widget in LoadUIConfiguration(package).GetSection("widgetSection").Children.OfType<WidgetDefinition>().SelectMany(Scopes))
+            {
+                List<ControlDefinition> controls = Own(widget).OfType<ControlDefinition>().ToList();
+                foreach (string type in Own(widget).Where(e => !string.IsNullOrEmpty(e.Type)).Select(e => ClassOf(package, e.Type)[1]).Distinct())
+                {
+                    problems.AddRange(ScreenRules.Missing(flow, type, widget.Name, u => u.Call.Name == "GetControl", n => controls.Any(c => c.Name == n))
+                        .Select(n => widget.Name + ": " + type + " looks up the control " + n));
+                    problems.AddRange(ScreenRules.Missing(flow, type, widget.Name, u => u.Call.Name == "GetItem", n => controls.Any(c => c.DataItem == n))
+                        .Select(n => widget.Name + ": " + type + " reads the item " + n + " no control binds"));
+                }
+            }
+            Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
+        }
+
+        /// <summary>
+        /// The enumerations the screens name (GetEnumeration) are in the client configuration; the items they cast as
+        /// EnumDataItem and those of the SelectControls are EnumVariables of its enumerations.
+        /// </summary>
+        [Fact]
+        public void EveryEnumerationAndEnumeratedItemOfTheScreensIsInTheClientConfiguration()
+        {
+            DTMPackage package = Package();
+            FDADeviceConfiguration client = new FDADeviceConfiguration(new TypeLoader(package, Logger), Logger);
+            Assert.True(client.Load(package.GetFileAbsoultePath("FDADevice_V0.xml")));
+            List<ControlDefinition> controls = LoadUIConfiguration(package).GetSection("widgetSection").Children.SelectMany(Descendants).OfType<ControlDefinition>().ToList();
+            IEnumerable<string> problems = ScreenRules.EnumerationProblems(ScreenMetadata.Flow(package.GetFileAbsoultePath("SOLRELIO.DTM5700BL") + ".dll"), Configured(), client, controls, ScreenRules.ElementClasses(PackageName + "/UI5700.xml", "ControlTemplates.xaml", "SOLRELIO.Controls.dll"));
+            Assert.True(!problems.Any(), string.Join(Environment.NewLine, problems));
+        }
+
+        /// <summary>
+        /// Every feature name the screens ask (IsFeatureEnabled) that a feature class of theirs answers (its IsFeatureEnabled
+        /// compares the name with it: a case, ==, a key of its table) is defined in the client configuration's
+        /// featureSection with that class, which the feature manager builds for the name.
+        /// </summary>
+        [Fact]
+        public void EveryFeatureTheScreensAskIsDefinedWithTheClassThatAnswersIt()
+        {
+            DTMPackage package = Package();
+            string screens = package.GetFileAbsoultePath("SOLRELIO.DTM5700BL") + ".dll";
+            NameFlow flow = ScreenMetadata.Flow(screens);
+            Section features = LoadClientConfiguration(package).GetSection("featureSection");
+            List<string> problems = new List<string>();
+            HashSet<string> reached = flow.Reached(Configured());
+            foreach (Mono.Cecil.TypeDefinition feature in ScreenMetadata.Module(screens).Types.Where(t => ScreenMetadata.IsA(t, typeof(SOLRELIO.Feature.FeatureBase).FullName)))
+            {
+                Mono.Cecil.MethodDefinition answer = feature.Methods.FirstOrDefault(m => m.Name == "IsFeatureEnabled" && m.Parameters.Count == 1);
+                HashSet<string> answered = new HashSet<string>(answer == null ? new string[0] : flow.ComparedWith(answer, 0).Select(c => c[1]));
+                foreach (NameFlow.Use asked in flow.Uses.Where(u => u.Call.Name == "IsFeatureEnabled" && reached.Contains(u.Owner) && answered.Contains(u.Name)))
+                {
+                    FeatureDefinition definition = features.GetElement(asked.Name) as FeatureDefinition;
+                    if (definition == null || ClassOf(package, definition.Type)[1] != feature.FullName)
+                        problems.Add(asked.Owner + " asks the feature " + asked.Name + ", answered by " + feature.FullName + " but defined " + (definition == null ? "nowhere" : "with " + definition.Type));
+                }
+            }
+            Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems.Distinct()));
+        }
+
+        /// <summary>
         /// Every element type the widgets of the shipped UI configurations (5700 and Orion) use is built by the control
         /// factory (DtmDeviceControlFactory): from the class its type section entry names (objectType, a class of its
         /// assembly), else from a template of SOLRELIO.Controls' ControlTemplates.xaml or the host's "Widget"; or it only
@@ -288,6 +356,14 @@ namespace Dtm5700Screens.Tests
 
             Assert.Equal(string.Format("{0:0.00000}", 5.0f), formatter.Format(0.05f, null));
             Assert.Equal("", formatter.Format(null, null));
+        }
+
+        /// <summary>
+        /// The classes the UI and client configurations name (the screens' code runs from these).
+        /// </summary>
+        private static List<string> Configured()
+        {
+            return ScreenRules.Configured(PackageName + "/UI5700.xml", PackageName + "/FDADevice_V0.xml").ToList();
         }
 
         /// <summary>

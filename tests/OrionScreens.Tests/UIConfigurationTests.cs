@@ -181,6 +181,89 @@ namespace OrionScreens.Tests
             Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
         }
 
+        private static NameFlow Flow()
+        {
+            return ScreenMetadata.Flow(new[] { "SOLRELIO.DTMOrion", "SOLRELIO.OrionGDMBL", "SOLRELIO.OrionSGMBL" }.Select(a => System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, a + ".dll")).ToArray());
+        }
+
+        /// <summary>
+        /// The classes each widget of a DTM's UI configuration names (pages, mediators, operations), with the widget's
+        /// controls (its layouts' and its nested widgets').
+        /// </summary>
+        private static IEnumerable<Tuple<string, string, List<ControlDefinition>>> Classes(string package)
+        {
+            DeviceConfiguration configuration = Load(package, "UIConfiguration.xml");
+            foreach (WidgetDefinition widget in configuration.GetSection("widgetSection").Children.OfType<WidgetDefinition>())
+            {
+                List<ControlDefinition> controls = Descendants(widget).OfType<ControlDefinition>().ToList();
+                foreach (Type type in Descendants(widget).Where(e => !string.IsNullOrEmpty(e.Type)).Select(e => configuration.TypeLoader.LoadType(e.Type)).Where(t => t != null).Distinct())
+                {
+                    yield return Tuple.Create(widget.Name, type.FullName, controls);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The names the screens' classes look up without writing them at the call (held in fields or arrays, returned, or
+        /// given to a helper's argument) are where the literal ones are: each widget holds every control its classes look
+        /// up so and a control bound to every item they read, write or handle so.
+        /// </summary>
+        [Fact]
+        public void EachWidgetHoldsTheNamesItsCodePassesThroughFieldsArraysAndHelpers()
+        {
+            List<string> problems = new List<string>();
+            foreach (string[] package in Packages)
+            {
+                foreach (Tuple<string, string, List<ControlDefinition>> used in Classes(package[0]))
+                {
+                    problems.AddRange(ScreenRules.Missing(Flow(), used.Item2, used.Item1, u => u.Call.Name == "GetControl", n => used.Item3.Any(c => c.Name == n))
+                        .Select(n => package[0] + " " + used.Item1 + ": " + used.Item2 + " looks up the control " + n));
+                    problems.AddRange(ScreenRules.Missing(Flow(), used.Item2, used.Item1, u => ScreenMetadata.IsItemLookup(u.Call), n => used.Item3.Any(c => c.DataItem == n))
+                        .Select(n => package[0] + " " + used.Item1 + ": " + used.Item2 + " uses the item " + n + " no control binds"));
+                }
+            }
+            Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems.Distinct()));
+        }
+
+        /// <summary>
+        /// Each control a class of a widget looks up and casts to a kind (as GroupBoxLayout, as TextControl, a member of
+        /// one) is of that kind: the class its element type builds is that type or derives from it.
+        /// </summary>
+        [Fact]
+        public void EachControlTheScreensCastIsOfThatKind()
+        {
+            List<string> problems = new List<string>();
+            foreach (string[] package in Packages)
+            {
+                Dictionary<string, Mono.Cecil.TypeDefinition> classes = ScreenRules.ElementClasses(package[0] + "/UIConfiguration.xml", "ControlTemplates.xaml", "SOLRELIO.Controls.dll");
+                foreach (Tuple<string, string, List<ControlDefinition>> used in Classes(package[0]))
+                {
+                    problems.AddRange(ScreenRules.KindProblems(Flow(), used.Item2, used.Item1, used.Item3, classes).Select(p => package[0] + " " + used.Item1 + ": " + p));
+                }
+            }
+            Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems.Distinct()));
+        }
+
+        /// <summary>
+        /// The enumerations each DTM's screens name (GetEnumeration) are in its client configuration; the items they cast
+        /// as EnumDataItem and those of its SelectControls are EnumVariables of its enumerations.
+        /// </summary>
+        [Fact]
+        public void EveryEnumerationAndEnumeratedItemOfTheScreensIsInTheClientConfiguration()
+        {
+            List<string> problems = new List<string>();
+            foreach (string[] package in Packages)
+            {
+                DeviceConfiguration configuration = Load(package[0], "UIConfiguration.xml");
+                FDADeviceConfiguration client = new FDADeviceConfiguration(configuration.TypeLoader, Log);
+                Assert.True(client.Load(package[0] + "/FDADevice_V0.xml"));
+                List<string> owners = ScreenRules.Configured(package[0] + "/UIConfiguration.xml", package[0] + "/FDADevice_V0.xml").ToList();
+                problems.AddRange(ScreenRules.EnumerationProblems(Flow(), owners, client, Descendants(configuration.GetSection("widgetSection")).OfType<ControlDefinition>().ToList(),
+                    ScreenRules.ElementClasses(package[0] + "/UIConfiguration.xml", "ControlTemplates.xaml", "SOLRELIO.Controls.dll")).Select(p => package[0] + ": " + p));
+            }
+            Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
+        }
+
         /// <summary>
         /// A control binds its item through the client device (ClientFDADevice.CreateBindableDataItem): the item's
         /// variable names through its element type the data item class the device builds (the special viscosity unit's
