@@ -47,7 +47,7 @@ namespace SOLRELIO.DTM5700BL
                 return;
             }
 
-            if (responses.Contains("LastMVRunIndexNumber") && ((ItemValue)responses["LastMVRunIndexNumber"]).Value != null)
+            if (LastRunNumber == 0 && responses.Contains("LastMVRunIndexNumber") && ((ItemValue)responses["LastMVRunIndexNumber"]).Value != null)
             {
                 LastRunNumberIndex = Convert.ToInt32(((ItemValue)responses["LastMVRunIndexNumber"]).Value);
                 DiagnosticInfoCollection d = null;

@@ -64,9 +64,8 @@ namespace SOLRELIO.DTM5700BL
                         return;
                     }
                     int codeWriteProtectCode = -1;
-                    // This parses the result entry's ToString rather than its Value; if the parse
-                    // fails the code stays -1 and the panel stays hidden.
-                    Int32.TryParse(readresponse.ResultCollection["byWriteProtectCode"].ToString(), out codeWriteProtectCode);
+                    // If the parse fails the code stays -1 and the panel stays hidden.
+                    Int32.TryParse(readresponse.ResultCollection["byWriteProtectCode"].Value.ToString(), out codeWriteProtectCode);
                     // Stack2 is made visible only when the write protect code reads 1.
                     if (codeWriteProtectCode == 1)
                     {
@@ -79,7 +78,7 @@ namespace SOLRELIO.DTM5700BL
                     }
 
                     int codeEnableSimulationMode = -1;
-                    Int32.TryParse(readresponse.ResultCollection["EnableSimulationMode"].ToString(), out codeEnableSimulationMode);
+                    Int32.TryParse(readresponse.ResultCollection["EnableSimulationMode"].Value.ToString(), out codeEnableSimulationMode);
                     // Stack1 is made visible only when simulation mode reads 1.
                     if (codeEnableSimulationMode == 1)
                     {

@@ -16,10 +16,6 @@ namespace SOLRELIO.DTM5700BL
 
         public override void OnNext(LoadNextCallback callback)
         {
-            // The base handler runs before the license check, so it also runs when the controller
-            // is missing.
-            base.OnNext(callback);
-
             if (Controller == null || Controller.Device == null)
             {
                 _Log.Error("InputsOutputsLicenseA :: OnNext : Controller is Null");

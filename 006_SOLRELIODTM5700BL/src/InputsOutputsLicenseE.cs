@@ -16,8 +16,7 @@ namespace SOLRELIO.DTM5700BL
 
         public override void OnNext(LoadNextCallback callback)
         {
-            // Unlike the other channel pages, base.OnNext is not called and there are no null
-            // checks.
+            // Unlike the other channel pages, there are no null checks.
             Wizard.AddMethodPath("SafeMethodFlow");
             callback.Invoke();
         }

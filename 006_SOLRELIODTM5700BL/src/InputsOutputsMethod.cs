@@ -5,8 +5,8 @@ using SOLRELIO.Util;
 namespace SOLRELIO.DTM5700BL
 {
     /// <summary>
-    /// Entry page for input/output set-up; queues channel A and, when both are licensed, channel B
-    /// as well.
+    /// Entry page for input/output set-up; queues channel A (whose last page routes channel B) or, when
+    /// A is not licensed, its not-licensed flow.
     /// </summary>
     class InputsOutputsMethod: MethodPage
     {
@@ -17,21 +17,17 @@ namespace SOLRELIO.DTM5700BL
 
         public override void OnNext(LoadNextCallback callback)
         {
-            base.OnNext(callback);
-
             if (Controller == null || Controller.Device == null)
             {
                 _Log.Error("InputsOutputsLicenseA :: OnNext : Controller is Null");
                 return;
             }
 
-            // Channel B is only considered when A is licensed; without A, only the A not-licensed
-            // flow is queued.
+            // Channel B is queued by the last page of either flow (VariableMappingA or
+            // InputsOutputsLicenseA).
             if (Controller.Device.IsFeatureEnabled("IsChannelALicensed"))
             {
                 Wizard.AddMethodPath("ChannelAFlow");
-                if (Controller.Device.IsFeatureEnabled("IsChannelBLicensed"))
-                     Wizard.AddMethodPath("ChannelBFlow");
             }
             else
             {

@@ -11,9 +11,9 @@ namespace SOLRELIO.DTM5700BL
 {
 	/// <summary>
 	/// Copies the instrument's datalog slots (suffix Bit0..Bit19) into display rows (suffix
-	/// BitX0..BitX19), one slot per subscription callback. Any callback without
-	/// LastMVRunIndexNumber is treated as the next slot in sequence, so the result depends on the
-	/// order and count of callbacks.
+	/// BitX0..BitX19), one slot per subscription callback. Once the last run number is known, each
+	/// callback is treated as the next slot in sequence, so the result depends on the order and
+	/// count of callbacks.
 	/// </summary>
 	internal class Last20ResultsTableMediator : WidgetMediatorBase, IWidgetMediator
 	{
@@ -38,8 +38,8 @@ namespace SOLRELIO.DTM5700BL
 		}
 
 		/// <summary>
-		/// One callback either carries LastMVRunIndexNumber, which sets the starting row, or
-		/// carries the data for one slot, which fills one row and advances the indexes.
+		/// Until the last run number is known, a callback's LastMVRunIndexNumber sets the starting
+		/// row; after that each callback fills one row from its slot and advances the indexes.
 		/// </summary>
 		public override void AfterSubscribe(object sender, SubscriptionEvent eventArgs)
 		{
@@ -52,7 +52,7 @@ namespace SOLRELIO.DTM5700BL
 				return;
 			}
 
-			if( responses.Contains("LastMVRunIndexNumber") && ((ItemValue)responses["LastMVRunIndexNumber"]).Value != null)
+			if(LastRunNumber == 0 && responses.Contains("LastMVRunIndexNumber") && ((ItemValue)responses["LastMVRunIndexNumber"]).Value != null)
 			{
                 // Slot index of the newest run. Its run number is read synchronously so the
                 // starting row is known before any data callbacks are handled.

@@ -41,8 +41,6 @@ namespace SOLRELIO.DTM5700BL {
                 _Log.Error("VariableMappingA :: OnNext : Verification value is Null");
                 return;
             }
-            // The base OnNext runs before any path is added or any write is started here.
-            base.OnNext(callback);
             if (Controller.Device.IsFeatureEnabled("IsChannelBLicensed")) {
                 Wizard.AddMethodPath("ChannelBFlow");
             }
