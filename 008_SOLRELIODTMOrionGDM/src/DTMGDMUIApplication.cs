@@ -160,6 +160,9 @@ namespace SOLRELIO.DTMOrionGDM
                     this._Device.ResourcePath = deviceDefinition.ClientDeviceDefinition.ResourcePath;
                 }
                 this._Device.Initialize();
+                // Only devices above software revision 17 are built here (BuildDevice): as the DTM does
+                // (OrionHartDTMApplication.LoadConfigurations), their V1 client configuration is loaded over V0.
+                this._Device.FDADeviceConfiguration.Load(clientInterfaceConfigurationPath.Replace('0', '1'));
                 // The resolved device is registered again under the device tag, so it can be
                 // looked up by name.
                 base.Container.RegisterInstance<IDevice>(_DeviceTag, Device);

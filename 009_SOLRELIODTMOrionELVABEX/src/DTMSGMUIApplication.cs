@@ -174,6 +174,9 @@ namespace SOLRELIO.DTMOrionELVABEX
 
                 // Paths and the resource path are set before Initialize, which reads them.
                 _Device.Initialize();
+                // Only devices above software revision 17 are built here (BuildDevice): as the DTM does
+                // (OrionHartDTMApplication.LoadConfigurations), their V1 client configuration is loaded over V0.
+                _Device.FDADeviceConfiguration.Load(clientDeviceConfigurationPath.Replace('0', '1'));
 
                 // Registered under the device tag so later lookups by tag return this same
                 // instance.

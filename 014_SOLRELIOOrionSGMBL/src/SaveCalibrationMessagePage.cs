@@ -28,6 +28,8 @@ namespace SOLRELIO.OrionSGMBL
         /// </summary>
         public override void Enter()
         {
+            base.Enter();
+
             // Returns before enabling Next, so the page has no Next button if any dependency is
             // missing.
             if (Controller == null || WizardContainer == null || Controller.ResourceProvider == null || Wizard == null)

@@ -167,6 +167,9 @@ namespace SOLRELIO.DTMOrionHFVM
                     _Device.ResourcePath = deviceDefinition.ClientDeviceDefinition.ResourcePath;
                 }                
                 _Device.Initialize();
+                // Only devices above software revision 17 are built here (BuildDevice): as the DTM does
+                // (OrionHartDTMApplication.LoadConfigurations), their V1 client configuration is loaded over V0.
+                _Device.FDADeviceConfiguration.Load(fdaConfigPath.Replace('0', '1'));
                 // The instance is registered under the device tag only after Initialize has
                 // succeeded.
                 Container.RegisterInstance<IDevice>(_DeviceTag, Device);
