@@ -45,12 +45,12 @@ namespace SOLRELIO.Controls
         #region Events
         void SOLRELIOCheckBox_Unchecked(object sender, RoutedEventArgs e)
         {
-           
+            OnDataChanged();
         }
 
         void SOLRELIOCheckBox_Checked(object sender, RoutedEventArgs e)
         {
-            
+            OnDataChanged();
         }
         #endregion Events
 

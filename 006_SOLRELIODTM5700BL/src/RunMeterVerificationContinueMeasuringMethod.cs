@@ -39,7 +39,6 @@ namespace SOLRELIO.DTM5700BL
         /// </summary>
         public override void OnNext(SOLRELIO.UI.LoadNextCallback callback)
         {
-            base.OnNext(callback);
             Wizard.IsCustomMethodAbort = true;
             Wizard.RemoveAllPages();
             Wizard.AddMethodPath("MethodCompleteFlow");
