@@ -106,6 +106,17 @@ namespace Dtm1600EScreens.Tests
         }
 
         /// <summary>
+        /// The names of the client configuration's variables, as the screens' device loads it.
+        /// </summary>
+        private static HashSet<string> VariableNames()
+        {
+            using (ScreenDevice device = new ScreenDevice())
+            {
+                return new HashSet<string>(device.ClientDevice.FDADeviceConfiguration.GetSection("variableSection").Children.Select(v => v.Name));
+            }
+        }
+
+        /// <summary>
         /// Each widget and each wizard page shows a layout (the View's first child) with controls; each holds the
         /// controls its classes (mediators, operations, page) look up by name and a control bound to each item their
         /// code names (a page's lookups may be met by another page of its wizard, whose controller they share).
@@ -115,11 +126,7 @@ namespace Dtm1600EScreens.Tests
         {
             IDPIPackage package;
             DeviceConfiguration configuration = LoadUIConfiguration(out package);
-            HashSet<string> variables;
-            using (ScreenDevice device = new ScreenDevice())
-            {
-                variables = new HashSet<string>(device.ClientDevice.FDADeviceConfiguration.GetSection("variableSection").Children.Select(v => v.Name));
-            }
+            HashSet<string> variables = VariableNames();
             List<string> problems = new List<string>();
 
             foreach (View view in Views(configuration))
@@ -152,11 +159,7 @@ namespace Dtm1600EScreens.Tests
         {
             IDPIPackage package;
             DeviceConfiguration configuration = LoadUIConfiguration(out package);
-            HashSet<string> variables;
-            using (ScreenDevice device = new ScreenDevice())
-            {
-                variables = new HashSet<string>(device.ClientDevice.FDADeviceConfiguration.GetSection("variableSection").Children.Select(v => v.Name));
-            }
+            HashSet<string> variables = VariableNames();
             NameFlow flow = ScreenMetadata.Flow(ScreensFile());
             Func<IEnumerable<string>, Func<NameFlow.Use, bool>> lookups = names => u => names.Contains(u.Call.Name) && !u.Created;
             List<string> problems = new List<string>();
