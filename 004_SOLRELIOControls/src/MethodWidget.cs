@@ -542,7 +542,6 @@ namespace SOLRELIO.Controls
                     btnBack.Visibility = Visibility.Collapsed;
                     btnNext.Visibility = Visibility.Collapsed;
                     btnFinish.Visibility = Visibility.Visible;
-                    btnFinish.IsEnabled = true;
                     btnCancel.Visibility = Visibility.Visible;
                     btnCancel.IsEnabled = false;
                     break;
@@ -551,11 +550,6 @@ namespace SOLRELIO.Controls
                     btnCancel.IsEnabled = false;
                     break;
                 default:
-                    // Any other state names the buttons that are enabled.
-                    btnNext.IsEnabled = (state & MethodPageButtonState.Next) != 0;
-                    btnBack.IsEnabled = (state & MethodPageButtonState.Back) != 0;
-                    btnCancel.IsEnabled = (state & MethodPageButtonState.Cancel) != 0;
-                    btnFinish.IsEnabled = (state & MethodPageButtonState.FinishButton) != 0;
                     break;
             }
 

@@ -49,7 +49,7 @@ namespace SOLRELIO.DTMOrion
 		public override void Enter()
 		{
 			base.Enter();
-			base.Wizard.SetButtonState(MethodPageButtonState.Next | MethodPageButtonState.Cancel);
+			base.Wizard.SetButtonState(MethodPageButtonState.Cancel);
 
 			// The helper is created only here, so ReEnter, OnCancel and WidgetClosing rely on
 			// Enter having run first.
@@ -72,7 +72,7 @@ namespace SOLRELIO.DTMOrion
 		public override void ReEnter()
 		{
 			base.ReEnter();
-			base.Wizard.SetButtonState(MethodPageButtonState.Next | MethodPageButtonState.Cancel);
+			base.Wizard.SetButtonState(MethodPageButtonState.Cancel);
 			// Fixes the output again because an earlier page or cancel may have released it.
 			_TrimHelper.FixUnFixPrimaryMA(4.0f,
 			(fixResult) =>

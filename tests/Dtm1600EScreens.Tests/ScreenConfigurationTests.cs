@@ -163,10 +163,12 @@ namespace Dtm1600EScreens.Tests
             NameFlow flow = ScreenMetadata.Flow(ScreensFile());
             Func<IEnumerable<string>, Func<NameFlow.Use, bool>> lookups = names => u => names.Contains(u.Call.Name) && !u.Created;
             List<string> problems = new List<string>();
+            int found = 0;
             foreach (View view in Views(configuration))
             {
                 foreach (string type in view.Types.Select(t => t.Split(',')[0].Trim()))
                 {
+                    found += flow.Uses.Count(u => u.Owner == type && !u.Literal);
                     problems.AddRange(ScreenRules.Missing(flow, type, view.Widget, lookups(ControlLookups), name => view.Held.Any(c => c.Name == name))
                         .Select(name => view.Where + ": control " + name + " of " + type));
                     problems.AddRange(ScreenRules.Missing(flow, type, view.Widget, lookups(ItemUses), name => !variables.Contains(name) || view.Held.Any(c => c.DataItem == name))
@@ -178,6 +180,7 @@ namespace Dtm1600EScreens.Tests
                 problems.AddRange(ScreenRules.Missing(flow, type.FullName, null, lookups(NamedItems), name => !Regex.IsMatch(name, @"^\w+$") || variables.Contains(name))
                     .Select(name => "item " + name + " of " + type.FullName + " is no variable"));
             }
+            Assert.True(found > 0, "no name passed through fields, arrays or helpers found");
             Assert.True(problems.Count == 0, string.Join("\n", problems.Distinct()));
         }
 
@@ -193,10 +196,13 @@ namespace Dtm1600EScreens.Tests
             DeviceConfiguration configuration = LoadUIConfiguration(out package);
             Dictionary<string, Mono.Cecil.TypeDefinition> classes = ElementClasses(package);
             List<string> problems = new List<string>();
+            int found = 0;
             foreach (View view in Views(configuration))
             {
                 problems.AddRange(view.Types.SelectMany(type => ScreenRules.KindProblems(ScreenMetadata.Flow(ScreensFile()), type.Split(',')[0].Trim(), view.Widget, view.Held, classes)).Select(p => view.Where + ": " + p));
+                found += view.Types.Sum(type => ScreenMetadata.Flow(ScreensFile()).Results.Count(r => r.Owner == type.Split(',')[0].Trim() && r.Lookup == "GetControl" && r.Kind.StartsWith("SOLRELIO.")));
             }
+            Assert.True(found > 0, "no control looked up and cast found");
             Assert.True(problems.Count == 0, string.Join("\n", problems.Distinct()));
         }
 
@@ -211,6 +217,8 @@ namespace Dtm1600EScreens.Tests
             DeviceConfiguration configuration = LoadUIConfiguration(out package);
             using (ScreenDevice device = new ScreenDevice())
             {
+                Assert.Contains(ScreenMetadata.Flow(ScreensFile()).Uses, u => u.Call.Name == "GetEnumeration");
+                Assert.Contains(ScreenMetadata.Flow(ScreensFile()).Results, r => r.Kind == typeof(SOLRELIO.Data.EnumDataItem).FullName);
                 IEnumerable<string> problems = ScreenRules.EnumerationProblems(ScreenMetadata.Flow(ScreensFile()),
                     ScreenRules.Configured(package.GetFileAbsoultePath("DTM1600EUI.xml"), ScreenDevice.PackageName + "/FDADevice_V0.xml").ToList(), device.ClientDevice.FDADeviceConfiguration,
                     Descendants(configuration.GetSection("widgetSection")).OfType<ControlDefinition>().ToList(), ElementClasses(package));

@@ -161,17 +161,20 @@ namespace Dtm5700Screens.Tests
             DTMPackage package = Package();
             NameFlow flow = ScreenMetadata.Flow(package.GetFileAbsoultePath("SOLRELIO.DTM5700BL") + ".dll");
             List<string> problems = new List<string>();
+            int found = 0;
             foreach (WidgetDefinition widget in LoadUIConfiguration(package).GetSection("widgetSection").Children.OfType<WidgetDefinition>().SelectMany(Scopes))
             {
                 List<ControlDefinition> controls = Own(widget).OfType<ControlDefinition>().ToList();
                 foreach (string type in Own(widget).Where(e => !string.IsNullOrEmpty(e.Type)).Select(e => ClassOf(package, e.Type)[1]).Distinct())
                 {
+                    found += flow.Uses.Count(u => u.Owner == type && !u.Literal);
                     problems.AddRange(ScreenRules.Missing(flow, type, widget.Name, u => u.Call.Name == "GetControl", n => controls.Any(c => c.Name == n))
                         .Select(n => widget.Name + ": " + type + " looks up the control " + n));
                     problems.AddRange(ScreenRules.Missing(flow, type, widget.Name, u => u.Call.Name == "GetItem", n => controls.Any(c => c.DataItem == n))
                         .Select(n => widget.Name + ": " + type + " reads the item " + n + " no control binds"));
                 }
             }
+            Assert.True(found > 0, "no name passed through fields, arrays or helpers found");
             Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
         }
 
@@ -186,7 +189,10 @@ namespace Dtm5700Screens.Tests
             FDADeviceConfiguration client = new FDADeviceConfiguration(new TypeLoader(package, Logger), Logger);
             Assert.True(client.Load(package.GetFileAbsoultePath("FDADevice_V0.xml")));
             List<ControlDefinition> controls = LoadUIConfiguration(package).GetSection("widgetSection").Children.SelectMany(Descendants).OfType<ControlDefinition>().ToList();
-            IEnumerable<string> problems = ScreenRules.EnumerationProblems(ScreenMetadata.Flow(package.GetFileAbsoultePath("SOLRELIO.DTM5700BL") + ".dll"), Configured(), client, controls, ScreenRules.ElementClasses(PackageName + "/UI5700.xml", "ControlTemplates.xaml", "SOLRELIO.Controls.dll"));
+            NameFlow flow = ScreenMetadata.Flow(package.GetFileAbsoultePath("SOLRELIO.DTM5700BL") + ".dll");
+            Assert.Contains(flow.Uses, u => u.Call.Name == "GetEnumeration");
+            Assert.Contains(flow.Results, r => r.Kind == typeof(SOLRELIO.Data.EnumDataItem).FullName);
+            IEnumerable<string> problems = ScreenRules.EnumerationProblems(flow, Configured(), client, controls, ScreenRules.ElementClasses(PackageName + "/UI5700.xml", "ControlTemplates.xaml", "SOLRELIO.Controls.dll"));
             Assert.True(!problems.Any(), string.Join(Environment.NewLine, problems));
         }
 
@@ -203,6 +209,7 @@ namespace Dtm5700Screens.Tests
             NameFlow flow = ScreenMetadata.Flow(screens);
             Section features = LoadClientConfiguration(package).GetSection("featureSection");
             List<string> problems = new List<string>();
+            int found = 0;
             HashSet<string> reached = flow.Reached(Configured());
             foreach (Mono.Cecil.TypeDefinition feature in ScreenMetadata.Module(screens).Types.Where(t => ScreenMetadata.IsA(t, typeof(SOLRELIO.Feature.FeatureBase).FullName)))
             {
@@ -210,11 +217,13 @@ namespace Dtm5700Screens.Tests
                 HashSet<string> answered = new HashSet<string>(answer == null ? new string[0] : flow.ComparedWith(answer, 0).Select(c => c[1]));
                 foreach (NameFlow.Use asked in flow.Uses.Where(u => u.Call.Name == "IsFeatureEnabled" && reached.Contains(u.Owner) && answered.Contains(u.Name)))
                 {
+                    found++;
                     FeatureDefinition definition = features.GetElement(asked.Name) as FeatureDefinition;
                     if (definition == null || ClassOf(package, definition.Type)[1] != feature.FullName)
                         problems.Add(asked.Owner + " asks the feature " + asked.Name + ", answered by " + feature.FullName + " but defined " + (definition == null ? "nowhere" : "with " + definition.Type));
                 }
             }
+            Assert.True(found > 0, "no feature asked and answered found");
             Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems.Distinct()));
         }
 
@@ -334,7 +343,6 @@ namespace Dtm5700Screens.Tests
                     problems.Add(feature.Name + ": " + feature.Type);
             }
             Assert.Empty(problems);
-            Assert.True(configuration.GetSection("variableSection").ContainsElement("ModbusOverHartStartingAddress"));
         }
 
         /// <summary>

@@ -212,16 +212,19 @@ namespace OrionScreens.Tests
         public void EachWidgetHoldsTheNamesItsCodePassesThroughFieldsArraysAndHelpers()
         {
             List<string> problems = new List<string>();
+            int found = 0;
             foreach (string[] package in Packages)
             {
                 foreach (Tuple<string, string, List<ControlDefinition>> used in Classes(package[0]))
                 {
+                    found += Flow().Uses.Count(u => u.Owner == used.Item2 && !u.Literal);
                     problems.AddRange(ScreenRules.Missing(Flow(), used.Item2, used.Item1, u => u.Call.Name == "GetControl", n => used.Item3.Any(c => c.Name == n))
                         .Select(n => package[0] + " " + used.Item1 + ": " + used.Item2 + " looks up the control " + n));
                     problems.AddRange(ScreenRules.Missing(Flow(), used.Item2, used.Item1, u => ScreenMetadata.IsItemLookup(u.Call), n => used.Item3.Any(c => c.DataItem == n))
                         .Select(n => package[0] + " " + used.Item1 + ": " + used.Item2 + " uses the item " + n + " no control binds"));
                 }
             }
+            Assert.True(found > 0, "no name passed through fields, arrays or helpers found");
             Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems.Distinct()));
         }
 
@@ -233,14 +236,17 @@ namespace OrionScreens.Tests
         public void EachControlTheScreensCastIsOfThatKind()
         {
             List<string> problems = new List<string>();
+            int found = 0;
             foreach (string[] package in Packages)
             {
                 Dictionary<string, Mono.Cecil.TypeDefinition> classes = ScreenRules.ElementClasses(package[0] + "/UIConfiguration.xml", "ControlTemplates.xaml", "SOLRELIO.Controls.dll");
                 foreach (Tuple<string, string, List<ControlDefinition>> used in Classes(package[0]))
                 {
                     problems.AddRange(ScreenRules.KindProblems(Flow(), used.Item2, used.Item1, used.Item3, classes).Select(p => package[0] + " " + used.Item1 + ": " + p));
+                    found += Flow().Results.Count(r => r.Owner == used.Item2 && r.Lookup == "GetControl" && r.Kind.StartsWith("SOLRELIO."));
                 }
             }
+            Assert.True(found > 0, "no control looked up and cast found");
             Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems.Distinct()));
         }
 
@@ -251,6 +257,8 @@ namespace OrionScreens.Tests
         [Fact]
         public void EveryEnumerationAndEnumeratedItemOfTheScreensIsInTheClientConfiguration()
         {
+            Assert.Contains(Flow().Uses, u => u.Call.Name == "GetEnumeration");
+            Assert.Contains(Flow().Results, r => r.Kind == typeof(SOLRELIO.Data.EnumDataItem).FullName);
             List<string> problems = new List<string>();
             foreach (string[] package in Packages)
             {

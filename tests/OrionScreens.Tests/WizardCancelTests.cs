@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.UI;
@@ -37,6 +38,22 @@ namespace OrionScreens.Tests
             page.OnCancel(() => steps.Add("go on"));
             new MethodPage { Wizard = steps }.OnCancel(() => steps.Add("go on"));
             Assert.Equal(new[] { "CancelFlow", "go on", "go on" }, steps.ToArray());
+        }
+
+        /// <summary>
+        /// The wizard engine (MethodWidget.buttonstate) switches buttons for its six layouts only: no other state a page
+        /// names, or combines with | and &amp; ~, holds a layout's bit, so none switches Next, Back, Cancel or Finish off.
+        /// </summary>
+        [Fact]
+        public void NoPageStateEqualsALayoutOfTheWizard()
+        {
+            string[] layouts = { "ShowNext", "ShowNextNoFinish", "ShowBack", "ShowBackNoNext", "ShowFinish", "ShowNothing" };
+            foreach (string layout in layouts)
+            {
+                MethodPageButtonState bit = (MethodPageButtonState)Enum.Parse(typeof(MethodPageButtonState), layout);
+                Assert.NotEqual(MethodPageButtonState.None, bit);
+                Assert.Empty(Enum.GetNames(typeof(MethodPageButtonState)).Where(n => n != layout && (((MethodPageButtonState)Enum.Parse(typeof(MethodPageButtonState), n)) & bit) != 0));
+            }
         }
     }
 }

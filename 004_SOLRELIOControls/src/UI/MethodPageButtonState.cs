@@ -3,17 +3,13 @@ using System;
 namespace SOLRELIO.UI
 {
     /// <summary>
-    /// The state of the wizard buttons a page asks for. The value is a set of flags naming the
-    /// buttons that are enabled (Next, Back, Cancel, FinishButton); pages combine them, e.g.
-    /// Next | Previous | Cancel, or All &amp; ~Next. The named states are such sets under the names
-    /// the pages of the different parts use: the "all usable" states enable every button, the
-    /// busy states none, and a name that tells the buttons (NextDisabled, EnableOnlyPrevious,
-    /// Enable_Cancel = Next and Cancel ...) stands for just those; a page that has shown its result
-    /// (Finish, PreviousAndCancel) keeps Next, which leads to the pages its path adds. ShowNext, ShowBack,
-    /// ShowFinish and ShowNextNoFinish are the layouts of the wizard itself (they also show or
-    /// hide Back, Next and Finish); ShowBackNoNext and ShowNothing are layouts of their own.
-    /// Help, Save, Write, OK, YesEnabled and OpenInBackground name buttons the wizard does not
-    /// have, so alone they leave its four buttons disabled.
+    /// The state of the wizard buttons a page asks for. The wizard engine (MethodWidget) acts on its
+    /// own layouts only: ShowNext, ShowNextNoFinish, ShowBack, ShowBackNoNext, ShowFinish and
+    /// ShowNothing (each a bit no other name holds, so no other name or combination such as
+    /// Next | Previous | Cancel or All &amp; ~Next equals one). Every other state changes no button:
+    /// the flags below only name the buttons a page of another version asks for (Next, Back,
+    /// Cancel, FinishButton and buttons the wizard does not have: Help, Save, Write, OK, YesEnabled,
+    /// OpenInBackground), under the names the pages of the different parts use.
     /// </summary>
     [Flags]
     public enum MethodPageButtonState
@@ -31,24 +27,20 @@ namespace SOLRELIO.UI
         OpenInBackground = 0x200,
         ShowBackNoNext = 0x400,
         ShowNothing = 0x800,
+        ShowNext = 0x1000,
+        ShowBack = 0x2000,
+        ShowFinish = 0x4000,
+        ShowNextNoFinish = 0x8000,
 
         All = Next | Back | Cancel | FinishButton,
-
-        // Layouts of the wizard.
-        ShowNext = Next | Cancel,
-        ShowBack = Back | Next | Cancel,
-        ShowFinish = FinishButton,
-        ShowNextNoFinish = Cancel,
-        ShowCancel = Cancel,
-
-        // The page's work is done: Next goes on to what its path added; the last page shows Finish.
-        Finish = Next | FinishButton,
 
         // Other names of the single buttons.
         Previous = Back,
         Backward = Back,
         Forward = Next,
         CANCEL = Cancel,
+        ShowCancel = Cancel,
+        Finish = FinishButton,
 
         // Every button usable.
         Enabled = All,
@@ -140,7 +132,7 @@ namespace SOLRELIO.UI
         NextAndCancelDisabled = Back | FinishButton,
         DisablePreviousAndNext = Cancel | FinishButton,
         HideMethodCancelFinish = Next | Back,
-        PreviousAndCancel = Back | Next | Cancel,
+        PreviousAndCancel = Back | Cancel,
         PreviousNextAndCancel = Back | Next | Cancel,
         Back_Next_Cancel = Back | Next | Cancel,
         BACK_NEXT = Back | Next,

@@ -648,7 +648,7 @@ namespace SOLRELIO.UI
 
         public StatusCode WriteHotItems()
         {
-            return WriteHotItems(GetHotItems());
+            return WriteHotItems(ToItemValues(HotItems().Where(item => item.IsDeviceItem)));
         }
 
         /// <summary>
@@ -803,12 +803,13 @@ namespace SOLRELIO.UI
         }
 
         /// <summary>
-        /// Writes the hot items; the callback gets the response (a good one at once when nothing is
-        /// hot). Nothing is written while an entry is invalid.
+        /// Writes the hot device items (screen and application items stay off the device); the
+        /// callback gets the response (a good one at once when none is hot). Nothing is written while
+        /// an entry is invalid.
         /// </summary>
         public void WriteHotItemsAsync(int priority, DeviceWriteCallback callback)
         {
-            ItemValueCollection items = GetHotItems();
+            ItemValueCollection items = ToItemValues(HotItems().Where(item => item.IsDeviceItem));
             if (items.Count == 0 || IsInValidHotItemsExist())
             {
                 if (callback != null)

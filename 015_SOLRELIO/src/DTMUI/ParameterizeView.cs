@@ -31,7 +31,8 @@ namespace SOLRELIO.Controls
             ViewModel = new ParameterizeViewModel();
             _WidgetArea.Device = device;
             _WidgetArea.Container = container;
-            _Layout.Children.Add(_WidgetArea);
+            // The main screen scrolls when it is taller or wider than the view.
+            _Layout.Children.Add(new ScrollViewer { Content = _WidgetArea, HorizontalScrollBarVisibility = ScrollBarVisibility.Auto, VerticalScrollBarVisibility = ScrollBarVisibility.Auto });
             Content = _Layout;
         }
 
