@@ -2,7 +2,8 @@
 // master frame addressed to it (short polling address or long unique address) from a plain store
 // of its variables and keeps what is written: command 0 reports its identity from its settings;
 // every other command follows the request/reply layout of the HART command configuration XML.
-// A test can make a command answer with a given response code (e.g. 7, write protected).
+// A test can make a command answer with a given response code (e.g. 7, write protected). A write that
+// sets an application flag whose bit its FeatureKeyCode lacks is refused (16, access restricted).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,7 +15,11 @@ namespace StandIns.Hart
     public sealed class HartDevice : IDisposable
     {
         private const byte TooFewDataBytes = 5;
+        private const byte AccessRestricted = 16;
         private const byte CommandNotImplemented = 64;
+
+        // Application flags and their FeatureKeyCode bits: 8 petroleum measurement (API), 16 concentration (ED).
+        private static readonly Dictionary<string, uint> LicensedFlags = new Dictionary<string, uint> { { "PetroleumMeasurementFeature_Hart", 8u }, { "ConcentrationMeasurementFeature_Hart", 16u } };
 
         private readonly object _Lock = new object();
         private readonly HartDeviceSettings _Settings;
@@ -206,6 +211,11 @@ namespace StandIns.Hart
                 offset += field.Length;
             }
 
+            if (layout.Writes && layout.Request.Any(f => Unlicensed(f.Name, request[f.Name])))
+            {
+                responseCode = AccessRestricted;
+                return new byte[0];
+            }
             if (layout.Writes)
             {
                 // Values are stored first (selectors last, so an index and its value written together
@@ -229,6 +239,13 @@ namespace StandIns.Hart
                 reply.AddRange(Fit(value, field.Length));
             }
             return reply.ToArray();
+        }
+
+        private bool Unlicensed(string name, byte[] value)
+        {
+            uint bit;
+            return LicensedFlags.TryGetValue(name, out bit) && value.Any(b => b != 0)
+                && (Convert.ToUInt32(HartValueCodec.Decode(Stored("FeatureKeyCode", 4), "UInt32")) & bit) == 0;
         }
 
         private bool IsSelector(string name)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using System.Xml.Linq;
 using Jigfdt.Fdt100;
 using SOLRELIO.DTMOrionELVABEX;
@@ -103,6 +104,34 @@ namespace Orion.Tests
                 XElement item = XElement.Parse(frame.Session.Container.WaitResponse("screens", FrameSession.Timeout)).Element("Item");
                 Assert.Equal("Good", (string)item.Attribute("status"));
                 Assert.Equal("1.5", (string)item.Attribute("value"));
+            }
+        }
+
+        /// <summary>
+        /// The device refuses setting an application flag whose bit its feature key lacks (access restricted, the flag
+        /// unchanged) and API stays off; with the bit (8) set by the test the write is taken and API answers true.
+        /// </summary>
+        [Fact]
+        public void TheDeviceSetsThePetroleumFlagOnlyWithItsFeatureKeyBit()
+        {
+            foreach (bool licensed in new[] { false, true })
+            {
+                using (var frame = OrionFrame.Elvabex(licensed ? "var.FeatureKeyCode=8" : "var.FeatureKeyCode=0"))
+                {
+                    frame.Start();
+                    Assert.True(frame.Session.Connect());
+                    var dtm = (ISGMDeviceDtm)frame.Session.Dtm;
+                    Func<string> read = () =>
+                    {
+                        ((IDtmSingleDeviceDataAccess)dtm).ReadRequest("flag", "<ItemSelectionList><ItemSelection name=\"PetroleumMeasurementFeature_Hart\" /></ItemSelectionList>");
+                        return (string)XElement.Parse(frame.Session.Container.WaitResponse("flag", FrameSession.Timeout)).Element("Item").Attribute("value");
+                    };
+                    Assert.True(SpinWait.SpinUntil(() => dtm.IsAllFeaturesInitialized(1231), 10000));
+                    Assert.Equal(licensed ? "Good" : "16", frame.Write("PetroleumMeasurementFeature_Hart", "True")["PetroleumMeasurementFeature_Hart"]);
+                    Assert.Equal(licensed, frame.Session.Device.GetVariable("PetroleumMeasurementFeature_Hart"));
+                    Assert.Equal(licensed.ToString(), read());
+                    Assert.Equal(licensed, dtm.IsFeatureEnabled(1231, "API"));
+                }
             }
         }
 
