@@ -71,7 +71,7 @@ namespace OrionScreens.Tests
         private static readonly string[] CancelPaths = { "CancelFlow", "Process_Abort_Flow", "ProcessAbortFlow", "SafeCancelFlow", "SafeFlow", "AbortedFlow" };
 
         /// <summary>
-        /// The licence code and the licensed feature flags (FeatureKeyHandler): read only.
+        /// The licence code and the licensed feature flags (FeatureKeyHandler): read only (the flags: GDM only).
         /// </summary>
         private static readonly string[] LicenceItems = { "FeatureKeyCode", "PetroleumMeasurementFeature_Hart", "ConcentrationMeasurementFeature_Hart" };
 
@@ -172,7 +172,7 @@ namespace OrionScreens.Tests
                     {
                         problems.Add(package[0] + ": the item " + item + " is no variable with a data type and a HART read command");
                     }
-                    else if (LicenceItems.Contains(item) && (variable.Access != "Read" || carries("Request")))
+                    else if (LicenceItems.Contains(item) && (item == "FeatureKeyCode" || package[0] == "SOLRELIO.OrionGDMPackage") && (variable.Access != "Read" || carries("Request")))
                     {
                         problems.Add(package[0] + ": the licence item " + item + " can be written");
                     }

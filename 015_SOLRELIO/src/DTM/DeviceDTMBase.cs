@@ -1755,7 +1755,7 @@ namespace SOLRELIO.DTM
                     case "Double":
                         return double.Parse(text, CultureInfo.InvariantCulture);
                     case "Bool":
-                        return bool.Parse(text);
+                        return text == "1" || (text != "0" && bool.Parse(text));
                     case "Byte":
                         return byte.Parse(text, CultureInfo.InvariantCulture);
                     case "Int16":
