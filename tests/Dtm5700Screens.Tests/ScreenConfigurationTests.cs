@@ -191,6 +191,24 @@ namespace Dtm5700Screens.Tests
         }
 
         /// <summary>
+        /// No item whose value the screens parse as a number from its text (ushort.TryParse, Convert.ToInt16 of a string) or
+        /// compare as text with a number, and read as a Bool nowhere, is a Bool of the client configuration: a Bool reads
+        /// "True" or "False".
+        /// </summary>
+        [Fact]
+        public void NoItemTheScreensReadAsANumberIsBool()
+        {
+            DTMPackage package = Package();
+            NameFlow flow = ScreenMetadata.Flow(package.GetFileAbsoultePath("SOLRELIO.DTM5700BL") + ".dll");
+            Section variables = LoadClientConfiguration(package).GetSection("variableSection");
+            HashSet<string> reached = flow.Reached(Configured());
+            IEnumerable<string> problems = flow.ReadAsNumber.Where(r => reached.Contains(r[0]) && variables.GetElement(r[1]) is VariableDefinition v && v.DataType == "Bool"
+                && !flow.ReadAsBool.Any(b => b[0] == r[0] && b[1] == r[1]))
+                .Select(r => r[0] + " reads " + r[1] + " as a number; it is Bool").Distinct();
+            Assert.True(!problems.Any(), string.Join(Environment.NewLine, problems));
+        }
+
+        /// <summary>
         /// Every feature name the screens ask (IsFeatureEnabled) that a feature class of theirs answers (its IsFeatureEnabled
         /// compares the name with it: a case, ==, a key of its table) is defined in the client configuration's
         /// featureSection with that class, which the feature manager builds for the name.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Mono.Cecil;
@@ -270,7 +271,8 @@ namespace Shared
     /// (static or instance), arrays and collections, returns and the parameters of the assemblies' own methods (a helper's
     /// argument) to the calls of other assemblies' methods that take it (GetControl, GetItem, ...); what such a call
     /// returns to the casts (as T) and members applied to it; and the Name of an EnumDataItem and each string parameter to
-    /// the literals they are compared with (==, Equals, a switch, the keys of a dictionary or a list's items).
+    /// the literals they are compared with (==, Equals, a switch, the keys of a dictionary or a list's items); the names
+    /// string.Format builds from literals and a counting loop's index; the items whose value is read as a number or a Bool.
     /// </summary>
     internal sealed class NameFlow
     {
@@ -300,7 +302,8 @@ namespace Shared
         /// array or collection built at its call, a one held (site), R result of a lookup (lookup, owner, name, guard, the
         /// string local that gave the name), C such a result cast (type, then as R), E an EnumDataItem, N the Name of an
         /// EnumDataItem, P a string parameter (method, index), V a string local, W the widget's Name, B a comparison the
-        /// code branches on: the widget's Name with a literal (=name, !name) or a string local with one (~local:name).
+        /// code branches on: the widget's Name with a literal (=name, !name) or a string local with one (~local:name), K the
+        /// index of a counting loop (first:last), D the value of what a lookup returned, or its text (owner, name, guard).
         /// </summary>
         private const char Sep = '\u0001';
 
@@ -320,6 +323,20 @@ namespace Shared
         public readonly List<string[]> ComparedWithEnumItemName = new List<string[]>();
 
         private readonly List<string[]> _ComparedWithParameter = new List<string[]>();
+
+        /// <summary>
+        /// The names (owner, name, guard) whose looked-up item's value the code parses as a number from its text
+        /// (ushort.TryParse, Convert.ToInt16 of a string) or whose text it compares with a number's.
+        /// </summary>
+        public readonly List<string[]> ReadAsNumber = new List<string[]>();
+
+        /// <summary>
+        /// The names whose looked-up item's value the code reads as a Bool (Convert.ToBoolean, bool.Parse, its text compared
+        /// with "True" or "False").
+        /// </summary>
+        public readonly List<string[]> ReadAsBool = new List<string[]>();
+
+        private readonly Dictionary<string, int[]> _Loops = new Dictionary<string, int[]>();
 
         public NameFlow(IEnumerable<ModuleDefinition> modules)
         {
@@ -596,7 +613,9 @@ namespace Shared
                     return;
                 }
                 TypeReference type = method.Body.Variables[index].VariableType;
-                push(Slot("v" + key + Sep + index).Concat(IsEnumItem(type) ? new[] { "E" } : type.FullName == "System.String" ? new[] { "V" + key.GetHashCode() + "." + index } : new string[0]));
+                int[] loop = type.FullName == "System.Int32" ? Loop(method, index) : null;
+                push(Slot("v" + key + Sep + index).Concat(IsEnumItem(type) ? new[] { "E" } : type.FullName == "System.String" ? new[] { "V" + key.GetHashCode() + "." + index } : new string[0])
+                    .Concat(loop == null ? new string[0] : new[] { "K" + loop[0] + ":" + loop[1] }));
             }
             else if (code == Code.Ldfld || code == Code.Ldflda || code == Code.Ldsfld || code == Code.Ldsflda)
             {
@@ -718,10 +737,19 @@ namespace Shared
         }
 
         /// <summary>
-        /// Literals of one side compared with the Name of an EnumDataItem or a string parameter on the other.
+        /// Literals of one side compared with the Name of an EnumDataItem or a string parameter on the other; an item's value
+        /// compared with a number's text or a Bool's.
         /// </summary>
         private void Compare(IEnumerable<string> one, IEnumerable<string> other)
         {
+            double number;
+            foreach (IEnumerable<string>[] side in new[] { new[] { one, other }, new[] { other, one } })
+            {
+                if (side[1].Any(a => (a[0] == 'L' || a[0] == 'l') && double.TryParse(a.Substring(1).Split(Sep)[1], NumberStyles.Float, CultureInfo.InvariantCulture, out number)))
+                    side[0].Where(a => a[0] == 'D').ToList().ForEach(value => Record(ReadAsNumber, "#" + value, value.Substring(1).Split(Sep)));
+                if (side[1].Any(a => (a[0] == 'L' || a[0] == 'l') && new[] { "true", "false" }.Contains(a.Substring(1).Split(Sep)[1].ToLowerInvariant())))
+                    side[0].Where(a => a[0] == 'D').ToList().ForEach(value => Record(ReadAsBool, "?" + value, value.Substring(1).Split(Sep)));
+            }
             foreach (string[] pair in new[] { new[] { one, other }, new[] { other, one } }.Select(p => new[] { p[0].ToList(), p[1].ToList() })
                 .SelectMany(p => p[0].Where(m => m[0] == 'N' || m[0] == 'P').SelectMany(m => p[1].Where(a => a[0] == 'L' || a[0] == 'l').Select(a => new[] { m, a }))))
             {
@@ -729,6 +757,99 @@ namespace Shared
                 Record(pair[0] == "N" ? ComparedWithEnumItemName : _ComparedWithParameter, "C" + pair[0] + Sep + pair[1].Substring(1),
                     pair[0] == "N" ? literal : new[] { pair[0], literal[0], literal[1] });
             }
+        }
+
+        private static readonly string[] Numbers = { "Byte", "SByte", "Int16", "UInt16", "Int32", "UInt32", "Int64", "UInt64", "Single", "Double", "Decimal" };
+
+        /// <summary>
+        /// The method reads a number from a string: a number type's Parse or TryParse, Convert.ToInt16(string) and the like.
+        /// </summary>
+        private static bool ParsesNumber(MethodReference call)
+        {
+            return call.DeclaringType.Namespace == "System" && call.Parameters.Count > 0 && call.Parameters[0].ParameterType.FullName == "System.String"
+                && ((Numbers.Contains(call.DeclaringType.Name) && (call.Name == "Parse" || call.Name == "TryParse")) || (call.DeclaringType.Name == "Convert" && Numbers.Any(n => call.Name == "To" + n)));
+        }
+
+        /// <summary>
+        /// The names string.Format builds from a literal format and arguments that are literals or a counting loop's index
+        /// (string.Format("{0}{1}", "Point", i) for i from 0 to 10), held (not written at the call).
+        /// </summary>
+        private static IEnumerable<string> Formatted(List<HashSet<string>> args)
+        {
+            List<List<object>> values = args.Skip(1).Select(a => a.Where(v => v[0] == 'L' || v[0] == 'l').Select(v => (object)v.Substring(1).Split(Sep)[1])
+                .Concat(a.Where(v => v[0] == 'K').Select(v => v.Substring(1).Split(':').Select(int.Parse).ToArray()).SelectMany(r => Enumerable.Range(r[0], r[1] - r[0] + 1).Cast<object>())).ToList()).ToList();
+            List<object[]> combinations = new List<object[]> { new object[0] };
+            foreach (List<object> value in values)
+            {
+                combinations = combinations.SelectMany(c => value.Select(v => c.Concat(new[] { v }).ToArray())).Take(1000).ToList();
+            }
+            List<string> names = new List<string>();
+            foreach (string[] format in args[0].Where(a => a[0] == 'L' || a[0] == 'l').Select(a => a.Substring(1).Split(Sep)))
+            {
+                try
+                {
+                    names.AddRange(combinations.Select(c => "l" + format[0] + Sep + string.Format(format[1], c) + Sep + format[2]));
+                }
+                catch (FormatException)
+                {
+                }
+            }
+            return names;
+        }
+
+        /// <summary>
+        /// The first and last value of an Int32 local that counts up by one from a constant while below (or up to) a constant
+        /// (for (int i = 0; i <= 10; i++): the test follows the step), or null.
+        /// </summary>
+        private int[] Loop(MethodDefinition method, int local)
+        {
+            string key = method.FullName + Sep + local;
+            int[] range;
+            if (_Loops.TryGetValue(key, out range))
+            {
+                return range;
+            }
+            IList<Instruction> code = method.Body.Instructions;
+            Func<int, bool> isLocal = at => at >= 0 && at < code.Count && (code[at].Operand is VariableDefinition ? ((VariableDefinition)code[at].Operand).Index
+                : code[at].OpCode.Code.ToString().EndsWith("_" + local) ? local : -1) == local;
+            List<int> firsts = new List<int>(), lasts = new List<int>();
+            bool counted = true;
+            for (int at = 1; at < code.Count; at++)
+            {
+                if (!code[at].OpCode.Code.ToString().StartsWith("Stloc") || !isLocal(at))
+                {
+                    continue;
+                }
+                bool step = at > 2 && code[at - 1].OpCode.Code == Code.Add && Constant(code[at - 2]) == 1 && code[at - 3].OpCode.Code.ToString().StartsWith("Ldloc") && isLocal(at - 3);
+                if (Constant(code[at - 1]) != null)
+                {
+                    firsts.Add(Constant(code[at - 1]).Value);
+                }
+                else if (!step)
+                {
+                    counted = false;
+                }
+                int? bound = at + 3 < code.Count && code[at + 1].OpCode.Code.ToString().StartsWith("Ldloc") && isLocal(at + 1) ? Constant(code[at + 2]) : null;
+                Code test = at + 3 < code.Count ? code[at + 3].OpCode.Code : Code.Nop;
+                if (step && bound != null && (test == Code.Clt || test == Code.Blt || test == Code.Blt_S))
+                {
+                    lasts.Add(bound.Value - 1);
+                }
+                else if (step && bound != null && (test == Code.Ble || test == Code.Ble_S || (test == Code.Cgt && at + 5 < code.Count && Constant(code[at + 4]) == 0 && code[at + 5].OpCode.Code == Code.Ceq)))
+                {
+                    lasts.Add(bound.Value);
+                }
+            }
+            range = counted && firsts.Distinct().Count() == 1 && lasts.Distinct().Count() == 1 && lasts[0] >= firsts[0] && lasts[0] - firsts[0] < 100 ? new[] { firsts[0], lasts[0] } : null;
+            _Loops[key] = range;
+            return range;
+        }
+
+        private static int? Constant(Instruction instruction)
+        {
+            Code code = instruction.OpCode.Code;
+            return code == Code.Ldc_I4 ? (int)instruction.Operand : code == Code.Ldc_I4_S ? (sbyte)instruction.Operand : code == Code.Ldc_I4_M1 ? -1
+                : code >= Code.Ldc_I4_0 && code <= Code.Ldc_I4_8 ? code - Code.Ldc_I4_0 : (int?)null;
         }
 
         private void Call(string caller, MethodReference call, bool created, int offset, Func<HashSet<string>> pop, Action<IEnumerable<string>> push)
@@ -801,6 +922,14 @@ namespace Shared
                 instance.Where(a => a[0] == 'A' || a[0] == 'a').ToList().ForEach(a => Store("c" + a.Substring(1), rest.Last().Concat(Items(rest.Last()))));
             }
 
+            if (ParsesNumber(call))
+            {
+                args[0].Where(a => a[0] == 'D').ToList().ForEach(value => Record(ReadAsNumber, "#" + value, value.Substring(1).Split(Sep)));
+            }
+            if (args.Count > 0 && (call.DeclaringType.FullName == "System.Convert" && member == "ToBoolean" || call.DeclaringType.FullName == "System.Boolean" && member.EndsWith("Parse")))
+            {
+                args[0].Where(a => a[0] == 'D').ToList().ForEach(value => Record(ReadAsBool, "?" + value, value.Substring(1).Split(Sep)));
+            }
             if (!returns)
             {
                 return;
@@ -844,6 +973,19 @@ namespace Shared
             if (IsEnumItem(returned))
             {
                 result.Add("E");
+            }
+            if (member == "Format" && call.DeclaringType.FullName == "System.String" && rest.Count > 1 && call.Parameters[0].ParameterType.FullName == "System.String")
+            {
+                result.AddRange(Formatted(rest));
+            }
+            if (member == "get_Value" || member == "get_DeviceValue" || member == "get_UserValue")
+            {
+                // The value of what a lookup returned is the value of the item looked up.
+                result.AddRange(instance.Where(a => a[0] == 'R' || a[0] == 'C').Select(a => a.Substring(1).Split(Sep)).Select(r => "D" + string.Join(Sep.ToString(), r.Skip(r.Length - 4).Take(3))));
+            }
+            if (member == "ToString")
+            {
+                result.AddRange(instance.Where(a => a[0] == 'D'));
             }
             if (!returned.IsValueType && !returned.IsPrimitive && returned.FullName != "System.String")
             {
