@@ -263,6 +263,21 @@ namespace Dtm1600EScreens.Tests
         }
 
         /// <summary>
+        /// Each wizard's paths follow its pages' code (ScreenRules.WizardProblems): no page that writes its items in OnNext is
+        /// marked last, no path ends on a page whose write calls back without adding a path, the default path holds no page
+        /// of a path its earlier pages add, no page holds two controls of one name.
+        /// </summary>
+        [Fact]
+        public void WizardPathsFollowThePagesCode()
+        {
+            IDPIPackage package;
+            DeviceConfiguration configuration = LoadUIConfiguration(out package);
+            List<string> problems = Descendants(configuration.GetSection("widgetSection")).OfType<MethodWidgetDefinition>()
+                .SelectMany(w => ScreenRules.WizardProblems(w, t => ScreenMetadata.Definition(package.GetFileAbsoultePath(t.Split(',')[1].Trim()) + ".dll", t.Split(',')[0].Trim()))).ToList();
+            Assert.True(problems.Count == 0, string.Join("\n", problems));
+        }
+
+        /// <summary>
         /// The client configuration with the screens' items: each feature class it names is a feature of the screens'
         /// assembly; every item the screens' code reads or writes by name, and every item a control binds, is a
         /// variable; a device variable is read (and, unless read only, written) through a command of the type its

@@ -151,6 +151,20 @@ namespace Dtm5700Screens.Tests
         }
 
         /// <summary>
+        /// Each wizard's paths follow its pages' code (ScreenRules.WizardProblems): no page that writes its items in OnNext is
+        /// marked last, no path ends on a page whose write calls back without adding a path, the default path holds no page
+        /// of a path its earlier pages add, no page holds two controls of one name.
+        /// </summary>
+        [Fact]
+        public void WizardPathsFollowThePagesCode()
+        {
+            DTMPackage package = Package();
+            List<string> problems = LoadUIConfiguration(package).GetSection("widgetSection").Children.OfType<WidgetDefinition>().SelectMany(Scopes).OfType<MethodWidgetDefinition>()
+                .SelectMany(w => ScreenRules.WizardProblems(w, t => ScreenMetadata.Definition(ClassOf(package, t)[0], ClassOf(package, t)[1]))).ToList();
+            Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
+        }
+
+        /// <summary>
         /// The names the screens' classes look up without writing them at the call (held in fields or arrays, returned, or
         /// given to a helper's argument) are where the literal ones are: each widget or wizard holds every control its
         /// mediators, operations and pages look up so (GetControl) and a control bound to every item they read so (GetItem).

@@ -288,6 +288,25 @@ namespace OrionScreens.Tests
             }
         }
 
+        /// <summary>
+        /// Each wizard's paths follow its pages' code (ScreenRules.WizardProblems): no page that writes its items in OnNext is
+        /// marked last, no path ends on a page whose write calls back without adding a path, the default path holds no page
+        /// of a path its earlier pages add, no page holds two controls of one name.
+        /// </summary>
+        [Fact]
+        public void WizardPathsFollowThePagesCode()
+        {
+            List<string> problems = new List<string>();
+            foreach (string[] package in Packages)
+            {
+                DeviceConfiguration configuration = Load(package[0], "UIConfiguration.xml");
+                Func<string, Mono.Cecil.TypeDefinition> classOf = t => configuration.TypeLoader.LoadType(t) == null ? null : ScreenMetadata.Definition(configuration.TypeLoader.LoadType(t));
+                problems.AddRange(Descendants(configuration.GetSection("widgetSection")).OfType<MethodWidgetDefinition>()
+                    .SelectMany(w => ScreenRules.WizardProblems(w, classOf)).Select(p => package[0] + " " + p));
+            }
+            Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
+        }
+
         private static void CheckWizard(string package, MethodWidgetDefinition wizard, ITypeLoader loader, List<string> problems)
         {
             string start = string.IsNullOrEmpty(wizard.DefaultMethodPath) ? "OptionFlow" : wizard.DefaultMethodPath;

@@ -6,7 +6,9 @@ using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Mono.Cecil;
 using SOLRELIO.Common;
+using SOLRELIO.Configuration;
 using SOLRELIO.Data;
+using TypeDefinition = Mono.Cecil.TypeDefinition;
 
 namespace Shared
 {
@@ -130,6 +132,174 @@ namespace Shared
                     problems.Add(item[0] + " uses " + (item[1] ?? "no item") + " as an EnumDataItem; it is no EnumVariable of an enumeration of the client configuration");
             }
             return problems.Distinct();
+        }
+
+        private static readonly string[] WriteCalls = { "WriteAsync", "WriteHotItemsAsync" };
+
+        /// <summary>
+        /// The page class's OnNext (its own, else its nearest base's) writes the device: it calls WriteAsync or
+        /// WriteHotItemsAsync itself, in its lambdas or through the methods of its class and bases it calls.
+        /// </summary>
+        private static bool WritesOnNext(TypeDefinition page)
+        {
+            List<TypeDefinition> own = new List<TypeDefinition>();
+            for (TypeDefinition t = page; t != null; t = t.BaseType == null ? null : ResolveOrNull(t.BaseType))
+                own.Add(t);
+            Queue<MethodDefinition> todo = new Queue<MethodDefinition>(own.SelectMany(t => t.Methods).Where(m => m.Name == "OnNext" && m.HasBody).Take(1));
+            for (HashSet<MethodDefinition> seen = new HashSet<MethodDefinition>(); todo.Count > 0; )
+            {
+                MethodDefinition method = todo.Dequeue();
+                foreach (MethodReference called in method.Body.Instructions.Select(i => i.Operand).OfType<MethodReference>())
+                {
+                    if (WriteCalls.Contains(called.Name))
+                        return true;
+                    MethodDefinition next = ResolveOrNull(called);
+                    TypeDefinition owner = next == null ? null : next.DeclaringType;
+                    while (owner != null && owner.DeclaringType != null)
+                        owner = owner.DeclaringType;
+                    if (next != null && next.HasBody && own.Contains(owner) && seen.Add(next))
+                        todo.Enqueue(next);
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The page class's OnNext writes with a callback (its lambda) that calls the wizard back before it adds any path,
+        /// the OnNext adding none before the write: on success the wizard goes on to the next page of the path.
+        /// </summary>
+        private static bool CallsBackWithoutAPath(TypeDefinition page)
+        {
+            MethodDefinition onNext = null;
+            for (TypeDefinition t = page; t != null && onNext == null; t = t.BaseType == null ? null : ResolveOrNull(t.BaseType))
+                onNext = t.Methods.FirstOrDefault(m => m.Name == "OnNext" && m.HasBody);
+            MethodDefinition written = null;
+            foreach (Mono.Cecil.Cil.Instruction instruction in onNext == null ? new Mono.Cecil.Cil.Instruction[0] : onNext.Body.Instructions.ToArray())
+            {
+                MethodReference called = instruction.Operand as MethodReference;
+                if (instruction.OpCode == Mono.Cecil.Cil.OpCodes.Ldftn)
+                    written = ResolveOrNull(called);
+                else if (called != null && called.Name == "AddMethodPath")
+                    return false;
+                else if (called != null && WriteCalls.Contains(called.Name))
+                    break;
+            }
+            foreach (MethodReference called in written == null || !written.HasBody ? new MethodReference[0] : written.Body.Instructions.Select(i => i.Operand).OfType<MethodReference>().ToArray())
+            {
+                if (called.Name == "AddMethodPath")
+                    return false;
+                if (called.Name == "Invoke" && called.DeclaringType.Name == "LoadNextCallback")
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The paths the page class (its nested classes and lambdas included) adds to the pages it keeps on its way on: the
+        /// literals it passes to AddMethodPath, but for those it adds after RemoveAllPages or on cancel.
+        /// </summary>
+        private static IEnumerable<string> AddedPaths(TypeDefinition page)
+        {
+            List<string> added = new List<string>();
+            foreach (MethodDefinition method in new[] { page }.Concat(page.NestedTypes).SelectMany(t => t.Methods).Where(m => m.HasBody && !m.Name.Contains("OnCancel")))
+            {
+                string name = null;
+                bool cleared = false;
+                foreach (Mono.Cecil.Cil.Instruction instruction in method.Body.Instructions)
+                {
+                    MethodReference called = instruction.Operand as MethodReference;
+                    if (instruction.Operand is string)
+                        name = (string)instruction.Operand;
+                    else if (called != null && called.Name == "RemoveAllPages")
+                        cleared = true;
+                    else if (called != null && called.Name == "AddMethodPath")
+                    {
+                        if (!cleared && name != null)
+                            added.Add(name);
+                        cleared = false;
+                    }
+                }
+            }
+            return added.Distinct();
+        }
+
+        private static TypeDefinition ResolveOrNull(TypeReference reference)
+        {
+            try
+            {
+                return reference.Resolve();
+            }
+            catch (AssemblyResolutionException)
+            {
+                return null;
+            }
+        }
+
+        private static MethodDefinition ResolveOrNull(MethodReference reference)
+        {
+            try
+            {
+                return reference.Resolve();
+            }
+            catch (AssemblyResolutionException)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// A wizard's paths against its pages' code (classOf gives the class a page's type names): a page that binds items and
+        /// whose OnNext writes is not marked last (MethodWidget shows Finish there, which writes nothing; a page binding
+        /// nothing, the page a method completes on, has nothing of its own to write), and no path ends on a page whose write
+        /// calls back without adding a path (the wizard would reload its first page); the default path holds no page of a
+        /// path one of its earlier pages adds to the pages it keeps (AddMethodPath appends that path after the rest of the
+        /// default path); no page holds two controls of one name (two radio buttons of one name undo each other, and the
+        /// wizard's controller keeps one of them).
+        /// </summary>
+        public static IEnumerable<string> WizardProblems(MethodWidgetDefinition wizard, Func<string, TypeDefinition> classOf)
+        {
+            List<string> problems = new List<string>();
+            List<MethodPageDefinition> pages = wizard.View.Children.OfType<MethodPageDefinition>().ToList();
+            foreach (MethodPageDefinition page in pages)
+            {
+                TypeDefinition type = string.IsNullOrEmpty(page.Type) ? null : classOf(page.Type);
+                if (page.IsLast && type != null && WritesOnNext(type) && PageControls(page).Any(c => !string.IsNullOrEmpty(c.DataItem)))
+                    problems.Add(wizard.Name + "/" + page.Name + " writes its items in OnNext but is marked last");
+                problems.AddRange(PageControls(page).GroupBy(c => c.Name).Where(g => g.Count() > 1).Select(g => wizard.Name + "/" + page.Name + " holds " + g.Count() + " controls " + g.Key));
+            }
+            ElementDefinition paths = wizard.GetElement("methodPaths") as ElementDefinition;
+            ElementDefinition first = paths == null || string.IsNullOrEmpty(wizard.DefaultMethodPath) ? null : paths.GetElement(wizard.DefaultMethodPath) as ElementDefinition;
+            List<string> walk = first == null ? new List<string>() : first.Children.Select(p => p.Name).ToList();
+            for (int i = 0; i < walk.Count; i++)
+            {
+                MethodPageDefinition page = wizard.View.GetElement(walk[i]) as MethodPageDefinition;
+                TypeDefinition type = page == null || string.IsNullOrEmpty(page.Type) ? null : classOf(page.Type);
+                foreach (string added in type == null ? new string[0] : AddedPaths(type).Where(p => p != first.Name))
+                {
+                    ElementDefinition path = paths.GetElement(added) as ElementDefinition;
+                    problems.AddRange(walk.Skip(i + 1).Where(p => path != null && path.ContainsElement(p)).Distinct()
+                        .Select(p => wizard.Name + "/" + first.Name + " holds " + p + " of the path " + added + " its page " + walk[i] + " adds"));
+                }
+            }
+            foreach (ElementDefinition path in paths == null ? new ElementDefinition[0] : paths.Children.OfType<ElementDefinition>().ToArray())
+            {
+                MethodPageDefinition end = path.Children.Count == 0 ? null : wizard.View.GetElement(path.Children.Last().Name) as MethodPageDefinition;
+                TypeDefinition type = end == null || end.IsLast || string.IsNullOrEmpty(end.Type) ? null : classOf(end.Type);
+                if (type != null && CallsBackWithoutAPath(type))
+                    problems.Add(wizard.Name + "/" + path.Name + " ends on " + end.Name + ", whose write calls back without adding a path");
+            }
+            return problems.Distinct();
+        }
+
+        private static IEnumerable<ControlDefinition> PageControls(IConfigurationElement element)
+        {
+            foreach (IConfigurationElement child in element.Children.Where(c => !(c is WidgetDefinition)))
+            {
+                if (child is ControlDefinition && !(child is MethodPageDefinition))
+                    yield return (ControlDefinition)child;
+                foreach (ControlDefinition control in PageControls(child))
+                    yield return control;
+            }
         }
     }
 }

@@ -13,5 +13,18 @@ namespace SOLRELIO.UI
             : base(device)
         {
         }
+
+        /// <summary>
+        /// A wizard builds a page's controls when it first shows the page: a control of a name that a control of an earlier
+        /// page holds takes the name, so the page shown gets what its code and mediators look up.
+        /// </summary>
+        public override void AddControl(IControl control)
+        {
+            if (control != null && control.Definition != null && GetControl(control.Definition.Name) != null && GetControl(control.Definition.Name) != control)
+            {
+                RemoveControl(GetControl(control.Definition.Name));
+            }
+            base.AddControl(control);
+        }
     }
 }

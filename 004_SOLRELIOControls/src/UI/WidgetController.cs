@@ -855,7 +855,7 @@ namespace SOLRELIO.UI
         /// <summary>
         /// Keeps the control under its definition's name; the first control of a name is kept.
         /// </summary>
-        public void AddControl(IControl control)
+        public virtual void AddControl(IControl control)
         {
             if (control != null && control.Definition != null && !string.IsNullOrEmpty(control.Definition.Name) && !_Controls.Contains(control.Definition.Name))
             {
