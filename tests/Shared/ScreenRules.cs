@@ -196,7 +196,8 @@ namespace Shared
 
         /// <summary>
         /// The paths the page class (its nested classes and lambdas included) adds to the pages it keeps on its way on: the
-        /// literals it passes to AddMethodPath, but for those it adds after RemoveAllPages or on cancel.
+        /// literals (or enumeration values' names) it passes to AddMethodPath, but for those it adds after RemoveAllPages or
+        /// on cancel.
         /// </summary>
         private static IEnumerable<string> AddedPaths(TypeDefinition page)
         {
@@ -204,12 +205,18 @@ namespace Shared
             foreach (MethodDefinition method in new[] { page }.Concat(page.NestedTypes).SelectMany(t => t.Methods).Where(m => m.HasBody && !m.Name.Contains("OnCancel")))
             {
                 string name = null;
+                object number = null;
                 bool cleared = false;
                 foreach (Mono.Cecil.Cil.Instruction instruction in method.Body.Instructions)
                 {
                     MethodReference called = instruction.Operand as MethodReference;
+                    TypeDefinition enumeration = instruction.OpCode == Mono.Cecil.Cil.OpCodes.Constrained ? ResolveOrNull((TypeReference)instruction.Operand) : null;
+                    if (instruction.OpCode.Name.StartsWith("ldc.i4"))
+                        number = instruction.Operand ?? (object)instruction.OpCode.Name.Split('.').Last().Replace("m1", "-1");
                     if (instruction.Operand is string)
                         name = (string)instruction.Operand;
+                    else if (enumeration != null && enumeration.IsEnum && number != null)
+                        name = enumeration.Fields.Where(f => f.HasConstant).Select(f => f.Name).FirstOrDefault(f => enumeration.Fields.First(e => e.Name == f).Constant.ToString() == number.ToString());
                     else if (called != null && called.Name == "RemoveAllPages")
                         cleared = true;
                     else if (called != null && called.Name == "AddMethodPath")
