@@ -19,20 +19,28 @@ namespace Dtm1600E.Tests
             return new[] { new KeyValuePair<string, string>(name, value) };
         }
 
+        /// <summary>
+        /// Takes a DTM online, uploads, releases it and saves it to the bag.
+        /// </summary>
+        private static void SaveUploaded(string bag)
+        {
+            using (var frame = new Dtm1600EFrame())
+            {
+                frame.Start();
+                Assert.True(frame.Session.Connect());
+                Assert.True(frame.Session.Upload());
+                frame.Session.Release();
+                frame.Session.Save(bag);
+            }
+        }
+
         [Fact]
         public void SavedDtmLoadsWithItsDataSetAndUploadFlag()
         {
             string bag = Path.Combine(Path.GetTempPath(), "Dtm1600E-" + Guid.NewGuid() + ".xml");
             try
             {
-                using (var frame = new Dtm1600EFrame())
-                {
-                    frame.Start();
-                    Assert.True(frame.Session.Connect());
-                    Assert.True(frame.Session.Upload());
-                    frame.Session.Release();
-                    frame.Session.Save(bag);
-                }
+                SaveUploaded(bag);
 
                 using (var frame = new Dtm1600EFrame("register.20=92"))
                 {
@@ -184,14 +192,7 @@ namespace Dtm1600E.Tests
             string bag = Path.Combine(Path.GetTempPath(), "Dtm1600E-" + Guid.NewGuid() + ".xml");
             try
             {
-                using (var frame = new Dtm1600EFrame())
-                {
-                    frame.Start();
-                    Assert.True(frame.Session.Connect());
-                    Assert.True(frame.Session.Upload());
-                    frame.Session.Release();
-                    frame.Session.Save(bag);
-                }
+                SaveUploaded(bag);
 
                 using (var frame = new Dtm1600EFrame())
                 {

@@ -148,7 +148,22 @@ namespace Shared
             return found.Distinct();
         }
 
-        private static TypeDefinition Resolve(TypeReference reference)
+        /// <summary>
+        /// The definition of the reference, or null when its assembly can't be found.
+        /// </summary>
+        internal static TypeDefinition Resolve(TypeReference reference)
+        {
+            try
+            {
+                return reference.Resolve();
+            }
+            catch (AssemblyResolutionException)
+            {
+                return null;
+            }
+        }
+
+        internal static MethodDefinition Resolve(MethodReference reference)
         {
             try
             {

@@ -136,16 +136,30 @@ namespace Shared
 
         private static readonly string[] WriteCalls = { "WriteAsync", "WriteHotItemsAsync" };
 
+        private static List<TypeDefinition> ClassAndBases(TypeDefinition page)
+        {
+            List<TypeDefinition> classes = new List<TypeDefinition>();
+            for (TypeDefinition t = page; t != null; t = t.BaseType == null ? null : ScreenMetadata.Resolve(t.BaseType))
+                classes.Add(t);
+            return classes;
+        }
+
+        /// <summary>
+        /// The OnNext of the nearest of the classes (a class, then its bases) that has one.
+        /// </summary>
+        private static MethodDefinition OnNextOf(List<TypeDefinition> classes)
+        {
+            return classes.SelectMany(t => t.Methods).FirstOrDefault(m => m.Name == "OnNext" && m.HasBody);
+        }
+
         /// <summary>
         /// The page class's OnNext (its own, else its nearest base's) writes the device: it calls WriteAsync or
         /// WriteHotItemsAsync itself, in its lambdas or through the methods of its class and bases it calls.
         /// </summary>
         private static bool WritesOnNext(TypeDefinition page)
         {
-            List<TypeDefinition> own = new List<TypeDefinition>();
-            for (TypeDefinition t = page; t != null; t = t.BaseType == null ? null : ResolveOrNull(t.BaseType))
-                own.Add(t);
-            Queue<MethodDefinition> todo = new Queue<MethodDefinition>(own.SelectMany(t => t.Methods).Where(m => m.Name == "OnNext" && m.HasBody).Take(1));
+            List<TypeDefinition> own = ClassAndBases(page);
+            Queue<MethodDefinition> todo = new Queue<MethodDefinition>(new[] { OnNextOf(own) }.Where(m => m != null));
             for (HashSet<MethodDefinition> seen = new HashSet<MethodDefinition>(); todo.Count > 0; )
             {
                 MethodDefinition method = todo.Dequeue();
@@ -153,7 +167,7 @@ namespace Shared
                 {
                     if (WriteCalls.Contains(called.Name))
                         return true;
-                    MethodDefinition next = ResolveOrNull(called);
+                    MethodDefinition next = ScreenMetadata.Resolve(called);
                     TypeDefinition owner = next == null ? null : next.DeclaringType;
                     while (owner != null && owner.DeclaringType != null)
                         owner = owner.DeclaringType;
@@ -170,15 +184,13 @@ namespace Shared
         /// </summary>
         private static bool CallsBackWithoutAPath(TypeDefinition page)
         {
-            MethodDefinition onNext = null;
-            for (TypeDefinition t = page; t != null && onNext == null; t = t.BaseType == null ? null : ResolveOrNull(t.BaseType))
-                onNext = t.Methods.FirstOrDefault(m => m.Name == "OnNext" && m.HasBody);
+            MethodDefinition onNext = OnNextOf(ClassAndBases(page));
             MethodDefinition written = null;
             foreach (Mono.Cecil.Cil.Instruction instruction in onNext == null ? new Mono.Cecil.Cil.Instruction[0] : onNext.Body.Instructions.ToArray())
             {
                 MethodReference called = instruction.Operand as MethodReference;
                 if (instruction.OpCode == Mono.Cecil.Cil.OpCodes.Ldftn)
-                    written = ResolveOrNull(called);
+                    written = ScreenMetadata.Resolve(called);
                 else if (called != null && called.Name == "AddMethodPath")
                     return false;
                 else if (called != null && WriteCalls.Contains(called.Name))
@@ -210,7 +222,7 @@ namespace Shared
                 foreach (Mono.Cecil.Cil.Instruction instruction in method.Body.Instructions)
                 {
                     MethodReference called = instruction.Operand as MethodReference;
-                    TypeDefinition enumeration = instruction.OpCode == Mono.Cecil.Cil.OpCodes.Constrained ? ResolveOrNull((TypeReference)instruction.Operand) : null;
+                    TypeDefinition enumeration = instruction.OpCode == Mono.Cecil.Cil.OpCodes.Constrained ? ScreenMetadata.Resolve((TypeReference)instruction.Operand) : null;
                     if (instruction.OpCode.Name.StartsWith("ldc.i4"))
                         number = instruction.Operand ?? (object)instruction.OpCode.Name.Split('.').Last().Replace("m1", "-1");
                     if (instruction.Operand is string)
@@ -228,30 +240,6 @@ namespace Shared
                 }
             }
             return added.Distinct();
-        }
-
-        private static TypeDefinition ResolveOrNull(TypeReference reference)
-        {
-            try
-            {
-                return reference.Resolve();
-            }
-            catch (AssemblyResolutionException)
-            {
-                return null;
-            }
-        }
-
-        private static MethodDefinition ResolveOrNull(MethodReference reference)
-        {
-            try
-            {
-                return reference.Resolve();
-            }
-            catch (AssemblyResolutionException)
-            {
-                return null;
-            }
         }
 
         /// <summary>

@@ -20,9 +20,10 @@ namespace SOLRELIO.UI
         /// </summary>
         public override void AddControl(IControl control)
         {
-            if (control != null && control.Definition != null && GetControl(control.Definition.Name) != null && GetControl(control.Definition.Name) != control)
+            IControl held = control != null && control.Definition != null ? GetControl(control.Definition.Name) : null;
+            if (held != null && held != control)
             {
-                RemoveControl(GetControl(control.Definition.Name));
+                RemoveControl(held);
             }
             base.AddControl(control);
         }

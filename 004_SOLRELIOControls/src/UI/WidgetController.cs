@@ -533,6 +533,14 @@ namespace SOLRELIO.UI
             return ToItemValues(HotItems());
         }
 
+        /// <summary>
+        /// The hot items a write sends: device items only (screen and application items stay off the device).
+        /// </summary>
+        private ItemValueCollection GetHotDeviceItems()
+        {
+            return ToItemValues(HotItems().Where(item => item.IsDeviceItem));
+        }
+
         public ItemValueCollection GetHotItemsBySource(string source)
         {
             return ToItemValues(HotItems().Where(item => item.Definition != null && item.Definition.Source == source));
@@ -648,7 +656,7 @@ namespace SOLRELIO.UI
 
         public StatusCode WriteHotItems()
         {
-            return WriteHotItems(ToItemValues(HotItems().Where(item => item.IsDeviceItem)));
+            return WriteHotItems(GetHotDeviceItems());
         }
 
         /// <summary>
@@ -809,7 +817,7 @@ namespace SOLRELIO.UI
         /// </summary>
         public void WriteHotItemsAsync(int priority, DeviceWriteCallback callback)
         {
-            ItemValueCollection items = ToItemValues(HotItems().Where(item => item.IsDeviceItem));
+            ItemValueCollection items = GetHotDeviceItems();
             if (items.Count == 0 || IsInValidHotItemsExist())
             {
                 if (callback != null)
