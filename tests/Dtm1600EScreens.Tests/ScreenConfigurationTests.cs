@@ -286,6 +286,21 @@ namespace Dtm1600EScreens.Tests
         }
 
         /// <summary>
+        /// The classes of a widget or wizard share its controller (ScreenRules.ControllerProblems): a key a class reads with
+        /// GetObject that another class sets is set by one on the same widget or wizard; an operation that casts its widget
+        /// to MethodWidget is listed on a wizard.
+        /// </summary>
+        [Fact]
+        public void EachValueAClassReadsIsSetOnItsWidgetAndEachWizardsOperationIsOnAWizard()
+        {
+            IDPIPackage package;
+            DeviceConfiguration configuration = LoadUIConfiguration(out package);
+            List<string> problems = ScreenRules.ControllerProblems(ScreenMetadata.Flow(ScreensFile()), configuration.GetSection("widgetSection"),
+                t => ScreenMetadata.Definition(package.GetFileAbsoultePath(t.Split(',')[1].Trim()) + ".dll", t.Split(',')[0].Trim())).ToList();
+            Assert.True(problems.Count == 0, string.Join("\n", problems));
+        }
+
+        /// <summary>
         /// The client configuration with the screens' items: each feature class it names is a feature of the screens'
         /// assembly; every item the screens' code reads or writes by name, and every item a control binds, is a
         /// variable; a device variable is read (and, unless read only, written) through a command of the type its

@@ -165,6 +165,20 @@ namespace Dtm5700Screens.Tests
         }
 
         /// <summary>
+        /// The classes of a widget or wizard share its controller (ScreenRules.ControllerProblems): a key a class reads with
+        /// GetObject that another class sets is set by one on the same widget or wizard; an operation that casts its widget
+        /// to MethodWidget is listed on a wizard.
+        /// </summary>
+        [Fact]
+        public void EachValueAClassReadsIsSetOnItsWidgetAndEachWizardsOperationIsOnAWizard()
+        {
+            DTMPackage package = Package();
+            List<string> problems = ScreenRules.ControllerProblems(ScreenMetadata.Flow(package.GetFileAbsoultePath("SOLRELIO.DTM5700BL") + ".dll"),
+                LoadUIConfiguration(package).GetSection("widgetSection"), t => ScreenMetadata.Definition(ClassOf(package, t)[0], ClassOf(package, t)[1])).ToList();
+            Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
+        }
+
+        /// <summary>
         /// The names the screens' classes look up without writing them at the call (held in fields or arrays, returned, or
         /// given to a helper's argument) are where the literal ones are: each widget or wizard holds every control its
         /// mediators, operations and pages look up so (GetControl) and a control bound to every item they read so (GetItem).

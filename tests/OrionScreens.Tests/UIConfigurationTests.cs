@@ -315,6 +315,24 @@ namespace OrionScreens.Tests
             Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
         }
 
+        /// <summary>
+        /// The classes of a widget or wizard share its controller (ScreenRules.ControllerProblems): a key a class reads with
+        /// GetObject that another class sets is set by one on the same widget or wizard; an operation that casts its widget
+        /// to MethodWidget is listed on a wizard.
+        /// </summary>
+        [Fact]
+        public void EachValueAClassReadsIsSetOnItsWidgetAndEachWizardsOperationIsOnAWizard()
+        {
+            List<string> problems = new List<string>();
+            foreach (string[] package in Packages)
+            {
+                DeviceConfiguration configuration = Load(package[0], "UIConfiguration.xml");
+                Func<string, Mono.Cecil.TypeDefinition> classOf = t => configuration.TypeLoader.LoadType(t) == null ? null : ScreenMetadata.Definition(configuration.TypeLoader.LoadType(t));
+                problems.AddRange(ScreenRules.ControllerProblems(Flow(), configuration.GetSection("widgetSection"), classOf).Select(p => package[0] + " " + p));
+            }
+            Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
+        }
+
         private static void CheckWizard(string package, MethodWidgetDefinition wizard, ITypeLoader loader, List<string> problems)
         {
             string start = string.IsNullOrEmpty(wizard.DefaultMethodPath) ? "OptionFlow" : wizard.DefaultMethodPath;

@@ -286,6 +286,52 @@ namespace Shared
             return problems.Distinct();
         }
 
+        /// <summary>
+        /// Each widget and wizard (a nested one apart: each has its own controller) against its classes (mediators,
+        /// operations, pages, their bases; classOf gives the class a type names): a key a class reads with GetObject that
+        /// another class of a widget sets with SetObject is set by one of its own; an operation that casts its widget to
+        /// MethodWidget is listed on a wizard.
+        /// </summary>
+        public static IEnumerable<string> ControllerProblems(NameFlow flow, IConfigurationElement widgets, Func<string, TypeDefinition> classOf)
+        {
+            List<string> problems = new List<string>();
+            Dictionary<WidgetDefinition, List<string>> classes = new Dictionary<WidgetDefinition, List<string>>();
+            foreach (WidgetDefinition widget in Within(widgets, e => true).OfType<WidgetDefinition>())
+            {
+                List<ElementDefinition> own = Within(widget, e => !(e is WidgetDefinition)).OfType<ElementDefinition>()
+                    .Where(e => !(e is WidgetDefinition) && !string.IsNullOrEmpty(e.Type) && classOf(e.Type) != null).ToList();
+                classes[widget] = own.SelectMany(e => ClassAndBases(classOf(e.Type))).Select(t => t.FullName).Distinct().ToList();
+                foreach (OperationDefinition operation in widget is MethodWidgetDefinition ? new OperationDefinition[0] : own.OfType<OperationDefinition>().ToArray())
+                {
+                    if (ClassAndBases(classOf(operation.Type)).SelectMany(t => t.NestedTypes.Concat(new[] { t })).SelectMany(t => t.Methods).Where(m => m.HasBody).SelectMany(m => m.Body.Instructions)
+                        .Any(i => (i.OpCode == Mono.Cecil.Cil.OpCodes.Isinst || i.OpCode == Mono.Cecil.Cil.OpCodes.Castclass) && ((TypeReference)i.Operand).FullName == "SOLRELIO.Controls.MethodWidget"))
+                        problems.Add(widget.Name + "/" + operation.Name + " (" + operation.Type.Split(',')[0] + ") casts its widget to MethodWidget; it is no wizard");
+                }
+            }
+            Func<string, List<NameFlow.Use>> uses = call => flow.Uses.Where(u => u.Call.Name == call && u.Parameter == 0 && u.Call.DeclaringType.Namespace.StartsWith("SOLRELIO")).ToList();
+            foreach (KeyValuePair<WidgetDefinition, List<string>> widget in classes)
+            {
+                foreach (NameFlow.Use read in uses("GetObject").Where(u => widget.Value.Contains(u.Owner) && NameFlow.Runs(u.Guard, widget.Key.Name)))
+                {
+                    List<NameFlow.Use> set = uses("SetObject").Where(u => u.Name == read.Name && u.Owner != read.Owner && classes.Values.Any(c => c.Contains(u.Owner))).ToList();
+                    if (set.Count > 0 && !set.Any(u => widget.Value.Contains(u.Owner) && NameFlow.Runs(u.Guard, widget.Key.Name)))
+                        problems.Add(widget.Key.Name + ": " + read.Owner + " reads " + read.Name + "; it is set by " + string.Join(", ", set.Select(u => u.Owner).Distinct()
+                            .Select(o => o + " on " + string.Join(", ", classes.Where(c => c.Value.Contains(o)).Select(c => c.Key.Name)))));
+                }
+            }
+            return problems.Distinct();
+        }
+
+        private static IEnumerable<IConfigurationElement> Within(IConfigurationElement element, Func<IConfigurationElement, bool> into)
+        {
+            foreach (IConfigurationElement child in element.Children)
+            {
+                yield return child;
+                foreach (IConfigurationElement descendant in into(child) ? Within(child, into) : new IConfigurationElement[0])
+                    yield return descendant;
+            }
+        }
+
         private static IEnumerable<ControlDefinition> PageControls(IConfigurationElement element)
         {
             foreach (IConfigurationElement child in element.Children.Where(c => !(c is WidgetDefinition)))
