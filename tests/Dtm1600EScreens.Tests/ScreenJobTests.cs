@@ -2,12 +2,16 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Threading;
+using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Data;
 using SOLRELIO.DeviceUI;
+using SOLRELIO.DeviceUI.Mediators;
 using SOLRELIO.DTM1600RALTEVIO;
 using SOLRELIO.EthernetIP;
+using SOLRELIO.UI;
 using SOLRELIO.Util;
 using Xunit;
 
@@ -21,6 +25,20 @@ namespace Dtm1600EScreens.Tests
     public class ScreenJobTests : IDisposable
     {
         private readonly ScreenDevice _Device = new ScreenDevice();
+
+        /// <summary>
+        /// Mono has no WPF: the two of its names that the widget controller and the mediators' code need to load (the
+        /// controller's ParentWindow, a Window; the message boxes' MessageBoxImage) resolve to empty types; nothing of
+        /// WPF runs.
+        /// </summary>
+        static ScreenJobTests()
+        {
+            AssemblyBuilder wpf = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("PresentationFramework"), AssemblyBuilderAccess.Run);
+            ModuleBuilder module = wpf.DefineDynamicModule("PresentationFramework");
+            module.DefineType("System.Windows.Window", TypeAttributes.Public).CreateType();
+            module.DefineEnum("System.Windows.MessageBoxImage", TypeAttributes.Public, typeof(int)).CreateType();
+            AppDomain.CurrentDomain.AssemblyResolve += (sender, args) => args.Name.StartsWith("PresentationFramework,") ? wpf : null;
+        }
 
         public void Dispose()
         {
@@ -160,6 +178,73 @@ namespace Dtm1600EScreens.Tests
 
             Assert.Equal("ConfigFileType", mediator.GetDataItemDefinitionAddress(ScreenDevice.RegisterOf("ConfigFileType")).Name);
             Assert.Null(mediator.GetDataItemDefinitionAddress(ScreenDevice.RegisterOf("AbortPrint")));
+        }
+
+        /// <summary>
+        /// Gas linearization save, on the widget's own controller with the mediator its configuration puts there: the
+        /// mediators see every hot item; a save of a correction alone (a screen item) reaches GasLinearizationMediator,
+        /// which writes PointLinearizationCorr1 itself, and the controller sends nothing, the item no longer hot; an
+        /// asynchronous write of a correction and a device item sends the device item only.
+        /// </summary>
+        [Fact]
+        public void AHotItemWriteReachesTheMediatorsAndSendsOnlyDeviceItems()
+        {
+            DeviceConfiguration configuration = new DeviceConfiguration(_Device.TypeLoader, ScreenDevice.Log);
+            Assert.True(configuration.Load(_Device.Package.GetFileAbsoultePath("DTM1600EUI.xml")));
+            WidgetDefinition widget = configuration.GetWidgetDefinition("GasLinearizationWidgetSet");
+            WriteRecorder recorder = new WriteRecorder();
+            using (WidgetController controller = new WidgetController(_Device.ClientDevice) { Definition = widget })
+            {
+                WidgetMediatorBase mediator = (WidgetMediatorBase)controller.RegisterMediator(widget.GetElement("Mediators").GetElement("GasLinearizationMediator") as WidgetMediatorDefinition);
+                controller.RegisterMediator(recorder);
+                // As the control factory binds the widget's controls and Subscribe starts the mediators.
+                foreach (ControlDefinition control in widget.GetElement("View").Children.Single().Children.OfType<ControlDefinition>().Where(c => !string.IsNullOrEmpty(c.DataItem)))
+                    controller.GetOrCreateBindableDataItem(control.DataItem);
+                mediator.InitializeSubscription();
+
+                controller.SetUserValue("Error1", "5");
+                Assert.True(StatusCode.IsGood(controller.WriteHotItems()));
+
+                Assert.Equal(new[] { "Error1" }, recorder.Seen);
+                Assert.Empty(recorder.Sent);
+                Assert.Equal(-0.05f, _Device.ClientDevice.ReadValue<float>("PointLinearizationCorr1"), 5);
+                Assert.False(controller.IsDirty);
+
+                controller.SetUserValue("Error2", "10");
+                controller.SetUserValue("PointLinearizationCorr3", 0.02f);
+                ManualResetEvent written = new ManualResetEvent(false);
+                WriteResponse response = null;
+                controller.WriteHotItemsAsync(0, r => { response = r; written.Set(); });
+
+                Assert.True(written.WaitOne(10000));
+                Assert.True(StatusCode.IsGood(response.Status));
+                Assert.Equal(new[] { "Error2", "PointLinearizationCorr3" }, recorder.Seen.OrderBy(n => n));
+                Assert.Equal(new[] { "PointLinearizationCorr3" }, recorder.Sent);
+                Assert.Equal(-0.1f, _Device.ClientDevice.ReadValue<float>("PointLinearizationCorr2"), 5);
+                Assert.Equal(0.02f, _Device.ClientDevice.ReadValue<float>("PointLinearizationCorr3"), 5);
+            }
+        }
+
+        /// <summary>
+        /// A mediator that keeps the names a write showed it before and sent after.
+        /// </summary>
+        private sealed class WriteRecorder : WidgetMediatorBase
+        {
+            public string[] Seen, Sent;
+
+            public WriteRecorder() : base("WriteRecorder", null, null, ScreenDevice.Log)
+            {
+            }
+
+            public override void BeforeWriteItems(object source, WriteItemsEventArgs eventArgs)
+            {
+                Seen = eventArgs.ItemValueCollection.Select(v => v.Name).ToArray();
+            }
+
+            public override void AfterWriteItems(object source, ResultItemsEventArgs eventArgs)
+            {
+                Sent = eventArgs.ItemResultCollection.Select(r => r.Name).ToArray();
+            }
         }
 
         /// <summary>

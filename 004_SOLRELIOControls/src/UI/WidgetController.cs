@@ -534,11 +534,16 @@ namespace SOLRELIO.UI
         }
 
         /// <summary>
-        /// The hot items a write sends: device items only (screen and application items stay off the device).
+        /// What a write sends: the items but the widget's screen and application items, which stay off the device.
         /// </summary>
-        private ItemValueCollection GetHotDeviceItems()
+        private ItemValueCollection DeviceItems(ItemValueCollection items)
         {
-            return ToItemValues(HotItems().Where(item => item.IsDeviceItem));
+            ItemValueCollection values = new ItemValueCollection();
+            foreach (ItemValue value in items.Where(value => GetItem(value.Name) == null || GetItem(value.Name).IsDeviceItem))
+            {
+                values.Add(value);
+            }
+            return values;
         }
 
         public ItemValueCollection GetHotItemsBySource(string source)
@@ -656,12 +661,12 @@ namespace SOLRELIO.UI
 
         public StatusCode WriteHotItems()
         {
-            return WriteHotItems(GetHotDeviceItems());
+            return WriteHotItems(GetHotItems());
         }
 
         /// <summary>
-        /// Writes the values through the device; the items written with success are no longer hot.
-        /// Nothing is written while an entry is invalid.
+        /// Writes the values (the mediators see them all, the device gets its items); the items written
+        /// with success are no longer hot. Nothing is written while an entry is invalid.
         /// </summary>
         public StatusCode WriteHotItems(ItemValueCollection items)
         {
@@ -691,14 +696,16 @@ namespace SOLRELIO.UI
         }
 
         /// <summary>
-        /// Writes through the device, the mediators told before and after.
+        /// Writes through the device, the mediators told before and after; only the device items are
+        /// sent, and with none left nothing is sent and the answer is good.
         /// </summary>
         private StatusCode Write(ItemValueCollection items)
         {
             BeforeWriteItems(items);
-            ItemResultCollection results;
+            items = DeviceItems(items);
+            ItemResultCollection results = new ItemResultCollection();
             DiagnosticInfoCollection diagnosticInfos;
-            StatusCode status = _Device.Write(new OperationContext() { SessionID = _SessionID }, items, out results, out diagnosticInfos);
+            StatusCode status = items.Count == 0 ? StatusCode.Good : _Device.Write(new OperationContext() { SessionID = _SessionID }, items, out results, out diagnosticInfos);
             AfterWriteItems(results);
             return status;
         }
@@ -797,7 +804,8 @@ namespace SOLRELIO.UI
                 context.SessionID = _SessionID;
             }
             BeforeWriteItems(items);
-            return _Device.WriteAsync(context, items, response => OnWidgetThread(() =>
+            items = DeviceItems(items);
+            DeviceWriteCallback written = response => OnWidgetThread(() =>
             {
                 if (response != null)
                 {
@@ -807,17 +815,23 @@ namespace SOLRELIO.UI
                 {
                     callback(response);
                 }
-            }));
+            });
+            if (items.Count == 0)
+            {
+                written(new WriteResponse(StatusCode.Good, new ItemResultCollection(), new DiagnosticInfoCollection()));
+                return null;
+            }
+            return _Device.WriteAsync(context, items, written);
         }
 
         /// <summary>
-        /// Writes the hot device items (screen and application items stay off the device); the
-        /// callback gets the response (a good one at once when none is hot). Nothing is written while
-        /// an entry is invalid.
+        /// Writes the hot items as WriteAsync does (the mediators see them all, the device gets its
+        /// items); the callback gets the response (a good one at once when none is hot). Nothing is
+        /// written while an entry is invalid.
         /// </summary>
         public void WriteHotItemsAsync(int priority, DeviceWriteCallback callback)
         {
-            ItemValueCollection items = GetHotDeviceItems();
+            ItemValueCollection items = GetHotItems();
             if (items.Count == 0 || IsInValidHotItemsExist())
             {
                 if (callback != null)
