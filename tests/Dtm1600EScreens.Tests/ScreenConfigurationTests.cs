@@ -132,7 +132,7 @@ namespace Dtm1600EScreens.Tests
             foreach (View view in Views(configuration))
             {
                 ElementDefinition layout = view.Definition.GetElement("View") == null ? null : view.Definition.GetElement("View").Children.FirstOrDefault() as LayoutDefinition;
-                if (layout == null || !layout.Children.Any())
+                if ((layout == null || !layout.Children.Any()) && !(view.Definition is MethodWidgetDefinition))
                 {
                     problems.Add(view.Where + ": no layout with controls");
                 }
@@ -287,7 +287,7 @@ namespace Dtm1600EScreens.Tests
 
         /// <summary>
         /// The classes of a widget or wizard share its controller (ScreenRules.ControllerProblems): a key a class reads with
-        /// GetObject that another class sets is set by one on the same widget or wizard; an operation that casts its widget
+        /// GetObject that another class sets is set by one on a widget or wizard the reader stands on; an operation that casts its widget
         /// to MethodWidget is listed on a wizard.
         /// </summary>
         [Fact]
@@ -361,8 +361,9 @@ namespace Dtm1600EScreens.Tests
         }
 
         /// <summary>
-        /// A widget, or a page of a wizard, with the classes it names (its page class, mediators, operations) and the
-        /// controls they find (a page's: those of every page of its wizard, whose controller they share).
+        /// A widget, a page of a wizard or the wizard itself, with the classes it names (its page class, mediators,
+        /// operations) and the controls they find (a wizard's and a page's: those of every page of the wizard, whose
+        /// controller they share).
         /// </summary>
         private sealed class View
         {
@@ -379,6 +380,8 @@ namespace Dtm1600EScreens.Tests
                 MethodWidgetDefinition wizard = widget as MethodWidgetDefinition;
                 List<ControlDefinition> views = wizard == null ? new List<ControlDefinition> { widget } : wizard.View.Children.OfType<ControlDefinition>().ToList();
                 List<ControlDefinition> controls = views.SelectMany(Controls).ToList();
+                if (wizard != null)
+                    views.Add(wizard);
                 foreach (ControlDefinition view in views)
                 {
                     List<string> types = new[] { view.Type }.Concat(new[] { "Mediators", "Operations" }.Where(view.ContainsElement)

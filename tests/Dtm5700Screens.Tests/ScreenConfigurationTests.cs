@@ -166,7 +166,7 @@ namespace Dtm5700Screens.Tests
 
         /// <summary>
         /// The classes of a widget or wizard share its controller (ScreenRules.ControllerProblems): a key a class reads with
-        /// GetObject that another class sets is set by one on the same widget or wizard; an operation that casts its widget
+        /// GetObject that another class sets is set by one on a widget or wizard the reader stands on; an operation that casts its widget
         /// to MethodWidget is listed on a wizard.
         /// </summary>
         [Fact]

@@ -289,8 +289,9 @@ namespace Shared
         /// <summary>
         /// Each widget and wizard (a nested one apart: each has its own controller) against its classes (mediators,
         /// operations, pages, their bases; classOf gives the class a type names): a key a class reads with GetObject that
-        /// another class of a widget sets with SetObject is set by one of its own; an operation that casts its widget to
-        /// MethodWidget is listed on a wizard.
+        /// another class of a widget sets with SetObject is set by a class on a widget the reader stands on (it may stand
+        /// where none sets it too, as a result page shown with and without the calibration that sets its flag); an
+        /// operation that casts its widget to MethodWidget is listed on a wizard.
         /// </summary>
         public static IEnumerable<string> ControllerProblems(NameFlow flow, IConfigurationElement widgets, Func<string, TypeDefinition> classOf)
         {
@@ -314,7 +315,7 @@ namespace Shared
                 foreach (NameFlow.Use read in uses("GetObject").Where(u => widget.Value.Contains(u.Owner) && NameFlow.Runs(u.Guard, widget.Key.Name)))
                 {
                     List<NameFlow.Use> set = uses("SetObject").Where(u => u.Name == read.Name && u.Owner != read.Owner && classes.Values.Any(c => c.Contains(u.Owner))).ToList();
-                    if (set.Count > 0 && !set.Any(u => widget.Value.Contains(u.Owner) && NameFlow.Runs(u.Guard, widget.Key.Name)))
+                    if (set.Count > 0 && !classes.Any(c => c.Value.Contains(read.Owner) && set.Any(u => c.Value.Contains(u.Owner) && NameFlow.Runs(u.Guard, c.Key.Name))))
                         problems.Add(widget.Key.Name + ": " + read.Owner + " reads " + read.Name + "; it is set by " + string.Join(", ", set.Select(u => u.Owner).Distinct()
                             .Select(o => o + " on " + string.Join(", ", classes.Where(c => c.Value.Contains(o)).Select(c => c.Key.Name)))));
                 }
