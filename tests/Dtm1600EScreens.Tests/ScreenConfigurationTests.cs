@@ -281,7 +281,7 @@ namespace Dtm1600EScreens.Tests
             IDPIPackage package;
             DeviceConfiguration configuration = LoadUIConfiguration(out package);
             List<string> problems = Descendants(configuration.GetSection("widgetSection")).OfType<MethodWidgetDefinition>()
-                .SelectMany(w => ScreenRules.WizardProblems(w, t => ScreenMetadata.Definition(package.GetFileAbsoultePath(t.Split(',')[1].Trim()) + ".dll", t.Split(',')[0].Trim()))).ToList();
+                .SelectMany(w => ScreenRules.WizardProblems(w, ClassesOf(package))).ToList();
             Assert.True(problems.Count == 0, string.Join("\n", problems));
         }
 
@@ -296,7 +296,7 @@ namespace Dtm1600EScreens.Tests
             IDPIPackage package;
             DeviceConfiguration configuration = LoadUIConfiguration(out package);
             List<string> problems = ScreenRules.ControllerProblems(ScreenMetadata.Flow(ScreensFile()), configuration.GetSection("widgetSection"),
-                t => ScreenMetadata.Definition(package.GetFileAbsoultePath(t.Split(',')[1].Trim()) + ".dll", t.Split(',')[0].Trim())).ToList();
+                ClassesOf(package)).ToList();
             Assert.True(problems.Count == 0, string.Join("\n", problems));
         }
 
@@ -389,6 +389,14 @@ namespace Dtm1600EScreens.Tests
                     yield return new View { Where = widget.Name + "/" + view.Name, Widget = widget.Name, Definition = view, Types = types, Held = wizard == null ? Controls(view).ToList() : controls };
                 }
             }
+        }
+
+        /// <summary>
+        /// The class each type name of the configuration names, from its assembly's metadata.
+        /// </summary>
+        private static Func<string, Mono.Cecil.TypeDefinition> ClassesOf(IDPIPackage package)
+        {
+            return typeName => ScreenMetadata.Definition(package.GetFileAbsoultePath(typeName.Split(',')[1].Trim()) + ".dll", typeName.Split(',')[0].Trim());
         }
 
         private static Dictionary<string, Mono.Cecil.TypeDefinition> ElementClasses(IDPIPackage package)

@@ -58,6 +58,18 @@ namespace Dtm5700Screens.Tests
         }
 
         /// <summary>
+        /// The class each type name of the configuration names, from its assembly's metadata.
+        /// </summary>
+        private static Func<string, Mono.Cecil.TypeDefinition> ClassesOf(IDPIPackage package)
+        {
+            return typeName =>
+            {
+                string[] type = ClassOf(package, typeName);
+                return ScreenMetadata.Definition(type[0], type[1]);
+            };
+        }
+
+        /// <summary>
         /// Every use case the screens launch is a widget. Each widget (a widget nested in a layout is one of its own) and each
         /// wizard holds, in its layouts, every control its mediators, operations and pages look up (GetControl) and a
         /// control bound to every item they read from it (GetItem); every class it names is a class of its assembly with
@@ -160,7 +172,7 @@ namespace Dtm5700Screens.Tests
         {
             DTMPackage package = Package();
             List<string> problems = LoadUIConfiguration(package).GetSection("widgetSection").Children.OfType<WidgetDefinition>().SelectMany(Scopes).OfType<MethodWidgetDefinition>()
-                .SelectMany(w => ScreenRules.WizardProblems(w, t => ScreenMetadata.Definition(ClassOf(package, t)[0], ClassOf(package, t)[1]))).ToList();
+                .SelectMany(w => ScreenRules.WizardProblems(w, ClassesOf(package))).ToList();
             Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
         }
 
@@ -174,7 +186,7 @@ namespace Dtm5700Screens.Tests
         {
             DTMPackage package = Package();
             List<string> problems = ScreenRules.ControllerProblems(ScreenMetadata.Flow(package.GetFileAbsoultePath("SOLRELIO.DTM5700BL") + ".dll"),
-                LoadUIConfiguration(package).GetSection("widgetSection"), t => ScreenMetadata.Definition(ClassOf(package, t)[0], ClassOf(package, t)[1])).ToList();
+                LoadUIConfiguration(package).GetSection("widgetSection"), ClassesOf(package)).ToList();
             Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
         }
 

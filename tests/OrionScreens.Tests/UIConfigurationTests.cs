@@ -50,6 +50,14 @@ namespace OrionScreens.Tests
             return configuration;
         }
 
+        /// <summary>
+        /// The class each type name of the configuration names, as its type loader finds it (null where it finds none).
+        /// </summary>
+        private static Func<string, Mono.Cecil.TypeDefinition> ClassesOf(DeviceConfiguration configuration)
+        {
+            return typeName => configuration.TypeLoader.LoadType(typeName) == null ? null : ScreenMetadata.Definition(configuration.TypeLoader.LoadType(typeName));
+        }
+
         private static IEnumerable<ElementDefinition> Descendants(IConfigurationElement element)
         {
             foreach (IConfigurationElement child in ((ConfigurationElement)element).Children)
@@ -308,9 +316,8 @@ namespace OrionScreens.Tests
             foreach (string[] package in Packages)
             {
                 DeviceConfiguration configuration = Load(package[0], "UIConfiguration.xml");
-                Func<string, Mono.Cecil.TypeDefinition> classOf = t => configuration.TypeLoader.LoadType(t) == null ? null : ScreenMetadata.Definition(configuration.TypeLoader.LoadType(t));
                 problems.AddRange(Descendants(configuration.GetSection("widgetSection")).OfType<MethodWidgetDefinition>()
-                    .SelectMany(w => ScreenRules.WizardProblems(w, classOf)).Select(p => package[0] + " " + p));
+                    .SelectMany(w => ScreenRules.WizardProblems(w, ClassesOf(configuration))).Select(p => package[0] + " " + p));
             }
             Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
         }
@@ -327,8 +334,7 @@ namespace OrionScreens.Tests
             foreach (string[] package in Packages)
             {
                 DeviceConfiguration configuration = Load(package[0], "UIConfiguration.xml");
-                Func<string, Mono.Cecil.TypeDefinition> classOf = t => configuration.TypeLoader.LoadType(t) == null ? null : ScreenMetadata.Definition(configuration.TypeLoader.LoadType(t));
-                problems.AddRange(ScreenRules.ControllerProblems(Flow(), configuration.GetSection("widgetSection"), classOf).Select(p => package[0] + " " + p));
+                problems.AddRange(ScreenRules.ControllerProblems(Flow(), configuration.GetSection("widgetSection"), ClassesOf(configuration)).Select(p => package[0] + " " + p));
             }
             Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
         }

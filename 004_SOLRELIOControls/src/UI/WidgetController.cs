@@ -539,9 +539,13 @@ namespace SOLRELIO.UI
         private ItemValueCollection DeviceItems(ItemValueCollection items)
         {
             ItemValueCollection values = new ItemValueCollection();
-            foreach (ItemValue value in items.Where(value => GetItem(value.Name) == null || GetItem(value.Name).IsDeviceItem))
+            foreach (ItemValue value in items)
             {
-                values.Add(value);
+                DataItem item = GetItem(value.Name);
+                if (item == null || item.IsDeviceItem)
+                {
+                    values.Add(value);
+                }
             }
             return values;
         }
