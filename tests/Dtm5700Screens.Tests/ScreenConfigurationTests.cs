@@ -219,6 +219,32 @@ namespace Dtm5700Screens.Tests
         }
 
         /// <summary>
+        /// Each control a class of a widget or wizard looks up and casts to a kind (as ButtonControl, a member of one) is of
+        /// that kind (ScreenRules.KindProblems): the class its element type builds is that type or derives from it; an item
+        /// whose Checked it reads is bound by a control that sets Checked.
+        /// </summary>
+        [Fact]
+        public void EveryControlTheScreensCastIsOfThatKind()
+        {
+            DTMPackage package = Package();
+            NameFlow flow = ScreenMetadata.Flow(package.GetFileAbsoultePath("SOLRELIO.DTM5700BL") + ".dll");
+            Dictionary<string, Mono.Cecil.TypeDefinition> classes = ScreenRules.ElementClasses(PackageName + "/UI5700.xml", "ControlTemplates.xaml", "SOLRELIO.Controls.dll");
+            List<string> problems = new List<string>();
+            int found = 0;
+            foreach (WidgetDefinition widget in LoadUIConfiguration(package).GetSection("widgetSection").Children.OfType<WidgetDefinition>().SelectMany(Scopes))
+            {
+                List<ControlDefinition> controls = Own(widget).OfType<ControlDefinition>().ToList();
+                foreach (string type in Own(widget).Where(e => !string.IsNullOrEmpty(e.Type)).Select(e => ClassOf(package, e.Type)[1]).Distinct())
+                {
+                    problems.AddRange(ScreenRules.KindProblems(flow, type, widget.Name, controls, classes).Select(p => widget.Name + ": " + p));
+                    found += flow.Results.Count(r => r.Owner == type && r.Lookup == "GetControl" && r.Kind.StartsWith("SOLRELIO."));
+                }
+            }
+            Assert.True(found > 0, "no control looked up and cast found");
+            Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems.Distinct()));
+        }
+
+        /// <summary>
         /// The enumerations the screens name (GetEnumeration) are in the client configuration; the items they cast as
         /// EnumDataItem and those of the SelectControls are EnumVariables of its enumerations.
         /// </summary>
