@@ -207,6 +207,18 @@ namespace Dtm1600EScreens.Tests
         }
 
         /// <summary>
+        /// Each control of the screens is given what its class needs to be shown, wired and typed into (ScreenRules.ControlProblems).
+        /// </summary>
+        [Fact]
+        public void EachControlIsGivenWhatItsClassNeeds()
+        {
+            IDPIPackage package;
+            LoadUIConfiguration(out package);
+            List<string> problems = ScreenRules.ControlProblems(package.GetFileAbsoultePath("DTM1600EUI.xml"), ScreenDevice.PackageName + "/FDADevice_V0.xml", ElementClasses(package)).ToList();
+            Assert.True(problems.Count == 0, string.Join("\n", problems));
+        }
+
+        /// <summary>
         /// The enumerations the screens name (GetEnumeration) are in the client configuration; the items they cast as
         /// EnumDataItem and those of the SelectControls are EnumVariables of its enumerations.
         /// </summary>

@@ -237,6 +237,17 @@ namespace Dtm5700Screens.Tests
         }
 
         /// <summary>
+        /// Each control of the screens is given what its class needs to be shown, wired and typed into (ScreenRules.ControlProblems).
+        /// </summary>
+        [Fact]
+        public void EachControlIsGivenWhatItsClassNeeds()
+        {
+            List<string> problems = ScreenRules.ControlProblems(PackageName + "/UI5700.xml", PackageName + "/FDADevice_V0.xml",
+                ScreenRules.ElementClasses(PackageName + "/UI5700.xml", "ControlTemplates.xaml", "SOLRELIO.Controls.dll")).ToList();
+            Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
+        }
+
+        /// <summary>
         /// No item whose value the screens parse as a number from its text (ushort.TryParse, Convert.ToInt16 of a string) or
         /// compare as text with a number, and read as a Bool nowhere, is a Bool of the client configuration: a Bool reads
         /// "True" or "False".

@@ -259,6 +259,17 @@ namespace OrionScreens.Tests
         }
 
         /// <summary>
+        /// Each control of each DTM's screens is given what its class needs to be shown, wired and typed into (ScreenRules.ControlProblems).
+        /// </summary>
+        [Fact]
+        public void EachControlIsGivenWhatItsClassNeeds()
+        {
+            List<string> problems = Packages.SelectMany(package => ScreenRules.ControlProblems(package[0] + "/UIConfiguration.xml", package[0] + "/FDADevice_V0.xml",
+                ScreenRules.ElementClasses(package[0] + "/UIConfiguration.xml", "ControlTemplates.xaml", "SOLRELIO.Controls.dll")).Select(p => package[0] + ": " + p)).ToList();
+            Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
+        }
+
+        /// <summary>
         /// The enumerations each DTM's screens name (GetEnumeration) are in its client configuration; the items they cast
         /// as EnumDataItem and those of its SelectControls are EnumVariables of its enumerations.
         /// </summary>

@@ -323,6 +323,52 @@ namespace Shared
             return problems.Distinct();
         }
 
+        /// <summary>
+        /// Each element of the UI configuration's widgetSection is given what its control class's Initialize needs (classes:
+        /// ElementClasses; the client configuration's variables with a unit): a button its horizontalAlignment (else it is
+        /// hidden and never wired), a text or select control a labelled definition (TextDefinition and SelectDefinition draw
+        /// it plain, label collapsed) and showUnit where its unitItem or item gives a unit, a StaticTextBlock its fontWeight
+        /// (else it throws), a GroupBoxLayout its child, each state of an ImageStateControl its imageSource, a radio button
+        /// its dataItem and groupName, an editable TextControl its dataItem (typing into it reads the item).
+        /// </summary>
+        public static IEnumerable<string> ControlProblems(string configurationFile, string clientFile, IDictionary<string, TypeDefinition> classes)
+        {
+            XElement root = XDocument.Load(Path.Combine(Bin, configurationFile), LoadOptions.SetLineInfo).Root;
+            Dictionary<string, string> definitions = root.Element("configurationElementTypeSection").Elements("add")
+                .ToDictionary(a => (string)a.Attribute("name"), a => ((string)a.Attribute("type")).Split(',')[0].Trim());
+            HashSet<string> withUnit = new HashSet<string>(XDocument.Load(Path.Combine(Bin, clientFile)).Descendants().Where(e => e.Attribute("unit") != null).Select(e => (string)e.Attribute("name")));
+            List<string> problems = new List<string>();
+            foreach (XElement element in root.Element("widgetSection").Descendants())
+            {
+                TypeDefinition type;
+                if (!classes.TryGetValue(element.Name.LocalName, out type) || type == null)
+                    continue;
+                Func<string, bool> isA = name => ScreenMetadata.IsA(type, "SOLRELIO.Controls." + name) || type.Name == name;
+                Func<string, bool> lacks = attribute => string.IsNullOrEmpty((string)element.Attribute(attribute));
+                string definition;
+                definitions.TryGetValue(element.Name.LocalName, out definition);
+                string where = element.Name.LocalName + " " + (string)element.Attribute("name") + " (line " + ((System.Xml.IXmlLineInfo)element).LineNumber + ")";
+                if (isA("ButtonControl") && lacks("horizontalAlignment"))
+                    problems.Add(where + " has no horizontalAlignment: hidden and not wired");
+                if ((isA("TextControl") || isA("SelectControl") || isA("EnumTextBox") || isA("PVTextControl"))
+                    && (definition == "SOLRELIO.Common.TextDefinition" || definition == "SOLRELIO.Common.SelectDefinition"))
+                    problems.Add(element.Name.LocalName + " is drawn plain by " + definition + ": its label is collapsed");
+                if ((!lacks("unitItem") || withUnit.Contains((string)element.Attribute("dataItem") ?? "")) && !string.Equals((string)element.Attribute("showUnit"), "True", StringComparison.OrdinalIgnoreCase) && ScreenMetadata.IsA(type, "SOLRELIO.Controls.DataControl"))
+                    problems.Add(where + " has a unit but no showUnit=\"True\"");
+                if (isA("StaticTextBlock") && lacks("fontWeight"))
+                    problems.Add(where + " has no fontWeight: Initialize throws");
+                if (isA("GroupBoxLayout") && !element.HasElements)
+                    problems.Add(where + " holds nothing: it reads Children[0]");
+                if (isA("ImageStateControl"))
+                    problems.AddRange(element.Elements().Where(e => string.IsNullOrEmpty((string)e.Attribute("imageSource"))).Select(e => where + ": its state " + (string)e.Attribute("name") + " has no imageSource"));
+                if (isA("SOLRELIORadioButton") && (lacks("dataItem") || lacks("groupName")))
+                    problems.Add(where + " has no " + (lacks("dataItem") ? "dataItem" : "groupName"));
+                if (isA("TextControl") && lacks("dataItem") && !string.Equals((string)element.Attribute("enabled"), "False", StringComparison.OrdinalIgnoreCase))
+                    problems.Add(where + " is editable without a dataItem: typing into it throws");
+            }
+            return problems.Distinct();
+        }
+
         private static IEnumerable<IConfigurationElement> Within(IConfigurationElement element, Func<IConfigurationElement, bool> into)
         {
             foreach (IConfigurationElement child in element.Children)
