@@ -4,6 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using System.Threading;
+using System.Xml.Serialization;
+using SOLRELIO.Common;
+using SOLRELIO.Data;
 using SOLRELIO.Client;
 using SOLRELIO.DTM;
 using SOLRELIO.DTM1600E;
@@ -184,6 +187,42 @@ namespace Dtm1600E.Tests
         {
             int address = RegisterOf(itemName);
             return new[] { frame.Register(address), frame.Register(address + 1) };
+        }
+
+        /// <summary>
+        /// ModbusDataValue as the Modbus data screens write it (ModbusConfigurationMediator, Read/WriteModbusOverHartDataOperation):
+        /// the request serialized, with the data to write or without it for the read that follows.
+        /// </summary>
+        private static ItemValueCollection ModbusRequest(int address, object data)
+        {
+            var request = new SerializableDictionary<string, object> { { "DataType", "UInt16" }, { "StartingAddress", address }, { "AddressType", "HoldingRegister" }, { "DataLength", 2 } };
+            if (data != null)
+                request["Data"] = data;
+            var text = new StringWriter();
+            new XmlSerializer(typeof(SerializableDictionary<string, object>)).Serialize(text, request);
+            return new ItemValueCollection { new ItemValue("ModbusDataValue", text.ToString()) };
+        }
+
+        [Fact]
+        public void AModbusDataWriteReachesTheChosenHoldingRegisterAndIsReadBack()
+        {
+            using (var frame = new Dtm1600EFrame())
+            {
+                frame.Start();
+                Assert.True(frame.Session.Connect());
+                var device = (ClientFDADevice)((GenericDeviceDTM)frame.Session.Dtm).DtmBase.SOLRELIOApp.Device;
+                ItemResultCollection written;
+                DiagnosticInfoCollection diagnostics;
+                ItemValueResultCollection read;
+
+                device.Write(new OperationContext(), ModbusRequest(500, "1234"), out written, out diagnostics);
+                Assert.Equal(1234, frame.Register(500));
+
+                frame.SetRegister(500, 4321);
+                device.Write(new OperationContext(), ModbusRequest(500, null), out written, out diagnostics);
+                device.Read(new OperationContext(), new ItemCollection { new Item("ModbusDataValue") }, out read, out diagnostics);
+                Assert.Equal("4321", Convert.ToString(read["ModbusDataValue"].Value));
+            }
         }
 
         [Fact]

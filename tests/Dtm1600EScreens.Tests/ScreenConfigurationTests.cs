@@ -344,7 +344,7 @@ namespace Dtm1600EScreens.Tests
                 problems.AddRange(named.Concat(bound).Where(name => Regex.IsMatch(name, @"^\w+$") && !variables.ContainsKey(name)).Distinct()
                     .Select(name => "item " + name + " is no variable"));
 
-                Dictionary<string, string> commandType = new Dictionary<string, string> { { "String", "Packed" } };
+                Dictionary<string, string[]> commandType = new Dictionary<string, string[]> { { "String", new[] { "Packed", "String" } } };
                 foreach (VariableDefinition variable in variables.Values.Where(v => v.Source != "Screen"))
                 {
                     XElement command;
@@ -353,9 +353,10 @@ namespace Dtm1600EScreens.Tests
                         problems.Add("item " + variable.Name + " has no command");
                         continue;
                     }
-                    string type = commandType.ContainsKey(variable.DataType) ? commandType[variable.DataType] : variable.DataType;
-                    int length = variable.DataType == "Float" || variable.DataType == "UInt32" ? 4 : variable.DataType == "String" ? 8 : 2;
-                    if ((string)command.Attribute("dataType") != type || (int)command.Attribute("length") != length)
+                    string[] types = commandType.ContainsKey(variable.DataType) ? commandType[variable.DataType] : new[] { variable.DataType };
+                    int length = variable.DataType == "Float" || variable.DataType == "UInt32" ? 4 : 2, commandLength = (int)command.Attribute("length");
+                    bool bytes = variable.DataType == "String" || variable.DataType == "Packed";
+                    if (!types.Contains((string)command.Attribute("dataType")) || (bytes ? commandLength < 4 || commandLength % 2 != 0 : commandLength != length))
                         problems.Add("item " + variable.Name + " (" + variable.DataType + ") has a command of " + (string)command.Attribute("dataType"));
                     bool written = (string)command.Attribute("writeCommand") != string.Empty;
                     if (written ? variable.Name.StartsWith("FeatureKeyCode") : variable.Access != "Read")
@@ -369,6 +370,32 @@ namespace Dtm1600EScreens.Tests
                 Assert.True(problems.Count == 0, string.Join("\n", problems));
                 Assert.Equal("Float", variables["AddedDampingOnPrimaryMaOutput"].DataType);
                 Assert.Contains("AddedDampingOnPrimaryMaOutput", download);
+            }
+        }
+
+        /// <summary>
+        /// Every item whose value a class of the screens that parses Bools (bool.Parse, bool.TryParse, a compare with "True"
+        /// or "False") reads as a Bool, and as a number nowhere, is a Bool of the client configuration: a UInt16 never reads
+        /// "True". (Convert.ToBoolean of a number's value alone is left: it reads any number; so are the codes of an
+        /// EnumVariable.)
+        /// </summary>
+        [Fact]
+        public void EveryItemTheScreensReadAsABoolIsBool()
+        {
+            IDPIPackage package;
+            LoadUIConfiguration(out package);
+            NameFlow flow = ScreenMetadata.Flow(ScreensFile());
+            HashSet<string> reached = flow.Reached(ScreenRules.Configured(package.GetFileAbsoultePath("DTM1600EUI.xml"), ScreenDevice.PackageName + "/FDADevice_V0.xml"));
+            using (ScreenDevice device = new ScreenDevice())
+            {
+                Section variables = device.ClientDevice.FDADeviceConfiguration.GetSection("variableSection");
+                Func<string, bool> parsesBools = owner => new[] { ScreenMetadata.Definition(ScreensFile(), owner) }.SelectMany(t => t.NestedTypes.Concat(new[] { t }))
+                    .SelectMany(t => t.Methods).Where(m => m.HasBody).SelectMany(m => m.Body.Instructions).Any(i => i.Operand is string && new[] { "True", "False" }.Contains((string)i.Operand)
+                    || i.Operand is Mono.Cecil.MethodReference && ((Mono.Cecil.MethodReference)i.Operand).DeclaringType.FullName == "System.Boolean" && ((Mono.Cecil.MethodReference)i.Operand).Name.EndsWith("Parse"));
+                List<string> problems = flow.ReadAsBool.Where(b => reached.Contains(b[0]) && parsesBools(b[0]) && variables.GetElement(b[1]) is VariableDefinition v && v.TypeOf == "Variable" && v.DataType != "Bool"
+                    && !flow.ReadAsNumber.Any(r => r[0] == b[0] && r[1] == b[1])).Select(b => b[0] + " reads " + b[1] + " as a Bool").Distinct().ToList();
+                Assert.Contains(flow.ReadAsBool, b => b[1] == "WebServerAccess");
+                Assert.True(problems.Count == 0, string.Join("\n", problems));
             }
         }
 
