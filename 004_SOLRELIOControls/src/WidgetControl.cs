@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using SOLRELIO.Common;
@@ -56,7 +58,7 @@ namespace SOLRELIO.Controls
 
         public bool IsDirty
         {
-            get { return Controller != null && Controller.IsDirty; }
+            get { return (Controller != null && Controller.IsDirty) || NestedWidgets(ControlList).Any(widget => widget.IsDirty); }
         }
 
         public bool Enabled
@@ -163,19 +165,30 @@ namespace SOLRELIO.Controls
             return true;
         }
 
+        /// <summary>
+        /// Writes the changed items of this widget and of the widgets its layout holds.
+        /// </summary>
         public virtual void Save()
         {
             if (Controller != null)
             {
                 Controller.WriteHotItems();
             }
+            foreach (IWidget widget in NestedWidgets(ControlList))
+            {
+                widget.Save();
+            }
         }
 
         /// <summary>
-        /// Puts every changed item back to the value the device holds.
+        /// Puts every changed item, here and in the widgets its layout holds, back to the value the device holds.
         /// </summary>
         public virtual void CancelChanges()
         {
+            foreach (IWidget widget in NestedWidgets(ControlList))
+            {
+                widget.CancelChanges();
+            }
             WidgetController controller = Controller as WidgetController;
             if (controller != null)
             {
@@ -193,7 +206,10 @@ namespace SOLRELIO.Controls
         /// </summary>
         public virtual void Close()
         {
-            CloseNestedWidgets(ControlList);
+            foreach (IWidget widget in NestedWidgets(ControlList))
+            {
+                widget.Close();
+            }
             WidgetController controller = Controller as WidgetController;
             if (controller != null)
             {
@@ -209,21 +225,27 @@ namespace SOLRELIO.Controls
             }
         }
 
-        private static void CloseNestedWidgets(ControlCollection controls)
+        /// <summary>
+        /// The widgets the layout holds (not those nested in them: each widget takes in its own).
+        /// </summary>
+        private static IEnumerable<IWidget> NestedWidgets(ControlCollection controls)
         {
             if (controls == null)
             {
-                return;
+                yield break;
             }
             foreach (IControl control in controls)
             {
                 if (control is IWidget)
                 {
-                    control.Close();
+                    yield return (IWidget)control;
                 }
                 else if (control is IContainerControl)
                 {
-                    CloseNestedWidgets(((IContainerControl)control).ControlList);
+                    foreach (IWidget widget in NestedWidgets(((IContainerControl)control).ControlList))
+                    {
+                        yield return widget;
+                    }
                 }
             }
         }

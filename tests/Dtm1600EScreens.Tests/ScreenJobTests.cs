@@ -6,6 +6,7 @@ using System.Reflection.Emit;
 using System.Threading;
 using SOLRELIO.Client;
 using SOLRELIO.Common;
+using SOLRELIO.Controls;
 using SOLRELIO.Data;
 using SOLRELIO.DeviceUI;
 using SOLRELIO.DeviceUI.Mediators;
@@ -27,14 +28,15 @@ namespace Dtm1600EScreens.Tests
         private readonly ScreenDevice _Device = new ScreenDevice();
 
         /// <summary>
-        /// Mono has no WPF: the two of its names that the widget controller and the mediators' code need to load (the
-        /// controller's ParentWindow, a Window; the message boxes' MessageBoxImage) resolve to empty types; nothing of
-        /// WPF runs.
+        /// Mono has no WPF: the names of it that the widgets (their base, UserControl), the widget controller and the
+        /// mediators' code need to load (the controller's ParentWindow, a Window; the message boxes' MessageBoxImage)
+        /// resolve to empty types; nothing of WPF runs.
         /// </summary>
         static ScreenJobTests()
         {
             AssemblyBuilder wpf = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("PresentationFramework"), AssemblyBuilderAccess.Run);
             ModuleBuilder module = wpf.DefineDynamicModule("PresentationFramework");
+            module.DefineType("System.Windows.Controls.UserControl", TypeAttributes.Public).CreateType();
             module.DefineType("System.Windows.Window", TypeAttributes.Public).CreateType();
             module.DefineEnum("System.Windows.MessageBoxImage", TypeAttributes.Public, typeof(int)).CreateType();
             AppDomain.CurrentDomain.AssemblyResolve += (sender, args) => args.Name.StartsWith("PresentationFramework,") ? wpf : null;
@@ -223,6 +225,37 @@ namespace Dtm1600EScreens.Tests
                 Assert.Equal(-0.1f, _Device.ClientDevice.ReadValue<float>("PointLinearizationCorr2"), 5);
                 Assert.Equal(0.02f, _Device.ClientDevice.ReadValue<float>("PointLinearizationCorr3"), 5);
             }
+        }
+
+        /// <summary>
+        /// The main screen and the display variables widget its layout nests, as the control factory builds them (the
+        /// nested widget in the main widget's control list, each with its own controller; WidgetControl by its type and
+        /// through the interfaces the hosts use): an edit on the nested widget is a change of the main screen (its close
+        /// asks), and the main screen's save writes it to the device.
+        /// </summary>
+        [Fact]
+        public void AnEditOnANestedWidgetIsTheMainScreensChangeAndItsSaveWritesIt()
+        {
+            DeviceConfiguration configuration = new DeviceConfiguration(_Device.TypeLoader, ScreenDevice.Log);
+            Assert.True(configuration.Load(_Device.Package.GetFileAbsoultePath("DTM1600EUI.xml")));
+            WidgetDefinition definition = configuration.GetWidgetDefinition("DTM1600EMain");
+            IControl main = (IControl)Activator.CreateInstance(typeof(WidgetControl));
+            main.Definition = definition;
+            main.Device = _Device.ClientDevice;
+            main.Initialize();
+            IControl nested = (IControl)Activator.CreateInstance(typeof(WidgetControl));
+            nested.Definition = definition.GetElement("View").Children.Single().GetElement("DisplayvariablesWidget") as WidgetDefinition;
+            nested.Device = _Device.ClientDevice;
+            ((IContainerControl)main).ControlList.Add(nested);
+            nested.Initialize();
+            nested.Controller.GetOrCreateBindableDataItem("DisplayProcessVariable1");
+
+            nested.Controller.SetUserValue("DisplayProcessVariable1", "Density");
+
+            Assert.True(((IWidget)main).IsDirty);
+            ((IWidget)main).Save();
+            Assert.Equal(3, _Device.Registers("DisplayProcessVariable1", 1)[0]);
+            Assert.False(((IWidget)main).IsDirty);
         }
 
         /// <summary>

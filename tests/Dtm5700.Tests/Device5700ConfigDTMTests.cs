@@ -1,8 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml.Linq;
 using Jigfdt.Fdt100;
+using SOLRELIO.DTM5700;
 using StandIns.FdtFrame;
 using Xunit;
 
@@ -119,6 +121,27 @@ namespace Dtm5700.Tests
                 ((IDtmSingleDeviceDataAccess)frame.Session.Dtm).ReadRequest("licence", "<ItemSelectionList><ItemSelection name=\"FeatureKeyCodeLicense\" /></ItemSelectionList>");
                 XElement item = XElement.Parse(frame.Session.Container.WaitResponse("licence", FrameSession.Timeout)).Element("Item");
                 Assert.Equal("0", (string)item.Attribute("value"));
+            }
+        }
+
+        /// <summary>
+        /// API licensed (bit 0x08) and off; a user enables it: the feature follows the item to on and stays on.
+        /// </summary>
+        [Fact]
+        public void ApiStaysOnAfterItIsEnabled()
+        {
+            using (var frame = new Dtm5700Frame("var.FeatureKeyCodePermanentLicense=8"))
+            {
+                frame.Start();
+                Assert.True(frame.Session.Connect());
+                var dtm = (I5700DeviceDtm)frame.Session.Dtm;
+                Assert.True(SpinWait.SpinUntil(() => dtm.IsAllFeaturesInitialized(0), 10000));
+                Assert.False(dtm.IsFeatureEnabled(0, "IsAPICoilEnabled"));
+
+                var result = frame.Session.Write(new[] { new System.Collections.Generic.KeyValuePair<string, string>("enable_api", "1") });
+
+                Assert.Equal("Good", result["enable_api"]);
+                Assert.True(SpinWait.SpinUntil(() => dtm.IsFeatureEnabled(0, "IsAPICoilEnabled"), 5000));
             }
         }
 
