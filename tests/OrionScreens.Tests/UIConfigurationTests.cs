@@ -25,7 +25,7 @@ namespace OrionScreens.Tests
     /// control a page, mediator or operation looks up is a control of its widget and every item it reads, writes or
     /// handles is bound by a control of its widget; every widget and page view is a layout holding its controls, the
     /// last page of a path is marked unless its code goes on into a further path, and every bound item is a variable
-    /// of the DTM's client configuration with its data type and a read command in its HART configuration.
+    /// of the DTM's client configuration with its data type and, unless it is a screen item, a read command in its HART configuration.
     /// </summary>
     public class UIConfigurationTests
     {
@@ -176,7 +176,7 @@ namespace OrionScreens.Tests
                 {
                     VariableDefinition variable = client.GetSection("variableSection").GetElement(item) as VariableDefinition;
                     Func<string, bool> carries = part => commands.Any(c => c.Elements(part).Elements().Any(p => (string)p.Attribute("name") == item));
-                    if (variable == null || string.IsNullOrEmpty(variable.DataType) || !carries("Reply"))
+                    if (variable == null || string.IsNullOrEmpty(variable.DataType) || (variable.Source != "Screen" && !carries("Reply")))
                     {
                         problems.Add(package[0] + ": the item " + item + " is no variable with a data type and a HART read command");
                     }
