@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
-using System.Reflection.Emit;
 using System.Threading;
 using SOLRELIO.Client;
 using SOLRELIO.Common;
@@ -14,6 +13,7 @@ using SOLRELIO.DTM1600RALTEVIO;
 using SOLRELIO.EthernetIP;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
+using Shared;
 using Xunit;
 
 namespace Dtm1600EScreens.Tests
@@ -27,19 +27,9 @@ namespace Dtm1600EScreens.Tests
     {
         private readonly ScreenDevice _Device = new ScreenDevice();
 
-        /// <summary>
-        /// Mono has no WPF: the names of it that the widgets (their base, UserControl), the widget controller and the
-        /// mediators' code need to load (the controller's ParentWindow, a Window; the message boxes' MessageBoxImage)
-        /// resolve to empty types; nothing of WPF runs.
-        /// </summary>
         static ScreenJobTests()
         {
-            AssemblyBuilder wpf = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("PresentationFramework"), AssemblyBuilderAccess.Run);
-            ModuleBuilder module = wpf.DefineDynamicModule("PresentationFramework");
-            module.DefineType("System.Windows.Controls.UserControl", TypeAttributes.Public).CreateType();
-            module.DefineType("System.Windows.Window", TypeAttributes.Public).CreateType();
-            module.DefineEnum("System.Windows.MessageBoxImage", TypeAttributes.Public, typeof(int)).CreateType();
-            AppDomain.CurrentDomain.AssemblyResolve += (sender, args) => args.Name.StartsWith("PresentationFramework,") ? wpf : null;
+            WpfStandIns.Install();
         }
 
         public void Dispose()

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
-using System.Reflection.Emit;
 using StandIns.FdtFrame;
 
 namespace Orion.Tests
@@ -22,18 +20,9 @@ namespace Orion.Tests
         public readonly FrameSession Session;
         private readonly string _ProgId;
 
-        /// <summary>
-        /// Mono has no WPF: the two of its names that the widget controller's and the mediators' code need to load (the
-        /// controller's ParentWindow, a Window; the message boxes' MessageBoxImage) resolve to empty types, before any
-        /// DTM of a session has looked for them; nothing of WPF runs.
-        /// </summary>
         static OrionFrame()
         {
-            AssemblyBuilder wpf = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("PresentationFramework"), AssemblyBuilderAccess.Run);
-            ModuleBuilder module = wpf.DefineDynamicModule("PresentationFramework");
-            module.DefineType("System.Windows.Window", TypeAttributes.Public).CreateType();
-            module.DefineEnum("System.Windows.MessageBoxImage", TypeAttributes.Public, typeof(int)).CreateType();
-            AppDomain.CurrentDomain.AssemblyResolve += (sender, args) => args.Name.StartsWith("PresentationFramework,") ? wpf : null;
+            Shared.WpfStandIns.Install();
         }
 
         private OrionFrame(string progId, string package, string[] device, string[] settings)
