@@ -228,7 +228,7 @@ namespace Dtm5700Screens.Tests
         {
             DTMPackage package = Package();
             NameFlow flow = ScreenMetadata.Flow(package.GetFileAbsoultePath("SOLRELIO.DTM5700BL") + ".dll");
-            Dictionary<string, Mono.Cecil.TypeDefinition> classes = ScreenRules.ElementClasses(PackageName + "/UI5700.xml", "ControlTemplates.xaml", "SOLRELIO.Controls.dll");
+            Dictionary<string, Mono.Cecil.TypeDefinition> classes = ElementClasses();
             List<string> problems = new List<string>();
             int found = 0;
             foreach (WidgetDefinition widget in LoadUIConfiguration(package).GetSection("widgetSection").Children.OfType<WidgetDefinition>().SelectMany(Scopes))
@@ -258,7 +258,7 @@ namespace Dtm5700Screens.Tests
             NameFlow flow = ScreenMetadata.Flow(package.GetFileAbsoultePath("SOLRELIO.DTM5700BL") + ".dll");
             Assert.Contains(flow.Uses, u => u.Call.Name == "GetEnumeration");
             Assert.Contains(flow.Results, r => r.Kind == typeof(SOLRELIO.Data.EnumDataItem).FullName);
-            IEnumerable<string> problems = ScreenRules.EnumerationProblems(flow, Configured(), client, controls, ScreenRules.ElementClasses(PackageName + "/UI5700.xml", "ControlTemplates.xaml", "SOLRELIO.Controls.dll"));
+            IEnumerable<string> problems = ScreenRules.EnumerationProblems(flow, Configured(), client, controls, ElementClasses());
             Assert.True(!problems.Any(), string.Join(Environment.NewLine, problems));
         }
 
@@ -269,7 +269,7 @@ namespace Dtm5700Screens.Tests
         public void EachControlIsGivenWhatItsClassNeeds()
         {
             List<string> problems = ScreenRules.ControlProblems(PackageName + "/UI5700.xml", PackageName + "/FDADevice_V0.xml",
-                ScreenRules.ElementClasses(PackageName + "/UI5700.xml", "ControlTemplates.xaml", "SOLRELIO.Controls.dll")).ToList();
+                ElementClasses()).ToList();
             Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
         }
 
@@ -464,6 +464,11 @@ namespace Dtm5700Screens.Tests
         /// <summary>
         /// The classes the UI and client configurations name (the screens' code runs from these).
         /// </summary>
+        private static Dictionary<string, Mono.Cecil.TypeDefinition> ElementClasses()
+        {
+            return ScreenRules.ElementClasses(PackageName + "/UI5700.xml", "ControlTemplates.xaml", "SOLRELIO.Controls.dll");
+        }
+
         private static List<string> Configured()
         {
             return ScreenRules.Configured(PackageName + "/UI5700.xml", PackageName + "/FDADevice_V0.xml").ToList();

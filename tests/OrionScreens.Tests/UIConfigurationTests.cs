@@ -189,6 +189,11 @@ namespace OrionScreens.Tests
             Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
         }
 
+        private static Dictionary<string, Mono.Cecil.TypeDefinition> ElementClasses(string package)
+        {
+            return ScreenRules.ElementClasses(package + "/UIConfiguration.xml", "ControlTemplates.xaml", "SOLRELIO.Controls.dll");
+        }
+
         private static NameFlow Flow()
         {
             return ScreenMetadata.Flow(new[] { "SOLRELIO.DTMOrion", "SOLRELIO.OrionGDMBL", "SOLRELIO.OrionSGMBL" }.Select(a => System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, a + ".dll")).ToArray());
@@ -247,7 +252,7 @@ namespace OrionScreens.Tests
             int found = 0;
             foreach (string[] package in Packages)
             {
-                Dictionary<string, Mono.Cecil.TypeDefinition> classes = ScreenRules.ElementClasses(package[0] + "/UIConfiguration.xml", "ControlTemplates.xaml", "SOLRELIO.Controls.dll");
+                Dictionary<string, Mono.Cecil.TypeDefinition> classes = ElementClasses(package[0]);
                 foreach (Tuple<string, string, List<ControlDefinition>> used in Classes(package[0]))
                 {
                     problems.AddRange(ScreenRules.KindProblems(Flow(), used.Item2, used.Item1, used.Item3, classes).Select(p => package[0] + " " + used.Item1 + ": " + p));
@@ -265,7 +270,7 @@ namespace OrionScreens.Tests
         public void EachControlIsGivenWhatItsClassNeeds()
         {
             List<string> problems = Packages.SelectMany(package => ScreenRules.ControlProblems(package[0] + "/UIConfiguration.xml", package[0] + "/FDADevice_V0.xml",
-                ScreenRules.ElementClasses(package[0] + "/UIConfiguration.xml", "ControlTemplates.xaml", "SOLRELIO.Controls.dll")).Select(p => package[0] + ": " + p)).ToList();
+                ElementClasses(package[0])).Select(p => package[0] + ": " + p)).ToList();
             Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
         }
 
@@ -286,7 +291,7 @@ namespace OrionScreens.Tests
                 Assert.True(client.Load(package[0] + "/FDADevice_V0.xml"));
                 List<string> owners = ScreenRules.Configured(package[0] + "/UIConfiguration.xml", package[0] + "/FDADevice_V0.xml").ToList();
                 problems.AddRange(ScreenRules.EnumerationProblems(Flow(), owners, client, Descendants(configuration.GetSection("widgetSection")).OfType<ControlDefinition>().ToList(),
-                    ScreenRules.ElementClasses(package[0] + "/UIConfiguration.xml", "ControlTemplates.xaml", "SOLRELIO.Controls.dll")).Select(p => package[0] + ": " + p));
+                    ElementClasses(package[0])).Select(p => package[0] + ": " + p));
             }
             Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
         }
