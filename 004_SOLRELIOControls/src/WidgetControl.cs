@@ -166,13 +166,14 @@ namespace SOLRELIO.Controls
         }
 
         /// <summary>
-        /// Writes the changed items of this widget and of the widgets its layout holds.
+        /// Writes the changed items of this widget and of the widgets its layout holds; after a good write (every
+        /// device item written) nothing is left changed, the screen items the write does not send neither.
         /// </summary>
         public virtual void Save()
         {
-            if (Controller != null)
+            if (Controller != null && StatusCode.IsGood(Controller.WriteHotItems()) && Controller.GetHotItems().All(value => !Controller.GetItem(value.Name).IsDeviceItem))
             {
-                Controller.WriteHotItems();
+                Controller.ClearAllHotItems();
             }
             foreach (IWidget widget in NestedWidgets(ControlList))
             {

@@ -221,7 +221,8 @@ namespace Dtm1600EScreens.Tests
         /// The main screen and the display variables widget its layout nests, as the control factory builds them (the
         /// nested widget in the main widget's control list, each with its own controller; WidgetControl by its type and
         /// through the interfaces the hosts use): an edit on the nested widget is a change of the main screen (its close
-        /// asks), and the main screen's save writes it to the device.
+        /// asks), and the main screen's save writes it to the device and leaves nothing changed, a screen item typed there
+        /// too (else the prompt comes back).
         /// </summary>
         [Fact]
         public void AnEditOnANestedWidgetIsTheMainScreensChangeAndItsSaveWritesIt()
@@ -241,6 +242,8 @@ namespace Dtm1600EScreens.Tests
             nested.Controller.GetOrCreateBindableDataItem("DisplayProcessVariable1");
 
             nested.Controller.SetUserValue("DisplayProcessVariable1", "Density");
+            nested.Controller.GetOrCreateBindableDataItem("Error1");
+            nested.Controller.SetUserValue("Error1", "5");
 
             Assert.True(((IWidget)main).IsDirty);
             ((IWidget)main).Save();
