@@ -329,7 +329,8 @@ namespace Shared
         /// hidden and never wired), a text or select control a labelled definition (TextDefinition and SelectDefinition draw
         /// it plain, label collapsed) and showUnit where its unitItem or item gives a unit, a StaticTextBlock its fontWeight
         /// (else it throws), a GroupBoxLayout its child, each state of an ImageStateControl its imageSource, a radio button
-        /// its dataItem and groupName, an editable TextControl its dataItem (typing into it reads the item).
+        /// its dataItem and groupName, an editable TextControl its dataItem (typing into it reads the item), a TextControl its
+        /// label (ApplyLabels names the field by that alone).
         /// </summary>
         public static IEnumerable<string> ControlProblems(string configurationFile, string clientFile, IDictionary<string, TypeDefinition> classes)
         {
@@ -365,6 +366,8 @@ namespace Shared
                     problems.Add(where + " has no " + (lacks("dataItem") ? "dataItem" : "groupName"));
                 if (isA("TextControl") && lacks("dataItem") && !string.Equals((string)element.Attribute("enabled"), "False", StringComparison.OrdinalIgnoreCase))
                     problems.Add(where + " is editable without a dataItem: typing into it throws");
+                if (isA("TextControl") && lacks("label"))
+                    problems.Add(where + " has no label: DataControl.ApplyLabels leaves its name empty");
             }
             return problems.Distinct();
         }
