@@ -10,6 +10,7 @@ using SOLRELIO.Data;
 using SOLRELIO.Client;
 using SOLRELIO.DTM;
 using SOLRELIO.DTM1600E;
+using SOLRELIO.DTM1600RALTEVIO;
 using StandIns.FdtFrame;
 using Xunit;
 
@@ -222,6 +223,53 @@ namespace Dtm1600E.Tests
                 device.Write(new OperationContext(), ModbusRequest(500, null), out written, out diagnostics);
                 device.Read(new OperationContext(), new ItemCollection { new Item("ModbusDataValue") }, out read, out diagnostics);
                 Assert.Equal("4321", Convert.ToString(read["ModbusDataValue"].Value));
+            }
+        }
+
+        /// <summary>
+        /// "Use default label" of the totalizer screen (AssignDefaultLabel): the device's label text, two characters a
+        /// register, becomes the totalizer's user-defined name.
+        /// </summary>
+        [Fact]
+        public void UseDefaultLabelWritesTheDevicesLabelAsTheTotalizersName()
+        {
+            using (var frame = new Dtm1600EFrame())
+            {
+                frame.Start();
+                Assert.True(frame.Session.Connect());
+                var device = (ClientFDADevice)((GenericDeviceDTM)frame.Session.Dtm).DtmBase.SOLRELIOApp.Device;
+                const string label = "Mass Total";
+                for (int i = 0; i < label.Length; i += 2)
+                    frame.SetRegister(RegisterOf("Totalizer1Devicelabel") + i / 2, (ushort)(label[i] << 8 | label[i + 1]));
+                var operation = new AssignDefaultLabel(null, NLog.LogManager.GetLogger("Dtm1600E.Tests"))
+                {
+                    Device = device,
+                    OperationDefinition = new OperationDefinition { Name = "UseDefaultTotalizer1LabelOperation" }
+                };
+
+                Assert.True(operation.Execute());
+
+                Assert.Equal(label, device.ReadValue<string>("Totalizer1UserDefinedName"));
+            }
+        }
+
+        /// <summary>
+        /// The real-time clock (RealTimeClockMediator writes and reads RTCDate as seconds since 1970): today's date is
+        /// written to the device's two registers and read back.
+        /// </summary>
+        [Fact]
+        public void TodaysDateIsWrittenAsRTCDateSecondsAndReadBack()
+        {
+            uint today = (uint)(DateTime.Today - new DateTime(1970, 1, 1)).TotalSeconds;
+            using (var frame = new Dtm1600EFrame())
+            {
+                frame.Start();
+                Assert.True(frame.Session.Connect());
+
+                Assert.Equal("Good", frame.Session.Write(Value("RTCDate", today.ToString()))["RTCDate"]);
+
+                Assert.Equal(new[] { (ushort)(today >> 16), (ushort)today }, Registers(frame, "RTCDate"));
+                Assert.Equal(today.ToString(), frame.Session.Read("RTCDate")["RTCDate"]);
             }
         }
 
