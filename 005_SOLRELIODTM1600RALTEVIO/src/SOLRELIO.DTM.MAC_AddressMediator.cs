@@ -48,8 +48,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 _Log.Error("MAC_AddressMediator :: AfterSubscribe :  Response value is Null");
                 return;
             }
-            // The branches are exclusive: when MACaddress1 and MACaddress2 both arrive, only
-            // MACaddress1Mask is set, even if MACaddress3 is also present.
+            // MACaddress1 with MACaddress2 gives MACaddress1Mask, MACaddress1 with MACaddress3 gives MACaddress2Mask.
             if (eventArgs.Response.ResultCollection.Contains("MACaddress1") && eventArgs.Response.ResultCollection.Contains("MACaddress2"))
             {
                 // Each part takes three bytes starting at index 1 and prints them as
@@ -58,7 +57,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 string str = Format(eventArgs.Response.ResultCollection["MACaddress1"].Value, 1, 3) + "-" + Format(eventArgs.Response.ResultCollection["MACaddress2"].Value, 1, 3);
                 _DeviceWidget.GetItem("MACaddress1Mask").SetDeviceValue(new ItemValueResult() { Name = "MACaddress1Mask", Value = str });
             }
-            else if (eventArgs.Response.ResultCollection.Contains("MACaddress1") && eventArgs.Response.ResultCollection.Contains("MACaddress3"))
+            if (eventArgs.Response.ResultCollection.Contains("MACaddress1") && eventArgs.Response.ResultCollection.Contains("MACaddress3"))
             {
                 string str = Format(eventArgs.Response.ResultCollection["MACaddress1"].Value, 1, 3) + "-" + Format(eventArgs.Response.ResultCollection["MACaddress3"].Value, 1, 3);
                 _DeviceWidget.GetItem("MACaddress2Mask").SetDeviceValue(new ItemValueResult() { Name = "MACaddress2Mask", Value = str });
