@@ -7,8 +7,6 @@ using System.Threading;
 using System.Xml.Serialization;
 using SOLRELIO.Common;
 using SOLRELIO.Data;
-using SOLRELIO.Client;
-using SOLRELIO.DTM;
 using SOLRELIO.DTM1600E;
 using SOLRELIO.DTM1600RALTEVIO;
 using StandIns.FdtFrame;
@@ -142,7 +140,7 @@ namespace Dtm1600E.Tests
 
                 // The DTM's device watched as the 1600E's device of the user interface is (DTM1600EUIDevice: its
                 // subscription thread runs the manager's subscription), with a one second monitor interval.
-                var device = (ClientFDADevice)((GenericDeviceDTM)frame.Session.Dtm).DtmBase.SOLRELIOApp.Device;
+                var device = frame.Device;
                 var manager = new EthernetIPConfigChangeManager(device, 1, NLog.LogManager.GetLogger("Dtm1600E.Tests"));
                 device.InitializeConfigChangeManager(manager);
                 manager.DeviceConfigurtionChanged += () => { changed.Set(); return true; };
@@ -211,7 +209,7 @@ namespace Dtm1600E.Tests
             {
                 frame.Start();
                 Assert.True(frame.Session.Connect());
-                var device = (ClientFDADevice)((GenericDeviceDTM)frame.Session.Dtm).DtmBase.SOLRELIOApp.Device;
+                var device = frame.Device;
                 ItemResultCollection written;
                 DiagnosticInfoCollection diagnostics;
                 ItemValueResultCollection read;
@@ -237,7 +235,7 @@ namespace Dtm1600E.Tests
             {
                 frame.Start();
                 Assert.True(frame.Session.Connect());
-                var device = (ClientFDADevice)((GenericDeviceDTM)frame.Session.Dtm).DtmBase.SOLRELIOApp.Device;
+                var device = frame.Device;
                 const string label = "Mass Total";
                 for (int i = 0; i < label.Length; i += 2)
                     frame.SetRegister(RegisterOf("Totalizer1Devicelabel") + i / 2, (ushort)(label[i] << 8 | label[i + 1]));

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using SOLRELIO.Client;
+using SOLRELIO.DTM;
 using StandIns.FdtFrame;
 
 namespace Dtm1600E.Tests
@@ -41,6 +43,14 @@ namespace Dtm1600E.Tests
                 Session.InitNew();
             Session.SetLanguage();
             Session.SetCommunication();
+        }
+
+        /// <summary>
+        /// The DTM's own client device (its application's), as the screens and the 1600E's managers work on it.
+        /// </summary>
+        public ClientFDADevice Device
+        {
+            get { return (ClientFDADevice)((GenericDeviceDTM)Session.Dtm).DtmBase.SOLRELIOApp.Device; }
         }
 
         public ushort Register(int address)
