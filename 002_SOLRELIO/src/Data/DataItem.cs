@@ -432,13 +432,11 @@ namespace SOLRELIO.Data
         {
             try
             {
-                SetDeviceValueInternal(itemValueResult.Value);
+                if (IsHot == false)
                 {
-                    if (IsHot == false)
-                    {
-                        Value = itemValueResult.Value;
-                    }
+                    Value = itemValueResult.Value;
                 }
+                SetDeviceValueInternal(itemValueResult.Value);
             }
 
             catch (Exception ex)
@@ -458,12 +456,11 @@ namespace SOLRELIO.Data
             try
             {
                 SOLRELIO.Core.ValueComparer valueComparer = new SOLRELIO.Core.ValueComparer(Definition.DataType, Logger);
-                // The device-changed event fires before DeviceValue is updated, so handlers still
-                // see the previous device value.
+                // DeviceValue is stored before the device-changed event, so handlers see the new value.
                 if (valueComparer.Comapre(_DeviceValue, value) != 0)
                 {
-                    OnDeviceValueChanged(this, new DataItemEventArgs(this));
                     DeviceValue = value;
+                    OnDeviceValueChanged(this, new DataItemEventArgs(this));
                 }
                 // Read completion is raised on every read, even when the value is unchanged.
                 OnReadCompleted(this, new DataItemEventArgs(this));
