@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
 using Jigfdt.Fdt100;
@@ -104,6 +106,34 @@ namespace Orion.Tests
                 XElement item = XElement.Parse(frame.Session.Container.WaitResponse("screens", FrameSession.Timeout)).Element("Item");
                 Assert.Equal("Good", (string)item.Attribute("status"));
                 Assert.Equal("1.5", (string)item.Attribute("value"));
+            }
+        }
+
+        /// <summary>
+        /// Alarm 3 is chosen (AlarmIndexCode) and then its severity written, as the alert severity screens do; alarm 0's
+        /// severity is written with its index in one write. Choosing each alarm again reads back its own severity, and
+        /// the device holds one per alarm.
+        /// </summary>
+        [Fact]
+        public void EachAlarmKeepsItsOwnSeverity()
+        {
+            using (var frame = OrionFrame.Gdm())
+            {
+                frame.Start();
+                frame.Session.Device.Settings.IndexedBy["AlarmSeverityCode"] = new[] { "AlarmIndexCode" };
+                Assert.True(frame.Session.Connect());
+                Assert.Equal("Good", frame.Write("AlarmIndexCode", "3")["AlarmIndexCode"]);
+                Assert.Equal("Good", frame.Write("AlarmSeverityCode", "2")["AlarmSeverityCode"]);
+                Assert.All(frame.Session.Write(new Dictionary<string, string> { { "AlarmSeverityCode", "1" }, { "AlarmIndexCode", "0" } }).Values, s => Assert.Equal("Good", s));
+                foreach (var alarm in new Dictionary<string, string> { { "3", "2" }, { "0", "1" } })
+                {
+                    Assert.Equal("Good", frame.Write("AlarmIndexCode", alarm.Key)["AlarmIndexCode"]);
+                    ((IDtmSingleDeviceDataAccess)frame.Session.Dtm).ReadRequest("alarm" + alarm.Key, "<ItemSelectionList><ItemSelection name=\"AlarmIndexCode\" /><ItemSelection name=\"AlarmSeverityCode\" /></ItemSelectionList>");
+                    var items = XElement.Parse(frame.Session.Container.WaitResponse("alarm" + alarm.Key, FrameSession.Timeout)).Elements("Item").ToDictionary(i => (string)i.Attribute("name"), i => (string)i.Attribute("value"));
+                    Assert.Equal(alarm.Key, items["AlarmIndexCode"]);
+                    Assert.Equal(alarm.Value, items["AlarmSeverityCode"]);
+                    Assert.Equal(long.Parse(alarm.Value), frame.Session.Device.GetVariable("AlarmSeverityCode", new Dictionary<string, object> { { "AlarmIndexCode", int.Parse(alarm.Key) } }));
+                }
             }
         }
 
