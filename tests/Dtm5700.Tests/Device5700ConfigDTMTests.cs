@@ -1,10 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
 using Jigfdt.Fdt100;
+using SOLRELIO.Common;
+using SOLRELIO.Data;
+using SOLRELIO.DTM;
 using SOLRELIO.DTM5700;
+using SOLRELIO.Network;
 using StandIns.FdtFrame;
 using Xunit;
 
@@ -190,6 +195,40 @@ namespace Dtm5700.Tests
                 Assert.False(frame.Session.Container.Online);
                 Assert.False(frame.Session.Upload());
             }
+        }
+
+        /// <summary>
+        /// The Read Modbus data screen's job (ReadModbusOverHartDataOperation) on the DTM's client device: it keeps the
+        /// chosen data type and starting address, then reads type, address and value; the device holds a float at 247
+        /// and a word at 120.
+        /// </summary>
+        [Fact]
+        public void ModbusDataAtTwoAddressesComeBackByTypeAndAddress()
+        {
+            using (var frame = new Dtm5700Frame())
+            {
+                frame.Start();
+                var hart = frame.Session.Device;
+                hart.Settings.IndexedBy["ModbusFloatValue"] = new[] { "ModbusStartingAddress" };
+                hart.Settings.IndexedBy["ModbusUInt16Value"] = new[] { "ModbusStartingAddress" };
+                hart.SetVariable("ModbusFloatValue", 12.5f, new Dictionary<string, object> { { "ModbusStartingAddress", 247 } });
+                hart.SetVariable("ModbusUInt16Value", 1234, new Dictionary<string, object> { { "ModbusStartingAddress", 120 } });
+                Assert.True(frame.Session.Connect());
+                IDevice device = ((GenericDeviceDTM)frame.Session.Dtm).DtmBase.SOLRELIOApp.Device;
+
+                Assert.Equal("4 247 12.5", ReadModbusData(device, 4, 247));
+                Assert.Equal("2 120 1234", ReadModbusData(device, 2, 120));
+            }
+        }
+
+        private static string ReadModbusData(IDevice device, int dataType, int address)
+        {
+            ItemResultCollection results;
+            DiagnosticInfoCollection infos;
+            device.Write(new OperationContext(), new ItemValueCollection { new ItemValue("ModbusOverHartDataType", dataType), new ItemValue("ModbusOverHartStartingAddress", address) }, out results, out infos);
+            ItemValueResultCollection values;
+            device.Read(new OperationContext(), new ItemCollection { new Item("ModbusHartDataType"), new Item("ModbusStartingAddress"), new Item("ModbusDataValue") }, out values, out infos);
+            return string.Join(" ", values.Select(v => Convert.ToString(v.Value, System.Globalization.CultureInfo.InvariantCulture)));
         }
     }
 }
