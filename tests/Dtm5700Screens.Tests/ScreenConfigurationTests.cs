@@ -372,7 +372,7 @@ namespace Dtm5700Screens.Tests
                 problems.AddRange(commands.Where(c => c.Attribute("number") != null).GroupBy(c => (string)c.Attribute("number"))
                     .Where(g => g.Count() > 1).Select(g => file + ": command number " + g.Key + " is used twice"));
                 Func<string, string, bool> has = (item, access) => commands.Any(c => (string)c.Attribute("access") == access
-                    && c.Element(access == "Read" ? "Reply" : "Request").Elements().Any(p => (string)p.Attribute("name") == item));
+                    && c.Elements(access == "Read" ? "Reply" : "Request").Concat(c.Elements(access == "Read" ? "ExtensionReply" : "ExtensionRequest")).Elements().Any(p => (string)p.Attribute("name") == item));
                 foreach (string item in bound.Distinct())
                 {
                     VariableDefinition variable = variables.GetElement(item) as VariableDefinition;

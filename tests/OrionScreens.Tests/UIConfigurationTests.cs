@@ -175,7 +175,7 @@ namespace OrionScreens.Tests
                 foreach (string item in bound.Union(LicenceItems))
                 {
                     VariableDefinition variable = client.GetSection("variableSection").GetElement(item) as VariableDefinition;
-                    Func<string, bool> carries = part => commands.Any(c => c.Elements(part).Elements().Any(p => (string)p.Attribute("name") == item));
+                    Func<string, bool> carries = part => commands.Any(c => c.Elements(part).Concat(c.Elements("Extension" + part)).Elements().Any(p => (string)p.Attribute("name") == item));
                     if (variable == null || string.IsNullOrEmpty(variable.DataType) || (variable.Source != "Screen" && !carries("Reply")))
                     {
                         problems.Add(package[0] + ": the item " + item + " is no variable with a data type and a HART read command");
