@@ -60,7 +60,10 @@ namespace Dtm1600EScreens.Tests
 
             ClientDevice = new ClientFDADevice(_Container, _DataSource, Log);
             ClientDevice.FDADeviceConfigurationPath = PackageName + "/FDADevice_V0.xml";
-            ClientDevice.InitializeDeviceConfiguration();
+            // As the UI application builds the device the screens run on (DTMUIApplication.BuildDevice): with the UI
+            // configuration, and Initialize loads the client configuration's formatters and validators too.
+            ClientDevice.DeviceConfigurationPath = PackageName + "/DTM1600EUI.xml";
+            ClientDevice.Initialize();
             ClientDevice.DeviceCommunicationStatus = CommunicationStatus.Online;
         }
 
@@ -132,6 +135,7 @@ namespace Dtm1600EScreens.Tests
 
         public void Dispose()
         {
+            ClientDevice.Stop();
             _Channel.ReleaseChannel(_DataSource);
             _DataSource.Dispose();
             _Channel.Dispose();

@@ -252,6 +252,41 @@ namespace Dtm1600EScreens.Tests
         }
 
         /// <summary>
+        /// Real-time clock of the main screen, on its own controller with the clock's mediator its configuration puts
+        /// there and the clock's controls bound: a date and time typed into last_clock_date and last_clock_time are saved
+        /// as one RTCDate write (seconds since 1970); the next read shows the device's date through the client
+        /// configuration's date formatter and leaves nothing changed.
+        /// </summary>
+        [Fact]
+        public void ATypedClockDateAndTimeAreWrittenAsRTCDateAndShownBack()
+        {
+            DeviceConfiguration configuration = new DeviceConfiguration(_Device.TypeLoader, ScreenDevice.Log);
+            Assert.True(configuration.Load(_Device.Package.GetFileAbsoultePath("DTM1600EUI.xml")));
+            WidgetDefinition definition = configuration.GetWidgetDefinition("DTM1600EMain");
+            IControl main = (IControl)Activator.CreateInstance(typeof(WidgetControl));
+            main.Definition = definition;
+            main.Device = _Device.ClientDevice;
+            main.Initialize();
+            WidgetController controller = (WidgetController)main.Controller;
+            string[] clock = { "RTCDate", "TimeZone", "current_date", "current_time", "last_clock_date", "last_clock_time" };
+            foreach (ControlDefinition control in definition.GetElement("View").Children.Single().Children.OfType<ControlDefinition>().Where(c => clock.Contains(c.DataItem)))
+                controller.GetOrCreateBindableDataItem(control.DataItem);
+            controller.RegisterMediator(definition.GetElement("Mediators").GetElement("RealTimeClockMediator") as WidgetMediatorDefinition);
+            controller.RefreshSync();
+
+            controller.SetUserValue("last_clock_date", "2026-12-14");
+            controller.SetUserValue("last_clock_time", "12:30:00");
+            ((IWidget)main).Save();
+            Assert.Equal(1797251400u, _Device.ClientDevice.ReadValue<uint>("RTCDate"));
+
+            controller.RefreshSync();
+            DataItem date = controller.GetItem("last_clock_date");
+            Assert.Equal("2026-12-14", _Device.ClientDevice.GetFormatter(date.Definition.Formatter).Format(date.Value, date.Definition.FormatString));
+            Assert.IsType<DateTime>(date.Value);
+            Assert.False(((IWidget)main).IsDirty);
+        }
+
+        /// <summary>
         /// A mediator that keeps the names a write showed it before and sent after.
         /// </summary>
         private sealed class WriteRecorder : WidgetMediatorBase
