@@ -56,6 +56,20 @@ namespace Dtm1600EScreens.Tests
             return asOperation != null ? asOperation.Execute() : (bool)type.GetMethod("Execute", Type.EmptyTypes).Invoke(operation, null);
         }
 
+        /// <summary>
+        /// The main screen as the control factory builds it: WidgetControl by its type, on the screens' device.
+        /// </summary>
+        private IControl MainScreen()
+        {
+            DeviceConfiguration configuration = new DeviceConfiguration(_Device.TypeLoader, ScreenDevice.Log);
+            Assert.True(configuration.Load(_Device.Package.GetFileAbsoultePath("DTM1600EUI.xml")));
+            IControl main = (IControl)Activator.CreateInstance(typeof(WidgetControl));
+            main.Definition = configuration.GetWidgetDefinition("DTM1600EMain");
+            main.Device = _Device.ClientDevice;
+            main.Initialize();
+            return main;
+        }
+
         private static bool Eventually(Func<bool> condition)
         {
             Stopwatch watch = Stopwatch.StartNew();
@@ -227,13 +241,8 @@ namespace Dtm1600EScreens.Tests
         [Fact]
         public void AnEditOnANestedWidgetIsTheMainScreensChangeAndItsSaveWritesIt()
         {
-            DeviceConfiguration configuration = new DeviceConfiguration(_Device.TypeLoader, ScreenDevice.Log);
-            Assert.True(configuration.Load(_Device.Package.GetFileAbsoultePath("DTM1600EUI.xml")));
-            WidgetDefinition definition = configuration.GetWidgetDefinition("DTM1600EMain");
-            IControl main = (IControl)Activator.CreateInstance(typeof(WidgetControl));
-            main.Definition = definition;
-            main.Device = _Device.ClientDevice;
-            main.Initialize();
+            IControl main = MainScreen();
+            WidgetDefinition definition = (WidgetDefinition)main.Definition;
             IControl nested = (IControl)Activator.CreateInstance(typeof(WidgetControl));
             nested.Definition = definition.GetElement("View").Children.Single().GetElement("DisplayvariablesWidget") as WidgetDefinition;
             nested.Device = _Device.ClientDevice;
@@ -260,13 +269,8 @@ namespace Dtm1600EScreens.Tests
         [Fact]
         public void ATypedClockDateAndTimeAreWrittenAsRTCDateAndShownBack()
         {
-            DeviceConfiguration configuration = new DeviceConfiguration(_Device.TypeLoader, ScreenDevice.Log);
-            Assert.True(configuration.Load(_Device.Package.GetFileAbsoultePath("DTM1600EUI.xml")));
-            WidgetDefinition definition = configuration.GetWidgetDefinition("DTM1600EMain");
-            IControl main = (IControl)Activator.CreateInstance(typeof(WidgetControl));
-            main.Definition = definition;
-            main.Device = _Device.ClientDevice;
-            main.Initialize();
+            IControl main = MainScreen();
+            WidgetDefinition definition = (WidgetDefinition)main.Definition;
             WidgetController controller = (WidgetController)main.Controller;
             string[] clock = { "RTCDate", "TimeZone", "current_date", "current_time", "last_clock_date", "last_clock_time" };
             foreach (ControlDefinition control in definition.GetElement("View").Children.Single().Children.OfType<ControlDefinition>().Where(c => clock.Contains(c.DataItem)))
