@@ -157,7 +157,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     && eventArgs.ItemValueCollection["last_clock_date"].Value != null)
                 {
                     lastClockDate =
-                        Convert.ToDateTime(eventArgs.ItemValueCollection["last_clock_date"].Value);
+                        Convert.ToDateTime(eventArgs.ItemValueCollection["last_clock_date"].Value).Date + epochDate.TimeOfDay;
                     eventArgs.ItemValueCollection.Remove("last_clock_date");
                 }
                 else

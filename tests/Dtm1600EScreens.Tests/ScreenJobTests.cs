@@ -288,6 +288,10 @@ namespace Dtm1600EScreens.Tests
             Assert.Equal("2026-12-14", _Device.ClientDevice.GetFormatter(date.Definition.Formatter).Format(date.Value, date.Definition.FormatString));
             Assert.IsType<DateTime>(date.Value);
             Assert.False(((IWidget)main).IsDirty);
+
+            controller.SetUserValue("last_clock_date", "2026-12-15");
+            ((IWidget)main).Save();
+            Assert.Equal(1797337800u, _Device.ClientDevice.ReadValue<uint>("RTCDate"));
         }
 
         /// <summary>
