@@ -341,7 +341,8 @@ namespace StandIns.FdtFrame
             if (Device != null)
             {
                 foreach (var value in values)
-                    _Output.WriteLine("   device holds {0} = {1}", value.Key, Device.GetVariable(value.Key));
+                    try { _Output.WriteLine("   device holds {0} = {1}", value.Key, Device.GetVariable(value.Key)); }
+                    catch (ArgumentException ex) when (ex.ParamName == "name") { _Output.WriteLine("   device holds {0}: no numbered command carries it", value.Key); }
             }
             return XElement.Parse(result).Elements("Item").ToDictionary(i => (string)i.Attribute("name"), i => (string)i.Attribute("status"));
         }
