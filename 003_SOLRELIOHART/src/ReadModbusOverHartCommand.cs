@@ -68,7 +68,7 @@ namespace SOLRELIO.HART
                 if (_Response.Parameters.Contains("ModbusUInt16Value"))
                 {
                     HartParameter wordParam = _Response.Parameters.Find("ModbusUInt16Value");
-                    value = Convert.ToInt16(wordParam.Value);
+                    value = Convert.ToUInt16(wordParam.Value);
                 }
             }
             if (dataTypeParam.Value != null && dataTypeParam.Value.ToString() == "3")

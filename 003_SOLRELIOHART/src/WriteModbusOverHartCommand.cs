@@ -56,9 +56,7 @@ namespace SOLRELIO.HART
                 if (_Response.Parameters.Contains("ModbusUInt16Value"))
                 {
                     HartParameter hartParam = _Response.Parameters.Find("ModbusUInt16Value");
-                    // The value is converted to a signed Int16, so register values above 32767
-                    // throw OverflowException here.
-                    value = Convert.ToInt16(hartParam.Value);
+                    value = Convert.ToUInt16(hartParam.Value);
                 }
 			}
 			if (paramType.Value != null && paramType.Value.ToString() == "3")   // uint32

@@ -212,12 +212,12 @@ namespace Dtm5700.Tests
                 hart.Settings.IndexedBy["ModbusFloatValue"] = new[] { "ModbusStartingAddress" };
                 hart.Settings.IndexedBy["ModbusUInt16Value"] = new[] { "ModbusStartingAddress" };
                 hart.SetVariable("ModbusFloatValue", 12.5f, new Dictionary<string, object> { { "ModbusStartingAddress", 247 } });
-                hart.SetVariable("ModbusUInt16Value", 1234, new Dictionary<string, object> { { "ModbusStartingAddress", 120 } });
+                hart.SetVariable("ModbusUInt16Value", 40000, new Dictionary<string, object> { { "ModbusStartingAddress", 120 } });
                 Assert.True(frame.Session.Connect());
                 IDevice device = ((GenericDeviceDTM)frame.Session.Dtm).DtmBase.SOLRELIOApp.Device;
 
                 Assert.Equal("4 247 12.5", ReadModbusData(device, 4, 247));
-                Assert.Equal("2 120 1234", ReadModbusData(device, 2, 120));
+                Assert.Equal("2 120 40000", ReadModbusData(device, 2, 120));
             }
         }
 
