@@ -29,6 +29,10 @@ namespace SOLRELIO.Client
         /// </summary>
         private Dictionary<string, int> _ChangeCounterMap;
         /// <summary>
+        /// ChangeCounter values held before the last detected change, restored if the refresh read fails
+        /// </summary>
+        private Dictionary<string, int> _RollbackCounterMap = new Dictionary<string, int>();
+        /// <summary>
         /// ConfigChangeMonitor Subscription
         /// </summary>
         private IDeviceDataSubscription _ConfigChangeSubscription;
@@ -215,6 +219,7 @@ namespace SOLRELIO.Client
                         {
                             //ChangeCounter is incremented, so lets gather all items dependent upon this counter value for reading and update.
                             _Log.Warn("ConfigChangeManager :: Change Detected for " + counterVariable.Name + " Prev Value : " + previousCounterValue + " Current Value = " + currentCounterValue);
+                            _RollbackCounterMap[counterVariable.Name] = previousCounterValue;
                             previousCounterValue = currentCounterValue;
                             _ChangeCounterMap[counterVariable.Name] = currentCounterValue;
                             // Throws KeyNotFoundException if the device returns a counter name
@@ -310,6 +315,15 @@ namespace SOLRELIO.Client
                         }
                     }
                 }
+                else
+                {
+                    // Restore the counters so the change is detected again on a later poll.
+                    foreach (KeyValuePair<string, int> counter in _RollbackCounterMap)
+                    {
+                        _ChangeCounterMap[counter.Key] = counter.Value;
+                    }
+                }
+                _RollbackCounterMap.Clear();
                 // Resubscribe runs even for a null or failed response, so monitoring resumes; an
                 // exception thrown above would skip it.
                 _ConfigChangeSubscription.Subscribe();
