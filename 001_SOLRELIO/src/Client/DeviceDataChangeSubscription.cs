@@ -61,10 +61,9 @@ public class DeviceDataChangeSubscription : DeviceDataSubscription, IDeviceDataS
 						isChanged = true;
 					}
 					object currentValue = this._CurrentValueResultCollection[itemValueResult.Name].Value;
-					// Throws NullReferenceException if the stored value is null; values are
-					// compared with Equals, so boxed types must match, as Int32 5 does not equal
-					// Int64 5.
-					if (!currentValue.Equals(itemValueResult.Value))
+					// Values are compared with Equals, so boxed types must match, as Int32 5 does
+					// not equal Int64 5.
+					if (!object.Equals(currentValue, itemValueResult.Value))
 					{
 						isChanged = true;
 					}
