@@ -103,9 +103,12 @@ namespace SOLRELIO.Common
             {
                 ConditionDefinition conditionDefn = _ConditionSection.GetElement(name) as ConditionDefinition;
                 // Only the first expression of a condition is evaluated; further children are
-                // ignored. An unknown name makes conditionDefn null and this line throws.
-                ExpressionDefinition childDefn = conditionDefn.Children.ElementAtOrDefault(0) as ExpressionDefinition;
-                result = RunExpression(childDefn);
+                // ignored. An unknown name makes conditionDefn null and the result stays false.
+                if (conditionDefn != null)
+                {
+                    ExpressionDefinition childDefn = conditionDefn.Children.ElementAtOrDefault(0) as ExpressionDefinition;
+                    result = RunExpression(childDefn);
+                }
 
                 _Log.Debug("IsConditionValid Name : " + name + " Result : " + result.ToString());
             }
