@@ -231,13 +231,13 @@ namespace SOLRELIO.Common
         {
             Guard.StringNotNullOrEmpty(format, "format");
 
-            if (format != null)
+            if (format == null)
             {
                 throw new FormatException("Invalid format string");
             }
 
-            // Formats as "info:inner", where the inner part uses the inner instance's ToString().
-            return string.Format("{0}:{1}", AdditionalInfo, InnerDiagnosticInfo);
+            // Formats as "info:inner", where the inner part is formatted with the same format.
+            return string.Format("{0}:{1}", AdditionalInfo, InnerDiagnosticInfo?.ToString(format, formatProvider));
         }
 
         #endregion
