@@ -281,10 +281,9 @@ namespace SOLRELIO.Configuration
                 if (element != null)
                 {
                     int indexOf = parentConfigurationElement.Children.IndexOf(element);
-                    // The new index is one less than the sibling's index, so a sibling at index 3
-                    // gives index 2 and the new element lands two places before where the sibling
-                    // now sits after the shift. A sibling at 0 or 1 gives index 0.
-                    index = (indexOf > 0) ? (indexOf - 1) : 0;
+                    // The new index is the sibling's index, so the new element lands directly
+                    // before the sibling, which shifts one place later. A sibling at 0 gives index 0.
+                    index = (indexOf > 0) ? indexOf : 0;
                 }
                 parentConfigurationElement.InsertElement(index, configurationElement);
                 return;
@@ -581,9 +580,9 @@ namespace SOLRELIO.Configuration
             {
                 // The section's depth is taken before the first Read so that top-level children,
                 // which are one level deeper, resolve to this section as parent.
-                this.Depth = configXmlReader.Depth;             
+                rootSection.Depth = configXmlReader.Depth;             
                 configXmlReader.Read();
-                this.Parse(this, configXmlReader);
+                this.Parse(rootSection, configXmlReader);
             }
             catch (Exception ex)
             {
