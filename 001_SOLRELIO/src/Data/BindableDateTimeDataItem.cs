@@ -27,7 +27,7 @@ namespace SOLRELIO.Data
                 {
                     DateTime dt = Convert.ToDateTime(Value);
                     DateTime date = dt.Date;
-                    return date.ToString();
+                    return date.ToShortDateString();
                 }
                 else
                 {
