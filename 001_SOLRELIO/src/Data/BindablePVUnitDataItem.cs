@@ -178,6 +178,10 @@ namespace SOLRELIO.Data
             Guard.ArgumentNotNull(itemValueResult, "itemValueResult");
 
                      //find the unit Property from the enumeration list.
+                    if (Enumeration == null)
+                    {
+                        return;
+                    }
                     foreach (EnumItem item in Enumeration)
                     {
                         if (item.Value == null || itemValueResult.Value == null)
