@@ -106,7 +106,7 @@ namespace SOLRELIO.Data
                         {
                             ItemCollection itemCollection = new ItemCollection();
                             itemCollection.Add(new Item(enumerationItemDefinition.SpecialEnumName));
-                            specialNames.Add(new Item(enumerationItemDefinition.SpecialEnumName));
+                            specialNames.Add(new Item(enumerationItemDefinition.Name));
                             _Device.ReadAsync(new OperationContext(), itemCollection, delegate(ReadResponse readResponse)
                             {
                                 if (_Device != null && readResponse != null && readResponse.ResultCollection != null)
@@ -124,12 +124,12 @@ namespace SOLRELIO.Data
                                         EnumItemDefinition enumItemDefinition = _EnumerationDefinition.GetItemMatchingName(specialName.Name);
                                         if (readResponse.ResultCollection.Contains(enumItemDefinition.SpecialEnumName))
                                         {
-                                            // The result is looked up by the item Name, while the
-                                            // Contains check uses SpecialEnumName. A null value
+                                            // The result is looked up by SpecialEnumName, as in
+                                            // the Contains check. A null value
                                             // ends the whole callback, skipping the remaining
                                             // names.
-                                            object unitValue1 = readResponse.ResultCollection[enumItemDefinition.Name].Value;
-                                            if (readResponse.ResultCollection[enumItemDefinition.Name].Value == null)
+                                            object unitValue1 = readResponse.ResultCollection[enumItemDefinition.SpecialEnumName].Value;
+                                            if (readResponse.ResultCollection[enumItemDefinition.SpecialEnumName].Value == null)
                                             {
                                                 logger.Error("BindableSpecialEnumVariable :: ReadAsync : Read Response Resultcollection value is Null");
                                                 return;
