@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using NLog;
 
 using SOLRELIO.Client;
@@ -79,7 +80,7 @@ namespace SOLRELIO.Data
                                         if (!string.IsNullOrEmpty(enumerationItemDefinition.Value))
                                         {
                                             float floatValue = 0;
-                                            float.TryParse(enumerationItemDefinition.Value, out floatValue);
+                                            float.TryParse(enumerationItemDefinition.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out floatValue);
                                             value = floatValue;
                                         }
                                         break;
