@@ -234,6 +234,8 @@ namespace SOLRELIO.Data
                     // Dirty flag: the edit counts as a change only when it differs from the last
                     // device value under the type's comparison rules.
                     IsHot = comp.Comapre(_DeviceValue, Value) != 0;
+                    IsInvalidData = false;
+                    ValidationError = null;
                 }
                 else
                 {
@@ -412,6 +414,7 @@ namespace SOLRELIO.Data
                 // Value is set before SetDeviceValueInternal, so the DeviceValueChanged handlers
                 // see the new value.
                 Value = itemValueResult.Value;
+                IsHot = false;
                 SetDeviceValueInternal(itemValueResult.Value);
             }
             catch (Exception ex)
@@ -424,6 +427,7 @@ namespace SOLRELIO.Data
             try
             {
                 Value = itemValueResult;
+                IsHot = false;
                 SetDeviceValueInternal(itemValueResult);
             }
             catch (Exception ex)
