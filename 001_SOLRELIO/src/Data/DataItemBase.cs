@@ -446,8 +446,8 @@ namespace SOLRELIO.Data
             set
             {
                 _isHighlight = value;
-                // Raises "Highlight", not "IsHighlight", so bindings must use that name.
-                OnPropertyChanged("Highlight");
+                // Raises "IsHighlight", so bindings to this property refresh.
+                OnPropertyChanged("IsHighlight");
             }
         }
 
