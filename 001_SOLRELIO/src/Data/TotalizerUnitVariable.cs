@@ -145,20 +145,27 @@ namespace SOLRELIO.Data
         }
 
         /// <summary>
-        /// This returns the cached item when one exists. Only when an item is first created is the
-        /// shared subscription changed: the previous unit tag is removed, the new one is added, and
-        /// the handler is attached.
+        /// This returns the cached item when one exists and its tag is still on the shared
+        /// subscription. Otherwise the shared subscription is changed: the previous unit tag is
+        /// removed, the new one is added, and the handler is attached.
         /// </summary>
         DataItem GetOrCreateBindableDataItem(String dataItemName)
         {
-            if (DataItemDictionary.ContainsKey(dataItemName))
+            DataItem dataItem;
+            if (DataItemDictionary.TryGetValue(dataItemName, out dataItem))
             {
-                return DataItemDictionary[dataItemName];
+                IDeviceDataSubscription CachedSubscription = _Device.GetOrCreateSubscription("TotalizerUnitAssignment");
+                if (CachedSubscription == null || CachedSubscription.ContainsItem(dataItemName))
+                {
+                    return dataItem;
+                }
             }
+            else
+            {
+                dataItem = _Device.CreateBindableDataItem(dataItemName);
 
-            DataItem dataItem = _Device.CreateBindableDataItem(dataItemName);
-
-            DataItemDictionary[dataItemName] = dataItem;
+                DataItemDictionary[dataItemName] = dataItem;
+            }
 
             IDeviceDataSubscription UnitSubscription = _Device.GetOrCreateSubscription("TotalizerUnitAssignment");
 
