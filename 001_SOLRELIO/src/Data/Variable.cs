@@ -118,9 +118,9 @@ namespace SOLRELIO.Data
             this.Value = value;
             this.Updated = DateTime.Now;
 
-            // This compares object references, so two boxed numbers with the same value still
+            // Values are compared with Equals, so two boxed numbers with the same value do not
             // count as a change.
-            if (this.OldValue != this.Value)
+            if (!object.Equals(this.OldValue, this.Value))
             {
 
                 this.LastReadTimeStamp = DateTime.Now;
@@ -252,6 +252,7 @@ namespace SOLRELIO.Data
                             }
 
                             IVariable unitVariable = this.Device.GetOrCreateVariable(unitDef.Name);
+                            string unitName = this.Name;
 
                             // When the unit variable has no value, only the two secondary-variable
                             // range definitions get a fallback; any other definition returns
@@ -286,10 +287,9 @@ namespace SOLRELIO.Data
                                                         return string.Empty;
                                                     }
                                                     unitVariable = vari;
-                                                    // This renames the variable itself, which changes
-                                                    // later resource lookups and its key in any keyed
-                                                    // collection holding it.
-                                                    this.Name = item.Name;
+                                                    // The unit text lookup below then uses the name of
+                                                    // the selected variable; this variable keeps its own.
+                                                    unitName = item.Name;
                                                     unitDef = variableDef;
                                                 }
                                                 else if (variableDef is FixedUnitVariableDefinition)
@@ -414,7 +414,7 @@ namespace SOLRELIO.Data
                             {
                                 // Ordinary codes are mapped to a resource key by variable name and
                                 // code.
-                                string resourceKey = this.Device.FDADeviceConfiguration.GetUnitText(this.Name, this.UnitCode);
+                                string resourceKey = this.Device.FDADeviceConfiguration.GetUnitText(unitName, this.UnitCode);
                                 string unitString = this.Device.ResourceProvider.GetString(resourceKey);
                                 return unitString;
                             }
