@@ -180,6 +180,7 @@ namespace SOLRELIO.Infrastructure
             catch (Exception ex)
             {
                 statusCode = StatusCode.Bad;
+                result = null;
                 DiagnosticInfo diag = new DiagnosticInfo();
                 diag.StatusCode = statusCode;
                 diag.AdditionalInfo = ex.Message;
@@ -245,6 +246,7 @@ namespace SOLRELIO.Infrastructure
             catch (Exception ex)
             {
                 statusCode = StatusCode.Bad;
+                result = null;
                 DiagnosticInfo diag = new DiagnosticInfo();
                 diag.StatusCode = statusCode;
                 diag.AdditionalInfo = ex.Message;
@@ -311,6 +313,7 @@ namespace SOLRELIO.Infrastructure
                 DiagnosticInfo diag = new DiagnosticInfo();
                 diag.StatusCode = statusCode;
                 diag.AdditionalInfo = ex.Message;
+                result = null;
             }
             return result;
         }
