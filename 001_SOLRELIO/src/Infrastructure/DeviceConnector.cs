@@ -148,7 +148,19 @@ namespace SOLRELIO.Infrastructure
             }
             catch (Exception ex)
             {
-
+                try
+                {
+                    if (this._ConnectionCompleted != null)
+                    {
+                        var args = new DeviceConnectionEventArgs(100, "Completed");
+                        args.IsDeviceConnected = false;
+                        args.IsConnectionCancelled = IsStopConnection;
+                        this._ConnectionCompleted(this, args);
+                    }
+                }
+                catch (Exception)
+                {
+                }
             }
         }
         /// <summary>
@@ -294,6 +306,7 @@ namespace SOLRELIO.Infrastructure
                         {
                             if (IsStopConnection)
                             {
+                                e.Result = dataSources;
                                 _ConnectionBackgroundWorker.CancelAsync();
                                 return;
                             }
@@ -314,6 +327,11 @@ namespace SOLRELIO.Infrastructure
                             {
                                 if (IsStopConnection)
                                 {
+                                    if (deviceConnection.DataSource != null && !dataSources.Contains(deviceConnection.DataSource))
+                                    {
+                                        dataSources.Add(deviceConnection.DataSource);
+                                    }
+                                    e.Result = dataSources;
                                     _ConnectionBackgroundWorker.CancelAsync();
                                     return;
                                 }
