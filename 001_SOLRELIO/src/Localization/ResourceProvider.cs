@@ -77,9 +77,9 @@ namespace SOLRELIO.Localization
             set
             {
                 _LanguageChange = value;
-                // The literal "LanguageChange" is passed as the culture, so the reload looks for a
-                // file named with that text and, when it fails, loads en-US.
-                OnLanguageChanged("LanguageChange");
+                // The new value is passed as the culture, so the reload looks for that culture's
+                // file and, when it fails, loads en-US.
+                OnLanguageChanged(value);
             }
         }
 
