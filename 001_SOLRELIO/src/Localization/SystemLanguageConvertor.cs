@@ -71,12 +71,12 @@ namespace SOLRELIO.Localization
                     case "int32":
                     case "int":
                         var intVal = 0;
-                        // A failed parse still returns true, with int.MaxValue as the value, so
-                        // callers cannot tell it from a real maximum by the return value alone.
+                        // A failed parse returns false, with int.MaxValue as the value.
                         var conversion = int.TryParse(sourceData.ToString(), out intVal);
                         value = intVal;
                         if (conversion) break;
                         value = int.MaxValue;
+                        isConverted = false;
                         break;
 
                     case "uint32":
