@@ -257,8 +257,8 @@ namespace SOLRELIO.Util
                     {
                         // Swaps each character pair to match the device's 16-bit word order. A
                         // string of odd length writes its last character one beyond its own
-                        // length.
-                        int newPos = (i % 2 == 0) ? i + 1 : i - 1;
+                        // length, unless that is past the end of the buffer.
+                        int newPos = (i % 2 == 0) ? (i + 1 < messageStream.Length ? i + 1 : i) : i - 1;
                         messageStream[newPos] = (byte)c[i];
                     }
                     break;
@@ -363,7 +363,7 @@ namespace SOLRELIO.Util
                         intdat |= dataBuffer[pos];
                     }
 
-                    // The result is boxed as uint, not int, and Int32 below does the same.
+                    // The result is boxed as uint, not int.
                     param.Value = intdat;
                     break;
 
@@ -380,7 +380,7 @@ namespace SOLRELIO.Util
                         intdat |= dataBuffer[pos];
                     }
 
-                    param.Value = intdat;
+                    param.Value = unchecked((int)intdat);
                     break;
 
                 case "Packed":
@@ -553,7 +553,7 @@ namespace SOLRELIO.Util
                     {
                         for (int i = 0; i < dataBuffer.Length; i++)
                         {
-                            int newPos = (i % 2 == 0) ? i + 1 : i - 1;
+                            int newPos = (i % 2 == 0) ? (i + 1 < dataBuffer.Length ? i + 1 : i) : i - 1;
                             characters[newPos] = (char)dataBuffer[i];
                         }
                     }
