@@ -36,6 +36,8 @@ namespace SOLRELIO.Client
 
         private object _SubscriptionLock = new object();
 
+        private readonly object _VariableLock = new object();
+
         //this provides the mapping between an ID and a FDA data tag
         private VariableCollection _VariableCollection = new VariableCollection(); 
 
@@ -1072,7 +1074,7 @@ namespace SOLRELIO.Client
             FDAVariableDefinition dataItemTag = this.FDADeviceConfiguration.GetDataItemTag(item.Name);
             status = ReadUnitValueForDataItem(context,item, out value, out diagnosticInfo);
 
-            if (dataItemTag != null && dataItemTag.ContainsElement("Unit"))
+            if (StatusCode.IsGood(status) && value != null && dataItemTag != null && dataItemTag.ContainsElement("Unit"))
             {
                 PropertyDefinition unitDef = dataItemTag.GetElement("Unit") as PropertyDefinition;
                 var unitItem = this.FDADeviceConfiguration.GetDataItemTag(unitDef.Value);
@@ -1177,6 +1179,7 @@ namespace SOLRELIO.Client
             }
             catch (Exception e)
             {
+                status = StatusCode.Bad;
                 this._Logger.Exception("Error _DataSource.Read " + itemsToRead.ToString(), e);
             }
             
@@ -1292,16 +1295,19 @@ namespace SOLRELIO.Client
         /// </summary>
         public virtual void ShutDown()
         {
-            if (this._VariableCollection!=null)
+            lock (this._VariableLock)
             {
-                foreach (IVariable variable in this._VariableCollection)
+                if (this._VariableCollection!=null)
                 {
-                    variable.Close();
-                    variable.Dispose();
-                }
+                    foreach (IVariable variable in this._VariableCollection)
+                    {
+                        variable.Close();
+                        variable.Dispose();
+                    }
 
-                this._VariableCollection.Clear();
-                this._VariableCollection = null;
+                    this._VariableCollection.Clear();
+                    this._VariableCollection = null;
+                }
             }
 
            
@@ -1692,23 +1698,29 @@ namespace SOLRELIO.Client
         /// </summary>
         public IVariable GetOrCreateVariable(string name)
         {
-            if (this.HasVariable(name))
+            lock (this._VariableLock)
             {
-                return this.GetVariable(name);
+                if (this.HasVariable(name))
+                {
+                    return this.GetVariable(name);
+                }
+
+                IVariable variable = new SOLRELIO.Data.Variable(name, this);
+                variable.Initialize();
+                this.AddVariable(variable);
+
+                return variable;
             }
-
-            IVariable variable = new SOLRELIO.Data.Variable(name, this);
-            variable.Initialize();
-            this.AddVariable(variable);
-
-            return variable;
         }
 
         public void AddVariable(IVariable variable)
         {
-            if (!this.HasVariable(variable.Name) && this._VariableCollection != null)
+            lock (this._VariableLock)
             {
-                this._VariableCollection.Add(variable);
+                if (!this.HasVariable(variable.Name) && this._VariableCollection != null)
+                {
+                    this._VariableCollection.Add(variable);
+                }
             }
         }
 
