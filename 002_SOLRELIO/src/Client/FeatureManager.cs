@@ -170,6 +170,7 @@ namespace SOLRELIO.Client {
                 feature = System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.Where(_FeatureDictionary.Values, F => F.GetType().Equals(featureType)));
                 if (feature != null) {
                     _FeatureDictionary[name] = feature;
+                    return;
                 }
             }
 
