@@ -77,6 +77,7 @@ namespace SOLRELIO.Data
             }
             // The cached variable values may still be null here. Initialize asks the device for
             // them, and the result is applied later in the callback.
+            HandleReferredVoscosityUnit();
             Initialize();
         }
 
@@ -404,10 +405,18 @@ namespace SOLRELIO.Data
                             }
                             else if (unitVariableDefintion.TypeOf == "SpecialViscosityUnitDataItem")
                             {
-                                // A new viscosity item is built on every call. The text used is
-                                // whatever that item has formatted by the time its constructor
-                                // returns.
-                                BindableViscosityUnitDataItem bindableViscosityUnitDataItem = new BindableViscosityUnitDataItem(unitVariableDefintion, _Device, _ResourceProvider, ay);
+                                // One viscosity item is built per unit name and reused on later
+                                // calls. The text used is whatever that item has formatted so far.
+                                if (_BindableItemCollection == null)
+                                {
+                                    _BindableItemCollection = new DataItemCollection();
+                                }
+                                BindableViscosityUnitDataItem bindableViscosityUnitDataItem = _BindableItemCollection.Contains(unitVariableDefintion.Name) ? _BindableItemCollection[unitVariableDefintion.Name] as BindableViscosityUnitDataItem : null;
+                                if (bindableViscosityUnitDataItem == null)
+                                {
+                                    bindableViscosityUnitDataItem = new BindableViscosityUnitDataItem(unitVariableDefintion, _Device, _ResourceProvider, ay);
+                                    _BindableItemCollection.Add(bindableViscosityUnitDataItem);
+                                }
                                 ItemValueResult reloadResult = new ItemValueResult();
                                 string value = string.Empty;
                                 reloadResult.Name = unitVariableDefintion.Name;
