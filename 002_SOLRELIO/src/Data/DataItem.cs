@@ -282,6 +282,8 @@ namespace SOLRELIO.Data
                     bool flag = SystemLanguageConvertor.ConvertValueToNativeType(Definition.DataType, value, out convertedValue);
                     if (flag)
                     {
+                        IsInvalidData = false;
+                        ValidationError = null;
 
                         if (Definition.DataType.Equals("Float") || Definition.DataType.Equals("Double"))
                         {
