@@ -52,6 +52,11 @@ namespace SOLRELIO.Data
             if (subscription != null)
             {
                 subscription.DeviceSubscriptionEvent += new DeviceSubscriptionEventDelegate(UnitDataSubscription_DeviceSubscriptionEvent);
+                subscription.DeviceSubscriptionEvent += new DeviceSubscriptionEventDelegate(DataSubscription_DeviceSubscriptionEvent);
+                if (!String.IsNullOrEmpty(_DataItemDef.SpecialUnit) && !subscription.ContainsItem(_DataItemDef.SpecialUnit))
+                {
+                    subscription.AddItem(new Item(_DataItemDef.SpecialUnit));
+                }
                 ElementDefinition element = _DataItemDef.GetElement("HARTUnit") as ElementDefinition;
                 if (element != null)
                 {
@@ -206,8 +211,8 @@ namespace SOLRELIO.Data
 
 
         /// <summary>
-        /// Returns null for an empty name or a missing device. A cached item is returned without
-        /// touching the subscription.
+        /// Returns null for an empty name or a missing device. A cached item is added back to the
+        /// subscription if it was removed.
         /// </summary>
         private DataItem GetOrCreateBindableDataItem(string dataItemName)
         {
@@ -217,6 +222,16 @@ namespace SOLRELIO.Data
             }
             if (_DataItemDictionary.ContainsKey(dataItemName))
             {
+                IDeviceDataSubscription cachedSubscription = _device.GetOrCreateSubscription("TotalizerUnitAssignment");
+                if (cachedSubscription != null && !cachedSubscription.ContainsItem(dataItemName))
+                {
+                    if (!string.IsNullOrEmpty(OldUnitdataItemName) && cachedSubscription.ContainsItem(OldUnitdataItemName))
+                    {
+                        cachedSubscription.RemoveItem(OldUnitdataItemName);
+                    }
+                    cachedSubscription.AddItem(new Item(dataItemName));
+                    cachedSubscription.Subscribe();
+                }
                 return _DataItemDictionary[dataItemName];
             }
             DataItem item = _device.CreateBindableDataItem(dataItemName);
