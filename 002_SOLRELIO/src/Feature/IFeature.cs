@@ -110,7 +110,7 @@ namespace SOLRELIO.Feature
                     case "Or":
                         if (stack.Count > 0)
                         {
-                            if (stack.Peek() == "And" || stack.Peek() == "Not")
+                            while (stack.Count > 0 && (stack.Peek() == "And" || stack.Peek() == "Not"))
                             {
                                 string token = stack.Pop();
                                 PrefixList.Add(token);
@@ -283,18 +283,26 @@ namespace SOLRELIO.Feature
             Stack<string> stack = new Stack<string>();
             Stack<Expression> expStack = new Stack<Expression>();
 
-            foreach (string nameTMP in prefixArray)
+            foreach (string nameTMP in prefixArray.Reverse())
             {
                 switch (nameTMP)
                 {
                     case "And":
+                        Expression andLeft = expStack.Pop();
+                        Expression andRight = expStack.Pop();
+                        expStack.Push(Expression.AndAlso(andLeft, andRight));
+                        break;
                     case "Or":
+                        Expression orLeft = expStack.Pop();
+                        Expression orRight = expStack.Pop();
+                        expStack.Push(Expression.OrElse(orLeft, orRight));
+                        break;
                     case "Not":
-                        stack.Push(nameTMP);
+                        expStack.Push(Expression.Not(expStack.Pop()));
                         break;
                     default:
-                        // A Not directly before an operand is applied at once, so the operator
-                        // stack keeps only binary operators and any remaining Not.
+                        // The prefix tokens are scanned from the end, so each operator is applied
+                        // as soon as it is read and its left operand is on top of the stack.
                         if (stack.Count > 0 && stack.Peek() == "Not")
                         {
                             stack.Pop();
