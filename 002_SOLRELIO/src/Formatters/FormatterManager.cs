@@ -63,6 +63,7 @@ namespace SOLRELIO.Formatters
                 return success;
             }
 
+            success = true;
             foreach (FormatterDefinition formatterDefinition in groupSection.Children)
             {
                
@@ -130,6 +131,7 @@ namespace SOLRELIO.Formatters
             // reaches this manager.
             formatter.OnInitialized += new FormatterInitializedDelegate(OnFormatterInitialized);
             _FormatterDictionary.Add(definition.Name, formatter);
+            success = true;
 
             return success;
         }
