@@ -29,8 +29,8 @@ namespace SOLRELIO.Localization
         public override void InitializeFormatter()
         {
             // The precision variables are read once at start so that Format can find their values
-            // on the device. The read is asynchronous, and the callback only logs on a good
-            // status.
+            // on the device. The read is asynchronous; the callback logs on a good status and then
+            // marks the formatter initialized.
             List<string> precisionVariables = _Device.FDADeviceConfiguration.GetPrecisionVariables();
             ItemCollection readItems = new ItemCollection();
             foreach (string variable in precisionVariables)
@@ -48,6 +48,8 @@ namespace SOLRELIO.Localization
                                                                                         {
                                                                                             _Log.Debug("PrecisionFormatter :: Initialize: Precision Formatter read");
                                                                                         }
+                                                                                    _IsInitialized = true;
+                                                                                    OnFormatterInitialized();
                                                                                 });
         }
         /// <summary>
@@ -420,7 +422,7 @@ namespace SOLRELIO.Localization
             // Math.Truncate cuts toward zero, so -1.239 with two digits becomes -1.23. With 2
             // digits, 1.239 becomes 123.9 after scaling, 123 after truncation, and 1.23 after
             // scaling back.
-            res = Math.Truncate(value * multiplier) / multiplier;
+            res = Math.Truncate(double.Parse((value * multiplier).ToString("G15"))) / multiplier;
             return res;
         }
     }
@@ -524,8 +526,18 @@ namespace SOLRELIO.Localization
             {
                 _Log.Exception("MicroSecFormatter : Exception Captured", ex);
             }
-            if (!String.IsNullOrEmpty(value.ToString()))
-                return string.Format("{0:0.00000}", Convert.ToDouble(value));
+            if (value != null && !String.IsNullOrEmpty(value.ToString()))
+            {
+                try
+                {
+                    return string.Format("{0:0.00000}", Convert.ToDouble(value));
+                }
+                catch (Exception ex)
+                {
+                    _Log.Exception("MicroSecFormatter : Exception Captured", ex);
+                    return value.ToString();
+                }
+            }
             return null;
         }
     }
