@@ -294,7 +294,7 @@ namespace SOLRELIO.Validators
                     string major = formats[0];
                     string minor = formats[1];
                     minor = minor.TrimEnd(new char[] { 'f', 'F' }); // removing the F and f from the float length
-                    string pattern = @"^[-+]?[0-9]{0," + major + "}(\\\\.[0-9]{0," + minor + "}?)||(\\\\.)?$";
+                    string pattern = @"^[-+]?[0-9]{0," + major + "}(\\.[0-9]{0," + minor + "})?$";
                     Regex regex = new Regex(pattern);
                     isValid = regex.IsMatch(value.ToString());
                 }
