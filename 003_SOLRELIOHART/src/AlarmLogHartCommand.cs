@@ -70,6 +70,7 @@ namespace SOLRELIO.HART
             diagnosticInfo = new DiagnosticInfoCollection();
 
             Dictionary<int, HartParameterTagCollection> groupCollection = new Dictionary<int, HartParameterTagCollection>();
+            bool groupFailed = false;
 
             foreach (Item item in itemsToRead)
             {
@@ -100,11 +101,19 @@ namespace SOLRELIO.HART
                 HartParameterTag param = _Tag.Request[0];
                 _Request.Parameters = new HartParameterCollection();
                 _Request.Parameters.Add(new HartParameter(param.Name, param.Length, param.DataType, kvp.Key));
-                // returnValue is overwritten per group, so the method reports only the status of
-                // the last group executed.
-                returnValue = ExecuteCommand(context);
+                // returnValue keeps the status of the first group that fails, or otherwise the
+                // status of the last group executed.
+                StatusCode groupStatus = ExecuteCommand(context);
+                if (!groupFailed)
+                {
+                    returnValue = groupStatus;
+                }
+                if (!StatusCode.IsGood(groupStatus))
+                {
+                    groupFailed = true;
+                }
 
-                if (StatusCode.IsGood(returnValue))
+                if (StatusCode.IsGood(groupStatus))
                 {
                     foreach (HartParameterTag item in kvp.Value)
                     {
