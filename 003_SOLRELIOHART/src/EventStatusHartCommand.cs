@@ -44,6 +44,7 @@ namespace SOLRELIO.HART
             diagnosticInfo = null;
 
               // Every request parameter in the definition is sent with the value 0.
+              _Request.Parameters = new HartParameterCollection();
               foreach(HartParameterTag paramTag in _Tag.Request)
               {
                  HartParameter hartParameter = new HartParameter(paramTag.Name, paramTag.Length, paramTag.DataType);
