@@ -160,6 +160,11 @@ namespace SOLRELIO.HART
                         }
                     }
                 }
+                else
+                {
+                    diagnosticInfo = diagnosticInfos;
+                    return statusCode;
+                }
             }
 
             foreach (HartParameterTag paramTag in _Tag.Reply)
@@ -168,16 +173,15 @@ namespace SOLRELIO.HART
                 _Response.Parameters.Add(hartParameter);
             }
 
-            // ExecuteCommand's result replaces any read status above and is the only status
-            // returned.
+            // When the command runs, ExecuteCommand's result is the status returned.
             statusCode = ExecuteCommand(context);
 
             return statusCode;
         }
 
         /// <summary>
-        /// Wraps the single item in a collection and delegates. result and diagnosticInfo stay
-        /// empty, and Good is returned whatever the inner write reports.
+        /// Wraps the single item in a collection and delegates, returning the inner write's
+        /// status together with its first result and diagnostic when present.
         /// </summary>
         public override StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo)
         {
@@ -188,7 +192,15 @@ namespace SOLRELIO.HART
             diagnosticInfo = new DiagnosticInfo();
             ItemResultCollection collectionresult = new ItemResultCollection();
             DiagnosticInfoCollection diagnosticInfoCollection = new DiagnosticInfoCollection();
-            Write(context, value, out collectionresult, out diagnosticInfoCollection);
+            statusCode = Write(context, value, out collectionresult, out diagnosticInfoCollection);
+            if (collectionresult != null && collectionresult.Count > 0)
+            {
+                result = collectionresult[0];
+            }
+            if (diagnosticInfoCollection != null && diagnosticInfoCollection.Count > 0)
+            {
+                diagnosticInfo = diagnosticInfoCollection[0];
+            }
             return statusCode;
         }
     }
