@@ -42,15 +42,13 @@ namespace SOLRELIO.HART
 
         #region HartCommand overrides
         /// <summary>
-        /// Slot or flag failures are reported through result.StatusCode only. The returned status
-        /// is always Good.
+        /// Slot or flag failures are reported through result.StatusCode, which is also returned.
         /// </summary>
         public override StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo)
         {
             Guard.ArgumentNotNull(context, "context");
             Guard.ArgumentNotNull(itemToWrite, "itemToWrite");
 
-            StatusCode returnStatusCode = StatusCode.Good;
             result = new ItemResult(new ItemIdentifier(itemToWrite.Name), ResultID.S_OK);
             diagnosticInfo = new DiagnosticInfo(ResultID.S_OK);
 
@@ -78,8 +76,8 @@ namespace SOLRELIO.HART
                     returnValue = _HartDataSource.Write(context, new ItemValue("EnableExternalTempModulusComp", false), out temporaryResult2, out diagnosticInfo);
                 }
 
-                // result.StatusCode is not updated after the last two writes. A failure there
-                // leaves the result showing the status of the modulus-flag write.
+                // result.StatusCode is set again after the last two writes, so a failure there
+                // is shown in the result.
                 result.StatusCode = returnValue;
 
                 if (StatusCode.IsGood(returnValue))
@@ -93,6 +91,8 @@ namespace SOLRELIO.HART
                     ItemResult temporaryResult4 = null;
                     returnValue = _HartDataSource.Write(context, new ItemValue("EnableExternalTempVisc", false), out temporaryResult4, out diagnosticInfo);
                 }
+
+                result.StatusCode = returnValue;
             }
 			// Value 0 frees the slots but leaves the compensation flags as they are.
 			if(Convert.ToInt32(itemToWrite.Value) == 0)
@@ -102,13 +102,12 @@ namespace SOLRELIO.HART
                 result.StatusCode = returnValue;
             }
 
-            return returnStatusCode;
+            return result.StatusCode;
         }
 
         /// <summary>
-        /// Each item goes through the single-item Write. Only the status of the last item is
-        /// returned. Per-item results and diagnostics are thrown away, so the returned collections
-        /// stay empty.
+        /// Each item goes through the single-item Write. The status of the last failed item is
+        /// returned. Per-item results and diagnostics are added to the returned collections.
         /// </summary>
         public override StatusCode Write(OperationContext context, ItemValueCollection itemsToWrite, out ItemResultCollection resultCollection,
 	                                     out DiagnosticInfoCollection diagnosticInfo)
@@ -126,7 +125,13 @@ namespace SOLRELIO.HART
 
             foreach (ItemValue item in itemsToWrite)
             {
-                returnStatusCode = Write(context, item, out temporaryItemResult, out temporaryDiagnosticInfo);
+                StatusCode itemStatusCode = Write(context, item, out temporaryItemResult, out temporaryDiagnosticInfo);
+                resultCollection.Add(temporaryItemResult);
+                diagnosticInfo.Add(temporaryDiagnosticInfo);
+                if (!StatusCode.IsGood(itemStatusCode))
+                {
+                    returnStatusCode = itemStatusCode;
+                }
             }
 
             return returnStatusCode;
@@ -214,7 +219,13 @@ namespace SOLRELIO.HART
 
             foreach (ItemValue item in itemsToWrite)
             {
-                returnStatusCode = Write(context, item, out temporaryItemResult, out temporaryDiagnosticInfo);
+                StatusCode itemStatusCode = Write(context, item, out temporaryItemResult, out temporaryDiagnosticInfo);
+                resultCollection.Add(temporaryItemResult);
+                diagnosticInfo.Add(temporaryDiagnosticInfo);
+                if (!StatusCode.IsGood(itemStatusCode))
+                {
+                    returnStatusCode = itemStatusCode;
+                }
             }
 
             return returnStatusCode;
@@ -404,7 +415,13 @@ namespace SOLRELIO.HART
 
             foreach (ItemValue item in itemsToWrite)
             {
-                returnStatusCode = Write(context, item, out temporaryItemResult, out temporaryDiagnosticInfo);
+                StatusCode itemStatusCode = Write(context, item, out temporaryItemResult, out temporaryDiagnosticInfo);
+                resultCollection.Add(temporaryItemResult);
+                diagnosticInfo.Add(temporaryDiagnosticInfo);
+                if (!StatusCode.IsGood(itemStatusCode))
+                {
+                    returnStatusCode = itemStatusCode;
+                }
             }
 
             return returnStatusCode;
