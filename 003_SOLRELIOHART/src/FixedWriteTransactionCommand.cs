@@ -131,8 +131,7 @@ namespace SOLRELIO.HART
             {
                 ItemValueResultCollection itemValues = null;
                 DiagnosticInfoCollection diagnosticInfos = null;
-                // If this read fails, the write still goes ahead with those parameters unset, and
-                // its status is overwritten below.
+                // If this read fails, the write is not sent and the read status is returned.
                 statCode = _HartDataSource.Read(context, cachedItem, out itemValues, out diagnosticInfos);
 
                 if (StatusCode.IsGood(statCode) == true)
@@ -144,6 +143,10 @@ namespace SOLRELIO.HART
                             param.Value = itemValues[param.Name].Value;
                         }
                     }
+                }
+                else
+                {
+                    return statCode;
                 }
             }
 
