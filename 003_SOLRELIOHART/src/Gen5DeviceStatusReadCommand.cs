@@ -52,17 +52,19 @@ namespace SOLRELIO.HART
             Item item = new Item( "NE107AlertSummary" );
             items.Add(item);
             // Uses a fresh context, not the caller's. The status of this read is what the method
-            // returns, while each item below is still marked Good.
+            // returns; items are marked Good only when a summary value was read.
             statusCode = _HartDataSource.Read(new OperationContext(), items, out localValues, out diagnosticInfo);
 
             foreach(Item inItem in itemsToRead)
             {
                 ItemValueResult valueResult = new ItemValueResult( new ItemIdentifier( inItem.Name ) );
 
-                // A null summary is stored back as 0, which yields category 0.
-                if ( localValues["NE107AlertSummary"].Value == null)
+                // Without a summary value the item gets no category and carries the read's status.
+                if ( !StatusCode.IsGood(statusCode) || localValues["NE107AlertSummary"].Value == null)
                 {
-                    localValues["NE107AlertSummary"].Value = 0;
+                    valueResult.StatusCode = StatusCode.IsGood(statusCode) ? localValues["NE107AlertSummary"].StatusCode : statusCode;
+                    values.Add( valueResult );
+                    continue;
                 }
                 // Convert.ToUInt16 throws OverflowException for values below 0 or above 65535.
                 int NE107AlertSummary = Convert.ToUInt16(localValues["NE107AlertSummary"].Value);
