@@ -37,6 +37,10 @@ namespace SOLRELIO.HART
             ItemCollection item = new ItemCollection();
             item.Add(new Item("EventStatus"));
             StatusCode statusCode =  _HartDataSource.Read(context, item, out eventStatus, out diagnosticInfo);
+            if (!StatusCode.IsGood(statusCode))
+            {
+                return statusCode;
+            }
             // Only bit 0 changes; the other bits are written back as read. With 0x06 read, a
             // nonzero request writes 0x07 and a zero request writes 0x06.
             int bitPos = 1;
