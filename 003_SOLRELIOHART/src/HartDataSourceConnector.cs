@@ -173,6 +173,19 @@ namespace SOLRELIO.HART
             // create IO channel
             IChannel channel = ChannelFactory.GetChannel(new OperationContext(), this.ConnectionProperties, this.SOLRELIOApplication, out diagnosticInfo);
 
+            if (channel == null)
+            {
+                if (diagnosticInfo == null)
+                    diagnosticInfo = new DiagnosticInfo();
+
+                diagnosticInfo.StatusCode = StatusCode.Bad;
+                this.IsConnected = false;
+
+                _IsInProgress = false;
+
+                return diagnosticInfo;
+            }
+
             DecreaseTimeRemaining(1);
 
 
