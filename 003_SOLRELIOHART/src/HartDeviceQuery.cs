@@ -20,8 +20,7 @@ namespace SOLRELIO.HART
 
             Guard.ExpectedKeysPresentInDictionary(properties,
                                                   "properties",
-                                                  properties["PORT"],
-                                                  properties["ADDRESS"]);
+                                                  "PORT");
 
 
             // unique key
