@@ -726,6 +726,9 @@ namespace SOLRELIO.HART
 
             }
 
+            if (state != HartFrameState.Ready)
+                this.CheckSumError = true;
+
         }
 
                 
@@ -777,13 +780,6 @@ namespace SOLRELIO.HART
                 HartConstant._LONG_ADDRESS_LENGTH : HartConstant._SHORT_ADDRESS_LENGTH;
 
 
-            long tmpValue = this.Address;
-
-            // pack master type            
-            if (masterType == HartMasterType.PrimaryMaster)
-                tmpValue |= (this.IsLongAddress == true) ? 
-                    HartConstant._IS_PRIMARY_MASTER_LONG : HartConstant._IS_PRIMARY_MASTER_SHORT;
-
             // Address bytes are written from the last position backwards, so the highest byte goes
             // out first. PackAddress builds the value from FrameType, while the Delimiter sets how
             // many bytes are written, so the two must agree.
@@ -792,6 +788,11 @@ namespace SOLRELIO.HART
 
             // pack address
             PackAddress();
+
+            // pack master type
+            if (masterType == HartMasterType.PrimaryMaster)
+                this._Address |= (this.IsLongAddress == true) ?
+                    HartConstant._IS_PRIMARY_MASTER_LONG : HartConstant._IS_PRIMARY_MASTER_SHORT;
             
             // The shifts use up _Address, so after Pack it holds only what lay above the written
             // bytes, normally 0.
