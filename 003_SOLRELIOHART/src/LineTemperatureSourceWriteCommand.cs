@@ -110,9 +110,14 @@ namespace SOLRELIO.HART
 
             foreach (ItemValue itemToWrite in itemsToWrite)
             {
-                // Each item is written in turn; per-item results and diagnostics are discarded,
-                // and the return is that of the last item, which is always Good.
-                returnCode = Write(context, itemToWrite, out result, out DiagInfo);
+                // Each item is written in turn; per-item results are collected, diagnostics are discarded,
+                // and a failed item's result status is returned.
+                Write(context, itemToWrite, out result, out DiagInfo);
+                resultCollection.Add(result);
+                if (result.StatusCode != null && !StatusCode.IsGood(result.StatusCode))
+                {
+                    returnCode = result.StatusCode;
+                }
             }
 
             return returnCode;
