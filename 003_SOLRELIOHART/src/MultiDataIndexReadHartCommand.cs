@@ -61,13 +61,16 @@ namespace SOLRELIO.HART
                         SOLRELIO.Common.DiagnosticInfo diagnosticInfo2 = new SOLRELIO.Common.DiagnosticInfo();
                         // Each item costs a write of its curve index (tag.Index), a write of its
                         // data index (tag.Value), and a read of the item named by tag.Group. The
-                        // three calls run in that order, so N items make 3N data-source calls.
+                        // three calls run in that order, so N items make up to 3N data-source calls.
                         result = ((DataSource)this._HartDataSource).Write(context, new SOLRELIO.Data.ItemValue("CMMatrixCurveIndex", tag.Index), out valueResult, out diagnosticInfo2);
-                        result = ((DataSource)this._HartDataSource).Write(context, new SOLRELIO.Data.ItemValue("CMMatrixDataIndex", tag.Value), out valueResult, out diagnosticInfo2);
+                        if (result.Code == SOLRELIO.Common.StatusCode.Good.Code)
+                            result = ((DataSource)this._HartDataSource).Write(context, new SOLRELIO.Data.ItemValue("CMMatrixDataIndex", tag.Value), out valueResult, out diagnosticInfo2);
+                        bool indexesWritten = result.Code == SOLRELIO.Common.StatusCode.Good.Code;
                         SOLRELIO.Data.ItemValueResult valueResultData = null;
-                        // This overwrites the status of both index writes, so only the read's
-                        // status is kept for the item.
-                        result = ((DataSource)this._HartDataSource).Read(context, new SOLRELIO.Data.Item(tag.Group), out valueResultData, out diagnosticInfo2);                        
+                        // The read runs only when both index writes succeeded, so a failed
+                        // write's status is kept for the item.
+                        if (indexesWritten)
+                            result = ((DataSource)this._HartDataSource).Read(context, new SOLRELIO.Data.Item(tag.Group), out valueResultData, out diagnosticInfo2);                        
                         // A repeated item name reuses the existing entry, so the later read
                         // replaces the earlier value.
                         if (!values.Contains(item.Name))
@@ -76,7 +79,8 @@ namespace SOLRELIO.HART
                             itemValue.Name = item.Name;
                             values.Add(itemValue);
                         }
-                        values[item.Name].Value = valueResultData.Value;
+                        if (indexesWritten)
+                            values[item.Name].Value = valueResultData.Value;
                         values[item.Name].StatusCode = (SOLRELIO.Common.StatusCode)result.Code;
                     }
                 }
