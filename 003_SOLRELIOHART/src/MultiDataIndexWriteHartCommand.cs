@@ -65,11 +65,13 @@ namespace SOLRELIO.HART
             HartParameterTag tag = _Tag.Reply.Find(itemToWrite.Name);
             if (tag != null)
             {
-                ((DataSource)this._HartDataSource).Write(context, new SOLRELIO.Data.ItemValue("CMCurveIndex", tag.Index), out result, out diagnosticInfo);
-                ((DataSource)this._HartDataSource).Write(context, new SOLRELIO.Data.ItemValue("CMDataIndex", tag.Value), out result, out diagnosticInfo);
+                m_Result = ((DataSource)this._HartDataSource).Write(context, new SOLRELIO.Data.ItemValue("CMCurveIndex", tag.Index), out result, out diagnosticInfo);
+                if (SOLRELIO.Common.StatusCode.IsGood(m_Result))
+                    m_Result = ((DataSource)this._HartDataSource).Write(context, new SOLRELIO.Data.ItemValue("CMDataIndex", tag.Value), out result, out diagnosticInfo);
                 // The value goes to the data item named by the tag's Group, at the curve and data
                 // index just set.
-                m_Result = ((DataSource)this._HartDataSource).Write(context, new SOLRELIO.Data.ItemValue(tag.Group, itemToWrite.Value), out result, out diagnosticInfo);
+                if (SOLRELIO.Common.StatusCode.IsGood(m_Result))
+                    m_Result = ((DataSource)this._HartDataSource).Write(context, new SOLRELIO.Data.ItemValue(tag.Group, itemToWrite.Value), out result, out diagnosticInfo);
             }
             return (m_Result);
         }
@@ -93,10 +95,12 @@ namespace SOLRELIO.HART
             SOLRELIO.Common.DiagnosticInfo diagnosticInfo2 = new SOLRELIO.Common.DiagnosticInfo();
             diagnosticInfo = new SOLRELIO.Common.DiagnosticInfoCollection();
             // Items are written one by one in collection order. Only the last item's status is
-            // returned, and resultCollection and diagnosticInfo are returned empty.
+            // returned; each item's result and diagnostic are added to resultCollection and diagnosticInfo.
             foreach (SOLRELIO.Data.ItemValue itemToWrite in itemsToWrite)
             { 
                 m_Result = this.Write(context, itemToWrite, out itemResult, out diagnosticInfo2);
+                resultCollection.Add(itemResult);
+                diagnosticInfo.Add(diagnosticInfo2);
             }
             return (m_Result);
         }
