@@ -112,6 +112,7 @@ namespace SOLRELIO.HART
                 {
                     Dictionary<string, string> groupToTagNameMap = new Dictionary<string, string>();
                     _Request = new HartCommandRequest();
+                    bool indexConsumed = false;
 
                     foreach (HartParameterTag tag in _Tag.Request)
                     {
@@ -127,6 +128,7 @@ namespace SOLRELIO.HART
                             // Dictionary key order is not guaranteed, so the order in which
                             // indexes are sent across passes is unspecified.
                             int index = paramIndexs[tag.Name].Keys.First();
+                            indexConsumed = true;
                             param = new HartParameter(tag.Name, tag.Length, tag.DataType, index);
 
                             foreach (KeyValuePair<string, string> item in paramIndexs[tag.Name][index])
@@ -221,7 +223,7 @@ namespace SOLRELIO.HART
                     includeUnmappedParams = false;
 
                     // this is the exit test
-                    if (paramIndexs.Count == 0)
+                    if (paramIndexs.Count == 0 || !indexConsumed)
                     {
                         break;
                     }
