@@ -66,11 +66,11 @@ namespace SOLRELIO.HART
                     {
                         bool isToAddtoPolling = true;
 
-                        // Only these four source names trigger the read of the
+                        // Only these five source names trigger the read of the
                         // external-temperature enable flags. "TemparatureSourceExt" is tested
-                        // later but does not pass this check, so its value 2 branch is reached
+                        // later, and its value 2 branch is reached
                         // only through this condition.
-                        if ((controldata.Name == "TemparatureSource" || controldata.Name == "TemparatureSource_BaseDen" || controldata.Name == "LineTemparatureSource") || controldata.Name == "RefViscosityTempSource")
+                        if ((controldata.Name == "TemparatureSource" || controldata.Name == "TemparatureSource_BaseDen" || controldata.Name == "LineTemparatureSource") || controldata.Name == "RefViscosityTempSource" || controldata.Name == "TemparatureSourceExt")
                         {
 
 
