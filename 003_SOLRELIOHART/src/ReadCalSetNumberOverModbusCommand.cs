@@ -45,9 +45,16 @@ namespace SOLRELIO.HART
             commandList.Add(startingAddress);
 
             ItemResultCollection writeResults = new ItemResultCollection();
-            // Only the read status reaches the caller. The diagnosticInfo handed back comes from
-            // this selection write.
+            // The read status reaches the caller unless this selection write fails. The diagnosticInfo
+            // handed back comes from this selection write.
             StatusCode writeStatus = _HartDataSource.Write(context, commandList, out writeResults, out diagnosticInfo);
+            if (StatusCode.IsError(writeStatus))
+            {
+                ItemValueResult failedResult = new ItemValueResult("CalSetNumber");
+                failedResult.StatusCode = writeStatus;
+                values.Add(failedResult);
+                return writeStatus;
+            }
 
             ItemValueResult result = new ItemValueResult();
             DiagnosticInfo writeDiag = new DiagnosticInfo();
