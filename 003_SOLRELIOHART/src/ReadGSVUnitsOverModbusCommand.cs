@@ -44,13 +44,13 @@ namespace SOLRELIO.HART
             commandList.Add(startingAddress);
 
             ItemResultCollection writeResults = new ItemResultCollection();
-            // Only the read status reaches the caller. The diagnosticInfo handed back comes from
-            // this selection write.
+            // The read status reaches the caller, or the write status when this selection write
+            // fails. The diagnosticInfo handed back comes from this selection write.
             StatusCode writeStatus = _HartDataSource.Write(context, commandList, out writeResults, out diagnosticInfo);
 
             ItemValueResult result = new ItemValueResult();
             DiagnosticInfo writeDiag = new DiagnosticInfo();
-            StatusCode readStatus = _HartDataSource.Read(context, new Item("ModbusDataValue"), out result, out writeDiag);
+            StatusCode readStatus = StatusCode.IsError(writeStatus) ? writeStatus : _HartDataSource.Read(context, new Item("ModbusDataValue"), out result, out writeDiag);
             // Exactly one result, named StdOrSpclVolumeFlowRateUnitCode, is returned, whatever
             // names were requested.
             ItemValueResult calSetResult = new ItemValueResult("StdOrSpclVolumeFlowRateUnitCode");
