@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 using SOLRELIO.Common;
 using SOLRELIO.Configuration;
@@ -38,6 +39,8 @@ namespace SOLRELIO.HART
             StatusCode status = StatusCode.Good;
             resultCollection = new ItemResultCollection();
             diagnosticInfo = null;
+            _Request.Parameters.Clear();
+            _Response.Parameters.Clear();
 
             foreach (ItemValue item in itemsToWrite)
             {
@@ -76,6 +79,7 @@ namespace SOLRELIO.HART
             catch (Exception err)
             {
                 _Log.Exception("Exception Captured", err);
+                status = StatusCode.Bad;
             }
             return status;
         }
@@ -91,15 +95,18 @@ namespace SOLRELIO.HART
 
             // ExtendedReply entries, with their configured values, serve here only as a name
             // lookup for the requested items.
+            Dictionary<string, HartParameter> extendedReply = new Dictionary<string, HartParameter>();
             foreach (HartParameterTag paramTag in _Tag.ExtendedReply)
             {
                 HartParameter p = new HartParameter(paramTag.Name, paramTag.Length, paramTag.DataType, paramTag.Value);
-                _Request.Parameters.Add(p);                
+                if (!extendedReply.ContainsKey(paramTag.Name))
+                    extendedReply.Add(paramTag.Name, p);
             }
 
             foreach (Item i in itemsToRead)
             {
-                HartParameter p = _Request.Parameters.Find(i.Name);
+                HartParameter p = null;
+                extendedReply.TryGetValue(i.Name, out p);
                 if (p != null)
                 {
                     // The value is a property string. Its DataType and ModbusAddress entries are
@@ -123,13 +130,23 @@ namespace SOLRELIO.HART
 
                     ItemResultCollection resultCollection = null;
                     // The write comes first so that the following read of ModbusDataValue refers
-                    // to the type and address just set. status and diagnosticInfo hold the outcome
-                    // of the last write.
-                    status = Write(context, itemsToWrite, out resultCollection, out diagnosticInfo);
+                    // to the type and address just set. status holds the outcome of the last failed
+                    // write or read; diagnosticInfo that of the last write.
+                    StatusCode writeStatus = Write(context, itemsToWrite, out resultCollection, out diagnosticInfo);
+                    if (StatusCode.IsError(writeStatus))
+                    {
+                        status = writeStatus;
+                        continue;
+                    }
 
                     ItemValueResult modbusDataValue = null;
                     DiagnosticInfo hostDiagnosticInfo = null;
-                    _HartDataSource.Read(context, new Item("ModbusDataValue"), out modbusDataValue, out hostDiagnosticInfo);
+                    StatusCode readStatus = _HartDataSource.Read(context, new Item("ModbusDataValue"), out modbusDataValue, out hostDiagnosticInfo);
+                    if (StatusCode.IsError(readStatus) || modbusDataValue == null)
+                    {
+                        status = StatusCode.Bad;
+                        continue;
+                    }
 
                     // Names not found in ExtendedReply get no result.
                     ItemValueResult result = new ItemValueResult(new ItemIdentifier(i.Name));
