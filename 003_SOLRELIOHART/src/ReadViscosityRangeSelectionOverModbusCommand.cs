@@ -42,13 +42,20 @@ namespace SOLRELIO.HART
             potentialWriteCollection.Add(itemToWrite);
 
 			ItemResultCollection writeResults = new ItemResultCollection();
-			// The write status and results are discarded, so a failed setup still goes on to the
-			// read below.
-			this._HartDataSource.Write(context, potentialWriteCollection, out writeResults, out diagnosticInfo);
+			// A failed setup stops here, so the read below never uses a stale register selection.
+			StatusCode writeStatus = this._HartDataSource.Write(context, potentialWriteCollection, out writeResults, out diagnosticInfo);
+			if (StatusCode.IsError(writeStatus))
+			{
+				return writeStatus;
+			}
 
 			ItemValueResult potentialValue = new ItemValueResult();
 			DiagnosticInfo diagnosticResult = new DiagnosticInfo();
-            _HartDataSource.Read(context, new Item("ModbusDataValue"), out potentialValue, out diagnosticResult);
+            StatusCode readStatus = _HartDataSource.Read(context, new Item("ModbusDataValue"), out potentialValue, out diagnosticResult);
+            if (StatusCode.IsError(readStatus))
+            {
+                return readStatus;
+            }
 
 			ItemValueResult itemValue = new ItemValueResult("MBUS_ViscRangeSelIndex_Hart");
             ((ItemValue)itemValue).Value = ((ItemValue)potentialValue).Value;
