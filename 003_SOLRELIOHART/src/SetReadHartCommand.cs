@@ -52,8 +52,8 @@ namespace SOLRELIO.HART
             // -1 means no index group has been created yet.
             Int32 defaultIndex = -1;
             HartParameterTagCollection unsupportedTags = new HartParameterTagCollection();
-            // Any exception stops the remaining groups. Values filled in up to that point are
-            // still returned.
+            // Any exception stops the remaining groups and is logged, and Bad is returned. Values
+            // filled in up to that point are still returned.
             try
             {
                 Dictionary<Int32, HartParameterTagCollection> indexTagGroups = new Dictionary<Int32, HartParameterTagCollection>();
@@ -159,7 +159,8 @@ namespace SOLRELIO.HART
             }
             catch (Exception e)
             {
-
+                _Log.Exception("Exception while reading data", e);
+                result = StatusCode.Bad;
             }
             // This is the status of the last command executed, or Good if none ran.
             return result;
