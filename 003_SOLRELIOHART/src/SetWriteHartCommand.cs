@@ -168,24 +168,27 @@ namespace SOLRELIO.HART
                     }
                 }
 
-                if (itemsToRead.Count > 0)
                 {
                     ItemValueResultCollection resultCollection = null;
                     DiagnosticInfoCollection diagCollection = null;
+                    StatusCode code = StatusCode.Good;
 
-                    if (!isItemPre && !string.IsNullOrEmpty(prefixItem))
+                    if (itemsToRead.Count > 0)
                     {
-                        itemsToRead.Add(new Item(prefixItem));
-                    }
+                        if (!isItemPre && !string.IsNullOrEmpty(prefixItem))
+                        {
+                            itemsToRead.Add(new Item(prefixItem));
+                        }
 
-                    StatusCode code = _HartDataSource.Read(new OperationContext(), itemsToRead, out resultCollection, out diagCollection);
+                        code = _HartDataSource.Read(new OperationContext(), itemsToRead, out resultCollection, out diagCollection);
+                    }
 
                     if (StatusCode.IsGood(code.Code))
                     {
                         // Each parameter is filled in this order. IndexCodeToRead gets the group
                         // code. Otherwise it takes the written value, looked up through the
                         // Group-to-Name map, then the value read, and else 0. This happens only
-                        // when the read is good.
+                        // when the read, if one is needed, is good.
                         foreach (HartParameter param in _Request.Parameters)
                         {
                             string name = param.Name;
@@ -202,7 +205,7 @@ namespace SOLRELIO.HART
                             {
                                 param.Value = itemsToWrite[name].Value;
                             }
-                            else if (resultCollection.Contains(name))
+                            else if (resultCollection != null && resultCollection.Contains(name))
                             {
                                 param.Value = resultCollection[name].Value;
                             }
@@ -211,6 +214,11 @@ namespace SOLRELIO.HART
                                 param.Value = 0;
                             }
                         }
+                    }
+                    else
+                    {
+                        result = code;
+                        continue;
                     }
                 }
 
