@@ -112,9 +112,14 @@ namespace SOLRELIO.HART
 
                 result = _HartDataSource.Read(context, itemsToRead, out resultCollection, out diagCollection);
 
-                // Read values are applied only when the read is good. The read status is then
-                // replaced by the status of the command itself.
-                if (StatusCode.IsGood(result))
+                // Read values are applied only when the read is good, and a failed read is
+                // returned without sending the command. A good read status is then replaced by
+                // the status of the command itself.
+                if (!StatusCode.IsGood(result))
+                {
+                    return result;
+                }
+                else
                 {
                     foreach (HartParameter param in _Request.Parameters)
                     {
