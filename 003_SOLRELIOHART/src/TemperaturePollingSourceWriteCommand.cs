@@ -111,9 +111,15 @@ namespace SOLRELIO.HART
 
             foreach (ItemValue itemToWrite in itemsToWrite)
             {
-                // Each item is written in turn; per-item results and diagnostics are discarded,
-                // and the return is that of the last item, which is always Good.
-                returnCode = Write(context, itemToWrite, out result, out DiagInfo);
+                // Each item is written in turn; per-item results and diagnostics are collected,
+                // and the return is the status of the last item that failed, else Good.
+                Write(context, itemToWrite, out result, out DiagInfo);
+                resultCollection.Add(result);
+                diagnosticInfo.Add(DiagInfo);
+                if (result.StatusCode != null && StatusCode.IsError(result.StatusCode))
+                {
+                    returnCode = result.StatusCode;
+                }
             }
 
             return returnCode;
