@@ -126,12 +126,16 @@ namespace SOLRELIO.HART
                     ItemValueResult itemResult;
                     DiagnosticInfo tDiagnosticInfo;
                     // read modbus value   
-                    _HartDataSource.Read(context, new Item("ModbusDataValue"), out itemResult, out tDiagnosticInfo);
+                    StatusCode readStatus = _HartDataSource.Read(context, new Item("ModbusDataValue"), out itemResult, out tDiagnosticInfo);
+                    if (itemResult == null || StatusCode.IsError(readStatus))
+                    {
+                        return readStatus;
+                    }
                     ivResult.Value = itemResult.Value;
                     values.Add(ivResult);
                 }
             }
-            // The returned status comes from the last Write call, not from the value read.
+            // The returned status comes from the last Write call unless a value read fails.
             return result;
         }
         #endregion
