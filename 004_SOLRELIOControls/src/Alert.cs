@@ -23,8 +23,8 @@ namespace SOLRELIO.Controls
         private bool _active;
         private DataItem _dataItem;
         /// <summary>
-        /// Context is only set by the two-argument constructor; the localized properties below
-        /// dereference it without a null check.
+        /// Context is only set by the two-argument constructor; Active, IsActiveState and Text
+        /// check it for null, the other localized properties dereference it.
         /// </summary>
         private IDevice Context
         {
@@ -74,8 +74,8 @@ namespace SOLRELIO.Controls
         }
 
         /// <summary>
-        /// Alerts made this way have no Context, so Active, Text, Description and Resolution throw
-        /// when read.
+        /// Alerts made this way have no Context, so Text shows the unlocalized label, and Description
+        /// and Resolution throw when read.
         /// </summary>
         public Alert(AlertDefinition alertDefinition)
         {
@@ -173,6 +173,10 @@ namespace SOLRELIO.Controls
             set
             {
                 _active = value;
+                if (Context == null)
+                {
+                    return;
+                }
                 if (_active)
                 {
                     IsActiveState = Context.ResourceProvider.GetString("Yes");
@@ -238,11 +242,11 @@ namespace SOLRELIO.Controls
                 // it is the label alone.
                 if (!(string.IsNullOrEmpty(Definition.Code)))
                 {
-                    return Definition.Code + ": " + Context.ResourceProvider.GetString(Definition.Label);
+                    return Definition.Code + ": " + (Context != null ? Context.ResourceProvider.GetString(Definition.Label) : Definition.Label);
                 }
                 else
                 {
-                    return Context.ResourceProvider.GetString(Definition.Label);
+                    return Context != null ? Context.ResourceProvider.GetString(Definition.Label) : Definition.Label;
                 }
             }
         }
@@ -271,9 +275,6 @@ namespace SOLRELIO.Controls
                         foreach (IConfigurationElement element in xAttribute.Children)
                         {
                             AlertActionDefinition elementAction = (AlertActionDefinition)element;
-                            // Reading this property overwrites the alert's Name with the action's
-                            // name, which changes its equality, ordering and collection key.
-                            Name = ((AlertActionDefinition)element).Name;
                             // An "Acknowledge" button shows the localized word for the button
                             // type; any other action shows its own label.
                             if (((AlertActionDefinition)elementAction).ButtonType != "" && elementAction.ButtonType == "Acknowledge")

@@ -3,8 +3,7 @@ namespace SOLRELIO.Controls
     using System.Collections.ObjectModel;
 
     /// <summary>
-    /// Keyed by Alert.Name; a Name that changes after adding, as ActionText does, leaves the stored
-    /// key stale.
+    /// Keyed by Alert.Name; a Name that changes after adding leaves the stored key stale.
     /// </summary>
     public class AlertCollection : KeyedCollection<string, Alert>
     {
