@@ -118,11 +118,13 @@ namespace SOLRELIO.Controls
         }
 
         /// <summary>
-        /// Runs on its own thread, so exceptions from the device write are not caught here and the
+        /// Runs on its own thread, so exceptions are caught here and dropped, and the
         /// write result is ignored.
         /// </summary>
         private void Run()
         {
+            try
+            {
             string strAckTag = _alert.DataItem.Name;
             // Only alerts whose data item name ends in "_Active" have an acknowledge tag; any
             // other name writes nothing.
@@ -149,6 +151,11 @@ namespace SOLRELIO.Controls
                     SOLRELIO.Data.ItemResult itemResult = null;
                     _device.Write(new SOLRELIO.Common.OperationContext(), _item, out itemResult, out di);
                 }
+            }
+            }
+            catch (Exception)
+            {
+                // The acknowledgement is best effort; a failure must not end the process.
             }
         }
 
