@@ -150,7 +150,8 @@ namespace SOLRELIO.Controls
                     bool isAcknowledged = false;
                     int AlertLevel = 0;
                     // Checking whether active items and rule items are available 
-                    if (((ResultValueItemsEventArgs)eventArgs).Response.ResultCollection.Contains(alertDefinition.ActiveItemName))
+                    if (((ResultValueItemsEventArgs)eventArgs).Response.ResultCollection.Contains(alertDefinition.ActiveItemName) &&
+                        ((ResultValueItemsEventArgs)eventArgs).Response.ResultCollection.Contains(alertDefinition.AcknowledgeItemName))
                     {
                         // The alert is skipped, keeping its current group membership, when either
                         // the active or the acknowledge value is null.
