@@ -190,7 +190,7 @@ namespace SOLRELIO.Controls
             
             DataItem.PropertyChanged +=new PropertyChangedEventHandler(DataItem_PropertyChanged);
             CheckBox.Visibility = Definition.Visible ? Visibility.Visible : Visibility.Collapsed;
-            if (!string.IsNullOrWhiteSpace(Definition.IncludeIf) || Device.IsFeatureSetMatch(Definition.IncludeIf))
+            if (!string.IsNullOrWhiteSpace(Definition.IncludeIf) && !Device.IsFeatureSetMatch(Definition.IncludeIf))
             {
                 IsEnabled = false;
                 CheckBox.IsEnabled = false;
