@@ -13,8 +13,8 @@ namespace SOLRELIO.Controls
 {
     /// <summary>
     /// Base for the configurable screen controls. Enabled and Visible push state to the WPF
-    /// IsEnabled and Visibility on the UI thread, while _Enabled and _Visible are never written
-    /// here, so their getters keep returning false.
+    /// IsEnabled and Visibility on the UI thread and record it in _Enabled and _Visible,
+    /// which their getters return.
     /// </summary>
     public class Control : UserControl, IControl, IDisposable, IControlEx, ILocalizable, IBindControl, INotifyPropertyChanged
     {
@@ -152,6 +152,7 @@ namespace SOLRELIO.Controls
             }
             set
             {
+                _Enabled = value;
                 // Setting IsEnabled from a worker thread would throw, so the call is marshalled
                 // with a blocking Invoke.
                 if (!this.Dispatcher.CheckAccess())
@@ -171,6 +172,7 @@ namespace SOLRELIO.Controls
             get { return _Visible; }
             set
             {
+                _Visible = value;
                 if (!this.Dispatcher.CheckAccess())
                 {
                     this.Dispatcher.Invoke(new Action(() => { this.Visibility = value ? Visibility.Visible : Visibility.Collapsed; }));
