@@ -106,7 +106,7 @@ namespace SOLRELIO.Controls
                 IsControlKeyDown = false;
             }
 
-            if (this.IsControlKeyDown && Key.V == e.Key) OnDataChanged();
+            if (Keyboard.Modifiers == ModifierKeys.Control && Key.V == e.Key) OnDataChanged();
             if (Key.X == e.Key && Keyboard.Modifiers == ModifierKeys.Control) OnDataChanged();
 
             if (e.Key == Key.Back || e.Key == Key.Delete) OnDataChanged();
