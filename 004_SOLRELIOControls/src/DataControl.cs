@@ -357,9 +357,9 @@ namespace SOLRELIO.Controls
         public virtual IValueFormatter GetUnitFormatter()
         {
             string formatter;
-            // This dereferences DataItem without a null check, so it requires a bound data item. A
+            // Without a bound data item no formatter is returned. A
             // formatter is returned only when the unit variable names "UnitFormatter".
-            if (this.Definition != null && (this.DataItem.Definition.GetElement("Unit") as PropertyDefinition) != null && (this.DataItem.Definition.GetElement("Unit") as PropertyDefinition).Value != null)
+            if (this.Definition != null && this.DataItem != null && (this.DataItem.Definition.GetElement("Unit") as PropertyDefinition) != null && (this.DataItem.Definition.GetElement("Unit") as PropertyDefinition).Value != null)
             {
                 VariableDefinition definition = Device.GetVariableDefinition((this.DataItem.Definition.GetElement("Unit") as PropertyDefinition).Value);
                 if (definition != null && definition.Formatter != null && definition.Formatter == "UnitFormatter")
