@@ -40,7 +40,7 @@ namespace SOLRELIO.Controls
             switch (ControlType)
             {
                 case ControlStyle.Line:
-                    definition = new LineTextDefinition();
+                    definition = new LineDateDefinition();
                     break;
                 case ControlStyle.Wave:
                     definition = new WaveDateDefinition();
@@ -293,8 +293,8 @@ namespace SOLRELIO.Controls
         #endregion
 
         /// <summary>
-        /// Ctrl is tracked by hand so that a later V press counts as a paste; any other key clears
-        /// the flag.
+        /// Ctrl is tracked by hand so that a later V press counts as a paste; any other key except
+        /// V clears the flag.
         /// </summary>
         private void Date_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
@@ -304,7 +304,7 @@ namespace SOLRELIO.Controls
             {
                 this.IsControlKeyDown = true;
             }
-            else
+            else if (e.Key != Key.V)
             {
                 this.IsControlKeyDown = false;
             }
