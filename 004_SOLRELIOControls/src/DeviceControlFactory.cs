@@ -42,8 +42,8 @@ namespace SOLRELIO.Controls
         }
 
         /// <summary>
-        /// Looks up an application resource keyed by the definition's TypeOf. FindResource throws
-        /// when the key is missing rather than returning null.
+        /// Looks up an application resource keyed by the definition's TypeOf. TryFindResource returns
+        /// null when the key is missing.
         /// </summary>
         public virtual System.Windows.DataTemplate SelectTemplate(object item)
         {
@@ -56,7 +56,7 @@ namespace SOLRELIO.Controls
                     return null;
                 }
 
-                return System.Windows.Application.Current.FindResource(definition.TypeOf) as DataTemplate;
+                return System.Windows.Application.Current.TryFindResource(definition.TypeOf) as DataTemplate;
             }
 
             return null;
