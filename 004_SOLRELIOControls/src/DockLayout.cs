@@ -41,11 +41,13 @@ namespace SOLRELIO.Controls
                     Dispatcher.Invoke(new Action(() =>
                     {
                         _Enabled = value;
+                        IsEnabled = value;
                     }));
                 }
                 else
                 {
                     _Enabled = value;
+                    IsEnabled = value;
                 }
             }
         }
