@@ -63,6 +63,14 @@ namespace SOLRELIO.Controls
             if (!String.IsNullOrWhiteSpace(definition.Margin))
             {
                 string[] thickness = definition.Margin.Split(',');
+                if (thickness.Length == 1)
+                {
+                    thickness = new[] { thickness[0], thickness[0], thickness[0], thickness[0] };
+                }
+                else if (thickness.Length == 2)
+                {
+                    thickness = new[] { thickness[0], thickness[1], thickness[0], thickness[1] };
+                }
                 Margin = new Thickness(Convert.ToDouble(thickness[0]), Convert.ToDouble(thickness[1]), Convert.ToDouble(thickness[2]), Convert.ToDouble(thickness[3]));
             }
             // -1 means the size is not configured and stays automatic.
