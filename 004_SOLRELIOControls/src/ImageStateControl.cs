@@ -107,6 +107,8 @@ namespace SOLRELIO.Controls
         /// </summary>
         public override void Close()
         {
+            if (DataItem != null)
+                DataItem.PropertyChanged -= DataItem_PropertyChanged;
             base.Close();
         }
 
