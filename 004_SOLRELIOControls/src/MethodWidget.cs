@@ -257,8 +257,7 @@ namespace SOLRELIO.Controls
             MethodPageDefinition methodDef = MethodWidgetDefinition.View.GetElement(name) as MethodPageDefinition;
             PageNode page = null;
 
-            // An unknown page name gives null, which AddLast skips but AddPageAfter passes on to
-            // the list.
+            // An unknown page name gives null, which the Add methods skip.
             if (methodDef != null)
             {
                 page = new PageNode();
@@ -325,16 +324,21 @@ namespace SOLRELIO.Controls
             LinkedListNode<PageNode> afterNode = GetNode(after);
             PageNode node = createPageNode(name);
 
-            _PageList.AddAfter(afterNode, node);
+            if (afterNode != null && node != null)
+            {
+                _PageList.AddAfter(afterNode, node);
+            }
         }
 
         public void AddFirst(string name)
         {
-            PageNode node = GetPageNode(name);
+            PageNode node = createPageNode(name);
 
-            // GetPageNode returns a page already in the list, and adding it again at the front
-            // makes a second entry for the same object.
-            _PageList.AddFirst(node);
+            // A new page is created from its definition; unknown names are skipped.
+            if (node != null)
+            {
+                _PageList.AddFirst(node);
+            }
 
             SetButtonState(MethodPageButtonState.ShowNext);
         }
@@ -342,18 +346,24 @@ namespace SOLRELIO.Controls
         // Insert after current page
         public void AddNext(string name)
         {
-            // Throws when name is not in the list, because Value is read on a null node.
-            PageNode node = GetNode(name).Value;
+            // A new page is created from its definition; unknown names are skipped.
+            PageNode node = createPageNode(name);
 
-            _PageList.AddAfter(_CurrentPage, node);
+            if (node != null)
+            {
+                _PageList.AddAfter(_CurrentPage, node);
+            }
         }
 
         // Insert before current page
         public void AddBefore(string name)
         {
-            PageNode node = GetPageNode(name);
+            PageNode node = createPageNode(name);
 
-            _PageList.AddBefore(_CurrentPage, node);
+            if (node != null)
+            {
+                _PageList.AddBefore(_CurrentPage, node);
+            }
         }
 
 
@@ -364,8 +374,8 @@ namespace SOLRELIO.Controls
             LinkedListNode<PageNode> node = GetNode(page);
             if (node != null)
             {
-                // Throws if pagetoAdd is missing, since Value is read before the null check.
-                PageNode pagetoAddNode = GetNode(pagetoAdd).Value;
+                // Skipped if pagetoAdd has no page definition.
+                PageNode pagetoAddNode = createPageNode(pagetoAdd);
                 if (pagetoAddNode != null)
                 {
                     _PageList.AddBefore(node, pagetoAddNode);
@@ -531,8 +541,8 @@ namespace SOLRELIO.Controls
                     btnCancel.IsEnabled = true;
                     break;
                 case MethodPageButtonState.ShowBackNoNext:
-                    btnBack.Visibility = Visibility.Collapsed;
-                    btnNext.Visibility = Visibility.Visible;
+                    btnBack.Visibility = Visibility.Visible;
+                    btnNext.Visibility = Visibility.Collapsed;
                     btnNext.IsEnabled = true;
                     btnFinish.Visibility = Visibility.Collapsed;
                     btnCancel.Visibility = Visibility.Visible;
