@@ -442,15 +442,15 @@ namespace SOLRELIO.Controls
             {
                 textDefinition.Name = definition.ConstantItemName;
                 textDefinition.Label = DataItem.CurrentEnumDataValue.Text;
-                // dataItemDef comes from a lookup that can return null, and this line uses it
-                // without a check.
-                textDefinition.Description = Controller.ResourceProvider.GetString(dataItemDef.Description);
+                // The constant entry has no variable definition of its own, so a fixed resource
+                // string describes it.
+                textDefinition.Description = Controller.ResourceProvider.GetString("res_Constant");
             }
             else
             {
                 textDefinition.Name = PVName;
                 textDefinition.Label = DataItem.CurrentEnumDataValue.Text;
-                textDefinition.Description  = Controller.ResourceProvider.GetString("res_Constant");
+                textDefinition.Description  = dataItemDef != null ? Controller.ResourceProvider.GetString(dataItemDef.Description) : string.Empty;
             }
             if (PVName == "EnterConstant")
             {
