@@ -453,6 +453,11 @@ namespace SOLRELIO.Controls
                 radiobutton.Visibility = Definition.Visible ? Visibility.Visible : Visibility.Collapsed;
                 StatusIcon.Visibility = Definition.Visible ? Visibility.Visible : Visibility.Collapsed;
             }
+            else
+            {
+                radiobutton.Visibility = Visibility.Collapsed;
+                StatusIcon.Visibility = Visibility.Collapsed;
+            }
 
             if (Definition.Enabled)
             {
@@ -462,11 +467,13 @@ namespace SOLRELIO.Controls
                 txtblock.IsEnabled = Definition.Enabled;
                 this.IsEnabled = Definition.Enabled;
 
-                StatusIcon.Visibility = Definition.Enabled ? Visibility.Visible : Visibility.Hidden;
+                StatusIcon.Visibility = !Definition.Visible ? Visibility.Collapsed : (Definition.Enabled ? Visibility.Visible : Visibility.Hidden);
             }
 
             if (!Definition.Enabled)
             {
+                this.IsEnabled = false;
+                radiobutton.IsEnabled = false;
                 txtblock.IsEnabled = false;
                 txtblock.Foreground = (Brush)(new BrushConverter().ConvertFromString("#525252") as SolidColorBrush);
 
@@ -488,7 +495,7 @@ namespace SOLRELIO.Controls
                 radiobutton.IsEnabled = false;
                 txtblock.IsEnabled = false;
                 // The icon follows Definition.Enabled, not the disabled state just set here.
-                StatusIcon.Visibility = Definition.Enabled ? Visibility.Visible : Visibility.Hidden;
+                StatusIcon.Visibility = !Definition.Visible ? Visibility.Collapsed : (Definition.Enabled ? Visibility.Visible : Visibility.Hidden);
                 if (def != null)
                 {
                     if (def.ToolTip != null)
