@@ -289,7 +289,7 @@ namespace SOLRELIO.Controls
         public void SetEditable(bool IsEditable)
         {
             if (this.Dispatcher.CheckAccess())
-                Combo.IsReadOnly = IsEditable;
+                Combo.IsReadOnly = !IsEditable;
 
             else
             {
@@ -386,7 +386,7 @@ namespace SOLRELIO.Controls
             // The control's own label wins, and an empty one falls back to the data item
             // definition's label. Prefix and label are both resource keys, so prefix "P" and label
             // "L" give the text for "P", then the delimiter, then the text for "L".
-            string label = !string.IsNullOrEmpty(Definition.Label) ? Definition.Label : DataItem.Definition.Label;
+            string label = !string.IsNullOrEmpty(Definition.Label) ? Definition.Label : (DataItem != null ? DataItem.Definition.Label : string.Empty);
             string combinelabel = string.Empty;
             if (!string.IsNullOrWhiteSpace(Definition.PrefixLabel))
             {
