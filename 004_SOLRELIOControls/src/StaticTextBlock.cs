@@ -83,8 +83,8 @@ namespace SOLRELIO.Controls
                 return;
             }
             // Each indent level prefixes four spaces, e.g. TabIndent 2 gives eight spaces before
-            // the label. This branch uses Device without the null check the else branch has.
-            if (Definition.TabIndent > 0)
+            // the label. Both branches need Device and its ResourceProvider.
+            if (Definition.TabIndent > 0 && Device != null && Device.ResourceProvider != null)
             {
                 int tabIndent = Definition.TabIndent;
 
