@@ -79,6 +79,7 @@ namespace SOLRELIO.Controls
             {
                 if (Device != null)
                 {
+                    Device.ResourceProvider.LanguageChanged -= ResourceProvider_LanguageChanged;
                     Device = null;
                 }
 
@@ -228,7 +229,7 @@ namespace SOLRELIO.Controls
             
 
             // Subscribes to language changes so the label follows the culture; the handler is
-            // never removed here.
+            // removed in Dispose.
             Device.ResourceProvider.LanguageChanged += ResourceProvider_LanguageChanged;
         }
 
