@@ -40,10 +40,14 @@ namespace SOLRELIO.Controls
                     this.Dispatcher.Invoke(delegate()
                     {
                         _Enabled = value;
+                        this.IsEnabled = value;
                     });
                 }
                 else
+                {
                     _Enabled = value;
+                    this.IsEnabled = value;
+                }
             }
         }
 
