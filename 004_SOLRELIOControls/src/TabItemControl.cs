@@ -36,11 +36,12 @@ namespace SOLRELIO.Controls
             {
                 if (!this.Dispatcher.CheckAccess())
                 {
-                    this.Dispatcher.Invoke(new Action(() => { _Enabled = value; }));
+                    this.Dispatcher.Invoke(new Action(() => { _Enabled = value; this.IsEnabled = value; }));
                 }
                 else
                 {
                     _Enabled = value;
+                    this.IsEnabled = value;
                 }
             }
         }
