@@ -120,8 +120,9 @@ namespace SOLRELIO.Controls
                     ControlList.Dispose();
                     ControlList = null;
                 }
-                // Clears the Items collection directly. If ItemsSource was set in Initialize, WPF
-                // throws here, because Items cannot be modified while ItemsSource is in use.
+                // Detaches any ItemsSource set in Initialize first, because Items cannot be
+                // modified while ItemsSource is in use, then clears the Items collection.
+                this.ItemsSource = null;
                 this.Items.Clear();
 
                 if (Device != null)
