@@ -350,7 +350,7 @@ namespace SOLRELIO.Controls
                     {
                         if (!string.IsNullOrEmpty(Text.Text) && !(string.IsNullOrWhiteSpace(Text.Text)))
                         {
-                            if (validatorDefinition != null && validatorDefinition.Type != null && validatorDefinition.Type.Contains("FloatFormatValidator"))
+                            if (validatorDefinition != null && validatorDefinition.Type != null)
                             {
                                 format = this.DataItem.Definition.FormatString;
                                 validator = this.Device.GetValidator(validatorDefinition.Type);
@@ -364,7 +364,7 @@ namespace SOLRELIO.Controls
                                         DataItem.IsInvalidData = true;
                                         break;
                                     }
-                                    else
+                                    else if (validatorDefinition.Type.Contains("FloatFormatValidator"))
                                     {
                                         Text.Text = String.Format("{0:" + format + "}", Convert.ToDouble(Text.Text));
                                     }
