@@ -106,13 +106,12 @@ namespace SOLRELIO.Controls
             // Matching is by definition name, so launching an open widget reuses its instance
             // rather than building a second one.
             IWidget found = Find(widgetDefinition.Name);
-            if (found != null)
+            IWidget oldTop = Peek();
+            if (found != null && found == oldTop)
             {
                 BringToTop(found);
                 return;
             }
-
-            IWidget oldTop = Peek();
             if (oldTop != null)
             {
                 // Yes saves, No discards, and Cancel aborts the launch with the current widget
@@ -136,6 +135,11 @@ namespace SOLRELIO.Controls
                 // The widget being covered is deactivated before the new one is activated, so only
                 // the top widget is ever active.
                 oldTop.DeactivateWidget();
+            }
+            if (found != null)
+            {
+                BringToTop(found);
+                return;
             }
             //Ask the IControlFactory to deterministically construct a IWidget for us
             UIElement as_UIElement = Device.ControlFactory.CreateWidget(Container, Device, null, widgetDefinition) as UIElement;
