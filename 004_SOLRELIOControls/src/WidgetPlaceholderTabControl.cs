@@ -123,9 +123,8 @@ namespace SOLRELIO.Controls
 
                 if (Items.Count >= 1)
                 {
-                    // Selecting the first tab after every launch means a new widget is not
-                    // selected unless it is the only tab.
-                    SelectedIndex = 0;
+                    // Selecting the last tab after every launch brings the new widget forward.
+                    SelectedIndex = Items.Count - 1;
                 }
             }
             // Run explicitly as well, because setting SelectedIndex to its current value raises no
