@@ -19,7 +19,7 @@ namespace SOLRELIO.Controls
 
         /// <summary>
         /// The new window is owned by the second-newest open window when there are more than two,
-        /// otherwise by the first. With no open windows, indexing throws.
+        /// otherwise by the first unless that is the new window itself. With no open windows, indexing throws.
         /// </summary>
         public WindowControl()
         {
@@ -35,7 +35,7 @@ namespace SOLRELIO.Controls
                 {
                     Owner = Application.Current.Windows[Application.Current.Windows.Count - 2];
                 }
-                else
+                else if (Application.Current.Windows[0] != this)
                 {
                     Owner = Application.Current.Windows[0];
                 }                
