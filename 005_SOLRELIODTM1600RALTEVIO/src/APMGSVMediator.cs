@@ -75,7 +75,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     DisableOtherGasPropertyItems();
                     // Value "1" selects the custom gas property path; any other value returns to
                     // the predefined gas type list.
-                    if (eventArgs.Item.Value.ToString() == "1")
+                    if (eventArgs.Item.Value != null && eventArgs.Item.Value.ToString() == "1")
                     {
                         _DeviceWidget.EnableItem("OtherGasProperty");
                         _DeviceWidget.DisableItem("GasType");
