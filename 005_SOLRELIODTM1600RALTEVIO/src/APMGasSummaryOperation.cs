@@ -198,9 +198,9 @@ namespace SOLRELIO.DTM1600RALTEVIO
             double density = 0, Tr = 0;
             try
             {
-                // Every wizard value must be present, even those the selected gas property does
-                // not use, otherwise no density is computed and an empty string is returned.
-                if (refPres == null || this.temperatureValue == null || this.pressureValue == null || gasPropValue == null || gasTypeValue == null || otherGasProperty == null || molecularWeight == null || specificGravity == null || gasDensity == null || refPres == null || reftemp == null)
+                // The reference conditions and the gas property must be present, otherwise no
+                // density is computed and an empty string is returned.
+                if (refPres == null || gasPropValue == null || reftemp == null)
                 {
                     return string.Empty;
                 }
