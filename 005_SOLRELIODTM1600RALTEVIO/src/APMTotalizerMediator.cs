@@ -26,8 +26,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
         public override void DeviceValueChanged(object sender, SOLRELIO.Client.DataItemEventArgs eventArgs)
         {
             base.DeviceValueChanged(sender, eventArgs);
-            // Any change to a totalizer selection or inventory configuration lands here, but only
-            // ContractTotal1's label is recomputed. Labels 2 to 4 are set only by AfterSubscribe.
+            // Any change to a totalizer selection or inventory configuration lands here, and all
+            // four totalizer labels are recomputed.
             if (eventArgs.Item.Name == "ContractTotal1" || eventArgs.Item.Name == "ContractTotal2"
                 || eventArgs.Item.Name == "ContractTotal3" || eventArgs.Item.Name == "ContractTotal4"
                 || eventArgs.Item.Name == "ConfigInventry1" || eventArgs.Item.Name == "ConfigInventry2"
@@ -36,6 +36,9 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 || eventArgs.Item.Name == "ConfigInventry7")
             {
                 AttachAPMTotalsUnits("ContractTotal1", "ContractTotal1Units");
+                AttachAPMTotalsUnits("ContractTotal2", "ContractTotal2Units");
+                AttachAPMTotalsUnits("ContractTotal3", "ContractTotal3Units");
+                AttachAPMTotalsUnits("ContractTotal4", "ContractTotal4Units");
             }
         }
         public override void AfterSubscribe(object sender, SOLRELIO.Client.SubscriptionEvent eventArgs)
