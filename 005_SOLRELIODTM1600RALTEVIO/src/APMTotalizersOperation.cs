@@ -22,7 +22,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // Without a device nothing is launched and the widget is left active.
             if (Device == null)
