@@ -117,7 +117,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
             ushort paraProdType = 0;
             // This reads the widget's current value, not the subscription response. A value that
             // does not parse becomes 0, which disables NetOilAction.
-            ushort.TryParse(prodType.Value.ToString(), out paraProdType);
+            ushort.TryParse(Convert.ToString(prodType.Value), out paraProdType);
 
             if (eventArgs.Response.ResultCollection.Contains("NetOilAction")
                 && eventArgs.Response.ResultCollection["NetOilAction"].Value != null)
@@ -332,9 +332,11 @@ namespace SOLRELIO.DTM1600RALTEVIO
                             {
                                 case "0":
                                     eventArgs.ItemValueCollection.Add(new ItemValue("SnapShotOutputType", 2));
+                                    eventArgs.ItemValueCollection.Remove(eventArgs.ItemValueCollection["ProductionType"]);
                                     break;
                                 case "3":
                                     eventArgs.ItemValueCollection.Add(new ItemValue("SnapShotOutputType", 1));
+                                    eventArgs.ItemValueCollection.Remove(eventArgs.ItemValueCollection["ProductionType"]);
                                     break;
                             }
                         }
@@ -347,9 +349,11 @@ namespace SOLRELIO.DTM1600RALTEVIO
                             {
                                 case "0":
                                     eventArgs.ItemValueCollection.Add(new ItemValue("SnapShotOutputType", 4));
+                                    eventArgs.ItemValueCollection.Remove(eventArgs.ItemValueCollection["ProductionType"]);
                                     break;
                                 case "3":
                                     eventArgs.ItemValueCollection.Add(new ItemValue("SnapShotOutputType", 3));
+                                    eventArgs.ItemValueCollection.Remove(eventArgs.ItemValueCollection["ProductionType"]);
                                     break;
                             }
                         }
@@ -529,6 +533,9 @@ namespace SOLRELIO.DTM1600RALTEVIO
                             _DeviceWidget.HideLayout("ReferenceDataGroup");
                             _DeviceWidget.ShowLayout("AverageReportingInterval");
                             _DeviceWidget.HideLayout("ShrinkageFact");
+                            break;
+                        case "6":
+                            _DeviceWidget.SetValue("FluidType", 4);
                             break;
                     }
                 }
