@@ -23,8 +23,7 @@ namespace SOLRELIO.DTM1600RALTEVIO {
 		public override void DeviceValueChanged(object sender, DataItemEventArgs eventArgs) {
 			base.DeviceValueChanged(sender, eventArgs);
 			if (eventArgs != null && eventArgs.Item != null && eventArgs.Item.Name != null) {
-				// The contrast checkbox is handled for device changes only; user changes to it do
-				// not trigger a refresh here.
+				// The contrast checkbox is handled for both device changes and user changes.
 				if (eventArgs.Item.Name == "EnableDisplayAutoScroll" || eventArgs.Item.Name == "EnableLDOAlarmScreenPassword" || eventArgs.Item.Name == "AutomaticDisplayContrastEnable") {
 					EnableDisableControls();
 					return;
@@ -39,7 +38,7 @@ namespace SOLRELIO.DTM1600RALTEVIO {
 		public override void UserValueChanged(object sender, DataItemEventArgs eventArgs) {
 			base.UserValueChanged(sender, eventArgs);
 			if (eventArgs != null && eventArgs.Item != null && eventArgs.Item.Name != null) {
-				if (eventArgs.Item.Name == "EnableDisplayAutoScroll" || eventArgs.Item.Name == "EnableLDOAlarmScreenPassword") {
+				if (eventArgs.Item.Name == "EnableDisplayAutoScroll" || eventArgs.Item.Name == "EnableLDOAlarmScreenPassword" || eventArgs.Item.Name == "AutomaticDisplayContrastEnable") {
 					EnableDisableControls();
 					return;
 				}
