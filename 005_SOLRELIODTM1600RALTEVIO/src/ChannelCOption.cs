@@ -28,10 +28,10 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 return;
             }
 
-            DataItem dataitem = Controller.GetItem("OutputChannelBTypeAssignment");
+            DataItem dataitem = Controller.GetItem("OutputChannelCTypeAssignment");
             if ((null == dataitem) || (null == dataitem.UserValue))
             {
-                _Log.Error("ChannelCOption :: OnNext : OutputChannelBTypeAssignment value is Null");
+                _Log.Error("ChannelCOption :: OnNext : OutputChannelCTypeAssignment value is Null");
                 if (Wizard != null)
                 {
                     // A missing type value ends this page and sends the wizard to the abort path.
