@@ -166,7 +166,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
                                // All eight controls are changed together or not at all, so a
                                // layout missing any one of them leaves every field editable.
-                               if (waterRefTempControl != null && waterRefDensControl != null &&
+                               if (refTempControl != null &&
+                                   waterRefTempControl != null && waterRefDensControl != null &&
                                    concUnitCodeControl != null && concUnitStringControl != null &&
                                    extraPAlarmLimitControl != null && curveNameControl != null && 
                                    createNewCurveControl != null
