@@ -172,8 +172,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 }
             });
 
-            // After the first click the handler is detached from the button, so a later click on
-            // the same button does not send the acknowledge write again.
+            // After a click the handler is detached from the button, so a later click on the same
+            // button does not send the acknowledge write again until the next alert update.
             Button ackButton = sender as Button;
             if (ackButton != null)
             {
@@ -380,6 +380,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 stkAlerts.Visibility = Visibility.Visible;
                 // Acknowledge is disabled for observer sessions.
                 btnAckAllAlerts.IsEnabled = !this.Device.IsObserver();
+                btnAckAllAlerts.Click -= OnAckAllAlerts;
+                btnAckAllAlerts.Click += OnAckAllAlerts;
                 stkNoAlerts.Visibility = Visibility.Collapsed;
                 txtInProgress.Visibility = Visibility.Collapsed;
             }
