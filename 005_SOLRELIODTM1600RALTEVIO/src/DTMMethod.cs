@@ -27,10 +27,11 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
 		public override void OnNext(LoadNextCallback callback)
 		{
-			// When a reference is missing this only sleeps 7 seconds and then carries on, so a
-			// Wizard or Controller that is still null throws on the next line.
+			// When a reference is missing this sleeps 7 seconds and returns if a Wizard or
+			// Controller reference is still null.
 			if (Controller == null || Controller.Device == null || Wizard == null){
 				Thread.Sleep(7000);
+				if (Controller == null || Controller.Device == null || Wizard == null) { return; }
 			}
 			 
 			Wizard.SetButtonState(MethodPageButtonState.Processing);
@@ -63,8 +64,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
 									if (StatusCode.IsGood(writeResponseDiagnostic.Status))
 									{
 										// Blocks the calling thread for 7 seconds before the
-										// status read. Only the dirty branch waits; the clean
-										// branch reads straight away.
+										// status read. The clean branch waits the same way.
 										Thread.Sleep(7000);
 										var itemCollection = new ItemCollection();
 										itemCollection.Add(new Item("ConfigFileStatus"));
@@ -72,9 +72,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
 										{
 											if (Controller == null || Controller.Device == null || Wizard == null || readResponse == null) { return; }
 											// Runs only when every guard passes; if the read fails
-											// or the status value is missing, no page is routed
-											// and the callback is never called, so the buttons
-											// stay disabled.
+											// or the status value is missing, the abort flow is
+											// routed.
 											if (StatusCode.IsGood(readResponse.Status) && readResponse.ResultCollection != null && readResponse.ResultCollection.Contains("ConfigFileStatus") && ((ItemValue)readResponse.ResultCollection["ConfigFileStatus"]).Value != null)
 											{
 												// ConfigFileStatus 0, 1 and 2 each route to their
@@ -101,6 +100,13 @@ namespace SOLRELIO.DTM1600RALTEVIO
 													Wizard.AddMethodPath("Process_Abort_Flow");
 												}
 												
+												Wizard.SetButtonState(MethodPageButtonState.Enable);
+												callback();
+											}
+											else
+											{
+												Wizard.RemoveAllPages();
+												Wizard.AddMethodPath("Process_Abort_Flow");
 												Wizard.SetButtonState(MethodPageButtonState.Enable);
 												callback();
 											}
@@ -171,6 +177,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
 							if (Controller == null || Controller.Device == null || Wizard == null || writeResponseDiagnostic == null) { return; }
 							if (StatusCode.IsGood(writeResponseDiagnostic.Status))
 							{
+								Thread.Sleep(7000);
 								var itemCollection = new ItemCollection();
 								itemCollection.Add(new Item("ConfigFileStatus"));
 								Controller.AsyncIO.ReadAsync(new OperationContext { Priority = 1 }, itemCollection, delegate(ReadResponse readResponse)
@@ -199,6 +206,13 @@ namespace SOLRELIO.DTM1600RALTEVIO
 											Wizard.AddMethodPath("Process_Abort_Flow");
 										}
 											
+										Wizard.SetButtonState(MethodPageButtonState.Enable);
+										callback();
+									}
+									else
+									{
+										Wizard.RemoveAllPages();
+										Wizard.AddMethodPath("Process_Abort_Flow");
 										Wizard.SetButtonState(MethodPageButtonState.Enable);
 										callback();
 									}
