@@ -470,8 +470,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
         #region overrides
         public override void AfterSubscribe(object sender, SubscriptionEvent eventArgs)
         {
-            // eventArgs.Response itself is not checked before ResultCollection is read.
-            if (eventArgs == null || eventArgs.Response.ResultCollection == null || _DeviceWidget == null)
+            // eventArgs.Response itself is checked before ResultCollection is read.
+            if (eventArgs == null || eventArgs.Response == null || eventArgs.Response.ResultCollection == null || _DeviceWidget == null)
             {
                 _Log.Error("BatchControlOptionsMediator :: AfterSubscribe : eventArgs or eventArgs.Response.ResultCollection or _DeviceWidget is null.");
                 return;
