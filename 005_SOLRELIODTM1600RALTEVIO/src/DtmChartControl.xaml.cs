@@ -428,6 +428,9 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 }
                 if (_DataTimer != null)
                 {
+                    _DataTimer.Tick -= DataTimer_Tick;
+                    _DataTimer.Stop();
+                    _DataTimer.Dispose();
                     _DataTimer = null;
                 }
                 if (WindowsFormHost1 != null)
@@ -512,6 +515,15 @@ namespace SOLRELIO.DTM1600RALTEVIO
                         else
                         {
                             //shift array data and increase date by one
+                            double newValue;
+                            if (DataItem.Definition.DataType == "Bool")
+                            {
+                                _DataA = DataItem.DeviceValue.ToString() == "True" ? 1 : 0;
+                            }
+                            else if (double.TryParse(DataItem.DeviceValue.ToString(), out newValue))
+                            {
+                                _DataA = newValue;
+                            }
                             ShiftData(_DataSeriesA, _DataA);
                             ShiftData(_TimeStamps, _NextDataTime);
                         }
@@ -722,6 +734,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 if (_DataTimer != null)
                 {
                     _DataTimer.Tick += DataTimer_Tick;
+                    _NextDataTime = DateTime.Now;
                     _DataTimer.Start();
                     _DataTimer.Enabled = true;
                 }
