@@ -114,9 +114,9 @@ namespace SOLRELIO.DTM1600RALTEVIO
             // per second in either branch.
             if (Device.IsFeatureEnabled("IsGSVEnabled"))
             {
-                if (baseVolumeFlowRateLiquidUnit != 253)
+                if (gsvUnit != 253)
                 {
-                    // This branch tests the liquid unit code for 253 but converts using gsvUnit.
+                    // This branch tests the GSV unit code for 253 and converts using gsvUnit.
                     volumeFlow = MmiUtility.ConvertVolume2LiterPerSec(Convert.ToDouble(baseVolumeFlowRateGas.Value), gsvUnit);
                 }
                 else
