@@ -112,7 +112,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
 						Default_gateway.EnableDiableControl(false);
 						_DeviceWidget.DisableItems("Ipaddress11", "NetMask", "Default_gateway");
 					}
-					else
+					else if (IPaddressDisplay == null || !IPaddressDisplay.Checked)
 					{
 						IPaddress11.EnableDiableControl(true);
 						NetMask.EnableDiableControl(true);
