@@ -129,6 +129,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
         {
             // This blocks the calling thread for half a second on every Enter.
             Thread.Sleep(500);
+            _controller = Controller;
             if (_controller == null || _controller.Device == null)
             {
                 return;
