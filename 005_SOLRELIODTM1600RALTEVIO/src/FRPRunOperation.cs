@@ -89,6 +89,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                         _IsFRPSuccess = true;
                         _DeviceWidget.SetObject("IsFRPSuccess", true);
                         startedMessage = "ResetReferencePointProgressStatus";          
+                        SetLPORPOValues("AsFoundSMVLPOMeterFactor", "AsFoundSMVRPOMeterFactor");
                         // A failed reset write ends the run before any output configuration is
                         // sent.
                         if (StatusCode.IsError(_DeviceWidget.Device.Write("ResetSMVMeterFactor", 1)))
@@ -98,9 +99,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                         // Blocks the calling thread for 3 seconds after the reset write, before
                         // the factors are read back.
                         System.Threading.Thread.Sleep(3000);
-                        // Both calls read the same two device factors, so the as-found report
-                        // fields and the current fields receive identical values here.
-                        SetLPORPOValues("AsFoundSMVLPOMeterFactor", "AsFoundSMVRPOMeterFactor");
+                        // The current fields receive the factors read after the reset.
                         SetLPORPOValues("SMVLPOMeterFactor", "SMVRPOMeterFactor");
                     }
                     else
@@ -225,8 +224,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     _Log.Error("RunMeterVerificationMethod :: OnNext : writeProtect or writeProtect value is Null");
                     return false;
                 }
-                // t_custodyTransfer is not null-checked, unlike the other two items.
-                if (custodyTransfer.Value.ToString().Equals("True") || t_custodyTransfer.Value.ToString().Equals("True"))
+                // A missing or valueless t_custodyTransfer counts as not set.
+                if (custodyTransfer.Value.ToString().Equals("True") || (t_custodyTransfer != null && t_custodyTransfer.Value != null && t_custodyTransfer.Value.ToString().Equals("True")))
                 {
                     if ("1".Equals(writeProtect.Value.ToString()))
                     {
@@ -405,7 +404,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                             _AlgorithmCntrl.SetLabelText(popmsg); _ProgressBarControl.SetValue(100);
                             _AlgorithmCntrl.SetLabelText(popmsg);
                             _DeviceWidget.SetObject("FRPPass", true);
-                            string buttonPopUp = _IsFRPSuccess ? _DeviceWidget.Device.ResourceProvider.GetString("ResetFRPSuccessMessage") : _DeviceWidget.Device.ResourceProvider.GetString("FRPSuccessMessage");
+                            string buttonPopUp = _IsFRPSuccess ? "ResetFRPSuccessMessage" : "FRPSuccessMessage";
 
                             SetButtonStatesAfterFRPRun(buttonPopUp);
 
