@@ -109,7 +109,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
             }
 
             // Check if "FRPComplete" flag value has been set to true. If so, close the FRPLauncher.
-            if (FRPCompleted != null && bool.TryParse(FRPCompleted.ToString(), out isCompleted) && this.Controller.Device.FRPSetLaunched)
+            if (FRPCompleted != null && bool.TryParse(FRPCompleted.ToString(), out isCompleted) && isCompleted && this.Controller.Device.FRPSetLaunched)
             {
                 // No exit warning message is displayed after FRPArea is set.
                 this.Controller.ParentWindow.Close();
