@@ -89,8 +89,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
                         break;
                     }
                 case "UnFixmA3Operation":
-                    // Unfix sends 0.0 and mode true, the same pair a fix at zero sends.
-                    _loopHelper.FixAnalogOutput(0.0, delegate(bool callback)
+                    // Unfix sends 0.0 and mode false, which releases the fixed output.
+                    UnfixAnalogOutput(delegate(bool callback)
                     {
                         if (callback)
                         {
@@ -100,6 +100,22 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     break;
             }
             return result;
+        }
+
+        /// <summary>
+        /// Writes the fixed value 0.0 and the fixed mode false in one request.
+        /// </summary>
+        private void UnfixAnalogOutput(ResultCallback callback)
+        {
+            ItemValueCollection writeItems = new ItemValueCollection()
+            {
+                new ItemValue{Name="TertiaryMAOFixedValue",Value=0.0},
+                new ItemValue{Name="TertiaryMAO3FixedMode",Value=false},
+            };
+            _loopHelper.Controller.AsyncIO.WriteAsync(new OperationContext { Priority = 0 }, writeItems, delegate(WriteResponse writeResponse)
+            {
+                callback(writeResponse != null && StatusCode.IsGood(writeResponse.Status));
+            });
         }
     }
 
@@ -121,7 +137,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
         }
 
         /// <summary>
-        /// The fixed mode is written as true for every value, including the 0.0 sent by unfix.
+        /// The fixed mode is written as true for every value.
         /// </summary>
         public void FixAnalogOutput(double fixingValue, ResultCallback callback)
         {
