@@ -88,9 +88,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
                         break;
                     }
                 case "UnFixFO1Operation":
-                    // Unfix writes 0.0 with the same request used for fixing, which also sets
-                    // FixFrequencyOutput to true.
-                    _loopHelper.FixUnFixFO(0.0, delegate(bool callback)
+                    // Unfix writes 0.0 together with FixFrequencyOutput set to false.
+                    UnFixFO(delegate(bool callback)
                     {
                         if (callback)
                         {
@@ -100,6 +99,23 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     break;
             }
             return result;
+        }
+
+        private void UnFixFO(ResultCallback callback)
+        {
+            IWidgetController controller = _loopHelper.Controller;
+            if (controller == null)
+            {
+                _Log.Error("FixUnfixFrequencyOutput :: UnFixFO : Controller is Null.");
+                return;
+            }
+            ItemValueCollection writeItems = new ItemValueCollection();
+            writeItems.Add(new ItemValue { Name = "FixedFrequency", Value = 0.0 });
+            writeItems.Add(new ItemValue { Name = "FixFrequencyOutput", Value = false });
+            controller.AsyncIO.WriteAsync(new OperationContext { Priority = 0 }, writeItems, delegate(WriteResponse writeResponse)
+            {
+                callback(writeResponse != null && StatusCode.IsGood(writeResponse.Status));
+            });
         }
     }
 
