@@ -111,12 +111,13 @@ namespace SOLRELIO.DTM1600RALTEVIO
             this.Wizard.IsCustomMethodAbort = true;
             this.Wizard.RemoveAllPages();
 
-            // After a started reset the callback is not invoked here; the safe cancel path is
+            // After a started reset the safe cancel path is
             // queued after a two second wait.
             if (this.IsResetStarted)
             {
                 Thread.Sleep(2000);
                 this.Wizard.AddMethodPath("SafeCancelFlow");
+                callback.Invoke();
             }
             else
             {
