@@ -21,7 +21,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
 		/// <summary>
 		/// Returns false when Device is null or when the widget is missing after the launch.
 		/// </summary>
-		public bool Execute()
+		public override bool Execute()
 		{
 			if (this.Device == null)
 			{
