@@ -153,7 +153,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
             // Earlier rejected points are simply left out of writeCollection.
             if (_HotItems != null && _HotItems.Count > 0)
             {
-                if (IsError)
+                if (IsError && !IsEndofSequence)
                 {
                     if (writeCollection.Count > 0 || resetFlowPoints.Count > 0 || IsInvalidData)
                     {
@@ -217,7 +217,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 IsInvalidData = !(Regex.IsMatch(deviceParameter.Value.ToString(), @"^[0-9]\d{0,9}(\.\d{1,3})?%?$") || currentFlowRate != 0) ? true : false;
             }
 
-            IsError = !IsInvalidData;
+            IsError = IsInvalidData;
             if (!IsInvalidData)
             {
                 // A zero point marks the end of the sequence and is always written. The caller
@@ -392,7 +392,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
                         bool isErrorFound = SetErrorItems(IsErrorCollectionWhenZero);
                         _ResetFlowPoints.Clear();
-                        if (!StatusCode.IsGood(statusCode) || isErrorFound)
+                        if (!StatusCode.IsGood(WriteResponse.Status) || !StatusCode.IsGood(statusCode) || isErrorFound)
                         {
                             _DeviceWidget.Device.ShowUserDialog(_Device.ResourceProvider.GetString("res_TransmitterRejected"), "res_ApplicationTitle", SOLRELIOMessageBoxButtons.Ok, MessageBoxImage.Information, SOLRELIOMessageBoxDefaultButton.Button1);
                             return;
@@ -508,7 +508,15 @@ namespace SOLRELIO.DTM1600RALTEVIO
             if (_FlowRateDictionary != null && _FlowRateDictionary.ContainsKey(eventArgs.Item.Name))
             {
                 double selectedValue = _Device.ReadValue<double>(eventArgs.Item.Name);
-                if (Convert.ToDouble(eventArgs.Item.Value) == selectedValue)
+                bool isSameValue = false;
+                try
+                {
+                    isSameValue = Convert.ToDouble(eventArgs.Item.Value) == selectedValue;
+                }
+                catch (FormatException)
+                {
+                }
+                if (isSameValue)
                 {
                     HideOrShowControl(_FlowRateDictionary[eventArgs.Item.Name], false);
                 }
