@@ -96,9 +96,9 @@ namespace SOLRELIO.DTM1600RALTEVIO
         {
             if (DataItem != null)
             {
-                // GetVariableDefinition is dereferenced without a null check here, unlike in
-                // OnPreviewKeyDown.
-                if (Device.GetVariableDefinition(DataItem.Name).DataType == "String" && e.Key == Key.Space)
+                // A missing variable definition skips the String check, as in OnPreviewKeyDown.
+                VariableDefinition variable = Device.GetVariableDefinition(DataItem.Name);
+                if (variable != null && variable.DataType == "String" && e.Key == Key.Space)
                 {
                     OnDataChanged();
                     DataItem.SetUserChangedValue(null);
@@ -207,8 +207,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
         }
 
         /// <summary>
-        /// The null check covers only the first block. Everything after it dereferences DataItem
-        /// unconditionally.
+        /// Returns without action when no DataItem is bound.
         /// </summary>
         private void IPAddress_KeyUp(object sender, KeyEventArgs e)
         {
@@ -218,6 +217,10 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 // so the branch below always takes the hot path when DataItem is set.
                 DataItem.SetUserValue(IPAddress.Text);
                 DataItem.IsHot = true;
+            }
+            else
+            {
+                return;
             }
             DataItem.IsInvalidData = false;
             
