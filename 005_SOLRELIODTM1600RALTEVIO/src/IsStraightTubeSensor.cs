@@ -36,9 +36,10 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
                 if (readResponse != null && readResponse.ResultCollection != null && readResponse.ResultCollection["SensorTypeCode"].Value != null)
                 {
-                    // Convert.ToBoolean makes any nonzero code true here, while change events
-                    // below accept only "1" or "true".
-                    this._IsstrightTube = Convert.ToBoolean(readResponse.ResultCollection["SensorTypeCode"].Value);
+                    // The code is read the same way as the change events below: "1" or "true".
+                    string readCode = readResponse.ResultCollection["SensorTypeCode"].Value.ToString();
+                    bool readFlag = false;
+                    this._IsstrightTube = bool.TryParse(readCode, out readFlag) ? readFlag : readCode == "1";
                 }
             });
 
@@ -47,7 +48,9 @@ namespace SOLRELIO.DTM1600RALTEVIO
             {
                 if (variable.Value != null)
                 {
-                    this._IsstrightTube = Convert.ToBoolean(variable.Value);
+                    string varCode = variable.Value.ToString();
+                    bool varFlag = false;
+                    this._IsstrightTube = bool.TryParse(varCode, out varFlag) ? varFlag : varCode == "1";
                 }
                 variable.ValueChanged += new ValueChangedDelegate(OnValueChanged);
             }
