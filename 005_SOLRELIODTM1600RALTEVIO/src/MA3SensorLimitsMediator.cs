@@ -125,7 +125,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                                     _DeviceWidget.ShowLayout("Density1");
                                     break;
                                 case "15":  // Fixed Drive Gain
-                                    _DeviceWidget.ShowLayout("Density1");
+                                    _DeviceWidget.ShowLayout("DriveGain1");
                                     break;
                                 case "16":  // Fixed Volume Flow Rate
                                     _DeviceWidget.ShowLayout("VoumeFlowRate1");
