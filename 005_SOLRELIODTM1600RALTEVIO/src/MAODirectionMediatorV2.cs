@@ -123,6 +123,10 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 case 81:
                 case 91:
                     _DeviceWidget.ShowGroup("MAODirectionGroup");
+                    if (control != null)
+                    {
+                        _DeviceWidget.EnableControl(control);
+                    }
                     break;
                 case 3:
                 case 15:
