@@ -66,8 +66,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 // retry on the next subscription.
                 _IsPVUnitUpdated = true;
 
-                // The primary and HART secondary codes are exclusive here: when the primary code
-                // is present, the secondary code is skipped even if the response contains it too.
+                // The primary and HART secondary codes are checked independently, so a response
+                // containing both updates both groups of units.
                 if (eventArgs.Response.ResultCollection.Contains("PrimaryMAOVariableCode"))
                 {
                     // The item is taken from the widget rather than from the response, so
@@ -75,7 +75,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     DataItemEventArgs args = new DataItemEventArgs(_DeviceWidget.GetItem("PrimaryMAOVariableCode"));
                     UpdateUnits(args);
                 }
-                else if (eventArgs.Response.ResultCollection.Contains("SecondaryVariableCodeHART"))
+                if (eventArgs.Response.ResultCollection.Contains("SecondaryVariableCodeHART"))
                 {
                     DataItemEventArgs args = new DataItemEventArgs(_DeviceWidget.GetItem("SecondaryVariableCodeHART"));
                     UpdateUnits(args);
