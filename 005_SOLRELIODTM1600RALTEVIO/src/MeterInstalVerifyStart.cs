@@ -258,9 +258,9 @@ namespace SOLRELIO.DTM1600RALTEVIO
                                                   {
                                                       UInt16 _VerifyInstallationResult;
                                                       // If parsing fails the result stays 0, which is not
-                                                      // 100, so polling simply continues.
+                                                      // 100, so polling continues unless the state is "3".
                                                       UInt16.TryParse(itemValueResult.Value.ToString(), out _VerifyInstallationResult);
-                                                      if (_VerifyInstallationResult != 100)
+                                                      if (_VerifyInstallationResult != 100 && runningStateResult.Value.ToString() != "3")
                                                       {
                                                           ReadProgress(itemcollection, readResult);
                                                       }
