@@ -330,8 +330,9 @@ namespace SOLRELIO.DTM1600RALTEVIO
                                         IsCalibrationInProgress = Controller.Device.ReadValue<bool>("14_CalibrationInProgress");
                                         if(IsDeviceCommunicationLost())
                                         {
-                                            // On communication loss this returns without invoking
-                                            // the callback, so the wizard stays on this page.
+                                            // On communication loss the wizard is advanced and
+                                            // the calibration result is not reported.
+                                            _Callback.Invoke();
                                             return;
                                         }                                      
                                     } while (IsCalibrationInProgress);                                   
