@@ -60,17 +60,20 @@ namespace SOLRELIO.DTM1600RALTEVIO
         {
             get
             {
-               // The getter and setter go through MaximumValueProperty, which is registered as
-               // float, so this property reads and writes the gauge maximum rather than a flag of
-               // its own.
-               return (bool)GetValue (MaximumValueProperty);
+               // The getter and setter go through IsActiveProperty, which is registered as
+               // bool, so this property is a flag of its own.
+               return (bool)GetValue (IsActiveProperty);
             }
 
             set
             {
-            SetValue(MaximumValueProperty, value);
+            SetValue(IsActiveProperty, value);
             }
         }
+
+        private static readonly DependencyProperty IsActiveProperty = DependencyProperty.Register("IsActive",
+            typeof(bool),
+            typeof(PVGuageControl));
         #endregion
 
 
@@ -326,10 +329,13 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
             // Nudges CurrentValue by 0.00001 when it already equals the new value or the value is
             // zero, so the gauge sees a change and redraws even when the number is the same.
-            if (setValue == Guage.CurrentValue || setValue == 0)
-                Guage.CurrentValue += 0.00001;
+            Dispatcher.Invoke(new Action(() =>
+            {
+                if (setValue == Guage.CurrentValue || setValue == 0)
+                    Guage.CurrentValue += 0.00001;
 
-            Guage.UpdateLayout();
+                Guage.UpdateLayout();
+            }));
         }
 
         /// <summary>
@@ -392,6 +398,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
             Guage.MinValue = MinimumValue;
             Guage.MaxValue = MaximumValue;
+            _OldLowerLimit = float.NaN;
+            _OldUpperLimit = float.NaN;
 
             // The flag is set just before SetGuageScale so the gauge applies the new scale on this
             // call.
@@ -554,6 +562,14 @@ namespace SOLRELIO.DTM1600RALTEVIO
                             }
                             // A new subscription with a unique GUID name is made on every
                             // selection change.
+                            if (_GaugeLimitSubscription != null)
+                            {
+                                var oldSubscription = Controller.Device.GetSubscription(_GaugeLimitSubscription.Name);
+                                if (oldSubscription != null)
+                                    Controller.Device.RemoveSubscription(oldSubscription);
+                                if (dispather != null)
+                                    dispather.DeviceSubscriptionEvent -= _GaugeLimitSubscription_DeviceSubscriptionEvent;
+                            }
                             _GaugeLimitSubscription = new DeviceDataIntervalSubscription(System.Guid.NewGuid().ToString(), Controller.Device);
 
                             dispather = new UIDispatcher(_GaugeLimitSubscription);
@@ -570,6 +586,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
                                 float.TryParse(_UpperLimitItemName, out _Upper);
                                 // Setting these limits beforehand
                                 SetLimits(_Lower, _Upper);
+                                _OldLowerLimit = float.NaN;
+                                _OldUpperLimit = float.NaN;
                                 Guage._CanApplyScale = true;
                                 Guage.SetGuageScale();
                             }
@@ -589,7 +607,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                             }
 
 
-                            if (defination.Unit != null)
+                            if (!string.IsNullOrEmpty(defination.Unit))
                             {
                                 //Check if unit variable is Variable or FixedUnitVariable
                                 VariableDefinition UnitVariableDefinition = Device.GetVariableDefinition(defination.Unit);
