@@ -144,6 +144,13 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 {
                     _CurrentPvName = enumDataItem.CurrentEnumDataValue.Name;
 
+                    if (_GaugeLimitSubscription != null)
+                    {
+                        _GaugeLimitSubscription.Unsubscribe();
+                        Controller.Device.RemoveSubscription(_GaugeLimitSubscription);
+                        _GaugeLimitSubscription = null;
+                    }
+
                     
 
                     var defination = Device.GetVariableDefinition(enumDataItem.CurrentEnumDataValue.Name);
