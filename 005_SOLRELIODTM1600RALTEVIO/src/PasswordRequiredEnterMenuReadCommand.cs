@@ -46,14 +46,14 @@ namespace SOLRELIO.DTM1600RALTEVIO
             // EnableDisplayOfflinePassword and index 1 is EnableOfflineMenuPassword. A value whose
             // text is not "True" or "False" (in any case) ends the read with the data source's
             // status.
-            if (!bool.TryParse(values[0].Value.ToString(), out EnableDisplayOfflinePassword))
+            if (values == null || values.Count < 2 || values[0] == null || values[0].Value == null || !bool.TryParse(values[0].Value.ToString(), out EnableDisplayOfflinePassword))
             {
                 this._Log.Error("PasswordRequiredEnterMenuReadCommand :: Read : Failed to parse the values[0] value");
                 return status;
             }
 
             bool EnableOfflineMenuPassword = false;
-            if (!bool.TryParse(values[1].Value.ToString(), out EnableOfflineMenuPassword))
+            if (values[1] == null || values[1].Value == null || !bool.TryParse(values[1].Value.ToString(), out EnableOfflineMenuPassword))
             {
                 this._Log.Error("PasswordRequiredEnterMenuReadCommand :: Read : Failed to parse the values[1] value");
                 return status;
