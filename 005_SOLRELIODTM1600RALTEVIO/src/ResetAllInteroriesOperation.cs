@@ -53,12 +53,11 @@ namespace SOLRELIO.DTM1600RALTEVIO
             {
                 ItemValueCollection itmcol = new ItemValueCollection();
                 itmcol.Add(new ItemValue("ResetAllInventories", true));
-                // One item is written at priority 1, and the callback sets status from the
-                // response's status code.
-                Device.WriteAsync(new OperationContext { Priority = 1 }, itmcol, new DeviceWriteCallback((WriteResponse writeCallback) =>
-                {
-                    status = (writeCallback != null && !StatusCode.IsError(writeCallback.Status.Code)) ? true : false;
-                }));
+                // One item is written at priority 1, and status is set from the write's status
+                // code.
+                ItemResultCollection results;
+                DiagnosticInfoCollection diagnostics;
+                status = !StatusCode.IsError(Device.Write(new OperationContext { Priority = 1 }, itmcol, out results, out diagnostics));
             }
 
             return status;
