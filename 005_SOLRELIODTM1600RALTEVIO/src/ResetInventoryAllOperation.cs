@@ -43,7 +43,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
             }
 
             //verify base operation type, widget, device, resourceprovider are not  null
-            if ((OperationDefinition == null) || (_DeviceWidget == null) || (_DeviceWidget.ResourceProvider == null))
+            if ((OperationDefinition == null) || (_DeviceWidget == null) || (Device == null) || (_DeviceWidget.ResourceProvider == null))
             {
                 _Log.Error("ResetInventoryAllOperation :: Execute : Verfification is failed");
                 return mReturn;
