@@ -505,6 +505,11 @@ namespace SOLRELIO.DTM1600RALTEVIO
         }
         public override void OnCancel(LoadCancelCallback callback)
         {
+            if (_Timer != null)
+            {
+                _Timer.Elapsed -= OnTimerElapsed;
+                _Timer.Stop();
+            }
             Wizard.IsMethodAborted = false;
             Wizard.RemoveCurrentMethodPath();
             Wizard.AddMethodPath("CancelFlow");
@@ -738,11 +743,9 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 // status object directly.
                 if (writeCallback != null && StatusCode.IsGood((StatusCode)writeCallback.Status.Code))
                 {
-                    // The timer starts before callback() runs, so the page both advances now and
-                    // invokes the stored callback again when the timer fires.
+                    // The page advances once, through the stored callback, when the timer fires.
                     HandleVisible();
                     Wizard.AddMethodPath("StartPage");
-                    callback();
                     Wizard.SetButtonState(MethodPageButtonState.Back | MethodPageButtonState.Next | MethodPageButtonState.Cancel);
                 }
                 else
@@ -796,6 +799,11 @@ namespace SOLRELIO.DTM1600RALTEVIO
         }
         public override void OnCancel(LoadCancelCallback callback)
         {
+            if (_Timer != null)
+            {
+                _Timer.Elapsed -= OnTimerElapsed;
+                _Timer.Stop();
+            }
             Wizard.IsMethodAborted = false;
             Wizard.RemoveCurrentMethodPath();
             Wizard.AddMethodPath("CancelFlow");
