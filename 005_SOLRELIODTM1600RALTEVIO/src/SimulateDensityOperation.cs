@@ -36,8 +36,12 @@ namespace SOLRELIO.DTM1600RALTEVIO {
 
       // The flag comes from the widget's bound items. A missing item or a null device value
       // returns false and opens no dialog.
-      DataItem enableSimulationMode = (((_DeviceWidget as WidgetController).BindableItemCollection["EnableSimulationMode"]) as DataItem);
+      WidgetController widgetController = _DeviceWidget as WidgetController;
+      DataItem enableSimulationMode = widgetController == null ? null : (widgetController.BindableItemCollection["EnableSimulationMode"] as DataItem);
       if (enableSimulationMode == null || enableSimulationMode.DeviceValue == null) {
+        if (_DeviceWidget != null && _DeviceWidget.Widget != null) {
+          _DeviceWidget.Widget.ActivateWidget();
+        }
         return false;
       }
       // Convert.ToBoolean accepts bools, numbers and "True"/"False" text; other strings throw.
