@@ -36,13 +36,30 @@ namespace SOLRELIO.DTM1600RALTEVIO {
 
       // The flag is looked up in the widget's bound items. If it is absent or unread, false is
       // returned and nothing opens.
-      DataItem enableSimulationMode = (((_DeviceWidget as WidgetController).BindableItemCollection["EnableSimulationMode"]) as DataItem);
+      WidgetController widgetController = _DeviceWidget as WidgetController;
+      DataItem enableSimulationMode = widgetController == null ? null : (widgetController.BindableItemCollection["EnableSimulationMode"] as DataItem);
       if (enableSimulationMode == null || enableSimulationMode.DeviceValue == null) {
+        if (_DeviceWidget != null && _DeviceWidget.Widget != null) {
+          _DeviceWidget.Widget.ActivateWidget();
+        }
         return false;
       }
       // Numbers and "True"/"False" text convert cleanly; any other string makes Convert.ToBoolean
       // throw.
-      bool val = Convert.ToBoolean(enableSimulationMode.DeviceValue);
+      bool val = false;
+      bool converted = false;
+      try {
+        val = Convert.ToBoolean(enableSimulationMode.DeviceValue);
+        converted = true;
+      } catch (FormatException) {
+      } catch (InvalidCastException) {
+      }
+      if (!converted) {
+        if (_DeviceWidget != null && _DeviceWidget.Widget != null) {
+          _DeviceWidget.Widget.ActivateWidget();
+        }
+        return false;
+      }
       if (val) {
         Device.LaunchUseCase("SimulateTemperatureMethod", PopupType.Modal);
       } else {
