@@ -46,8 +46,10 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 }
                 else
                 {
-                    // On cancel this returns early and the widget deactivated above is not
-                    // reactivated.
+                    // On cancel this returns early after reactivating the widget deactivated
+                    // above.
+                    if (this._DeviceWidget != null && this._DeviceWidget.Widget != null)
+                        this._DeviceWidget.Widget.ActivateWidget();
                     return false;
                 }
              }
