@@ -61,8 +61,11 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 }
                 else
                 {
-                    // Returning here leaves the widget deactivated, because the reactivation below
-                    // is skipped.
+                    // The widget is reactivated here, because the reactivation below is skipped.
+                    if (_DeviceWidget.Widget != null)
+                    {
+                        _DeviceWidget.Widget.ActivateWidget();
+                    }
                     return false;
                 }
 
