@@ -82,12 +82,11 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 return false;
             }
 
-            // The single item is written at priority 1. The callback sets status true only for a
-            // non-null response whose status code is not an error.
-            Device.WriteAsync(new OperationContext { Priority = 1 }, itmcol, new DeviceWriteCallback((WriteResponse writeCallback) =>
-            {
-                status = (writeCallback != null && !StatusCode.IsError(writeCallback.Status.Code)) ? true : false;
-            }));
+            // The single item is written at priority 1. Status is true only when the write's
+            // status code is not an error.
+            ItemResultCollection results;
+            DiagnosticInfoCollection diagnostics;
+            status = !StatusCode.IsError(Device.Write(new OperationContext { Priority = 1 }, itmcol, out results, out diagnostics));
 
             return status;
 
