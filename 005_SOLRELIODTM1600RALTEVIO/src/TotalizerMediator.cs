@@ -185,9 +185,14 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 {
                     string[] totalizerLabelItems = new string[] { "Totalizer1Devicelabel", "Totalizer2Devicelabel", "Totalizer3Devicelabel", "Totalizer4Devicelabel", "Totalizer5Devicelabel", "Totalizer6Devicelabel", "Totalizer7Devicelabel" };
                     // Each label value is trimmed and applied to its matching ConfigTotalizer
-                    // control. A null value in the response would throw on ToString.
+                    // control. A label with a null value in the response is logged and skipped.
                     foreach (string str in totalizerLabelItems)
                     {
+                        if (readResponse.ResultCollection[str].Value == null)
+                        {
+                            _Log.Error("TotalizerMediator :: InitializeSubscription :verification value is NULL");
+                            continue;
+                        }
                         switch (str)
                         {
                             case "Totalizer1Devicelabel":
