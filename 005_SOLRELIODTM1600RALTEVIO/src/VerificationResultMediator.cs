@@ -90,7 +90,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     // The device value is treated as Unix seconds, for example 86400 becomes
                     // 1970-01-02 00:00:00. A value that cannot be parsed leaves the item
                     // unchanged.
-                    if (dataItem != null && long.TryParse(((ResultValueItemsEventArgs)(eventArgs)).Response.ResultCollection["FCFVDatalog_TimeInitiated"].Value.ToString(), out ticks))
+                    if (dataItem != null && long.TryParse(Convert.ToString(((ResultValueItemsEventArgs)(eventArgs)).Response.ResultCollection["FCFVDatalog_TimeInitiated"].Value), out ticks))
                     {
                         DateTime dt = FromUnixTime(ticks);
                         dataItem.Value = dt;
@@ -205,10 +205,10 @@ namespace SOLRELIO.DTM1600RALTEVIO
         {
             string convertedValue = string.Empty;
             float rawValue;
-            if (float.TryParse(value.ToString(), out rawValue))
+            if (float.TryParse(Convert.ToString(value), out rawValue))
             {
                 // The float is multiplied before widening to double, so the display carries float
-                // precision. The value must not be null, or ToString throws.
+                // precision. A null value does not parse and yields an empty string.
                 convertedValue = ((double)(rawValue * 100)).ToString();
             }
             return convertedValue;
