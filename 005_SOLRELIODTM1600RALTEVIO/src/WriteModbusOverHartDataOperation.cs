@@ -88,7 +88,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 serializedModbusDataValue["StartingAddress"] = itemModbusStartingAddress.Value;
                 serializedModbusDataValue["AddressType"] = itemAddressType.Value;
                 serializedModbusDataValue["DataLength"] = itemDataLength.Value;
-                serializedModbusDataValue["Data"] = itemModbusDataValue.Value;
+                serializedModbusDataValue["Data"] = itemModbusDataValue != null ? itemModbusDataValue.Value : null;
                 DataItem modbusDataValue = _DeviceWidget.GetOrCreateBindableDataItem("ModbusDataValue");
                 // The formatter is set to the chosen data type so the value is read with that
                 // type.
