@@ -65,8 +65,8 @@ namespace SOLRELIO.DTM5700BL
                         // The first item for a shared parameter reads the current byte from the
                         // device, so the nibble not being written keeps its value. Later items in
                         // the same call start from the dictionary instead, so two severities in
-                        // one byte are both kept. If the read fails, nothing is recorded for that
-                        // parameter.
+                        // one byte are both kept. If the read fails, the write stops and returns its
+                        // status.
                         if (!paramTagValues.ContainsKey(paramTag.Name))
                         {
                             // Read current value of common HART parameter from device
@@ -74,7 +74,13 @@ namespace SOLRELIO.DTM5700BL
                             DiagnosticInfoCollection readDiagnosticInfo = null;
                             ItemCollection itemsToRead = new ItemCollection();
                             itemsToRead.Add(new Item(paramTag.Name));
-                            if (StatusCode.IsGood(_HartDataSource.Read(context, itemsToRead, out resultValues, out readDiagnosticInfo)) && resultValues.Contains(paramTag.Name))
+                            status = _HartDataSource.Read(context, itemsToRead, out resultValues, out readDiagnosticInfo);
+                            if (!StatusCode.IsGood(status))
+                            {
+                                return status;
+                            }
+
+                            if (resultValues.Contains(paramTag.Name))
                             {
                                 // Update common HART parameter based on value of index
                                 int curVal = 0;
@@ -187,7 +193,12 @@ namespace SOLRELIO.DTM5700BL
             {
                 ItemValueResultCollection resultValues = null;
                 DiagnosticInfoCollection readDiagnosticInfo = null;
-                if (StatusCode.IsGood(_HartDataSource.Read(context, extParameters, out resultValues, out readDiagnosticInfo)))
+                status = _HartDataSource.Read(context, extParameters, out resultValues, out readDiagnosticInfo);
+                if (!StatusCode.IsGood(status))
+                {
+                    return status;
+                }
+                else
                 {
                     foreach (HartParameter param in _Request.Parameters)
                     {
@@ -229,9 +240,13 @@ namespace SOLRELIO.DTM5700BL
 
             ItemResultCollection resultCollection = new ItemResultCollection();
             DiagnosticInfoCollection diagnosticInfoCollection = new DiagnosticInfoCollection();
-            // The status and results of the collection write are dropped. This overload returns
-            // Good and leaves result and diagnosticInfo as new, empty instances.
-            this.Write(context, itemsToWrite, out resultCollection, out diagnosticInfoCollection);
+            // The status and result of the collection write are returned. diagnosticInfo is left
+            // as a new, empty instance.
+            statusCode = this.Write(context, itemsToWrite, out resultCollection, out diagnosticInfoCollection);
+            foreach (ItemResult itemResult in resultCollection)
+            {
+                result = itemResult;
+            }
 
             return statusCode;
         }
