@@ -147,6 +147,15 @@ namespace SOLRELIO.DTM5700BL
             // checked before use.
             Controller.AsyncIO.WriteAsync(new Common.OperationContext(), itemValues, (SOLRELIO.Client.WriteResponse writeResponse) => {
                 if (Device == null || Controller == null) return;
+                Button btnDone = sender as Button;
+                if (btnDone != null)
+                {
+                    Dispatcher.BeginInvoke(new Action(() =>
+                    {
+                        btnDone.Click -= OnAckAllAlerts;
+                        btnDone.Click += OnAckAllAlerts;
+                    }));
+                }
                 // Status code 0 counts as success; any other code is passed to the controller's
                 // error handling.
                 if (writeResponse.Status.Code == 0)
@@ -163,8 +172,8 @@ namespace SOLRELIO.DTM5700BL
             Button btnAcknowledge = sender as Button;
             if (btnAcknowledge != null)
             {
-                // The handler detaches itself after one write, so further clicks on the same
-                // button send nothing.
+                // The handler detaches itself until the write completes, so further clicks on the
+                // same button meanwhile send nothing.
                 btnAcknowledge.Click -= OnAckAllAlerts;
             }
         }
@@ -255,6 +264,7 @@ namespace SOLRELIO.DTM5700BL
             alertGrp.GroupName = alertGroupDefinition.Name;
             // The group name doubles as the resource key for the heading.
             alertGrp.DisplayText = this.Device.ResourceProvider.GetString(alertGrp.GroupName);
+            alertGrp.Value = alertGroupDefinition.Value;
 
             foreach (Configuration.IConfigurationElement alertDefinition in alertGroupDefinition.Children)
             {
@@ -264,7 +274,7 @@ namespace SOLRELIO.DTM5700BL
                     DTMAlert alert = new DTMAlert(alertDef, this.Device, this.Device.Logger);
                     if (alert != null)
                     {
-                        // Every alert built here is marked static, so the severity filter in
+                        // Each alert from the group's own definition is marked static, so the severity filter in
                         // DTMAlertGroup.UpdateAlerts is not applied to them.
                         alert.IsDynamic = false;
                         alertGrp.Alerts.Add(alert);
@@ -272,6 +282,22 @@ namespace SOLRELIO.DTM5700BL
                     // Registers the alert's data item with the controller so its value comes back
                     // in subscription results.
                     Controller.GetOrCreateBindableDataItem(alertDef.Name);
+                }
+            }
+
+            if (dynamicAlertGroupDefinition != null)
+            {
+                foreach (Configuration.IConfigurationElement alertDefinition in dynamicAlertGroupDefinition.Children)
+                {
+                    Common.DTMAlertDefinition alertDef = (Common.DTMAlertDefinition)alertDefinition;
+                    if (alertDef != null)
+                    {
+                        DTMAlert alert = new DTMAlert(alertDef, this.Device, this.Device.Logger);
+                        alert.IsDynamic = true;
+                        if (!alertGrp.Alerts.Contains(alert.Name))
+                            alertGrp.Alerts.Add(alert);
+                        Controller.GetOrCreateBindableDataItem(alertDef.Name);
+                    }
                 }
             }
 
