@@ -32,10 +32,12 @@ namespace SOLRELIO.DTM5700BL
         {
             base.DeviceValueChanged(sender, eventArgs);
 
-            // The error is logged but the method does not return, so a null _DeviceWidget throws
-            // on the next line.
+            // The error is logged and the method returns when there is no device widget or device.
             if (_DeviceWidget == null || _DeviceWidget.Device == null)
+            {
                 _Log.Error("BatcherPercent13EnableDisable :: DeviceValueChanged : _DeviceWidget is Null");
+                return;
+            }
 
             var noOfBatchStages = _DeviceWidget.GetItem("NoOfBatchStages") as DL.EnumDataItem;
             var percentTarget = _DeviceWidget.GetItem("PercentTarget") as DL.EnumDataItem;
