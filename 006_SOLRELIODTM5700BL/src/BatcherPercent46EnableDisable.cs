@@ -31,10 +31,12 @@ namespace SOLRELIO.DTM5700BL
         {
             base.DeviceValueChanged(sender, eventArgs);
 
-            // Only the log is skipped on null. Execution continues, and a null _DeviceWidget
-            // throws on GetItem.
+            // Logs and returns when the widget or its device is null.
             if (_DeviceWidget == null || _DeviceWidget.Device == null)
+            {
                 _Log.Error("BatcherPercent13EnableDisable :: DeviceValueChanged : _DeviceWidget is Null");
+                return;
+            }
 
             var noOfBatchStages = _DeviceWidget.GetItem("NoOfBatchStages") as DL.EnumDataItem;
             var percentTarget = _DeviceWidget.GetItem("PercentTarget") as DL.EnumDataItem;
