@@ -1,6 +1,7 @@
 namespace SOLRELIO.DTM5700BL
 {
     using System;
+    using System.Threading;
     using SOLRELIO.Client;
     using SOLRELIO.Common;
     using SOLRELIO.Controls;
@@ -91,11 +92,17 @@ namespace SOLRELIO.DTM5700BL
             items.Add(new ItemValue(channelBTypeAssignment.Name, channelBTypeAssignment.Value));
             // The callback fires only once this write completes, so the wizard does not move on
             // before the device has answered.
+            int nextCompleted = 0;
             this.Controller.AsyncIO.WriteAsync(new OperationContext(), items, delegate(WriteResponse writeCompleted)
             {
                 if (this.Controller == null || Controller.Device == null)
                 {
                     _Log.Error("ChannelB1Option :: OnNext : ResultCollection value is Null");
+                    return;
+                }
+
+                if (Interlocked.Exchange(ref nextCompleted, 1) == 1)
+                {
                     return;
                 }
 
@@ -134,8 +141,8 @@ namespace SOLRELIO.DTM5700BL
                 return;
             });
 
-            // This second write is started while the first is still running, and its handler can
-            // invoke the callback as well, so one Next may complete more than once.
+            // This second write is started while the first is still running; only whichever
+            // handler finishes the Next first invokes the callback.
             if (this.Controller.IsDirty)
             {
                 this.Controller.AsyncIO.WriteHotItemsAsync(0, delegate(WriteResponse writeCompleted)
@@ -156,6 +163,11 @@ namespace SOLRELIO.DTM5700BL
                             IntPtr windowHandle = DTMPopupWindow.GetWindowHandle(this.Controller.ParentWindow);
                             DTMPopupWindow.SetForegroundWindow(windowHandle);
                         }
+                    }
+
+                    if (Interlocked.Exchange(ref nextCompleted, 1) == 1)
+                    {
+                        return;
                     }
 
                     // Unlike the first handler, this one does not call Leave before queuing the
