@@ -6,6 +6,7 @@ using SOLRELIO.DTM;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 using System;
+using System.Threading;
 
 namespace SOLRELIO.DTM5700BL
 {
@@ -75,11 +76,12 @@ namespace SOLRELIO.DTM5700BL
                 Wizard.AddMethodPath("NoneFlow");               //Disable Channel B
             }
 
+            int callbackInvoked = 0;
             ItemValueCollection itemvaluecoll = new ItemValueCollection();
             itemvaluecoll.Add(new ItemValue(OutputChannelBTypeAssignment.Name, OutputChannelBTypeAssignment.Value));
 
             if (Controller == null) { _Log.Error("ChannelBOption :: OnNext : Verification value is NULL"); return; }
-            // This write always invokes the callback, on both success and failure.
+            // This write invokes the callback on both success and failure, unless it was already invoked.
             Controller.AsyncIO.WriteAsync(new OperationContext(), itemvaluecoll, delegate(WriteResponse writeCompleted)
             {
                 if (Wizard == null) { _Log.Error("ChannelBOption :: OnNext : Wizard is NULL"); return; }
@@ -106,7 +108,8 @@ namespace SOLRELIO.DTM5700BL
                         Wizard.AddMethodPath("Process_Abort_Flow");
                     }
                 }
-                callback.Invoke();
+                if (Interlocked.Exchange(ref callbackInvoked, 1) == 0)
+                    callback.Invoke();
             });
  
             // The hot-item write is started without waiting for the assignment write; both run at
@@ -127,15 +130,17 @@ namespace SOLRELIO.DTM5700BL
                             DTMPopupWindow.SetForegroundWindow(windowHandle);
                         }
 
-                        if (Wizard != null)
+                        if (Interlocked.Exchange(ref callbackInvoked, 1) == 0)
                         {
-                            Wizard.RemoveAllPages();
-                            Wizard.AddMethodPath("Process_Abort_Flow");
+                            if (Wizard != null)
+                            {
+                                Wizard.RemoveAllPages();
+                                Wizard.AddMethodPath("Process_Abort_Flow");
+                            }
+                            // This callback runs only on failure, and only if the assignment write
+                            // has not already invoked it.
+                            callback.Invoke();
                         }
-                        // This callback runs only on failure, so a failed hot-item write can
-                        // invoke the callback a second time after the assignment write has already
-                        // invoked it.
-                        callback.Invoke();
                     }
                 });
             }
