@@ -68,9 +68,10 @@ namespace SOLRELIO.DTM5700BL
 
             ItemValueCollection coll = new ItemValueCollection();
             coll.Add(new ItemValue(item.Name, item.Value));
+            int callbackInvoked = 0;
 
             // The assignment write and the hot-item write below both run without waiting for each
-            // other. Each can call the callback, so a double failure can trigger two calls.
+            // other. Each can call the callback, but only the first call is passed on.
             Controller.AsyncIO.WriteAsync(
                 new OperationContext(),
                 coll, delegate(WriteResponse writeCompleted)
@@ -108,7 +109,10 @@ namespace SOLRELIO.DTM5700BL
                     }
                     // This runs on success and on failure; after a failure the wizard has already
                     // been set to Process_Abort_Flow.
-                    callback.Invoke();
+                    if (System.Threading.Interlocked.Exchange(ref callbackInvoked, 1) == 0)
+                    {
+                        callback.Invoke();
+                    }
                 }
             );
 
@@ -139,7 +143,10 @@ namespace SOLRELIO.DTM5700BL
                             {
                                 Wizard.RemoveAllPages();
                                 Wizard.AddMethodPath("Process_Abort_Flow");
-                                callback.Invoke();
+                                if (System.Threading.Interlocked.Exchange(ref callbackInvoked, 1) == 0)
+                                {
+                                    callback.Invoke();
+                                }
                             }
                         }
                     }
