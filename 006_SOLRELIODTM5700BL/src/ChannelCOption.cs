@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using SOLRELIO.Common;
 using SOLRELIO.Configuration;
 using SOLRELIO.Controls;
@@ -91,6 +92,7 @@ namespace SOLRELIO.DTM5700BL
             }
 
             data.Add(new ItemValue(item.Name, item.Value));
+            int callbackDone = 0;
             // The callback runs once the write completes, whether it succeeded or failed; on
             // failure the pending pages are replaced by the abort flow first.
             Controller.AsyncIO.WriteAsync(new OperationContext(), data, (writeCompleted) =>
@@ -126,12 +128,13 @@ namespace SOLRELIO.DTM5700BL
                         Wizard.AddMethodPath("Process_Abort_Flow");
                     }
                 }
-                callback.Invoke();
+                if (Interlocked.Exchange(ref callbackDone, 1) == 0)
+                    callback.Invoke();
                 return ;
             });
 
-            // This second write can run alongside the single-item write above, and its failure
-            // branch also invokes the callback, so both writes may signal the wizard.
+            // This second write can run alongside the single-item write above; its failure
+            // branch invokes the callback only if the write above has not already done so.
             if (Controller.IsDirty)
             {
                 Controller.AsyncIO.WriteHotItemsAsync(0, (writeCompleted) =>
@@ -157,7 +160,8 @@ namespace SOLRELIO.DTM5700BL
                             Wizard.AddMethodPath("Process_Abort_Flow");
                         }
                     }
-                    callback.Invoke();
+                    if (Interlocked.Exchange(ref callbackDone, 1) == 0)
+                        callback.Invoke();
                     return ;
                 });
             }
