@@ -86,8 +86,8 @@ namespace SOLRELIO.DTM5700BL
             coll.Add(new ItemValue(item.Name, item.Value));
 
             // The assignment write and the hot-item write below both run without waiting for each
-            // other. Each can call the callback when it fails, so a double failure can trigger two
-            // calls.
+            // other. Each can call the callback when it fails, but only the first call reaches it.
+            int callbackDone = 0;
             Controller.AsyncIO.WriteAsync(
                 new OperationContext(),
                 coll, delegate(WriteResponse writeCompleted)
@@ -123,7 +123,8 @@ namespace SOLRELIO.DTM5700BL
                             Wizard.AddMethodPath("Process_Abort_Flow");
                         }
                     }
-                    callback.Invoke();
+                    if (System.Threading.Interlocked.Exchange(ref callbackDone, 1) == 0)
+                        callback.Invoke();
                 }
             );
 
@@ -153,7 +154,8 @@ namespace SOLRELIO.DTM5700BL
                         {
                             Wizard.RemoveAllPages();
                             Wizard.AddMethodPath("Process_Abort_Flow");
-                            callback.Invoke();
+                            if (System.Threading.Interlocked.Exchange(ref callbackDone, 1) == 0)
+                                callback.Invoke();
                         }
                     }
                 });
