@@ -67,6 +67,7 @@ namespace SOLRELIO.DTM5700BL
                         Wizard.RemoveAllPages();
                         Wizard.AddMethodPath("Process_Abort_Flow");
                         callback();
+                        return;
                     }
                     // On success the pending items are cleared and the frequency input step
                     // replaces the remaining pages.
