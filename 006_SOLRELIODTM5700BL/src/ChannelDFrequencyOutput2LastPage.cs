@@ -67,13 +67,13 @@ namespace SOLRELIO.DTM5700BL
                         _Log.Error("IOmAInputPage :: OnNext :Verification value is Null");
                         return;
                     }
-                    // A missing response aborts the flow, and control then continues to the checks
-                    // below.
+                    // A missing response aborts the flow.
                     if (writeResponse == null && Wizard != null)
                     {
                         Wizard.RemoveAllPages();
                         Wizard.AddMethodPath("Process_Abort_Flow");
                         callback();
+                        return;
                     }
 
                     // On success the pending items are cleared so they are not written again, and
