@@ -92,6 +92,8 @@ namespace SOLRELIO.DTM5700BL
             }
             ItemValueCollection data = new ItemValueCollection();
             data.Add(new ItemValue(item.Name, item.Value));
+            int callbackDone = 0;
+            int abortQueued = 0;
 
             if ((Controller == null) || (Controller.Device == null))
             {
@@ -116,13 +118,16 @@ namespace SOLRELIO.DTM5700BL
                                 }
                             }
                             Leave();
-                            if (Wizard != null)
+                            if ((Wizard != null) && (System.Threading.Interlocked.Exchange(ref abortQueued, 1) == 0))
                             {
                                 Wizard.RemoveAllPages();
                                 Wizard.AddMethodPath("Process_Abort_Flow");
                             }
                         }
-                        callback.Invoke();
+                        if (System.Threading.Interlocked.Exchange(ref callbackDone, 1) == 0)
+                        {
+                            callback.Invoke();
+                        }
                         return;
                     });
                 
@@ -147,13 +152,16 @@ namespace SOLRELIO.DTM5700BL
                                 SOLRELIO.DTM.DTMPopupWindow.SetForegroundWindow(mes);
                             }
                         }
-                        if (Wizard != null)
+                        if ((Wizard != null) && (System.Threading.Interlocked.Exchange(ref abortQueued, 1) == 0))
                         {
                             Wizard.RemoveAllPages();
                             Wizard.AddMethodPath("Process_Abort_Flow");
                         }
                     }
-                    callback.Invoke();
+                    if (System.Threading.Interlocked.Exchange(ref callbackDone, 1) == 0)
+                    {
+                        callback.Invoke();
+                    }
                     return ;
                 });
             }
