@@ -575,8 +575,7 @@ namespace SOLRELIO.DTM5700BL
                         if (_CurrentIndex < _SampleSize)
                         {
                             // If the device value does not parse, the slot keeps whatever it held
-                            // before, but the index still advances. _DataA keeps its last parsed
-                            // value and is reused when the buffer is full.
+                            // before, but the index still advances.
                             if (double.TryParse(this.DataItem.DeviceValue.ToString(), out _DataA))
                             {
                                 _DataSeriesA[_CurrentIndex] = _DataA;
@@ -594,6 +593,8 @@ namespace SOLRELIO.DTM5700BL
                         else
                         {
                             // drop the oldest first
+                            double newValue;
+                            if (double.TryParse(this.DataItem.DeviceValue.ToString(), out newValue)) _DataA = newValue;
                             ShiftData(_DataSeriesA, _DataA);
                             ShiftData(_TimeStamps, _NextDataTime);
                         }
