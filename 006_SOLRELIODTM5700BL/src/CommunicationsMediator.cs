@@ -85,6 +85,7 @@ namespace SOLRELIO.DTM5700BL
             // Runs after every read, even when the HartUniversalMode item is missing.
             ShowFlashMessage();
             EnableorDisableDevid();
+            EnableDisableBurstItems();
         }
         
         public override void UserValueChanged(object sender, DataItemEventArgs eventArgs)
@@ -162,6 +163,11 @@ namespace SOLRELIO.DTM5700BL
                         _DeviceWidget.SetHotItem("Bell202HARTLoopCurrentMode");
                     }
                 }
+            }
+
+            if (eventArgs.Item.Name == "EnableHARTBurstMode")
+            {
+                EnableDisableBurstItems();
             }
 
             // Burst items are refreshed before the new command is stored.
