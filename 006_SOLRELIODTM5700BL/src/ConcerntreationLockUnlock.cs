@@ -137,6 +137,14 @@ namespace SOLRELIO.DTM5700BL
                 {
                     _DeviceWidget.EnableItem("CURVENAME");
                     _DeviceWidget.EnableItem("EnhancedDensityMode");
+                    foreach (string controlName in new[] { "REF_TEMP", "WATERREFTEMP", "WATERREFDENS", "CONCUNITCODE", "CONCUNITSTRING", "EXTRAPALARMLIMIT" })
+                    {
+                        UI.IControl control = _DeviceWidget.GetControl(controlName);
+                        if (control != null)
+                        {
+                            control.Enabled = true;
+                        }
+                    }
                 }
             }
         }
@@ -185,7 +193,7 @@ namespace SOLRELIO.DTM5700BL
                             UI.IControl alert1 = _DeviceWidget.GetControl("EXTRAPALARMLIMIT");
                             UI.IControl curvName = _DeviceWidget.GetControl("CURVENAME");
                             // The listed controls must all exist, or none of them are disabled.
-                            if (refTemp != null && dens != null && tUnit != null && tunitString != null && alert1 != null && curvName != null)
+                            if (tref != null && refTemp != null && dens != null && tUnit != null && tunitString != null && alert1 != null && curvName != null)
                             {
                                 tref.Enabled = refTemp.Enabled = dens.Enabled = tUnit.Enabled = tunitString.Enabled = alert1.Enabled = curvName.Enabled = false;
                             }
