@@ -129,8 +129,8 @@ namespace SOLRELIO
                             alert.Visible = isVisible ? Visibility.Visible : Visibility.Collapsed;
                             if (alert.IsDynamic == true && !string.IsNullOrEmpty(this.Value) && alert.Definition != null && !string.IsNullOrEmpty(alert.Definition.Severity) && resultCollection.Contains(alert.Definition.Severity))
                             {
-                                // A null severity value throws here.
-                                if (resultCollection[alert.Definition.Severity].Value.ToString() != this.Value)
+                                // A null severity value does not match and hides the alert.
+                                if (Convert.ToString(resultCollection[alert.Definition.Severity].Value) != this.Value)
                                 {
                                     alert.Visible = Visibility.Collapsed;
                                 }
