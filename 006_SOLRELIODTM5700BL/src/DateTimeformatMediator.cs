@@ -160,9 +160,9 @@ namespace SOLRELIO.DTM5700BL
                         TestItem19.Value = dt;
                         TestItem20.Value = dt;
 
-                        // Unlike the other fields, the time row is indexed by lastIndex, not
-                        // currentIndex, so it ignores the wrap offset.
-                        setDate("FCFVDatalog_TimeInitiated_BitX" + lastIndex.ToString(), dt);
+                        // Like the other fields, the time row is indexed by currentIndex, so it
+                        // follows the wrap offset.
+                        setDate("FCFVDatalog_TimeInitiated_BitX" + currentIndex.ToString(), dt);
                         // Slot 19 is the last write of the pass. The newest run's own Bit item is
                         // then set back to its saved time, because the loop above left every Bit
                         // item holding slot 19's time.
