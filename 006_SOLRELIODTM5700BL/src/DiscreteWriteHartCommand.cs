@@ -117,8 +117,7 @@ namespace SOLRELIO.DTM5700BL
                 _Request.Parameters.Add(param);
             }
          
-            // A failed read leaves those parameters without a value. Its status is then replaced
-            // by the status of the executed command.
+            // A failed read stops the write, and the status of the read is returned.
             if (extParameters.Count > 0)
             {
                 ItemValueResultCollection resultValues = null;
@@ -133,6 +132,11 @@ namespace SOLRELIO.DTM5700BL
                             param.Value = resultValues[param.Name].Value;
                         }
                     }
+                }
+                else
+                {
+                    diagnosticInfo = readDiagnosticInfo;
+                    return status;
                 }
             }
 
