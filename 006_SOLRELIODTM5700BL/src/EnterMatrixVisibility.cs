@@ -64,10 +64,10 @@ namespace SOLRELIO.DTM5700BL
                 }
                 if (readResponse != null && readResponse.ResultCollection != null && Common.StatusCode.IsGood(readResponse.Status))
                 {
-                    if (readResponse.ResultCollection.Contains("EnableLockedEDCurves") || readResponse.ResultCollection.Contains("EnableLockedEDCurves"))
+                    if (readResponse.ResultCollection.Contains("EnableLockedEDCurves") || readResponse.ResultCollection.Contains("EnhancedDensityMode"))
                     {
-                        object dataItem1 = readResponse.ResultCollection["EnableLockedEDCurves"].Value;
-                        object dataItem2 = readResponse.ResultCollection["EnhancedDensityMode"].Value;
+                        object dataItem1 = readResponse.ResultCollection.Contains("EnableLockedEDCurves") ? readResponse.ResultCollection["EnableLockedEDCurves"].Value : null;
+                        object dataItem2 = readResponse.ResultCollection.Contains("EnhancedDensityMode") ? readResponse.ResultCollection["EnhancedDensityMode"].Value : null;
                         // Locked curves (1) or density mode 2 makes at least one layout read only.
                         if ((dataItem1 != null && Convert.ToInt16(dataItem1) == 1) || (dataItem2 != null && Convert.ToInt16(dataItem2) == 2))
                         {
