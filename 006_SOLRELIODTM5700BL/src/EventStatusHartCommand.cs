@@ -40,8 +40,9 @@ namespace SOLRELIO.DTM5700BL
             values = new SOLRELIO.Data.ItemValueResultCollection();
             diagnosticInfo = null;
 
-            // Request parameters are appended on every call without clearing, so repeated reads
-            // grow the request collection.
+            // Request parameters are rebuilt from an empty collection on every call, so repeated
+            // reads send the same request.
+            this._Request.Parameters = new SOLRELIO.HART.HartParameterCollection();
             foreach (var k in this._Tag.Request)
             {
                 SOLRELIO.HART.HartParameter p = new SOLRELIO.HART.HartParameter(k.Name, k.Length, k.DataType);
