@@ -157,7 +157,7 @@ namespace SOLRELIO.DTM5700BL
 
                 result = _HartDataSource.Read(context, readItemCollection, out readResult, out diagnosticCollection);
 
-                // If this bulk read fails, the parameters left are sent with no value.
+                // If this bulk read fails, the command is not sent and the failed status is returned.
                 if (StatusCode.IsGood(result))
                 {
                     foreach (HartParameter param in this._Request.Parameters)
@@ -167,6 +167,10 @@ namespace SOLRELIO.DTM5700BL
                             param.Value = readResult[param.Name].Value;
                         }
                     }
+                }
+                else
+                {
+                    return result;
                 }
             }
             foreach (HartParameterTag resParam in this._Tag.Reply)
@@ -182,8 +186,7 @@ namespace SOLRELIO.DTM5700BL
         }
 
         /// <summary>
-        /// The result and diagnostics of the collection write are dropped, and Good is always
-        /// returned.
+        /// The status and item result of the collection write are returned.
         /// </summary>
         public override StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo)
         {
@@ -195,7 +198,12 @@ namespace SOLRELIO.DTM5700BL
             var resultValues = new ItemResultCollection();
             var diagnosticInfos = new DiagnosticInfoCollection();
 
-            Write(context,itemValues, out resultValues, out diagnosticInfos);
+            returnCode = Write(context,itemValues, out resultValues, out diagnosticInfos);
+            foreach (ItemResult itemResult in resultValues)
+            {
+                result = itemResult;
+                break;
+            }
             
             return returnCode;
         }
