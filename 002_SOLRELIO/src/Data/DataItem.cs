@@ -483,6 +483,7 @@ namespace SOLRELIO.Data
             try
             {
                 Value = itemValueResult.Value;
+                IsHot = false;
                 SetDeviceValueInternal(itemValueResult.Value);
 
             }
@@ -496,6 +497,7 @@ namespace SOLRELIO.Data
             try
             {
                 Value = itemValueResult;
+                IsHot = false;
                 SetDeviceValueInternal(itemValueResult);
 
             }
