@@ -63,9 +63,8 @@ namespace SOLRELIO.Client
                             fireEvent = true;
                         }
                         object currentVal = _CurrentValueResultCollection[itemResult.Name].Value;
-                        // The cached value is compared with Equals, which throws if the cached
-                        // value is null.
-                        if (!currentVal.Equals(itemResult.Value))
+                        // The cached value is compared with Equals, which also takes a null value.
+                        if (!object.Equals(currentVal, itemResult.Value))
                         {
                             fireEvent = true;
                         }
