@@ -34,7 +34,7 @@ namespace SOLRELIO.Data
                 {
                     DateTime dateTime = Convert.ToDateTime(Value);
                     System.DateTime date = dateTime.Date;
-                    string result = date.ToString();
+                    string result = date.ToShortDateString();
                     return result;
                     
                 }
