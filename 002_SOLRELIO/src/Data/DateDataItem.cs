@@ -35,13 +35,13 @@ namespace SOLRELIO.Data
             try
             {
                 TimeSpan timeSpan;
-                // DateTime values display only their date part, in the current culture's default
-                // format.
+                // DateTime values display only their date part, in the current culture's short
+                // date format.
                 if (Value is DateTime)
                 {
                     DateTime dateTime = Convert.ToDateTime(Value);
                     System.DateTime date = dateTime.Date;                 
-                    string result  = date.ToString();
+                    string result  = date.ToShortDateString();
                     return result;
                 }
                 else
