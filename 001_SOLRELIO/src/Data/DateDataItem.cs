@@ -38,9 +38,7 @@ namespace SOLRELIO.Data
                 {
                     DateTime dt = Convert.ToDateTime(Value);
                     DateTime date = dt.Date;
-                    // Only the date part is kept, but ToString with the current culture still
-                    // prints a midnight time.
-                    return date.ToString();
+                    return date.ToShortDateString();
                 }
 
                 else
