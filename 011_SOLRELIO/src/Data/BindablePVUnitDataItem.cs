@@ -127,6 +127,7 @@ namespace SOLRELIO.Data
       public override void UpdateRelatedItem(ItemValueResult itemValueResult)
       {
           Guard.ArgumentNotNull(itemValueResult, "itemValueResult");
+              if (Enumeration == null) return;
               foreach (EnumItem variableDefinition in Enumeration)
               {
                   if (variableDefinition.Value == null || itemValueResult.Value == null)
