@@ -4,6 +4,7 @@ using SOLRELIO.Localization;
 using SOLRELIO.Network;
 using SOLRELIO.Util;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 
 namespace SOLRELIO.Data
@@ -82,7 +83,7 @@ namespace SOLRELIO.Data
                                             if (!string.IsNullOrEmpty(eid.Value))
                                             {
                                                 float dataValue = 0f;
-                                                float.TryParse(eid.Value, out dataValue);
+                                                float.TryParse(eid.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dataValue);
                                                 value = dataValue;
                                             }
                                         }
