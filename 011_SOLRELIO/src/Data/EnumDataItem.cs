@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Localization;
@@ -765,7 +766,7 @@ namespace SOLRELIO.Data
                                     if (!string.IsNullOrEmpty(eid.Value))
                                     {
                                         float dataValue = 0f;
-                                        float.TryParse(eid.Value, out dataValue);
+                                        float.TryParse(eid.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dataValue);
                                         value = dataValue;
                                     }
                                 }
