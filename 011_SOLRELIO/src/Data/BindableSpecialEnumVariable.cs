@@ -2,6 +2,7 @@ using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Util;
 using System;
+using System.Globalization;
 using SOLRELIO.Localization;
 using SOLRELIO.Network;
 
@@ -69,7 +70,7 @@ namespace SOLRELIO.Data
                                     if (!string.IsNullOrEmpty(eid.Value))
                                     {
                                         float dataValue = 0f;
-                                        float.TryParse(eid.Value, out dataValue);
+                                        float.TryParse(eid.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dataValue);
                                         value = dataValue;
                                     }
                                 }
