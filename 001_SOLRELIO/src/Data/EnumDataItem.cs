@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -603,7 +604,7 @@ namespace SOLRELIO.Data
                                 if (!string.IsNullOrEmpty(enumerationItemDefinition.Value))
                                 {
                                     float floatValue = 0;
-                                    float.TryParse(enumerationItemDefinition.Value, out floatValue);
+                                    float.TryParse(enumerationItemDefinition.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out floatValue);
                                     value = floatValue;
                                 }
                                 break;
