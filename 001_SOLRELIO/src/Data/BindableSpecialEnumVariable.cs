@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using NLog;
 using System.Linq;
 
@@ -83,7 +84,7 @@ namespace SOLRELIO.Data
                                 if (!string.IsNullOrEmpty(enumerationItemDefinition.Value))
                                 {
                                     float floatValue = 0;
-                                    float.TryParse(enumerationItemDefinition.Value, out floatValue);
+                                    float.TryParse(enumerationItemDefinition.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out floatValue);
                                     unitValue = floatValue;
                                 }
                                 break;
