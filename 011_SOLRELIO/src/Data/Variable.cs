@@ -237,9 +237,9 @@ namespace SOLRELIO.Data
       Value = value;
       Updated = DateTime.Now;
 
-      // This compares references, so two equal boxed values such as 5 and 5 still count as a
-      // change and get queued.
-      if(OldValue != Value)
+      // This compares with Equals, so two equal boxed values such as 5 and 5 do not count as a
+      // change.
+      if(!object.Equals(OldValue, Value))
       {
         LastReadTimeStamp = DateTime.Now;
 
