@@ -210,6 +210,7 @@ namespace SOLRELIO.Infrastructure
             catch (Exception exception)
             {
                 statusCode = StatusCode.Bad;
+                newDevice = null;
 
                 DiagnosticInfo diagnosticInfo = new DiagnosticInfo();
                 diagnosticInfo.StatusCode = statusCode;
@@ -279,6 +280,7 @@ namespace SOLRELIO.Infrastructure
             catch (Exception exception)
             {
                 statusCode = StatusCode.Bad;
+                newDevice = null;
 
                 DiagnosticInfo diagnosticInfo = new DiagnosticInfo();
                 diagnosticInfo.StatusCode = statusCode;
@@ -340,6 +342,7 @@ namespace SOLRELIO.Infrastructure
             catch (Exception exception)
             {
                 statusCode = StatusCode.Bad;
+                newDevice = null;
 
                 DiagnosticInfo diagnosticInfo = new DiagnosticInfo();
                 diagnosticInfo.StatusCode = statusCode;
