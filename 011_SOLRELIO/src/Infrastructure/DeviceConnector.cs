@@ -148,6 +148,19 @@ namespace SOLRELIO.Infrastructure
             }
             catch (Exception)
             {
+                try
+                {
+                    if (this._ConnectionCompleted != null)
+                    {
+                        DeviceConnectionEventArgs args = new DeviceConnectionEventArgs(100, "Completed");
+                        args.IsDeviceConnected = false;
+                        args.IsConnectionCancelled = this.IsStopConnection;
+                        this._ConnectionCompleted(this, args);
+                    }
+                }
+                catch (Exception)
+                {
+                }
             }
         }
 
@@ -305,6 +318,7 @@ namespace SOLRELIO.Infrastructure
                         {
                             if (this.IsStopConnection == true)
                             {
+                                e.Result = dataSourceList;
                                 this._ConnectionBackgroundWorker.CancelAsync();
                                 return;
                             }
@@ -327,6 +341,9 @@ namespace SOLRELIO.Infrastructure
                             {
                                 if (this.IsStopConnection == true)
                                 {
+                                    if (deviceConnection.DataSource != null && !dataSourceList.Contains(deviceConnection.DataSource))
+                                        dataSourceList.Add(deviceConnection.DataSource);
+                                    e.Result = dataSourceList;
                                     this._ConnectionBackgroundWorker.CancelAsync();
                                     return;
                                 }
