@@ -24,10 +24,9 @@ namespace SOLRELIO.Localization
             }
             set
             {
-                // The value passed to the event is the literal "LanguageChange", not the stored
-                // culture, so the handler reloads using that string as the culture name.
+                // The stored culture is passed to the event, so the handler reloads that culture.
                 this._LanguageChange = value;
-                this.OnLanguageChanged("LanguageChange");
+                this.OnLanguageChanged(value);
             }
         }
         private Dictionary<string, string> _StringMap;
