@@ -305,8 +305,8 @@ namespace SOLRELIO.HART
                     break;
                 case "UInt32":
                 case "Int32":
-                    // Int32 also unpacks as an unsigned UInt32, so FF FF FF FF gives 4294967295,
-                    // not -1.
+                    // Int32 is read as an unsigned UInt32 and then kept signed, so FF FF FF FF
+                    // gives -1.
                     UInt32 int32 = 0;
                     int z = 0;
                     // shift into 4-byte int
@@ -316,7 +316,7 @@ namespace SOLRELIO.HART
                         int32 |= dataBuffer[z];
                         z = z + 1;
                     }
-                    _Value = int32;
+                    _Value = _DataType == "Int32" ? (object)unchecked((int)int32) : int32;
                     break;
                 case "Packed":
                     // The first _Length bytes are copied, so dataBuffer must hold at least that
