@@ -407,9 +407,7 @@ namespace SOLRELIO.Util
                                 int32Value |= (uint)dataBuffer[byteIndex++];
                                 k++;
                             }
-                            // Stored as uint, not int; negative device values come back as large
-                            // unsigned numbers.
-                            param.Value = int32Value;
+                            param.Value = unchecked((int)int32Value);
                             break;
                         }
                     case "Packed":
@@ -538,9 +536,9 @@ namespace SOLRELIO.Util
                             char[] stringChars = new char[dataBuffer.Length];
                             for (int i = 0; i < dataBuffer.Length; i++)
                             {
-                                // Undoes the pair swap from PackCIP. An odd-length buffer writes
-                                // one past the end and throws.
-                                int swappedIndex = (i % 2 == 0) ? (i + 1) : (i - 1);
+                                // Undoes the pair swap from PackCIP. The last byte of an odd-length
+                                // buffer has no partner and stays in place.
+                                int swappedIndex = (i % 2 == 0) ? (i + 1 < dataBuffer.Length ? i + 1 : i) : (i - 1);
                                 stringChars[swappedIndex] = (char)dataBuffer[i];
                             }
                             string text = new string(stringChars);
