@@ -104,5 +104,27 @@ namespace Core.Tests
             Assert.Equal(1.5f, Convert.ToSingle(PackUtil.UnpackCIP(cipFloat, value, Log)));
             Assert.Equal(1.5f, Convert.ToSingle(PackUtil.UnpackCIP(PackUtil.PackCIP(value, Log, 0), value, Log, 0)));
         }
+
+        [Fact]
+        public void Configuration_InsertsBeforeTheNamedSibling()
+        {
+            FDADeviceConfiguration configuration = new FDADeviceConfiguration(new TypeLoader(null, Log), Log);
+            Assert.True(configuration.Load(Data("config.xml")));
+            string path = Path.Combine(Path.GetTempPath(), "insertBefore.xml");
+            File.WriteAllText(path, "<configuration><variableSection><add name=\"Temperature\" typeof=\"DataItem\" insertBefore=\"MassFlow\"/></variableSection></configuration>");
+            Assert.True(configuration.Load(path));
+            Assert.Equal(new[] { "Density", "Temperature", "MassFlow" }, configuration.GetSection("variableSection").Children.Select(c => c.Name).ToArray());
+        }
+
+        [Fact]
+        public void PackUtil_UnpacksNegativeInt32AndOddCipString()
+        {
+            Parameter number = new Parameter { DataType = "Int32", Length = 4 };
+            number.Value = PackUtil.Unpack(new byte[] { 0xFF, 0xFF, 0xFF, 0xFE }, number, Log);
+            Assert.Equal(-2, Convert.ToInt32(PackUtil.Unpack(PackUtil.Pack(number, Log), number, Log)));
+
+            Parameter text = new Parameter { DataType = "String", Length = 3 };
+            Assert.Equal("ABC", PackUtil.UnpackCIP(new byte[] { 0x42, 0x41, 0x43 }, text, Log));
+        }
     }
 }
