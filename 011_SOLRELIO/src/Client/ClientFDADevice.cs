@@ -980,9 +980,8 @@ namespace SOLRELIO.Client
         }
 
         /// <summary>
-        /// value is dereferenced in the enum match. If the unit read returned a null value while
-        /// the tag chain exists, this throws NullReferenceException. Values are matched as strings,
-        /// and the first equal child wins. enumDataValue stays null when nothing matches.
+        /// The enum is matched only after a good unit read with a value. Values are matched as
+        /// strings, and the first equal child wins. enumDataValue stays null when nothing matches.
         /// </summary>
         public StatusCode ReadUnitEnumItemForDataItem(OperationContext context, Item item, out EnumItem enumDataValue, out DiagnosticInfo diagnosticInfo)
         {
@@ -996,7 +995,7 @@ namespace SOLRELIO.Client
             FDAVariableDefinition variableTag = this.FDADeviceConfiguration.GetDataItemTag(item.Name);
             statusCode = this.ReadUnitValueForDataItem(context, item, out value, out diagnosticInfo);
 
-            if (variableTag != null)
+            if (StatusCode.IsGood(statusCode) && value != null && value.Value != null && variableTag != null)
             {
                 if (variableTag.ContainsElement("Unit"))
                 {
@@ -1082,9 +1081,9 @@ namespace SOLRELIO.Client
         }
 
         /// <summary>
-        /// A data source exception is logged and swallowed, and the status stays Good. In that case
-        /// the pre-sized arrays hold only nulls, which the null check skips, so the result
-        /// collection comes back empty.
+        /// A data source exception is logged and the status is Bad. In that case the pre-sized
+        /// arrays hold only nulls, which the null check skips, so the result collection comes back
+        /// empty.
         /// </summary>
         public StatusCode Read(OperationContext context, ItemCollection itemsToRead,
             out ItemValueResultCollection valueResultCollection,
@@ -1104,6 +1103,7 @@ namespace SOLRELIO.Client
             }
             catch (Exception e)
             {
+                statusCode = StatusCode.Bad;
                 _Logger.Exception("Error _DataSource.Read " + itemsToRead.ToString(), e);
             }
 
@@ -1239,15 +1239,18 @@ namespace SOLRELIO.Client
         /// </summary>
         public virtual void ShutDown()
         {
-            if (_VariableCollection != null)
+            lock (_VariableLock)
             {
-                foreach (IVariable item in _VariableCollection)
+                if (_VariableCollection != null)
                 {
-                    item.Close();
-                    item.Dispose();
+                    foreach (IVariable item in _VariableCollection)
+                    {
+                        item.Close();
+                        item.Dispose();
+                    }
+                    _VariableCollection.Clear();
+                    _VariableCollection = null;
                 }
-                _VariableCollection.Clear();
-                _VariableCollection = null;
             }
 
             if (_FeatureManager != null)
