@@ -90,9 +90,9 @@ namespace SOLRELIO.Feature
                         {
                             if (stack.Count > 0)
                             {
-                                // And and Not bind tighter than Or. Only one pending operator is
+                                // And and Not bind tighter than Or, so every pending one is
                                 // popped here.
-                                if (stack.Peek() == "And" || stack.Peek() == "Not")
+                                while (stack.Count > 0 && (stack.Peek() == "And" || stack.Peek() == "Not"))
                                 {
                                     string notOperator = stack.Pop();
                                     prefix.Add(notOperator);
