@@ -37,45 +37,18 @@ namespace SOLRELIO.Feature
             // Each feature lookup is called through this lambda, so the manager is asked when the
             // compiled tree runs, not when it is built.
             Expression<Func<string, bool>> IsFeatureEnabledExpression = (name) => IsFeatureEnabled(name);
-            Stack<string> logical = new Stack<string>();
             Stack<Expression> output = new Stack<Expression>();
+            // The prefix tokens are scanned from the end, so each operator is applied as soon as it
+            // is read, and its left operand is then on top of the output stack.
+            Array.Reverse(expression);
             foreach (string item in expression)
             {
-                if (item == "And" || item == "Or" || item == "Not")
-                {
-                    logical.Push(item);
-                    continue;
-                }
-
-                if (logical.Count > 0)
-                {
-                    // A Not just before an operand is applied straight to that operand.
-                    if (logical.Peek() == "Not")
-                    {
-                        logical.Pop();
-                        var invokeExpression = Expression.Invoke(IsFeatureEnabledExpression, Expression.Constant(item));
-                        var notExpression = Expression.Not(invokeExpression);
-                        output.Push(notExpression);
-                        continue;
-                    }
-                }
-
-                var invokeExp = Expression.Invoke(IsFeatureEnabledExpression, Expression.Constant(item));
-                output.Push(invokeExp);
-            }
-
-            // Operators still pending are applied in last-in-first-out order, and each takes its
-            // operands from the output stack.
-            while (logical.Count != 0)
-            {
-                string logicalOperator = logical.Pop();
-
-                switch (logicalOperator)
+                switch (item)
                 {
                     case "And":
                         {
-                            Expression rightOp = output.Pop();
                             Expression leftOp = output.Pop();
+                            Expression rightOp = output.Pop();
                             // AndAlso and OrElse short-circuit, so the right-hand feature may
                             // never be looked up.
                             Expression andExpression = Expression.AndAlso(leftOp, rightOp);
@@ -84,8 +57,8 @@ namespace SOLRELIO.Feature
                         } break;
                     case "Or":
                         {
-                            Expression rightOp = output.Pop();
                             Expression leftOp = output.Pop();
+                            Expression rightOp = output.Pop();
                             Expression orExpression = Expression.OrElse(leftOp, rightOp);
                             output.Push(orExpression);
                         } break;
@@ -95,7 +68,11 @@ namespace SOLRELIO.Feature
                             Expression notExpression = Expression.Not(operand);
                             output.Push(notExpression);
                         } break;
-
+                    default:
+                        {
+                            var invokeExp = Expression.Invoke(IsFeatureEnabledExpression, Expression.Constant(item));
+                            output.Push(invokeExp);
+                        } break;
                 }
             }
             Expression value = output.Pop();
