@@ -98,7 +98,7 @@ namespace SOLRELIO.Localization
             double result = value;
             // Large values times 10^precision can lose precision or overflow to infinity.
             double numberFloatingPoints = (double)Math.Pow(10, precision);
-            result = Math.Truncate(value * numberFloatingPoints) / numberFloatingPoints;
+            result = Math.Truncate(double.Parse((value * numberFloatingPoints).ToString("G15"))) / numberFloatingPoints;
             return result;
         }
     }
