@@ -29,10 +29,17 @@ namespace SOLRELIO.Localization
             {
                 _Log.Exception("MicroSecFormatter : Exception Captured", ex);
             }
-            // Throws when value is null, because that exception is outside the try.
-            if (!string.IsNullOrEmpty(value.ToString()))
+            if (value != null && !string.IsNullOrEmpty(value.ToString()))
             {
-                return string.Format("{0:0.00000}", Convert.ToDouble(value));
+                try
+                {
+                    return string.Format("{0:0.00000}", Convert.ToDouble(value));
+                }
+                catch (Exception ex)
+                {
+                    _Log.Exception("MicroSecFormatter : Exception Captured", ex);
+                    return value.ToString();
+                }
             }
             return null;
         }
