@@ -166,9 +166,16 @@ namespace SOLRELIO.Data
                               }
                               else if (totalizerUnit.TypeOf == "SpecialViscosityUnitDataItem")
                               {
-                                  // A fresh viscosity item is built each time. Its label is empty
-                                  // unless all its source codes are already cached.
-                                  BindableViscosityUnitDataItem bindableItem = new BindableViscosityUnitDataItem(totalizerUnit, _Device, _ResourceProvider, _Logger);
+                                  // One viscosity item is built per unit name and reused on later
+                                  // calls. Its label is empty until all its source codes are known.
+                                  if (_BindableItemCollection == null)
+                                    _BindableItemCollection = new DataItemCollection();
+                                  BindableViscosityUnitDataItem bindableItem = _BindableItemCollection.Contains(totalizerUnit.Name) ? _BindableItemCollection[totalizerUnit.Name] as BindableViscosityUnitDataItem : null;
+                                  if (bindableItem == null)
+                                  {
+                                      bindableItem = new BindableViscosityUnitDataItem(totalizerUnit, _Device, _ResourceProvider, _Logger);
+                                      _BindableItemCollection.Add(bindableItem);
+                                  }
                                   ItemValueResult itemValueResult1 = new ItemValueResult();
                                   string Text = string.Empty;
                                   itemValueResult1.Name = totalizerUnit.Name;
