@@ -248,5 +248,35 @@ namespace Orion.Tests
                 File.Delete(bag);
             }
         }
+
+        /// <summary>
+        /// A screen's entry that is no number, then corrected, as typed into the damping of a screen on its own
+        /// controller (the 004 WidgetController): the corrected entry shows no error and the screen's save writes it.
+        /// </summary>
+        [Fact]
+        public void ACorrectedEntryOfAScreenIsWritten()
+        {
+            using (var frame = OrionFrame.Elvabex())
+            {
+                frame.Start();
+                Assert.True(frame.Session.Connect());
+                // The controller's code is compiled in its own method, once the frame's stand-ins are there.
+                TypeAndCorrectTheDamping(frame);
+                Assert.Equal(3.5f, frame.Session.Device.GetVariable("DampingValue"));
+            }
+        }
+
+        private static void TypeAndCorrectTheDamping(OrionFrame frame)
+        {
+            using (var controller = new SOLRELIO.UI.WidgetController(((SOLRELIO.DTM.GenericDeviceDTM)frame.Session.Dtm).DtmBase.SOLRELIOApp.Device))
+            {
+                var damping = controller.GetOrCreateBindableDataItem("DampingValue");
+                controller.SetUserValue("DampingValue", "abc");
+                controller.SetUserValue("DampingValue", "3.5");
+
+                Assert.Null(damping["UserValue"]);
+                Assert.True(SOLRELIO.Common.StatusCode.IsGood(controller.WriteHotItems()));
+            }
+        }
     }
 }
