@@ -67,7 +67,7 @@ namespace SOLRELIO.HART
 
         /// <summary>
         /// Wraps the single item in a collection and delegates. result and diagnosticInfo stay
-        /// empty, and Good is returned whatever the inner write reports.
+        /// empty, and the inner write's status is returned.
         /// </summary>
         public override StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo)
         {
@@ -78,7 +78,7 @@ namespace SOLRELIO.HART
             diagnosticInfo = new DiagnosticInfo();
             ItemResultCollection collectionresult = new ItemResultCollection();
             DiagnosticInfoCollection diagnosticInfoCollection = new DiagnosticInfoCollection();
-            Write(context, value, out collectionresult, out diagnosticInfoCollection);
+            statusCode = Write(context, value, out collectionresult, out diagnosticInfoCollection);
             return statusCode;
         }
     }
