@@ -152,8 +152,7 @@ namespace SOLRELIO.HART
                 _Request.Parameters.Add(requestParam);
             }
 
-            // A failed read leaves the queued parameters without values. Its status is then
-            // replaced by ExecuteCommand's result.
+            // If this read fails, the write is not sent and the read status is returned.
             if (hartItemsToRead.Count > 0)
             {
                 ItemValueResultCollection readItems = null;
@@ -169,6 +168,10 @@ namespace SOLRELIO.HART
                         // already set from written items.
                         if (readItems.Contains(param.Name)) param.Value = readItems[param.Name].Value;
                     }
+                }
+                else
+                {
+                    return status;
                 }
             }
 
