@@ -107,8 +107,7 @@ namespace SOLRELIO.HART
                 DiagnosticInfoCollection diagnosticInfos = null;
 
                 statusCode = _HartDataSource.Read(context, itemsForReading, out valueResults, out diagnosticInfos);
-                // On a failed read the queued parameters stay unset, and ExecuteCommand's result
-                // replaces this status.
+                // If this read fails, the write is not sent and the read status is returned.
                 if (StatusCode.IsGood(statusCode))
                 {
                     foreach (HartParameter parameter in _Request.Parameters)
@@ -118,6 +117,10 @@ namespace SOLRELIO.HART
                             parameter.Value = valueResults[parameter.Name].Value;
                         }
                     }
+                }
+                else
+                {
+                    return statusCode;
                 }
             }
 
