@@ -311,5 +311,17 @@ namespace Hart.Tests
             Assert.True(connector.IsConnected);
             Assert.Equal(998.25f, Read((HartDataSource)connector.DataSource, "PrimaryVariable"));
         }
+
+        [Fact]
+        public void TagIsNotWrittenWhenTheFieldsSentWithItCannotBeRead()
+        {
+            HartDataSource dataSource = ConnectAtAddress2();
+            _Device.SetResponseCode(13, 16);
+
+            Assert.True(StatusCode.IsError(Write(dataSource, "DeviceTag", "FT-103")));
+
+            Assert.Equal("STANDIN", _Device.GetVariable("DeviceTag"));
+            Assert.Equal("DENSITY METER", _Device.GetVariable("Descriptor"));
+        }
     }
 }
