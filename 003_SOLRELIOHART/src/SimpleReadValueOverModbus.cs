@@ -27,8 +27,8 @@ namespace SOLRELIO.HART
 
         /// <summary>
         /// One type/address write and one ModbusDataValue read per item, in input order. Each
-        /// result carries its own read status, but the returned code is the last item's read status
-        /// only.
+        /// result carries its own read status, or the write status when that write fails and the
+        /// read is skipped, but the returned code is the last item's status only.
         /// </summary>
         public override StatusCode Read(OperationContext context, ItemCollection itemsToRead, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfo)
         {
@@ -59,7 +59,7 @@ namespace SOLRELIO.HART
 
                 ItemValueResult itemValue = new ItemValueResult();
                 DiagnosticInfo diagInfo = new DiagnosticInfo();
-                status = _HartDataSource.Read(context, new Item("ModbusDataValue"), out itemValue, out diagInfo);
+                status = StatusCode.IsError(status) ? status : _HartDataSource.Read(context, new Item("ModbusDataValue"), out itemValue, out diagInfo);
 
                 // The result is named after the tag found for the item.
                 ItemValueResult resultItem = new ItemValueResult(tag.Name);
