@@ -51,9 +51,9 @@ namespace SOLRELIO.HART
 
             ItemValueResult itemValue = new ItemValueResult();
             DiagnosticInfo diagInfo = new DiagnosticInfo();
-            // status is reassigned, so only this read decides the returned code and the item
-            // status.
-            status = _HartDataSource.Read(context, new Item("ModbusDataValue"), out itemValue, out diagInfo);
+            // A failed selection write skips the read and decides the returned code and the item
+            // status; else only this read does.
+            status = StatusCode.IsError(status) ? status : _HartDataSource.Read(context, new Item("ModbusDataValue"), out itemValue, out diagInfo);
 
             ItemValueResult resultItem = new ItemValueResult("UserDefinedCompressibility");
 
