@@ -178,24 +178,30 @@ namespace SOLRELIO.DTM5700BL
                         itemsToReadFromHart.Add(new Item(param.Name));
                     }
                 }
-                if (itemsToReadFromHart.Count > 0)
                 {
                     ItemValueResultCollection writeCollection = null;
                     DiagnosticInfoCollection readDiagnosticInfo = null;
+                    StatusCode readStatus = StatusCode.Good;
 
-                    // When only plain request fields are missing, one already-supplied item is
-                    // added so that the read list holds at least one grouped item.
-                    if (!forceRead)
+                    if (itemsToReadFromHart.Count > 0)
                     {
-                        // add at least 1 value to the itemsToReadFromHart collection
-                        // so that the command doesnt throw false exception
-                        itemsToReadFromHart.Add(new Item(missingItemAlreadyRead));
+                        // When only plain request fields are missing, one already-supplied item is
+                        // added so that the read list holds at least one grouped item.
+                        if (!forceRead)
+                        {
+                            // add at least 1 value to the itemsToReadFromHart collection
+                            // so that the command doesnt throw false exception
+                            itemsToReadFromHart.Add(new Item(missingItemAlreadyRead));
+                        }
+
+                        readStatus = _HartDataSource.Read(new OperationContext(), itemsToReadFromHart, out writeCollection, out readDiagnosticInfo);
                     }
 
-                    // Request fields are filled only if this read succeeds, in this order: the
-                    // group index, then the caller's values, then the values read from the device,
-                    // then 0 for any field still empty.
-                    if (StatusCode.IsGood(_HartDataSource.Read(new OperationContext(), itemsToReadFromHart, out writeCollection, out readDiagnosticInfo).Code))
+                    // Request fields are filled, when the read (if one is needed) succeeds, in this
+                    // order: the group index, then the caller's values, then the values read from
+                    // the device, then 0 for any field still empty. A failed read sends no Set for
+                    // this group.
+                    if (StatusCode.IsGood(readStatus))
                     {
                         foreach (HartParameter param in _Request.Parameters)
                         {
@@ -213,7 +219,7 @@ namespace SOLRELIO.DTM5700BL
                             {
                                 param.Value = itemsToWrite[itemCheck].Value;
                             }
-                            else if (writeCollection.Contains(itemCheck))
+                            else if (writeCollection != null && writeCollection.Contains(itemCheck))
                             {
                                 param.Value = writeCollection[itemCheck].Value;
                             }
@@ -223,10 +229,15 @@ namespace SOLRELIO.DTM5700BL
                             }
                         }
                     }
+                    else
+                    {
+                        status = readStatus;
+                        continue;
+                    }
                 }
-                // Send Set. Always.
+                // Send Set.
                 _Response.Parameters = GetReadParameterCollection();
-                // The command is sent for every group even when no read was needed; only the
+                // The command is sent for every group whose read, if needed, succeeded; only the
                 // status of the last group is kept.
                 status = ExecuteCommand(context);
             }
