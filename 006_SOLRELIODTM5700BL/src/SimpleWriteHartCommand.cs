@@ -207,8 +207,12 @@ namespace SOLRELIO.DTM5700BL
                 _Response.Parameters.Add(param);
             }
 
-            // The command status replaces the read status and is what every result reports.
-            returnStatus = ExecuteCommand(context);
+            // The command status replaces a good read status and is what every result reports; a
+            // failed read is reported without sending the command.
+            if (StatusCode.IsGood(returnStatus))
+            {
+                returnStatus = ExecuteCommand(context);
+            }
 
             //Handle the caching of data.
             if (indexes != null && StatusCode.IsGood(returnStatus.Code))
