@@ -479,8 +479,7 @@ namespace SOLRELIO.DTM5700BL
         private void LoadPVTextControl(PVAssignmentDefinition definition, EnumDataItem DataItem)
         {
             String dataItemName = DataItem.CurrentEnumDataValue.Name;
-            // For "EnterConstant" this definition supplies the description text, so it must not be
-            // null for that selection.
+            // Any selection other than "EnterConstant" takes its description from this definition.
             VariableDefinition pvDataItemDef = Device.GetVariableDefinition(DataItem.CurrentEnumDataValue.Name);
 
             TextDefinition pvTextDefinition = new TextDefinition();
@@ -489,21 +488,20 @@ namespace SOLRELIO.DTM5700BL
 
             pvTextDefinition.TextAlignment = "Right";
 
-            // The description sources look swapped against the names: "EnterConstant" takes the
-            // variable's description, and every other selection takes "res_Constant".
+            // "EnterConstant" is described as "res_Constant"; every other selection by its variable.
             if (dataItemName == "EnterConstant")
             {
                 pvTextDefinition.Name = definition.ConstantItemName;
 
                 pvTextDefinition.Label = DataItem.CurrentEnumDataValue.Text;
-                pvTextDefinition.Description = Controller.ResourceProvider.GetString(pvDataItemDef.Description);
+                pvTextDefinition.Description = Controller.ResourceProvider.GetString("res_Constant");
             }
             else
             {
                 pvTextDefinition.Name = dataItemName;
 
                 pvTextDefinition.Label = DataItem.CurrentEnumDataValue.Text;
-                pvTextDefinition.Description = Controller.ResourceProvider.GetString("res_Constant");
+                pvTextDefinition.Description = pvDataItemDef != null ? Controller.ResourceProvider.GetString(pvDataItemDef.Description) : string.Empty;
             }
 
             if (dataItemName == "EnterConstant")
