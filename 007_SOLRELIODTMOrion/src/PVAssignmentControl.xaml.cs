@@ -408,13 +408,13 @@ namespace SOLRELIO.DTMOrion
                 controlDefinition.Name = definition.ConstantItemName;
 
                 controlDefinition.Label = DataItem.CurrentEnumDataValue.Text;
-                controlDefinition.Description = Controller.ResourceProvider.GetString(tempLineUnitItemDef.Description);
+                controlDefinition.Description = Controller.ResourceProvider.GetString("res_Constant");
             }
             else
             {
                 controlDefinition.Name = CurrentText;
                 controlDefinition.Label = DataItem.CurrentEnumDataValue.Text;
-                controlDefinition.Description = Controller.ResourceProvider.GetString("res_Constant");
+                controlDefinition.Description = tempLineUnitItemDef != null ? Controller.ResourceProvider.GetString(tempLineUnitItemDef.Description) : string.Empty;
             }           
 
              // Only the constant entry can be edited; every other variable is shown read-only.
