@@ -28,8 +28,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
         #region Private Methods
 
         /// <summary>
-        /// Returns true only when the operator confirms and the write callback has reported success
-        /// before the method returns.
+        /// Returns true only when the operator confirms and the write reports success.
         /// </summary>
         public bool Execute()
         {
@@ -117,16 +116,9 @@ namespace SOLRELIO.DTM1600RALTEVIO
             }
             if (userConfirmResult == SOLRELIOMessageBoxResults.Yes)
             {
-                // mReturn is set only inside the callback; if the write finishes later, the caller
-                // sees false.
-                Device.WriteAsync(
-new OperationContext() { Priority = 1 },
-setPoints,
-(writeCallback) =>
-{
-
-    mReturn = (writeCallback != null && !StatusCode.IsError((StatusCode)writeCallback.Status.Code)) ? true : false;
-});
+                ItemResultCollection results;
+                DiagnosticInfoCollection diagnostics;
+                mReturn = !StatusCode.IsError(Device.Write(new OperationContext() { Priority = 1 }, setPoints, out results, out diagnostics));
             }
 
             return mReturn;
