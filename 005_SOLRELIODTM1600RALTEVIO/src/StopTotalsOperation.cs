@@ -56,12 +56,10 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 // Stopping uses the same item as starting, with false instead of true.
                 itemList.Add(new ItemValue("StartTotalization", false));
 
-                //passing write callback method name as a Lambda expression
-                Device.WriteAsync(new OperationContext() { Priority = OperationPriority.High }, itemList, delegate(WriteResponse writeCallback)
-                {
-                    // A missing response or an error status counts as failure.
-                    result = (writeCallback == null || StatusCode.IsError(writeCallback.Status.Code)) ? false : true;
-                });
+                // An error status counts as failure.
+                ItemResultCollection writeResults;
+                DiagnosticInfoCollection diagnostics;
+                result = !StatusCode.IsError(Device.Write(new OperationContext() { Priority = OperationPriority.High }, itemList, out writeResults, out diagnostics));
             }
             return result;
         }
