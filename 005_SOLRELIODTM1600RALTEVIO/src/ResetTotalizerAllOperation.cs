@@ -29,8 +29,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
         #region Private Methods
 
         /// <summary>
-        /// Returns true only when the operator confirms and the write callback has already reported
-        /// a non-error status by the time the method returns.
+        /// Returns true only when the operator confirms and the write reports a non-error status.
         /// </summary>
         public bool Execute()
         {
@@ -358,17 +357,10 @@ namespace SOLRELIO.DTM1600RALTEVIO
             }
             if (userConfirmResult == SOLRELIOMessageBoxResults.Yes)
             {
-                // The write is asynchronous; mReturn changes only when the callback runs, which
-                // may be after this method has already returned false.
-                Device.WriteAsync(
-new OperationContext() { Priority = 1 },
-setPoints,
-(writeCallback) =>
-{
-
-    // A missing callback or an error status counts as failure.
-    mReturn = (writeCallback != null && !StatusCode.IsError((StatusCode)writeCallback.Status.Code)) ? true : false;
-});
+                // An error status counts as failure.
+                ItemResultCollection results;
+                DiagnosticInfoCollection diagnostics;
+                mReturn = !StatusCode.IsError(Device.Write(new OperationContext() { Priority = 1 }, setPoints, out results, out diagnostics));
             }
 
             return mReturn;
