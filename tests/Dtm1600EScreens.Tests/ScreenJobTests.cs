@@ -330,5 +330,21 @@ namespace Dtm1600EScreens.Tests
             Assert.Equal(42.0, MmiUtility.ConvertToCommon(UnitConversionType.User, 100, 42.0, "DensityConversion"));
             Assert.Equal(212.0, MmiUtility.ConvertToUnit("TemperatureUnitCode1", 100, (int)Unit_Code.TU_CELSIUS), 3);
         }
+
+        /// <summary>
+        /// Totalizers: the start button of totalizer 1 runs its operation on its widget's controller (as a button event
+        /// does), which writes true to StartStopTotalizer1 and reports the good write.
+        /// </summary>
+        [Fact]
+        public void StartingATotalizerWritesItAndReportsTheGoodWrite()
+        {
+            DeviceConfiguration configuration = new DeviceConfiguration(_Device.TypeLoader, ScreenDevice.Log);
+            Assert.True(configuration.Load(_Device.Package.GetFileAbsoultePath("DTM1600EUI.xml")));
+            using (WidgetController controller = new WidgetController(_Device.ClientDevice) { Definition = configuration.GetWidgetDefinition("Totalizer1_7Widget") })
+            {
+                Assert.True(controller.ExecuteOperation("StartTotalizer1Operation"));
+                Assert.Equal(1, _Device.Registers("StartStopTotalizer1", 1)[0]);
+            }
+        }
     }
 }
