@@ -38,8 +38,12 @@ namespace SOLRELIO.DTM1600RALTEVIO {
 
       // The flag is read from the widget's bound items, not from the device. A missing item or an
       // unread value ends the operation before any dialog opens.
-      DataItem enableSimulationMode = (((_DeviceWidget as WidgetController).BindableItemCollection["EnableSimulationMode"]) as DataItem);
+      WidgetController widgetController = _DeviceWidget as WidgetController;
+      DataItem enableSimulationMode = widgetController == null ? null : (widgetController.BindableItemCollection["EnableSimulationMode"] as DataItem);
       if (enableSimulationMode == null || enableSimulationMode.DeviceValue == null) {
+        if (_DeviceWidget != null && _DeviceWidget.Widget != null) {
+          _DeviceWidget.Widget.ActivateWidget();
+        }
         return false;
       }
       // Convert.ToBoolean takes a bool, a number (nonzero is true) or the text "True"/"False"; any
