@@ -186,8 +186,8 @@ namespace SOLRELIO.DTM5700BL
                 
             });
 
-            // The handler unhooks itself from the sending button, so each button instance triggers
-            // at most one acknowledge write.
+            // The handler unhooks itself from the sending button until the next alert update, so
+            // a repeated click meanwhile sends no second acknowledge write.
             Button btn = sender as Button;
             if (btn != null)
                 btn.Click -= OnAckAllAlerts;
@@ -401,6 +401,8 @@ namespace SOLRELIO.DTM5700BL
                 this.stkAlerts.Visibility = Visibility.Visible;
                 // Observer sessions see the alerts but can't acknowledge them.
                 this.btnAckAllAlerts.IsEnabled = !this.Device.IsObserver();
+                this.btnAckAllAlerts.Click -= OnAckAllAlerts;
+                this.btnAckAllAlerts.Click += OnAckAllAlerts;
                 this.stkNoAlerts.Visibility = Visibility.Collapsed;
                 this.txtInProgress.Visibility = Visibility.Collapsed;
             }
