@@ -60,13 +60,13 @@ namespace SOLRELIO.DTM5700BL
                         return;
                     }
 
-                    // A null response queues the abort flow and then also falls into the else
-                    // branch, so the callback can be invoked twice.
+                    // A null response queues the abort flow.
                     if (writeResponse == null && Wizard != null)
                     {
                         Wizard.RemoveAllPages();
                         this.Wizard.AddMethodPath("Process_Abort_Flow");
                         callback.Invoke();
+                        return;
                     }
 
                     if (writeResponse != null && StatusCode.IsGood(writeResponse.Status))
