@@ -90,13 +90,13 @@ namespace SOLRELIO.DTM5700BL
                         return;
                     }
 
-                    // With a null response the abort flow is queued, and the else branch below
-                    // then runs as well, so the callback can be invoked twice.
+                    // With a null response the abort flow is queued.
                     if (writeResponse == null && Wizard != null)
                     {
                         Wizard.RemoveAllPages();
                         this.Wizard.AddMethodPath("Process_Abort_Flow");
                         callback.Invoke();
+                        return;
                     }
 
                     if (writeResponse != null && StatusCode.IsGood(writeResponse.Status))
