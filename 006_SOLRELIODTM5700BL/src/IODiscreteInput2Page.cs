@@ -90,6 +90,7 @@ namespace SOLRELIO.DTM5700BL
                                                       Wizard.RemoveAllPages();
                                                       Wizard.AddMethodPath("Process_Abort_Flow");
                                                       callback();
+                                                      return;
                                                   }
 
                                                   // On success the channel E path added earlier stays
