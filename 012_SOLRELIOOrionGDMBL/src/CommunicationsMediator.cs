@@ -91,6 +91,7 @@ namespace SOLRELIO.OrionGDMBL
             // Runs on every read, including when the revision item is missing.
             this.ShowFlashMessage();
             this.EnableorDisableDevid();
+            this.EnableDisableBurstItems();
 
         }
         public override void UserValueChanged(object sender, DataItemEventArgs eventArgs)
@@ -164,6 +165,11 @@ namespace SOLRELIO.OrionGDMBL
                         _DeviceWidget.SetHotItem("Bell202HARTLoopCurrentMode");
                     }
                 }
+            }
+
+            if (eventArgs.Item.Name == "EnableHARTBurstMode")
+            {
+                this.EnableDisableBurstItems();
             }
 
             if (eventArgs.Item.Name == "BurstCommand")
