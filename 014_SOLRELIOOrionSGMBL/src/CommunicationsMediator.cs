@@ -112,6 +112,7 @@ namespace SOLRELIO.OrionSGMBL
             }
             ShowFlashMessage();
             EnableorDisableDevid();
+            EnableDisableBurstItems();
         }
 
         ///// <summary>
@@ -188,6 +189,11 @@ namespace SOLRELIO.OrionSGMBL
                         _DeviceWidget.SetHotItem("Bell202HARTLoopCurrentMode");
                     }
                 }
+            }
+
+            if (eventArgs.Item.Name == "EnableHARTBurstMode")
+            {
+                EnableDisableBurstItems();
             }
 
             if (eventArgs.Item.Name == "BurstCommand")
