@@ -30,7 +30,11 @@ namespace SOLRELIO.DTM5700BL
 
             // Read the current event status first, so the write below changes only bit 0 and keeps
             // the other bits as the device reports them.
-            base._HartDataSource.Read(context, readItem, out readResult, out diagnosticInfo);
+            status = base._HartDataSource.Read(context, readItem, out readResult, out diagnosticInfo);
+            if (!StatusCode.IsGood(status))
+            {
+                return status;
+            }
 
             int changeToHex = 0x01;
 
@@ -78,7 +82,11 @@ namespace SOLRELIO.DTM5700BL
             ItemResultCollection resultCollection = new ItemResultCollection();
             DiagnosticInfoCollection diagInfo = new DiagnosticInfoCollection();
 
-            this.Write(context, itemsToWrite, out resultCollection, out diagInfo);
+            status = this.Write(context, itemsToWrite, out resultCollection, out diagInfo);
+            foreach (ItemResult itemResult in resultCollection)
+            {
+                result = itemResult;
+            }
             
             return status;
         } 
