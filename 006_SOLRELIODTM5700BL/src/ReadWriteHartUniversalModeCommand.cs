@@ -93,7 +93,11 @@ namespace SOLRELIO.DTM5700BL
             ItemResultCollection resultCollection = new ItemResultCollection();
             DiagnosticInfoCollection diagInfo = new DiagnosticInfoCollection();
             
-            this.Write(context, itemsToWrite, out resultCollection, out diagInfo);
+            status = this.Write(context, itemsToWrite, out resultCollection, out diagInfo);
+            foreach (ItemResult itemResult in resultCollection)
+            {
+                result = itemResult;
+            }
             
             return status;
         }
