@@ -103,9 +103,8 @@ namespace SOLRELIO.DTM5700BL
                                                     if (StatusCode.IsGood(readResponse.Status) && readResponse.ResultCollection != null && readResponse.ResultCollection.Contains("ConfigFileStatus"))
                                                     {
                                                         // A good read that lacks the status value, or
-                                                        // returns it as null, falls through without
-                                                        // re-enabling the buttons or calling the callback,
-                                                        // so the wizard stays waiting.
+                                                        // returns it as null, falls through to the abort
+                                                        // path below, as a failed read does.
                                                         if (readResponse.ResultCollection["ConfigFileStatus"].Value != null)
                                                         {
                                                             // Status mapping: 0 goes to the success path, 1 to
@@ -137,8 +136,13 @@ namespace SOLRELIO.DTM5700BL
                                                             }
                                                             Wizard.SetButtonState(MethodPageButtonState.Enabled);
                                                             callback();
+                                                            return;
                                                         }
                                                     }
+                                                    Wizard.RemoveAllPages();
+                                                    Wizard.AddMethodPath("Process_Abort_Flow");
+                                                    Wizard.SetButtonState(MethodPageButtonState.Enabled);
+                                                    callback();
                                                 });
                                             }
                                             else
@@ -256,8 +260,14 @@ namespace SOLRELIO.DTM5700BL
                                                     }
                                                     Wizard.SetButtonState(MethodPageButtonState.Enabled);
                                                     callback();
+                                                    return;
                                                 }
                                             }
+                                            // A failed read or a missing status value aborts.
+                                            Wizard.RemoveAllPages();
+                                            Wizard.AddMethodPath("Process_Abort_Flow");
+                                            Wizard.SetButtonState(MethodPageButtonState.Enabled);
+                                            callback();
                                         });
                                     }
                                     else
