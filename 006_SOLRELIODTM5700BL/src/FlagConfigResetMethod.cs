@@ -112,12 +112,12 @@ namespace SOLRELIO.DTM5700BL
             
             Wizard.RemoveAllPages();
 
-            // Only the CancelFlow branch invokes callback; after SafeCancelFlow is added, callback
-            // is not called here.
+            // After a started reset the safe cancel path is queued after a two second wait.
             if (IsResetStarted == true)
             {
                 System.Threading.Thread.Sleep(2000);
                 Wizard.AddMethodPath("SafeCancelFlow");
+                callback.Invoke();
             }
             else
             {
