@@ -124,6 +124,14 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 {
                     _DeviceWidget.EnableItem("CURVENAME");
                     _DeviceWidget.EnableItem("EnhancedDensityMode");
+                    foreach (string controlName in new[] { "REF_TEMP", "WATERREFTEMP", "WATERREFDENS", "CONCUNITCODE", "CONCUNITSTRING", "EXTRAPALARMLIMIT", "EnterMatrixData" })
+                    {
+                        IControl control = _DeviceWidget.GetControl(controlName);
+                        if (control != null)
+                        {
+                            control.Enabled = true;
+                        }
+                    }
                 }
             }
         }
