@@ -15,7 +15,7 @@ namespace SOLRELIO.DTM5700BL
     internal class IsStraightTubeSensor : FeatureBase
     {
         /// <summary>
-        /// True when the sensor type code is nonzero. This is the flag that IsFeatureEnabled
+        /// True when the sensor type code is 1. This is the flag that IsFeatureEnabled
         /// returns for any name.
         /// </summary>
         private bool _IsstrightTube;
@@ -50,10 +50,7 @@ namespace SOLRELIO.DTM5700BL
                             readResponse.ResultCollection != null &&
                             readResponse.ResultCollection["SensorTypeCode"].Value != null)
                         {
-                            // Convert.ToBoolean makes any nonzero code true, but the change
-                            // handler below only accepts a value shown as "1". The two paths can
-                            // therefore disagree for other codes.
-                            _IsstrightTube = Convert.ToBoolean(readResponse.ResultCollection["SensorTypeCode"].Value);
+                            _IsstrightTube = readResponse.ResultCollection["SensorTypeCode"].Value.ToString() == "1";
                         } 
                     });
 
@@ -62,7 +59,7 @@ namespace SOLRELIO.DTM5700BL
             {
                 if (SensorTypeCodeDetailsContainer.Value != null)
                 {
-                    _IsstrightTube = Convert.ToBoolean(SensorTypeCodeDetailsContainer.Value);
+                    _IsstrightTube = SensorTypeCodeDetailsContainer.Value.ToString() == "1";
                 }
 
                 SensorTypeCodeDetailsContainer.ValueChanged += new ValueChangedDelegate(OnValueChanged);
