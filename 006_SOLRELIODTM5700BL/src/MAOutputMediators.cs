@@ -56,8 +56,8 @@ namespace SOLRELIO.DTM5700BL
             {
                 _IsPVUnitUpdated = true;
 
-                // The secondary code is checked only when the primary code is absent from the
-                // response. A response that carries both updates only the primary fields' units.
+                // The primary and HART secondary codes are checked independently, so a response
+                // containing both updates both groups of units.
                 if (eventArgs.Response.ResultCollection.Contains("PrimaryMAOVariableCode"))
                 {
                     //Get PV unit on response to PV ID read.
@@ -65,7 +65,7 @@ namespace SOLRELIO.DTM5700BL
                     UpdateUnits(arg);
 
                 }
-                else if (eventArgs.Response.ResultCollection.Contains("SecondaryVariableCodeHART"))
+                if (eventArgs.Response.ResultCollection.Contains("SecondaryVariableCodeHART"))
                 {
                     DataItemEventArgs arg = new DataItemEventArgs(_DeviceWidget.GetItem("SecondaryVariableCodeHART"));
                     UpdateUnits(arg);
