@@ -124,14 +124,10 @@ namespace SOLRELIO.DTM5700BL
                 return false;
             }
             // The single start or stop item is written at high priority. Success requires a
-            // callback whose status code is not an error.
-            Device.WriteAsync(
-               new OperationContext() { Priority = OperationPriority.High },
-               requestObjects,
-               writeCallback =>
-               {
-                   result = writeCallback != null && !StatusCode.IsError(writeCallback.Status.Code);
-               });
+            // write status code that is not an error.
+            ItemResultCollection results;
+            DiagnosticInfoCollection diagnostics;
+            result = !StatusCode.IsError(Device.Write(new OperationContext() { Priority = OperationPriority.High }, requestObjects, out results, out diagnostics));
             return result;
         }
     }
