@@ -110,14 +110,10 @@ namespace SOLRELIO.DTM5700BL
             // Any answer other than OK leaves the queued item unwritten and returns false.
             if (view == SOLRELIOMessageBoxResults.OK)
             {
-                Device.WriteAsync(
-                    new OperationContext() {Priority = OperationPriority.High},
-                    requestObjects,
-                    writeCallback =>
-                        {
-                            // Success requires a callback whose status code is not an error.
-                            result = writeCallback != null && !StatusCode.IsError(writeCallback.Status.Code);
-                        });
+                // Success requires a write status code that is not an error.
+                ItemResultCollection results;
+                DiagnosticInfoCollection diagnostics;
+                result = !StatusCode.IsError(Device.Write(new OperationContext() {Priority = OperationPriority.High}, requestObjects, out results, out diagnostics));
             }
             return result;
         }
