@@ -346,5 +346,29 @@ namespace Dtm1600EScreens.Tests
                 Assert.Equal(1, _Device.Registers("StartStopTotalizer1", 1)[0]);
             }
         }
+
+        /// <summary>
+        /// "Unfix" of the mA output 3 and frequency output 1 fix screens, run by their widget's controller as a button's
+        /// event runs it: the fixed output is released, its fixed mode written false.
+        /// </summary>
+        [Fact]
+        public void UnfixReleasesTheFixedMAOutput3AndFrequencyOutput1()
+        {
+            DeviceConfiguration configuration = new DeviceConfiguration(_Device.TypeLoader, ScreenDevice.Log);
+            Assert.True(configuration.Load(_Device.Package.GetFileAbsoultePath("DTM1600EUI.xml")));
+            WidgetDefinition mA3 = configuration.GetWidgetDefinition("mAOutput3LoopTestWidgetSet").GetElement("View").Children.Single().GetElement("mAOutput3LoopTestWidget") as WidgetDefinition;
+            Action<WidgetDefinition, string, string> unfix = (widget, operation, mode) =>
+            {
+                _Device.SetRegisters(mode, 1);
+                using (WidgetController controller = new WidgetController(_Device.ClientDevice) { Definition = widget })
+                {
+                    controller.ExecuteOperation(operation);
+
+                    Assert.True(Eventually(() => _Device.Registers(mode, 1)[0] == 0), operation + " left " + mode + " set");
+                }
+            };
+            unfix(mA3, "UnFixmA3Operation", "TertiaryMAO3FixedMode");
+            unfix(configuration.GetWidgetDefinition("FixFrequencyOutput1WidgetSet"), "UnFixFO1Operation", "FixFrequencyOutput");
+        }
     }
 }
