@@ -323,5 +323,23 @@ namespace Hart.Tests
             Assert.Equal("STANDIN", _Device.GetVariable("DeviceTag"));
             Assert.Equal("DENSITY METER", _Device.GetVariable("Descriptor"));
         }
+
+        [Fact]
+        public void RegisterReadFailsWhenItsSelectionCannotBeWritten()
+        {
+            HartDataSource dataSource = ConnectAtAddress2();
+            _Device.SetVariable("ModbusOverHartStartingAddress", 3000);
+            _Device.SetVariable("ModbusDataValue", 7.5f, new Dictionary<string, object> { { "ModbusOverHartStartingAddress", 3000 } });
+            _Device.SetResponseCode(160, 7);
+
+            ItemCollection items = new ItemCollection();
+            items.Add(new Item("DensityOffset"));
+            ItemValueResultCollection values;
+            DiagnosticInfoCollection diagnostics;
+            StatusCode status = dataSource.Read(new OperationContext(), items, out values, out diagnostics);
+
+            Assert.True(StatusCode.IsError(status));
+            Assert.NotEqual(7.5f, values["DensityOffset"].Value);
+        }
     }
 }
