@@ -52,7 +52,7 @@ namespace SOLRELIO.HART
             Item item = new Item( "NE107AlertSummary" );
             items.Add(item);
             // Uses a fresh context, not the caller's. The status of this read is what the method
-            // returns; items are marked Good only when a summary value was read.
+            // returns; items get a category only when a summary value was read.
             statusCode = _HartDataSource.Read(new OperationContext(), items, out localValues, out diagnosticInfo);
 
             foreach(Item inItem in itemsToRead)

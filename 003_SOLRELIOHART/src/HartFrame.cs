@@ -786,13 +786,9 @@ namespace SOLRELIO.HART
             int addrIndex = preambleLength + addressByteLength - 1;
 
 
-            // pack address
+            // pack address, with the requested master type
+            this._MasterType = masterType;
             PackAddress();
-
-            // pack master type
-            if (masterType == HartMasterType.PrimaryMaster)
-                this._Address |= (this.IsLongAddress == true) ?
-                    HartConstant._IS_PRIMARY_MASTER_LONG : HartConstant._IS_PRIMARY_MASTER_SHORT;
             
             // The shifts use up _Address, so after Pack it holds only what lay above the written
             // bytes, normally 0.

@@ -63,9 +63,9 @@ namespace SOLRELIO.HART
                         // data index (tag.Value), and a read of the item named by tag.Group. The
                         // three calls run in that order, so N items make up to 3N data-source calls.
                         result = ((DataSource)this._HartDataSource).Write(context, new SOLRELIO.Data.ItemValue("CMMatrixCurveIndex", tag.Index), out valueResult, out diagnosticInfo2);
-                        if (result.Code == SOLRELIO.Common.StatusCode.Good.Code)
+                        if (SOLRELIO.Common.StatusCode.IsGood(result))
                             result = ((DataSource)this._HartDataSource).Write(context, new SOLRELIO.Data.ItemValue("CMMatrixDataIndex", tag.Value), out valueResult, out diagnosticInfo2);
-                        bool indexesWritten = result.Code == SOLRELIO.Common.StatusCode.Good.Code;
+                        bool indexesWritten = SOLRELIO.Common.StatusCode.IsGood(result);
                         SOLRELIO.Data.ItemValueResult valueResultData = null;
                         // The read runs only when both index writes succeeded, so a failed
                         // write's status is kept for the item.

@@ -48,17 +48,10 @@ namespace SOLRELIO.HART
             // The read status reaches the caller unless this selection write fails. The diagnosticInfo
             // handed back comes from this selection write.
             StatusCode writeStatus = _HartDataSource.Write(context, commandList, out writeResults, out diagnosticInfo);
-            if (StatusCode.IsError(writeStatus))
-            {
-                ItemValueResult failedResult = new ItemValueResult("CalSetNumber");
-                failedResult.StatusCode = writeStatus;
-                values.Add(failedResult);
-                return writeStatus;
-            }
 
             ItemValueResult result = new ItemValueResult();
             DiagnosticInfo writeDiag = new DiagnosticInfo();
-            StatusCode readStatus = _HartDataSource.Read(context, new Item("ModbusDataValue"), out result, out writeDiag);
+            StatusCode readStatus = StatusCode.IsError(writeStatus) ? writeStatus : _HartDataSource.Read(context, new Item("ModbusDataValue"), out result, out writeDiag);
             // Exactly one result, named CalSetNumber, is returned, whatever names were requested.
             ItemValueResult calSetResult = new ItemValueResult("CalSetNumber");
             calSetResult.Value = result.Value;

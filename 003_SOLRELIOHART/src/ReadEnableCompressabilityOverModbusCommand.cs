@@ -48,19 +48,12 @@ namespace SOLRELIO.HART
             // The selection has to be written before the read, because the read below names only
             // ModbusDataValue and gives no address or type.
             StatusCode status = _HartDataSource.Write(context, itemsToWrite, out results, out diagnosticInfo);
-            if (StatusCode.IsError(status))
-            {
-                ItemValueResult failedItem = new ItemValueResult("EnableCompressibilityCalculation");
-                failedItem.StatusCode = status;
-                values.Add(failedItem);
-                return status;
-            }
 
             ItemValueResult itemValue = new ItemValueResult();
             DiagnosticInfo diagInfo = new DiagnosticInfo();
             // status is reassigned here, so the returned code and the item status come from this
             // read alone.
-            status = _HartDataSource.Read(context, new Item("ModbusDataValue"), out itemValue, out diagInfo);
+            status = StatusCode.IsError(status) ? status : _HartDataSource.Read(context, new Item("ModbusDataValue"), out itemValue, out diagInfo);
 
             ItemValueResult resultItem = new ItemValueResult("EnableCompressibilityCalculation");
 

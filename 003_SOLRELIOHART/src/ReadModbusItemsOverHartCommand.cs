@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 using SOLRELIO.Common;
 using SOLRELIO.Configuration;
@@ -95,18 +94,9 @@ namespace SOLRELIO.HART
 
             // ExtendedReply entries, with their configured values, serve here only as a name
             // lookup for the requested items.
-            Dictionary<string, HartParameter> extendedReply = new Dictionary<string, HartParameter>();
-            foreach (HartParameterTag paramTag in _Tag.ExtendedReply)
-            {
-                HartParameter p = new HartParameter(paramTag.Name, paramTag.Length, paramTag.DataType, paramTag.Value);
-                if (!extendedReply.ContainsKey(paramTag.Name))
-                    extendedReply.Add(paramTag.Name, p);
-            }
-
             foreach (Item i in itemsToRead)
             {
-                HartParameter p = null;
-                extendedReply.TryGetValue(i.Name, out p);
+                HartParameterTag p = _Tag.ExtendedReply.Find(i.Name);
                 if (p != null)
                 {
                     // The value is a property string. Its DataType and ModbusAddress entries are

@@ -48,18 +48,11 @@ namespace SOLRELIO.HART
             // The selection must be written before the read, because the read carries no address
             // or type of its own.
             StatusCode status = _HartDataSource.Write(context, itemsToWrite, out results, out diagnosticInfo);
-            if (StatusCode.IsError(status))
-            {
-                ItemValueResult failedItem = new ItemValueResult("UserDefinedCompressibility");
-                failedItem.StatusCode = status;
-                values.Add(failedItem);
-                return status;
-            }
 
             ItemValueResult itemValue = new ItemValueResult();
             DiagnosticInfo diagInfo = new DiagnosticInfo();
             // status is reassigned, so the returned code reflects only this read.
-            status = _HartDataSource.Read(context, new Item("ModbusDataValue"), out itemValue, out diagInfo);
+            status = StatusCode.IsError(status) ? status : _HartDataSource.Read(context, new Item("ModbusDataValue"), out itemValue, out diagInfo);
 
             ItemValueResult resultItem = new ItemValueResult("UserDefinedCompressibility");
 

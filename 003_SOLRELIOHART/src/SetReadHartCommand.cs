@@ -162,7 +162,8 @@ namespace SOLRELIO.HART
                 _Log.Exception("Exception while reading data", e);
                 result = StatusCode.Bad;
             }
-            // This is the status of the last command executed, or Good if none ran.
+            // This is the status of the last command executed, Good if none ran, or Bad after an
+            // exception.
             return result;
         }
         #endregion
