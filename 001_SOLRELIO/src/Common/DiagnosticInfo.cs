@@ -231,11 +231,6 @@ namespace SOLRELIO.Common
         {
             Guard.StringNotNullOrEmpty(format, "format");
 
-            if (format == null)
-            {
-                throw new FormatException("Invalid format string");
-            }
-
             // Formats as "info:inner", where the inner part is formatted with the same format.
             return string.Format("{0}:{1}", AdditionalInfo, InnerDiagnosticInfo?.ToString(format, formatProvider));
         }

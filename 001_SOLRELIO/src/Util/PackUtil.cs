@@ -544,18 +544,12 @@ namespace SOLRELIO.Util
 
                 case "String":
                     char[] characters = new char[dataBuffer.Length];
-                    // A single byte has no partner to swap with.
-                    if (dataBuffer.Length == 1)
+                    for (int i = 0; i < dataBuffer.Length; i++)
                     {
-                        characters[0] = (char)dataBuffer[0];
-                    }
-                    else
-                    {
-                        for (int i = 0; i < dataBuffer.Length; i++)
-                        {
-                            int newPos = (i % 2 == 0) ? (i + 1 < dataBuffer.Length ? i + 1 : i) : i - 1;
-                            characters[newPos] = (char)dataBuffer[i];
-                        }
+                        // The last byte of an odd length, a single byte too, has no partner to
+                        // swap with.
+                        int newPos = (i % 2 == 0) ? (i + 1 < dataBuffer.Length ? i + 1 : i) : i - 1;
+                        characters[newPos] = (char)dataBuffer[i];
                     }
 
                     string valString = (new string(characters));

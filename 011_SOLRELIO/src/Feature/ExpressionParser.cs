@@ -88,15 +88,12 @@ namespace SOLRELIO.Feature
                         break;
                     case "Or":
                         {
-                            if (stack.Count > 0)
+                            // And and Not bind tighter than Or, so every pending one is
+                            // popped here.
+                            while (stack.Count > 0 && (stack.Peek() == "And" || stack.Peek() == "Not"))
                             {
-                                // And and Not bind tighter than Or, so every pending one is
-                                // popped here.
-                                while (stack.Count > 0 && (stack.Peek() == "And" || stack.Peek() == "Not"))
-                                {
-                                    string notOperator = stack.Pop();
-                                    prefix.Add(notOperator);
-                                }
+                                string notOperator = stack.Pop();
+                                prefix.Add(notOperator);
                             }
                             stack.Push(item);
                         }
