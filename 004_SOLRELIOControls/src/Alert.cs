@@ -240,13 +240,14 @@ namespace SOLRELIO.Controls
             {
                 // With a code the text reads "Code: label", e.g. "E12: Overpressure"; without one
                 // it is the label alone.
+                string label = Context != null ? Context.ResourceProvider.GetString(Definition.Label) : Definition.Label;
                 if (!(string.IsNullOrEmpty(Definition.Code)))
                 {
-                    return Definition.Code + ": " + (Context != null ? Context.ResourceProvider.GetString(Definition.Label) : Definition.Label);
+                    return Definition.Code + ": " + label;
                 }
                 else
                 {
-                    return Context != null ? Context.ResourceProvider.GetString(Definition.Label) : Definition.Label;
+                    return label;
                 }
             }
         }

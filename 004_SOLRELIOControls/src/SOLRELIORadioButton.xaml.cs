@@ -448,33 +448,15 @@ namespace SOLRELIO.Controls
             DataItem.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(DataItem_PropertyChanged);
 
             //Note: Added to update the Radio button and its status icon visibility.
-            if (Definition.Visible)
-            {
-                radiobutton.Visibility = Definition.Visible ? Visibility.Visible : Visibility.Collapsed;
-                StatusIcon.Visibility = Definition.Visible ? Visibility.Visible : Visibility.Collapsed;
-            }
-            else
-            {
-                radiobutton.Visibility = Visibility.Collapsed;
-                StatusIcon.Visibility = Visibility.Collapsed;
-            }
+            radiobutton.Visibility = Definition.Visible ? Visibility.Visible : Visibility.Collapsed;
+            StatusIcon.Visibility = Definition.Visible ? Visibility.Visible : Visibility.Collapsed;
 
-            if (Definition.Enabled)
-            {
-
-                this.IsEnabled = Definition.Enabled;
-                radiobutton.IsEnabled = Definition.Enabled; 
-                txtblock.IsEnabled = Definition.Enabled;
-                this.IsEnabled = Definition.Enabled;
-
-                StatusIcon.Visibility = !Definition.Visible ? Visibility.Collapsed : (Definition.Enabled ? Visibility.Visible : Visibility.Hidden);
-            }
+            this.IsEnabled = Definition.Enabled;
+            radiobutton.IsEnabled = Definition.Enabled;
+            txtblock.IsEnabled = Definition.Enabled;
 
             if (!Definition.Enabled)
             {
-                this.IsEnabled = false;
-                radiobutton.IsEnabled = false;
-                txtblock.IsEnabled = false;
                 txtblock.Foreground = (Brush)(new BrushConverter().ConvertFromString("#525252") as SolidColorBrush);
 
                 if (def != null)

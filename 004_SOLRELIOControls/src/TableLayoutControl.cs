@@ -120,10 +120,9 @@ namespace SOLRELIO.Controls
                     ControlList.Dispose();
                     ControlList = null;
                 }
-                // Detaches any ItemsSource set in Initialize first, because Items cannot be
-                // modified while ItemsSource is in use, then clears the Items collection.
+                // Detaching the ItemsSource set in Initialize empties Items; rows are only ever
+                // given through ItemsSource.
                 this.ItemsSource = null;
-                this.Items.Clear();
 
                 if (Device != null)
                 {

@@ -107,12 +107,7 @@ namespace SOLRELIO.Controls
             // rather than building a second one.
             IWidget found = Find(widgetDefinition.Name);
             IWidget oldTop = Peek();
-            if (found != null && found == oldTop)
-            {
-                BringToTop(found);
-                return;
-            }
-            if (oldTop != null)
+            if (oldTop != null && oldTop != found)
             {
                 // Yes saves, No discards, and Cancel aborts the launch with the current widget
                 // still active and shown.
