@@ -126,11 +126,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     _DeviceWidget.EnableItem("EnhancedDensityMode");
                     foreach (string controlName in new[] { "REF_TEMP", "WATERREFTEMP", "WATERREFDENS", "CONCUNITCODE", "CONCUNITSTRING", "EXTRAPALARMLIMIT", "EnterMatrixData" })
                     {
-                        IControl control = _DeviceWidget.GetControl(controlName);
-                        if (control != null)
-                        {
-                            control.Enabled = true;
-                        }
+                        _DeviceWidget.EnableControl(_DeviceWidget.GetControl(controlName));
                     }
                 }
             }

@@ -56,7 +56,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                         {
                             return false;
                         }
-                        // "0" fixes at 0.0 without parsing, the same write that unfix sends.
+                        // "0" fixes at 0.0 without parsing.
                         if (fixValueItem.Value.ToString() == "0")
                         {
                             _loopHelper.FixAnalogOutput(0.0, delegate(bool callback)
@@ -90,32 +90,16 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     }
                 case "UnFixmA3Operation":
                     // Unfix sends 0.0 and mode false, which releases the fixed output.
-                    UnfixAnalogOutput(delegate(bool callback)
+                    _loopHelper.FixAnalogOutput(0.0, delegate(bool callback)
                     {
                         if (callback)
                         {
                             result = true;
                         }
-                    });
+                    }, false);
                     break;
             }
             return result;
-        }
-
-        /// <summary>
-        /// Writes the fixed value 0.0 and the fixed mode false in one request.
-        /// </summary>
-        private void UnfixAnalogOutput(ResultCallback callback)
-        {
-            ItemValueCollection writeItems = new ItemValueCollection()
-            {
-                new ItemValue{Name="TertiaryMAOFixedValue",Value=0.0},
-                new ItemValue{Name="TertiaryMAO3FixedMode",Value=false},
-            };
-            _loopHelper.Controller.AsyncIO.WriteAsync(new OperationContext { Priority = 0 }, writeItems, delegate(WriteResponse writeResponse)
-            {
-                callback(writeResponse != null && StatusCode.IsGood(writeResponse.Status));
-            });
         }
     }
 
@@ -137,19 +121,19 @@ namespace SOLRELIO.DTM1600RALTEVIO
         }
 
         /// <summary>
-        /// The fixed mode is written as true for every value.
+        /// The fixed mode is written as true unless fixedMode says false (unfix).
         /// </summary>
-        public void FixAnalogOutput(double fixingValue, ResultCallback callback)
+        public void FixAnalogOutput(double fixingValue, ResultCallback callback, bool fixedMode = true)
         {
             ItemValueCollection writeItems = new ItemValueCollection()
             {
                 new ItemValue{Name="TertiaryMAOFixedValue",Value=fixingValue},
-                new ItemValue{Name="TertiaryMAO3FixedMode",Value=true},
+                new ItemValue{Name="TertiaryMAO3FixedMode",Value=fixedMode},
 
             };
             // The register numbers appear only in this log text; the write itself uses the item
             // names.
-            _Log.Info(String.Format("Write Fixing value {0} to register# 4959 and  Mode TRUE to register# 354", fixingValue));
+            _Log.Info(String.Format("Write Fixing value {0} to register# 4959 and  Mode {1} to register# 354", fixingValue, fixedMode));
             // Controller is not null-checked before this call, unlike the frequency helper.
             Controller.AsyncIO.WriteAsync(new OperationContext { Priority = 0 }, writeItems, delegate(WriteResponse writeResponse)
                 {

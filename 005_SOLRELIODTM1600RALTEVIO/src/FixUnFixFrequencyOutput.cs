@@ -53,7 +53,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                             // A missing item or a null value reports failure without writing.
                             return false;
                         }
-                        // "0" skips parsing and fixes at 0.0, the same write as unfix.
+                        // "0" skips parsing and fixes at 0.0.
                         if (fixValueItem.Value.ToString() == "0")
                         {
                             _loopHelper.FixUnFixFO(0.0, delegate(bool callback)
@@ -89,33 +89,16 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     }
                 case "UnFixFO1Operation":
                     // Unfix writes 0.0 together with FixFrequencyOutput set to false.
-                    UnFixFO(delegate(bool callback)
+                    _loopHelper.FixUnFixFO(0.0, delegate(bool callback)
                     {
                         if (callback)
                         {
                             result = true;
                         }
-                    });
+                    }, false);
                     break;
             }
             return result;
-        }
-
-        private void UnFixFO(ResultCallback callback)
-        {
-            IWidgetController controller = _loopHelper.Controller;
-            if (controller == null)
-            {
-                _Log.Error("FixUnfixFrequencyOutput :: UnFixFO : Controller is Null.");
-                return;
-            }
-            ItemValueCollection writeItems = new ItemValueCollection();
-            writeItems.Add(new ItemValue { Name = "FixedFrequency", Value = 0.0 });
-            writeItems.Add(new ItemValue { Name = "FixFrequencyOutput", Value = false });
-            controller.AsyncIO.WriteAsync(new OperationContext { Priority = 0 }, writeItems, delegate(WriteResponse writeResponse)
-            {
-                callback(writeResponse != null && StatusCode.IsGood(writeResponse.Status));
-            });
         }
     }
 
@@ -134,15 +117,15 @@ namespace SOLRELIO.DTM1600RALTEVIO
             _Log = log;
         }
 
-        public void FixUnFixFO(double fixValue, ResultCallback callback)
+        public void FixUnFixFO(double fixValue, ResultCallback callback, bool fixedMode = true)
         {
             // Both items go in one write, so the value and the mode are accepted or rejected as
             // one request.
             ItemValueCollection writeItems = new ItemValueCollection();
             ItemValue fixItem = new ItemValue { Name = "FixedFrequency", Value = fixValue };
             writeItems.Add(fixItem);
-            // The mode is always written as true, whatever fixValue is.
-            ItemValue fixControlItem = new ItemValue { Name = "FixFrequencyOutput", Value = true };
+            // The mode is written as true unless fixedMode says false (unfix).
+            ItemValue fixControlItem = new ItemValue { Name = "FixFrequencyOutput", Value = fixedMode };
             writeItems.Add(fixControlItem);
             // The null check comes after the items are built; a null controller logs and never
             // calls the callback.

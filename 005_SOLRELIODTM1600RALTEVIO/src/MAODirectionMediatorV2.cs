@@ -123,10 +123,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 case 81:
                 case 91:
                     _DeviceWidget.ShowGroup("MAODirectionGroup");
-                    if (control != null)
-                    {
-                        _DeviceWidget.EnableControl(control);
-                    }
+                    _DeviceWidget.EnableControl(control);
                     break;
                 case 3:
                 case 15:

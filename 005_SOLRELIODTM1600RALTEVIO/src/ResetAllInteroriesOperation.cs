@@ -51,13 +51,9 @@ namespace SOLRELIO.DTM1600RALTEVIO
             // Any answer other than Yes writes nothing and returns false.
             if (dr == SOLRELIOMessageBoxResults.Yes)
             {
-                ItemValueCollection itmcol = new ItemValueCollection();
-                itmcol.Add(new ItemValue("ResetAllInventories", true));
                 // One item is written at priority 1, and status is set from the write's status
                 // code.
-                ItemResultCollection results;
-                DiagnosticInfoCollection diagnostics;
-                status = !StatusCode.IsError(Device.Write(new OperationContext { Priority = 1 }, itmcol, out results, out diagnostics));
+                status = !StatusCode.IsError(Device.Write("ResetAllInventories", true));
             }
 
             return status;

@@ -52,14 +52,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
             // On Cancel nothing is written and false is returned.
             if (results == SOLRELIOMessageBoxResults.OK)
             {
-                //create itemvalueCollection
-                ItemValueCollection itemList = new ItemValueCollection();
-                itemList.Add(new ItemValue("ResetAllTotals", true));
-
                 // An error status counts as failure.
-                ItemResultCollection writeResults;
-                DiagnosticInfoCollection diagnostics;
-                result = !StatusCode.IsError(Device.Write(new OperationContext() { Priority = OperationPriority.High }, itemList, out writeResults, out diagnostics));
+                result = !StatusCode.IsError(Device.Write("ResetAllTotals", true));
             }
             return result;
         }

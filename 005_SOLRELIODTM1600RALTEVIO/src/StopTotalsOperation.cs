@@ -51,15 +51,9 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
             if (results == SOLRELIOMessageBoxResults.OK)
             {
-                //create itemvalueCollection
-                ItemValueCollection itemList = new ItemValueCollection();
-                // Stopping uses the same item as starting, with false instead of true.
-                itemList.Add(new ItemValue("StartTotalization", false));
-
-                // An error status counts as failure.
-                ItemResultCollection writeResults;
-                DiagnosticInfoCollection diagnostics;
-                result = !StatusCode.IsError(Device.Write(new OperationContext() { Priority = OperationPriority.High }, itemList, out writeResults, out diagnostics));
+                // Stopping uses the same item as starting, with false instead of true. An error
+                // status counts as failure.
+                result = !StatusCode.IsError(Device.Write("StartTotalization", false));
             }
             return result;
         }

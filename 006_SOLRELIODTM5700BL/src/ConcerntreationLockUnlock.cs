@@ -139,11 +139,7 @@ namespace SOLRELIO.DTM5700BL
                     _DeviceWidget.EnableItem("EnhancedDensityMode");
                     foreach (string controlName in new[] { "REF_TEMP", "WATERREFTEMP", "WATERREFDENS", "CONCUNITCODE", "CONCUNITSTRING", "EXTRAPALARMLIMIT" })
                     {
-                        UI.IControl control = _DeviceWidget.GetControl(controlName);
-                        if (control != null)
-                        {
-                            control.Enabled = true;
-                        }
+                        _DeviceWidget.EnableControl(_DeviceWidget.GetControl(controlName));
                     }
                 }
             }

@@ -94,10 +94,6 @@ namespace SOLRELIO.DTM5700BL
             DiagnosticInfoCollection diagInfo = new DiagnosticInfoCollection();
             
             status = this.Write(context, itemsToWrite, out resultCollection, out diagInfo);
-            foreach (ItemResult itemResult in resultCollection)
-            {
-                result = itemResult;
-            }
             
             return status;
         }
