@@ -110,9 +110,7 @@ namespace Core.Tests
         {
             FDADeviceConfiguration configuration = new FDADeviceConfiguration(new TypeLoader(null, Log), Log);
             Assert.True(configuration.Load(Data("config.xml")));
-            string path = Path.Combine(Path.GetTempPath(), "insertBefore.xml");
-            File.WriteAllText(path, "<configuration><variableSection><add name=\"Temperature\" typeof=\"DataItem\" insertBefore=\"MassFlow\"/></variableSection></configuration>");
-            Assert.True(configuration.Load(path));
+            Assert.True(configuration.Load(Data("insertBefore.xml")));
             Assert.Equal(new[] { "Density", "Temperature", "MassFlow" }, configuration.GetSection("variableSection").Children.Select(c => c.Name).ToArray());
         }
 
