@@ -40,6 +40,7 @@ namespace SOLRELIO.DTM5700BL
         /// </summary>
         public bool Execute()
         {
+            result = false;
             string name = OperationDefinition.Value;
             switch (name)
             {
@@ -65,8 +66,7 @@ namespace SOLRELIO.DTM5700BL
                     else
                     {
                         double sourceValue;
-                        // An unparsable value sends nothing, and Execute returns whatever result
-                        // already holds.
+                        // An unparsable value sends nothing, and Execute returns false.
                         if (double.TryParse(mA1.Value.ToString(), out sourceValue))
                         {
                             _loopHelper.FixAnalogOutput(primaryOutput, sourceValue, callback =>
@@ -181,7 +181,7 @@ namespace SOLRELIO.DTM5700BL
                     break;
             }
             // The write callback may not have run yet, so this return value does not prove that
-            // the device accepted this request. Result is never reset to false.
+            // the device accepted this request. Result is reset to false at the start of each call.
             return result;
 
         }
