@@ -63,9 +63,8 @@ namespace SOLRELIO.DTM5700BL
                             _Log.Error("IOmAOutput3Page :: OnNext : Verification value is Null");
                             return;
                         }
-                        // A null response goes to the abort flow and then falls through to the
-                        // else branch below, so the abort path is added and the callback is
-                        // invoked twice.
+                        // A null response goes to the abort flow and returns without reaching
+                        // the branches below.
                         if (writeResponse == null)
                         {
                             if (Wizard != null)
@@ -74,6 +73,7 @@ namespace SOLRELIO.DTM5700BL
                                 Wizard.AddMethodPath("Process_Abort_Flow");
                                 callback();
                             }
+                            return;
                         }
 
                         if (writeResponse != null && Controller != null && StatusCode.IsGood(writeResponse.Status))
