@@ -45,10 +45,9 @@ namespace SOLRELIO.DTM5700BL
                 return;
             }
 
-            // Items are disabled only when the edited item is the switch itself and it reads
-            // false; an edit to any other item takes the else branch and enables them, whatever
-            // the switch holds.
-            if (eventArgs.Item.Name == "EnableGasStdVolCalcs" && !Convert.ToBoolean(gsvCalEnableArgs.Value))
+            // Items are disabled whenever the switch reads false and enabled when it reads
+            // true, whichever item was edited.
+            if (!Convert.ToBoolean(gsvCalEnableArgs.Value))
             {
                 _DeviceWidget.EnableOrDisableItems(false, "GSVDensityForCalculation", "GSVFlowCutOff", "GSVFlowRateUnitCode", "DensityUnitCode");
                 _Log.Debug(String.Format("GSVMediator :: UserValueChanged : {0} value is FALSE", eventArgs.Item.Name));
