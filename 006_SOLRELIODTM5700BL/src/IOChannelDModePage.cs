@@ -349,16 +349,19 @@ namespace SOLRELIO.DTM5700BL
             // The write runs without the session ID that Enter passes to the read.
             Controller.AsyncIO.WriteAsync(new OperationContext(), itemValues, delegate(WriteResponse writeCompleted)
             {
-                // Returning here skips callback, so the wizard waits and the option flags are not
-                // reset.
+                // A missing response is treated as a failed write, so the abort flow is queued and
+                // callback still runs. A page whose controller is gone returns.
+                bool writeVerified = true;
                 if (Controller == null || Controller.Device == null || writeCompleted == null || writeCompleted.ResultCollection == null)
                 {
                     _Log.Error("IOChannelDModePage :: OnNext : Verification value is Null");
-                    return;
+                    if (Controller == null || Controller.Device == null)
+                        return;
+                    writeVerified = false;
                 }
                 // On success the pending hot items are discarded, because the mode was written
                 // directly and not through the hot item write.
-                if (writeCompleted != null && StatusCode.IsGood(writeCompleted.Status))
+                if (writeVerified && writeCompleted != null && StatusCode.IsGood(writeCompleted.Status))
                 {
                     Controller.ClearAllHotItems();
                 }
