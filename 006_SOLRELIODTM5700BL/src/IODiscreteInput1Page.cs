@@ -71,8 +71,8 @@ namespace SOLRELIO.DTM5700BL
                            return;
                        }
                                               // A null response runs the abort branch here and
-                                              // again in the else branch, so the callback is
-                                              // invoked twice.
+                                              // skips the branches below, so the callback is
+                                              // invoked once.
                                               if(writeResponse == null)
                                               {
                                                   if (Wizard != null)
@@ -82,7 +82,7 @@ namespace SOLRELIO.DTM5700BL
                                     callback();
                                 }
                                               }
-                                              if (writeResponse != null && StatusCode.IsGood(writeResponse.Status))
+                                              else if (writeResponse != null && StatusCode.IsGood(writeResponse.Status))
                                               {
                                 Wizard.SetButtonState(MethodPageButtonState.Next | MethodPageButtonState.Previous | MethodPageButtonState.Cancel);
                                 Controller.ClearAllHotItems();
