@@ -64,8 +64,8 @@ namespace SOLRELIO.DTM5700BL
                             _Log.Error("IOmAInputPage :: OnNext :Verification value is Null");
                             return;
                         }
-                        // A null response adds the abort path here and again in the else branch,
-                        // so the callback is invoked twice.
+                        // A null response adds the abort path here and skips the branches below,
+                        // so the callback is invoked once.
                         if(writeResponse == null)
                         {
                             if (Wizard != null)
@@ -75,7 +75,7 @@ namespace SOLRELIO.DTM5700BL
                                 callback();
                             }
                         }
-                        if (writeResponse != null && StatusCode.IsGood(writeResponse.Status))
+                        else if (writeResponse != null && StatusCode.IsGood(writeResponse.Status))
                             {
                             Wizard.SetButtonState(MethodPageButtonState.Next | MethodPageButtonState.Previous | MethodPageButtonState.Cancel);
                             Controller.ClearAllHotItems();
