@@ -95,9 +95,7 @@ namespace SOLRELIO.DTM5700BL
                             _Log.Error("IOmAOutput3Page :: OnNext : Verification value is Null");
                             return;
                         }
-                        // A null response goes to the abort flow without returning. The abort
-                        // branch further down then adds the abort path and invokes the callback a
-                        // second time.
+                        // A null response goes to the abort flow and returns.
                         if (writeResponse == null)
                         {
                             if (Wizard != null)
@@ -106,6 +104,7 @@ namespace SOLRELIO.DTM5700BL
                                 Wizard.AddMethodPath("Process_Abort_Flow");
                                 callback();
                             }
+                            return;
                         }
 
                         if (writeResponse != null && Controller != null && StatusCode.IsGood(writeResponse.Status))
