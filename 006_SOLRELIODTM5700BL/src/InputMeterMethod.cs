@@ -33,8 +33,8 @@ namespace SOLRELIO.DTM5700BL
                 return;
             }
 
-            // Buttons stay disabled until the read succeeds; every early return in the callback
-            // leaves them disabled, so the user can only cancel through the host or close.
+            // Buttons stay disabled until the read completes; a failed read or a missing value
+            // re-enables them, while other early returns in the callback leave them disabled.
             Wizard.SetButtonState(MethodPageButtonState.AllDisabled);
 
             ItemCollection readItems = new ItemCollection();
@@ -52,6 +52,7 @@ namespace SOLRELIO.DTM5700BL
                 if (StatusCode.IsError(readResponse.Status))
                 {
                     _Log.Error("InputMeterMethod  :: Enter : Read is Failed");
+                    Wizard.SetButtonState(MethodPageButtonState.AllEnabled);
                     return;
                 }
 
@@ -96,8 +97,12 @@ namespace SOLRELIO.DTM5700BL
                         }
                     }
 
-                    // Buttons are re-enabled only when the value was present, parsed and
-                    // formatted; if the result lacks the item, the buttons stay disabled.
+                    // Buttons are re-enabled here once the value was present, parsed and
+                    // formatted; if the result lacks the item, they are re-enabled below.
+                    Wizard.SetButtonState(MethodPageButtonState.AllEnabled);
+                }
+                else
+                {
                     Wizard.SetButtonState(MethodPageButtonState.AllEnabled);
                 }
             });
