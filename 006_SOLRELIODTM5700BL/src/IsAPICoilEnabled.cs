@@ -64,9 +64,8 @@ namespace SOLRELIO.DTM5700BL
         {
             if ((args != null) && (args.Value != null))
             {
-                // Only the text "1" counts as on here, so a value of 2 turns the flag off after a
-                // change even though the initial read treats it as on.
-                _IsAPIEnabled = (((Object)args.Value).ToString() == "1") ? true : false;
+                // Convert.ToBoolean treats any nonzero number as on, matching the initial read.
+                _IsAPIEnabled = Convert.ToBoolean((Object)args.Value);
             }
         }
         public override bool IsFeatureEnabled(string name)
