@@ -61,13 +61,12 @@ namespace SOLRELIO.DTM5700BL
                 IVariable variable = _Device.GetOrCreateVariable("BatcherFlowSource");
                 if (variable != null)
                 {
-                    // A null variable value sets the flag to false, overriding what the response
-                    // gave.
+                    // A null variable value leaves the flag as the response set it.
                     if (variable.Value != null && ((Object)variable.Value).ToString() == "0")
                     {
                         _IsBatchSourceMass = true;
                     }
-                    else
+                    else if (variable.Value != null)
                     {
                         _IsBatchSourceMass = false;
                     }
