@@ -63,10 +63,9 @@ namespace SOLRELIO.DTM5700BL
         {
             if ((args != null) && (args.Value != null))
             {
-                // Change events count only the text "1" as on. The initial read uses
-                // Convert.ToBoolean, so a value of 2 reads as on at start but as off after a
-                // change.
-                _IsCMEnabled = (((Object)args.Value).ToString() == "1") ? true : false;
+                // Change events count the text "1" as on; other non-text values are read with
+                // Convert.ToBoolean, as the initial read does.
+                _IsCMEnabled = (((Object)args.Value).ToString() == "1") || (!(args.Value is string) && Convert.ToBoolean(args.Value));
             }
         }
         public override bool IsFeatureEnabled(string name)
