@@ -74,9 +74,10 @@ namespace SOLRELIO.DTM5700BL
         {
             if (args != null && args.Value != null)
             {
-                // Change events are compared as text, so only a value that renders as "1" turns
-                // the flag on, and a value of "True" turns it off.
-                isFuelConsumptionEnabled = (args.Value.ToString()=="1");
+                // Change events are compared as text, so a value that renders as "1" or "True"
+                // turns the flag on.
+                isFuelConsumptionEnabled = (args.Value.ToString()=="1" ||
+                    string.Equals(args.Value.ToString(), "True", StringComparison.OrdinalIgnoreCase));
             }
         }
 
