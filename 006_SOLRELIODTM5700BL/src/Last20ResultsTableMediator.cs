@@ -25,11 +25,6 @@ namespace SOLRELIO.DTM5700BL
         /// </summary>
         private int lastIndex = 0;
         private int currentIndex = 0;
-        /// <summary>
-        /// Row captured when an overspeed state is seen. It is read later inside async callbacks,
-        /// so a following callback can overwrite it before those callbacks run.
-        /// </summary>
-        private int previousIndex = 0;
 
         public Last20ResultsTableMediator(string name, IWidgetController dataConfiguration, WidgetDefinition widgetDefinition, ILogger logger)
             : base(name, dataConfiguration, widgetDefinition, logger)
@@ -73,7 +68,6 @@ namespace SOLRELIO.DTM5700BL
                 {
                     LastRunNumberIndex = 0;
                     currentIndex = 0;
-                    previousIndex = 0;
                 }
                 else
                 {
@@ -146,7 +140,8 @@ namespace SOLRELIO.DTM5700BL
                         {
                             // Overspeed Condition
                             // Reset Index and Pointer back 
-                            previousIndex = currentIndex;
+                            // The async callbacks below use the row captured here.
+                            int stateRow = currentIndex;
                             ItemValueCollection staleRequestitems = new ItemValueCollection();
                             staleRequestitems.Add(new ItemValue("FCFVDatalog_Index_Modbus", lastIndex));
                             _DeviceWidget.AsyncIO.WriteAsync(new SOLRELIO.Common.OperationContext { Priority = OperationPriority.High }, staleRequestitems,
@@ -183,21 +178,21 @@ namespace SOLRELIO.DTM5700BL
                                                         Resultvalue.Value = 0; // Stiffnessout of limits     
                                                     }
 
-                                                    setValue("FCFVDatalog_StateAtAbort_BitX" + previousIndex.ToString(), Resultvalue);
+                                                    setValue("FCFVDatalog_StateAtAbort_BitX" + stateRow.ToString(), Resultvalue);
                                                     return;
                                                 }
                                                 else
-                                                    setValue("FCFVDatalog_StateAtAbort_BitX" + previousIndex.ToString(), Resultvalue); //Overspeed Condition
+                                                    setValue("FCFVDatalog_StateAtAbort_BitX" + stateRow.ToString(), Resultvalue); //Overspeed Condition
                                             }
                                             else
-                                                setValue("FCFVDatalog_StateAtAbort_BitX" + previousIndex.ToString(), Resultvalue); // Overspeed Condition
+                                                setValue("FCFVDatalog_StateAtAbort_BitX" + stateRow.ToString(), Resultvalue); // Overspeed Condition
                                         }
                                         else
-                                            setValue("FCFVDatalog_StateAtAbort_BitX" + previousIndex.ToString(), Resultvalue); //Overspeed Condition
+                                            setValue("FCFVDatalog_StateAtAbort_BitX" + stateRow.ToString(), Resultvalue); //Overspeed Condition
                                     });
                                 }
                                 else
-                                    setValue("FCFVDatalog_StateAtAbort_BitX" + previousIndex.ToString(), Resultvalue); //Overspeed Condition
+                                    setValue("FCFVDatalog_StateAtAbort_BitX" + stateRow.ToString(), Resultvalue); //Overspeed Condition
                             });
                         }
                         else
