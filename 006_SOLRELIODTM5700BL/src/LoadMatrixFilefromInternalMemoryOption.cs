@@ -108,8 +108,15 @@ namespace SOLRELIO.DTM5700BL
                     }
                     else
                     {
-                        // A failed index read is only logged; the callback is never invoked.
+                        // A failed index read is logged and leads to the abort path.
                         _Log.Debug("LoadMatrixFilefromInternalMemoryOption :: Enter : Failed to get verification value");
+                        if (Wizard != null)
+                        {
+                            Wizard.RemoveAllPages();
+                            Wizard.IsCustomMethodAbort = true;
+                            Wizard.AddMethodPath("Process_Abort_Flow");
+                        }
+                        callback();
                     }
                 });
             }
