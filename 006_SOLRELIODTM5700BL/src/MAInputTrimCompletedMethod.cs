@@ -60,6 +60,10 @@ namespace SOLRELIO.DTM5700BL
         /// <param name="e">      Event information to send to registered event handlers. </param>
         private void OnTimerElapsed(object sender, ElapsedEventArgs e)
         {
+            if (sender != _Timer)
+            {
+                return;
+            }
             _Timer.Stop();
             _Timer.Dispose();
             _Timer = null;
@@ -91,6 +95,13 @@ namespace SOLRELIO.DTM5700BL
         public override void OnCancel(SOLRELIO.UI.LoadCancelCallback callback)
         {
             base.OnCancel(callback);
+            System.Timers.Timer timer = _Timer;
+            _Timer = null;
+            if (timer != null)
+            {
+                timer.Stop();
+                timer.Dispose();
+            }
             // Only the current method path is swapped for CancelFlow, unlike other pages, which
             // remove all pages.
             Wizard.IsMethodAborted = false;
