@@ -233,12 +233,11 @@ namespace SOLRELIO.DTM5700BL
             else
                 endCounter = 20;
 
-            // Slots at or past LastRunNumber are labelled "0". The others read
-            // viewPortRunCounter[i], so the slice must hold at least min(LastRunNumber, 20)
-            // values.
+            // Slots at or past LastRunNumber or past the end of the slice are labelled "0". The
+            // others read viewPortRunCounter[i].
             for (int i = 0; i < _LabelList.Length; i++)
             {
-                if (LastRunNumber <= i)
+                if (LastRunNumber <= i || i >= viewPortRunCounter.Length)
                 {
                     _LabelList[i] = "0";
                 }
@@ -596,10 +595,13 @@ namespace SOLRELIO.DTM5700BL
                                 int startIndex = (int)Math.Floor(chartViewer.getValueAtViewPort("x", chartViewer.ViewPortLeft));
                 int endIndex = (int)Math.Ceiling(chartViewer.getValueAtViewPort("x", chartViewer.ViewPortLeft + chartViewer.ViewPortWidth));
                 int noOfPoints = endIndex - startIndex + 1;
-                 double[] homeRunCounter = (double[])ChartDirector.Chart.arraySlice(runCounter, startIndex, noOfPoints);
-                startCounter = homeRunCounter[0];
-                // Needs a slice of at least sampleSize values.
-                endCounter = homeRunCounter[sampleSize-1];
+                 double[] homeRunCounter = runCounter == null ? new double[0] : (double[])ChartDirector.Chart.arraySlice(runCounter, startIndex, noOfPoints);
+                if (homeRunCounter.Length > 0)
+                {
+                    startCounter = homeRunCounter[0];
+                    // Uses the last value of the slice when it holds fewer than sampleSize values.
+                    endCounter = homeRunCounter[Math.Min(sampleSize, homeRunCounter.Length) - 1];
+                }
 
                 // xyChart stays null until the first draw.
                 if (xyChart == null)
@@ -665,6 +667,10 @@ namespace SOLRELIO.DTM5700BL
                 {
                     lastRunIndex = -1;
                     sampleSize = LastRunNumber;
+                }
+                else
+                {
+                    sampleSize = 20;
                 }
 
                 runCounter = new double[sampleSize];
