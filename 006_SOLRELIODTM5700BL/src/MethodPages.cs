@@ -293,8 +293,8 @@ namespace SOLRELIO.DTM5700BL
         {
             base.Enter();
 
-            // Next is enabled only until the read completes. Both the failure path and the normal
-            // end of the read switch to Cancel only.
+            // Next is enabled while the read runs. Only the failure path switches to Cancel only;
+            // the normal end of the read keeps Next and Cancel.
             Wizard.SetButtonState(MethodPageButtonState.NextAndCancel);
 
             if (Controller == null || Controller.Device == null)
@@ -452,7 +452,7 @@ namespace SOLRELIO.DTM5700BL
 
                 if (IsCancelButtonClicked == false)
                 {
-                    Wizard.SetButtonState(MethodPageButtonState.Cancel);
+                    Wizard.SetButtonState(MethodPageButtonState.NextAndCancel);
                 }
             });
         }
