@@ -685,9 +685,8 @@ namespace SOLRELIO.DTM5700BL
             {
                 VariableDefinition pvDataItemDef = Device.GetVariableDefinition(dataItemName);
 
-                // This needs the name to resolve to a definition; an unknown name makes the Unit
-                // access throw.
-                if (pvDataItemDef.Unit != null)
+                // An unknown name resolves to no definition and so has no unit item.
+                if (pvDataItemDef != null && pvDataItemDef.Unit != null)
                 {
                     VariableDefinition unitDataItemDef = Device.GetVariableDefinition(pvDataItemDef.Unit);
 
