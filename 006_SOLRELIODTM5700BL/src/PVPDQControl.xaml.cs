@@ -172,6 +172,13 @@ namespace SOLRELIO.DTM5700BL
                     
                     // Each new name gets a fresh subscription with a new GUID name, polling every
                     // 7 at priority 0.
+                    if (_Dispather != null)
+                        _Dispather.DeviceSubscriptionEvent -= _GaugeLimitSubscription_DeviceSubscriptionEvent;
+                    if (_GaugeLimitSubscription != null)
+                    {
+                        Controller.Device.RemoveSubscription(_GaugeLimitSubscription);
+                        _GaugeLimitSubscription.Dispose();
+                    }
                     _GaugeLimitSubscription = new DeviceDataIntervalSubscription(Guid.NewGuid().ToString(), Controller.Device);
                     _Dispather = new UIDispatcher(_GaugeLimitSubscription);
                     _GaugeLimitSubscription.AddItem(new Item(variableDefinition.Status));
