@@ -41,8 +41,8 @@ namespace SOLRELIO.DTM5700BL
                 return;
             }
 
-            // Any one of the four names being present opens the block, but the block then indexes
-            // all four, so each read expects the other three to be in the same response.
+            // Any one of the four names being present opens the block, and each read below only
+            // runs for a name that is present in the response.
             if (eventArgs.Response.ResultCollection.Contains("printer_type") && eventArgs.Response.ResultCollection.Contains("printer_type").ToString() != null ||
                  eventArgs.Response.ResultCollection.Contains("WorldAreaCode") && eventArgs.Response.ResultCollection.Contains("WorldAreaCode").ToString() != null ||
                  eventArgs.Response.ResultCollection.Contains("PrintTicket19") && eventArgs.Response.ResultCollection.Contains("PrintTicket19").ToString() != null ||
@@ -50,25 +50,25 @@ namespace SOLRELIO.DTM5700BL
             {
                 // A failed parse stops the method before any control is touched, so visibility
                 // keeps whatever it showed last.
-                if (!ushort.TryParse((eventArgs.Response.ResultCollection["printer_type"].Value).ToString(), out _PrinterType))
+                if (eventArgs.Response.ResultCollection.Contains("printer_type") && !ushort.TryParse((eventArgs.Response.ResultCollection["printer_type"].Value).ToString(), out _PrinterType))
                 {
                     _Log.Error(GetType().Name + " :: AfterSubscribe : Result is false");
                     return;
                 }
 
-                if (!ushort.TryParse((eventArgs.Response.ResultCollection["WorldAreaCode"].Value).ToString(), out _WorldAreaCode))
+                if (eventArgs.Response.ResultCollection.Contains("WorldAreaCode") && !ushort.TryParse((eventArgs.Response.ResultCollection["WorldAreaCode"].Value).ToString(), out _WorldAreaCode))
                 {
                     _Log.Error(GetType().Name + " :: AfterSubscribe : Result is false");
                     return;
                 }
 
-                if (!ushort.TryParse((eventArgs.Response.ResultCollection["PrintTicket19"].Value).ToString(), out _PrintTicket19))
+                if (eventArgs.Response.ResultCollection.Contains("PrintTicket19") && !ushort.TryParse((eventArgs.Response.ResultCollection["PrintTicket19"].Value).ToString(), out _PrintTicket19))
                 {
                     _Log.Error(GetType().Name + " :: AfterSubscribe : Result is false");
                     return;
                 }
 
-                if (!ushort.TryParse((eventArgs.Response.ResultCollection["PrintTransferTicket20"].Value).ToString(), out _PrintTransferTicket20))
+                if (eventArgs.Response.ResultCollection.Contains("PrintTransferTicket20") && !ushort.TryParse((eventArgs.Response.ResultCollection["PrintTransferTicket20"].Value).ToString(), out _PrintTransferTicket20))
                 {
                     _Log.Error(GetType().Name + " :: AfterSubscribe : Result is false");
                     return;
