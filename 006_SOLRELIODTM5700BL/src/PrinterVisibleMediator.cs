@@ -50,9 +50,9 @@ namespace SOLRELIO.DTM5700BL
                 _Log.Error("PrinterVisibleMediator :: AfterSubscribe : eventArgs or eventArgs.Response or ResultCollection is null");
                 return;
             }
-            // Either key lets the block run, but both values are read, so both must be present.
+            // The block runs only when both keys are present, since both values are read.
             if ((eventArgs.Response.ResultCollection.Contains("WorldAreaCode") && eventArgs.Response.ResultCollection["WorldAreaCode"].Value != null)
-                || ( eventArgs.Response.ResultCollection.Contains("printer_type") && eventArgs.Response.ResultCollection["printer_type"].Value != null))                
+                && ( eventArgs.Response.ResultCollection.Contains("printer_type") && eventArgs.Response.ResultCollection["printer_type"].Value != null))                
             {
                 ushort inVal;
                 bool isSucceeded = ushort.TryParse(eventArgs.Response.ResultCollection["WorldAreaCode"].Value.ToString(), out inVal);
