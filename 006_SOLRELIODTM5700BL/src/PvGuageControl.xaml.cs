@@ -70,14 +70,18 @@ namespace SOLRELIO.DTM5700BL
         public static readonly DependencyProperty OptimalRangeMaxValueProperty =
          DependencyProperty.Register("OptimalRangeMaxValue", typeof(float),
          typeof(PVGuageControl), new UIPropertyMetadata());
+
+        public static readonly DependencyProperty IsActiveProperty =
+         DependencyProperty.Register("IsActive", typeof(bool),
+         typeof(PVGuageControl), new UIPropertyMetadata(false));
         #endregion
 
         #region Properties
 
         public bool IsActive
         {
-            get { return (bool)GetValue(PVGuageControl.MaximumValueProperty); }
-            set { SetValue(PVGuageControl.MaximumValueProperty, value); }
+            get { return (bool)GetValue(PVGuageControl.IsActiveProperty); }
+            set { SetValue(PVGuageControl.IsActiveProperty, value); }
         }
 
         private bool _EnableStatus;
@@ -217,9 +221,12 @@ namespace SOLRELIO.DTM5700BL
             }
             // When the new value equals the shown value or is zero, it is nudged by 0.00001 so the
             // assignment still changes CurrentValue. For example, 0 is shown as 0.00001.
-            if (val == Guage.CurrentValue || val == 0)
-                Guage.CurrentValue += .00001;
-            this.Guage.UpdateLayout();
+            this.Dispatcher.Invoke(new Action(() =>
+            {
+                if (val == Guage.CurrentValue || val == 0)
+                    Guage.CurrentValue += .00001;
+                this.Guage.UpdateLayout();
+            }));
         }
 
         /// <summary>
@@ -363,11 +370,13 @@ namespace SOLRELIO.DTM5700BL
                     float.TryParse(lowerValue.ToString(), out lowerLimit);
                     float.TryParse(upperValue.ToString(), out upperLimit);
                     // The raw values are compared as doubles. Equal or inverted limits, for
-                    // example 100/100 or 150/0, fall back to the 0–100 scale and leave the stored
-                    // old limits unchanged.
+                    // example 100/100 or 150/0, fall back to the 0–100 scale, which is then
+                    // stored as the old limits.
                     if (Convert.ToDouble(lowerValue) >= Convert.ToDouble(upperValue))
                     {
                         SetMinimumGaugeRange();
+                        _OldLowerLimit = this.MinimumValue;
+                        _OldUpperLimit = this.MaximumValue;
                         return;
                     }
                     // The scale is rebuilt only when a limit actually changes. The same pair
