@@ -204,8 +204,11 @@ namespace SOLRELIO.DTM5700BL
                            {
                                // Polling is stopped and removed before the pages are replaced, so
                                // no further events reach this page.
-                               _MVAtFaultInProgressSubscription.Unsubscribe();
-                               Controller.Device.RemoveSubscription(_MVAtFaultInProgressSubscription);
+                               if (_MVAtFaultInProgressSubscription != null)
+                               {
+                                   _MVAtFaultInProgressSubscription.Unsubscribe();
+                                   Controller.Device.RemoveSubscription(_MVAtFaultInProgressSubscription);
+                               }
                                Wizard.SetButtonState(MethodPageButtonState.Next);
                                Wizard.IsCustomMethodAbort = true;
                                Wizard.RemoveAllPages();
@@ -288,8 +291,11 @@ namespace SOLRELIO.DTM5700BL
 
                                    if (StatusCode.IsGood(writeResponse.Status))
                                    {
-                                       _MVAtFaultInProgressSubscription.Unsubscribe();
-                                       Controller.Device.RemoveSubscription(_MVAtFaultInProgressSubscription);
+                                       if (_MVAtFaultInProgressSubscription != null)
+                                       {
+                                           _MVAtFaultInProgressSubscription.Unsubscribe();
+                                           Controller.Device.RemoveSubscription(_MVAtFaultInProgressSubscription);
+                                       }
                                        Wizard.SetButtonState(MethodPageButtonState.Next);
                                        Wizard.IsCustomMethodAbort = true;
                                        Wizard.RemoveAllPages();
