@@ -205,8 +205,11 @@ namespace SOLRELIO.DTM5700BL
                         {
                             // Unsubscribe and removal come before the page switch so no further
                             // progress events update a page that is being replaced.
-                            _MVAtLastValueInProgressSubscription.Unsubscribe();
-                            Controller.Device.RemoveSubscription(_MVAtLastValueInProgressSubscription);
+                            if (_MVAtLastValueInProgressSubscription != null)
+                            {
+                                _MVAtLastValueInProgressSubscription.Unsubscribe();
+                                Controller.Device.RemoveSubscription(_MVAtLastValueInProgressSubscription);
+                            }
                             Wizard.SetButtonState(MethodPageButtonState.Done);
                             Wizard.IsCustomMethodAbort = true;
                             Wizard.RemoveAllPages();
@@ -295,8 +298,11 @@ namespace SOLRELIO.DTM5700BL
 
                                 if (StatusCode.IsGood(writeResponse.Status))
                                 {
-                                    _MVAtLastValueInProgressSubscription.Unsubscribe();
-                                    Controller.Device.RemoveSubscription(_MVAtLastValueInProgressSubscription);
+                                    if (_MVAtLastValueInProgressSubscription != null)
+                                    {
+                                        _MVAtLastValueInProgressSubscription.Unsubscribe();
+                                        Controller.Device.RemoveSubscription(_MVAtLastValueInProgressSubscription);
+                                    }
                                     Wizard.SetButtonState(MethodPageButtonState.Done);
                                     Wizard.IsCustomMethodAbort = true;
                                     Wizard.RemoveAllPages();
