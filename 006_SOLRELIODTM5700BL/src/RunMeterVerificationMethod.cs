@@ -82,8 +82,8 @@ namespace SOLRELIO.DTM5700BL
                 return;
             }
 
-            // The three checkboxes are tested in turn and are not exclusive, so more than one
-            // branch can add a path and invoke the callback.
+            // The three checkboxes are tested in turn and only the first ticked one is used, so
+            // one branch adds a path and invokes the callback.
             if (Convert.ToBoolean(dataItemCollection["ContinueMeasuring"].UserValue))
             {
                 ItemValueCollection startMVParameters = new ItemValueCollection();
@@ -159,7 +159,7 @@ namespace SOLRELIO.DTM5700BL
             }
 
             // Removing Output.HeldAt Last Value
-            if (Convert.ToBoolean(dataItemCollection["OutputHeldAtLastValue"].UserValue))
+            else if (Convert.ToBoolean(dataItemCollection["OutputHeldAtLastValue"].UserValue))
             {
                 Leave();
                 Wizard.RemoveAllPages();
@@ -169,7 +169,7 @@ namespace SOLRELIO.DTM5700BL
             }
 
             // Removing Output.HeldAt Fault
-            if (Convert.ToBoolean(dataItemCollection["OutputHeldAtFault"].UserValue))
+            else if (Convert.ToBoolean(dataItemCollection["OutputHeldAtFault"].UserValue))
             {
                 Leave();
                 Wizard.RemoveAllPages();
@@ -211,6 +211,11 @@ namespace SOLRELIO.DTM5700BL
             _Timer.Dispose();
             _Timer = null;
 
+            if (_IsCancelClicked)
+            {
+                return;
+            }
+
             _TextControl = Controller.GetControl("SmartVerificationStarted") as StaticTextBlock;
 
             if (_TextControl == null)
@@ -251,6 +256,21 @@ namespace SOLRELIO.DTM5700BL
             // shown by the cancel flow.
             Wizard.IsCustomMethodAbort = true;  
             _IsCancelClicked = true;             
+
+            Timer timer = _Timer;
+            if (timer != null)
+            {
+                timer.Elapsed -= OnTimerElapsed;
+                timer.Stop();
+                timer.Dispose();
+            }
+
+            if (_MVInProgressSubscription != null && Controller != null && Controller.Device != null)
+            {
+                _MVInProgressSubscription.Unsubscribe();
+                Controller.Device.RemoveSubscription(_MVInProgressSubscription);
+            }
+
             Wizard.RemoveAllPages();
 
             if (_NextConditionCLicked)
