@@ -79,6 +79,12 @@ namespace SOLRELIO.DTM5700BL
                     if ((writeCompleted != null) && (Controller != null) && (SOLRELIO.Common.StatusCode.IsGood(writeCompleted.Status)))
                     {
                         Controller.ClearAllHotItems();
+                        if (Wizard != null)
+                        {
+                            Wizard.RemoveAllPages();
+                            Wizard.AddMethodPath("SafeMethodFlow");
+                            callback.Invoke();
+                        }
                     }
                     else
                     {
@@ -102,19 +108,11 @@ namespace SOLRELIO.DTM5700BL
                     return ;
                 });
 
-                // Routing to the safe method flow does not wait for the write above, so the
-                // callback may also be invoked again from the write's error branch.
-                if ((Wizard != null) && (Controller != null))
-                {
-                    Wizard.RemoveAllPages();
-                    Wizard.AddMethodPath("SafeMethodFlow");
-                    Controller.ClearAllHotItems();
-                    callback.Invoke();
-                }
+                // Routing to the safe method flow happens once the write above has succeeded.
+                return;
             }
             
-            // When the choice is true, execution still reaches this block, so a dirty controller
-            // can also queue the FO4 path.
+            // Only a false choice reaches this block.
             if (Controller.IsSubscribable)
             {
 
