@@ -137,6 +137,11 @@ namespace SOLRELIO.DTM5700BL
                 _Log.Error("SetupEventTriggerMethod :: HandleVisible : Verification is failed.");
                 return;
             }
+            if (_Timer != null)
+            {
+                _Timer.Stop();
+                _Timer.Dispose();
+            }
             _Timer = new System.Timers.Timer();
             _Timer.Interval = 2000;  // 2000 milliseconds = 2 seconds
             _Timer.Enabled = true;
@@ -156,8 +161,14 @@ namespace SOLRELIO.DTM5700BL
             Wizard.SetButtonState(MethodPageButtonState.YesEnabled);
             // The timer is stopped and released at the first tick, so the callback runs once for
             // each pause.
-            _Timer.Stop();
-            _Timer.Dispose();
+            var timer = sender as System.Timers.Timer;
+            if (timer != null)
+            {
+                timer.Stop();
+                timer.Dispose();
+            }
+            if (_Timer != timer)
+                return;
             _Timer = null;
 
             //Check if parent control is not null
