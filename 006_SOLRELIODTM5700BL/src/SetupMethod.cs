@@ -166,6 +166,11 @@ namespace SOLRELIO.DTM5700BL
                 _Log.Error("SetupMethod :: HandleVisible : Verification is failed.");
                 return;
             }
+            if (_Timer != null)
+            {
+                _Timer.Stop();
+                _Timer.Dispose();
+            }
             _Timer = new System.Timers.Timer();
             _Timer.Interval = 2000;  // 2000 milliseconds = 2 seconds
             _Timer.Enabled = true;
@@ -185,8 +190,14 @@ namespace SOLRELIO.DTM5700BL
             Wizard.SetButtonState(MethodPageButtonState.YesEnabled);
             // The timer is stopped and released at the first tick, so the callback runs once for
             // each pause.
-            _Timer.Stop();
-            _Timer.Dispose();
+            var timer = sender as System.Timers.Timer;
+            if (timer != null)
+            {
+                timer.Stop();
+                timer.Dispose();
+            }
+            if (_Timer != timer)
+                return;
             _Timer = null;
             _TextControl = Controller.GetControl("ProgressText") as StaticTextBlock;
             if (_TextControl == null)
