@@ -191,7 +191,7 @@ namespace SOLRELIO.DTM5700BL
                     {
                         // Only a rejection that names TrimMAOPrimary_4mA resets the field and
                         // re-enables the buttons. Any other failure leaves Next busy.
-                        if (writeTrimResponse != null && StatusCode.IsError(writeTrimResponse.Status) && writeTrimResponse.ResultCollection.Contains("TrimMAOPrimary_4mA"))
+                        if (writeTrimResponse != null && StatusCode.IsError(writeTrimResponse.Status) && writeTrimResponse.ResultCollection != null && writeTrimResponse.ResultCollection.Contains("TrimMAOPrimary_4mA"))
                         {
                             ItemResult result = writeTrimResponse.ResultCollection["TrimMAOPrimary_4mA"];
                             if (result != null && StatusCode.IsError(result.StatusCode))//check the status code
