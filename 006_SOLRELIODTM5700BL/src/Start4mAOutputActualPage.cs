@@ -24,7 +24,7 @@ namespace SOLRELIO.DTM5700BL
         public override void Enter()
         {
             base.Enter();
-            // The helper exists only after Enter, so it is null if close or cancel comes before
+            // The helper is also created on close or cancel if they come before
             // the page is entered.
             _TrimHelper = new TrimHelper(Controller, _Log);
         }
@@ -35,6 +35,8 @@ namespace SOLRELIO.DTM5700BL
         public override void WidgetClosing()
         {
             base.WidgetClosing();
+            if (_TrimHelper == null)
+                _TrimHelper = new TrimHelper(Controller, _Log);
             _TrimHelper.FixUnFixPrimaryMA(0, fix4Result =>
             {
                 _Log.Debug("UnFixing the Value to 0" + fix4Result.ToString());
@@ -48,6 +50,8 @@ namespace SOLRELIO.DTM5700BL
         public override void OnCancel(LoadCancelCallback callback)
         {
               //UnFix PrimaryMA Output when cancel button is clicked.
+            if (_TrimHelper == null)
+                _TrimHelper = new TrimHelper(Controller, _Log);
             _TrimHelper.FixUnFixPrimaryMA(0, fixResult =>
             {
               if (Wizard != null) 
