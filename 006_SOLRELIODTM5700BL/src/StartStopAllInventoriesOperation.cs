@@ -48,7 +48,7 @@ namespace SOLRELIO.DTM5700BL
             else if (OperationDefinition.Name == "StopInventory1Operation")
             {
                 // Stop Inventory 1
-                requestObjects.Add(new ItemValue("Inventory1Stop", false));
+                requestObjects.Add(new ItemValue("Inventory1Stop", true));
             }
             else if (OperationDefinition.Name == "StartInventory2Operation")
             {
@@ -58,7 +58,7 @@ namespace SOLRELIO.DTM5700BL
             else if (OperationDefinition.Name == "StopInventory2Operation")
             {
                 // Stop Inventory 2
-                requestObjects.Add(new ItemValue("Inventory2Stop", false));
+                requestObjects.Add(new ItemValue("Inventory2Stop", true));
             }
             else if (OperationDefinition.Name == "StartInventory3Operation")
             {
@@ -68,7 +68,7 @@ namespace SOLRELIO.DTM5700BL
             else if (OperationDefinition.Name == "StopInventory3Operation")
             {
                 // Stop Inventory 3
-                requestObjects.Add(new ItemValue("Inventory3Stop", false));
+                requestObjects.Add(new ItemValue("Inventory3Stop", true));
             }
             else if (OperationDefinition.Name == "StartInventory4Operation")
             {
@@ -78,7 +78,7 @@ namespace SOLRELIO.DTM5700BL
             else if (OperationDefinition.Name == "StopInventory4Operation")
             {
                 // Stop Inventory 4
-                requestObjects.Add(new ItemValue("Inventory4Stop", false));
+                requestObjects.Add(new ItemValue("Inventory4Stop", true));
             }
             else if (OperationDefinition.Name == "StartInventory5Operation")
             {
@@ -88,7 +88,7 @@ namespace SOLRELIO.DTM5700BL
             else if (OperationDefinition.Name == "StopInventory5Operation")
             {
                 // Stop Inventory 5
-                requestObjects.Add(new ItemValue("Inventory5Stop", false));
+                requestObjects.Add(new ItemValue("Inventory5Stop", true));
             }
             else if (OperationDefinition.Name == "StartInventory6Operation")
             {
@@ -98,7 +98,7 @@ namespace SOLRELIO.DTM5700BL
             else if (OperationDefinition.Name == "StopInventory6Operation")
             {
                 // Stop Inventory 6
-                requestObjects.Add(new ItemValue("Inventory6Stop", false));
+                requestObjects.Add(new ItemValue("Inventory6Stop", true));
             }
             else if (OperationDefinition.Name == "StartInventory7Operation")
             {
@@ -108,7 +108,7 @@ namespace SOLRELIO.DTM5700BL
             else if (OperationDefinition.Name == "StopInventory7Operation")
             {
                 // Stop Inventory 7
-                requestObjects.Add(new ItemValue("Inventory7Stop", false));
+                requestObjects.Add(new ItemValue("Inventory7Stop", true));
             }
             else
             {
