@@ -37,8 +37,8 @@ namespace SOLRELIO.DTM5700BL
       StatusCode status = StatusCode.Good;
       values = new ItemValueResultCollection();
       diagnosticInfo = null;
-      // Request parameters are appended on every Read and the collection is not cleared first, so
-      // repeated reads add to _Request.Parameters. A tag with no value is sent as 0.
+      // Request parameters are rebuilt on every Read. A tag with no value is sent as 0.
+      _Request.Parameters = new HartParameterCollection();
       foreach (HartParameterTag pTag in _Tag.Request)
       {
         HartParameter p = new HartParameter(pTag.Name, pTag.Length, pTag.DataType);
@@ -73,12 +73,12 @@ namespace SOLRELIO.DTM5700BL
         }
         else
         {
-          // Items that are not in the response are taken as bits of a grouped parameter. In this
-          // command the group value is looked up among the request parameters, not the response.
+          // Items that are not in the response are taken as bits of a grouped parameter. The
+          // group value is looked up among the response parameters.
           HartParameterTag extendedReply = _Tag.ExtendedReply.Find(value.Name);
           if (extendedReply != null)
           {
-            hartParameter = _Request.Parameters.Find(extendedReply.Group);
+            hartParameter = _Response.Parameters.Find(extendedReply.Group);
             object parameterValue = null;
 
             if (hartParameter != null)
@@ -145,6 +145,7 @@ namespace SOLRELIO.DTM5700BL
       StatusCode status = StatusCode.Good;
       values = new ItemValueResultCollection();
       diagnosticInfo = null;
+      _Request.Parameters = new HartParameterCollection();
       foreach (HartParameterTag pTag in _Tag.Request)
       {
         HartParameter p = new HartParameter(pTag.Name, pTag.Length, pTag.DataType);
@@ -182,8 +183,8 @@ namespace SOLRELIO.DTM5700BL
           HartParameterTag extendedReply = _Tag.ExtendedReply.Find(value.Name);
           if (extendedReply != null)
           {
-            // Unlike StatusHartCommand, the group value is read from the response, every bit item
-            // becomes a Bool whatever its DataType, and no per-item status is set.
+            // As in StatusHartCommand, the group value is read from the response; unlike it, every
+            // bit item becomes a Bool whatever its DataType, and no per-item status is set.
             hartParameter = _Response.Parameters.Find(extendedReply.Group);
             object parameterValue = null;
 
