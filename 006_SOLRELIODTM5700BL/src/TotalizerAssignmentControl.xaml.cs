@@ -56,6 +56,7 @@ namespace SOLRELIO.DTM5700BL
             }
             set
             {
+                _Enabled = value;
                 if (!this.Dispatcher.CheckAccess())
                 {
                     this.Dispatcher.Invoke(() => { this.IsEnabled = value; });
@@ -79,6 +80,7 @@ namespace SOLRELIO.DTM5700BL
 
             set
             {
+                _Visible = value;
                 if (!this.Dispatcher.CheckAccess())
                 {
                     this.Dispatcher.Invoke(() => { this.Visibility = (value == true ? Visibility.Visible : Visibility.Collapsed); });
