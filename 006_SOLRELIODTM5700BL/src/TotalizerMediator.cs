@@ -210,11 +210,16 @@ namespace SOLRELIO.DTM5700BL
 					// does not matter, because each case sets a different control.
 					foreach (string deviceLabel in deviceLabelArray)
 					{
+						if (readResponse.ResultCollection[deviceLabel].Value == null)
+						{
+							_Log.Error("TotalizerMediator :: InitializeSubscription :verification value is NULL");
+							continue;
+						}
 						switch (deviceLabel)
 						{
 							case "Totalizer1Devicelabel":
-								// The Contains check above confirms the entry exists, but its
-								// Value is dereferenced without a null check.
+								// The Contains check above confirms the entry exists, and an
+								// entry with a null Value is skipped before this switch.
 								string totalizer1Lable = readResponse.ResultCollection[deviceLabel].Value.ToString().Trim();
 								SetDynamicLabel(totalizer1Lable, "ConfigTotalizer1");
 								break;
