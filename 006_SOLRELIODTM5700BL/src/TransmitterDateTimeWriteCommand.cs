@@ -59,6 +59,19 @@ namespace SOLRELIO.DTM5700BL
             // Reads the device's current date and time so any part the caller does not supply
             // keeps the value already in the transmitter.
             returnStatus = _HartDataSource.Read(context, currentValues, out currentState, out currentDiag);
+            if (StatusCode.IsError(returnStatus) || currentState == null
+                || !currentState.Contains("last_clock_date") || !currentState.Contains("last_clock_time")
+                || currentState["last_clock_date"].Value == null || currentState["last_clock_time"].Value == null)
+            {
+                diagnosticInfo = currentDiag;
+                foreach (ItemValue item in itemsToWrite)
+                {
+                    ItemResult failed = new ItemResult(new ItemIdentifier(item.Name));
+                    failed.StatusCode = StatusCode.Bad;
+                    results.Add(failed);
+                }
+                return StatusCode.Bad;
+            }
 
             //Combine data send by the user with new settings
             DateTime dateTimeFromDevice = Convert.ToDateTime(currentState["last_clock_date"].Value);
