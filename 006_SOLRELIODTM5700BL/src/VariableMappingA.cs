@@ -60,8 +60,8 @@ namespace SOLRELIO.DTM5700BL {
                         return;
                     }
                     // Success and error are checked separately, not as if/else. A status that is
-                    // neither clears nothing and never calls callback.
-                    if (writeCompleted != null && StatusCode.IsGood(writeCompleted.Status)) {
+                    // not an error is handled as success.
+                    if (writeCompleted != null && !StatusCode.IsError(writeCompleted.Status)) {
                         Controller.SetObject("VariableMapping", null);
                         Wizard.SetButtonState(MethodPageButtonState.Next);
                         base.Controller.ClearAllHotItems();
