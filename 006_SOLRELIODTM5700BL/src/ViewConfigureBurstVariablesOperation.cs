@@ -33,8 +33,8 @@ namespace SOLRELIO.DTM5700BL
             //Deactivate Widget Before continuing
             if (null != _DeviceWidget && null != _DeviceWidget.Widget)
             {
-                // The widget is deactivated while the dialog is open; an early return after this
-                // point leaves it deactivated.
+                // The widget is deactivated while the dialog is open and reactivated before
+                // any return after this point.
                 _DeviceWidget.Widget.DeactivateWidget();
             }
 
@@ -44,13 +44,17 @@ namespace SOLRELIO.DTM5700BL
             DataItem DI_BurstControl = (((WidgetController)_DeviceWidget).BindableItemCollection["BurstControlIndex0"] as DataItem);
             if (DI_BurstCommandIndex0 == null || DI_BurstControl == null || DI_BurstControl.UserValue == null)
             {
+                if (null != _DeviceWidget && null != _DeviceWidget.Widget)
+                {
+                    _DeviceWidget.Widget.ActivateWidget();
+                }
                 return false;
             }
 
             // Only burst control "1" with command "3" opens the second layout; any other pair,
             // including a command that has no value, opens the first. Both values are compared as
             // strings.
-            if (DI_BurstControl.UserValue.ToString() == "1" && DI_BurstCommandIndex0.UserValue.ToString() == "3")
+            if (DI_BurstControl.UserValue.ToString() == "1" && DI_BurstCommandIndex0.UserValue != null && DI_BurstCommandIndex0.UserValue.ToString() == "3")
             {
                 Device.LaunchUseCase("BurstMessage2WidgetSet",SOLRELIO.Common.PopupType.Dialog);
             }
