@@ -45,10 +45,10 @@ namespace SOLRELIO.DTM5700BL
                 _Log.Error("WorldAreaCodeMediator :: AfterSubscribe : eventArgs or eventArgs.Response or ResultCollection is null");
                 return;
             }
-            // The block is entered when either key is present, but both are then read, so both
-            // keys must be in the response.
+            // The block is entered only when both keys are present with values, since both
+            // are then read.
             if ((eventArgs.Response.ResultCollection.Contains("WorldAreaCode") && eventArgs.Response.ResultCollection["WorldAreaCode"].Value != null)
-                || (eventArgs.Response.ResultCollection.Contains("printer_type") && eventArgs.Response.ResultCollection["printer_type"].Value != null))
+                && (eventArgs.Response.ResultCollection.Contains("printer_type") && eventArgs.Response.ResultCollection["printer_type"].Value != null))
             {
                 ushort inVal;
                 bool isSucceeded = ushort.TryParse(eventArgs.Response.ResultCollection["WorldAreaCode"].Value.ToString(), out inVal);
