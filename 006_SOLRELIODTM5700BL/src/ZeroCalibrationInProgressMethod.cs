@@ -47,6 +47,7 @@ namespace SOLRELIO.DTM5700BL
         {
             if (Wizard != null)
             {
+                ReleaseCalibrationResources();
                 //store callback delegate to variable
                 _Callback = callback;
                 // All queued pages are dropped before the completion path is added, so Next after
@@ -82,6 +83,7 @@ namespace SOLRELIO.DTM5700BL
         /// <param name="callback"></param>
         public override void OnCancel(LoadCancelCallback callback)
         {
+            ReleaseCalibrationResources();
             // The base handler runs first; the cancel path is then replaced, so Cancel leads to
             // "CancelFlow" rather than an abort.
             base.OnCancel(callback);
@@ -90,6 +92,30 @@ namespace SOLRELIO.DTM5700BL
             Wizard.RemoveCurrentMethodPath();
             Wizard.AddMethodPath("CancelFlow");
             callback.Invoke();
+        }
+
+        /// <summary>
+        /// Stops the pending timer and the device subscription when the page is left
+        /// </summary>
+        private void ReleaseCalibrationResources()
+        {
+            System.Timers.Timer timer = _Timer;
+            _Timer = null;
+            if (timer != null)
+            {
+                timer.Elapsed -= OnTimerElapsed;
+                timer.Stop();
+                timer.Dispose();
+            }
+            // The field is kept, because a result event already queued still reads it.
+            if (_InProgressSubscription != null)
+            {
+                _InProgressSubscription.Unsubscribe();
+                if (Controller != null && Controller.Device != null)
+                {
+                    Controller.Device.RemoveSubscription(_InProgressSubscription);
+                }
+            }
         }
 
         /// <summary>
