@@ -49,6 +49,7 @@ namespace SOLRELIO.DTM5700BL
             {
                 //store callback delegate to variable
                 _Callback = callback;
+                StopInProgressSubscription();
                 // All queued pages are cleared first, so Next after this page goes only to
                 // "MethodCompletePage".
                 Wizard.RemoveAllPages();
@@ -81,12 +82,32 @@ namespace SOLRELIO.DTM5700BL
         public override void OnCancel(LoadCancelCallback callback)
         {
             // The base handler runs first, then the cancel path replaces the current path.
+            StopInProgressSubscription();
             base.OnCancel(callback);
             //Overrides the base class API and process when Cancel button is Pressed
             Wizard.IsMethodAborted = false;
             Wizard.RemoveCurrentMethodPath();
             Wizard.AddMethodPath("CancelFlow");
             callback.Invoke();
+        }
+
+        /// <summary>
+        /// Stops the pending timer and ends the device subscription, if any
+        /// </summary>
+        private void StopInProgressSubscription()
+        {
+            if (_Timer != null)
+            {
+                _Timer.Stop();
+                _Timer.Dispose();
+                _Timer = null;
+            }
+            if (_InProgressSubscription != null && Controller != null && Controller.Device != null)
+            {
+                _InProgressSubscription.Unsubscribe();
+                Controller.Device.RemoveSubscription(_InProgressSubscription);
+            }
+            _InProgressSubscription = null;
         }
 
         /// <summary>
@@ -98,6 +119,10 @@ namespace SOLRELIO.DTM5700BL
         {
             // The timer is stopped and disposed on its first tick, because Timers.Timer repeats by
             // default; this makes it a one-shot.
+            if (_Timer == null)
+            {
+                return;
+            }
             _Timer.Stop();
             _Timer.Dispose();
             _Timer = null;
@@ -114,7 +139,7 @@ namespace SOLRELIO.DTM5700BL
 
             // Elapsed fires on a pool thread, so subscribing runs on the control's dispatcher
             // thread.
-            if (_TextControl.Dispatcher.CheckAccess())
+            if (_TextControl == null || _TextControl.Dispatcher.CheckAccess())
             {
                 SubscribeWidgetParameters();
             }
@@ -133,8 +158,8 @@ namespace SOLRELIO.DTM5700BL
         private void SubscribeWidgetParameters()
         {
 
-            //values are null
-            if (Controller == null || Controller.Device == null || _TextControl == null)
+            // The text control may be missing; the event handler looks it up again on each event.
+            if (Controller == null || Controller.Device == null)
             {
                 _Log.Error("ZeroCalibrationInProgressVersion2Method :: SubscribeWidgetParameters : Verification value is NULL.");
                 return;
@@ -217,8 +242,7 @@ namespace SOLRELIO.DTM5700BL
                         _TextControl.SetLabelText(Controller.Device.ResourceProvider.GetString("method_perform_auto_zero_3_label"));
                         // A final state ends the subscription, so later events cannot change the
                         // shown result.
-                        _InProgressSubscription.Unsubscribe();
-                        Controller.Device.RemoveSubscription(_InProgressSubscription);
+                        StopInProgressSubscription();
                         Wizard.SetButtonState(MethodPageButtonState.PreviousAndCancel);
                     }
                     else
@@ -231,8 +255,7 @@ namespace SOLRELIO.DTM5700BL
                             && _TextControl != null)
                         {
                             _TextControl.SetLabelText(Controller.Device.ResourceProvider.GetString("method_perform_auto_zero_3_label"));
-                            _InProgressSubscription.Unsubscribe();
-                            Controller.Device.RemoveSubscription(_InProgressSubscription);
+                            StopInProgressSubscription();
                             Wizard.SetButtonState(MethodPageButtonState.PreviousAndCancel);
                         }
                         else
@@ -247,8 +270,7 @@ namespace SOLRELIO.DTM5700BL
                                 // Success needs an explicit false failure flag; a null value keeps
                                 // the subscription alive.
                                 _TextControl.SetLabelText(Controller.Device.ResourceProvider.GetString("method_perform_auto_zero_4_label"));
-                                _InProgressSubscription.Unsubscribe();
-                                Controller.Device.RemoveSubscription(_InProgressSubscription);
+                                StopInProgressSubscription();
                                 Wizard.SetButtonState(MethodPageButtonState.PreviousAndCancel);
                             }
                             else
