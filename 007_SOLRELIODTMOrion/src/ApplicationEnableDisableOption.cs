@@ -107,23 +107,24 @@ namespace SOLRELIO.DTMOrion
 			//Write to the transmitter
             Controller.AsyncIO.WriteAsync(new OperationContext(), itemValueCollection, delegate(WriteResponse writecompleted)
             {
-                // These early returns skip _Callback as well, so a null response leaves the wizard
-                // buttons locked.
-                if (Controller == null || Controller.Device == null || writecompleted == null || writecompleted.ResultCollection == null)
+                // This early return skips _Callback as well; a response without results is handled
+                // as a failed write below.
+                if (Controller == null || Controller.Device == null)
                     return;
+                bool bHasResults = writecompleted != null && writecompleted.ResultCollection != null;
 
                 #region Single Write Complete operation
-                if (StatusCode.IsGood(writecompleted.Status))//Good
+                if (bHasResults && StatusCode.IsGood(writecompleted.Status))//Good
                 {
 					_Log.Debug("ApplicationEnableDisableOption :: DisableFeatures : Write is sucessfull");
                     Wizard.AddMethodPath("exitFlow");
                     Controller.ClearAllHotItems();
                     Wizard.SetButtonState(MethodPageButtonState.CancelEnabled);
                 }
-                else if (!StatusCode.IsGood(writecompleted.Status))
+                else
                 {
                     _Log.Debug("ApplicationEnableDisableOption :: DisableFeatures : Write is failed");
-                    bool bWarningOrErrorshown = Controller.HandleErrorWarningMessages(writecompleted);
+                    bool bWarningOrErrorshown = bHasResults && Controller.HandleErrorWarningMessages(writecompleted);
 
                     // The parent window is brought to the front only when a message was actually
                     // shown, so the user sees it above other windows.
