@@ -5,7 +5,6 @@ using SOLRELIO.Data;
 using SOLRELIO.DTM;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
-using System.Threading;
 using System.Windows;
 
 namespace SOLRELIO.DTMOrion
@@ -18,9 +17,10 @@ namespace SOLRELIO.DTMOrion
     {
         private IDeviceDataSubscription _CalInProgressSubscription = null;
         /// <summary>
-        /// Makes only the first subscription event wait, giving the device time to raise the flag.
+        /// Marks the first subscription event, which starts the time the device is given to raise the flag.
         /// </summary>
         private bool _isFirst = true;
+        private System.DateTime _firstEventTime;
 
         public AutoCalibrationProgressStatusPage(ILogger logger) : base(logger)
         {
@@ -86,10 +86,14 @@ namespace SOLRELIO.DTMOrion
             if (_isFirst)
             {
                 _isFirst = false;
-                // Waits 5 s on the first event, blocking the calling thread, so an early read of
+                // Events in the first 5 s are skipped without blocking, so an early read of
                 // the flag is not taken as the calibration having finished.
-                Thread.Sleep(5000);
+                _firstEventTime = System.DateTime.UtcNow;
+                return;
             }
+
+            if ((System.DateTime.UtcNow - _firstEventTime).TotalMilliseconds < 5000)
+                return;
 
             if (Controller == null || Controller.Device == null)
                 return;
@@ -140,7 +144,7 @@ namespace SOLRELIO.DTMOrion
                     return;
                 _Log.Debug(
                     "AutoCalibrationProgressStatusPage :: HandleCalibrationResultPage : Reading calibration.");
-                // A bad or empty read does nothing here, which leaves the buttons disabled.
+                // A bad or empty read is logged and routed to the calibration failed flow.
                 if (readResponse != null && StatusCode.IsGood(readResponse.Status) &&
                     readResponse.ResultCollection.Contains("StatusCalibrationFailure") &&
                     readResponse.ResultCollection["StatusCalibrationFailure"].Value != null)
@@ -217,6 +221,18 @@ namespace SOLRELIO.DTMOrion
                             "res_AutoZeroComplete")); //Calibration is Successful.
                         Wizard.SetButtonState(
                             MethodPageButtonState.Enable); //Enable the next button copmlt the calibration and move to next page
+                    }
+                }
+                else
+                {
+                    _Log.Debug(
+                        "AutoCalibrationProgressStatusPage :: HandleCalibrationResultPage : Calibration result could not be read.");
+                    if (Wizard != null)
+                    {
+                        Wizard.RemoveAllPages();
+                        Wizard.IsCustomMethodAbort = true;
+                        Wizard.AddMethodPath("CalibrationFailedFlow");
+                        Wizard.SetButtonState(MethodPageButtonState.Enable);
                     }
                 }
             }));
