@@ -29,8 +29,8 @@ namespace SOLRELIO.DTMOrion
         public override void DeviceValueChanged(object sender, DataItemEventArgs eventArgs)
         {
             base.DeviceValueChanged(sender, eventArgs);
-            // Only device value changes are processed here; user edits reach only the base
-            // handler.
+            // Device value changes are processed here; user edits are processed in
+            // UserValueChanged.
             ProcessBurstCommand(eventArgs.Item);
         }
 
@@ -42,6 +42,7 @@ namespace SOLRELIO.DTMOrion
         public override void UserValueChanged(object sender, DataItemEventArgs eventArgs)
         {
             base.UserValueChanged(sender, eventArgs);
+            ProcessBurstCommand(eventArgs.Item);
         }
 
         /// <summary>
