@@ -109,9 +109,11 @@ namespace SOLRELIO.DTMOrion
                         }
                     }
 
-                    // An empty result collection makes FirstOrDefault return null, and this line
-                    // then throws.
-                    errorString.AppendLine(Controller.Device.ResourceProvider.GetString("res_Response") + " : " + Controller.Device.ResourceProvider.GetString(writeResponse.ResultCollection.FirstOrDefault().StatusCode.Message));
+                    // An empty result collection makes FirstOrDefault return null, and then no
+                    // response line is added.
+                    var firstResult = writeResponse.ResultCollection.FirstOrDefault();
+                    if (firstResult != null)
+                        errorString.AppendLine(Controller.Device.ResourceProvider.GetString("res_Response") + " : " + Controller.Device.ResourceProvider.GetString(firstResult.StatusCode.Message));
                     Controller.Device.ShowUserDialog(errorString.ToString(), "res_ApplicationTitle", SOLRELIOMessageBoxButtons.OK, MessageBoxImage.Error, SOLRELIOMessageBoxDefaultButton.Button2, true);
 
                     // Bring DTM to front
