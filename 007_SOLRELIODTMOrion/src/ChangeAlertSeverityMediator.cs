@@ -199,7 +199,8 @@ namespace SOLRELIO.DTMOrion
                         });
 
                         // Priority 1 is set on this read so it is handled ahead of
-                        // default-priority requests.
+                        // default-priority requests. The index write above is sent at priority 1
+                        // as well (ClientFDADevice.WriteAsync), so this read is served after it.
                         _DeviceWidget.Device.ReadAsync(new OperationContext() { Priority = 1 }, _ItemsToRead, delegate (ReadResponse readResponse)
                         {
                             //1.Checking Null Refernce
@@ -209,7 +210,7 @@ namespace SOLRELIO.DTMOrion
                                 return;
 
                             ItemValueResultCollection items = readResponse.ResultCollection;
-                            if (items.Count > 0)
+                            if (items != null && items.Count > 0)
                             {
                                 ItemValueResult itemAlaCode = items["AlarmIndexCode"];
                                 ItemValueResult itemSeverity = items["AlarmSeverityCode"];
