@@ -44,9 +44,14 @@ namespace SOLRELIO.DTMOrion
                 
                 asyncIO.WriteHotItemsAsync(priority, (writeCompleted) =>
                 {
-                    // These early returns skip callback.Invoke, so the wizard does not advance.
+                    // With no usable result the buttons are restored and the wizard still advances.
                     if (this.Controller == null || this.Controller.Device == null || writeCompleted == null || writeCompleted.ResultCollection == null)
                     {
+                        if (this.Wizard != null)
+                        {
+                            this.Wizard.SetButtonState(MethodPageButtonState.Normal);
+                        }
+                        callback.Invoke();
                         return;
                     }
                     if (StatusCode.IsGood(writeCompleted.Status))
