@@ -57,11 +57,11 @@ namespace SOLRELIO.DTMOrion
                     // multiplied by 1000 and then by 32 (2^5). For example, 0.5 s gives 0.5 * 1000
                     // * 32 = 16000. This is the inverse of GetConvertedValueToDisplay.
                     Double doubleValue = Convert.ToDouble(item.Value) * 1000d * 32d;//(2^5)
-                    // The product is parsed back through its string form, so it is written only if
-                    // that text is a valid Int32. A fractional result such as 0.00001 s giving
-                    // 0.32 fails to parse, and so does a value above Int32.MaxValue (about 67108 s
-                    // at this scale). In either case the item keeps its original seconds value.
-                    var succeded = int.TryParse(doubleValue.ToString(), out intValue);
+                    // The product is rounded to the nearest whole unit and parsed back through its
+                    // string form, so it is written only if that text is a valid Int32. A value
+                    // above Int32.MaxValue (about 67108 s at this scale) fails to parse, and in
+                    // that case the item keeps its original seconds value.
+                    var succeded = int.TryParse(Math.Round(doubleValue).ToString(), out intValue);
                     if (succeded)
                         item.Value = intValue;
 				}
