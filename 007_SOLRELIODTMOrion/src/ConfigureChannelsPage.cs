@@ -112,9 +112,9 @@ namespace SOLRELIO.DTMOrion
                         Controller.ClearAllHotItems();
                         callback.Invoke();
                     }
-                    else if (writeCompleted != null && StatusCode.IsError(writeCompleted.Status))
+                    else
                     {
-                        bool errorMsg = Controller.HandleErrorWarningMessages(writeCompleted);
+                        bool errorMsg = writeCompleted != null && Controller.HandleErrorWarningMessages(writeCompleted);
                         if (errorMsg && Controller.ParentWindow != null)
                         {
                             System.IntPtr hWnd = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
