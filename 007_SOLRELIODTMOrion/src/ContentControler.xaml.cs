@@ -67,8 +67,7 @@ namespace SOLRELIO.DTMOrion
                 SOLRELIO.Data.ItemCollection items = new SOLRELIO.Data.ItemCollection();
                 items.Add(new SOLRELIO.Data.Item(_LabelDataItem.Name));
 
-                // When the label variable has no unit, UnitAssignmentContainer keeps whatever
-                // content it held for the previous selection.
+                // When the label variable has no unit, UnitAssignmentContainer is cleared.
                 if (!string.IsNullOrEmpty(_LabelDataItem.Definition.Unit))
                 {
                     VariableDefinition vridef = Device.GetVariableDefinition(_LabelDataItem.Definition.Unit);
@@ -87,6 +86,10 @@ namespace SOLRELIO.DTMOrion
                     {
                         UnitAssignmentContainer.Content = null;
                     }
+                }
+                else
+                {
+                    UnitAssignmentContainer.Content = null;
                 }
             }
         }
