@@ -628,8 +628,11 @@ namespace SOLRELIO.DTMOrion
                     homeBtn.CheckedChanged -= new System.EventHandler(this.OnHomeBtnCheckedChanged);
                 }
 
-                // The timer reference is cleared without stopping or disposing the timer.
+                // The timer is stopped and disposed before the reference is cleared.
                 if (this._DataTimer != null) {
+                    this._DataTimer.Tick -= new EventHandler(this.DataTimer_Tick);
+                    this._DataTimer.Stop();
+                    this._DataTimer.Dispose();
                     this._DataTimer = null;
                 }
 
@@ -1060,6 +1063,7 @@ namespace SOLRELIO.DTMOrion
 						// The handler is added again only after OnDataContextChanged removed it,
 						// guarded by _IsInitialized, so it is never attached twice.
 						this._DataTimer.Tick += new EventHandler(this.DataTimer_Tick);
+						this._NextDataTime = System.DateTime.Now;
 						this._DataTimer.Start();
 						this._DataTimer.Enabled = true;
 					}
