@@ -35,8 +35,6 @@ namespace SOLRELIO.DTMOrion
             _Device.ReadAsync(new OperationContext() { Priority = OperationPriority.Low }, dataCollection,
                 new DeviceReadCallback(delegate(ReadResponse readResponse)
                 {
-                    _IsInitialized = true;
-                    this.OnFeatureChanged(_FeatureName);
                     if (StatusCode.IsGood(readResponse.Status) && readResponse.ResultCollection != null)
                     {
                         // The value is only applied when it equals "3", so the flag is never
@@ -76,13 +74,14 @@ namespace SOLRELIO.DTMOrion
                         }
                         volContainer.ValueChanged += new ValueChangedDelegate(enableCalTypeFrmHART_ValueChanged);
                     }
+                    _IsInitialized = true;
+                    this.OnFeatureChanged(_FeatureName);
                 }));
 
             _Log.Info("Exiting : IsCalTypeEnabled :: Initialize");
         }
         /// <summary>
-        /// Unlike the initial read, any non-zero value sets the flag and zero clears it; no check
-        /// against 3 is made here. Values that fail to convert keep the previous state.
+        /// Sets the flag only when the value is 3 and clears it for any other value.
         /// </summary>
         private void enableCalTypeFrmHART_ValueChanged(object sender, ValueChangedEventArgs args)
         {
@@ -90,7 +89,7 @@ namespace SOLRELIO.DTMOrion
             {
                 try
                 {
-                    IsTypeEnabled = Convert.ToBoolean(args.Value);
+                    IsTypeEnabled = args.Value.ToString() == "3";
                 }
                 catch (Exception)
                 {
