@@ -54,15 +54,12 @@ namespace SOLRELIO.DTMOrion
             // Unlike the mass and calibration features, this read uses priority 1.
             _Device.ReadAsync(new OperationContext { Priority = 1 }, icol, delegate (ReadResponse readResponse)
             {
-                // Initialized and notified before the null check below, so even an empty reply
-                // marks the feature ready.
-                _IsInitialized = true;
-                OnFeatureChanged(_FeatureName);
-
                 // A null reply skips both the value and the change subscription, so later device
-                // changes are not tracked.
+                // changes are not tracked. Even an empty reply marks the feature ready.
                 if (readResponse == null)
                 {
+                    _IsInitialized = true;
+                    OnFeatureChanged(_FeatureName);
                     return;
                 }
 
@@ -83,6 +80,9 @@ namespace SOLRELIO.DTMOrion
                 {
                     _Log.Error("IsDiagnosticInputDensityCoilEnabled :: Initialize : feature read failed.");
                 }
+
+                _IsInitialized = true;
+                OnFeatureChanged(_FeatureName);
 
 
                 // The device is checked again because the callback runs later, possibly after
