@@ -51,11 +51,9 @@ namespace SOLRELIO.DTMOrion
 
             _Device.ReadAsync(new OperationContext { Priority = 0 }, icol, delegate (ReadResponse readResponse)
             {
-                // The feature is marked initialized and the change is raised before the status is
-                // checked. Listeners are notified even when the read fails, and they may see the
-                // old value because the new one is assigned further down.
-                _IsInitialized = true;
-                OnFeatureChanged(_FeatureName);
+                // The feature is marked initialized and the change is raised after the read has
+                // been handled, once the new value has been assigned; a failed read still counts
+                // as initialized, so waiters on all features (OrionDownloadManager) go on.
                 if (StatusCode.IsGood(readResponse.Status))
                 {
                     if (readResponse.ResultCollection != null)
@@ -65,9 +63,16 @@ namespace SOLRELIO.DTMOrion
                             if (readResponse.ResultCollection["EnableMassFlowCalcFrmHART"].Value != null)
                             {
                                 // Convert.ToBoolean throws on a string that is not "True" or
-                                // "False". Here that is not caught, unlike in the change handler.
-                                IsMassCoilEnabled = Convert.ToBoolean(readResponse.ResultCollection["EnableMassFlowCalcFrmHART"].Value);
-                                lastUpdatedTime = System.DateTime.Now;
+                                // "False". A value that cannot be converted is logged, as in the change handler.
+                                try
+                                {
+                                    IsMassCoilEnabled = Convert.ToBoolean(readResponse.ResultCollection["EnableMassFlowCalcFrmHART"].Value);
+                                    lastUpdatedTime = System.DateTime.Now;
+                                }
+                                catch (Exception)
+                                {
+                                    _Log.Error("IsMassInputCoilEnabled :: Initialize : failed to convert 'EnableMassFlowCalcFrmHART' value to boolean.");
+                                }
                             }
                         }
                     }
@@ -76,6 +81,8 @@ namespace SOLRELIO.DTMOrion
                 {
                     _Log.Error("IsMassInputCoilEnabled :: Initialize : feature read failed.");
                 }
+                _IsInitialized = true;
+                OnFeatureChanged(_FeatureName);
 
 
                 // The subscription happens inside the callback on every path, including a failed
