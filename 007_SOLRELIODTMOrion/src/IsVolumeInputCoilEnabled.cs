@@ -35,16 +35,21 @@ namespace SOLRELIO.DTMOrion
             _Device.ReadAsync(new OperationContext() { Priority = OperationPriority.Low }, dataCollection,
                 new DeviceReadCallback(delegate(ReadResponse readResponse)
                 {
-                    _IsInitialized = true;
-                    this.OnFeatureChanged(_FeatureName);
                     if (StatusCode.IsGood(readResponse.Status) && readResponse.ResultCollection != null)
                     {
                         // Any value that converts to boolean sets or clears the flag; a conversion
-                        // that fails here throws inside the callback, where nothing catches it.
+                        // that fails here is logged and keeps the previous flag state.
                         if (readResponse.ResultCollection.Contains("EnableCorrectedVolFrmHART") &&
                                  readResponse.ResultCollection["EnableCorrectedVolFrmHART"].Value != null)
                         {
-                            IsVolumeCoilEnabled = Convert.ToBoolean(readResponse.ResultCollection["EnableCorrectedVolFrmHART"].Value);
+                            try
+                            {
+                                IsVolumeCoilEnabled = Convert.ToBoolean(readResponse.ResultCollection["EnableCorrectedVolFrmHART"].Value);
+                            }
+                            catch (Exception ex)
+                            {
+                                _Log.Error("IsVolumeInputCoilEnabled :: Initialize : Exception Captured" + ex);
+                            }
                         }
                         
                      }
@@ -70,6 +75,8 @@ namespace SOLRELIO.DTMOrion
                         }
                         volContainer.ValueChanged += new ValueChangedDelegate(enableCorrectedVolFrmHART_ValueChanged);
                     }
+                    _IsInitialized = true;
+                    this.OnFeatureChanged(_FeatureName);
                 }));
 
             _Log.Info("Exiting : IsVolumeInputCoilEnabled :: Initialize");
