@@ -20,11 +20,17 @@ namespace SOLRELIO.DTMOrion
    internal partial class OutputMediator : WidgetMediatorBase
    {
        /// <summary>
-       /// Set in AfterSubscribe and cleared by the first 4 mA or 20 mA value change of either
-       /// output. Because one flag serves both outputs, only one of them has its unit handled again
-       /// after each subscription.
+       /// Set in AfterSubscribe and cleared by the first 4 mA or 20 mA value change of the
+       /// primary output. The secondary output uses its own flag, so each output has its unit
+       /// handled again after each subscription.
        /// </summary>
        private bool _IsPVUnitUpdated;
+
+       /// <summary>
+       /// Set in AfterSubscribe and cleared by the first 4 mA or 20 mA value change of the
+       /// secondary output.
+       /// </summary>
+       private bool _IsSVUnitUpdated;
 
 
       /// <summary>
@@ -80,9 +86,9 @@ namespace SOLRELIO.DTMOrion
          }
          else if (eventArgs.Item.Name == "SecondaryVariableAt4mA" || eventArgs.Item.Name == "SecondaryVariableAt20mA")
          {
-            if (_IsPVUnitUpdated)
+            if (_IsSVUnitUpdated)
             {
-               _IsPVUnitUpdated = false;
+               _IsSVUnitUpdated = false;
                string[] controls = { "SecondaryVariableAt4mA",
                                      "SecondaryVariableAt20mA"
                                    };
@@ -112,6 +118,7 @@ namespace SOLRELIO.DTMOrion
          // Set before the units are handled, so the first range-value change after this
          // subscription triggers one more unit update.
          _IsPVUnitUpdated = true;
+         _IsSVUnitUpdated = true;
 
          string[] primaryControls = { "PrimaryVariableAt4mA",
                                       "PrimaryVariableAt20mA"
