@@ -111,9 +111,11 @@ namespace SOLRELIO.DTMOrion
                         }
                     }
 
-                    // FirstOrDefault would return null for an empty result collection, and reading
-                    // its StatusCode would then throw.
-                    errorString.AppendLine(Controller.Device.ResourceProvider.GetString("res_Response") + " : " + Controller.Device.ResourceProvider.GetString(writeResponse.ResultCollection.FirstOrDefault().StatusCode.Message));
+                    // FirstOrDefault returns null for an empty result collection, so the response
+                    // line is added only when a first result exists.
+                    ItemResult firstResult = writeResponse.ResultCollection.FirstOrDefault();
+                    if (firstResult != null)
+                        errorString.AppendLine(Controller.Device.ResourceProvider.GetString("res_Response") + " : " + Controller.Device.ResourceProvider.GetString(firstResult.StatusCode.Message));
                     Controller.Device.ShowUserDialog(errorString.ToString(), "res_ApplicationTitle", SOLRELIOMessageBoxButtons.OK, MessageBoxImage.Error, SOLRELIOMessageBoxDefaultButton.Button2, true);
 
                     // Bring DTM to front
