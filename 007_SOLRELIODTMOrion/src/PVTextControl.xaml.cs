@@ -77,9 +77,10 @@ namespace SOLRELIO.DTMOrion
             if (definition == null)
                 return;
 
-            // variableDef is used without a null check, so an enum value with no variable
-            // definition throws here.
-            Text.ToolTip = Controller.ResourceProvider.GetString(variableDef.Description);
+            // An enum value may have no variable definition, so the tooltip is set only when
+            // one exists.
+            if (variableDef != null)
+                Text.ToolTip = Controller.ResourceProvider.GetString(variableDef.Description);
 
             VariableDefinition unitVarDef = null;
             if (enumItem != null)
@@ -89,6 +90,7 @@ namespace SOLRELIO.DTMOrion
                 if ((_OldPV != enumItem.CurrentEnumDataValue) || (!string.IsNullOrEmpty(_NewUnit) && _NewUnit != _OldUnit))
                 {
                     _OldPV = enumItem.CurrentEnumDataValue;
+                    _NewUnit = string.Empty;
                     SetLabelDataItem(enumItem.CurrentEnumDataValue.Name);
                     if (_LabelDataItem == null || _LabelDataItem.Definition == null)
                         return;
@@ -105,7 +107,11 @@ namespace SOLRELIO.DTMOrion
                         // Three unit kinds: a fixed unit shows its label text; a special viscosity
                         // unit gets an editable enum control; any other unit is read from the
                         // device together with the value.
-                        if (unitVarDef.TypeOf == "FixedUnitVariable")
+                        if (unitVarDef == null)
+                        {
+                            // No definition for the unit, so only the value is read.
+                        }
+                        else if (unitVarDef.TypeOf == "FixedUnitVariable")
                         {
                             UnitText = Device.ResourceProvider.GetString(unitVarDef.Label);
                         }
