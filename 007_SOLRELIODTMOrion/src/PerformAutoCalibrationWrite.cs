@@ -49,10 +49,8 @@ namespace SOLRELIO.DTMOrion
 
                 asyncWriteCallback = new Client.DeviceWriteCallback((Client.WriteResponse writeCompleted) =>
                 {
-                    // A response without a result collection is ignored, which leaves the wizard
-                    // on this page with its buttons disabled.
-                    if (Controller == null || Controller.Device == null || writeCompleted == null ||
-                        writeCompleted.ResultCollection == null)
+                    // A response without a result collection is still handled by its status.
+                    if (Controller == null || Controller.Device == null || writeCompleted == null)
                         return;
 
                     System.Diagnostics.Debug.WriteLine("PerformAutoCalibrationWrite :: OnNext:" + Controller.IsDirty);
@@ -70,7 +68,8 @@ namespace SOLRELIO.DTMOrion
                     {
                         System.Diagnostics.Debug.WriteLine("PerformAutoCalibrationWrite :: OnNext StatusCode isError");
                         _Log.Debug("PerformAutoCalibrationWrite :: MaxZeroTimePage : Write is failed");
-                        bool result = Controller.HandleErrorWarningMessages(writeCompleted);
+                        bool result = writeCompleted.ResultCollection != null &&
+                            Controller.HandleErrorWarningMessages(writeCompleted);
                         if (result && Controller.ParentWindow != null)
                         {
                             System.IntPtr parentWindowHandle = DTM.DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
