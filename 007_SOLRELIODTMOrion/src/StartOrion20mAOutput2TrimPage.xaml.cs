@@ -125,8 +125,8 @@ namespace SOLRELIO.DTMOrion
                 {
                     // A late response after the controller or device is gone is ignored and the
                     // wizard does not advance.
-                    if (this.Controller == null || this.Controller.Device == null || writeTrimResponse == null
-                        || writeTrimResponse.ResultCollection == null) { return; }
+                    if (this.Controller == null || this.Controller.Device == null || writeTrimResponse == null) { return; }
+                    if (writeTrimResponse.ResultCollection == null) { base.Wizard.SetButtonState(MethodPageButtonState.Forward); return; }
                     if (StatusCode.IsGood(writeTrimResponse.Status) && writeTrimResponse.ResultCollection != null)
                     {
                         this._Log.Debug("StartOrion20mAOutput2TrimPage :: DoMa2Trim20NextOperation : Start_20_MaTrim : TrimMAOSecondary_20mA is written with value " + measuredOutput.ToString());
@@ -178,6 +178,10 @@ namespace SOLRELIO.DTMOrion
                             this.Wizard.AddMethodPath("Process_Abort_Flow");
                             NextCallback();
                         }
+                    }
+                    else
+                    {
+                        base.Wizard.SetButtonState(MethodPageButtonState.Forward);
                     }
                 }
                 );
