@@ -225,7 +225,7 @@ namespace SOLRELIO.DTMOrion
 						NextCallback();
 					}
 					// Do not proceed to next method Page.
-					else if ((writeTrimResponse != null) && SOLRELIO.Common.StatusCode.IsError(writeTrimResponse.Status) && writeTrimResponse.ResultCollection.Contains("TrimMAOPrimary_4mA"))
+					else if ((writeTrimResponse != null) && SOLRELIO.Common.StatusCode.IsError(writeTrimResponse.Status) && (writeTrimResponse.ResultCollection != null) && writeTrimResponse.ResultCollection.Contains("TrimMAOPrimary_4mA"))
 					{
 						ItemResult trimMaIdx4mA = writeTrimResponse.ResultCollection["TrimMAOPrimary_4mA"];
 						if (trimMaIdx4mA != null && SOLRELIO.Common.StatusCode.IsError(trimMaIdx4mA.StatusCode))
@@ -255,6 +255,10 @@ namespace SOLRELIO.DTMOrion
 							Wizard.AddMethodPath("Process_Abort_Flow");
 							NextCallback();
 						}
+					}
+					else
+					{
+						Wizard.SetButtonState(MethodPageButtonState.Cancel);
 					}
 				});
 
