@@ -151,8 +151,7 @@ namespace SOLRELIO.DTMOrion
                 {
                     // A response arriving after the controller or device is gone is dropped, and
                     // NextCallback is then never called.
-                    if (this.Controller == null || this.Controller.Device == null || writeTrimResponse == null
-                        || writeTrimResponse.ResultCollection == null) { return; }
+                    if (this.Controller == null || this.Controller.Device == null || writeTrimResponse == null) { return; }
 
                     if (StatusCode.IsGood(writeTrimResponse.Status) && writeTrimResponse.ResultCollection != null)
                     {
@@ -169,12 +168,12 @@ namespace SOLRELIO.DTMOrion
 
                         this.NextCallback();
                     }
-                    else if (writeTrimResponse != null && StatusCode.IsError(writeTrimResponse.Status)
-                        && writeTrimResponse.ResultCollection.Contains("TrimMAOSecondary_4mA"))
+                    else
                     {
                         // Only a per-item error for this parameter produces the rejection dialog;
-                        // an error status without it falls through silently.
-                        ItemResult ir = writeTrimResponse.ResultCollection["TrimMAOSecondary_4mA"];
+                        // any other non-good status goes straight to the abort flow.
+                        ItemResult ir = (writeTrimResponse.ResultCollection != null && writeTrimResponse.ResultCollection.Contains("TrimMAOSecondary_4mA"))
+                            ? writeTrimResponse.ResultCollection["TrimMAOSecondary_4mA"] : null;
                         if (ir != null && StatusCode.IsError(ir.StatusCode))
                         {
                             string labelText = this.Controller.Device.GetLabelForItem(ir.Name);
