@@ -146,7 +146,7 @@ namespace SOLRELIO.DTMOrion
         public void CalibrationProgress_SubscriptionEvent(object sender, SubscriptionEvent eventArgs)
         {
             if (eventArgs == null || eventArgs.Response == null || eventArgs.Response.ResultCollection == null ||
-                Controller == null || Controller.Device == null)
+                Controller == null || Controller.Device == null || _CalInProgressSubscription == null)
             {
                 return;
             }
@@ -181,6 +181,12 @@ namespace SOLRELIO.DTMOrion
         public override void OnCancel(LoadCancelCallback callback)
         {
             base.OnCancel(callback);
+            if (_CalInProgressSubscription != null && Controller != null && Controller.Device != null)
+            {
+                _CalInProgressSubscription.Unsubscribe();
+                Controller.Device.RemoveSubscription(_CalInProgressSubscription);
+                _CalInProgressSubscription = null;
+            }
             Wizard.IsMethodAborted = false;
             Wizard.RemoveCurrentMethodPath();
             Wizard.AddMethodPath("CancelFlow");
