@@ -72,12 +72,12 @@ namespace SOLRELIO.DTMOrion
                             callback();
                         }
 
-                        if (writeCompleted is not null && SOLRELIO.Common.StatusCode.IsError(writeCompleted.Status))
+                        else
                         {
                             this._Log.Debug("VariableMapping : VariableMappingPage" + ":" + "write failed.");
                             // On an error the wizard takes the abort path; if the handler reports
                             // an abort, the parent window is brought to the front first.
-                            bool isAbortMethod = this.Controller.HandleErrorWarningMessages(writeCompleted);
+                            bool isAbortMethod = writeCompleted is not null && this.Controller.HandleErrorWarningMessages(writeCompleted);
                             if (isAbortMethod && this.Controller.ParentWindow is not null)
                             {
                                 IntPtr hwnd = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
