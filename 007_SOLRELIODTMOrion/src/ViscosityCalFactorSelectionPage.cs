@@ -48,6 +48,10 @@ namespace SOLRELIO.DTMOrion
             {
                 if (this.Controller == null || readResponse == null || readResponse.ResultCollection == null || !readResponse.ResultCollection.Contains("MBUS_ViscRangeSelIndex_Hart"))
                 {
+                    if (!IsCancelButtonClicked)
+                    {
+                        this.Wizard.SetButtonState(MethodPageButtonState.Normal);
+                    }
                     return;
                 }
                 ItemValue viscOption = (ItemValue)(readResponse.ResultCollection["MBUS_ViscRangeSelIndex_Hart"]);
