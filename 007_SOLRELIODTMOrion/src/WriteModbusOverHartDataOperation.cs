@@ -101,7 +101,7 @@ namespace SOLRELIO.DTMOrion
 
                                 // The first result's message is used as a resource key for the
                                 // response text.
-                                if (!string.IsNullOrEmpty(writeResponse.ResultCollection.FirstOrDefault().StatusCode.Message))
+                                if (writeResponse.ResultCollection.Any() && !string.IsNullOrEmpty(writeResponse.ResultCollection.FirstOrDefault().StatusCode.Message))
                                 {
                                     sb.AppendLine(this._DeviceWidget.Device.ResourceProvider.GetString("res_Response") + " : " + this._DeviceWidget.Device.ResourceProvider.GetString(writeResponse.ResultCollection.FirstOrDefault().StatusCode.Message));
                                 }
