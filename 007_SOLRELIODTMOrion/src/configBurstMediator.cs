@@ -59,7 +59,17 @@ namespace SOLRELIO.DTMOrion
 					return;
 				}
 				ItemValueResultCollection items = readResponse.ResultCollection;
-				string value = ((SOLRELIO.Data.ItemValue)(items["BurstCommandIndex0"])).Value.ToString();
+				object rawItem = (items == null || !items.Contains("BurstCommandIndex0")) ? null : (object)items["BurstCommandIndex0"];
+				if (rawItem == null)
+				{
+					return;
+				}
+				object rawValue = ((SOLRELIO.Data.ItemValue)rawItem).Value;
+				if (rawValue == null)
+				{
+					return;
+				}
+				string value = rawValue.ToString();
 
 				// Command "33" hides variables 4 to 7 and command "9" shows them; any other
 				// command leaves visibility unchanged.
