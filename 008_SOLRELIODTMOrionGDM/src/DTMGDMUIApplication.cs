@@ -67,9 +67,16 @@ namespace SOLRELIO.DTMOrionGDM
                 // build.
                 retVal = (Int32.TryParse(_DtmBO.GetApplicationData("SoftwareRevision"), out softwareRevision) && softwareRevision > 17) ? this.BuildDevice("GDM") : base.BuildDevice();
             }
-            // The factory is set again after either build path, which assumes _Device is not null
-            // even if the build failed.
-            _Device.ControlFactory = new DtmDeviceControlFactory(_Log);
+            // The factory is set again after either build path, when a device exists; without a
+            // device the build has failed.
+            if (_Device != null)
+            {
+                _Device.ControlFactory = new DtmDeviceControlFactory(_Log);
+            }
+            else
+            {
+                retVal = false;
+            }
             if (retVal == false)
             {
                 _Log.Error("DTMGDMUIApplication::BuildDevice: BuildDevice Operation is Failed, returning false.");
@@ -106,12 +113,11 @@ namespace SOLRELIO.DTMOrionGDM
 
             // Determine the device type.
             DeviceDefinition deviceDefinition = this.DeviceRegistry.GetDeviceDefinition(_DeviceTag);
-            // retVal is still true at this point, so a missing definition is logged but still
-            // reported as success.
+            // A missing definition is logged and reported as failure.
             if (deviceDefinition == null)
             {
                 this._Log.Error("DTMUIApplication::BuildDevice: DeviceDefinition is NULL");
-                return retVal;
+                return false;
             }
             var uiType = deviceDefinition.UIDeviceDefinition.Type;
             var userInterfaceConfigurationType = deviceDefinition.UIDeviceDefinition.ConfigurationType;
@@ -126,7 +132,7 @@ namespace SOLRELIO.DTMOrionGDM
             if (this._TypeLoader == null)
             {
                 this._Log.Error("DTMUIApplication :: BuildDevice: TypeLoader Object is NULL");
-                return retVal;
+                return false;
             }
 
             // The UI type name from the definition is loaded from its assembly through the type
@@ -135,7 +141,7 @@ namespace SOLRELIO.DTMOrionGDM
             if (deviceType == null)
             {
                 this._Log.Error("DTMUIApplication :: BuildDevice: deviceType Object is NULL");
-                return retVal;
+                return false;
             }
 
             // A null container is only logged. The next line would then throw.
