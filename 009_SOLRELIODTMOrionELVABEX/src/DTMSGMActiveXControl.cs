@@ -83,7 +83,7 @@ namespace SOLRELIO.DTMOrionELVABEX
 
             if(m_OrionUIApplication != null)
                 m_OrionUIApplication.OnLanguageChanged(languageID);
-            else
+            else if (Logger != null)
                 Logger.Error("DTMSGMActiveXControl::OnLanguageChanged: DPIUIApplication pointer is NULL.");
 
         }
@@ -245,7 +245,8 @@ namespace SOLRELIO.DTMOrionELVABEX
                 // as null in that case.
                 rValue = _ActiveXHelper.PrepareToRelease(containerHost);
             }
-            Logger.LeaveBlockMessage("DTMSGMActiveXControl::PrepareToRelease" + rValue.ToString());
+            if (Logger != null)
+                Logger.LeaveBlockMessage("DTMSGMActiveXControl::PrepareToRelease" + rValue.ToString());
             return rValue;
         }
 
