@@ -81,9 +81,16 @@ namespace SOLRELIO.DTMOrionELVABEX
 
             }
 
-            // This runs even when _DtmBO is null or the build failed, and then throws if _Device
-            // was never created.
-            _Device.ControlFactory = new DtmDeviceControlFactory(_Log);
+            // The control factory is set only when the device was built; otherwise the build is
+            // reported as failed.
+            if (result && _Device != null)
+            {
+                _Device.ControlFactory = new DtmDeviceControlFactory(_Log);
+            }
+            else
+            {
+                result = false;
+            }
             
             if (!result)
             {
