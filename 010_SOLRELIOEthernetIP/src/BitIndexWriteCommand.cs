@@ -202,8 +202,8 @@ namespace SOLRELIO.EthernetIP
         }
    
         /// <summary>
-        /// Wraps the item in a one-element collection. Good is always returned and result stays
-        /// empty, whatever the collection write reports.
+        /// Wraps the item in a one-element collection and returns the status and result reported
+        /// by the collection write.
         /// </summary>
         public override StatusCode Write(
             OperationContext context,
@@ -218,7 +218,11 @@ namespace SOLRELIO.EthernetIP
             diagnosticInfo = new DiagnosticInfo();
             ItemResultCollection resultCollection = new ItemResultCollection();
             DiagnosticInfoCollection diagnosticInfoCollection = new DiagnosticInfoCollection();
-            Write(context, itemsToWrite, out resultCollection, out diagnosticInfoCollection);
+            statusCode = Write(context, itemsToWrite, out resultCollection, out diagnosticInfoCollection);
+            foreach (ItemResult itemResult in resultCollection)
+            {
+                result = itemResult;
+            }
 
             return statusCode;
         }
