@@ -143,8 +143,8 @@ namespace SOLRELIO.EthernetIP
 
             if (timer.IsExpired)
             {
-                // On timeout the reply data is cleared; Unpack then throws on the empty buffer if
-                // the status code is not an error.
+                // On timeout the reply data is cleared; the missing data is then reported as a Bad
+                // status if the status code is not an error.
                 result.Response.Data = null;
                 result.IsCompleted = true;
             }
@@ -173,7 +173,7 @@ namespace SOLRELIO.EthernetIP
                 //
                 // unpack the payload into a collection of ParameterTags                
                 //
-                if (!Unpack(result.Response.Data))
+                if (result.Response.Data == null || !Unpack(result.Response.Data))
                 {
                     statusCode = StatusCode.BadUnexpectedError;
                     return statusCode;
@@ -203,10 +203,9 @@ namespace SOLRELIO.EthernetIP
             {
                 if (parameterResponseTag.Group == null)
                 {
-                    // Keeps the largest Index + 1 seen so far. The length check compares against
-                    // that without adding the header or Length, so a short buffer can still make
-                    // Array.Copy throw.
-                    dataResponseLength = Math.Max(dataResponseLength, parameterResponseTag.Index + 1);
+                    // Keeps the largest end of data (header + Index + Length) seen so far. The
+                    // length check compares against that.
+                    dataResponseLength = Math.Max(dataResponseLength, parameterResponseTag.Index + HEADER_SIZE + parameterResponseTag.Length);
                     byte[] result = new byte[parameterResponseTag.Length];
                 
                     // A short buffer marks the whole unpack as failed but does not stop the loop,
