@@ -581,7 +581,7 @@ namespace SOLRELIO.EthernetIP
             try
             {
                 // ReSharper disable once PossibleNullReferenceException
-                foreach (ModbusCommandDefinition modbusCommandDefinition in commandSection.Children)
+                foreach (ModbusCommandDefinition modbusCommandDefinition in commandSection.Children.OfType<ModbusCommandDefinition>())
                 {
                     if (modbusCommandDefinition.Address == address)
                     {
