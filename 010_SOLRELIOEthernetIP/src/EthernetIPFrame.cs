@@ -83,12 +83,12 @@ namespace SOLRELIO.EthernetIP
             int attributeId = BitConverter.ToInt32(frameArray, 12);
             
             EthernetIPFrame frame = new EthernetIPFrame((int)serviceCode, (int)classId, (int)instanceId, (int)attributeId);
-            // The payload is taken from offset 8, not 16, so Data also includes the instance and
-            // attribute fields. As a result, Unpack(Pack()) does not give back the same Data.
-            if (frameArray.Length > 8)
+            // The payload is taken from offset 16, after the header fields, so Data holds only
+            // the payload. As a result, Unpack(Pack()) gives back the same Data.
+            if (frameArray.Length > 16)
             {
-                  frame.Data = new byte[frameArray.Length - 8];
-                  Array.Copy(frameArray, 8, frame.Data, 0, frameArray.Length - 8);
+                  frame.Data = new byte[frameArray.Length - 16];
+                  Array.Copy(frameArray, 16, frame.Data, 0, frameArray.Length - 16);
             }
             return frame;
         }
