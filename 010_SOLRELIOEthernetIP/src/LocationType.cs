@@ -47,7 +47,7 @@ namespace SOLRELIO.EthernetIP
         /// <summary>
         /// Each value is the function code with the high bit set, as in an exception reply.
         /// </summary>
-        ReadCoilsError = 0x80,
+        ReadCoilsError = 0x81,
         ReadHoldingRegistersError = 0x83,
         ReadInputRegistersError = 0x84,
         WriteSingleCoilError = 0x85
