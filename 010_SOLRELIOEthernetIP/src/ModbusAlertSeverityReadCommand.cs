@@ -139,7 +139,7 @@ namespace SOLRELIO.EthernetIP
                 if (!isFirst)
                 {
                     isFirst = true;
-                    maximumIndex = Math.Max(maximumIndex, param.Index + 1);
+                    maximumIndex = Math.Max(maximumIndex, param.Index + noResponseDataLength + param.Length);
 
                     if (commandBuffer.Length < maximumIndex)
                     {
