@@ -124,6 +124,7 @@ namespace SOLRELIO.EthernetIP
 			byte[] array2 = PackUtil.PackCIP(modbusParameter, _Log, 1);
 			bool skip = false;
 			byte[] array3 = new byte[modbusParameter.Length];
+			Array.Copy(array2, array3, Math.Min(array2.Length, array3.Length));
 			foreach (ModbusParameter request in _Request)
 			{
 				// The first parameter only describes the block and is skipped; the remaining
