@@ -47,12 +47,12 @@ namespace SOLRELIO.EthernetIP
                 if (!isFirst)
                 {
                     isFirst = true;
-                    maximumIndex = Math.Max(maximumIndex, param.Index + 1);
+                    maximumIndex = Math.Max(maximumIndex, param.Index + noResponseDataLength + param.Length);
 
                     byte[] buf = new byte[param.Length];
 
-                    // The length check compares against index plus one without the two-byte offset
-                    // or the parameter length.
+                    // The length check compares against index plus the two-byte offset and the
+                    // parameter length.
                     if (commandBuffer.Length < maximumIndex)
                     {
                         ok = false;
