@@ -163,10 +163,11 @@ namespace SOLRELIO.Client
                                         {
                                             bool handled=false;
                                             _Log.Warning("ConfigChangeManager :: Change Detected for " + itemResult.Name + " Prev Value : " + prev.ToString() + " Current Value = " + cValue);
-                                            // This throws NullReferenceException if no handler is
-                                            // attached. With several handlers, only the last
+                                            // With no handler attached, the change is treated as
+                                            // not handled. With several handlers, only the last
                                             // handler's return value decides the outcome.
-                                            handled = _OnDeviceConfigurtionChanged.Invoke();
+                                            var handler = _OnDeviceConfigurtionChanged;
+                                            handled = handler != null && handler.Invoke();
                                             // The baseline advances only when the change is
                                             // reported as handled. Otherwise the same change is
                                             // raised again on every poll.
