@@ -34,8 +34,8 @@ namespace SOLRELIO.Common
         }
 
         /// <summary>
-        /// Every constructor runs this, so even an identity built from a dictionary gets a new UID
-        /// and the local host name, replacing any values for those keys.
+        /// Every constructor runs this; an identity built from a dictionary keeps any UID and host
+        /// name values that the dictionary holds.
         /// </summary>
         private void Initialize()
         {
@@ -52,6 +52,11 @@ namespace SOLRELIO.Common
             : base(dictionary)
         {
             Initialize();
+            string value;
+            if (dictionary.TryGetValue("HOST", out value))
+                base["HOST"] = value;
+            if (dictionary.TryGetValue("UID", out value))
+                base["UID"] = value;
         }
 
         public Guid UID
