@@ -101,8 +101,8 @@ namespace SOLRELIO.Data
         }
 
       /// <summary>
-      /// Reads all six sources in one real-time read. The callback only stores the fields and never
-      /// recomputes the label. HandleReferredVoscosityUnit runs right after the read is issued, so
+      /// Reads all six sources in one real-time read. The callback stores the fields and then
+      /// recomputes the label. HandleReferredVoscosityUnit also runs right after the read is issued, so
       /// it may use the values from the constructor.
       /// </summary>
       private void Initialize()
@@ -143,6 +143,7 @@ namespace SOLRELIO.Data
                     _DynamicViscosityUnit = Convert.ToInt32(readResponse.ResultCollection["DEN_DynamicViscosityUnits"].Value);
                     _KinematicViscositySpecialUnit = readResponse.ResultCollection["DEN_KinViscSpecialUnitLabel"].Value.ToString();
                     _DynamicViscositySpecialUnit = readResponse.ResultCollection["DEN_DynViscSpecialUnitLabel"].Value.ToString();
+                    HandleReferredVoscosityUnit();
                 }    
             });
             HandleReferredVoscosityUnit();
