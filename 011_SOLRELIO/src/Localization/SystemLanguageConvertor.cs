@@ -136,8 +136,8 @@ namespace SOLRELIO.Localization
                         break;
                     case "int24":
                         int int32 = Convert.ToInt32(sourceData);
-                        // The mask clears the sign, so -1 becomes 16777215.
-                        value = Convert.ToInt32(int32 & 0xFFFFFF);
+                        // Keeps the low 24 bits and sign-extends them, so -1 stays -1.
+                        value = Convert.ToInt32((int32 << 8) >> 8);
                         break;
                 }
             }
