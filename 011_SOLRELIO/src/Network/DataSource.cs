@@ -29,6 +29,8 @@ namespace SOLRELIO.Network
 
         protected bool _Isstopped;
 
+        private Thread _ReadWriteThread;
+
         /// <summary>
         /// _Log : Holds the current Log object
         /// </summary>
@@ -224,8 +226,8 @@ namespace SOLRELIO.Network
             // value, so a context with priority 1 is served before one with priority 5.
             _RequestQueue = new IntervalHeap<Prio<Request>>();
 
-            // Start is not idempotent. Every call spawns a new worker thread, and all workers
-            // drain the same queue under _RequestQueueLock.
+            // Start keeps a single worker thread draining the queue under _RequestQueueLock. A later
+            // call replaces the worker only after the previous one has ended.
             Start();
 
             this.RetryDelay = 20;
@@ -506,16 +508,25 @@ namespace SOLRELIO.Network
         /// </summary>
         public void Start()
         {
-            _Isstopped = false;
+            if (_ReadWriteThread == null || !_ReadWriteThread.IsAlive || _Isstopped)
+            {
+                if (_ReadWriteThread != null && _ReadWriteThread != Thread.CurrentThread)
+                {
+                    _ReadWriteThread.Join();
+                }
 
-            // Each call creates a fresh thread, and nothing keeps a reference to it. Stop only
-            // sets the flag, so the thread ends by itself on its next pass through the loop.
-            var thread = new Thread(AsyncReadWrite);
-            // The GUID suffix gives every worker a distinct name, which helps tell them apart in a
-            // debugger or log when several data sources are running.
-            thread.Name = "ReadWriteThread:" + Guid.NewGuid().ToString();
+                _Isstopped = false;
 
-            thread.Start();
+                // A new thread is created only when no worker is running. Stop only sets the
+                // flag, so the thread ends by itself on its next pass through the loop.
+                var thread = new Thread(AsyncReadWrite);
+                // The GUID suffix gives every worker a distinct name, which helps tell them apart in a
+                // debugger or log when several data sources are running.
+                thread.Name = "ReadWriteThread:" + Guid.NewGuid().ToString();
+
+                _ReadWriteThread = thread;
+                thread.Start();
+            }
 
             /// <summary>
             /// This will open/allocate a communication channel.
@@ -587,7 +598,7 @@ namespace SOLRELIO.Network
             // _Isstopped is read here without a lock. Stop and Disconnect set it from other
             // threads, so the loop can finish its current request and one more sleep before it
             // exits.
-            while (!_Isstopped)
+            while (!_Isstopped && Thread.CurrentThread == _ReadWriteThread)
             {
                 // The 5 ms sleep makes this a polling loop. An idle worker wakes about 200 times a
                 // second, and a newly queued request waits up to 5 ms before it is picked up.
