@@ -289,11 +289,11 @@ namespace SOLRELIO.Util
                                     j++;
                                 }
                                 byte[] wordBytes = BitConverter.GetBytes(word);
-                                // After the reverse, indexes 2..0 hold the word's low three bytes
+                                // After the reverse, indexes 3..1 hold the word's low three bytes
                                 // in little-endian order, so the output is least significant byte
                                 // first.
                                 Array.Reverse(wordBytes);
-                                for (int l = 2; l >= 0; l--)
+                                for (int l = 3; l >= 1; l--)
                                 {
                                     dataBuffer[outIndex] = wordBytes[l];
                                     outIndex++;
@@ -497,9 +497,10 @@ namespace SOLRELIO.Util
                 switch (dataType)
                 {
                     case "Bool":
-                        // With Position -1 the whole first byte must equal 1; otherwise the single
-                        // bit at Position (0 to 7) is read.
-                        param.Value = ((param.Position == -1) ? (dataBuffer[0] == 1) : PackUtil.GetBit(dataBuffer[0], param.Position));
+                        // With Position -1 a four-byte buffer is read as a float, non-zero meaning
+                        // true, and a shorter one needs its first byte equal to 1; otherwise the
+                        // single bit at Position (0 to 7) is read.
+                        param.Value = ((param.Position == -1) ? ((dataBuffer.Length >= 4) ? (BitConverter.ToSingle(dataBuffer, 0) != 0f) : (dataBuffer[0] == 1)) : PackUtil.GetBit(dataBuffer[0], param.Position));
                         break;
                     case "Byte":
                         param.Value = dataBuffer[0];
