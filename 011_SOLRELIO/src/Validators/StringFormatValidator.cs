@@ -35,18 +35,18 @@ namespace SOLRELIO.Validators
                         break;
                     case "numeric":
                         {
-                            // Anchored only at the end and allowing zero digits, so this pattern
-                            // matches any string.
-                            Regex regex = new Regex(@"([0-9]*)$");
+                            // Anchored at both ends, so only digits match; it also matches
+                            // the empty string.
+                            Regex regex = new Regex(@"^([0-9]*)$");
 
                             ValueIsVaild = regex.IsMatch(value.ToString());
                         }
                         break;
                     case "alphabetic":
                         {
-                            // Like numeric, this matches any input, because it needs zero letters
-                            // and is anchored only at the end.
-                            Regex regex = new Regex("([a-zA-Z]*)$");
+                            // Like numeric, this is anchored at both ends, so only letters match;
+                            // it also matches the empty string.
+                            Regex regex = new Regex("^([a-zA-Z]*)$");
                             ValueIsVaild = regex.IsMatch(value.ToString());
                         }
                         break;
