@@ -153,6 +153,12 @@ namespace SOLRELIO.OrionGDMBL
                             _SeverityControl.DataContext = _SeverityControl;
                         }
                     }
+                    else
+                    {
+                        (_SeverityControl.DataItem as EnumDataItem).Enumeration = _SeverityEnumeration;
+                        _SeverityControl.DataContext = null;
+                        _SeverityControl.DataContext = _SeverityControl;
+                    }
                     ItemValueCollection lineItems = new ItemValueCollection();
                     // Only the changed alarm index is written; the severity is read back
                     // afterwards, not written here.
