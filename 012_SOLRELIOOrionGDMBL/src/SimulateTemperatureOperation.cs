@@ -28,10 +28,15 @@ namespace SOLRELIO.OrionGDMBL
                 _DeviceWidget.Widget.DeactivateWidget();
             }
 
-            DataItem item = (_DeviceWidget as WidgetController).BindableItemCollection["EnableSimulationMode"] as DataItem;
+            WidgetController widgetController = _DeviceWidget as WidgetController;
+            DataItem item = widgetController == null ? null : widgetController.BindableItemCollection["EnableSimulationMode"] as DataItem;
             // A missing or unset flag returns false, and nothing is launched.
             if (item == null || item.DeviceValue == null)
             {
+                if (_DeviceWidget != null && _DeviceWidget.Widget != null)
+                {
+                    _DeviceWidget.Widget.ActivateWidget();
+                }
                 return false;
             }
 
