@@ -67,8 +67,6 @@ namespace SOLRELIO.OrionGDMBL
                         }
                         else
                         {
-                            // On failure the message is shown but no abort path is queued and the
-                            // callback is not invoked, so the buttons stay busy.
                             if ((null != writeCompleted) && (StatusCode.IsError(writeCompleted.Status)))
                             {
                                 _Log.Debug("UserdefinedCalculationPage : CalculationPage : write is failed.");
@@ -79,6 +77,16 @@ namespace SOLRELIO.OrionGDMBL
                                     IntPtr enableptr = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
                                     DTMPopupWindow.SetForegroundWindow(enableptr);
                                 }
+                            }
+                            if (null != Wizard)
+                            {
+                                // On failure the callback moves the wizard into the abort
+                                // path that is queued here.
+                                this.Leave();
+                                Wizard.RemoveAllPages();
+                                Wizard.IsCustomMethodAbort = true;
+                                Wizard.AddMethodPath("Process_Abort_Flow");
+                                callback.Invoke();
                             }
                         }
                     });
