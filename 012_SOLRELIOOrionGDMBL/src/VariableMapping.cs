@@ -46,8 +46,8 @@ namespace SOLRELIO.OrionGDMBL
                         return;
                     }
 
-                    // The success and error checks are separate ifs; a status that is neither good
-                    // nor error invokes no callback and leaves the buttons busy.
+                    // A status that is neither good nor error invokes no callback and returns the
+                    // buttons to ready.
                     if ((null != writeCompleted) && (StatusCode.IsGood(writeCompleted.Status)))
                     {
                         _Log.Debug("VariableMapping : VariableMappingPage : write sucessfull.");
@@ -57,8 +57,7 @@ namespace SOLRELIO.OrionGDMBL
                         this.Controller.ClearAllHotItems();
                         callback.Invoke();
                     }
-
-                    if ((null != writeCompleted) && (StatusCode.IsError(writeCompleted.Status)))
+                    else if ((null != writeCompleted) && (StatusCode.IsError(writeCompleted.Status)))
                     {
                         _Log.Debug("VariableMapping : VariableMappingPage : write failed.");
                         /// Display the error/warning messages, if the current write has error/warning result.
@@ -73,12 +72,16 @@ namespace SOLRELIO.OrionGDMBL
                         if (null != Wizard)
                         {
 
-                            // Unlike the equation pages, Leave is not called here, and the
+                            // Unlike the equation pages, Leave is not called here; the
                             // callback is invoked after the abort flow is queued.
                             Wizard.RemoveAllPages();
                             Wizard.AddMethodPath("Process_Abort_Flow");
                             callback.Invoke();
                         }
+                    }
+                    else
+                    {
+                        Wizard.SetButtonState(MethodPageButtonState.Ready);
                     }
                 });
             }
