@@ -71,7 +71,12 @@ namespace SOLRELIO.OrionGDMBL
                         // the severity together.
                         if (resultIndex != null && resultSev != null)
                         {                             
-                            EnumItemDefinition definition = _DeviceWidget.Device.GetEnumeration("AlarmSeverityCodeEnumeration").GetItemMatchingValue(resultSev.Value);
+                            EnumerationDefinition enumerationSeverity = _DeviceWidget.Device.GetEnumeration("AlarmSeverityCodeEnumeration");
+                            EnumItemDefinition definition = enumerationSeverity != null ? enumerationSeverity.GetItemMatchingValue(resultSev.Value) : null;
+                            if (definition == null)
+                            {
+                                return;
+                            }
                             // The alarm part of the text uses the selected item's Text; the
                             // severity part uses the name from the severity enumeration.
                             string currentSeverity = selectedItem.Text + " Severity is set to " + definition.Name;
