@@ -44,8 +44,8 @@ namespace SOLRELIO.HART
             values = new ItemValueResultCollection();
             diagnosticInfoCollection = new DiagnosticInfoCollection();
 
-            // The item starts as Polled with a Bad status. That status is not changed later, even
-            // when Burst is reported.
+            // The item starts as Polled with a Bad status. That status is replaced by the status
+            // of the device read once a read is made.
             ItemValueResult Result = new ItemValueResult(name)
             {
                 Value = "Polled",
@@ -100,6 +100,7 @@ namespace SOLRELIO.HART
                         }
 
                         Result.Value = BurstMode ? "Burst" : "Polled";
+                        Result.StatusCode = result;
                         return result;
                     }
                 }
