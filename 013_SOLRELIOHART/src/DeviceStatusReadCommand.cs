@@ -75,9 +75,9 @@ namespace SOLRELIO.HART
 
             // The output value collection of values
             values = new ItemValueResultCollection();
-            // The placeholder value reads "Good" but carries a Bad status code; it is only
-            // upgraded when a configured state is found active, so callers must check the status
-            // code, not the text.
+            // The placeholder value reads "Good" but carries a Bad status code; it takes the
+            // overall result code once the configuration has been resolved, so callers must check
+            // the status code, not the text.
             ItemValueResult value = new ItemValueResult(itemTag);
             value.Value = "Good";
             value.StatusCode = StatusCode.Bad;
@@ -161,14 +161,15 @@ namespace SOLRELIO.HART
                     if (result)
                     {
                         value.Value = stateDef.Value;
-                        // The read status is copied only when a state matches; if none is active
-                        // the result keeps the Bad status and the "Good" text.
+                        // The read status is copied when a state matches; if none is active
+                        // the result keeps the "Good" text with the read status.
                         value.StatusCode = resultCode;
                         return resultCode;
                     }
                 }
             }
 
+            value.StatusCode = resultCode;
             return resultCode;
         }
 
