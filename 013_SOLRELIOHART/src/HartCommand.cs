@@ -330,7 +330,7 @@ namespace SOLRELIO.HART
                 data[0] = 31;
                 byte[] temp = BitConverter.GetBytes(_Number);
                 Array.Reverse(temp);
-                Array.Copy(temp, 0, data, 1, 2);
+                Array.Copy(temp, 2, data, 1, 2);
                 npos = 3;
             }
             else
