@@ -85,18 +85,18 @@ namespace SOLRELIO.HART
 
                             if (StatusCode.IsGood(statusCode))
                             {
-                                // The flags are read by position 0 to 3 below, so this relies on
-                                // results coming back in request order; only one of the four needs
-                                // to be present for all four to be converted.
-                                if ((statusCollection.Contains("EnableUseExternalTempForCalcs") && statusCollection[0].Value != null) ||
-                                    (statusCollection.Contains("EnableExternalTempModulusComp") && statusCollection[1].Value != null) ||
-                                    (statusCollection.Contains("EnableExternalTemperatureforGasCalc") && statusCollection[2].Value != null) ||
-                                    (statusCollection.Contains("EnableExternalTempVisc") && statusCollection[3].Value != null))
+                                // The flags are read by name below, and a missing flag counts as
+                                // false; only one of the four needs to be present for all four
+                                // to be converted.
+                                if ((statusCollection.Contains("EnableUseExternalTempForCalcs") && statusCollection["EnableUseExternalTempForCalcs"].Value != null) ||
+                                    (statusCollection.Contains("EnableExternalTempModulusComp") && statusCollection["EnableExternalTempModulusComp"].Value != null) ||
+                                    (statusCollection.Contains("EnableExternalTemperatureforGasCalc") && statusCollection["EnableExternalTemperatureforGasCalc"].Value != null) ||
+                                    (statusCollection.Contains("EnableExternalTempVisc") && statusCollection["EnableExternalTempVisc"].Value != null))
                                 {
-                                    bool enableUseExternalTempForCalcs = Convert.ToBoolean(statusCollection[0].Value);
-                                    bool enableExternalTempModulusComp = Convert.ToBoolean(statusCollection[1].Value);
-                                    bool enableExternalTemperatureforGasCalc = Convert.ToBoolean(statusCollection[2].Value);
-                                    bool enableExternalTempVisc = Convert.ToBoolean(statusCollection[3].Value);
+                                    bool enableUseExternalTempForCalcs = statusCollection.Contains("EnableUseExternalTempForCalcs") && Convert.ToBoolean(statusCollection["EnableUseExternalTempForCalcs"].Value);
+                                    bool enableExternalTempModulusComp = statusCollection.Contains("EnableExternalTempModulusComp") && Convert.ToBoolean(statusCollection["EnableExternalTempModulusComp"].Value);
+                                    bool enableExternalTemperatureforGasCalc = statusCollection.Contains("EnableExternalTemperatureforGasCalc") && Convert.ToBoolean(statusCollection["EnableExternalTemperatureforGasCalc"].Value);
+                                    bool enableExternalTempVisc = statusCollection.Contains("EnableExternalTempVisc") && Convert.ToBoolean(statusCollection["EnableExternalTempVisc"].Value);
 
                                     // Each disabled flag forces only its own source item to analog
                                     // input, and a forced item skips the slot lookup below.
