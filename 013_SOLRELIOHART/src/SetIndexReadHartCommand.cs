@@ -66,17 +66,30 @@ namespace SOLRELIO.HART
 
                         // The data type and the starting address are written before
                         // ModbusDataValue is read, so the read uses both.
-                        _HartDataSource.Write(context,
+                        read_status = _HartDataSource.Write(context,
                              new ItemValue("ModbusOverHartDataType", GetDataTypeValue(il.DataType)), out ilRes, out diag);
 
-                        _HartDataSource.Write(context,
-                            new ItemValue("ModbusOverHartStartingAddress", il.Value), out ilRes, out diag);
+                        if (StatusCode.IsGood(read_status))
+                        {
+                            read_status = _HartDataSource.Write(context,
+                                new ItemValue("ModbusOverHartStartingAddress", il.Value), out ilRes, out diag);
+                        }
+
+                        if (!StatusCode.IsGood(read_status))
+                        {
+                            return read_status;
+                        }
 
                         ItemValueResult ilResult = null;
                         DiagnosticInfo ilDiag = null;
 
                         read_status = _HartDataSource.Read(context, new Item("ModbusDataValue"),
                             out ilResult, out ilDiag);
+
+                        if (!StatusCode.IsGood(read_status) || ilResult == null)
+                        {
+                            return read_status;
+                        }
 
                         // Convert.ToInt16 throws OverflowException for values outside
                         // -32768..32767.
@@ -93,13 +106,18 @@ namespace SOLRELIO.HART
                     parameter.Value = _HartDataSource.GetIndexItemValue(paramTag.Name);
                 }
                 else if (parameter.Name == "PVCode" || parameter.Name == "SVCode" ||
-                    parameter.Name == "PVCode" || parameter.Name == "FVCode" || parameter.Name == "PVCode")
+                    parameter.Name == "TVCode" || parameter.Name == "FVCode" || parameter.Name == "PVCode")
                 {
                     ItemValueResult itemValueResult = null;
                     DiagnosticInfo diagnosticInfo2 = null;
 
-                    _HartDataSource.Read(context, new Item(parameter.Name),
+                    StatusCode codeStatus = _HartDataSource.Read(context, new Item(parameter.Name),
                         out itemValueResult, out diagnosticInfo2);
+
+                    if (!StatusCode.IsGood(codeStatus) || itemValueResult == null)
+                    {
+                        return codeStatus;
+                    }
 
                     parameter.Value = itemValueResult.Value;
                 }
