@@ -104,8 +104,8 @@ namespace SOLRELIO.HART
             Dictionary<string, string> PrecachedNamesToRead = new Dictionary<string, string>();
 
             ItemCollection itemsToRead = new ItemCollection();
-            // Each index code gets its own command. Only the status of the last command is
-            // returned.
+            // Each index code gets its own command. The first failing status is returned, or
+            // Good when every command succeeds.
             foreach (var IndexCodeToRead in tagsWithIndex.Keys)
             {
                 bool needSetIndexFirst = false;
@@ -165,53 +165,60 @@ namespace SOLRELIO.HART
                     }
                 }
 
+                ItemValueResultCollection valueCollection = null;
+                StatusCode readResult = StatusCode.Good;
                 if (itemsToRead.Count > 0)
                 {
-                    ItemValueResultCollection valueCollection = null;
                     DiagnosticInfoCollection diagnosticInfoCollection = null;
 
                     // The group item is read only when no index-select read is needed.
                     if (!needSetIndexFirst && !string.IsNullOrEmpty(groupName))
                         itemsToRead.Add(new Item(groupName));
 
-                    var _result = _HartDataSource.Read(new OperationContext(), itemsToRead, out valueCollection, out diagnosticInfoCollection);
+                    readResult = _HartDataSource.Read(new OperationContext(), itemsToRead, out valueCollection, out diagnosticInfoCollection);
+                }
 
-                    // Each parameter is filled in this order: the current index for
-                    // IndexCodeToRead, then the written value, then the read value, then 0. A
-                    // group parameter looks up its mapped tag, so if "G" maps to "S5", parameter
-                    // "G" takes the written value of "S5". If the read fails, no values are filled
-                    // and the command is still sent.
-                    if (StatusCode.IsGood(_result.Code))
+                // Each parameter is filled in this order: the current index for
+                // IndexCodeToRead, then the written value, then the read value, then 0. A
+                // group parameter looks up its mapped tag, so if "G" maps to "S5", parameter
+                // "G" takes the written value of "S5". If the read fails, the command for this
+                // group is not sent.
+                if (!StatusCode.IsGood(readResult.Code))
+                {
+                    if (StatusCode.IsGood(result.Code))
+                        result = readResult;
+                    continue;
+                }
+
+                foreach (HartParameter parameter in _Request.Parameters)
+                {
+                    string name = parameter.Name;
+                    if (PrecachedNames.ContainsKey(name))
+                        name = PrecachedNames[name];
+
+                    if (name == Index_Code_To_Read)
                     {
-                        foreach (HartParameter parameter in _Request.Parameters)
-                        {
-                            string name = parameter.Name;
-                            if (PrecachedNames.ContainsKey(name))
-                                name = PrecachedNames[name];
-
-                            if (name == Index_Code_To_Read)
-                            {
-                                parameter.Value = IndexCodeToRead;
-                            }
-                            else if (itemsToWrite.Contains(name))
-                            {
-                                parameter.Value = itemsToWrite[name].Value;
-                            }
-                            else if (valueCollection.Contains(name))
-                            {
-                                parameter.Value = valueCollection[name].Value;
-                            }
-                            else
-                            {
-                                parameter.Value = 0;
-                            }
-                        }
+                        parameter.Value = IndexCodeToRead;
+                    }
+                    else if (itemsToWrite.Contains(name))
+                    {
+                        parameter.Value = itemsToWrite[name].Value;
+                    }
+                    else if (valueCollection != null && valueCollection.Contains(name))
+                    {
+                        parameter.Value = valueCollection[name].Value;
+                    }
+                    else
+                    {
+                        parameter.Value = 0;
                     }
                 }
 
                 _Response.Parameters = this.GetReadParameterCollection();
 
-                result = ExecuteCommand(context);
+                StatusCode commandResult = ExecuteCommand(context);
+                if (StatusCode.IsGood(result.Code))
+                    result = commandResult;
             }
 
             return result;
