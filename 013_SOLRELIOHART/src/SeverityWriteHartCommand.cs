@@ -69,6 +69,7 @@ namespace SOLRELIO.HART
             // Each request parameter is filled from a written item with the same name. Failing
             // that, it comes from the written item of an extended-request tag whose Group is this
             // tag. Failing both, it is queued to be read from the device.
+            _Request.Parameters.Clear();
             foreach (HartParameterTag paramTag in _Tag.Request)
             {
                 ItemValue itemValue = null;
@@ -137,6 +138,7 @@ namespace SOLRELIO.HART
 
 
 
+            _Response.Parameters.Clear();
             foreach (HartParameterTag paramTag in _Tag.Reply)
             {
                 HartParameter param = new HartParameter(paramTag.Name, paramTag.Length, paramTag.DataType);
