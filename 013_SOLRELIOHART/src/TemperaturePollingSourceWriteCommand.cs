@@ -118,11 +118,12 @@ namespace SOLRELIO.HART
             DiagnosticInfo info = new DiagnosticInfo();
             diagnosticInfo = new DiagnosticInfoCollection();
 
-            // Each call overwrites the result, so only the last item's status is kept,
-            // resultCollection stays empty, and a failed item does not stop the loop.
+            // Each item's result is added to resultCollection; only the last item's status code
+            // is returned, and a failed item does not stop the loop.
             foreach (ItemValue itemToWrite in itemsToWrite)
             {
                 resultCode = this.Write(context, itemToWrite, out result, out info);
+                resultCollection.Add(result);
             }
 
             return resultCode;            
