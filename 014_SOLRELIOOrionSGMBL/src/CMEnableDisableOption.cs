@@ -104,7 +104,9 @@ namespace SOLRELIO.OrionSGMBL
                     }
 
                     // The response text is taken from the first result only.
-                    sb.AppendLine(Controller.Device.ResourceProvider.GetString("res_Response") + " : " + Controller.Device.ResourceProvider.GetString(writeResponse.ResultCollection.FirstOrDefault().StatusCode.Message));
+                    var firstResult = writeResponse.ResultCollection.FirstOrDefault();
+                    if (firstResult != null)
+                        sb.AppendLine(Controller.Device.ResourceProvider.GetString("res_Response") + " : " + Controller.Device.ResourceProvider.GetString(firstResult.StatusCode.Message));
 
                     Controller.Device.ShowUserDialog(sb.ToString(), "res_ApplicationTitle", SOLRELIOMessageBoxButtons.OK, MessageBoxImage.Error, SOLRELIOMessageBoxDefaultButton.Button1, true);
 
