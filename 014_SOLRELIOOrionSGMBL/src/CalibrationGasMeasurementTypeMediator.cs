@@ -242,9 +242,16 @@ namespace SOLRELIO.OrionSGMBL
                     if (StatusCode.IsGood(readResponse.Status) && readResponse.ResultCollection.Contains("CalibrationType")
                         && readResponse.ResultCollection["CalibrationType"].Value != null)
                     {
-                        // Only the medium gas group of set 1 is switched on this path. The groups
-                        // for sets 2 to 4 are not touched.
+                        // The medium gas group of every calibration set is switched on this path,
+                        // as on the cached path.
                         short calibType = Convert.ToInt16(readResponse.ResultCollection["CalibrationType"].Value);
+
+                        foreach (string groupName in new string[] { "CalGasMediumCal2", "CalGasMediumCal3", "CalGasMediumCal4" })
+                        {
+                            GroupBoxLayout tableCalGasOther = _Controller.GetControl(groupName) as GroupBoxLayout;
+                            if (tableCalGasOther != null)
+                                tableCalGasOther.Visible = calibType != 2;
+                        }
 
                         GroupBoxLayout tableCalGasLow = _Controller.GetControl("CalGasMedium") as GroupBoxLayout;
 
