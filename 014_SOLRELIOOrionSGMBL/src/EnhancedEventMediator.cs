@@ -218,7 +218,7 @@ namespace SOLRELIO.OrionSGMBL
         /// </summary>
         private void HandleEnhancedEvent(EnumDataItem item)
         {
-            if (_DeviceWidget == null || _DeviceWidget.Device == null || item == null)
+            if (_DeviceWidget == null || _DeviceWidget.Device == null || item == null || item.CurrentEnumDataValue == null)
             {
                 return;
             }
