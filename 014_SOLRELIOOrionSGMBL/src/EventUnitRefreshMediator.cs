@@ -33,8 +33,8 @@ namespace SOLRELIO.OrionSGMBL
         }
 
         /// <summary>
-        /// Only the base handler and a null check run here; no unit or related-item refresh is
-        /// triggered from this override.
+        /// After the base handler and a null check, the setpoint units are updated and the
+        /// related setpoints are re-read for the changed variable code.
         /// </summary>
         public override void UserValueChanged(object sender, DataItemEventArgs eventArgs)
         {
@@ -42,6 +42,11 @@ namespace SOLRELIO.OrionSGMBL
             if (_DeviceWidget is null || _DeviceWidget.Device is null)
             {
                 return;
+            }
+            UpdateUnits(eventArgs);
+            if (eventArgs is not null && eventArgs.Item is not null)
+            {
+                UpdateRelatedItems(eventArgs);
             }
         }
         public override void DeviceValueChanged(object sender, DataItemEventArgs eventArgs)
