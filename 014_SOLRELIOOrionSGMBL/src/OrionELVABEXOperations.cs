@@ -116,11 +116,16 @@ namespace SOLRELIO.OrionSGMBL
 
             // The simulation flag is read from the widget's bindable item collection; the device
             // is not queried here.
-            DataItem enableSimulationState = (_DeviceWidget as WidgetController).BindableItemCollection["EnableSimulationMode"] as DataItem;
+            WidgetController widgetController = _DeviceWidget as WidgetController;
+            DataItem enableSimulationState = widgetController == null ? null : widgetController.BindableItemCollection["EnableSimulationMode"] as DataItem;
             // If the item is missing or has no value yet, nothing is launched and false is
             // returned.
             if (enableSimulationState == null || enableSimulationState.DeviceValue == null)
             {
+                if (_DeviceWidget != null && _DeviceWidget.Widget != null)
+                {
+                    _DeviceWidget.Widget.ActivateWidget();
+                }
                 return false;
             }
             // Convert.ToBoolean counts a nonzero number as on. A string must read True or False,
@@ -203,9 +208,14 @@ namespace SOLRELIO.OrionSGMBL
             {
                 _DeviceWidget.Widget.DeactivateWidget();
             }
-            DataItem enableSimulationState = (_DeviceWidget as WidgetController).BindableItemCollection["EnableSimulationMode"] as DataItem;
+            WidgetController widgetController = _DeviceWidget as WidgetController;
+            DataItem enableSimulationState = widgetController == null ? null : widgetController.BindableItemCollection["EnableSimulationMode"] as DataItem;
             if (enableSimulationState == null || enableSimulationState.DeviceValue == null)
             {
+                if (_DeviceWidget != null && _DeviceWidget.Widget != null)
+                {
+                    _DeviceWidget.Widget.ActivateWidget();
+                }
                 return false;
             }
             if (Convert.ToBoolean(enableSimulationState.DeviceValue))
@@ -250,9 +260,14 @@ namespace SOLRELIO.OrionSGMBL
                 _DeviceWidget.Widget.DeactivateWidget();
             }
 
-            DataItem enableSimulationState = (_DeviceWidget as WidgetController).BindableItemCollection["EnableSimulationMode"] as DataItem;
+            WidgetController widgetController = _DeviceWidget as WidgetController;
+            DataItem enableSimulationState = widgetController == null ? null : widgetController.BindableItemCollection["EnableSimulationMode"] as DataItem;
             if (enableSimulationState == null || enableSimulationState.DeviceValue == null)
             {
+                if (_DeviceWidget != null && _DeviceWidget.Widget != null)
+                {
+                    _DeviceWidget.Widget.ActivateWidget();
+                }
                 return false;
             }
             if (Convert.ToBoolean(enableSimulationState.DeviceValue))
@@ -297,9 +312,14 @@ namespace SOLRELIO.OrionSGMBL
                 _DeviceWidget.Widget.DeactivateWidget();
             }
 
-            DataItem enableSimulationState = (_DeviceWidget as WidgetController).BindableItemCollection["EnableSimulationMode"] as DataItem;
+            WidgetController widgetController = _DeviceWidget as WidgetController;
+            DataItem enableSimulationState = widgetController == null ? null : widgetController.BindableItemCollection["EnableSimulationMode"] as DataItem;
             if (enableSimulationState == null || enableSimulationState.DeviceValue == null)
             {
+                if (_DeviceWidget != null && _DeviceWidget.Widget != null)
+                {
+                    _DeviceWidget.Widget.ActivateWidget();
+                }
                 return false;
             }
             if (Convert.ToBoolean(enableSimulationState.DeviceValue))
