@@ -256,8 +256,9 @@ namespace SOLRELIO.OrionSGMBL
                                 foreach (ItemValueResult itemValueResult in readResponse.ResultCollection)
                                 {
                                     // Celsius to Fahrenheit: 100 becomes 100 * 1.8 + 32 = 212.
-                                    // Every value in the result is converted, including spans.
-                                    itemValueResult.Value = (float)itemValueResult.Value * 1.8 + 32;
+                                    // Every value in the result is converted; spans are differences and are only scaled.
+                                    bool isSpan = itemValueResult.Name == "PrimaryMinimumSpan" || itemValueResult.Name == "SecondaryMinimumSpan";
+                                    itemValueResult.Value = (float)itemValueResult.Value * 1.8 + (isSpan ? 0 : 32);
                                 }
                                 _DeviceWidget.SetHotItems(readResponse.ResultCollection);
                             }
@@ -281,8 +282,9 @@ namespace SOLRELIO.OrionSGMBL
                                 _Log.Debug("PVUnitUpdateMediators : UserValueChanged ");
                                 foreach (ItemValueResult itemValueResult in readResponse.ResultCollection)
                                 {
-                                    // Fahrenheit to Celsius: 212 becomes (212 - 32) / 1.8 = 100.
-                                    itemValueResult.Value = ((float)itemValueResult.Value - 32) / 1.8;
+                                    // Fahrenheit to Celsius: 212 becomes (212 - 32) / 1.8 = 100; spans are differences and are only scaled.
+                                    bool isSpan = itemValueResult.Name == "PrimaryMinimumSpan" || itemValueResult.Name == "SecondaryMinimumSpan";
+                                    itemValueResult.Value = ((float)itemValueResult.Value - (isSpan ? 0 : 32)) / 1.8;
                                 }
 
                                 // The converted values are set as hot items, so they show as user
