@@ -105,7 +105,9 @@ namespace SOLRELIO.OrionSGMBL
                                 }
                             }
 
-                            sb.AppendLine(Controller.Device.ResourceProvider.GetString("res_Response") + " : " + Controller.Device.ResourceProvider.GetString(writeCompleted.ResultCollection.FirstOrDefault().StatusCode.Message));
+                            var rejected = writeCompleted.ResultCollection.FirstOrDefault(r => SOLRELIO.Common.StatusCode.IsError(r.StatusCode)) ?? writeCompleted.ResultCollection.FirstOrDefault();
+                            if (rejected != null)
+                                sb.AppendLine(Controller.Device.ResourceProvider.GetString("res_Response") + " : " + Controller.Device.ResourceProvider.GetString(rejected.StatusCode.Message));
 
                             Controller.Device.ShowUserDialog(sb.ToString(), "res_ApplicationTitle", SOLRELIOMessageBoxButtons.OK, MessageBoxImage.Error, SOLRELIOMessageBoxDefaultButton.Button1, true);
 
