@@ -48,7 +48,7 @@ namespace SOLRELIO.OrionSGMBL
             }
 
             // Busy until the read callback fills in the selection. If the read fails or lacks the
-            // item, the buttons stay busy.
+            // item, the buttons are enabled again without a selection.
             Wizard.SetButtonState(MethodPageButtonState.Busy);
 
             // This control is used without a null check later, so the page layout must contain it.
@@ -72,6 +72,10 @@ namespace SOLRELIO.OrionSGMBL
                                                         || readResponse.ResultCollection == null
                                                         || !readResponse.ResultCollection.Contains("DEN_ReferredViscMethod"))
                                                     {
+                                                        if (!IsCancelButtonClicked)
+                                                        {
+                                                            Wizard.SetButtonState(MethodPageButtonState.Enabled);
+                                                        }
                                                         return;
                                                     }
 
