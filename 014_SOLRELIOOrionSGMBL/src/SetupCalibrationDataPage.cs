@@ -56,7 +56,7 @@ namespace SOLRELIO.OrionSGMBL
                         Wizard.AddMethodPath("GasCalOptionFlow");
                         callback.Invoke();
                     }
-                    else if(writeCallback != null && StatusCode.IsError(writeCallback.Status))
+                    else
                     {
                        this.Leave();
                        Wizard.RemoveAllPages();
