@@ -41,8 +41,8 @@ namespace SOLRELIO.OrionSGMBL
             SOLRELIO.Data.ItemCollection items = new ItemCollection();
             items.Add(new Item("DensityWaveformCode"));
 
-            // A response without the waveform value leaves the buttons busy, because only the
-            // outer else resets them.
+            // A response without the waveform value also resets the buttons, through the inner
+            // else as well as the outer else.
             Controller.Device.ReadAsync(new OperationContext(), items, delegate(ReadResponse readResponse)
             {
                 if (readResponse != null && readResponse.ResultCollection != null)
@@ -54,6 +54,10 @@ namespace SOLRELIO.OrionSGMBL
                         {
                             selectcontrol.DataItem.SetValue(readResponse.ResultCollection["DensityWaveformCode"].Value);
                         }
+                        Wizard.SetButtonState(MethodPageButtonState.Back);
+                    }
+                    else
+                    {
                         Wizard.SetButtonState(MethodPageButtonState.Back);
                     }
                 }
