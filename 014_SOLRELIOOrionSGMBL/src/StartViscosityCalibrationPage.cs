@@ -132,7 +132,7 @@ namespace SOLRELIO.OrionSGMBL
         public void CalibrationProgress_SubscriptionEvent(object sender, SubscriptionEvent eventArgs)
         {
             if (eventArgs == null || eventArgs.Response == null || eventArgs.Response.ResultCollection == null
-                || Controller == null || Controller.Device == null)
+                || Controller == null || Controller.Device == null || _CalInProgressSubscription == null)
             {
                 return;
             }
@@ -163,6 +163,15 @@ namespace SOLRELIO.OrionSGMBL
 
         public override void OnCancel(LoadCancelCallback callback)
         {
+            if (_CalInProgressSubscription != null)
+            {
+                _CalInProgressSubscription.Unsubscribe();
+                if (Controller != null && Controller.Device != null)
+                {
+                    Controller.Device.RemoveSubscription(_CalInProgressSubscription);
+                }
+                _CalInProgressSubscription = null;
+            }
             base.OnCancel(callback);
 
             Wizard.IsMethodAborted = false;
