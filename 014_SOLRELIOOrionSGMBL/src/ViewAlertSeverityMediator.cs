@@ -65,7 +65,12 @@ namespace SOLRELIO.OrionSGMBL
                                                   ItemValueResult alarmSeverity = itemValueResultCollection["AlarmSeverityCode"];
                                                   if (alarmIndex != null && alarmSeverity != null)
                                                   {
-                                                      EnumItemDefinition selectedEnum = _DeviceWidget.Device.GetEnumeration("AlarmSeverityCodeEnumeration").GetItemMatchingValue(alarmSeverity.Value);
+                                                      EnumerationDefinition severityEnumeration = _DeviceWidget.Device.GetEnumeration("AlarmSeverityCodeEnumeration");
+                                                      EnumItemDefinition selectedEnum = severityEnumeration != null ? severityEnumeration.GetItemMatchingValue(alarmSeverity.Value) : null;
+                                                      if (selectedEnum == null)
+                                                      {
+                                                          return;
+                                                      }
                                                       string alarmText = selectedItem.Text + " Severity is set to " + selectedEnum.Name;
                                                       StaticTextBlock alertSeverity = _DeviceWidget.GetControl("currentSeverity") as StaticTextBlock;
                                                       if (alertSeverity != null)
