@@ -61,6 +61,10 @@ namespace SOLRELIO.OrionSGMBL
                     float.TryParse(altusTemp.UserValue.ToString(), out TempOutput);
                 }
             }
+            else
+            {
+                return;
+            }
 
             Wizard.SetButtonState(MethodPageButtonState.UseResources);
 
