@@ -227,8 +227,8 @@ namespace SOLRELIO.DTM1600
                                     }
                                     else // the Read Offline failed
                                     {
-                                          // A read failure is only logged; the group is counted
-                                          // and the overall result can still be success.
+                                          // A read failure is logged and marks the download as
+                                          // failed; the group is still counted.
                                           StringBuilder errorMsg = new StringBuilder("Read Offline failed for the below Items.");
                                           foreach (Item item in offlineDownloadItems)
                                           {
@@ -236,6 +236,7 @@ namespace SOLRELIO.DTM1600
                                                 errorMsg.AppendLine(GetLocalizedString(vaDef.Label));
                                           }
                                           _Log.Error(string.Format("DownloadHandler::Start: {0}", errorMsg.ToString()));
+                                          writeFailed = true;
                                     }
 
                                     // Successfully Completed the current Sub trans.
