@@ -223,6 +223,7 @@ namespace SOLRELIO.DTM1600E
         /// <returns></returns>
         public bool PrepareToRelease()
         {
+            bool methodRunning = false;
             // Stays false whenever a method overlay is open, which tells the frame not to close
             // the DTM.
             bool reqToCloseDTM = false;
@@ -254,12 +255,17 @@ namespace SOLRELIO.DTM1600E
                             if (null != paraView && null != paraView.ViewModel && null != paraView.ViewModel.SelectedPopupLanucher && paraView.ViewModel.SelectedPopupLanucher is MethodOverlayWidget)
                             {
                                 _DPIUIApplication.Device.ShowUserDialog("res_MethodProgress", "res_ApplicationTitle", SOLRELIOMessageBoxButtons.OK, MessageBoxImage.Asterisk, SOLRELIOMessageBoxDefaultButton.Button4, false);
-                                // This return leaves only the lambda, so on the Invoke path
-                                // release goes on below even while a method is running.
+                                // This return leaves only the lambda, so the flag stops
+                                // release below while a method is running.
+                                methodRunning = true;
                                 return;
                             }
                         }
                     }));
+                    if (methodRunning)
+                    {
+                        return reqToCloseDTM;
+                    }
 
                 }
             }
@@ -338,6 +344,11 @@ namespace SOLRELIO.DTM1600E
         /// </summary>
         protected override void Dispose(bool disposable)
         {
+            if (!disposable)
+            {
+                base.Dispose(disposable);
+                return;
+            }
             if ((null != _CtrlHost && null != _CtrlHost.Child))
             {
                 if (_CtrlHost.Child.Dispatcher.CheckAccess())
