@@ -137,6 +137,27 @@ namespace SOLRELIO.DTM1600E
                     _Log.Error("DTM1600EDeviceFinder :: Find : Failed to read Device Type");
                 }
 
+                //Major Software Revision
+                itemResult = (from I in response where I.Name == "MajorSoftwareRevision" select I).FirstOrDefault();
+
+                if (null != itemResult)
+                {
+                    int divalue = -1;
+
+                    if (int.TryParse(itemResult.Value.ToString(), out divalue))
+                    {
+                        identity.MajorVersion = divalue;
+                    }
+                    else
+                    {
+                        _Log.Error(string.Format("DTM1600EDeviceFinder :: Find : Failed to convert Major Software Revision value {0} ", itemResult.Value.ToString()));
+                    }
+                }
+                else
+                {
+                    _Log.Error("DTM1600EDeviceFinder :: Find : Failed to read  Major Software Revision");
+                }
+
                 //Minor Software Revision
                 itemResult = (from I in response where I.Name == "MinorSoftwareRevision" select I).FirstOrDefault();
 
