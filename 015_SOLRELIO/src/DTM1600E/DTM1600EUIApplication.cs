@@ -95,6 +95,7 @@ namespace SOLRELIO.DTM1600E
             // The resource provider is loaded before the device is created because it is assigned
             // to the device after initialization.
             LoadResourceProvider();
+            result = false;
 
             DeviceDefinition deviceDeviceDefinition = DeviceRegistry.GetDeviceDefinition(_DeviceTag);
 
