@@ -75,6 +75,12 @@ namespace SOLRELIO.Modbus
                     // The status of the last failing item is kept as the overall result. If no
                     // item fails, the result stays Good.
                     BitCompositeIntegerCommandDefinition definition = _DataSource.ModbusConfiguration.GetDataItemDefinition(item.Name) as BitCompositeIntegerCommandDefinition;
+                    if (definition == null)
+                    {
+                        value = new ItemValueResult() { StatusCode = StatusCode.Bad.Code, Name = item.Name };
+                        readResult = StatusCode.Bad;
+                        continue;
+                    }
                     value = GetItemValueResult(definition);
                     diagnosticInfo.StatusCode = value.StatusCode;
 
@@ -109,16 +115,17 @@ namespace SOLRELIO.Modbus
             //Run through each of the expression
             foreach (OrExprDefinition elementDefinition in compositeIntDataItemDef.Children)
             {
-                // An expression that fails yields a null Value and adds no bit. Every later bit
-                // then moves down one position in the integer.
+                // An expression that fails yields a null Value, and the whole item is then
+                // reported as Bad.
                 valueResult = this.RunExpression(elementDefinition);
-                if (valueResult != null && valueResult.Value != null)
+                if (valueResult == null || valueResult.Value == null)
                 {
-                    BitItemDefinition bitIntDataDefinition = new BitItemDefinition();
-                    bitIntDataDefinition.Name = elementDefinition.Name;
-                    bitIntDataDefinition.Value = valueResult.Value.ToString();
-                    compositeIntDataItemDef.BitItemDefinitions.Add(bitIntDataDefinition);
+                    return new ItemValueResult() { StatusCode = StatusCode.Bad.Code, Name = compositeIntDataItemDef.Name };
                 }
+                BitItemDefinition bitIntDataDefinition = new BitItemDefinition();
+                bitIntDataDefinition.Name = elementDefinition.Name;
+                bitIntDataDefinition.Value = valueResult.Value.ToString();
+                compositeIntDataItemDef.BitItemDefinitions.Add(bitIntDataDefinition);
             }
 
             valueResult= GetCompositeDataItemValueResult(compositeIntDataItemDef);
