@@ -102,13 +102,18 @@ namespace SOLRELIO.Modbus
                     }
                 }
 
-                // One write per distinct register. The returned status and the item result reflect
-                // the last write only.
+                // One write per distinct register. Writing stops at the first failed write, whose
+                // status is returned; otherwise the status and item result reflect the last write.
                 foreach (ModbusItemValue item in modbusItemValues)
                 {
                     sc = _DataSource.Write(context, item, out modbusItemResult, out diagnosticInfo);
 
                     result.StatusCode = modbusItemResult.StatusCode;
+
+                    if (!StatusCode.IsGood(sc))
+                    {
+                        break;
+                    }
                 }
                 if (!StatusCode.IsGood(sc))
                 {
