@@ -88,12 +88,15 @@ namespace SOLRELIO.Modbus
                     else
                     {
                         _Log.Error(String.Format("BitStateItemReadCommand::Read: ModbusStateDataItemDefinition is not defined for {0}", item.Name));
+                        itemValResult = new ItemValueResult() { StatusCode = StatusCode.Bad.Code, Name = item.Name };
                     }
 				}
 				catch (ConfigurationException cfgErr)
 				{
 					_Log.Exception("Failed to Configure BitStateItemReadCommand", cfgErr);
                     // itemValResult is still null here when the definition lookup itself throws.
+                    if (itemValResult == null)
+                        itemValResult = new ItemValueResult() { Name = item.Name };
                     itemValResult.StatusCode = cfgErr.StatusCode;
                     info = cfgErr.DiagnosticInfo;
 				}
