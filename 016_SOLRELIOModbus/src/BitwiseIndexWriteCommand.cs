@@ -125,6 +125,9 @@ namespace SOLRELIO.Modbus
                     "BitwiseIndexWriteCommand::",
                     "Write: ",
                     "Read item " + commandDefn.Name + " before Write is failed "));
+
+                    if (StatusCode.IsGood(serverStatusCode))
+                        serverStatusCode = StatusCode.Bad;
                 }
             }
             catch (ConfigurationException e)
