@@ -97,10 +97,11 @@ namespace SOLRELIO.Modbus
                 try
                 {
                     // The "as" cast gives null for an item that is not a composite integer, and
-                    // GetItemValueResult then dereferences it, so such names must not reach this
-                    // command.
+                    // such an item gets a Bad result.
                     var compiDataItemDef = _DataSource.ModbusConfiguration.GetDataItemDefinition(itemToRead.Name) as CompositeIntegerCommandDefinition;
-                    iResult = GetItemValueResult(compiDataItemDef);
+                    iResult = compiDataItemDef != null
+                        ? GetItemValueResult(compiDataItemDef)
+                        : new ItemValueResult { StatusCode = (StatusCode)StatusCode.Bad.Code, Name = itemToRead.Name };
                     info.StatusCode = iResult.StatusCode;
                     if (StatusCode.IsError(iResult.StatusCode))
                     {
