@@ -96,14 +96,17 @@ namespace SOLRELIO.Modbus
                     }
                 }
 
-                // Each register is written once even when several bit fields share it. The
-                // returned code and result come from the last write, so an earlier failure can be
-                // overwritten by a later success.
+                // Each register is written once even when several bit fields share it. Writing
+                // stops at the first failed register, and its code and result are returned.
                 foreach (var modbusTagValue in modTagCollection)
                 {
                     //Write the registers
                     retcode = _DataSource.Write(context, modbusTagValue, out modResult, out diagnosticInfo);
                     result.StatusCode = modResult.StatusCode;
+                    if (!StatusCode.IsGood(retcode))
+                    {
+                        break;
+                    }
                 }
                 
                 if (!StatusCode.IsGood(retcode))
