@@ -78,9 +78,9 @@ namespace SOLRELIO.Modbus
                     {
                         modbusItem = new ModbusItemValue(modItemDefinition);
                         modTagCollection.Add(modbusItem);
-                        // The read results are matched to children by position, which lines up
-                        // only while each child has its own register in that same order.
-                        var itemData = regItemCollection[modBusRegCount].Value as byte[];
+                        // The read results are matched by position to the distinct registers,
+                        // in the order they are first used by the children.
+                        var itemData = regItemCollection[modBusRegCount++].Value as byte[];
                         if(itemData!=null)
                         {
                             modbusItem.Value = itemData.Reverse().ToArray();
@@ -110,6 +110,10 @@ namespace SOLRELIO.Modbus
                     // other byte that was read back.
                     if (byteItemDefinition.Length == 2)
                     {
+                        if (byteArr.Length < 2)
+                        {
+                            Array.Resize(ref byteArr, 2);
+                        }
                         registerValue = byteArr;
                     }
                     else if (byteArr != null)
@@ -122,14 +126,19 @@ namespace SOLRELIO.Modbus
                     // This advances by the child's byte Length, which matches characters only for
                     // one-byte text.
                     lengthWritten += byteItemDefinition.Length;
-                    modBusRegCount++;
                 }
 
                 foreach (var modbusTagValue in modTagCollection)
                 {
                     //Write the registers
-                    retcode = _DataSource.Write(context, modbusTagValue, out modResult, out diagnosticInfo);
-                    result.StatusCode = modResult.StatusCode;
+                    DiagnosticInfo writeInfo;
+                    var writeCode = _DataSource.Write(context, modbusTagValue, out modResult, out writeInfo);
+                    if (StatusCode.IsGood(retcode))
+                    {
+                        retcode = writeCode;
+                        diagnosticInfo = writeInfo;
+                        result.StatusCode = modResult.StatusCode;
+                    }
                 }
                 if (!StatusCode.IsGood(retcode))
                 {
