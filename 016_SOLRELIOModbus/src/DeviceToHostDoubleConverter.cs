@@ -21,9 +21,8 @@ namespace SOLRELIO.Modbus
         {
             byte[] bytes = new byte[(sizeof(double))];
             int i = (sizeof(double));
-            // The loop runs seven times, so it fills indexes 7 down to 1 and leaves bytes[0] at
-            // zero.
-            for (int j = 0; j < ((sizeof(double)) - 1); j++)
+            // The loop runs eight times, so it fills indexes 7 down to 0.
+            for (int j = 0; j < (sizeof(double)); j++)
             {
                 bytes[--i] = (byte)messageStream.ReadByte();
             }
