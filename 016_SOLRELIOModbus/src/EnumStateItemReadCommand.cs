@@ -77,9 +77,14 @@ namespace SOLRELIO.Modbus
                 try
                 {
                     // If the definition is missing or not an EnumStateCommandDefinition,
-                    // enumCommand is null and the next lines throw NullReferenceException, which
-                    // is not caught.
+                    // enumCommand is null and the item is reported with a bad status.
                     EnumStateCommandDefinition enumCommand = _DataSource.ModbusConfiguration.GetDataItemDefinition(item.Name) as EnumStateCommandDefinition;
+                    if (enumCommand == null)
+                    {
+                        _Log.Error(string.Format("EnumStateItemReadCommand::Read: EnumStateCommandDefinition is not found for {0}", item.Name));
+                        itemResult = new ItemValueResult() { StatusCode = StatusCode.Bad.Code, Name = item.Name };
+                        continue;
+                    }
                     /* Get the value and convert it to an enum value */
                     itemResult = GetItemValueResult(enumCommand);
 
@@ -106,6 +111,8 @@ namespace SOLRELIO.Modbus
                 {
                     _Log.Exception("Error while Configuring", cmException);
                     // If GetItemValueResult itself threw, itemResult is still null here.
+                    if (itemResult == null)
+                        itemResult = new ItemValueResult() { Name = item.Name };
                     itemResult.StatusCode = cmException.StatusCode;
                     diagnosticInfo = cmException.DiagnosticInfo;
                 }
