@@ -19,10 +19,10 @@ namespace SOLRELIO.Modbus
 
         public void Convert(ModbusItemValue modbusItem, ref MemoryStream memStream)
         {
-            //Assumption : String will not be more tahn length  
+            //String is truncated to length if longer
             var converted = new ASCIIEncoding().GetBytes(System.Convert.ToString(modbusItem.Value));
 
-            memStream.Write(converted, 0, converted.Length);
+            memStream.Write(converted, 0, Math.Min(converted.Length, modbusItem.Tag.Length));
             //will pad out with nulls
             if (converted.Length < modbusItem.Tag.Length)
             {
