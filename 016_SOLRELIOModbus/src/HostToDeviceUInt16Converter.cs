@@ -16,18 +16,11 @@ namespace SOLRELIO.Modbus
         }
         public void Convert(ModbusItemValue modbusItem, ref MemoryStream memStream)
         {
-            try
-            {
-                // Written big-endian. A conversion failure is swallowed and nothing is written, so
-                // the stream comes out empty for that item.
-                UInt16 converted = System.Convert.ToUInt16(modbusItem.Value);
-                memStream.WriteByte((byte)(converted >> 8));
-                memStream.WriteByte((byte)(converted & 0xFF));
-
-            }
-            catch (Exception)
-            { }
-                     
+            // Written big-endian. A conversion failure is passed on to the caller and nothing is
+            // written for that item.
+            UInt16 converted = System.Convert.ToUInt16(modbusItem.Value);
+            memStream.WriteByte((byte)(converted >> 8));
+            memStream.WriteByte((byte)(converted & 0xFF));
         }
     }
 }
