@@ -34,8 +34,8 @@ namespace SOLRELIO.DTM5700BL
                 return;
             }
 
-            // Buttons stay disabled until a valid reading is shown; early returns in the callback
-            // leave them disabled.
+            // Buttons stay disabled until the read completes; a failed read or a missing value
+            // re-enables them, while other early returns in the callback leave them disabled.
             Wizard.SetButtonState(MethodPageButtonState.AllDisabled);
 
             ItemCollection readItems = new ItemCollection();
@@ -60,6 +60,7 @@ namespace SOLRELIO.DTM5700BL
                 if (StatusCode.IsError(readResponse.Status))
                 {
                     _Log.Error("InputMeterMethod2  :: Enter : Read is Failed");
+                    Wizard.SetButtonState(MethodPageButtonState.AllEnabled);
                     return;
                 }
 
@@ -101,8 +102,12 @@ namespace SOLRELIO.DTM5700BL
                         }
                     }
 
-                    // Reached only when the value was present and displayed; a missing item leaves
-                    // the buttons disabled.
+                    // Reached when the value was present and displayed; a missing item re-enables
+                    // the buttons below.
+                    Wizard.SetButtonState(MethodPageButtonState.AllEnabled);
+                }
+                else
+                {
                     Wizard.SetButtonState(MethodPageButtonState.AllEnabled);
                 }
             });
