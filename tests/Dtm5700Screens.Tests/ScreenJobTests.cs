@@ -1,0 +1,62 @@
+using System;
+using System.Linq;
+using Shared;
+using SOLRELIO.Client;
+using SOLRELIO.Common;
+using SOLRELIO.Configuration;
+using SOLRELIO.Core;
+using SOLRELIO.DTM;
+using SOLRELIO.Localization;
+using SOLRELIO.UI;
+using SOLRELIO.Util;
+using Xunit;
+
+namespace Dtm5700Screens.Tests
+{
+    /// <summary>
+    /// Jobs of the 5700 screens followed as far as they run without WPF: a widget's mediators built by the type names of
+    /// its configuration on the widget's controller, as the control factory builds it, over the 5700 client device.
+    /// </summary>
+    public class ScreenJobTests
+    {
+        private const string PackageName = "SOLRELIO.DTM5700Package";
+
+        private static readonly ILogger Logger = new Logger(NLog.LogManager.GetLogger("Dtm5700Screens.Tests"));
+
+        static ScreenJobTests()
+        {
+            WpfStandIns.Install();
+        }
+
+        /// <summary>
+        /// Gas standard volume: once the user turns the switch off, an edit of another item of the widget (the flow
+        /// cutoff) leaves the density, cutoff and unit items disabled (GSVMediator).
+        /// </summary>
+        [Fact]
+        public void AnEditWhileGasStandardVolumeIsOffLeavesItsItemsDisabled()
+        {
+            DTMPackage package = new DTMPackage(new AssemblyPackageInformation(PackageName, "1.0.0.0", null, AppDomain.CurrentDomain.BaseDirectory), Logger);
+            DTMContainer container = new DTMContainer();
+            container.RegisterInstance<IDPIPackage>(package);
+            ClientFDADevice device = new ClientFDADevice(container, null, Logger) { ResourceProvider = new ResourceProvider(Logger) };
+            device.FDADeviceConfigurationPath = PackageName + "/FDADevice_V0.xml";
+            device.InitializeDeviceConfiguration();
+            DeviceConfiguration configuration = new DeviceConfiguration(new TypeLoader(package, Logger), Logger);
+            Assert.True(configuration.Load(package.GetFileAbsoultePath("UI5700.xml")));
+            WidgetDefinition widget = configuration.GetWidgetDefinition("GSVRefVolumeFlowRateWidgetSet");
+            string[] items = { "GSVDensityForCalculation", "GSVFlowCutOff", "GSVFlowRateUnitCode", "DensityUnitCode" };
+
+            using (WidgetController controller = new WidgetController(device) { Definition = widget })
+            {
+                foreach (ControlDefinition control in widget.GetElement("View").Children.Single().Children.OfType<ControlDefinition>())
+                    controller.GetOrCreateBindableDataItem(control.DataItem);
+                Assert.NotNull(controller.RegisterMediator(widget.GetElement("Mediators").GetElement("GSVMediator") as WidgetMediatorDefinition));
+                controller.SetUserValue("EnableGasStdVolCalcs", false);
+
+                controller.SetUserValue("GSVFlowCutOff", "0.5");
+
+                Assert.All(items, name => Assert.False(controller.GetItem(name).Enabled, name));
+            }
+        }
+    }
+}
