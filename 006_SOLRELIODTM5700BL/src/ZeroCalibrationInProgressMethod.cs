@@ -143,7 +143,7 @@ namespace SOLRELIO.DTM5700BL
 
             // The Elapsed event runs on a thread-pool thread, so subscribing is marshalled onto
             // the control's dispatcher thread.
-            if (_TextControl.Dispatcher.CheckAccess())
+            if (_TextControl == null || _TextControl.Dispatcher.CheckAccess())
             {
                 SubscribeWidgetParameters();
             }
@@ -162,8 +162,8 @@ namespace SOLRELIO.DTM5700BL
         private void SubscribeWidgetParameters()
         {
 
-            //values are null
-            if (Controller == null || Controller.Device == null || _TextControl == null)
+            // The text control may be missing; the event handler looks it up again on each event.
+            if (Controller == null || Controller.Device == null)
             {
                 _Log.Error("ZeroCalibrationInProgressMethod :: SubscribeWidgetParameters : Verification value is NULL.");
                 return;
