@@ -65,8 +65,12 @@ namespace SOLRELIO.DTM5700BL
             writePrimerItems.Add(modbusDataType);
             writePrimerItems.Add(modbusAddress);
             // This write selects the register that ModbusUInt16Value then reports, so it must come
-            // before the read. The status returned comes from the read alone.
-            base._HartDataSource.Write(context, writePrimerItems, out writeResultCollection, out diagnosticInfo);
+            // before the read. If it fails, its status is returned and no read is made.
+            status = base._HartDataSource.Write(context, writePrimerItems, out writeResultCollection, out diagnosticInfo);
+            if (StatusCode.IsError(status))
+            {
+                return status;
+            }
             readItems.Add(new Item("ModbusUInt16Value"));
 
             status = base._HartDataSource.Read(context, readItems, out readResult, out diagnosticInfo);
