@@ -84,8 +84,8 @@ namespace SOLRELIO.DTM5700BL
                     if (parameter != null)
                     {
                         firstDictionaryOfUncommonIndexCode.Add(parameter);
-                        continue;
                     }
+                    continue;
                 }
 
                 // A missing or non-numeric index puts the parameter in group 0.
@@ -145,8 +145,7 @@ namespace SOLRELIO.DTM5700BL
                     {
                         Int32.TryParse(paramTag.Value.ToString(), out tagIndex);
                     }
-                    if (index == tagIndex &&
-                        groupedParameters[index].Where(tag => tag.Name == paramTag.Name).FirstOrDefault() != null)
+                    if (index == tagIndex)
                     {
                         // The mapping runs both ways: a request field's group name leads to the
                         // requested item name, and the item name leads back to its group.
@@ -231,22 +230,29 @@ namespace SOLRELIO.DTM5700BL
                     }
                     else
                     {
-                        status = readStatus;
+                        if (StatusCode.IsGood(status))
+                        {
+                            status = readStatus;
+                        }
                         continue;
                     }
                 }
                 // Send Set.
                 _Response.Parameters = GetReadParameterCollection();
-                // The command is sent for every group whose read, if needed, succeeded; only the
-                // status of the last group is kept.
-                status = ExecuteCommand(context);
+                // The command is sent for every group whose read, if needed, succeeded; the first
+                // failing status is kept.
+                StatusCode groupStatus = ExecuteCommand(context);
+                if (StatusCode.IsGood(status))
+                {
+                    status = groupStatus;
+                }
             }
             foreach (SOLRELIO.Data.ItemValue itemToWrite in itemsToWrite)
             {
                 SOLRELIO.Data.ItemResult result = new ItemResult(new SOLRELIO.Data.ItemIdentifier(itemToWrite.Name));
 
 
-                // Every written item gets the same status, taken from the last Set sent.
+                // Every written item gets the same status, the first failure of any group or Good.
                 result.StatusCode = status;
                 results.Add(result);
             }
