@@ -48,7 +48,7 @@ namespace SOLRELIO.DTM5700BL
             else if (OperationDefinition.Name == "StopTotalizer1Operation")
             {
                 // Stop Totalizer 1
-                requestObjects.Add(new ItemValue("Totalizer1Stop", false));
+                requestObjects.Add(new ItemValue("Totalizer1Stop", true));
             }
             else if (OperationDefinition.Name == "StartTotalizer2Operation")
             {
@@ -58,7 +58,7 @@ namespace SOLRELIO.DTM5700BL
             else if (OperationDefinition.Name == "StopTotalizer2Operation")
             {
                 // Stop Totalizer 2
-                requestObjects.Add(new ItemValue("Totalizer2Stop", false));
+                requestObjects.Add(new ItemValue("Totalizer2Stop", true));
             }
             else if (OperationDefinition.Name == "StartTotalizer3Operation")
             {
@@ -68,7 +68,7 @@ namespace SOLRELIO.DTM5700BL
             else if (OperationDefinition.Name == "StopTotalizer3Operation")
             {
                 // Stop Totalizer 3
-                requestObjects.Add(new ItemValue("Totalizer3Stop", false));
+                requestObjects.Add(new ItemValue("Totalizer3Stop", true));
             }
             else if (OperationDefinition.Name == "StartTotalizer4Operation")
             {
@@ -78,7 +78,7 @@ namespace SOLRELIO.DTM5700BL
             else if (OperationDefinition.Name == "StopTotalizer4Operation")
             {
                 // Stop Totalizer 4
-                requestObjects.Add(new ItemValue("Totalizer4Stop", false));
+                requestObjects.Add(new ItemValue("Totalizer4Stop", true));
             }
             else if (OperationDefinition.Name == "StartTotalizer5Operation")
             {
@@ -88,7 +88,7 @@ namespace SOLRELIO.DTM5700BL
             else if (OperationDefinition.Name == "StopTotalizer5Operation")
             {
                 // Stop Totalizer 5
-                requestObjects.Add(new ItemValue("Totalizer5Stop", false));
+                requestObjects.Add(new ItemValue("Totalizer5Stop", true));
             }
             else if (OperationDefinition.Name == "StartTotalizer6Operation")
             {
@@ -98,7 +98,7 @@ namespace SOLRELIO.DTM5700BL
             else if (OperationDefinition.Name == "StopTotalizer6Operation")
             {
                 // Stop Totalizer 6
-                requestObjects.Add(new ItemValue("Totalizer6Stop", false));
+                requestObjects.Add(new ItemValue("Totalizer6Stop", true));
             }
             else if (OperationDefinition.Name == "StartTotalizer7Operation")
             {
@@ -108,7 +108,7 @@ namespace SOLRELIO.DTM5700BL
             else if (OperationDefinition.Name == "StopTotalizer7Operation")
             {
                 // Stop Totalizer 7
-                requestObjects.Add(new ItemValue("Totalizer7Stop", false));
+                requestObjects.Add(new ItemValue("Totalizer7Stop", true));
             }
             else
             {
