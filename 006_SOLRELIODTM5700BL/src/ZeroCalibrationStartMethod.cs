@@ -86,6 +86,10 @@ namespace SOLRELIO.DTM5700BL
         /// </summary>
         private void OnTimerElapsed(object sender, ElapsedEventArgs e)
         {
+            if (sender != _Timer)
+            {
+                return;
+            }
             _Timer.Stop();
             _Timer.Dispose();
             _Timer = null;
@@ -115,6 +119,13 @@ namespace SOLRELIO.DTM5700BL
         public override void OnCancel(LoadCancelCallback callback)
         {
             base.OnCancel(callback);
+            System.Timers.Timer timer = _Timer;
+            _Timer = null;
+            if (timer != null)
+            {
+                timer.Stop();
+                timer.Dispose();
+            }
             Wizard.IsMethodAborted = false;
             Wizard.RemoveCurrentMethodPath();
             Wizard.AddMethodPath("CancelFlow");
