@@ -71,6 +71,10 @@ namespace SOLRELIO.DTM5700BL
                         // becomes a label.
                         foreach (var resultItem in new string[] { "Totalizer8InvDevicelabel", "Totalizer9InvDevicelabel", "Totalizer10InvDevicelabel", "Totalizer11InvDevicelabel" })
                         {
+                            if (readResponse.ResultCollection[resultItem].Value == null)
+                            {
+                                continue;
+                            }
                             switch (resultItem)
                             {
                                 case "Totalizer8InvDevicelabel":
@@ -159,6 +163,10 @@ namespace SOLRELIO.DTM5700BL
                     {
                         foreach (var resultItem in new string[] { "Totalizer8InvDevicelabel", "Totalizer9InvDevicelabel", "Totalizer10InvDevicelabel", "Totalizer11InvDevicelabel" })
                         {
+                            if (readResponse.ResultCollection[resultItem].Value == null)
+                            {
+                                continue;
+                            }
                             switch (resultItem)
                             {
                                 case "Totalizer8InvDevicelabel":
