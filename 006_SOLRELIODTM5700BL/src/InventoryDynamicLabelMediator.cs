@@ -87,6 +87,10 @@ namespace SOLRELIO.DTM5700BL
                         foreach (var resultItem in new string[] { "Totalizer8InvDevicelabel", "Totalizer9InvDevicelabel", "Totalizer10InvDevicelabel",
                                                                   "Totalizer11InvDevicelabel", "Totalizer12InvDevicelabel", "Totalizer13InvDevicelabel", "Totalizer14InvDevicelabel"})
                         {
+                            if (readResponse.ResultCollection[resultItem].Value == null)
+                            {
+                                continue;
+                            }
                             switch (resultItem)
                             {
                                 case "Totalizer8InvDevicelabel":
@@ -211,6 +215,10 @@ namespace SOLRELIO.DTM5700BL
                         foreach (var resultItem in new string[] { "Totalizer8InvDevicelabel", "Totalizer9InvDevicelabel", "Totalizer10InvDevicelabel",
                                                                   "Totalizer11InvDevicelabel", "Totalizer12InvDevicelabel", "Totalizer13InvDevicelabel", "Totalizer14InvDevicelabel"})
                         {
+                            if (readResponse.ResultCollection[resultItem].Value == null)
+                            {
+                                continue;
+                            }
                             switch (resultItem)
                             {
                                 case "Totalizer8InvDevicelabel":
