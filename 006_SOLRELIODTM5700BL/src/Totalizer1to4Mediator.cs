@@ -190,11 +190,14 @@ namespace SOLRELIO.DTM5700BL
                 {
                     foreach (var item in new string[] { "Totalizer1Devicelabel", "Totalizer2Devicelabel", "Totalizer3Devicelabel", "Totalizer4Devicelabel" })
                     {
+                        if (readResponse.ResultCollection[item].Value == null)
+                        {
+                            continue;
+                        }
                         switch (item)
                         {
                             case "Totalizer1Devicelabel":
-                                // ToString would throw if a result Value were null; only the
-                                // collection's keys are checked above.
+                                // A result whose Value is null is skipped before this switch.
                                 string label = readResponse.ResultCollection[item].Value.ToString().Trim();
                                 SetDynamicLabel(label, "ConfigTotalizer1");
                                 break;
