@@ -178,11 +178,14 @@ namespace SOLRELIO.DTM5700BL
                 {
                     foreach (var item in new string[] { "Totalizer5Devicelabel", "Totalizer6Devicelabel", "Totalizer7Devicelabel" })
                     {
+                        if (readResponse.ResultCollection[item].Value == null)
+                        {
+                            continue;
+                        }
                         switch (item)
                         {
                             case "Totalizer5Devicelabel":
-                                // A null result Value would throw at ToString; only key presence
-                                // is checked.
+                                // A result whose Value is null is skipped before this switch.
                                 string label = readResponse.ResultCollection[item].Value.ToString().Trim();
                                 SetDynamicLabel(label, "ConfigTotalizer5");
                                 break;
