@@ -65,11 +65,14 @@ namespace SOLRELIO.DTM5700BL
                 {
                     foreach (var item in new string[] { "Totalizer1Devicelabel", "Totalizer2Devicelabel", "Totalizer3Devicelabel", "Totalizer4Devicelabel" })
                     {
+                        if (readResponse.ResultCollection[item].Value == null)
+                        {
+                            continue;
+                        }
                         switch (item)
                         {
                             case "Totalizer1Devicelabel":
-                                // ToString throws if the returned Value is null; only the presence
-                                // of each key is checked.
+                                // A result whose Value is null is skipped before this switch.
                                 string label = readResponse.ResultCollection[item].Value.ToString().Trim();
                                 SetDynamicLabel(label, "ConfigTotalizer1");
                                 break;
@@ -136,6 +139,10 @@ namespace SOLRELIO.DTM5700BL
                 {
                     foreach (var item in new string[] { "Totalizer1Devicelabel", "Totalizer2Devicelabel", "Totalizer3Devicelabel", "Totalizer4Devicelabel" })
                     {
+                        if (readResponse.ResultCollection[item].Value == null)
+                        {
+                            continue;
+                        }
                         switch (item)
                         {
                             case "Totalizer1Devicelabel":
