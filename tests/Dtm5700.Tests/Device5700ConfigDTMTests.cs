@@ -17,6 +17,12 @@ namespace Dtm5700.Tests
 {
     public class Device5700ConfigDTMTests
     {
+        static Device5700ConfigDTMTests()
+        {
+            // The screen operation tests load the widgets: the stand-ins go in before any DTM code loads.
+            Shared.WpfStandIns.Install();
+        }
+
         [Fact]
         public void SavedDtmLoadsWithItsUploadFlag()
         {
