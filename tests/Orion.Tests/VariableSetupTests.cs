@@ -33,7 +33,8 @@ namespace Orion.Tests
 
         /// <summary>
         /// Typing U.S. customary (0) into TemperatureUnitCode reaches PVUnitUpdateMediators, which reads the ten range
-        /// values again from the device and shows them converted to Fahrenheit, to be written.
+        /// values again from the device and shows them converted to Fahrenheit, to be written; the minimum spans are
+        /// temperature differences and are only scaled.
         /// </summary>
         [Fact]
         public void ATemperatureUnitChangeReadsTheTenRangesAgainAndConvertsThem()
@@ -55,7 +56,7 @@ namespace Orion.Tests
 
                 Assert.True(SpinWait.SpinUntil(() => Ranges.All(r => controller.GetItem(r).IsHot), 10000));
                 foreach (string range in Ranges)
-                    Assert.Equal(212.0, Convert.ToDouble(controller.GetValue(range)), 3);
+                    Assert.Equal(range.EndsWith("MinimumSpan") ? 180.0 : 212.0, Convert.ToDouble(controller.GetValue(range)), 3);
             }
         }
     }
