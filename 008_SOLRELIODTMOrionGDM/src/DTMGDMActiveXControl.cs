@@ -152,7 +152,7 @@ namespace SOLRELIO.DTMOrionGDM
             {
                 _DPIUIApplication.OnLanguageChanged(languageID);
             }
-            else
+            else if (_Log != null)
             {
                 _Log.Error("DTMGDMActiveXControl::OnLanguageChanged: DPIUIApplication pointer is NULL.");
             }
@@ -313,7 +313,8 @@ namespace SOLRELIO.DTMOrionGDM
             }
            // The result is appended directly to the text, for example
            // "DTMGDMActiveXControl::PrepareToReleaseTrue".
-           _Log.LeaveBlockMessage(string.Concat("DTMGDMActiveXControl::PrepareToRelease" + retVal));
+           if (_Log != null)
+               _Log.LeaveBlockMessage(string.Concat("DTMGDMActiveXControl::PrepareToRelease" + retVal));
             return retVal;
         }
 
