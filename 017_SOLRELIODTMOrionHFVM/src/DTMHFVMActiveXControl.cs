@@ -131,7 +131,7 @@ namespace SOLRELIO.DTMOrionHFVM
             {
                 _DPIUIApplication.OnLanguageChanged(languageID);
             }
-            else
+            else if (_Log != null)
             {
                 _Log.Error("DTMHFVMActiveXControl::OnLanguageChanged: DPIUIApplication pointer is NULL.");
             }
@@ -311,8 +311,10 @@ namespace SOLRELIO.DTMOrionHFVM
                 // containerHost stays null when no WPF host was ever created.
                 returnValue = _ActiveXHelper.PrepareToRelease(containerHost);
             }
-            // Logs the outcome of every release attempt that reaches this point.
-            _Log.LeaveBlockMessage("DTMHFVMActiveXControl::PrepareToRelease" + returnValue.ToString());
+            // Logs the outcome of every release attempt that reaches this point, once Init has created
+            // the logger.
+            if (_Log != null)
+                _Log.LeaveBlockMessage("DTMHFVMActiveXControl::PrepareToRelease" + returnValue.ToString());
             return returnValue;
         }
         #endregion
