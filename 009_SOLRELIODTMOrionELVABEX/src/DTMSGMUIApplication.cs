@@ -128,7 +128,7 @@ namespace SOLRELIO.DTMOrionELVABEX
             if (deviceDefinition == null)
             {
                 _Log.Error("DTMUIApplication::BuildDevice: DeviceDefinition is NULL");
-                return isBuild;
+                return false;
             }
 
             string deviceType = deviceDefinition.UIDeviceDefinition.Type;
@@ -144,14 +144,14 @@ namespace SOLRELIO.DTMOrionELVABEX
             if (_TypeLoader == null)
             {
                 _Log.Error("DTMUIApplication :: BuildDevice: TypeLoader Object is NULL");
-                return isBuild;
+                return false;
             }
             _TypeLoader.LoadFrom(deviceType, out deviceidtype, out deviceAssembly);
 
             if(deviceidtype == null)
             {
                 _Log.Error("DTMUIApplication :: BuildDevice: deviceType Object is NULL");
-                return isBuild;
+                return false;
             }
             // A null Container is only logged here, so the RegisterInstance call below then
             // throws.
