@@ -57,8 +57,8 @@ namespace SOLRELIO.DTMOrionHFVM
         /// <returns></returns>
         public override bool BuildDevice()
         {
-            // This starts as true, so the result stays true when no DTM object exists and neither
-            // build path runs.
+            // This starts as true; when no DTM object exists and neither build path runs, the
+            // missing device below turns it to false.
             bool returnValue = true;
             NamedProperties properties = new NamedProperties();
             // The connection type is set on the data source before the device is built, because
@@ -83,8 +83,11 @@ namespace SOLRELIO.DTMOrionHFVM
                     returnValue = base.BuildDevice();
             }
             // This runs after either build path and replaces the control factory set inside
-            // BuildDevice(string). If no build ran, _Device may be null at this point.
-            _Device.ControlFactory = new DtmDeviceControlFactory(_Log);
+            // BuildDevice(string). If no build ran, _Device is null and the build has failed.
+            if (returnValue && _Device != null)
+                _Device.ControlFactory = new DtmDeviceControlFactory(_Log);
+            else
+                returnValue = false;
             if (!returnValue)
                 _Log.Error(string.Format("DTMHFVMUIApplication::BuildDevice: BuildDevice Operation is Failed, returning false."));
             return returnValue;
@@ -118,7 +121,7 @@ namespace SOLRELIO.DTMOrionHFVM
             if (deviceDefinition == null)
             {
                 _Log.Error(string.Format("DTMUIApplication::BuildDevice: DeviceDefinition is NULL"));
-                return returnValue;
+                return false;
             }
             var applicationName = deviceDefinition.UIDeviceDefinition.Type;
             var deviceConfigPath = deviceDefinition.UIDeviceDefinition.ConfigurationPath;
@@ -132,7 +135,7 @@ namespace SOLRELIO.DTMOrionHFVM
             if (_TypeLoader == null)
             {
                 _Log.Error(string.Format("DTMUIApplication :: BuildDevice: TypeLoader Object is NULL"));
-                return returnValue;
+                return false;
             }
 
             // The type is loaded by the name given in the UI definition. A null type stops the
@@ -141,7 +144,7 @@ namespace SOLRELIO.DTMOrionHFVM
             if (deviceType == null)
             {
                 _Log.Error(string.Format("DTMUIApplication :: BuildDevice: deviceType Object is NULL"));
-                return returnValue;
+                return false;
             }
             // A null container is only logged here. Execution continues and reaches the
             // registration calls below.
