@@ -122,8 +122,10 @@ namespace SOLRELIO.DTMOrion
                             }
                         }
                         // The response text is taken from the first result only, even when several
-                        // items failed.
-                        sbErrMsg.AppendLine(Controller.Device.ResourceProvider.GetString("res_Response") + " : " + Controller.Device.ResourceProvider.GetString(writeCompleted.ResultCollection.FirstOrDefault().StatusCode.Message));
+                        // items failed; an empty result collection adds no response line.
+                        Data.ItemResult firstResult = writeCompleted.ResultCollection.FirstOrDefault();
+                        if (firstResult != null)
+                            sbErrMsg.AppendLine(Controller.Device.ResourceProvider.GetString("res_Response") + " : " + Controller.Device.ResourceProvider.GetString(firstResult.StatusCode.Message));
                         Controller.Device.ShowUserDialog(sbErrMsg.ToString(), "res_ApplicationTitle", SOLRELIOMessageBoxButtons.OK, MessageBoxImage.Hand, SOLRELIOMessageBoxDefaultButton.Button1, true);
                         if (Controller.ParentWindow != null)
                         {
