@@ -52,10 +52,8 @@ namespace SOLRELIO.DTMOrion
 
             _Device.ReadAsync(new OperationContext { Priority = 0 }, icol, delegate (ReadResponse readResponse)
             {
-                // Initialized and notified before the value is assigned, so a listener reacting at
-                // once may still read -1.
-                _IsInitialized = true;
-                OnFeatureChanged(_FeatureName);
+                // Initialized and notified once the read has been handled, so a listener reacting
+                // at once reads the new value.
                 if (StatusCode.IsGood(readResponse.Status))
                 {
                     if (readResponse.ResultCollection != null)
@@ -76,6 +74,8 @@ namespace SOLRELIO.DTMOrion
                 {
                     _Log.Error("IsCalTypeEnabled :: Initialize : feature read failed.");
                 }
+                _IsInitialized = true;
+                OnFeatureChanged(_FeatureName);
 
 
                 IVariable v = _Device.GetOrCreateVariable("ActiveCalibration");
