@@ -84,8 +84,6 @@ namespace SOLRELIO.DTMOrion
             _Device.ReadAsync(new OperationContext() { Priority = OperationPriority.Low }, dataCollection,
                 new SOLRELIO.Client.DeviceReadCallback(delegate(ReadResponse readResposne)
                 {
-                    _IsInitialized = true;
-                    this.OnFeatureChanged(_FeatureName);
                     if (StatusCode.IsGood(readResposne.Status) && readResposne.ResultCollection != null)
                     {
                         UpdateChannelValues(readResposne.ResultCollection);
@@ -94,6 +92,8 @@ namespace SOLRELIO.DTMOrion
                     {
                         _Log.Error("ChannelAssignmentFeature:: feature read failed.");
                     }
+                    _IsInitialized = true;
+                    this.OnFeatureChanged(_FeatureName);
                     foreach (var channel in Channels)
                     {
                         IVariable valueContainer = _Device.GetOrCreateVariable(channel);
