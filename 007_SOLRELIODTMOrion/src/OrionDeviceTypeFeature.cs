@@ -69,8 +69,6 @@ namespace SOLRELIO.DTMOrion
             _Device.ReadAsync(new OperationContext() { Priority = OperationPriority.Low }, dataCollection,
                 new DeviceReadCallback(delegate(ReadResponse readResponse)
                 {
-                    _IsInitialized = true;
-                    this.OnFeatureChanged(_FeatureName);
                     if (StatusCode.IsGood(readResponse.Status) && readResponse.ResultCollection != null)
                     {
                         UpdateResult(readResponse.ResultCollection);
@@ -79,6 +77,8 @@ namespace SOLRELIO.DTMOrion
                     {
                         _Log.Error("OrionDeviceTypeFeature :: Initialize : feature read failed.");
                     }
+                    _IsInitialized = true;
+                    this.OnFeatureChanged(_FeatureName);
                     // After the initial read, GasMeasurementType is tracked through the
                     // ELVABEXDeviceSelect variable and not the GasMeasurementType item.
                     IVariable gasMeasurementTypeContainer = _Device.GetOrCreateVariable("ELVABEXDeviceSelect");
