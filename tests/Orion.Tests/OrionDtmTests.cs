@@ -165,6 +165,25 @@ namespace Orion.Tests
             }
         }
 
+        /// <summary>
+        /// The calibration type feature is on only for calibration type 3: after the device reports 3, writing type 1
+        /// turns it off.
+        /// </summary>
+        [Fact]
+        public void TheCalibrationTypeFeatureIsOnOnlyForType3()
+        {
+            using (var frame = OrionFrame.Elvabex("var.CalibrationType=3"))
+            {
+                frame.Start();
+                Assert.True(frame.Session.Connect());
+                var dtm = (ISGMDeviceDtm)frame.Session.Dtm;
+                Assert.True(SpinWait.SpinUntil(() => dtm.IsAllFeaturesInitialized(1231), 10000));
+                Assert.True(dtm.IsFeatureEnabled(1231, "IsCalTypeEnabled"));
+                Assert.Equal("Good", frame.Write("CalibrationType", "1")["CalibrationType"]);
+                Assert.False(dtm.IsFeatureEnabled(1231, "IsCalTypeEnabled"));
+            }
+        }
+
         [Fact]
         public void GdmRefusesAForkBoard()
         {
