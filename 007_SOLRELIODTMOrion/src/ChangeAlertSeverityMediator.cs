@@ -180,6 +180,12 @@ namespace SOLRELIO.DTMOrion
                                 _SeverityControl.DataContext = _SeverityControl;
                             }
                         }
+                        else
+                        {
+                            (_SeverityControl.DataItem as EnumDataItem).Enumeration = _SeverityEnumeration;
+                            _SeverityControl.DataContext = null;
+                            _SeverityControl.DataContext = _SeverityControl;
+                        }
 
                         //To change the Severity value on Alert Index change. 
                         ItemValueCollection writeItemCollEnumChange = new ItemValueCollection();
