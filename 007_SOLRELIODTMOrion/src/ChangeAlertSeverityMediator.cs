@@ -224,7 +224,9 @@ namespace SOLRELIO.DTMOrion
                                 if (itemAlaCode != null && itemSeverity != null)
                                 {
                                     EnumerationDefinition enumDef = _DeviceWidget.Device.GetEnumeration("AlarmSeverityCodeEnumeration");
-                                    EnumItemDefinition enumItemDef = enumDef.GetItemMatchingValue(itemSeverity.Value);
+                                    EnumItemDefinition enumItemDef = enumDef != null ? enumDef.GetItemMatchingValue(itemSeverity.Value) : null;
+                                    if (enumItemDef == null)
+                                        return;
 
                                     // The severity name comes from the device enumeration
                                     // definition that matches the read value.
