@@ -71,7 +71,9 @@ namespace SOLRELIO.DTMOrion
                         if (itemAlaCode != null && itemSeverity != null)
                         {
                             EnumerationDefinition enumDef = _DeviceWidget.Device.GetEnumeration("AlarmSeverityCodeEnumeration");
-                            EnumItemDefinition enumItemDef = enumDef.GetItemMatchingValue(itemSeverity.Value);
+                            EnumItemDefinition enumItemDef = enumDef != null ? enumDef.GetItemMatchingValue(itemSeverity.Value) : null;
+                            if (enumItemDef == null)
+                                return;
 
                             // Uses the selected item's display text, not the label from the alert
                             // enumeration.
@@ -124,8 +126,8 @@ namespace SOLRELIO.DTMOrion
                             EnumerationDefinition severtiyEnumDef = _DeviceWidget.Device.GetEnumeration("AlarmSeverityCodeEnumeration");
                             EnumerationDefinition alaIndEnumDef = _DeviceWidget.Device.GetEnumeration("AlertIndexCodeEnumeration");
 
-                            EnumItemDefinition severityEnumItemDef = severtiyEnumDef.GetItemMatchingValue(itemSeverity.Value);
-                            EnumItemDefinition alaIndEnumItemDef = alaIndEnumDef.GetItemMatchingValue(itemAlaCode.Value);
+                            EnumItemDefinition severityEnumItemDef = severtiyEnumDef != null ? severtiyEnumDef.GetItemMatchingValue(itemSeverity.Value) : null;
+                            EnumItemDefinition alaIndEnumItemDef = alaIndEnumDef != null ? alaIndEnumDef.GetItemMatchingValue(itemAlaCode.Value) : null;
 
                             if (severtiyEnumDef != null && alaIndEnumDef != null && severityEnumItemDef != null && alaIndEnumItemDef != null)
                             {
