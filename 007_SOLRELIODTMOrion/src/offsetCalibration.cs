@@ -40,8 +40,7 @@ namespace SOLRELIO.DTMOrion
             }
 
             DataItem AltusCompatibleTempCalOffset = Controller.GetItem("AltusCompatibleTempCalOffset");
-            // If the item is missing or has no value, TempOutput keeps its previous value, which
-            // starts at 0, and that value is written.
+            // If the item is missing or has no value, nothing is written and the page stays.
             if (AltusCompatibleTempCalOffset != null && AltusCompatibleTempCalOffset.Value != null)
             {
                 // Any invalid hot item blocks the write, but the message shown is this item's
@@ -65,6 +64,10 @@ namespace SOLRELIO.DTMOrion
                 // A UserValue that fails to parse writes 0, because TryParse sets its out value to
                 // 0 on failure.
                 float.TryParse(AltusCompatibleTempCalOffset.UserValue.ToString(), out TempOutput);
+            }
+            else
+            {
+                return;
             }
 
             // Only Cancel is enabled while the write is pending, which stops a second Next from
