@@ -56,13 +56,14 @@ namespace SOLRELIO.DTMOrion {
                                     DTMPopupWindow.SetForegroundWindow(parent);
                                 }
                             }
-                            // On failure the remaining pages are replaced by the abort flow, and
-                            // the method is flagged as custom-aborted.
+                            // On failure the remaining pages are replaced by the abort flow, the
+                            // method is flagged as custom-aborted and the callback moves on to it.
                             if(Wizard != null) {
                                 base.Leave();
                                 Wizard.RemoveAllPages();
                                 Wizard.IsCustomMethodAbort = true;
                                 Wizard.AddMethodPath("Process_Abort_Flow");
+                                callback.Invoke();
                             }
                         }
                     });
