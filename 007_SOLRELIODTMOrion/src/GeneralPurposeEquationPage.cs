@@ -57,12 +57,13 @@ namespace SOLRELIO.DTMOrion {
                                 }
                             }
                             // A failed write marks the method as custom-aborted and switches the
-                            // wizard to the abort flow. The callback is not invoked in this path.
+                            // wizard to the abort flow; the callback moves the wizard into it.
                             if(Wizard != null) {
                                 base.Leave();
                                 base.Wizard.RemoveAllPages();
                                 base.Wizard.IsCustomMethodAbort = true;
                                 base.Wizard.AddMethodPath("Process_Abort_Flow");
+                                callback.Invoke();
                             }
                         }
                     });
