@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using SOLRELIO.Client;
+using SOLRELIO.Common;
+using SOLRELIO.Controls;
+using SOLRELIO.Data;
+using SOLRELIO.Network;
+using SOLRELIO.UI;
+using Xunit;
+
+namespace OrionScreens.Tests
+{
+    /// <summary>
+    /// Next on the HFVM's general-purpose equation page (built by its type name as MethodWidget builds it) whose write of
+    /// the edited values fails: the page sets the abort path and goes on to it (the wizard moves on only through the
+    /// page's go-on; MethodWidget.btnNext_Click turns Next off until then).
+    /// </summary>
+    public class WizardAbortTests
+    {
+        public WizardAbortTests()
+        {
+            Shared.WpfStandIns.Install();
+        }
+
+        private class Steps : List<string>, IWizard
+        {
+            public bool IsMethodAborted { get; set; }
+            public bool IsCustomMethodAbort { get; set; }
+            public void AddMethodPath(string pathName) { Add(pathName); }
+            public void RemoveCurrentMethodPath() { }
+            public void RemoveMethodPath(string name) { }
+            public void RemovePage(string name) { }
+            public void RemoveAllPages() { }
+            public void SetButtonState(MethodPageButtonState state) { }
+        }
+
+        /// <summary>
+        /// The page's controller and its IO: edited values, none invalid, whose write answers Bad.
+        /// </summary>
+        private class FailingWrite : RealProxy
+        {
+            private readonly IDevice _Device = new RecordingDevice().Device;
+
+            public FailingWrite(Type proxied) : base(proxied)
+            {
+            }
+
+            public override IMessage Invoke(IMessage message)
+            {
+                IMethodCallMessage call = (IMethodCallMessage)message;
+                MethodInfo method = (MethodInfo)call.MethodBase;
+                object result = method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+                switch (method.Name)
+                {
+                    case "get_Device":
+                        result = _Device;
+                        break;
+                    case "get_IsDirty":
+                        result = true;
+                        break;
+                    case "get_AsyncIO":
+                        result = new FailingWrite(typeof(IAsyncIO)).GetTransparentProxy();
+                        break;
+                    case "WriteHotItemsAsync":
+                        ((DeviceWriteCallback)call.Args[1])(new WriteResponse(StatusCode.Bad, new ItemResultCollection(), new DiagnosticInfoCollection()));
+                        break;
+                }
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        [Fact]
+        public void AFailedEquationWriteGoesOnToTheAbortPath()
+        {
+            MethodWidgetDefinition wizard = (MethodWidgetDefinition)UIConfigurationTests.Load("SOLRELIO.OrionHFVMPackage", "UIConfiguration.xml").GetWidgetDefinition("UDCalculationMethod");
+            Type type = Type.GetType(((MethodPageDefinition)wizard.View.GetElement("GeneralPurposeEquationPage")).Type);
+            IMethodPage page = (IMethodPage)Activator.CreateInstance(type, UIConfigurationTests.Log);
+            Steps steps = new Steps();
+            page.Wizard = steps;
+            page.Controller = (IWidgetController)new FailingWrite(typeof(IWidgetController)).GetTransparentProxy();
+            page.OnNext(() => steps.Add("go on"));
+            Assert.Equal(new[] { "Process_Abort_Flow", "go on" }, steps.ToArray());
+        }
+    }
+}
