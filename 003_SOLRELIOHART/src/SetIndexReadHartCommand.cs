@@ -80,13 +80,23 @@ namespace SOLRELIO.HART
                         ItemResult writeResult = null;
                         DiagnosticInfo writeDiagnosticInfo = new DiagnosticInfo(0);
                         // The data type and starting address are written before ModbusDataValue is
-                        // read. Their write results are not checked.
-                        this._HartDataSource.Write(context, new ItemValue("ModbusOverHartDataType", GetDataTypeValue(variableDefinition.DataType)), out writeResult, out writeDiagnosticInfo);
-                        this._HartDataSource.Write(context, new ItemValue("ModbusOverHartStartingAddress", variableDefinition.Value), out writeResult, out writeDiagnosticInfo);
+                        // read. A failed write or read is returned without sending the command.
+                        sc = this._HartDataSource.Write(context, new ItemValue("ModbusOverHartDataType", GetDataTypeValue(variableDefinition.DataType)), out writeResult, out writeDiagnosticInfo);
+                        if (StatusCode.IsGood(sc))
+                        {
+                            sc = this._HartDataSource.Write(context, new ItemValue("ModbusOverHartStartingAddress", variableDefinition.Value), out writeResult, out writeDiagnosticInfo);
+                        }
 
-                        ItemValueResult ivr;
+                        ItemValueResult ivr = null;
                         DiagnosticInfo di;
-                        sc = this._HartDataSource.Read(context, new Item("ModbusDataValue"), out ivr, out di);
+                        if (StatusCode.IsGood(sc))
+                        {
+                            sc = this._HartDataSource.Read(context, new Item("ModbusDataValue"), out ivr, out di);
+                        }
+                        if (!StatusCode.IsGood(sc) || ivr == null)
+                        {
+                            return sc;
+                        }
                         // Convert.ToInt16 turns null into 0. A value outside -32768..32767 throws
                         // OverflowException.
                         parameter.Value = Convert.ToInt16(ivr.Value);
@@ -101,28 +111,30 @@ namespace SOLRELIO.HART
                 }
                 else if (parameter.Name == "PVCode_C54" || parameter.Name == "SVCode_C54" || parameter.Name == "TVCode_C54" || parameter.Name == "FVCode")
                 {
-                    ItemValueResult ivrPVCode_C54;
+                    ItemValueResult ivrPVCode_C54 = null;
                     DiagnosticInfo diPVCode_C54;
+                    StatusCode codeStatus = StatusCode.Good;
                     if (parameter.Name == "PVCode_C54")
                     {
-                        this._HartDataSource.Read(context, new Item("PVCode"), out ivrPVCode_C54, out diPVCode_C54);
-                        parameter.Value = ivrPVCode_C54.Value;
+                        codeStatus = this._HartDataSource.Read(context, new Item("PVCode"), out ivrPVCode_C54, out diPVCode_C54);
                     }
                     else if (parameter.Name == "SVCode_C54")
                     {
-                        this._HartDataSource.Read(context, new Item("SVCode"), out ivrPVCode_C54, out diPVCode_C54);
-                        parameter.Value = ivrPVCode_C54.Value;
+                        codeStatus = this._HartDataSource.Read(context, new Item("SVCode"), out ivrPVCode_C54, out diPVCode_C54);
                     }
                     else if (parameter.Name == "TVCode_C54")
                     {
-                        this._HartDataSource.Read(context, new Item("TVCode"), out ivrPVCode_C54, out diPVCode_C54);
-                        parameter.Value = ivrPVCode_C54.Value;
+                        codeStatus = this._HartDataSource.Read(context, new Item("TVCode"), out ivrPVCode_C54, out diPVCode_C54);
                     }
                     else if (parameter.Name == "FVCode")
                     {
-                        this._HartDataSource.Read(context, new Item(parameter.Name), out ivrPVCode_C54, out diPVCode_C54);
-                        parameter.Value = ivrPVCode_C54.Value;
+                        codeStatus = this._HartDataSource.Read(context, new Item(parameter.Name), out ivrPVCode_C54, out diPVCode_C54);
                     }
+                    if (!StatusCode.IsGood(codeStatus) || ivrPVCode_C54 == null)
+                    {
+                        return codeStatus;
+                    }
+                    parameter.Value = ivrPVCode_C54.Value;
                 }
                 else if (parameter.Name == "PVTransmitterCode" || parameter.Name == "ProcessVariableCode")
                 {
