@@ -108,7 +108,7 @@ namespace SOLRELIO.HART
             Dictionary<String, String> reqDict = new Dictionary<string, string>();
             Dictionary<String, String> apDict = new Dictionary<string, string>();
             ItemCollection itemsToRead = new ItemCollection();
-            // result keeps only the status of the last group's command.
+            // result keeps the first failing status, or Good when every group succeeds.
             foreach (int errorCode in dict.Keys)
             {
                 bool isItemPre = false;
@@ -217,13 +217,16 @@ namespace SOLRELIO.HART
                     }
                     else
                     {
-                        result = code;
+                        if (StatusCode.IsGood(result.Code))
+                            result = code;
                         continue;
                     }
                 }
 
                 _Response.Parameters = GetReadParameterCollection();
-                result = ExecuteCommand(context);
+                StatusCode commandResult = ExecuteCommand(context);
+                if (StatusCode.IsGood(result.Code))
+                    result = commandResult;
             }
             return result;
         }
