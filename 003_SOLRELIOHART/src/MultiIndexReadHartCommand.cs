@@ -151,8 +151,8 @@ namespace SOLRELIO.HART
                         }
                         else if (tag != null && tag.UseModbusOverHart==true)
                         {
-                            // Any failure in the two writes is ignored. If no data item definition
-                            // exists, the parameter is sent as 0.
+                            // A failure in the two writes or the read is returned without sending
+                            // the command. If no data item definition exists, the parameter is sent as 0.
                             param = new HartParameter(tag.Name, tag.Length, tag.DataType,0);
                             SOLRELIO.Common.StatusCode resultTemp = StatusCode.Good;
                             VariableDefinition def = _Configuration.GetDataItemDefinition(tag.Name);
@@ -160,19 +160,23 @@ namespace SOLRELIO.HART
                             {
                                 SOLRELIO.Data.ItemResult modbusResult = null;
                                 SOLRELIO.Common.DiagnosticInfo diagnosticInfo2 = new DiagnosticInfo(0);
-                                ((DataSource)this._HartDataSource).Write(
+                                resultTemp = ((DataSource)this._HartDataSource).Write(
                                     context, 
                                     new SOLRELIO.Data.ItemValue("ModbusOverHartDataType", GetDataTypeValue(def.DataType)), 
                                     out modbusResult, 
                                     out diagnosticInfo2);
-                                ((DataSource)this._HartDataSource).Write(
-                                    context, 
-                                    new SOLRELIO.Data.ItemValue("ModbusOverHartStartingAddress", def.Value), 
-                                    out modbusResult, 
-                                    out diagnosticInfo2);
+                                if (StatusCode.IsGood(resultTemp))
+                                    resultTemp = ((DataSource)this._HartDataSource).Write(
+                                        context, 
+                                        new SOLRELIO.Data.ItemValue("ModbusOverHartStartingAddress", def.Value), 
+                                        out modbusResult, 
+                                        out diagnosticInfo2);
                                 SOLRELIO.Data.ItemValueResult resultModbus = null;
                                 SOLRELIO.Common.DiagnosticInfo diagnosticInfo3 = null;
-                                resultTemp = ((DataSource)this._HartDataSource).Read(context, new SOLRELIO.Data.Item("ModbusDataValue"), out resultModbus, out diagnosticInfo3);
+                                if (StatusCode.IsGood(resultTemp))
+                                    resultTemp = ((DataSource)this._HartDataSource).Read(context, new SOLRELIO.Data.Item("ModbusDataValue"), out resultModbus, out diagnosticInfo3);
+                                if (!StatusCode.IsGood(resultTemp) || resultModbus == null)
+                                    return resultTemp;
                                 param.Value = Convert.ToInt16(resultModbus.Value);
                             }
                         }
