@@ -179,6 +179,22 @@ namespace Modbus.Tests
         }
 
         [Fact]
+        public void WritesATooLongStringIntoItsOwnRegistersOnly()
+        {
+            _Slave.SetHoldingRegisters(107, 0x1234);
+            Connect(1);
+            var itemsToWrite = new ItemValueCollection();
+            itemsToWrite.Add(new ItemValue("TagName", "FT-101-LONG"));
+            ItemResultCollection results;
+            DiagnosticInfoCollection diagnosticInfos;
+            StatusCode status = _DataSource.Write(new OperationContext(), itemsToWrite, out results, out diagnosticInfos);
+
+            // TagName is 8 bytes (registers 103-106); the rest of the text is cut off.
+            Assert.True(StatusCode.IsGood(status));
+            Assert.Equal(new ushort[] { 0x4654, 0x2D31, 0x3031, 0x2D4C, 0x1234 }, _Slave.GetHoldingRegisters(103, 5));
+        }
+
+        [Fact]
         public void ExceptionReplyComesBackAsBadStatus()
         {
             StartSlave(new ModbusTcpSlaveSettings { HoldingRegisterCount = 150 });
