@@ -40,8 +40,14 @@ namespace SOLRELIO.Modbus
                 {
                     // The first child of the command definition is taken as the root expression.
                     // If the definition is not a LogicalExpressionCommandDefinition, def is null
-                    // and the next line throws.
+                    // and the item gets a Bad result.
                     var def = _DataSource.ModbusConfiguration.GetDataItemDefinition(itemToRead.Name) as LogicalExpressionCommandDefinition;
+                    if (def == null)
+                    {
+                        resultItemValue = new ItemValueResult() { StatusCode = Common.StatusCode.Bad.Code, Name = itemToRead.Name };
+                        status = resultItemValue.StatusCode;
+                        continue;
+                    }
                     // Get expression
                     var expression = def.Children.ElementAtOrDefault(0) as ExpressionDefinition;
 
