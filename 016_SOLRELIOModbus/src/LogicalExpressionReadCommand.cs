@@ -88,8 +88,12 @@ namespace SOLRELIO.Modbus
                     LogicalExpressionCommandDefinition logicalExpressionCommandDefinition = _DataSource.ModbusConfiguration.GetDataItemDefinition(item.Name) 
                                                     as LogicalExpressionCommandDefinition;
                     
-                    // A missing or wrongly typed definition throws NullReferenceException here,
-                    // which only the finally block sees before it propagates.
+                    // A missing or wrongly typed definition gives a Bad result.
+                    if (logicalExpressionCommandDefinition == null)
+                    {
+                        result = new ItemValueResult { StatusCode = (StatusCode)StatusCode.Bad.Code, Name = item.Name };
+                        continue;
+                    }
                     ExpressionDefinition expressionDefinition = logicalExpressionCommandDefinition.Children.ElementAtOrDefault(0) as ExpressionDefinition;
                     result = RunExpression(expressionDefinition);
                     // update Name since it is missing.
@@ -101,6 +105,7 @@ namespace SOLRELIO.Modbus
                 {
                     _Log.Exception("Exception occured while calculating LogicalExpressionCommandDefinition", e);
                     diagnosticInfo = e.DiagnosticInfo;
+                    result = new ItemValueResult { StatusCode = e.StatusCode, Name = item.Name };
                 }
                 finally
                 {
