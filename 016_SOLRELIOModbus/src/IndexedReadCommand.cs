@@ -55,8 +55,9 @@ namespace SOLRELIO.Modbus
                     IndexCommandDefinition indexDefinition = _DataSource.ModbusConfiguration.GetDataItemDefinition(item.Name) as IndexCommandDefinition;
 
                     //get the index element relative to the selected choice
+                    // (none for a missing or wrongly typed definition, which keeps status 5100)
 
-                    ElementDefinition def = indexDefinition.GetElement("DataItem") as ElementDefinition;
+                    ElementDefinition def = indexDefinition == null ? null : indexDefinition.GetElement("DataItem") as ElementDefinition;
 
                     // A missing DataItem element is only logged. The item is still added with its
                     // initial status.
