@@ -64,8 +64,8 @@ namespace SOLRELIO.Common
         /// </summary>
         private void Initialize()
         {
-            // Every new identity gets the local host name and a fresh UID, so two identities built
-            // from the same data never share a UID unless one is assigned afterwards.
+            // Every new identity gets the local host name and a fresh UID; an identity built from a
+            // dictionary then keeps any UID and host name values that the dictionary holds.
             HostName = System.Net.Dns.GetHostName();
             UID = System.Guid.NewGuid();
         }
@@ -78,6 +78,11 @@ namespace SOLRELIO.Common
             : base(dictionary)
         {
             Initialize();
+            string value;
+            if (dictionary.TryGetValue("HOST", out value))
+                this["HOST"] = value;
+            if (dictionary.TryGetValue("UID", out value))
+                this["UID"] = value;
         }
 
         #endregion
