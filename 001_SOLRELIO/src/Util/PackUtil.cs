@@ -487,9 +487,10 @@ namespace SOLRELIO.Util
             switch (dataType)
             {
                 case "Bool":
-                    // Position -1 compares the whole first byte with 1. Otherwise it tests bit
-                    // Position (0-7) of that byte.
-                    param.Value = (param.Position == -1) ? dataBuffer[0] == 1 : GetBit(dataBuffer[0], param.Position);
+                    // Position -1 reads a four-byte buffer as the float PackCIP writes, non-zero
+                    // meaning true, and compares a shorter one's first byte with 1. Otherwise it
+                    // tests bit Position (0-7) of that byte.
+                    param.Value = (param.Position == -1) ? ((dataBuffer.Length >= 4) ? BitConverter.ToSingle(dataBuffer, 0) != 0f : dataBuffer[0] == 1) : GetBit(dataBuffer[0], param.Position);
                     break;
 
                 case "Byte":
