@@ -124,5 +124,12 @@ namespace Core.Tests
             Parameter text = new Parameter { DataType = "String", Length = 3 };
             Assert.Equal("ABC", PackUtil.UnpackCIP(new byte[] { 0x42, 0x41, 0x43 }, text, Log));
         }
+
+        [Fact]
+        public void PackUtil_CipWholeValueBoolReadsBackTrue()
+        {
+            Parameter flag = new Parameter { DataType = "Bool", Length = 4, Position = -1, Value = true };
+            Assert.Equal(true, PackUtil.UnpackCIP(PackUtil.PackCIP(flag, Log), flag, Log));
+        }
     }
 }
