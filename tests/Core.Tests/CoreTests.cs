@@ -46,6 +46,18 @@ namespace Core.Tests
             Assert.False(format.isValid("12.345"));
         }
 
+        [Fact]
+        public void Validators_NumericAndAlphabeticFormatsRefuseOtherCharacters()
+        {
+            IValidator numeric = new StringFormatValidator { Definition = new FormatValidatorDefinition { format = "numeric" } };
+            Assert.True(numeric.isValid("123"));
+            Assert.False(numeric.isValid("12a"));
+
+            IValidator alphabetic = new StringFormatValidator { Definition = new FormatValidatorDefinition { format = "alphabetic" } };
+            Assert.True(alphabetic.isValid("abc"));
+            Assert.False(alphabetic.isValid("ab1"));
+        }
+
         class Feature : FeatureBase, IFeature
         {
             readonly bool _Enabled;
