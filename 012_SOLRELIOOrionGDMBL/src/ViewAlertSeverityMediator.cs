@@ -120,8 +120,8 @@ namespace SOLRELIO.OrionGDMBL
                             {                                
                                 EnumerationDefinition enumerationSeverityCode = _DeviceWidget.Device.GetEnumeration("AlarmSeverityCodeEnumeration");
                                 EnumerationDefinition enumerationIndexCode = _DeviceWidget.Device.GetEnumeration("AlertIndexCodeEnumeration");
-                                EnumItemDefinition sevDefinition = enumerationSeverityCode.GetItemMatchingValue(resultSev.Value);
-                                EnumItemDefinition indexDefinition = enumerationIndexCode.GetItemMatchingValue(resultIndex.Value);
+                                EnumItemDefinition sevDefinition = enumerationSeverityCode != null ? enumerationSeverityCode.GetItemMatchingValue(resultSev.Value) : null;
+                                EnumItemDefinition indexDefinition = enumerationIndexCode != null ? enumerationIndexCode.GetItemMatchingValue(resultIndex.Value) : null;
                                 // The text is shown only when both enumerations and both matching
                                 // entries were found.
                                 if (enumerationSeverityCode != null && enumerationIndexCode != null && sevDefinition != null && indexDefinition != null )
