@@ -122,8 +122,8 @@ namespace SOLRELIO.OrionSGMBL
                                                       // comes from AlarmSeverityCodeEnumeration.
                                                       EnumerationDefinition transducerEnum = _DeviceWidget.Device.GetEnumeration("AlertIndexCodeEnumeration");
 
-                                                      EnumItemDefinition severetyEnumText = selectedEnum.GetItemMatchingValue(alarmSeverity.Value);
-                                                      EnumItemDefinition transducerEnumText = transducerEnum.GetItemMatchingValue(alarmIndex.Value);
+                                                      EnumItemDefinition severetyEnumText = selectedEnum != null ? selectedEnum.GetItemMatchingValue(alarmSeverity.Value) : null;
+                                                      EnumItemDefinition transducerEnumText = transducerEnum != null ? transducerEnum.GetItemMatchingValue(alarmIndex.Value) : null;
                                                       if (selectedEnum != null && transducerEnum != null && severetyEnumText != null && transducerEnumText != null)
                                                       {
                                                           // The status text uses localized resource strings
