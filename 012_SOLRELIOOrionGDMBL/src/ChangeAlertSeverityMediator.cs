@@ -191,7 +191,12 @@ namespace SOLRELIO.OrionGDMBL
                             ItemValueResult resultSev = readResultCollection["AlarmSeverityCode"];
                             if (resultIndex != null && resultSev != null)
                             {                                
-                                EnumItemDefinition definition = _DeviceWidget.Device.GetEnumeration("AlarmSeverityCodeEnumeration").GetItemMatchingValue(resultSev.Value);
+                                EnumerationDefinition enumerationSeverity = _DeviceWidget.Device.GetEnumeration("AlarmSeverityCodeEnumeration");
+                                EnumItemDefinition definition = enumerationSeverity != null ? enumerationSeverity.GetItemMatchingValue(resultSev.Value) : null;
+                                if (definition == null)
+                                {
+                                    return;
+                                }
                                 // The label takes the alarm name from the item the user picked and
                                 // the severity name from the value read back from the device.
                                 string setSeverity = enumItem.Text + " Severity is set to " + definition.Name;
