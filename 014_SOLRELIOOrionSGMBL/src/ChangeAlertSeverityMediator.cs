@@ -214,7 +214,12 @@ namespace SOLRELIO.OrionSGMBL
                                                    ItemValueResult alarmSeverity = itemValueResultCollection["AlarmSeverityCode"];
                                                    if (alarmIndex != null && alarmSeverity != null)
                                                    {
-                                                       EnumItemDefinition selectedEnum = _DeviceWidget.Device.GetEnumeration("AlarmSeverityCodeEnumeration").GetItemMatchingValue(alarmSeverity.Value);
+                                                       EnumerationDefinition severityEnumeration = _DeviceWidget.Device.GetEnumeration("AlarmSeverityCodeEnumeration");
+                                                       EnumItemDefinition selectedEnum = severityEnumeration != null ? severityEnumeration.GetItemMatchingValue(alarmSeverity.Value) : null;
+                                                       if (selectedEnum == null)
+                                                       {
+                                                           return;
+                                                       }
                                                        // Uses the chosen alert text captured when the
                                                        // selection was made, not the index value that was
                                                        // read back.
