@@ -178,6 +178,12 @@ namespace SOLRELIO.OrionSGMBL
 
                             }
                         }
+                        else
+                        {
+                            (_SeverityControl.DataItem as EnumDataItem).Enumeration = _SeverityEnumeration;
+                            _SeverityControl.DataContext = null;
+                            _SeverityControl.DataContext = _SeverityControl;
+                        }
 
                         ItemValueCollection writeItems = new ItemValueCollection();
                         // The alert index is written as soon as it is picked; a severity picked
