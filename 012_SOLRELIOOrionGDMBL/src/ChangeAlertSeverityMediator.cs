@@ -185,7 +185,7 @@ namespace SOLRELIO.OrionGDMBL
                         }                        
                         ItemValueResultCollection readResultCollection = readResponse.ResultCollection;
                         
-                        if (readResultCollection.Count > 0)
+                        if (readResultCollection != null && readResultCollection.Count > 0)
                         {
                             ItemValueResult resultIndex = readResultCollection["AlarmIndexCode"];
                             ItemValueResult resultSev = readResultCollection["AlarmSeverityCode"];
