@@ -214,7 +214,7 @@ namespace SOLRELIO.OrionSGMBL
                                                    return;
                                                }
                                                ItemValueResultCollection itemValueResultCollection = readResponse.ResultCollection;
-                                               if (itemValueResultCollection.Count > 0)
+                                               if (itemValueResultCollection != null && itemValueResultCollection.Count > 0)
                                                {
                                                    ItemValueResult alarmIndex = itemValueResultCollection["AlarmIndexCode"];
                                                    ItemValueResult alarmSeverity = itemValueResultCollection["AlarmSeverityCode"];
