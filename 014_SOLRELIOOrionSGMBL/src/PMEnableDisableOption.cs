@@ -107,7 +107,9 @@ namespace SOLRELIO.OrionSGMBL
 
                     // The response text comes from the first result only, even when several
                     // parameters failed.
-                    sb.AppendLine(Controller.Device.ResourceProvider.GetString("res_Response") + " : " + Controller.Device.ResourceProvider.GetString(writeResponse.ResultCollection.FirstOrDefault().StatusCode.Message));
+                    var firstResult = writeResponse.ResultCollection.FirstOrDefault();
+                    if (firstResult != null)
+                        sb.AppendLine(Controller.Device.ResourceProvider.GetString("res_Response") + " : " + Controller.Device.ResourceProvider.GetString(firstResult.StatusCode.Message));
 
                     Controller.Device.ShowUserDialog(sb.ToString(), "res_ApplicationTitle", SOLRELIOMessageBoxButtons.OK, MessageBoxImage.Error, SOLRELIOMessageBoxDefaultButton.Button1, true);
 
