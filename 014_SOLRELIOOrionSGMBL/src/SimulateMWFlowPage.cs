@@ -25,8 +25,8 @@ namespace SOLRELIO.OrionSGMBL
         public override void Enter()
         {
             base.Enter();
-            // Buttons stay busy until the read completes; if the read returns a response without a
-            // usable value, the state is never reset here.
+            // Buttons stay busy until the read completes; a response without a usable value also
+            // resets them.
             Wizard.SetButtonState(MethodPageButtonState.Busy);
             
             // Without a device there is nothing to read, so the page is left in the busy state.
@@ -55,6 +55,10 @@ namespace SOLRELIO.OrionSGMBL
                         {
                             selectcontrol.DataItem.SetValue(readResponse.ResultCollection["DensityWaveformCode"].Value);
                         }
+                        Wizard.SetButtonState(MethodPageButtonState.Back);
+                    }
+                    else
+                    {
                         Wizard.SetButtonState(MethodPageButtonState.Back);
                     }
                 }
