@@ -89,12 +89,13 @@ namespace SOLRELIO.OrionGDMBL
 
                             if (null != Wizard)
                             {
-                                // On failure the method is aborted and the callback is not
-                                // invoked.
+                                // On failure the method is aborted; the callback moves the
+                                // wizard into the abort path.
                                 this.Leave();
                                 Wizard.RemoveAllPages();
                                 Wizard.IsCustomMethodAbort = true;
                                 Wizard.AddMethodPath("Process_Abort_Flow");
+                                callback.Invoke();
                             }
                         }
                     });
