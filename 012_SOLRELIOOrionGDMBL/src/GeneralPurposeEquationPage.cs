@@ -91,14 +91,15 @@ namespace SOLRELIO.OrionGDMBL
 
                             if (null != Wizard)
                             {
-                                // The callback is not invoked on failure; the wizard continues
-                                // through the abort path that is queued here.
+                                // On failure the callback moves the wizard into the abort
+                                // path that is queued here.
                                 this.Leave();
                                 Wizard.RemoveAllPages();
                                 // Marks the abort as coming from a custom method before the abort
                                 // flow is queued.
                                 Wizard.IsCustomMethodAbort = true;
                                 Wizard.AddMethodPath("Process_Abort_Flow");
+                                callback.Invoke();
                             }
 
                         }
