@@ -51,14 +51,16 @@ namespace SOLRELIO.OrionGDMBL
             items,
             delegate(ReadResponse readResponse)
             {
-                // Any missing piece leaves the page busy, because this return also skips the Ready
-                // state set at the end of the callback.
+                // Any missing piece skips the selection, but the buttons are still made Ready unless
+                // the user has cancelled.
                 if ((null == Controller)
                 || (null == Controller.Device)
                 || (null == readResponse)
                 || (null == readResponse.ResultCollection)
                 || (false == readResponse.ResultCollection.Contains("DEN_SpecialEquationType")))
                 {
+                    if (IsCancelButtonClicked == false)
+                        Wizard.SetButtonState(MethodPageButtonState.Ready);
                     return;
                 }
 
