@@ -6,7 +6,7 @@ namespace SOLRELIO.Modbus
     /// </summary>
     public enum ModbusFrameErrorCodes : byte
     {
-        ReadCoilsError = 0x80,
+        ReadCoilsError = 0x81,
 
         ReadHoldingRegistersError = 0x83,
 
