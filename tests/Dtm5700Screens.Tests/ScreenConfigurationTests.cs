@@ -29,6 +29,12 @@ namespace Dtm5700Screens.Tests
 
         private static readonly string[] GenericWritePages = { "WriteMethod", "WriteMethod1", "WriteMethod2", "WriteMethod3" };
 
+        static ScreenConfigurationTests()
+        {
+            // The job tests load the widget controller: the stand-ins go in before any class of the screens loads.
+            WpfStandIns.Install();
+        }
+
         private static DTMPackage Package()
         {
             return new DTMPackage(new AssemblyPackageInformation(PackageName, "1.0.0.0", null, AppDomain.CurrentDomain.BaseDirectory), Logger);
