@@ -115,8 +115,8 @@ namespace SOLRELIO.Modbus
                         }
 
                         // If no state has children, result is still null here, the
-                        // NullReferenceException is caught by the general handler and a null entry
-                        // is added to values.
+                        // NullReferenceException is caught by the general handler and the item
+                        // gets a Bad result.
                         result.Name = item.Name;
                     }
                     else
@@ -125,17 +125,18 @@ namespace SOLRELIO.Modbus
                             "VariableReadStateCommand::",
                             "Read: VariableReadStateCommandDefinition is not defined for ",
                             item.Name));
-
+                        result = new ItemValueResult { StatusCode = StatusCode.Bad, Name = item.Name };
                     }
                 }
                 catch (ConfigurationException e)
                 {
                     _Log.Exception("Configuration Exception while Read:VariableReadStateCommand", e);
                     // Error in Configuration.
-                    if (result != null)
+                    if (result == null)
                     {
-                        result.StatusCode = e.StatusCode;
+                        result = new ItemValueResult { Name = item.Name };
                     }
+                    result.StatusCode = e.StatusCode;
                     // The diagnostics from the exception replace the Bad default built for this
                     // item.
                     diagnosticInfo = e.DiagnosticInfo;
@@ -143,14 +144,18 @@ namespace SOLRELIO.Modbus
                 catch (Exception e)
                 {
                     _Log.Exception("Exception Captured", e);
+                    if (result == null)
+                    {
+                        result = new ItemValueResult { StatusCode = StatusCode.Bad, Name = item.Name };
+                    }
                 }
                 finally
                 {
                     // At end we would always manage to set value and diagnostics.
                     // Context related error like bad register fails would have been captured in the above result construction.
                     diagnosticInfoCollection.Add(diagnosticInfo); // to DP or itemResult
-                    // One value and one diagnostic are always added per item, even when null, so
-                    // both collections stay aligned with itemsToRead by position.
+                    // One value and one diagnostic are always added per item, so both
+                    // collections stay aligned with itemsToRead by position.
                     values.Add(result);       // to DP
                 }
             }
