@@ -33,7 +33,7 @@ namespace SOLRELIO.DTM5700BL
         /// </summary>
         public override void OnNext(SOLRELIO.UI.LoadNextCallback callback)
         {
-                ReleaseInProgressResources();
+                ZeroCalibrationInProgressMethod.ReleaseInProgressResources(ref _Timer, OnTimerElapsed, _InProgressSubscription, Controller);
                 _Callback = callback;
                 Wizard.RemoveAllPages();
                 Wizard.AddMethodPath("CompleteFlow");
@@ -46,35 +46,11 @@ namespace SOLRELIO.DTM5700BL
         /// </summary>
         public override void OnCancel(SOLRELIO.UI.LoadCancelCallback callback)
         {
-                ReleaseInProgressResources();
+                ZeroCalibrationInProgressMethod.ReleaseInProgressResources(ref _Timer, OnTimerElapsed, _InProgressSubscription, Controller);
                 Wizard.IsCustomMethodAbort = true;
                 Wizard.RemoveCurrentMethodPath();
                 Wizard.AddMethodPath("MethodCompleteFlow");
                 callback();
-        }
-
-        /// <summary>
-        /// Stops the pending timer and the device subscription when the page is left
-        /// </summary>
-        private void ReleaseInProgressResources()
-        {
-            System.Timers.Timer timer = _Timer;
-            _Timer = null;
-            if (timer != null)
-            {
-                timer.Elapsed -= OnTimerElapsed;
-                timer.Stop();
-                timer.Dispose();
-            }
-            // The field is kept, because a result event already queued still reads it.
-            if (_InProgressSubscription != null)
-            {
-                _InProgressSubscription.Unsubscribe();
-                if (Controller != null && Controller.Device != null)
-                {
-                    Controller.Device.RemoveSubscription(_InProgressSubscription);
-                }
-            }
         }
 
         /// <summary>

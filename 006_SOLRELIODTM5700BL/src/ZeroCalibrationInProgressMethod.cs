@@ -47,7 +47,7 @@ namespace SOLRELIO.DTM5700BL
         {
             if (Wizard != null)
             {
-                ReleaseCalibrationResources();
+                ReleaseInProgressResources(ref _Timer, OnTimerElapsed, _InProgressSubscription, Controller);
                 //store callback delegate to variable
                 _Callback = callback;
                 // All queued pages are dropped before the completion path is added, so Next after
@@ -83,7 +83,7 @@ namespace SOLRELIO.DTM5700BL
         /// <param name="callback"></param>
         public override void OnCancel(LoadCancelCallback callback)
         {
-            ReleaseCalibrationResources();
+            ReleaseInProgressResources(ref _Timer, OnTimerElapsed, _InProgressSubscription, Controller);
             // The base handler runs first; the cancel path is then replaced, so Cancel leads to
             // "CancelFlow" rather than an abort.
             base.OnCancel(callback);
@@ -95,25 +95,27 @@ namespace SOLRELIO.DTM5700BL
         }
 
         /// <summary>
-        /// Stops the pending timer and the device subscription when the page is left
+        /// Stops the pending timer and the device subscription when an in-progress page is left
+        /// (this page, DensityInprogressMethod and FlowDensityInprogressMethod)
         /// </summary>
-        private void ReleaseCalibrationResources()
+        internal static void ReleaseInProgressResources(ref System.Timers.Timer pendingTimer, System.Timers.ElapsedEventHandler onTimerElapsed,
+            IDeviceDataSubscription subscription, IWidgetController controller)
         {
-            System.Timers.Timer timer = _Timer;
-            _Timer = null;
+            System.Timers.Timer timer = pendingTimer;
+            pendingTimer = null;
             if (timer != null)
             {
-                timer.Elapsed -= OnTimerElapsed;
+                timer.Elapsed -= onTimerElapsed;
                 timer.Stop();
                 timer.Dispose();
             }
-            // The field is kept, because a result event already queued still reads it.
-            if (_InProgressSubscription != null)
+            // The page keeps its subscription field, because a result event already queued still reads it.
+            if (subscription != null)
             {
-                _InProgressSubscription.Unsubscribe();
-                if (Controller != null && Controller.Device != null)
+                subscription.Unsubscribe();
+                if (controller != null && controller.Device != null)
                 {
-                    Controller.Device.RemoveSubscription(_InProgressSubscription);
+                    controller.Device.RemoveSubscription(subscription);
                 }
             }
         }
