@@ -161,15 +161,8 @@ namespace SOLRELIO.DTM5700BL
             Wizard.SetButtonState(MethodPageButtonState.YesEnabled);
             // The timer is stopped and released at the first tick, so the callback runs once for
             // each pause.
-            var timer = sender as System.Timers.Timer;
-            if (timer != null)
-            {
-                timer.Stop();
-                timer.Dispose();
-            }
-            if (_Timer != timer)
+            if (!SetupMethod.EndTick(ref _Timer, sender))
                 return;
-            _Timer = null;
 
             //Check if parent control is not null
             if (Controller == null)

@@ -182,6 +182,25 @@ namespace SOLRELIO.DTM5700BL
 
 
         /// <summary>
+        /// Stops and releases the timer that ticked, and clears the page's pending timer. Returns
+        /// false for a tick of a timer the page has already replaced (this page and
+        /// SetupEventTriggerMethod).
+        /// </summary>
+        internal static bool EndTick(ref System.Timers.Timer pendingTimer, object sender)
+        {
+            var timer = sender as System.Timers.Timer;
+            if (timer != null)
+            {
+                timer.Stop();
+                timer.Dispose();
+            }
+            if (pendingTimer != timer)
+                return false;
+            pendingTimer = null;
+            return true;
+        }
+
+        /// <summary>
         /// called to set set up
         /// </summary>
         private void OnTimerElapsed(object sender, ElapsedEventArgs e)
@@ -190,15 +209,8 @@ namespace SOLRELIO.DTM5700BL
             Wizard.SetButtonState(MethodPageButtonState.YesEnabled);
             // The timer is stopped and released at the first tick, so the callback runs once for
             // each pause.
-            var timer = sender as System.Timers.Timer;
-            if (timer != null)
-            {
-                timer.Stop();
-                timer.Dispose();
-            }
-            if (_Timer != timer)
+            if (!EndTick(ref _Timer, sender))
                 return;
-            _Timer = null;
             _TextControl = Controller.GetControl("ProgressText") as StaticTextBlock;
             if (_TextControl == null)
             {
