@@ -1027,8 +1027,8 @@ namespace SOLRELIO.Modbus
                     results[iIndex] = res;
                 }
             }
-            // The returned status is the last write's status, or 5111 if any result slot is still
-            // null.
+            // The returned status is the first failed result's status, or 5111 if a result slot is
+            // still null, else the last write's status.
             foreach (ItemResult result in results)
             {
                 if (result == null)
@@ -1038,6 +1038,7 @@ namespace SOLRELIO.Modbus
                 }
                 if (result != null && result.StatusCode.Code != 0)
                 {
+                    scode = new StatusCode(result.StatusCode.Code);
                     break;
                 }
             }
