@@ -45,9 +45,9 @@ namespace SOLRELIO.Modbus
             IsConnected = false;
             _IsInProgress = true;
 
-            // Connect resets the remaining time to 10, while Initialize uses 10000 for the same
+            // Connect resets the remaining time to 10000, the same value Initialize uses for this
             // field.
-            _TimeRemaining = 10;
+            _TimeRemaining = 10000;
 
             return ConnectDevice();
         }
@@ -96,7 +96,7 @@ namespace SOLRELIO.Modbus
             if (dataSourceDefinition == null)
             {
                 _Log.Error(string.Format("ModbusDataSourceConnector::ConnectDevice: Failed to Initialize DataSourceDefinition for the device {0}.", identity.DeviceModel));
-                return diagnosticInfo;
+                return new DiagnosticInfo { StatusCode = StatusCode.Bad };
             }
             //Load Configuration
             var deviceConfiguration = new ModbusDeviceConfiguration(dataSourceDefinition.ConfigurationPath, SOLRELIOApplication.TypeLoader, _Log);
@@ -110,7 +110,7 @@ namespace SOLRELIO.Modbus
             if (dataSource == null)
             {
                 _Log.Error(string.Format("ModbusDataSourceConnector::ConnectDevice: Failed to initialize ModbusDataSource for the device {0}.", identity.DeviceModel));
-                return diagnosticInfo;
+                return new DiagnosticInfo { StatusCode = StatusCode.Bad };
             }
             //Apply the definition settings to the data source
             dataSource.Identity = identity;
