@@ -86,6 +86,12 @@ namespace SOLRELIO.Modbus
                 ConnectionProperties.GetAsInteger("MAX_TIMEOUT");
             // Writes back the values parsed in Initialize, so Initialize must have run first or
             // _IPAddress is null here.
+            if (_IPAddress == null)
+            {
+                _Log.Error("ModbusTCPDeviceFinder::Find. No IP address information found..");
+                _IsInProgress = false;
+                return;
+            }
             ConnectionProperties["IPADDRESS"] = _IPAddress.ToString();
             ConnectionProperties["PORT"] = _Port.ToString();
             var channelType = ConnectionProperties["CONNECTION_TYPE"];
@@ -109,12 +115,18 @@ namespace SOLRELIO.Modbus
             source.ConfigurationPath = channelDefinition.DeviceFinderDataSourceConfigurationPath;
             source.ConnectionProperties = ConnectionProperties;
             source.Identity = new ModbusDeviceIdentity(ConnectionProperties);
-            source.Initialize();
-            // Published only after Initialize succeeds, so DataSource and GetCurrentPollAddress
-            // never see a half-built source.
-            _Source = source;
-            PollDevice();
-            _IsInProgress = false;
+            try
+            {
+                source.Initialize();
+                // Published only after Initialize succeeds, so DataSource and GetCurrentPollAddress
+                // never see a half-built source.
+                _Source = source;
+                PollDevice();
+            }
+            finally
+            {
+                _IsInProgress = false;
+            }
         }
 
         /// <summary>
