@@ -111,14 +111,14 @@ namespace SOLRELIO.Modbus
                 {
                     // convert the value to percentage
                     var valueToWrite = (object)itemToWrite.Value;
-                    // Inverse of the read scaling, but it assumes a Minimum of 0: 75 with Maximum
-                    // 1000 and factor 100 gives 750. Any non-zero Minimum is ignored here.
+                    // Inverse of the read scaling: 75 with range 0 to 1000 and factor 100
+                    // gives 750.
                     if ((commDef.Minimum >= 0) && (commDef.Maximum > 0))
                     {
                         // A ScalingFactor of 0 gives infinity, not an exception, because this is
                         // double division.
-                        itemToWrite.Value = Convert.ToDouble(Convert.ToSingle(valueToWrite) * Convert.ToSingle(commDef.Maximum) /
-                            Convert.ToDouble(commDef.ScalingFactor));
+                        itemToWrite.Value = Convert.ToDouble(Convert.ToSingle(valueToWrite) * Convert.ToSingle((commDef.Maximum - commDef.Minimum)) /
+                            Convert.ToDouble(commDef.ScalingFactor) + commDef.Minimum);
                     }
 
                     // The scaled value replaces the caller's item value before the base write, so
