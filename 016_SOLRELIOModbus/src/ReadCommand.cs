@@ -111,10 +111,13 @@ namespace SOLRELIO.Modbus
                     // Results are matched by tag name, so an item name must equal its tag's name.
                     var itemValueResult = _modbusItemResultCollection.Where(MD => MD.Tag.Name == itemToRead.Name).FirstOrDefault();
                     resultItem = GetItemValueResult(itemValueResult);
+                    // Named after the item, so a caller finds it by name also without a stored
+                    // result.
+                    resultItem.Name = itemToRead.Name;
                     diagInfo.StatusCode = resultItem.StatusCode;
-                    if (StatusCode.IsError(itemValueResult.StatusCode))
+                    if (itemValueResult == null || StatusCode.IsError(itemValueResult.StatusCode))
                     {
-                        overAllStatus = itemValueResult.StatusCode;
+                        overAllStatus = itemValueResult == null ? StatusCode.Bad : itemValueResult.StatusCode;
                     }
                 }
                 catch (ConfigurationException received)
@@ -141,12 +144,16 @@ namespace SOLRELIO.Modbus
             {
                 Timestamp = DateTime.Now,
                 TimestampSpecified = true,
-                QualitySpecified = false,
-                Name = itemValueResult.Tag.Name,
-                StatusCode = itemValueResult.StatusCode
+                QualitySpecified = false
             };
-            if (itemValueResult != null)
+            if (itemValueResult == null)
             {
+                result.StatusCode = StatusCode.Bad.Code;
+            }
+            else
+            {
+                result.Name = itemValueResult.Tag.Name;
+                result.StatusCode = itemValueResult.StatusCode;
                 // Only byte arrays are converted; any other value type yields a null Value.
                 var data = itemValueResult.Value == null ? null : itemValueResult.Value as byte[];
                 result.Value = data != null ? GetHostValue(data, itemValueResult.Tag.DeviceToHostConverter) : null;
