@@ -43,6 +43,8 @@ namespace SOLRELIO.Modbus
                         {
                             // Only the first child of each state is used as its expression; any
                             // further children are ignored here.
+                            if (stateItemDefinition.Children.Count == 0)
+                                continue;
                             ExpressionDefinition expressionDefinition = stateItemDefinition.Children.ElementAt(0) as ExpressionDefinition;
                             ParseExprnAndAddModbusItem(expressionDefinition); 
                         }
