@@ -36,8 +36,9 @@ namespace SOLRELIO.Modbus
                 if (modbusDef == null)
                 {
                     _Log.Error(String.Format("WriteCommand::Write: ModbusCommandDefinition is not found for {0}", itemToWrite.Name));
+                    return status;
                 }
-                // Runs even when no definition was found; that failure is only logged.
+                // Runs only when a definition was found.
                 ModbusItemValue value = new ModbusItemValue(modbusDef);
                 value.Value=itemToWrite.Value;
                 ModbusItemResult writeResult=null;
