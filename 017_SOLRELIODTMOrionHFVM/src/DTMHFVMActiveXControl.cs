@@ -265,6 +265,7 @@ namespace SOLRELIO.DTMOrionHFVM
             // Returning false tells the frame the control cannot be released yet.
             bool returnValue = false;
             ContainerHost containerHost = null;
+            bool methodInProgress = false;
 
             if (_CtrlHost != null && _CtrlHost.Child != null && _CtrlHost.Child.Dispatcher.CheckAccess())
             {
@@ -287,8 +288,8 @@ namespace SOLRELIO.DTMOrionHFVM
                 if ((_CtrlHost != null) && (_CtrlHost.Child != null))
                 {
                     // Cross-thread case: the check runs synchronously on the UI thread. A return
-                    // inside the lambda only leaves the lambda, so the release still continues
-                    // below.
+                    // inside the lambda only leaves the lambda, so the outcome is carried out in
+                    // a flag.
                     _CtrlHost.Child.Dispatcher.Invoke(new Action(() =>
                     {
                         containerHost = _CtrlHost != null && _CtrlHost.Child != null
@@ -301,9 +302,14 @@ namespace SOLRELIO.DTMOrionHFVM
                             _DPIUIApplication.Device.ShowUserDialog("res_MethodProgress", "res_ApplicationTitle", SOLRELIOMessageBoxButtons.OK,
                                                                     MessageBoxImage.Asterisk, SOLRELIOMessageBoxDefaultButton.Second,
                                                                     false);
+                            methodInProgress = true;
                             return;
                         }
                     }));
+                    if (methodInProgress)
+                    {
+                        return returnValue;
+                    }
                 }
             }
             if (_ActiveXHelper != null)
