@@ -354,6 +354,13 @@ namespace SOLRELIO.DTM5700
         /// <param name="disposable">if set to <c>true</c> [disposable].</param>
         protected override void Dispose(bool disposable)
         {
+            // On the finalizer thread the destructor already disposes the base; managed cleanup
+            // runs only on an explicit dispose.
+            if (!disposable)
+            {
+                return;
+            }
+
             if (_CtrlHost != null && _CtrlHost.Child != null)
             {
                 if (_CtrlHost.Child.Dispatcher.CheckAccess())
