@@ -75,12 +75,12 @@ namespace SOLRELIO.DTM5700
                 }
             }
 
-            // With a null _DtmBO neither build runs, so _Device may still be null here and
-            // isSuccess is still true.
+            // With a null _DtmBO neither build runs, so _Device may still be null here, and the
+            // build has failed.
             if (_Device == null)
             {
                 _Log.Error(string.Format("DTM5700UIApplication :: BuildDevice : _Device is Null."));
-                return isSuccess;
+                return false;
             }
             else
             {
@@ -442,8 +442,8 @@ namespace SOLRELIO.DTM5700
             if (_DtmBO != null)
             {
                 // Only the exact string "True" enables private dialogs; a null return from
-                // GetApplicationData would throw here.
-                isPrivateDialogEnabled = _DtmBO.GetApplicationData("PrivateDialogEnabled").Equals("True") ? true : false;
+                // GetApplicationData leaves them disabled.
+                isPrivateDialogEnabled = "True".Equals(_DtmBO.GetApplicationData("PrivateDialogEnabled")) ? true : false;
             }
 
             return isPrivateDialogEnabled;
