@@ -74,7 +74,7 @@ namespace SOLRELIO.Modbus
             out ItemValueResultCollection values,
             out DiagnosticInfoCollection diagnosticInfoCollection)
         {
-            StatusCode serverStatus = StatusCode.Bad;
+            StatusCode serverStatus = StatusCode.Good;
 
             values = new ItemValueResultCollection();
             diagnosticInfoCollection = new DiagnosticInfoCollection(itemsToRead.Count);
