@@ -69,15 +69,15 @@ namespace SOLRELIO.Modbus
 
 
         /// <summary>
-        /// Returns Bad as the server status in every case; per-item outcome travels in the values
-        /// and diagnostics collections instead.
+        /// Returns Good as the server status; per-item outcome travels in the values and
+        /// diagnostics collections.
         /// </summary>
         public override StatusCode Read(OperationContext context,
             ItemCollection itemsToRead,
             out ItemValueResultCollection values,
             out DiagnosticInfoCollection diagnosticInfoCollection)
         {
-            StatusCode serverStatus = StatusCode.Bad;
+            StatusCode serverStatus = StatusCode.Good;
 
             values = new ItemValueResultCollection();
             diagnosticInfoCollection = new DiagnosticInfoCollection(itemsToRead.Count);
