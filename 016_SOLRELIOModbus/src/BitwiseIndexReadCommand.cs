@@ -89,9 +89,9 @@ namespace SOLRELIO.Modbus
         /// <returns>The status code for the read operation.</returns>
         public override StatusCode Read(OperationContext context, ItemCollection itemsToRead, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfoCollection)
         {
-            // This status is never changed below, so the method always returns Bad. Per-item
+            // This status is never changed below, so the method always returns Good. Per-item
             // status goes into the results and diagnostics.
-            StatusCode statusCode = StatusCode.Bad;
+            StatusCode statusCode = StatusCode.Good;
             values = new ItemValueResultCollection();
             diagnosticInfoCollection = new DiagnosticInfoCollection(itemsToRead.Count);
             foreach (Item item in itemsToRead)
@@ -120,9 +120,9 @@ namespace SOLRELIO.Modbus
                     // The register has to be collected by GetReadCommandParameters before a value
                     // can be taken from the result collection. Matching is by configuration
                     // element name.
-                    if (_ReadCommandParameters.Find(p => ((ConfigurationElement)p.Tag).Name == relationalItem.Value) != null)
+                    ModbusItemValueResult modbusItemValueResult = _modbusItemResultCollection.Where(MC => ((ConfigurationElement)MC.Tag).Name == relationalItem.Value).FirstOrDefault();
+                    if (_ReadCommandParameters.Find(p => ((ConfigurationElement)p.Tag).Name == relationalItem.Value) != null && modbusItemValueResult != null)
                     {
-                        ModbusItemValueResult modbusItemValueResult = _modbusItemResultCollection.Where(MC => ((ConfigurationElement)MC.Tag).Name == relationalItem.Value).FirstOrDefault();
                         diagnosticInfo.StatusCode = modbusItemValueResult.StatusCode;
 
                         itemValueResult.Name = item.Name;
