@@ -34,6 +34,8 @@ namespace SOLRELIO.Modbus
                             StateItemDefinition stateDef = (StateItemDefinition)configElement;
                             // Only the first child of each state is read as its expression; any
                             // further children are ignored.
+                            if (stateDef.Children.Count == 0)
+                                continue;
                             ParseExprnAndAddModbusItem(stateDef.Children.ElementAt<IConfigurationElement>(0) as ExpressionDefinition);
                         }
                     }
@@ -51,9 +53,9 @@ namespace SOLRELIO.Modbus
         }
         public override StatusCode Read(OperationContext context, ItemCollection itemsToRead, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfoCollection)
 		{
-			// The result stays Bad on every path, so callers have to rely on the per-item entries
-			// in values and diagnosticInfoCollection.
-			StatusCode result = StatusCode.Bad;
+			// The result stays Good on every path; callers rely on the per-item entries in values
+			// and diagnosticInfoCollection.
+			StatusCode result = StatusCode.Good;
             values = new ItemValueResultCollection();
 			diagnosticInfoCollection = new DiagnosticInfoCollection(itemsToRead.Count);
             foreach (Item item in itemsToRead)
@@ -103,6 +105,8 @@ namespace SOLRELIO.Modbus
 				catch (Exception ex)
 				{
 					_Log.Exception("Failed to Read BitStateItemReadCommand", ex);
+                    if (itemValResult == null)
+                        itemValResult = new ItemValueResult() { StatusCode = StatusCode.Bad.Code, Name = item.Name };
 				}
 				finally
 				{
