@@ -28,6 +28,11 @@ namespace SOLRELIO.Modbus
             try
             {
                 IndexCommandDefinition indexDataItem = _DataSource.ModbusConfiguration.GetDataItemDefinition((itemToWrite as ItemIdentifier).Name) as IndexCommandDefinition;
+                if (indexDataItem == null)
+                {
+                    _Log.Error(String.Format("IndexedWriteCommand::Write: IndexCommandDefinition is not found for {0}", itemToWrite.Name));
+                    return StatusCode.Bad;
+                }
 
                     
                 ElementDefinition itemElement = indexDataItem.GetElement("DataItem") as ElementDefinition;
