@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -271,6 +272,100 @@ namespace Modbus.Tests
             Assert.True(_DataSource.CloseTask(taskId));
             Assert.Equal(SOLRELIOTaskStatus.Stoped, _DataSource.GetTaskStatus(taskId));
             Assert.Equal(SOLRELIOTaskStatus.Unknown, _DataSource.GetTaskStatus("no such task"));
+        }
+
+        /// <summary>
+        /// A data source on its own device configuration: the register LevelRaw (holding 100) read
+        /// as a percentage of 200 to 1000, as bit 0 and as a state.
+        /// </summary>
+        private void ConnectScaledDevice()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "ModbusTests-" + Guid.NewGuid() + ".xml");
+            File.WriteAllText(path, @"<modbusConfiguration>
+  <configurationElementTypeSection>
+    <add name=""variable"" type=""SOLRELIO.Modbus.ModbusCommandDefinition, SOLRELIO.Modbus"" />
+    <add name=""composite"" type=""SOLRELIO.Modbus.CompositeIntegerCommandDefinition, SOLRELIO.Modbus"" />
+    <add name=""bits"" type=""SOLRELIO.Common.BitItemDefinition, SOLRELIO.Modbus"" />
+    <add name=""logical"" type=""SOLRELIO.Modbus.LogicalExpressionCommandDefinition, SOLRELIO.Modbus"" />
+    <add name=""states"" type=""SOLRELIO.Modbus.VariableReadStateCommandDefinition, SOLRELIO.Modbus"" />
+    <add name=""state"" type=""SOLRELIO.Common.StateItemDefinition, SOLRELIO.Modbus"" />
+    <add name=""bit"" type=""SOLRELIO.Modbus.BitEqualExpressionDefinition, SOLRELIO.Modbus"" />
+    <add name=""handler"" type=""SOLRELIO.Configuration.ElementTypeDefinition, SOLRELIO"" />
+  </configurationElementTypeSection>
+  <variableSection>
+    <add name=""LevelRaw"" typeof=""variable"" location=""HoldingRegister"" address=""100"" length=""2"" dataType=""Int16"" />
+    <add name=""Level"" typeof=""composite"" readCommand=""PercentRangeReadCommand"" writeCommand=""PercentRangeWriteCommand""
+         minimum=""200"" maximum=""1000"" dataType=""Int16"" parameterType=""Percent"">
+      <add name=""LevelBits"" typeof=""bits"" register=""LevelRaw"" index=""0"" size=""16"" />
+    </add>
+    <add name=""LevelOdd"" typeof=""logical"">
+      <add name=""Bit0"" typeof=""bit"" register=""LevelRaw"" index=""0"" />
+    </add>
+    <add name=""LevelState"" typeof=""states"">
+      <add name=""Unset"" typeof=""state"" value=""none"" />
+      <add name=""Odd"" typeof=""state"" value=""odd"">
+        <add name=""Bit0"" typeof=""bit"" register=""LevelRaw"" index=""0"" />
+      </add>
+    </add>
+  </variableSection>
+  <readCommandSection>
+    <add name=""ReadCommand"" typeof=""handler"" type=""SOLRELIO.Modbus.ReadCommand, SOLRELIO.Modbus"" />
+    <add name=""PercentRangeReadCommand"" typeof=""handler"" type=""SOLRELIO.Modbus.PercentRangeReadCommand, SOLRELIO.Modbus"" />
+    <add name=""LogicalExpressionReadCommand"" typeof=""handler"" type=""SOLRELIO.Modbus.LogicalExpressionReadCommand, SOLRELIO.Modbus"" />
+    <add name=""VariableReadStateCommand"" typeof=""handler"" type=""SOLRELIO.Modbus.VariableReadStateCommand, SOLRELIO.Modbus"" />
+  </readCommandSection>
+  <writeCommandSection>
+    <add name=""WriteCommand"" typeof=""handler"" type=""SOLRELIO.Modbus.WriteCommand, SOLRELIO.Modbus"" />
+    <add name=""PercentRangeWriteCommand"" typeof=""handler"" type=""SOLRELIO.Modbus.PercentRangeWriteCommand, SOLRELIO.Modbus"" />
+  </writeCommandSection>
+  <deviceToHostConverterSection>
+    <add name=""Int16"" typeof=""handler"" type=""SOLRELIO.Modbus.DeviceToHostInt16Converter, SOLRELIO.Modbus"" />
+  </deviceToHostConverterSection>
+  <hostToDeviceConverterSection>
+    <add name=""Int16"" typeof=""handler"" type=""SOLRELIO.Modbus.HostToDeviceInt16Converter, SOLRELIO.Modbus"" />
+  </hostToDeviceConverterSection>
+</modbusConfiguration>");
+            _DataSource = new GenericDataSource(TcpProperties(1), _Host, _Host.Log) { ConfigurationPath = path };
+            _DataSource.Initialize();
+            File.Delete(path);
+        }
+
+        [Fact]
+        public void PercentRangeWriteInvertsItsReadScaling()
+        {
+            _Slave.SetHoldingRegisters(100, 600);
+            ConnectScaledDevice();
+            ItemValueResultCollection values;
+            DiagnosticInfoCollection diagnosticInfos;
+            Read(new OperationContext(), out values, out diagnosticInfos, "Level");
+            Assert.Equal(50.0, values["Level"].Value);
+
+            var itemsToWrite = new ItemValueCollection();
+            itemsToWrite.Add(new ItemValue("Level", 75.0));
+            ItemResultCollection results;
+            Assert.True(StatusCode.IsGood(_DataSource.Write(new OperationContext(), itemsToWrite, out results, out diagnosticInfos)));
+
+            // 75 % of 200 to 1000.
+            Assert.Equal(new ushort[] { 800 }, _Slave.GetHoldingRegisters(100, 1));
+            Read(new OperationContext(), out values, out diagnosticInfos, "Level");
+            Assert.Equal(75.0, values["Level"].Value);
+        }
+
+        [Fact]
+        public void ExpressionAndStateReadsAreGood()
+        {
+            _Slave.SetHoldingRegisters(100, 601);
+            ConnectScaledDevice();
+            ItemValueResultCollection values;
+            DiagnosticInfoCollection diagnosticInfos;
+
+            // A state without an expression is skipped.
+            StatusCode status = Read(new OperationContext(), out values, out diagnosticInfos, "LevelOdd", "LevelState");
+
+            Assert.True(StatusCode.IsGood(status));
+            Assert.Equal(true, values["LevelOdd"].Value);
+            Assert.Equal("odd", values["LevelState"].Value);
+            Assert.True(StatusCode.IsGood(Read(new OperationContext(), out values, out diagnosticInfos, "LevelOdd")));
         }
 
         private static IChannelResponse ReadHoldingRegisters(IChannel channel, byte[] message)
