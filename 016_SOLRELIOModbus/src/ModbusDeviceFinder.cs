@@ -93,13 +93,18 @@ namespace SOLRELIO.Modbus
             modbusDataSource.ConnectionProperties = ConnectionProperties;
 
             modbusDataSource.Identity = new ModbusDeviceIdentity(ConnectionProperties);
-            modbusDataSource.Initialize();
-            _Source = modbusDataSource;
+            try
+            {
+                modbusDataSource.Initialize();
+                _Source = modbusDataSource;
 
-            // Runs synchronously; the finder stays in progress until polling returns.
-            PollDevice();
-
-            _IsInProgress = false;
+                // Runs synchronously; the finder stays in progress until polling returns.
+                PollDevice();
+            }
+            finally
+            {
+                _IsInProgress = false;
+            }
         }
 
         /// <summary>
