@@ -277,6 +277,7 @@ namespace SOLRELIO.DTMOrionGDM
         {
             bool retVal = false;
             ContainerHost view = null;
+            bool methodInProgress = false;
             // If a method overlay is still running, the user is told and release is refused by
             // returning false.
             if (_CtrlHost != null && _CtrlHost.Child != null && _CtrlHost.Child.Dispatcher.CheckAccess())
@@ -293,8 +294,8 @@ namespace SOLRELIO.DTMOrionGDM
             }
             else if (_CtrlHost != null && _CtrlHost.Child != null)
             {
-                // Off the UI thread the dialog is still shown, but there is no early return.
-                // Release goes on to the helper even while a method is running.
+                // Off the UI thread the check runs synchronously through Invoke; a running method
+                // is carried out in a flag, so release is refused here too.
                 this._CtrlHost.Child.Dispatcher.Invoke((Action)(() =>
                 {
                     view = _CtrlHost != null && _CtrlHost.Child != null ? _CtrlHost.Child as ContainerHost : null;
@@ -302,8 +303,13 @@ namespace SOLRELIO.DTMOrionGDM
                     if (pView != null && pView.ViewModel != null && pView.ViewModel.SelectedPopupLanucher != null && pView.ViewModel.SelectedPopupLanucher is MethodOverlayWidget)
                     {
                         _DPIUIApplication.Device.ShowUserDialog("res_MethodProgress", "res_ApplicationTitle", SOLRELIOMessageBoxButtons.NO_BUTTON, MessageBoxImage.Asterisk, SOLRELIOMessageBoxDefaultButton.DEFAULT_BUTTON3, false);
+                        methodInProgress = true;
                     }
                 }));
+                if (methodInProgress)
+                {
+                    return retVal;
+                }
             }
 
             if (_ActiveXHelper != null)
@@ -371,6 +377,13 @@ namespace SOLRELIO.DTMOrionGDM
         /// <param name="disposable">Disable Flag</param>
         protected override void Dispose(bool disposable)
         {
+            // On the finalizer thread the destructor already disposes the base; managed cleanup
+            // runs only on an explicit dispose.
+            if (!disposable)
+            {
+                return;
+            }
+
             // When called from another thread, cleanup is only posted to the dispatcher. The
             // application and helper below are then disposed before the UI has been torn down.
             if (_CtrlHost != null && _CtrlHost.Child != null)
