@@ -293,6 +293,13 @@ namespace SOLRELIO.DTMOrionELVABEX
         }
         protected override void Dispose(bool disposable)
         {
+            // On the finalizer thread the destructor already disposes the base; managed cleanup
+            // runs only on an explicit dispose.
+            if (!disposable)
+            {
+                return;
+            }
+
             if (this._CtrlHost != null && this._CtrlHost.Child != null)
             {
                 // WPF cleanup must run on the dispatcher thread. From another thread it is queued
