@@ -371,6 +371,13 @@ namespace SOLRELIO.DTMOrionHFVM
         /// <param name="disposable">disposable</param>
         protected override void Dispose(bool disposable)
         {
+            // On the finalizer thread the destructor already disposes the base; managed cleanup
+            // runs only on an explicit dispose.
+            if (!disposable)
+            {
+                return;
+            }
+
             if ((_CtrlHost != null) && (_CtrlHost.Child != null))
             {
                 // Off the UI thread, cleanup is queued with BeginInvoke. It can therefore run
