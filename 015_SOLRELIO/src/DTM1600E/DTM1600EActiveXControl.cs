@@ -344,9 +344,9 @@ namespace SOLRELIO.DTM1600E
         /// </summary>
         protected override void Dispose(bool disposable)
         {
+            // On the finalizer thread the destructor already disposes the base.
             if (!disposable)
             {
-                base.Dispose(disposable);
                 return;
             }
             if ((null != _CtrlHost && null != _CtrlHost.Child))
