@@ -565,8 +565,8 @@ namespace SOLRELIO.DTMOrionGDM
             if (this._DtmBO != null)
             {
                 // Only the exact string "True" enables private dialogs. A null value from the
-                // frame would throw here.
-                result = this._DtmBO.GetApplicationData("PrivateDialogEnabled").Equals("True") ? true : false;
+                // frame leaves them disabled.
+                result = "True".Equals(this._DtmBO.GetApplicationData("PrivateDialogEnabled")) ? true : false;
             }
             return result;
         }
