@@ -416,8 +416,8 @@ namespace SOLRELIO.DTMOrionELVABEX
             if (_DtmBO != null)
             {
                 // Only the exact string "True" enables private dialogs, and a null value from
-                // GetApplicationData throws here.
-                isEnabled = _DtmBO.GetApplicationData("PrivateDialogEnabled").Equals("True") ? true : false;
+                // GetApplicationData leaves them disabled.
+                isEnabled = "True".Equals(_DtmBO.GetApplicationData("PrivateDialogEnabled")) ? true : false;
             }
 
             return isEnabled;
