@@ -461,7 +461,7 @@ namespace SOLRELIO.DTMOrionHFVM
             {
                 // Only the exact string "True" enables private dialogs, and the comparison is
                 // case-sensitive.
-                returnValue = (_DtmBO.GetApplicationData("PrivateDialogEnabled").Equals("True") ? true : false);
+                returnValue = ("True".Equals(_DtmBO.GetApplicationData("PrivateDialogEnabled")) ? true : false);
             }
             return returnValue;
         }
