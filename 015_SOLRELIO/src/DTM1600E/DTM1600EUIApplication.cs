@@ -59,12 +59,12 @@ namespace SOLRELIO.DTM1600E
                              : base.BuildDevice();
             }
 
-            // Without a device there is nothing to attach the control factory to, so the result is
-            // returned as it stands.
+            // Without a device there is nothing to attach the control factory to, and the build has
+            // failed.
             if (_Device == null)
             {
                 _Log.Error("DTM1600UIApplication :: BuildDevice : _Device is Null.");
-                return result;
+                return false;
             }
             // The control factory is set again here so that the base build path also ends up with
             // a DtmDeviceControlFactory.
@@ -353,9 +353,9 @@ namespace SOLRELIO.DTM1600E
         {
             bool result = false;
             // Only the exact, case-sensitive string "True" enables the dialog. A null return from
-            // GetApplicationData throws here.
+            // GetApplicationData leaves it disabled.
             if (_DtmBO != null)
-                result = (_DtmBO.GetApplicationData("PrivateDialogEnabled").Equals("True")) ? true : false;
+                result = ("True".Equals(_DtmBO.GetApplicationData("PrivateDialogEnabled"))) ? true : false;
 
             return result;
         }
