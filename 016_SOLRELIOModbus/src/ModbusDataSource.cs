@@ -943,6 +943,10 @@ namespace SOLRELIO.Modbus
             // Items whose definition lookup fails are logged and dropped. Their slots in values
             // and diagnosticInfos remain null.
             Dictionary<string, ItemCollection> readCommandItemCollectionMap = GetReadCommandItemsMap(itemsToRead);
+            // Good once there is something to read; a command's status replaces it only while it is
+            // Good, so a later command does not hide an earlier failed item.
+            if (readCommandItemCollectionMap.Count > 0)
+                scode = StatusCode.Good;
             ModbusItemCollection modbusItems = GetModbusItemsFromReadCommands(readCommandItemCollectionMap);
             ModbusItemValueResultCollection modbusItemValueResultCollection = null;
             DiagnosticInfoCollection modbusItemDiagnosticInfo = null;
@@ -956,7 +960,9 @@ namespace SOLRELIO.Modbus
                 // items from them.
                 IReadCommand readCmd = this.GetReadCommand(readCommandItemCollection.Key);
                 readCmd.SetReadResult(modbusItemValueResultCollection, modbusItemDiagnosticInfo);
-                scode = readCmd.Read(context, readCommandItemCollection.Value, out outputItemValueResultCollection, out outputDiagnosticInfoCollection);
+                StatusCode readStatus = readCmd.Read(context, readCommandItemCollection.Value, out outputItemValueResultCollection, out outputDiagnosticInfoCollection);
+                if (StatusCode.IsGood(scode))
+                    scode = readStatus;
                 try
                 {
                     foreach (Item itemIdentifier in readCommandItemCollection.Value)
