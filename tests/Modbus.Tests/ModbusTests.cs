@@ -276,7 +276,8 @@ namespace Modbus.Tests
 
         /// <summary>
         /// A data source on its own device configuration: the register LevelRaw (holding 100) read
-        /// as a percentage of 200 to 1000, as bit 0 and as a state.
+        /// as a percentage of 200 to 1000, as bit 0 and as a state, and Far (holding 20000) past the
+        /// slave's table.
         /// </summary>
         private void ConnectScaledDevice()
         {
@@ -293,6 +294,7 @@ namespace Modbus.Tests
     <add name=""handler"" type=""SOLRELIO.Configuration.ElementTypeDefinition, SOLRELIO"" />
   </configurationElementTypeSection>
   <variableSection>
+    <add name=""Far"" typeof=""variable"" location=""HoldingRegister"" address=""20000"" length=""2"" dataType=""Int16"" />
     <add name=""LevelRaw"" typeof=""variable"" location=""HoldingRegister"" address=""100"" length=""2"" dataType=""Int16"" />
     <add name=""Level"" typeof=""composite"" readCommand=""PercentRangeReadCommand"" writeCommand=""PercentRangeWriteCommand""
          minimum=""200"" maximum=""1000"" dataType=""Int16"" parameterType=""Percent"">
@@ -366,6 +368,21 @@ namespace Modbus.Tests
             Assert.Equal(true, values["LevelOdd"].Value);
             Assert.Equal("odd", values["LevelState"].Value);
             Assert.True(StatusCode.IsGood(Read(new OperationContext(), out values, out diagnosticInfos, "LevelOdd")));
+        }
+
+        [Fact]
+        public void AnEarlierCommandsFailedItemIsNotHiddenByALaterGoodOne()
+        {
+            _Slave.SetHoldingRegisters(100, 601);
+            ConnectScaledDevice();
+            ItemValueResultCollection values;
+            DiagnosticInfoCollection diagnosticInfos;
+
+            // Far (register 20000) lies past the device's table; LevelOdd's command runs after it.
+            StatusCode status = Read(new OperationContext(), out values, out diagnosticInfos, "Far", "LevelOdd");
+
+            Assert.True(StatusCode.IsError(status));
+            Assert.Equal(true, values["LevelOdd"].Value);
         }
 
         private static IChannelResponse ReadHoldingRegisters(IChannel channel, byte[] message)
