@@ -36,10 +36,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
                 if (readResponse != null && readResponse.ResultCollection != null && readResponse.ResultCollection["SensorTypeCode"].Value != null)
                 {
-                    // The code is read the same way as the change events below: "1" or "true".
-                    string readCode = readResponse.ResultCollection["SensorTypeCode"].Value.ToString();
-                    bool readFlag = false;
-                    this._IsstrightTube = bool.TryParse(readCode, out readFlag) ? readFlag : readCode == "1";
+                    this._IsstrightTube = IsStraightTubeCode(readResponse.ResultCollection["SensorTypeCode"].Value);
                 }
             });
 
@@ -48,12 +45,21 @@ namespace SOLRELIO.DTM1600RALTEVIO
             {
                 if (variable.Value != null)
                 {
-                    string varCode = variable.Value.ToString();
-                    bool varFlag = false;
-                    this._IsstrightTube = bool.TryParse(varCode, out varFlag) ? varFlag : varCode == "1";
+                    this._IsstrightTube = IsStraightTubeCode(variable.Value);
                 }
                 variable.ValueChanged += new ValueChangedDelegate(OnValueChanged);
             }
+        }
+
+        /// <summary>
+        /// Reads the code the same way as the change events below: "True" or "False" text gives
+        /// that flag, otherwise only "1" is true.
+        /// </summary>
+        private static bool IsStraightTubeCode(object code)
+        {
+            string text = code.ToString();
+            bool flag = false;
+            return bool.TryParse(text, out flag) ? flag : text == "1";
         }
 
         private void OnValueChanged(object sender, ValueChangedEventArgs args)
