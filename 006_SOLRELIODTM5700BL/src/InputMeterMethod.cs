@@ -96,15 +96,11 @@ namespace SOLRELIO.DTM5700BL
                             m_textBlockItem3.SetLabelText(text);
                         }
                     }
+                }
 
-                    // Buttons are re-enabled here once the value was present, parsed and
-                    // formatted; if the result lacks the item, they are re-enabled below.
-                    Wizard.SetButtonState(MethodPageButtonState.AllEnabled);
-                }
-                else
-                {
-                    Wizard.SetButtonState(MethodPageButtonState.AllEnabled);
-                }
+                // Reached once the value was present, parsed and shown, or when the result lacks
+                // the item; the early returns inside the value branch leave the buttons disabled.
+                Wizard.SetButtonState(MethodPageButtonState.AllEnabled);
             });
         }
 

@@ -101,15 +101,11 @@ namespace SOLRELIO.DTM5700BL
                             m_textBlockItem3.SetLabelText(text);
                         }
                     }
+                }
 
-                    // Reached when the value was present and displayed; a missing item re-enables
-                    // the buttons below.
-                    Wizard.SetButtonState(MethodPageButtonState.AllEnabled);
-                }
-                else
-                {
-                    Wizard.SetButtonState(MethodPageButtonState.AllEnabled);
-                }
+                // Reached once the value was present, parsed and shown, or when the result lacks
+                // the item; the early returns inside the value branch leave the buttons disabled.
+                Wizard.SetButtonState(MethodPageButtonState.AllEnabled);
             });
         }
 
