@@ -60,15 +60,7 @@ namespace SOLRELIO.DTM5700BL
                         _Log.Error("IOmAInputPage :: OnNext :Verification value is Null");
                         return;
                     }
-                    // A missing response queues the abort flow and invokes the callback; the
-                    // checks that follow no longer apply to a null response.
-                    if (writeResponse == null && Wizard != null)
-                    {
-                        Wizard.RemoveAllPages();
-                        Wizard.AddMethodPath("Process_Abort_Flow");
-                        callback();
-                        return;
-                    }
+                    // A missing response is not good, so it takes the abort branch below.
                     // On success the pending items are cleared and the frequency input step
                     // replaces the remaining pages.
                     if (writeResponse != null && StatusCode.IsGood(writeResponse.Status))

@@ -67,15 +67,7 @@ namespace SOLRELIO.DTM5700BL
                         _Log.Error("IOmAInputPage :: OnNext :Verification value is Null");
                         return;
                     }
-                    // A missing response aborts the flow.
-                    if (writeResponse == null && Wizard != null)
-                    {
-                        Wizard.RemoveAllPages();
-                        Wizard.AddMethodPath("Process_Abort_Flow");
-                        callback();
-                        return;
-                    }
-
+                    // A missing response is not good, so it takes the abort flow below.
                     // On success the pending items are cleared so they are not written again, and
                     // the frequency step is queued.
                     if (writeResponse != null && StatusCode.IsGood(writeResponse.Status))

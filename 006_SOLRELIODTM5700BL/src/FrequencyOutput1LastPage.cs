@@ -63,19 +63,7 @@ namespace SOLRELIO.DTM5700BL
                             _Log.Error("IOmAOutput3Page :: OnNext : Verification value is Null");
                             return;
                         }
-                        // A null response goes to the abort flow and returns without reaching
-                        // the branches below.
-                        if (writeResponse == null)
-                        {
-                            if (Wizard != null)
-                            {
-                                Wizard.RemoveAllPages();
-                                Wizard.AddMethodPath("Process_Abort_Flow");
-                                callback();
-                            }
-                            return;
-                        }
-
+                        // A null response is not good, so it takes the abort branch below.
                         if (writeResponse != null && Controller != null && StatusCode.IsGood(writeResponse.Status))
                         {    
                             Controller.ClearAllHotItems();

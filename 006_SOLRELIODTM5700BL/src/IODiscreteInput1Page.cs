@@ -70,19 +70,9 @@ namespace SOLRELIO.DTM5700BL
                                                   _Log.Error("IODiscreteInput1Page :: OnNext :Verification value is Null");
                            return;
                        }
-                                              // A null response runs the abort branch here and
-                                              // skips the branches below, so the callback is
-                                              // invoked once.
-                                              if(writeResponse == null)
-                                              {
-                                                  if (Wizard != null)
-                                                  {
-                                    Wizard.RemoveAllPages();
-                                    Wizard.AddMethodPath("Process_Abort_Flow");
-                                    callback();
-                                }
-                                              }
-                                              else if (writeResponse != null && StatusCode.IsGood(writeResponse.Status))
+                                              // A null response is not good, so it takes the
+                                              // abort branch below.
+                                              if (writeResponse != null && StatusCode.IsGood(writeResponse.Status))
                                               {
                                 Wizard.SetButtonState(MethodPageButtonState.Next | MethodPageButtonState.Previous | MethodPageButtonState.Cancel);
                                 Controller.ClearAllHotItems();

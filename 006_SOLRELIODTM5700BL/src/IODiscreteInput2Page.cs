@@ -83,16 +83,9 @@ namespace SOLRELIO.DTM5700BL
                                                       _Log.Error("IODiscreteInput2Page :: OnNext : Verification value is Null");
                                                       return;
                                                   }
-                                                  // A missing response replaces every queued page,
-                                                  // including the channel E path, with the abort flow.
-                                                  if (writeResponse == null && Wizard != null)
-                                                  {
-                                                      Wizard.RemoveAllPages();
-                                                      Wizard.AddMethodPath("Process_Abort_Flow");
-                                                      callback();
-                                                      return;
-                                                  }
-
+                                                  // A missing response is not good, so it replaces
+                                                  // every queued page, including the channel E path,
+                                                  // with the abort flow below.
                                                   // On success the channel E path added earlier stays
                                                   // in place, and the pending items are cleared before
                                                   // advancing.
