@@ -151,15 +151,10 @@ namespace SOLRELIO.DTM5700BL
                 }
                 else
                 {
-                    // With nothing pending, only a false choice moves on here, since a true choice
-                    // has already been routed above.
-                    if (!(Convert.ToBoolean(item.Value)))
-                    {
-                        Wizard.AddMethodPath("FO4ScalingMethodOptionFlow");
-                        callback.Invoke();
-                        return;
-
-                    }
+                    // With nothing pending the false choice moves on here; a true choice has
+                    // returned above.
+                    Wizard.AddMethodPath("FO4ScalingMethodOptionFlow");
+                    callback.Invoke();
                 }
             }
         }
