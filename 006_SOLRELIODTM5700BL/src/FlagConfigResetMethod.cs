@@ -117,13 +117,12 @@ namespace SOLRELIO.DTM5700BL
             {
                 System.Threading.Thread.Sleep(2000);
                 Wizard.AddMethodPath("SafeCancelFlow");
-                callback.Invoke();
             }
             else
             {
                 Wizard.AddMethodPath("CancelFlow");
-                callback.Invoke();
             }
+            callback.Invoke();
         }
     }
 }
