@@ -41,8 +41,7 @@ namespace SOLRELIO.OrionSGMBL
             SOLRELIO.Data.ItemCollection items = new ItemCollection();
             items.Add(new Item("DensityWaveformCode"));
 
-            // A response without the waveform value also resets the buttons, through the inner
-            // else as well as the outer else.
+            // Every response, with or without the waveform value, resets the buttons.
             Controller.Device.ReadAsync(new OperationContext(), items, delegate(ReadResponse readResponse)
             {
                 if (readResponse != null && readResponse.ResultCollection != null)
@@ -54,17 +53,9 @@ namespace SOLRELIO.OrionSGMBL
                         {
                             selectcontrol.DataItem.SetValue(readResponse.ResultCollection["DensityWaveformCode"].Value);
                         }
-                        Wizard.SetButtonState(MethodPageButtonState.Back);
-                    }
-                    else
-                    {
-                        Wizard.SetButtonState(MethodPageButtonState.Back);
                     }
                 }
-                else
-                {                        
-                   Wizard.SetButtonState(MethodPageButtonState.Back);                
-                }
+                Wizard.SetButtonState(MethodPageButtonState.Back);
             });
         }
 
