@@ -55,17 +55,9 @@ namespace SOLRELIO.OrionSGMBL
                         {
                             selectcontrol.DataItem.SetValue(readResponse.ResultCollection["DensityWaveformCode"].Value);
                         }
-                        Wizard.SetButtonState(MethodPageButtonState.Back);
-                    }
-                    else
-                    {
-                        Wizard.SetButtonState(MethodPageButtonState.Back);
                     }
                 }
-                else
-                {
-                    Wizard.SetButtonState(MethodPageButtonState.Back);
-                }
+                Wizard.SetButtonState(MethodPageButtonState.Back);
             });
         }
 
