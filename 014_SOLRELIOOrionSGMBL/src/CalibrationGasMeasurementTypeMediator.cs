@@ -246,25 +246,11 @@ namespace SOLRELIO.OrionSGMBL
                         // as on the cached path.
                         short calibType = Convert.ToInt16(readResponse.ResultCollection["CalibrationType"].Value);
 
-                        foreach (string groupName in new string[] { "CalGasMediumCal2", "CalGasMediumCal3", "CalGasMediumCal4" })
+                        foreach (string groupName in new string[] { "CalGasMediumCal2", "CalGasMediumCal3", "CalGasMediumCal4", "CalGasMedium" })
                         {
-                            GroupBoxLayout tableCalGasOther = _Controller.GetControl(groupName) as GroupBoxLayout;
-                            if (tableCalGasOther != null)
-                                tableCalGasOther.Visible = calibType != 2;
-                        }
-
-                        GroupBoxLayout tableCalGasLow = _Controller.GetControl("CalGasMedium") as GroupBoxLayout;
-
-                        if (tableCalGasLow != null)
-                        {
-                            if (calibType == 2)
-                            {
-                                tableCalGasLow.Visible = false;
-                            }
-                            else
-                            {
-                                tableCalGasLow.Visible = true;
-                            }
+                            GroupBoxLayout tableCalGas = _Controller.GetControl(groupName) as GroupBoxLayout;
+                            if (tableCalGas != null)
+                                tableCalGas.Visible = calibType != 2;
                         }
                     }
 
