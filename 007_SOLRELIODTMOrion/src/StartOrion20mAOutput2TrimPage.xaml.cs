@@ -126,7 +126,6 @@ namespace SOLRELIO.DTMOrion
                     // A late response after the controller or device is gone is ignored and the
                     // wizard does not advance.
                     if (this.Controller == null || this.Controller.Device == null || writeTrimResponse == null) { return; }
-                    if (writeTrimResponse.ResultCollection == null) { base.Wizard.SetButtonState(MethodPageButtonState.Forward); return; }
                     if (StatusCode.IsGood(writeTrimResponse.Status) && writeTrimResponse.ResultCollection != null)
                     {
                         this._Log.Debug("StartOrion20mAOutput2TrimPage :: DoMa2Trim20NextOperation : Start_20_MaTrim : TrimMAOSecondary_20mA is written with value " + measuredOutput.ToString());
@@ -142,7 +141,7 @@ namespace SOLRELIO.DTMOrion
                         this.NextCallback();
                     }
                     else if (writeTrimResponse != null && StatusCode.IsError(writeTrimResponse.Status)
-                        &&  writeTrimResponse.ResultCollection.Contains("TrimMAOSecondary_20mA"))
+                        &&  writeTrimResponse.ResultCollection != null && writeTrimResponse.ResultCollection.Contains("TrimMAOSecondary_20mA"))
                     {
                         // The rejection dialog is shown only for an error recorded against this
                         // parameter; other errors do nothing.
