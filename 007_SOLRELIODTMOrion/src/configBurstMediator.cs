@@ -59,17 +59,12 @@ namespace SOLRELIO.DTMOrion
 					return;
 				}
 				ItemValueResultCollection items = readResponse.ResultCollection;
-				object rawItem = (items == null || !items.Contains("BurstCommandIndex0")) ? null : (object)items["BurstCommandIndex0"];
-				if (rawItem == null)
+				ItemValueResult burstCommand = (items == null || !items.Contains("BurstCommandIndex0")) ? null : items["BurstCommandIndex0"];
+				if (burstCommand == null || burstCommand.Value == null)
 				{
 					return;
 				}
-				object rawValue = ((SOLRELIO.Data.ItemValue)rawItem).Value;
-				if (rawValue == null)
-				{
-					return;
-				}
-				string value = rawValue.ToString();
+				string value = burstCommand.Value.ToString();
 
 				// Command "33" hides variables 4 to 7 and command "9" shows them; any other
 				// command leaves visibility unchanged.
