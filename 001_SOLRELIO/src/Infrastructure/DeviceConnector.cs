@@ -325,19 +325,15 @@ namespace SOLRELIO.Infrastructure
                             deviceConnection.Connect();
                             if (deviceConnection.IsConnected)
                             {
-                                if (IsStopConnection)
-                                {
-                                    if (deviceConnection.DataSource != null && !dataSources.Contains(deviceConnection.DataSource))
-                                    {
-                                        dataSources.Add(deviceConnection.DataSource);
-                                    }
-                                    e.Result = dataSources;
-                                    _ConnectionBackgroundWorker.CancelAsync();
-                                    return;
-                                }
                                 if (deviceConnection.DataSource != null && !dataSources.Contains(deviceConnection.DataSource))
                                 {
                                     dataSources.Add(deviceConnection.DataSource);
+                                }
+                                if (IsStopConnection)
+                                {
+                                    e.Result = dataSources;
+                                    _ConnectionBackgroundWorker.CancelAsync();
+                                    return;
                                 }
 
                             }

@@ -339,17 +339,15 @@ namespace SOLRELIO.Infrastructure
 
                             if (deviceConnection.IsConnected)
                             {
+                                if (deviceConnection.DataSource != null && !dataSourceList.Contains(deviceConnection.DataSource))
+                                    dataSourceList.Add(deviceConnection.DataSource);
+
                                 if (this.IsStopConnection == true)
                                 {
-                                    if (deviceConnection.DataSource != null && !dataSourceList.Contains(deviceConnection.DataSource))
-                                        dataSourceList.Add(deviceConnection.DataSource);
                                     e.Result = dataSourceList;
                                     this._ConnectionBackgroundWorker.CancelAsync();
                                     return;
                                 }
-
-                                if (deviceConnection.DataSource != null && !dataSourceList.Contains(deviceConnection.DataSource))
-                                    dataSourceList.Add(deviceConnection.DataSource);
                             }
                         }
 
