@@ -280,9 +280,10 @@ namespace SOLRELIO.Feature
             // lambda runs, not while the tree is being built.
             Expression<Func<String, bool>> featureTest = name => IsFeatureEnabled(name);
 
-            Stack<string> stack = new Stack<string>();
             Stack<Expression> expStack = new Stack<Expression>();
 
+            // The prefix tokens are scanned from the end, so each operator is applied as soon as it
+            // is read and its left operand is on top of the stack.
             foreach (string nameTMP in prefixArray.Reverse())
             {
                 switch (nameTMP)
@@ -301,51 +302,11 @@ namespace SOLRELIO.Feature
                         expStack.Push(Expression.Not(expStack.Pop()));
                         break;
                     default:
-                        // The prefix tokens are scanned from the end, so each operator is applied
-                        // as soon as it is read and its left operand is on top of the stack.
-                        if (stack.Count > 0 && stack.Peek() == "Not")
-                        {
-                            stack.Pop();
-                            Expression fTest = Expression.Invoke(featureTest, Expression.Constant(nameTMP));
-                            Expression notExp = Expression.Not(fTest);
-                            expStack.Push(notExp);
-                        }
-                        else
-                        {
-                            Expression fTest = Expression.Invoke(featureTest, Expression.Constant(nameTMP));
-                            expStack.Push(fTest);
-                        }
+                        Expression fTest = Expression.Invoke(featureTest, Expression.Constant(nameTMP));
+                        expStack.Push(fTest);
                         break;
                 }
 
-
-            }
-            // Remaining operators are applied last pushed first. Each binary operator takes its
-            // right operand off the stack before its left.
-            while (stack.Count != 0)
-            {
-                string token = stack.Pop();
-                switch (token)
-                {
-                    case "And":
-                        Expression right = expStack.Pop();
-                        Expression left = expStack.Pop();
-                        // AndAlso and OrElse short-circuit, so some features may never be queried.
-                        Expression andExp = Expression.AndAlso(left, right);
-                        expStack.Push(andExp);
-                        break;
-                    case "Or":
-                        Expression rightTmp = expStack.Pop();
-                        Expression leftTmp = expStack.Pop();
-                        Expression orExp = Expression.OrElse(leftTmp, rightTmp);
-                        expStack.Push(orExp);
-                        break;
-                    case "Not":
-                        Expression test = expStack.Pop();
-                        Expression Exp = Expression.Not(test);
-                        expStack.Push(Exp);
-                        break;
-                }
 
             }
 
