@@ -108,13 +108,10 @@ namespace SOLRELIO.Feature
                         stack.Push(x);
                         break;
                     case "Or":
-                        if (stack.Count > 0)
+                        while (stack.Count > 0 && (stack.Peek() == "And" || stack.Peek() == "Not"))
                         {
-                            while (stack.Count > 0 && (stack.Peek() == "And" || stack.Peek() == "Not"))
-                            {
-                                string token = stack.Pop();
-                                PrefixList.Add(token);
-                            }
+                            string token = stack.Pop();
+                            PrefixList.Add(token);
                         }
                         stack.Push(x);
                         break;
