@@ -64,10 +64,12 @@ namespace SOLRELIO.Common
         /// </summary>
         private void Initialize()
         {
-            // Every new identity gets the local host name and a fresh UID; an identity built from a
-            // dictionary then keeps any UID and host name values that the dictionary holds.
-            HostName = System.Net.Dns.GetHostName();
-            UID = System.Guid.NewGuid();
+            // Every new identity gets the local host name and a fresh UID, except that an identity
+            // built from a dictionary keeps any UID and host name values that the dictionary holds.
+            if (!ContainsKey("HOST"))
+                HostName = System.Net.Dns.GetHostName();
+            if (!ContainsKey("UID"))
+                UID = System.Guid.NewGuid();
         }
 
         /// <summary>
@@ -78,11 +80,6 @@ namespace SOLRELIO.Common
             : base(dictionary)
         {
             Initialize();
-            string value;
-            if (dictionary.TryGetValue("HOST", out value))
-                this["HOST"] = value;
-            if (dictionary.TryGetValue("UID", out value))
-                this["UID"] = value;
         }
 
         #endregion

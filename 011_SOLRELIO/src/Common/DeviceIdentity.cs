@@ -39,8 +39,10 @@ namespace SOLRELIO.Common
         /// </summary>
         private void Initialize()
         {
-            HostName = Dns.GetHostName();
-            UID = Guid.NewGuid();
+            if (!ContainsKey("HOST"))
+                HostName = Dns.GetHostName();
+            if (!ContainsKey("UID"))
+                UID = Guid.NewGuid();
         }
 
         public DeviceIdentity()
@@ -52,11 +54,6 @@ namespace SOLRELIO.Common
             : base(dictionary)
         {
             Initialize();
-            string value;
-            if (dictionary.TryGetValue("HOST", out value))
-                base["HOST"] = value;
-            if (dictionary.TryGetValue("UID", out value))
-                base["UID"] = value;
         }
 
         public Guid UID
