@@ -68,17 +68,11 @@ namespace SOLRELIO.HART
                     returnValue = _HartDataSource.Write(context, new ItemValue("EnableExternalTemperatureforGasCalc", false), out temporaryResult1, out diagnosticInfo);
                 }
 
-                result.StatusCode = returnValue;
-
                 if (StatusCode.IsGood(returnValue))
                 {
                     ItemResult temporaryResult2 = null;
                     returnValue = _HartDataSource.Write(context, new ItemValue("EnableExternalTempModulusComp", false), out temporaryResult2, out diagnosticInfo);
                 }
-
-                // result.StatusCode is set again after the last two writes, so a failure there
-                // is shown in the result.
-                result.StatusCode = returnValue;
 
                 if (StatusCode.IsGood(returnValue))
                 {
