@@ -106,7 +106,7 @@ namespace SOLRELIO.HART
                     parameter.Value = _HartDataSource.GetIndexItemValue(paramTag.Name);
                 }
                 else if (parameter.Name == "PVCode" || parameter.Name == "SVCode" ||
-                    parameter.Name == "TVCode" || parameter.Name == "FVCode" || parameter.Name == "PVCode")
+                    parameter.Name == "TVCode" || parameter.Name == "FVCode")
                 {
                     ItemValueResult itemValueResult = null;
                     DiagnosticInfo diagnosticInfo2 = null;
