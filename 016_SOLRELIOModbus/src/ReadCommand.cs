@@ -115,9 +115,9 @@ namespace SOLRELIO.Modbus
                     // result.
                     resultItem.Name = itemToRead.Name;
                     diagInfo.StatusCode = resultItem.StatusCode;
-                    if (itemValueResult == null || StatusCode.IsError(itemValueResult.StatusCode))
+                    if (StatusCode.IsError(resultItem.StatusCode))
                     {
-                        overAllStatus = itemValueResult == null ? StatusCode.Bad : itemValueResult.StatusCode;
+                        overAllStatus = resultItem.StatusCode;
                     }
                 }
                 catch (ConfigurationException received)
