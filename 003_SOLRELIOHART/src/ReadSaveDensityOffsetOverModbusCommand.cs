@@ -51,7 +51,8 @@ namespace SOLRELIO.HART
 
             ItemValueResult itemValue = new ItemValueResult();
             DiagnosticInfo diagInfo = new DiagnosticInfo();
-            // status is reassigned, so the returned code reflects only this read.
+            // A failed selection write skips the read and decides the returned code and the item
+            // status; else only this read does.
             status = StatusCode.IsError(status) ? status : _HartDataSource.Read(context, new Item("ModbusDataValue"), out itemValue, out diagInfo);
 
             ItemValueResult resultItem = new ItemValueResult("UserDefinedCompressibility");
