@@ -69,8 +69,7 @@ namespace SOLRELIO.HART
                 _Response.Parameters.Add(p);
             }
 
-            // If ExecuteCommand throws, the exception is logged and the status set before the call
-            // is returned.
+            // If ExecuteCommand throws, the exception is logged and Bad is returned.
             try
             {
                 status = ExecuteCommand(context);
