@@ -168,58 +168,54 @@ namespace SOLRELIO.HART
                     }
                 }
 
+                ItemValueResultCollection resultCollection = null;
+                DiagnosticInfoCollection diagCollection = null;
+                StatusCode code = StatusCode.Good;
+
+                if (itemsToRead.Count > 0)
                 {
-                    ItemValueResultCollection resultCollection = null;
-                    DiagnosticInfoCollection diagCollection = null;
-                    StatusCode code = StatusCode.Good;
-
-                    if (itemsToRead.Count > 0)
+                    if (!isItemPre && !string.IsNullOrEmpty(prefixItem))
                     {
-                        if (!isItemPre && !string.IsNullOrEmpty(prefixItem))
-                        {
-                            itemsToRead.Add(new Item(prefixItem));
-                        }
-
-                        code = _HartDataSource.Read(new OperationContext(), itemsToRead, out resultCollection, out diagCollection);
+                        itemsToRead.Add(new Item(prefixItem));
                     }
 
-                    if (StatusCode.IsGood(code.Code))
-                    {
-                        // Each parameter is filled in this order. IndexCodeToRead gets the group
-                        // code. Otherwise it takes the written value, looked up through the
-                        // Group-to-Name map, then the value read, and else 0. This happens only
-                        // when the read, if one is needed, is good.
-                        foreach (HartParameter param in _Request.Parameters)
-                        {
-                            string name = param.Name;
-                            if (reqDict.ContainsKey(name))
-                            {
-                                name = reqDict[name];
-                            }
+                    code = _HartDataSource.Read(new OperationContext(), itemsToRead, out resultCollection, out diagCollection);
+                }
 
-                            if (name == Index_Code_To_Read)
-                            {
-                                param.Value = errorCode;
-                            }
-                            else if (itemsToWrite.Contains(name))
-                            {
-                                param.Value = itemsToWrite[name].Value;
-                            }
-                            else if (resultCollection != null && resultCollection.Contains(name))
-                            {
-                                param.Value = resultCollection[name].Value;
-                            }
-                            else
-                            {
-                                param.Value = 0;
-                            }
-                        }
+                if (!StatusCode.IsGood(code.Code))
+                {
+                    if (StatusCode.IsGood(result.Code))
+                        result = code;
+                    continue;
+                }
+
+                // Each parameter is filled in this order. IndexCodeToRead gets the group
+                // code. Otherwise it takes the written value, looked up through the
+                // Group-to-Name map, then the value read, and else 0. This happens only
+                // when the read, if one is needed, is good.
+                foreach (HartParameter param in _Request.Parameters)
+                {
+                    string name = param.Name;
+                    if (reqDict.ContainsKey(name))
+                    {
+                        name = reqDict[name];
+                    }
+
+                    if (name == Index_Code_To_Read)
+                    {
+                        param.Value = errorCode;
+                    }
+                    else if (itemsToWrite.Contains(name))
+                    {
+                        param.Value = itemsToWrite[name].Value;
+                    }
+                    else if (resultCollection != null && resultCollection.Contains(name))
+                    {
+                        param.Value = resultCollection[name].Value;
                     }
                     else
                     {
-                        if (StatusCode.IsGood(result.Code))
-                            result = code;
-                        continue;
+                        param.Value = 0;
                     }
                 }
 
