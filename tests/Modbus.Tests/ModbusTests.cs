@@ -215,6 +215,25 @@ namespace Modbus.Tests
         }
 
         [Fact]
+        public void BatchWriteReportsAnEarlierFailedItem()
+        {
+            // Holding registers 0-149 only, so Totalizer (register 200) gets an exception reply.
+            StartSlave(new ModbusTcpSlaveSettings { HoldingRegisterCount = 150 });
+            Connect(1);
+            var itemsToWrite = new ItemValueCollection();
+            itemsToWrite.Add(new ItemValue("Totalizer", 5));
+            itemsToWrite.Add(new ItemValue("Setpoint", 1));
+            ItemResultCollection results;
+            DiagnosticInfoCollection diagnosticInfos;
+
+            StatusCode status = _DataSource.Write(new OperationContext(), itemsToWrite, out results, out diagnosticInfos);
+
+            Assert.True(StatusCode.IsError(results[0].StatusCode));
+            Assert.True(StatusCode.IsGood(results[1].StatusCode));
+            Assert.Equal(results[0].StatusCode.Code, status.Code);
+        }
+
+        [Fact]
         public void TimeoutComesBackAsBadStatus()
         {
             Connect(1);
@@ -250,6 +269,22 @@ namespace Modbus.Tests
             Assert.Equal(3, device.SoftwareRevision);
             Assert.Equal("ModbusTransmitter", device.DeviceModel);
             Assert.False(finder.IsInProgress());
+        }
+
+        [Fact]
+        public void ScanOfAHostNameEndsAndIsNotLeftBusy()
+        {
+            // The channel connects to a host name, but the finder only parses IP addresses.
+            NamedProperties properties = TcpProperties(1);
+            properties["IPADDRESS"] = "localhost";
+            properties["ADDRESS_SET"] = "1";
+            IDeviceFinder finder = ChannelFactory.GetDeviceFinder(properties, _Host);
+            finder.Initialize(properties);
+
+            finder.Find();
+
+            Assert.False(finder.IsInProgress());
+            Assert.Empty(finder.GetDeviceList());
         }
 
         [Fact]
