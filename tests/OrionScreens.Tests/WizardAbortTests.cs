@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
@@ -23,18 +22,6 @@ namespace OrionScreens.Tests
         public WizardAbortTests()
         {
             Shared.WpfStandIns.Install();
-        }
-
-        private class Steps : List<string>, IWizard
-        {
-            public bool IsMethodAborted { get; set; }
-            public bool IsCustomMethodAbort { get; set; }
-            public void AddMethodPath(string pathName) { Add(pathName); }
-            public void RemoveCurrentMethodPath() { }
-            public void RemoveMethodPath(string name) { }
-            public void RemovePage(string name) { }
-            public void RemoveAllPages() { }
-            public void SetButtonState(MethodPageButtonState state) { }
         }
 
         /// <summary>
@@ -78,7 +65,7 @@ namespace OrionScreens.Tests
             MethodWidgetDefinition wizard = (MethodWidgetDefinition)UIConfigurationTests.Load("SOLRELIO.OrionHFVMPackage", "UIConfiguration.xml").GetWidgetDefinition("UDCalculationMethod");
             Type type = Type.GetType(((MethodPageDefinition)wizard.View.GetElement("GeneralPurposeEquationPage")).Type);
             IMethodPage page = (IMethodPage)Activator.CreateInstance(type, UIConfigurationTests.Log);
-            Steps steps = new Steps();
+            WizardCancelTests.Steps steps = new WizardCancelTests.Steps();
             page.Wizard = steps;
             page.Controller = (IWidgetController)new FailingWrite(typeof(IWidgetController)).GetTransparentProxy();
             page.OnNext(() => steps.Add("go on"));

@@ -15,7 +15,7 @@ namespace OrionScreens.Tests
     /// </summary>
     public class WizardCancelTests
     {
-        private class Steps : List<string>, IWizard
+        internal class Steps : List<string>, IWizard
         {
             public bool IsMethodAborted { get; set; }
             public bool IsCustomMethodAbort { get; set; }
