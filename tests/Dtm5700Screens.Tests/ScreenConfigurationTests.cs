@@ -23,9 +23,9 @@ namespace Dtm5700Screens.Tests
     /// </summary>
     public class ScreenConfigurationTests
     {
-        private const string PackageName = "SOLRELIO.DTM5700Package";
+        internal const string PackageName = "SOLRELIO.DTM5700Package";
 
-        private static readonly ILogger Logger = new Logger(NLog.LogManager.GetLogger("Dtm5700Screens.Tests"));
+        internal static readonly ILogger Logger = new Logger(NLog.LogManager.GetLogger("Dtm5700Screens.Tests"));
 
         private static readonly string[] GenericWritePages = { "WriteMethod", "WriteMethod1", "WriteMethod2", "WriteMethod3" };
 
@@ -35,12 +35,12 @@ namespace Dtm5700Screens.Tests
             WpfStandIns.Install();
         }
 
-        private static DTMPackage Package()
+        internal static DTMPackage Package()
         {
             return new DTMPackage(new AssemblyPackageInformation(PackageName, "1.0.0.0", null, AppDomain.CurrentDomain.BaseDirectory), Logger);
         }
 
-        private static DeviceConfiguration LoadUIConfiguration(DTMPackage package)
+        internal static DeviceConfiguration LoadUIConfiguration(DTMPackage package)
         {
             DeviceConfiguration configuration = new DeviceConfiguration(new TypeLoader(package, Logger), Logger);
             Assert.True(configuration.Load(package.GetFileAbsoultePath("UI5700.xml")));

@@ -19,10 +19,6 @@ namespace Dtm5700Screens.Tests
     /// </summary>
     public class ScreenJobTests
     {
-        private const string PackageName = "SOLRELIO.DTM5700Package";
-
-        private static readonly ILogger Logger = new Logger(NLog.LogManager.GetLogger("Dtm5700Screens.Tests"));
-
         static ScreenJobTests()
         {
             WpfStandIns.Install();
@@ -35,14 +31,13 @@ namespace Dtm5700Screens.Tests
         [Fact]
         public void AnEditWhileGasStandardVolumeIsOffLeavesItsItemsDisabled()
         {
-            DTMPackage package = new DTMPackage(new AssemblyPackageInformation(PackageName, "1.0.0.0", null, AppDomain.CurrentDomain.BaseDirectory), Logger);
+            DTMPackage package = ScreenConfigurationTests.Package();
             DTMContainer container = new DTMContainer();
             container.RegisterInstance<IDPIPackage>(package);
-            ClientFDADevice device = new ClientFDADevice(container, null, Logger) { ResourceProvider = new ResourceProvider(Logger) };
-            device.FDADeviceConfigurationPath = PackageName + "/FDADevice_V0.xml";
+            ClientFDADevice device = new ClientFDADevice(container, null, ScreenConfigurationTests.Logger) { ResourceProvider = new ResourceProvider(ScreenConfigurationTests.Logger) };
+            device.FDADeviceConfigurationPath = ScreenConfigurationTests.PackageName + "/FDADevice_V0.xml";
             device.InitializeDeviceConfiguration();
-            DeviceConfiguration configuration = new DeviceConfiguration(new TypeLoader(package, Logger), Logger);
-            Assert.True(configuration.Load(package.GetFileAbsoultePath("UI5700.xml")));
+            DeviceConfiguration configuration = ScreenConfigurationTests.LoadUIConfiguration(package);
             WidgetDefinition widget = configuration.GetWidgetDefinition("GSVRefVolumeFlowRateWidgetSet");
             string[] items = { "GSVDensityForCalculation", "GSVFlowCutOff", "GSVFlowRateUnitCode", "DensityUnitCode" };
 
