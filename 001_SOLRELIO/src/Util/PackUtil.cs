@@ -523,12 +523,12 @@ namespace SOLRELIO.Util
                     break;
 
                 case "Int32":
-                    byte[] array = new byte[4];
-                    array[0] = dataBuffer[2];
-                    array[1] = dataBuffer[3];
-                    array[2] = dataBuffer[0];
-                    array[3] = dataBuffer[1];
-                    param.Value = BitConverter.ToInt32(array, 0);
+                    byte[] int32Bytes = new byte[4];
+                    int32Bytes[0] = dataBuffer[2];
+                    int32Bytes[1] = dataBuffer[3];
+                    int32Bytes[2] = dataBuffer[0];
+                    int32Bytes[3] = dataBuffer[1];
+                    param.Value = BitConverter.ToInt32(int32Bytes, 0);
                     break;
 
                 case "Packed":
@@ -562,25 +562,25 @@ namespace SOLRELIO.Util
                     break;
 
                 case "UInt32":
-                    byte[] array2 = new byte[4];
-                    array2[0] = dataBuffer[2];
-                    array2[1] = dataBuffer[3];
-                    array2[2] = dataBuffer[0];
-                    array2[3] = dataBuffer[1];
-                    param.Value = BitConverter.ToUInt32(array2, 0);
+                    byte[] uint32Bytes = new byte[4];
+                    uint32Bytes[0] = dataBuffer[2];
+                    uint32Bytes[1] = dataBuffer[3];
+                    uint32Bytes[2] = dataBuffer[0];
+                    uint32Bytes[3] = dataBuffer[1];
+                    param.Value = BitConverter.ToUInt32(uint32Bytes, 0);
                     break;
 
                 case "ULong":
-                    byte[] array3 = new byte[8];
-                    array3[0] = dataBuffer[2];
-                    array3[1] = dataBuffer[3];
-                    array3[2] = dataBuffer[0];
-                    array3[3] = dataBuffer[1];
-                    array3[4] = dataBuffer[6];
-                    array3[5] = dataBuffer[7];
-                    array3[6] = dataBuffer[4];
-                    array3[7] = dataBuffer[5];
-                    param.Value = BitConverter.ToUInt64(array3, 0);
+                    byte[] uint64Bytes = new byte[8];
+                    uint64Bytes[0] = dataBuffer[2];
+                    uint64Bytes[1] = dataBuffer[3];
+                    uint64Bytes[2] = dataBuffer[0];
+                    uint64Bytes[3] = dataBuffer[1];
+                    uint64Bytes[4] = dataBuffer[6];
+                    uint64Bytes[5] = dataBuffer[7];
+                    uint64Bytes[6] = dataBuffer[4];
+                    uint64Bytes[7] = dataBuffer[5];
+                    param.Value = BitConverter.ToUInt64(uint64Bytes, 0);
                     break;
 
                 default:
