@@ -97,31 +97,31 @@ namespace SOLRELIO.Util
                     int j = 0;
                     while (remainingBits > 0)
                     {
-                        uint x = 0;
+                        uint packedGroup = 0;
                         for (int k = 0; k < 4; k++)
                         {
-                            x <<= 6;
+                            packedGroup <<= 6;
                             if (j < orgMsg.Length)
                             {
                                 // Keeps only the low six bits, so 'A' (0x41) becomes 0x01 and a
                                 // space stays 0x20.
-                                x |= inputBufferBack[j] & 0x3Fu;
+                                packedGroup |= inputBufferBack[j] & 0x3Fu;
                             }
                             else
                             {
                                 // Pads past the end of the text with the six-bit space code.
-                                x |= 0x20;
+                                packedGroup |= 0x20;
                             }
                             j++;
                         }
 
-                        byte[] x2 = BitConverter.GetBytes(x);
+                        byte[] packedGroupBytes = BitConverter.GetBytes(packedGroup);
 
-                        // Writes the low three bytes of x most significant first. When Length is
+                        // Writes the low three bytes of packedGroup most significant first. When Length is
                         // not a multiple of 3, this writes past messageStream and throws.
                         for (int k = 2; k >= 0; k--)
                         {
-                            messageStream[outputBufferPos] = x2[k];
+                            messageStream[outputBufferPos] = packedGroupBytes[k];
                             outputBufferPos++;
                         }
                         remainingBits -= 4;
@@ -402,22 +402,22 @@ namespace SOLRELIO.Util
                         // Reads three bytes at a time. Length must be a multiple of 3, or this
                         // reads past the copy and throws.
                         int unpackBufferEndPos = inputBufferPos + 3;
-                        uint i = 0;
+                        uint packedGroup = 0;
                         for (; inputBufferPos < unpackBufferEndPos; inputBufferPos++)
                         {
-                            i <<= 8;
-                            i |= packedMessageStream[inputBufferPos];
+                            packedGroup <<= 8;
+                            packedGroup |= packedMessageStream[inputBufferPos];
                         }
-                        i <<= 8;
+                        packedGroup <<= 8;
                         for (int j = 0; j < 4; j++)
                         {
-                            byte c = (byte)((i & (0xFC000000)) >> 26);
+                            byte c = (byte)((packedGroup & (0xFC000000)) >> 26);
                             // Six-bit codes below 0x20 map back to letters by setting 0x40, e.g.
                             // 0x01 gives 'A'. Codes 0x20-0x3F stay as space, digits and
                             // punctuation.
                             c = ((c & 0x20) == 0x20) ? c : (Byte)(c | 0x40);
                             unpackedBuffer[outputBufferPos] = (char)c;
-                            i <<= 6;
+                            packedGroup <<= 6;
                             outputBufferPos++;
                         }
                     }
