@@ -704,9 +704,8 @@ namespace SOLRELIO.Data
 
         public override Item GetItemToRead()
         {
-            Item rireadItem = null;
-            rireadItem = new Item(new ItemIdentifier(Name));
-            return rireadItem;
+            Item itemToRead = new Item(new ItemIdentifier(Name));
+            return itemToRead;
         }
 
         /// <summary>
