@@ -279,8 +279,8 @@ namespace SOLRELIO.Data
                 // matters when the native conversion below succeeds.
                 double.TryParse(value.ToString(), out result);
              
-                    bool flag = SystemLanguageConvertor.ConvertValueToNativeType(Definition.DataType, value, out convertedValue);
-                    if (flag)
+                    bool converted = SystemLanguageConvertor.ConvertValueToNativeType(Definition.DataType, value, out convertedValue);
+                    if (converted)
                     {
                         IsInvalidData = false;
                         ValidationError = null;
