@@ -32,8 +32,8 @@ namespace SOLRELIO.DeviceUI.Mediators
             {
                 // GetItem is expected to return an item for every read result name; its definition
                 // is used without a null check.
-                var databitem = _DeviceWidget.GetItem(value.Name);
-                var definition = databitem.Definition;
+                var dataItem = _DeviceWidget.GetItem(value.Name);
+                var definition = dataItem.Definition;
                 // A plain "DataItem" enables the unit item it names. An "EnumUnitDataItem" is a
                 // unit and enables every item that names it. Other types are ignored.
                 if (definition.TypeOf == "DataItem")
