@@ -432,18 +432,18 @@ namespace SOLRELIO.Data
                 {
                   return string.Empty;
                 }
-                int k = 0;
+                int parsedUnitCode = 0;
                 // A unit value that is not an integer gives no unit text.
-                bool IntegerFlag = int.TryParse(unitVariable.Value.ToString(), out k);
+                bool isUnitInteger = int.TryParse(unitVariable.Value.ToString(), out parsedUnitCode);
 
-                if (IntegerFlag == false)
+                if (isUnitInteger == false)
                 {
                   return string.Empty;
                 }
 
                 // Writes the parsed code into the cached UnitCode, so later reads return this code
                 // and do not look it up again.
-                UnitCode = k;
+                UnitCode = parsedUnitCode;
 
                 if (UnitCode == (int)RelativeDensityUnitCode.VolumetricFlowRateUnitsAreStandard || UnitCode == (int)RelativeDensityUnitCode.VolumetricFlowRateUnitsAreSpecial)
                 {
@@ -509,9 +509,9 @@ namespace SOLRELIO.Data
                                 IVariable eccVariable = Device.GetOrCreateVariable(eccvarDef.Unit);
                                 if (eccVariable != null && eccVariable.Value != null && unitVariableDefinition != null)
                                 {
-                                  int l = 0;
-                                  bool IntegerFlag2 = int.TryParse(eccVariable.Value.ToString(), out l);
-                                  if (IntegerFlag2 == false)
+                                  int eccUnitCode = 0;
+                                  bool isEccUnitInteger = int.TryParse(eccVariable.Value.ToString(), out eccUnitCode);
+                                  if (isEccUnitInteger == false)
                                   {
                                     return eccVariable.Value.ToString();
                                   }
@@ -543,7 +543,7 @@ namespace SOLRELIO.Data
                                   }
 
                                   //If unit code is 253(Special) or 255(Reserved), need to lookup custom unit enunmeration string for variable 
-                                  if ( l == (int)SpecialDensityUnit.SpecialUnit || l == (int)SpecialDensityUnit.Reserved ) //253, 255
+                                  if ( eccUnitCode == (int)SpecialDensityUnit.SpecialUnit || eccUnitCode == (int)SpecialDensityUnit.Reserved ) //253, 255
                                   {
                                     if (string.IsNullOrEmpty(unitVariableDefinition.SpecialUnit))
                                     {
