@@ -60,15 +60,15 @@ namespace SOLRELIO.Localization
                         break;
                     case "int32":
                     case "int":
-                        int tempValue = 0;
+                        int intValue = 0;
 
                         // Text that fails to parse keeps the original object, and the result is
                         // still true.
-                        bool blResult = Int32.TryParse(sourceData.ToString(), out tempValue);
+                        bool isInt = Int32.TryParse(sourceData.ToString(), out intValue);
                        
-                        value=tempValue;
+                        value=intValue;
 
-                        if (!blResult)
+                        if (!isInt)
                         {  
                             value =sourceData;
                         }
@@ -78,26 +78,26 @@ namespace SOLRELIO.Localization
                         break;
                     case "int16":
 
-                        short tempValue3 = 0;
+                        short shortValue = 0;
 
-                        bool blResult3 = Int16.TryParse(sourceData.ToString(), out tempValue3);
+                        bool isShort = Int16.TryParse(sourceData.ToString(), out shortValue);
 
-                        value = tempValue3;
+                        value = shortValue;
 
-                        if (!blResult3)
+                        if (!isShort)
                         {                          
                             value = sourceData;
                         }
                         break;
                     case "uint16":
 
-                        ushort tempValue1 = 0;
+                        ushort ushortValue = 0;
 
-                        bool blResult1 = UInt16.TryParse(sourceData.ToString(), out tempValue1);
+                        bool isUShort = UInt16.TryParse(sourceData.ToString(), out ushortValue);
 
-                        value=tempValue1;
+                        value=ushortValue;
 
-                        if (!blResult1)
+                        if (!isUShort)
                         {                           
                            value =sourceData;
                         }  
@@ -130,14 +130,14 @@ namespace SOLRELIO.Localization
                         value = Convert.ToInt32(sourceData);
                         break;
                     case "uint24":
-                        uint unint24Val = Convert.ToUInt32(sourceData);
+                        uint unsignedValue = Convert.ToUInt32(sourceData);
                         // Keeps only the low 24 bits. For example, 0x1234567 gives 0x234567.
-                        value =Convert.ToUInt32 (unint24Val & 0xFFFFFF);
+                        value =Convert.ToUInt32 (unsignedValue & 0xFFFFFF);
                         break;
                     case "int24":
-                        int int32 = Convert.ToInt32(sourceData);
+                        int signedValue = Convert.ToInt32(sourceData);
                         // Keeps the low 24 bits and sign-extends them, so -1 stays -1.
-                        value = Convert.ToInt32((int32 << 8) >> 8);
+                        value = Convert.ToInt32((signedValue << 8) >> 8);
                         break;
                 }
             }
