@@ -176,15 +176,15 @@ namespace SOLRELIO.Data
                                       bindableItem = new BindableViscosityUnitDataItem(totalizerUnit, _Device, _ResourceProvider, _Logger);
                                       _BindableItemCollection.Add(bindableItem);
                                   }
-                                  ItemValueResult itemValueResult1 = new ItemValueResult();
+                                  ItemValueResult unitResult = new ItemValueResult();
                                   string Text = string.Empty;
-                                  itemValueResult1.Name = totalizerUnit.Name;
+                                  unitResult.Name = totalizerUnit.Name;
                                   Text = bindableItem.GetFormatedText();
                                   // NUL characters are removed from both ends first, then
                                   // whitespace.
                                   Text = Text.Trim(new char[]{'\0'}); 
-                                  itemValueResult1.Unit = Text.Trim();
-                                  Value = itemValueResult1.Unit;
+                                  unitResult.Unit = Text.Trim();
+                                  Value = unitResult.Unit;
                               }
                               else
                               {
