@@ -253,11 +253,11 @@ namespace SOLRELIO.Client
             // type is reused under this name instead of being built again.
             if (featureDefinition.InstanceType == "Singleton")
             {
-                foreach (IFeature feature1 in _FeatureDictionary.Values)
+                foreach (IFeature existingFeature in _FeatureDictionary.Values)
                 {
-                    if (featureType == feature1.GetType())
+                    if (featureType == existingFeature.GetType())
                     {
-                        feature = feature1;
+                        feature = existingFeature;
                         break;
                     }
                 }
