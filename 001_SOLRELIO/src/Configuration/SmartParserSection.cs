@@ -603,9 +603,9 @@ namespace SOLRELIO.Configuration
 
                     if (propertyDictionary != null)
                     {
-                        foreach (var item2 in propertyDictionary)
+                        foreach (var propertyEntry in propertyDictionary)
                         {
-                            var propertyInfo = item2.Value;
+                            var propertyInfo = propertyEntry.Value;
 
                             if (propertyInfo != null)
                             {
