@@ -295,8 +295,8 @@ namespace SOLRELIO.Localization
                 XmlDocument xmlDoc = new XmlDocument();
                 // Throws when Package is not set; the general catch below turns that into a false
                 // return.
-                Stream langxmlstrim = this._Package.GetFileStream(resourceFile);
-                xmlDoc.Load(langxmlstrim);
+                Stream resourceStream = this._Package.GetFileStream(resourceFile);
+                xmlDoc.Load(resourceStream);
 
                 //Using XPath to load the appropriate sections.
                 XPathNavigator nav = xmlDoc.CreateNavigator();
