@@ -204,7 +204,7 @@ namespace SOLRELIO.Data
                                                                     // not from resources. Convert.ToInt16 throws on a
                                                                     // non-numeric value; the outer catch logs that and
                                                                     // the method ends by returning Value.ToString().
-                                                                    if (Convert.ToInt16(readEid.Value) == 253)
+                                                                    if (Convert.ToInt16(readEid.Value) == (int)SpecialDensityUnit.SpecialUnit)
                                                                     {
                                                                         //custom unit
                                                                         IVariable var = _Device.GetOrCreateVariable(
@@ -323,7 +323,7 @@ namespace SOLRELIO.Data
                                                             // Unit codes 253 and 255 mean the label comes from
                                                             // the special-unit variable; any other code keeps
                                                             // the enum text.
-                                                            if (result == 253 || result == 255)
+                                                            if (result == (int)SpecialDensityUnit.SpecialUnit || result == (int)SpecialDensityUnit.Reserved)
                                                             {
                                                                 if (string.IsNullOrEmpty(unitVariable.SpecialUnit))
                                                                 {
