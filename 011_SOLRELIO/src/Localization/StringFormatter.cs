@@ -20,8 +20,7 @@ namespace SOLRELIO.Localization
            {
                if (value != null)
                {
-                   // The second ToString has no effect.
-                   return value.ToString().ToString();
+                   return value.ToString();
                }
                else
                {
