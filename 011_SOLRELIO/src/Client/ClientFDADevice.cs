@@ -287,7 +287,7 @@ namespace SOLRELIO.Client
 
             // Converting int 0 to a non-numeric T, such as DateTime, throws InvalidCastException
             // from Convert.ChangeType.
-            return ConvertTo<T>((int)0);
+            return ConvertTo<T>(0);
         }
 
         /// <summary>
