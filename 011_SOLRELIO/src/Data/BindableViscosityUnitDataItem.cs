@@ -56,14 +56,14 @@ namespace SOLRELIO.Data
                     _MatrixDataUnit = Convert.ToInt16(viscousMatrixData.Value);
                 }
             }
-            IVariable kinemitaicViscousMatrixUnit = _Device.GetOrCreateVariable("DEN_KinematicViscosityUnits");
-            if (kinemitaicViscousMatrixUnit != null)
+            IVariable kinematicViscousMatrixUnit = _Device.GetOrCreateVariable("DEN_KinematicViscosityUnits");
+            if (kinematicViscousMatrixUnit != null)
             {
-                kinemitaicViscousMatrixUnit.ValueChanged -= ReferredViscMethod_ValueChanged;
-                kinemitaicViscousMatrixUnit.ValueChanged += ReferredViscMethod_ValueChanged;
-                if (kinemitaicViscousMatrixUnit.Value != null)
+                kinematicViscousMatrixUnit.ValueChanged -= ReferredViscMethod_ValueChanged;
+                kinematicViscousMatrixUnit.ValueChanged += ReferredViscMethod_ValueChanged;
+                if (kinematicViscousMatrixUnit.Value != null)
                 {
-                    _KinematicViscosityUnit = Convert.ToInt32(kinemitaicViscousMatrixUnit.Value);
+                    _KinematicViscosityUnit = Convert.ToInt32(kinematicViscousMatrixUnit.Value);
                 }
             }
             IVariable dynamicViscousMatrixUnit = _Device.GetOrCreateVariable("DEN_DynamicViscosityUnits");
@@ -86,15 +86,15 @@ namespace SOLRELIO.Data
                     _DynamicViscositySpecialUnit = dynamicViscSpecialUnitLabel.Value.ToString();
                 }
             }
-            IVariable kynamicViscSpecialUnitLabel = _Device.GetOrCreateVariable("DEN_KinViscSpecialUnitLabel");
-            if (kynamicViscSpecialUnitLabel != null)
+            IVariable kinematicViscSpecialUnitLabel = _Device.GetOrCreateVariable("DEN_KinViscSpecialUnitLabel");
+            if (kinematicViscSpecialUnitLabel != null)
             {
-                kynamicViscSpecialUnitLabel.ValueChanged -= ReferredViscMethod_ValueChanged;
-                kynamicViscSpecialUnitLabel.ValueChanged += ReferredViscMethod_ValueChanged;
+                kinematicViscSpecialUnitLabel.ValueChanged -= ReferredViscMethod_ValueChanged;
+                kinematicViscSpecialUnitLabel.ValueChanged += ReferredViscMethod_ValueChanged;
 
-                if (kynamicViscSpecialUnitLabel.Value != null)
+                if (kinematicViscSpecialUnitLabel.Value != null)
                 {
-                    _KinematicViscositySpecialUnit = kynamicViscSpecialUnitLabel.Value.ToString();
+                    _KinematicViscositySpecialUnit = kinematicViscSpecialUnitLabel.Value.ToString();
                 }
             }
             Initialize();
@@ -168,10 +168,10 @@ namespace SOLRELIO.Data
                 _MatrixDataUnit = Convert.ToInt32(viscousMatrixData.Value);
             }
 
-            IVariable kinemitaicViscousMatrixUnit = _Device.GetVariable("DEN_KinematicViscosityUnits");
-            if (kinemitaicViscousMatrixUnit != null && kinemitaicViscousMatrixUnit.Value != null)                
+            IVariable kinematicViscousMatrixUnit = _Device.GetVariable("DEN_KinematicViscosityUnits");
+            if (kinematicViscousMatrixUnit != null && kinematicViscousMatrixUnit.Value != null)                
             {
-                _KinematicViscosityUnit = Convert.ToInt32(kinemitaicViscousMatrixUnit.Value);
+                _KinematicViscosityUnit = Convert.ToInt32(kinematicViscousMatrixUnit.Value);
             }
 
             IVariable dynamicViscousMatrixUnit = _Device.GetVariable("DEN_DynamicViscosityUnits");
@@ -184,10 +184,10 @@ namespace SOLRELIO.Data
             {
                 _DynamicViscositySpecialUnit = dynamicViscSpecialUnitLabel.Value.ToString();
             }
-            IVariable kynamicViscSpecialUnitLabel = _Device.GetVariable("DEN_KinViscSpecialUnitLabel");
-            if (kynamicViscSpecialUnitLabel != null && kynamicViscSpecialUnitLabel.Value != null)
+            IVariable kinematicViscSpecialUnitLabel = _Device.GetVariable("DEN_KinViscSpecialUnitLabel");
+            if (kinematicViscSpecialUnitLabel != null && kinematicViscSpecialUnitLabel.Value != null)
             {
-                _KinematicViscositySpecialUnit = kynamicViscSpecialUnitLabel.Value.ToString();
+                _KinematicViscositySpecialUnit = kinematicViscSpecialUnitLabel.Value.ToString();
             }
             IVariable variable = sender as IVariable;
             // A change of method, matrix unit or special label can change which enumeration
