@@ -72,14 +72,13 @@ namespace SOLRELIO.Util
                     break;
 
                 // Packs upper-cased text at six bits per character, four characters into three
-                // bytes. Example: Length 6 gives remainingBits 8, so two groups hold eight
+                // bytes. Example: Length 6 gives remainingChars 8, so two groups hold eight
                 // characters.
                 case "Packed":
                     string orgMsg = (string)param.Value;
                     orgMsg = orgMsg.ToUpper();
-                    // Despite the name, this counts characters, and the loop consumes four per
-                    // pass.
-                    int remainingBits = param.Length * 8 / 6;
+                    // The loop consumes four characters per pass.
+                    int remainingChars = param.Length * 8 / 6;
 
                     byte[] inputBufferBack = new byte[orgMsg.Length];
 
@@ -95,7 +94,7 @@ namespace SOLRELIO.Util
                     }
 
                     int j = 0;
-                    while (remainingBits > 0)
+                    while (remainingChars > 0)
                     {
                         uint packedGroup = 0;
                         for (int k = 0; k < 4; k++)
@@ -124,7 +123,7 @@ namespace SOLRELIO.Util
                             messageStream[outputBufferPos] = packedGroupBytes[k];
                             outputBufferPos++;
                         }
-                        remainingBits -= 4;
+                        remainingChars -= 4;
                     }
                     break;
 
