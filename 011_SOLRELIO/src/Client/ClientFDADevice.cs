@@ -1060,7 +1060,7 @@ namespace SOLRELIO.Client
             ItemResult[] itemResults = new ItemResult[itemsToWrite.Count];
             DiagnosticInfo[] diagnosticInfoArray = new DiagnosticInfo[itemsToWrite.Count];
             
-            context.Priority = 1; //SetToHeighestPriority
+            context.Priority = OperationPriority.Highest; //SetToHeighestPriority
             // The result arrays are passed by ref, so the data source may replace or fill them.
             // Their lengths match itemsToWrite.Count.
             statusCode = this._DataSource.Write(context, itemsToWrite, ref itemResults, ref diagnosticInfoArray);
@@ -1321,7 +1321,7 @@ namespace SOLRELIO.Client
         /// </summary>
         public IAsyncResult WriteAsync(OperationContext context, ItemValueCollection itemsToWrite, DeviceWriteCallback deviceWriteCallback)
         {
-            context.Priority = 1; //SetHeighestPriority
+            context.Priority = OperationPriority.Highest; //SetHeighestPriority
 
             if (_DataSource == null)
                 return null;
