@@ -432,9 +432,8 @@ namespace SOLRELIO.Util
                         characters[i] = (char)dataBuffer[i];
                     }
 
-                    string valString = (new string(characters));
                     // Drops spaces and zero padding from both ends.
-                    param.Value =valString.Trim(new char[] { ' ', '\0' });
+                    param.Value = new string(characters).Trim(new char[] { ' ', '\0' });
                     break;
 
                 case "UInt16":
@@ -552,8 +551,7 @@ namespace SOLRELIO.Util
                         characters[newPos] = (char)dataBuffer[i];
                     }
 
-                    string valString = (new string(characters));
-                    param.Value = valString.Trim(new char[] { ' ', '\0' });
+                    param.Value = new string(characters).Trim(new char[] { ' ', '\0' });
                     break;
 
                 case "UInt16":
