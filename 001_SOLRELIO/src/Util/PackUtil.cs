@@ -700,9 +700,9 @@ namespace SOLRELIO.Util
             if (bitnum < 0 || bitnum > 7)
                 throw new ArgumentOutOfRangeException("Invalid bit number");
             if (val)
-                x |= (byte)((byte)1 << bitnum);
+                x |= (byte)(1 << bitnum);
             else
-                x &= (byte)(~((byte)1 << bitnum));
+                x &= (byte)(~(1 << bitnum));
         }
 
 
