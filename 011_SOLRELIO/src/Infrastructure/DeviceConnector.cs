@@ -191,39 +191,39 @@ namespace SOLRELIO.Infrastructure
 
                 int progressCounter = 10;
 
-                // Unused: the estimate sent to listeners is bellDelays.
+                // Unused: the estimate sent to listeners is remainingTime.
                 int totalTime = 15000 * connectionStrings.Count;
 
                 // Estimated total time in milliseconds: 30000 for "bell" strings and 10000 for any
                 // other, e.g. bell plus rtu gives 40000.
-                int bellDelays = 0;
+                int remainingTime = 0;
                 foreach (string connectionString in connectionStrings)
                 {
                     if (connectionString.ToLower().Contains("bell"))
                     {
-                        bellDelays += 30000;
+                        remainingTime += 30000;
                         continue;
                     }
 
                     if(connectionString.ToLower().Contains("rtu"))
                     {
-                        bellDelays += 10000;
+                        remainingTime += 10000;
                         continue;
                     }
 
                     if (connectionString.ToLower().Contains("ascii"))
                     {
-                        bellDelays += 10000;
+                        remainingTime += 10000;
                         continue;
                     }
 
                     if (connectionString.ToLower().Contains("rs485"))
                     {
-                        bellDelays += 10000;
+                        remainingTime += 10000;
                         continue;
                     }
 
-                    bellDelays += 10000;
+                    remainingTime += 10000;
                 }
 
                 List<ConnectionPair> connectorBuilder = new List<ConnectionPair>();
@@ -233,7 +233,7 @@ namespace SOLRELIO.Infrastructure
                     IsDeviceConnected = false,
                     IsInProgress = true,
                     Status = this._ResourceProvider.GetString("res_ConnectionToServer_Message"),
-                    TimeRemaining = bellDelays
+                    TimeRemaining = remainingTime
                 });
 
                 // Every channel is created first, then each connector is initialized, then each
@@ -351,7 +351,7 @@ namespace SOLRELIO.Infrastructure
                             }
                         }
 
-                        bellDelays -= delay;
+                        remainingTime -= delay;
 
                         // Any value other than 100 becomes 80, so from the second device on
                         // progress reports show 85 after the add.
@@ -359,9 +359,9 @@ namespace SOLRELIO.Infrastructure
 
                         // Keeps the remaining-time figure small and positive once the estimate
                         // runs out.
-                        if (bellDelays <= 1000)
+                        if (remainingTime <= 1000)
                         {
-                            bellDelays = 100;
+                            remainingTime = 100;
                         }
                     }
                 }
