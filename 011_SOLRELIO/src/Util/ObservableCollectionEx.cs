@@ -21,19 +21,19 @@ namespace SOLRELIO.Util
                 var collectionChanged = CollectionChanged;
                 if (collectionChanged != null)
                 {
-                    var single = collectionChanged.GetInvocationList();
-                    foreach (NotifyCollectionChangedEventHandler sh in single)
+                    var handlers = collectionChanged.GetInvocationList();
+                    foreach (NotifyCollectionChangedEventHandler handler in handlers)
                     {
-                        var dispatcherObj = sh.Target as DispatcherObject;
+                        var dispatcherObj = handler.Target as DispatcherObject;
                         if (dispatcherObj != null && !dispatcherObj.CheckAccess())
                         {
                             // Synchronous Invoke: the changing thread waits for the UI handler,
                             // and a UI thread blocked on that thread will deadlock.
-                            dispatcherObj.Dispatcher.Invoke(DispatcherPriority.DataBind, sh, this, new object[] { e });
+                            dispatcherObj.Dispatcher.Invoke(DispatcherPriority.DataBind, handler, this, new object[] { e });
                         }
                         else
                         {
-                            sh(this, e);
+                            handler(this, e);
                         }
                     }
                 }
