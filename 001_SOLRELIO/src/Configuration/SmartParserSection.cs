@@ -199,9 +199,9 @@ namespace SOLRELIO.Configuration
 
             PropertyInfo[] properties = currentType.GetProperties();
 
-            foreach (PropertyInfo targetProperties in properties)
+            foreach (PropertyInfo targetProperty in properties)
             {
-                object[] attribs = targetProperties.GetCustomAttributes( typeof(ConfigXMLFieldAttribute), false);
+                object[] attribs = targetProperty.GetCustomAttributes( typeof(ConfigXMLFieldAttribute), false);
                 ConfigXMLFieldAttribute[] config = attribs as ConfigXMLFieldAttribute[];
                 
                 if((config == null) || (config.Length < 1))
@@ -214,20 +214,20 @@ namespace SOLRELIO.Configuration
                 if (!string.IsNullOrEmpty(attributeValue))
                 {
                     // Convert the value to the target component property type
-                    Type propertyType = targetProperties.PropertyType;
+                    Type propertyType = targetProperty.PropertyType;
                     if (propertyType.Equals(typeof(System.Int32)))
                     {
                         Int32 int32Value = Convert.ToInt32(attributeValue);
-                        targetProperties.SetValue(configurationElement, int32Value, null);
+                        targetProperty.SetValue(configurationElement, int32Value, null);
                     }
                     else if (propertyType.Equals(typeof(System.Boolean)))
                     {
                         Boolean boolValue = Convert.ToBoolean(attributeValue);
-                        targetProperties.SetValue(configurationElement, boolValue, null);
+                        targetProperty.SetValue(configurationElement, boolValue, null);
                     }
                     else
                     {
-                        targetProperties.SetValue(configurationElement, attributeValue, null);
+                        targetProperty.SetValue(configurationElement, attributeValue, null);
                     }
                 }
             }
