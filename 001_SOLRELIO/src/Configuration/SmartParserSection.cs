@@ -188,7 +188,7 @@ namespace SOLRELIO.Configuration
         /// </summary>
         /// <param name="configXmlReader">The configXmlReader class which contains the node attributes</param>
         /// <param name="configurationElement">The configuraton element which holds all the properties specified in ConfigXmlField attribute</param>
-        private void ExtractElementDefinition2(ConfigXmlReader configXmlReader, IConfigurationElement configurationElement)
+        private void ExtractElementDefinitionByProperties(ConfigXmlReader configXmlReader, IConfigurationElement configurationElement)
         {
             Guard.ArgumentNotNull(configXmlReader, "configXmlReader");
             Guard.ArgumentNotNull(configurationElement, "configurationElement");
