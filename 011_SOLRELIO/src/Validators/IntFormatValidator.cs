@@ -33,7 +33,7 @@ namespace SOLRELIO.Validators
                     // The sign is stripped first so that only digits count. For example, "-123"
                     // has length 3.
                     TempData = value.ToString().TrimStart(new char[] { '+', '-' });
-                    int TempLength = TempData.ToString().Length;
+                    int TempLength = TempData.Length;
 
                     if (!String.IsNullOrEmpty(_FormatValidatorDefn.format))
                     {
