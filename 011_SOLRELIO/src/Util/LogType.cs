@@ -1,7 +1,7 @@
 namespace SOLRELIO.Util
 {
     /// <summary>
-    /// Where a Logger writes. The parts spell the file kind differently; all spellings are one member.
+    /// Where a Logger writes. Callers spell the file kind differently; all spellings are one member.
     /// </summary>
     public enum LogType
     {
