@@ -1044,11 +1044,11 @@ namespace SOLRELIO.Data
         public EnumItem[] ToArray()
         {
             List<EnumItem> listItem=new List<EnumItem>();
-            foreach(EnumItem var in Enumeration)
+            foreach(EnumItem enumItem in Enumeration)
             {
-                if(var.Visible)
+                if(enumItem.Visible)
                 {
-                    listItem.Add(var);
+                    listItem.Add(enumItem);
                 }
             }
             
