@@ -116,9 +116,9 @@ namespace SOLRELIO.Infrastructure
                 // The total is the sum of every finder's remaining time, measured after all polls
                 // have started.
                 float totalTime=0;
-                foreach(var splitter in DeviceFinderList)
+                foreach(var pollPair in DeviceFinderList)
                 {
-                    totalTime += splitter.DeviceFinder.GetTimeRemaining();
+                    totalTime += pollPair.DeviceFinder.GetTimeRemaining();
                 }
                 // Falls back to five so the progress division never divides by zero.
                 if (totalTime <= 0)
