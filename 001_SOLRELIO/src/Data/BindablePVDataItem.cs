@@ -124,12 +124,12 @@ namespace SOLRELIO.Data
                 }
                 else
                 {
-                    foreach (EnumItem enums in Enumeration)
+                    foreach (EnumItem enumItem in Enumeration)
                     {
                         // Values are compared as text, so 1 and "1" match the same entry.
-                        if (enums.Value.ToString() == value.ToString())
+                        if (enumItem.Value.ToString() == value.ToString())
                         {
-                            CurrentEnumDataValue = enums;
+                            CurrentEnumDataValue = enumItem;
                             _UserValue = CurrentEnumDataValue.Value;
                             isSetup = true;
                             break;
@@ -148,11 +148,11 @@ namespace SOLRELIO.Data
                                 val = "True";
                             }
 
-                            foreach (EnumItem enums in Enumeration)
+                            foreach (EnumItem enumItem in Enumeration)
                             {
-                                if (enums.Value.ToString() == val.ToString())
+                                if (enumItem.Value.ToString() == val.ToString())
                                 {
-                                    CurrentEnumDataValue = enums;
+                                    CurrentEnumDataValue = enumItem;
                                     _UserValue = CurrentEnumDataValue.Value;
                                     isSetup = true;
                                     break;
