@@ -1890,7 +1890,7 @@ namespace SOLRELIO.Client
                 if (_Formatters != null)
                 {
                     IEnumerator FormatterValuesEnumerator = 
-                        _Formatters.Values.GetEnumerator() as IEnumerator;
+                        _Formatters.Values.GetEnumerator();
                     if (FormatterValuesEnumerator != null)
                     {
                         while (FormatterValuesEnumerator.MoveNext())
@@ -1922,7 +1922,7 @@ namespace SOLRELIO.Client
                 if (_PublishChangeNotificationQueue != null)
                 {
                     IEnumerator CollectionValuesEnumerator = 
-                        _PublishChangeNotificationQueue.GetEnumerator() as IEnumerator;
+                        _PublishChangeNotificationQueue.GetEnumerator();
                     if (CollectionValuesEnumerator != null)
                     {
                         while (CollectionValuesEnumerator.MoveNext())
