@@ -197,11 +197,11 @@ namespace SOLRELIO.Data
                                       // Value changes only later, inside the callback, through
                                       // SetValue with the item's text. Until then the previous
                                       // value stays.
-                                      IAsyncResult asyncResult = _Device.ReadAsync(new OperationContext(), items, delegate(ReadResponse responseResponse)
+                                      IAsyncResult asyncResult = _Device.ReadAsync(new OperationContext(), items, delegate(ReadResponse readResponse)
                                       {
-                                          if (_Device != null && responseResponse != null)
+                                          if (_Device != null && readResponse != null)
                                           {
-                                              ItemValueResultCollection resultCollection = responseResponse.ResultCollection;
+                                              ItemValueResultCollection resultCollection = readResponse.ResultCollection;
                                               if (unitValue != null && resultCollection != null && resultCollection.Contains(unitValue.Name) && resultCollection[unitValue.Name].Value != null)
                                               {
                                                       unitValue.Value = resultCollection[unitValue.Name].Value;                                        
