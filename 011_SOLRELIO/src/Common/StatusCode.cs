@@ -142,7 +142,7 @@ namespace SOLRELIO.Common
         {
             get
             {
-                return   new StatusCode(0);
+                return   new StatusCode(StatusCodes.Good);
             }
         }
         public static StatusCode Bad
@@ -171,12 +171,12 @@ namespace SOLRELIO.Common
         }
         public static bool IsGood(StatusCode code)
         {
-            return (code.Code == 0);
+            return (code.Code == StatusCodes.Good);
         }
 
         public static bool IsGood(UInt32 code)
         {
-            return (code == 0);
+            return (code == StatusCodes.Good);
         }
         /// <summary>
         /// Any non-zero code is an error, including codes created from an "Info" definition whose
@@ -184,7 +184,7 @@ namespace SOLRELIO.Common
         /// </summary>
         public static bool IsError(StatusCode code)
         {
-            return (code.Code != 0);
+            return (code.Code != StatusCodes.Good);
         }
 
         #endregion
