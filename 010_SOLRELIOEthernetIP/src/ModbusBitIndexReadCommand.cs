@@ -94,11 +94,11 @@ namespace SOLRELIO.EthernetIP
 
                     // The typed value is unpacked from the unswapped bytes; only the bit array
                     // uses the reordered copy.
-                    object obj = PackUtil.UnpackCIP(buf, param, _Log, 1);
+                    object value = PackUtil.UnpackCIP(buf, param, _Log, 1);
 
                     bitArray = new BitArray(reverseBuf);
 
-                    param.Value = obj;
+                    param.Value = value;
                 }
                 else
                 {

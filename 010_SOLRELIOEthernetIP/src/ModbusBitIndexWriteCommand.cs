@@ -45,10 +45,10 @@ namespace SOLRELIO.EthernetIP
 			if (itemCollection.Count > 0)
 			{
 				ItemValueResultCollection values = null;
-				DiagnosticInfoCollection diagnosticInfo2 = null;
+				DiagnosticInfoCollection readDiagnostics = null;
 				// Only when the read succeeds are device values merged in; on a failed read the
 				// command still executes with whatever values the parameters already hold.
-				if (StatusCode.IsGood(_EthernetIPDataSource.Read(context, itemCollection, out values, out diagnosticInfo2)))
+				if (StatusCode.IsGood(_EthernetIPDataSource.Read(context, itemCollection, out values, out readDiagnostics)))
 				{
 					foreach (Parameter request in _Request)
 					{
@@ -77,16 +77,16 @@ namespace SOLRELIO.EthernetIP
 			}
 			// Four header bytes precede the data: two for the zero-based start address and two for
 			// the count.
-			int num = 4;
+			int headerLength = 4;
 			ModbusParameter modbusParameter = _Request[0] as ModbusParameter;
 			int startAddress = modbusParameter.StartAddress;
-			byte[] array = new byte[modbusParameter.Length + num];
+			byte[] packet = new byte[modbusParameter.Length + headerLength];
 			// StartAddress is treated as one-based; a StartAddress of 0 makes the subtraction
 			// negative and Convert.ToUInt16 throws OverflowException.
-			Array.Copy(BitConverter.GetBytes(Convert.ToUInt16(startAddress - 1)), 0, array, 0, 2);
+			Array.Copy(BitConverter.GetBytes(Convert.ToUInt16(startAddress - 1)), 0, packet, 0, 2);
 			// Bit locations send Length as the count; register locations send Length bytes rounded
 			// up to 16-bit words, so a Length of 5 gives 3.
-			Array.Copy(BitConverter.GetBytes(Convert.ToUInt16((modbusParameter.LocationType == LocationType.CoilOutputBit || modbusParameter.LocationType == LocationType.InputBit) ? modbusParameter.Length : ((int)Math.Ceiling((decimal)modbusParameter.Length / new decimal(2))))), 0, array, 2, 2);
+			Array.Copy(BitConverter.GetBytes(Convert.ToUInt16((modbusParameter.LocationType == LocationType.CoilOutputBit || modbusParameter.LocationType == LocationType.InputBit) ? modbusParameter.Length : ((int)Math.Ceiling((decimal)modbusParameter.Length / new decimal(2))))), 0, packet, 2, 2);
 			BitArray bits = new BitArray(PackUtil.PackCIP(modbusParameter, _Log, 1));
 			bool skip = false;
 			foreach (ModbusParameter request in _Request)
@@ -103,66 +103,66 @@ namespace SOLRELIO.EthernetIP
 					bits[request.Position] = Convert.ToBoolean(request.Value);
 				}
 			}
-			byte[] array2 = BitArrayToByteArray(bits, 0, bits.Length);
+			byte[] packedBytes = BitArrayToByteArray(bits, 0, bits.Length);
 			if (modbusParameter.Length > 2)
 			{
-				Array.Reverse(array2);
+				Array.Reverse(packedBytes);
 			}
-			byte[] array3 = new byte[array2.Length];
-			for (int i = 0; i < array2.Length; i++)
+			byte[] swappedBytes = new byte[packedBytes.Length];
+			for (int i = 0; i < packedBytes.Length; i++)
 			{
-				int num2;
+				int targetIndex;
 				if (modbusParameter.Length > 2)
 				{
 					// For blocks longer than two bytes, adjacent byte pairs are swapped after the
 					// reversal, so index 0 goes to 1 and 1 goes to 0.
-					num2 = ((i % 2 == 0) ? (i + 1) : (i - 1));
+					targetIndex = ((i % 2 == 0) ? (i + 1) : (i - 1));
 				}
 				else
 				{
-					num2 = i;
+					targetIndex = i;
 				}
-				array3[num2] = array2[i];
+				swappedBytes[targetIndex] = packedBytes[i];
 			}
-			Array.Copy(array3, 0, array, num, array3.Length);
-			return array;
+			Array.Copy(swappedBytes, 0, packet, headerLength, swappedBytes.Length);
+			return packet;
 		}
 
 		private byte[] BitArrayToByteArray(BitArray bits, int startIndex, int count)
 		{
-			int num = 8;
+			int groupSize = 8;
 			if (count % 8 != 0)
 			{
-				num++;
+				groupSize++;
 			}
 			// With count 16 the group size stays 8 and two bytes are produced; with count 12 it
 			// becomes 9, giving two bytes.
-			int num2 = count / num;
-			if (count % num > 0)
+			int byteCount = count / groupSize;
+			if (count % groupSize > 0)
 			{
-				num2++;
+				byteCount++;
 			}
-			byte[] array = new byte[num2];
-			byte b = 0;
-			byte b2 = 1;
-			int num3 = 0;
+			byte[] bytes = new byte[byteCount];
+			byte currentByte = 0;
+			byte bitValue = 1;
+			int byteIndex = 0;
 			for (int i = startIndex; i - startIndex < count; i++)
 			{
 				if (bits[i])
 				{
-					b += b2;
+					currentByte += bitValue;
 				}
-				if ((i + 1) % num == 0)
+				if ((i + 1) % groupSize == 0)
 				{
-					array[num3] = b;
-					num3++;
-					b = 0;
-					b2 = 1;
+					bytes[byteIndex] = currentByte;
+					byteIndex++;
+					currentByte = 0;
+					bitValue = 1;
 					continue;
 				}
-				b2 *= 2;
+				bitValue *= 2;
 			}
-			return array;
+			return bytes;
 		}
 	}
 }
