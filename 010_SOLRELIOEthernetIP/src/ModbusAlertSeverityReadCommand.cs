@@ -149,9 +149,9 @@ namespace SOLRELIO.EthernetIP
 
                     Array.Copy(commandBuffer, param.Index + noResponseDataLength, buf, 0, param.Length);
 
-                    object obj = PackUtil.UnpackCIP(buf, param, _Log, 1);
+                    object value = PackUtil.UnpackCIP(buf, param, _Log, 1);
 
-                    param.Value = obj;
+                    param.Value = value;
                 }
                 else
                 {

@@ -35,18 +35,18 @@ namespace SOLRELIO.EthernetIP
 			diagnosticInfo = null;
 			ItemValueCollection itemValueCollection = new ItemValueCollection();
 			ItemResultCollection resultCollection = new ItemResultCollection();
-			DiagnosticInfoCollection diagnosticInfo2 = new DiagnosticInfoCollection();
+			DiagnosticInfoCollection diagnostics = new DiagnosticInfoCollection();
 			itemValueCollection.Add(itemToWrite);
-			StatusCode result2 = Write(context, itemValueCollection, out resultCollection, out diagnosticInfo2);
+			StatusCode status = Write(context, itemValueCollection, out resultCollection, out diagnostics);
 			if (resultCollection != null && resultCollection.Count > 0)
 			{
 				result = resultCollection[0];
 			}
-			if (diagnosticInfo2 != null && diagnosticInfo2.Count > 0)
+			if (diagnostics != null && diagnostics.Count > 0)
 			{
-				diagnosticInfo = diagnosticInfo2[0];
+				diagnosticInfo = diagnostics[0];
 			}
-			return result2;
+			return status;
 		}
 
 		public override StatusCode Write(OperationContext context, ItemValueCollection itemsToWrite, out ItemResultCollection resultCollection, out DiagnosticInfoCollection diagnosticInfo)
@@ -64,11 +64,11 @@ namespace SOLRELIO.EthernetIP
 			ItemCollection itemCollection = new ItemCollection();
 			foreach (Parameter param in _Request)
 			{
-				object obj = null;
+				object writeValue = null;
 				IParameter parameter = null;
 				if (itemsToWrite.Contains(param.Name))
 				{
-					obj = itemsToWrite[param.Name].Value;
+					writeValue = itemsToWrite[param.Name].Value;
 					parameter = _Request.Find((IParameter x) => x.Name == param.Name);
 				}
 				else
@@ -79,7 +79,7 @@ namespace SOLRELIO.EthernetIP
 				}
 				// A value that does not parse as an address leaves the parameter unchanged, and it
 				// is also not read back from the device.
-				if (obj != null && IPAddress.TryParse(obj.ToString(), out var address))
+				if (writeValue != null && IPAddress.TryParse(writeValue.ToString(), out var address))
 				{
 					byte[] addressBytes = address.GetAddressBytes();
 					byte[] value = new byte[8]
@@ -101,8 +101,8 @@ namespace SOLRELIO.EthernetIP
 			if (itemCollection.Count > 0)
 			{
 				ItemValueResultCollection values = null;
-				DiagnosticInfoCollection diagnosticInfo2 = null;
-				if (StatusCode.IsGood(_EthernetIPDataSource.Read(context, itemCollection, out values, out diagnosticInfo2)))
+				DiagnosticInfoCollection readDiagnostics = null;
+				if (StatusCode.IsGood(_EthernetIPDataSource.Read(context, itemCollection, out values, out readDiagnostics)))
 				{
 					foreach (Parameter request in _Request)
 					{

@@ -42,20 +42,20 @@ namespace SOLRELIO.EthernetIP
 
             // Only the first item is handled; any further items in the collection are ignored and
             // get no result entry.
-            ItemValue Item = itemsToWrite[0];
-            ItemResult result = new ItemResult(new ItemIdentifier(Item.Name));
+            ItemValue item = itemsToWrite[0];
+            ItemResult result = new ItemResult(new ItemIdentifier(item.Name));
             resultCollection.Add(result);
 
             ModbusCommandDefinition definition = _Tag as ModbusCommandDefinition;
 
             // A null value ends the call with Good status and an empty result, so nothing is sent
             // to the device.
-            if (Item.Value == null)
+            if (item.Value == null)
                 return status;
             SerializableDictionary<string, object> WriterObject = null;
             // The item value is turned into a string and read as XML for a serialized dictionary;
             // input that is not well-formed makes Deserialize throw.
-            using (System.Xml.XmlReader reader = XmlReader.Create(new StringReader(Convert.ToString(Item.Value))))
+            using (System.Xml.XmlReader reader = XmlReader.Create(new StringReader(Convert.ToString(item.Value))))
             {
                 // Instantiate a xml serializer object, deserialize xml value and store it in a dictionary
                 XmlSerializer serializer = new XmlSerializer(typeof(SerializableDictionary<string, object>));
@@ -141,9 +141,9 @@ namespace SOLRELIO.EthernetIP
                 case "UInt32":
                     // The text after the first dot is cut off without rounding, e.g. "12.9"
                     // becomes the string "12". The result stays a string and is not an int.
-                    int strS = value.ToString().IndexOf(".");
-                    if (strS != -1)
-                        value = value.ToString().Remove(strS);
+                    int dotIndex = value.ToString().IndexOf(".");
+                    if (dotIndex != -1)
+                        value = value.ToString().Remove(dotIndex);
                     Data = value;
                     break;
                 default:
