@@ -43,19 +43,19 @@ namespace SOLRELIO.EthernetIP
 					if ((modbusIndexCommandDefinition.GetElement("DataItem") as ElementDefinition) != null)
 					{
 						ModbusCommandDefinition dataItemDefinition = _Configuration.GetDataItemDefinition((modbusIndexCommandDefinition.GetElement("DataItem") as ElementDefinition).Value);
-						ElementDefinition elementDefinition = dataItemDefinition.GetElement("ReadItem") as ElementDefinition;
-						ElementDefinition elementDefinition2 = dataItemDefinition.GetElement("WriteItem") as ElementDefinition;
-						ModbusCommandDefinition dataItemDefinition2 = _Configuration.GetDataItemDefinition(elementDefinition.Value);
-						ItemValue itemToWrite = new ItemValue(_Configuration.GetDataItemDefinition(elementDefinition2.Value).Name, modbusIndexCommandDefinition.Index);
+						ElementDefinition readItemElement = dataItemDefinition.GetElement("ReadItem") as ElementDefinition;
+						ElementDefinition writeItemElement = dataItemDefinition.GetElement("WriteItem") as ElementDefinition;
+						ModbusCommandDefinition readItemDefinition = _Configuration.GetDataItemDefinition(readItemElement.Value);
+						ItemValue indexToWrite = new ItemValue(_Configuration.GetDataItemDefinition(writeItemElement.Value).Name, modbusIndexCommandDefinition.Index);
 						ItemResult result = null;
-						DiagnosticInfo diagnosticInfo2 = null;
-						statusCode = ((DataSource)_EthernetIPDataSource).Write(context, itemToWrite, out result, out diagnosticInfo2);
+						DiagnosticInfo writeDiagnostic = null;
+						statusCode = ((DataSource)_EthernetIPDataSource).Write(context, indexToWrite, out result, out writeDiagnostic);
 						// The value is written only after the index write reports Good, so it
 						// never lands at a stale index.
 						if (StatusCode.IsGood(result.StatusCode))
 						{
-							ItemValue itemToWrite2 = new ItemValue(dataItemDefinition2.Name, itemsToWrite[request.Name].Value);
-							statusCode = ((DataSource)_EthernetIPDataSource).Write(context, itemToWrite2, out result, out diagnosticInfo2);
+							ItemValue valueToWrite = new ItemValue(readItemDefinition.Name, itemsToWrite[request.Name].Value);
+							statusCode = ((DataSource)_EthernetIPDataSource).Write(context, valueToWrite, out result, out writeDiagnostic);
 						}
 					}
 				}

@@ -38,37 +38,37 @@ namespace SOLRELIO.EthernetIP
 				if (itemsToWrite.Contains(request.Name))
 				{
 					ModbusMultiIndexDefinition modbusMultiIndexDefinition = _Tag as ModbusMultiIndexDefinition;
-					ElementDefinition elementDefinition = modbusMultiIndexDefinition.GetElement("DataItem") as ElementDefinition;
-					if (elementDefinition == null)
+					ElementDefinition dataItemElement = modbusMultiIndexDefinition.GetElement("DataItem") as ElementDefinition;
+					if (dataItemElement == null)
 					{
 						// A missing DataItem only logs the command name and skips the write; the
 						// Good status set at entry is kept.
 						_Log.Error(base.Name);
 					}
-					if (elementDefinition != null)
+					if (dataItemElement != null)
 					{
-						ModbusCommandDefinition dataItemDefinition = _Configuration.GetDataItemDefinition(elementDefinition.Value);
-						ElementDefinition elementDefinition2 = dataItemDefinition.GetElement("ReadItem") as ElementDefinition;
-						ElementDefinition elementDefinition3 = dataItemDefinition.GetElement("WriteRowItem") as ElementDefinition;
-						ElementDefinition elementDefinition4 = dataItemDefinition.GetElement("WriteColumnItem") as ElementDefinition;
-						ModbusCommandDefinition dataItemDefinition2 = _Configuration.GetDataItemDefinition(elementDefinition2.Value);
-						ModbusCommandDefinition dataItemDefinition3 = _Configuration.GetDataItemDefinition(elementDefinition3.Value);
-						ModbusCommandDefinition dataItemDefinition4 = _Configuration.GetDataItemDefinition(elementDefinition4.Value);
+						ModbusCommandDefinition dataItemDefinition = _Configuration.GetDataItemDefinition(dataItemElement.Value);
+						ElementDefinition readItemElement = dataItemDefinition.GetElement("ReadItem") as ElementDefinition;
+						ElementDefinition writeRowElement = dataItemDefinition.GetElement("WriteRowItem") as ElementDefinition;
+						ElementDefinition writeColumnElement = dataItemDefinition.GetElement("WriteColumnItem") as ElementDefinition;
+						ModbusCommandDefinition readItemDefinition = _Configuration.GetDataItemDefinition(readItemElement.Value);
+						ModbusCommandDefinition rowItemDefinition = _Configuration.GetDataItemDefinition(writeRowElement.Value);
+						ModbusCommandDefinition columnItemDefinition = _Configuration.GetDataItemDefinition(writeColumnElement.Value);
 						ItemValueCollection itemValueCollection = new ItemValueCollection();
-						itemValueCollection.Add(new ItemValue(dataItemDefinition3.Name, modbusMultiIndexDefinition.Row));
+						itemValueCollection.Add(new ItemValue(rowItemDefinition.Name, modbusMultiIndexDefinition.Row));
 						// Row and column go in one write call so both are set before the value is
 						// written.
-						itemValueCollection.Add(new ItemValue(dataItemDefinition4.Name, modbusMultiIndexDefinition.Column));
+						itemValueCollection.Add(new ItemValue(columnItemDefinition.Name, modbusMultiIndexDefinition.Column));
 						ItemResultCollection results = null;
-						DiagnosticInfoCollection diagnosticInfo2 = null;
-						returnValue = _EthernetIPDataSource.Write(context, itemValueCollection, out results, out diagnosticInfo2);
+						DiagnosticInfoCollection writeDiagnostics = null;
+						returnValue = _EthernetIPDataSource.Write(context, itemValueCollection, out results, out writeDiagnostics);
 						// A failed row or column write skips the value write and its status is
 						// returned.
 						if (StatusCode.IsGood(returnValue))
 						{
-							ItemValueCollection itemValueCollection2 = new ItemValueCollection();
-							itemValueCollection2.Add(new ItemValue(dataItemDefinition2.Name, itemsToWrite[request.Name].Value));
-							returnValue = _EthernetIPDataSource.Write(context, itemValueCollection2, out results, out diagnosticInfo2);
+							ItemValueCollection valueCollection = new ItemValueCollection();
+							valueCollection.Add(new ItemValue(readItemDefinition.Name, itemsToWrite[request.Name].Value));
+							returnValue = _EthernetIPDataSource.Write(context, valueCollection, out results, out writeDiagnostics);
 						}
 					}
 				}
