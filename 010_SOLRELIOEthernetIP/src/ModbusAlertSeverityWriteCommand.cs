@@ -30,15 +30,12 @@ namespace SOLRELIO.EthernetIP
 			diagnosticInfo = new DiagnosticInfoCollection();
 			foreach (ItemValue itemValue in itemsToWrite)
 			{
-				ItemResult item = new ItemResult(new ItemIdentifier(itemValue.Name));
-				resultCollection.Add(item);
+				resultCollection.Add(new ItemResult(new ItemIdentifier(itemValue.Name)));
 			}
 			ItemCollection itemCollection = new ItemCollection();
 			foreach (Parameter request in _Request)
 			{
-				Parameter parameter = _Request.Find((IParameter x) => x.Name == request.Name);
-				Item item2 = new Item(new ItemIdentifier(request.Name));
-				itemCollection.Add(item2);
+				itemCollection.Add(new Item(new ItemIdentifier(request.Name)));
 			}
 			if (itemCollection.Count > 0)
 			{
@@ -61,13 +58,11 @@ namespace SOLRELIO.EthernetIP
 								// sets it to 0.
 								if (System.Convert.ToInt16(itemsToWrite[request.Name].Value) == 0)
 								{
-									ItemValue item3 = new ItemValue(request.IgnoreItem, 1);
-									itemValueCollection.Add(item3);
+									itemValueCollection.Add(new ItemValue(request.IgnoreItem, 1));
 								}
 								else
 								{
-									ItemValue item4 = new ItemValue(request.IgnoreItem, 0);
-									itemValueCollection.Add(item4);
+									itemValueCollection.Add(new ItemValue(request.IgnoreItem, 0));
 								}
 								request.Value = itemsToWrite[request.Name].Value;
 							}

@@ -32,15 +32,12 @@ namespace SOLRELIO.EthernetIP
 			diagnosticInfo = new DiagnosticInfoCollection();
 			foreach (ItemValue itemValue in itemsToWrite)
 			{
-				ItemResult item = new ItemResult(new ItemIdentifier(itemValue.Name));
-				resultCollection.Add(item);
+				resultCollection.Add(new ItemResult(new ItemIdentifier(itemValue.Name)));
 			}
 			ItemCollection itemCollection = new ItemCollection();
 			foreach (Parameter param in _Request)
 			{
-				Parameter parameter = _Request.Find((IParameter x) => x.Name == param.Name);
-				Item item2 = new Item(new ItemIdentifier(param.Name));
-				itemCollection.Add(item2);
+				itemCollection.Add(new Item(new ItemIdentifier(param.Name)));
 			}
 			if (itemCollection.Count > 0)
 			{

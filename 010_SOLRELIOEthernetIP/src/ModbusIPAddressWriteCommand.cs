@@ -58,8 +58,7 @@ namespace SOLRELIO.EthernetIP
 			diagnosticInfo = new DiagnosticInfoCollection();
 			foreach (ItemValue itemValue in itemsToWrite)
 			{
-				ItemResult item = new ItemResult(new ItemIdentifier(itemValue.Name));
-				resultCollection.Add(item);
+				resultCollection.Add(new ItemResult(new ItemIdentifier(itemValue.Name)));
 			}
 			ItemCollection itemCollection = new ItemCollection();
 			foreach (Parameter param in _Request)
@@ -74,8 +73,7 @@ namespace SOLRELIO.EthernetIP
 				else
 				{
 					parameter = _Request.Find((IParameter x) => x.Name == param.Name);
-					Item item2 = new Item(new ItemIdentifier(param.Name));
-					itemCollection.Add(item2);
+					itemCollection.Add(new Item(new ItemIdentifier(param.Name)));
 				}
 				// A value that does not parse as an address leaves the parameter unchanged, and it
 				// is also not read back from the device.

@@ -29,8 +29,7 @@ namespace SOLRELIO.EthernetIP
 			diagnosticInfo = new DiagnosticInfoCollection();
 			foreach (ItemValue itemValue in itemsToWrite)
 			{
-				ItemResult item = new ItemResult(new ItemIdentifier(itemValue.Name));
-				resultCollection.Add(item);
+				resultCollection.Add(new ItemResult(new ItemIdentifier(itemValue.Name)));
 			}
 			ItemCollection itemCollection = new ItemCollection();
 			foreach (Parameter request in _Request)
