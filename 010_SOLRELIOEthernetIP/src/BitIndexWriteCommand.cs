@@ -107,13 +107,13 @@ namespace SOLRELIO.EthernetIP
 
                                 // The item value goes through Convert.ToInt16, so a value outside
                                 // the Int16 range throws instead of counting as non-zero.
-                                if (((int)Convert.ToInt16(item.Value)) == 0)
+                                if (Convert.ToInt16(item.Value) == 0)
                                 {
-                                    hash.Add(param.Name, ((int)Convert.ToInt32(out_vals[param.Name].Value)) & (~mask));
+                                    hash.Add(param.Name, Convert.ToInt32(out_vals[param.Name].Value) & (~mask));
                                 }
                                 else
                                 {
-                                    hash.Add(param.Name, ((int)Convert.ToInt32(out_vals[param.Name].Value)) | mask);
+                                    hash.Add(param.Name, Convert.ToInt32(out_vals[param.Name].Value) | mask);
                                 }
 
                             }
@@ -122,13 +122,13 @@ namespace SOLRELIO.EthernetIP
                         {
                             int mask = 1 << reqparam.Position;
 
-                            if (((int)Convert.ToInt16(item.Value)) == 0)
+                            if (Convert.ToInt16(item.Value) == 0)
                             {
-                                hash[param.Name] = (((int)Convert.ToInt32(hash[param.Name])) & (~mask));
+                                hash[param.Name] = (Convert.ToInt32(hash[param.Name]) & (~mask));
                             }
                             else
                             {
-                                hash[param.Name] = (((int)Convert.ToInt32(hash[param.Name])) | mask);
+                                hash[param.Name] = (Convert.ToInt32(hash[param.Name]) | mask);
                             }
                         }
                     }

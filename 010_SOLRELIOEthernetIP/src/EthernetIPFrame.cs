@@ -82,7 +82,7 @@ namespace SOLRELIO.EthernetIP
             uint instanceId = BitConverter.ToUInt32(frameArray, 8);
             int attributeId = BitConverter.ToInt32(frameArray, 12);
             
-            EthernetIPFrame frame = new EthernetIPFrame((int)serviceCode, (int)classId, (int)instanceId, (int)attributeId);
+            EthernetIPFrame frame = new EthernetIPFrame((int)serviceCode, (int)classId, (int)instanceId, attributeId);
             // The payload is taken from offset 16, after the header fields, so Data holds only
             // the payload. As a result, Unpack(Pack()) gives back the same Data.
             if (frameArray.Length > 16)

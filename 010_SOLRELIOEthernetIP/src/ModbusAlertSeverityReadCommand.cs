@@ -159,7 +159,7 @@ namespace SOLRELIO.EthernetIP
                     int arrayIndex = Convert.ToInt16(Math.Floor((decimal)param.MaskValue / 8));
                     int shiftIndex = Convert.ToInt16((param.MaskValue % 8));
                     // The mask keeps four bits after the shift, so each severity is 0 to 15.
-                    param.Value = ((int)buf[arrayIndex] >> shiftIndex) & 0x0f;
+                    param.Value = (buf[arrayIndex] >> shiftIndex) & 0x0f;
                 }
 
                 

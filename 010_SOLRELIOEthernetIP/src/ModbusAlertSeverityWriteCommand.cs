@@ -145,7 +145,7 @@ namespace SOLRELIO.EthernetIP
 				}
 				ushort severity = Convert.ToUInt16(request.Value);
 				// Convert.ToByte throws OverflowException if the shifted severity exceeds 255.
-				registerBytes[byteIndex] = (packedBytes[byteIndex] = Convert.ToByte(keptBits | (severity << (int)request.MaskValue % 8)));
+				registerBytes[byteIndex] = (packedBytes[byteIndex] = Convert.ToByte(keptBits | (severity << request.MaskValue % 8)));
 			}
 			Array.Copy(packedBytes, 0, packet, headerLength, packedBytes.Length);
 			return packet;
