@@ -185,13 +185,13 @@ namespace SOLRELIO.HART
             }
 
             // Get the ExtensionRequest definition from the hart command tag.
-            HartExtensionRequestDefinition request1 = cmdItemTag.GetElement("ExtensionRequest") as HartExtensionRequestDefinition;
+            HartExtensionRequestDefinition extensionRequest = cmdItemTag.GetElement("ExtensionRequest") as HartExtensionRequestDefinition;
             // if it isn't null create a new HartParamterTagCollection for our new
             // HartCommandTag object....setting all of its values to the latest command information.
-            if (request1 != null)
+            if (extensionRequest != null)
             {
                 HartCommandInfo command = new HartCommandInfo(hartCommandTag.Name);
-                hartCommandTag.ExtendedRequest = AddWriteParameterTagCollection(request1.Children, command);
+                hartCommandTag.ExtendedRequest = AddWriteParameterTagCollection(extensionRequest.Children, command);
             }
 
             // Get the Reply definition from the hart command tag.
@@ -209,14 +209,14 @@ namespace SOLRELIO.HART
             }
 
             // Get the ExtensionReply definition from the hart command tag.
-            HartExtensionReplyDefinition reply1 = cmdItemTag.GetElement("ExtensionReply") as HartExtensionReplyDefinition;
+            HartExtensionReplyDefinition extensionReply = cmdItemTag.GetElement("ExtensionReply") as HartExtensionReplyDefinition;
             // if it isn't null create a new HartParamterTagCollection for our new
             // HartCommandTag object....setting all of its values to the new command information.
-            if (reply1 != null)
+            if (extensionReply != null)
             {
                 HartCommandInfo command = new HartCommandInfo(hartCommandTag.Name);
                 command.IsReadOnly = IsReadOnly(hartCommandTag.Access);
-                hartCommandTag.ExtendedReply = AddReadParameterTagCollection(reply1.Children, command);
+                hartCommandTag.ExtendedReply = AddReadParameterTagCollection(extensionReply.Children, command);
             }
 
             CommandStatusDefinition commandStatusDef = cmdItemTag.GetElement("CommandStatus") as CommandStatusDefinition;
