@@ -63,11 +63,11 @@ namespace SOLRELIO.HART
 			{
 				if (_Response.Parameters.Contains("ModbusUInt32Value_HiWord") && _Response.Parameters.Contains("ModbusUInt32Value_LoWord"))
 				{
-					HartParameter hartParam1 = _Response.Parameters.Find("ModbusUInt32Value_HiWord");
-					HartParameter hartParam2 = _Response.Parameters.Find("ModbusUInt32Value_LoWord");
+					HartParameter hiWordParam = _Response.Parameters.Find("ModbusUInt32Value_HiWord");
+					HartParameter loWordParam = _Response.Parameters.Find("ModbusUInt32Value_LoWord");
 
-					int hiWord = Convert.ToInt32(hartParam1.Value);
-					int loWord = Convert.ToInt32(hartParam2.Value);
+					int hiWord = Convert.ToInt32(hiWordParam.Value);
+					int loWord = Convert.ToInt32(loWordParam.Value);
 					// hiWord fills the upper 16 bits and loWord the lower 16, e.g. hi 0x0001 and
 					// lo 0x0002 give 0x00010002; the mask with 0xFFFF0000 turns the result into a
 					// long, so the boxed value is a long rather than an int.
@@ -181,13 +181,13 @@ namespace SOLRELIO.HART
 						// The value is split into a high and a low 16-bit word, e.g. 0x00010002
 						// sends hi 1 and lo 2; the value must fit in an Int32, so values above
 						// 2147483647 throw.
-						int loWordint32 = Convert.ToInt32(modbusDataValue);
+						int int32Value = Convert.ToInt32(modbusDataValue);
 						// Unlike the other cases, the two word parameters are used without a null
 						// check, so the definition must contain both of them.
-						HartParameter hartBaseParam1 = _Request.Parameters.Find("ModbusUInt32Value_HiWord");
-						hartBaseParam1.Value = ((loWordint32 >> 16) & 0xFFFF);
-						HartParameter hartBaseParam2 = _Request.Parameters.Find("ModbusUInt32Value_LoWord");
-						hartBaseParam2.Value = (loWordint32 & 0xFFFF);
+						HartParameter hiWordParam = _Request.Parameters.Find("ModbusUInt32Value_HiWord");
+						hiWordParam.Value = ((int32Value >> 16) & 0xFFFF);
+						HartParameter loWordParam = _Request.Parameters.Find("ModbusUInt32Value_LoWord");
+						loWordParam.Value = (int32Value & 0xFFFF);
 						break;
 					case "4":       //float
 						hartParam = _Request.Parameters.Find("ModbusFloatValue");
