@@ -369,15 +369,15 @@ namespace SOLRELIO.Modbus
         /// </summary>
         public bool BeginCommStateUpdate()
         {
-            bool flag = true;
+            bool succeeded = true;
 
             if (this._CommStateUpdateLockCount == 0)
             {
                 // Only the outermost call refreshes _CommState; nested calls keep whatever the
                 // earlier calls have already changed.
-                flag = ModbusSerialPort.GetCommState(this.m_FileHandle, ref this._CommState);
+                succeeded = ModbusSerialPort.GetCommState(this.m_FileHandle, ref this._CommState);
 
-                if (flag)
+                if (succeeded)
                 {
                     // The freshly read state is flagged dirty, so the matching Complete call
                     // always writes it back even when no property was set.
@@ -388,7 +388,7 @@ namespace SOLRELIO.Modbus
             // The count rises even when GetCommState fails, so the caller must still call
             // CompleteCommStateUpdate to keep the calls balanced.
             this._CommStateUpdateLockCount++;
-            return flag;
+            return succeeded;
         }
 
         /// <summary>
@@ -402,7 +402,7 @@ namespace SOLRELIO.Modbus
                 throw new IOException("Invalid handle. Port is not opened");
             }
 
-            bool flag = true;
+            bool succeeded = true;
             
             // An unmatched Complete call returns false rather than letting the count go negative.
             if (this._CommStateUpdateLockCount == 0)
@@ -416,9 +416,9 @@ namespace SOLRELIO.Modbus
             // for the whole batch.
             if ((this._CommStateUpdateLockCount == 0) && this._CommStateDirty)
             {
-                flag = ModbusSerialPort.SetCommState(this.m_FileHandle, ref this._CommState);
+                succeeded = ModbusSerialPort.SetCommState(this.m_FileHandle, ref this._CommState);
 
-                if (flag)
+                if (succeeded)
                 {
                     // ByteSize counts only the data bits, so one is added for the start bit.
                     int numberOfDataBits = 1 + this._CommState.ByteSize; //start bit + number of bit
@@ -446,7 +446,7 @@ namespace SOLRELIO.Modbus
                 }
             }
 
-            return flag;
+            return succeeded;
         }
         #endregion
 
@@ -1093,11 +1093,11 @@ namespace SOLRELIO.Modbus
         /// </summary>
         public void ClearPath()
         {
-            uint num;
+            uint errors;
             ModbusSerialPort.COMSTAT statusOfCom = new ModbusSerialPort.COMSTAT();
             // Clears any pending line error first, because the driver blocks further I/O while an
             // error is set and abort-on-error is in effect.
-            ModbusSerialPort.ClearCommError(this.m_FileHandle, out num, ref statusOfCom);
+            ModbusSerialPort.ClearCommError(this.m_FileHandle, out errors, ref statusOfCom);
             // 15 combines TXABORT, RXABORT, TXCLEAR and RXCLEAR, so it both ends pending
             // operations and empties both buffers.
             ModbusSerialPort.PurgeComm(this.m_FileHandle, 15U);
@@ -1160,25 +1160,25 @@ namespace SOLRELIO.Modbus
             {
                 throw new System.ArgumentOutOfRangeException("insufficient memory", "buffer");
             }
-            uint num = 0u;
+            uint bytesRead = 0u;
             // The buffer is pinned so the GC cannot move it while ReadFile writes through the raw
             // pointer; the handle is freed in finally even if the read throws.
-            System.Runtime.InteropServices.GCHandle gCHandle = System.Runtime.InteropServices.GCHandle.Alloc(buffer, System.Runtime.InteropServices.GCHandleType.Pinned);
+            System.Runtime.InteropServices.GCHandle pinnedBuffer = System.Runtime.InteropServices.GCHandle.Alloc(buffer, System.Runtime.InteropServices.GCHandleType.Pinned);
             try
             {
-                byte* ptr = (byte*)(void*)gCHandle.AddrOfPinnedObject();
-                if (!ModbusSerialPort.ReadFile(this.m_FileHandle, ptr + index, (uint)count, out num, System.IntPtr.Zero))
+                byte* ptr = (byte*)(void*)pinnedBuffer.AddrOfPinnedObject();
+                if (!ModbusSerialPort.ReadFile(this.m_FileHandle, ptr + index, (uint)count, out bytesRead, System.IntPtr.Zero))
                 {
                     throw new Win32Exception();
                 }
             }
             finally
             {
-                gCHandle.Free();
+                pinnedBuffer.Free();
             }
             // Given the timeouts set in Open, this can be fewer than count, or 0 after the wait
             // with no bytes, so callers must loop or check the result.
-            return (int)num;
+            return (int)bytesRead;
         }
         /// <summary>
         /// Get the length of the buffer queue.
@@ -1186,9 +1186,9 @@ namespace SOLRELIO.Modbus
         /// <returns></returns>
         public int ReadBufferQueueLength()
         {
-            uint num;
+            uint errors;
             ModbusSerialPort.COMSTAT statusOfCom = new ModbusSerialPort.COMSTAT();
-            ModbusSerialPort.ClearCommError(this.m_FileHandle, out num, ref statusOfCom);
+            ModbusSerialPort.ClearCommError(this.m_FileHandle, out errors, ref statusOfCom);
             // ClearCommError is used here to fill COMSTAT; as a side effect it also clears any
             // pending line error.
             return (int)statusOfCom.CbInQue;
@@ -1226,21 +1226,21 @@ namespace SOLRELIO.Modbus
             {
                 throw new System.ArgumentOutOfRangeException("insufficient memory", "buffer");
             }
-            uint num = 0u;
+            uint bytesWritten = 0u;
             // Pinning works the same way as in Read. The byte count written is not returned or
             // compared with count.
-            System.Runtime.InteropServices.GCHandle gCHandle = System.Runtime.InteropServices.GCHandle.Alloc(buffer, System.Runtime.InteropServices.GCHandleType.Pinned);
+            System.Runtime.InteropServices.GCHandle pinnedBuffer = System.Runtime.InteropServices.GCHandle.Alloc(buffer, System.Runtime.InteropServices.GCHandleType.Pinned);
             try
             {
-                byte* ptr = (byte*)(void*)gCHandle.AddrOfPinnedObject();
-                if (!ModbusSerialPort.WriteFile(this.m_FileHandle, ptr + offset, (uint)count, out num, System.IntPtr.Zero))
+                byte* ptr = (byte*)(void*)pinnedBuffer.AddrOfPinnedObject();
+                if (!ModbusSerialPort.WriteFile(this.m_FileHandle, ptr + offset, (uint)count, out bytesWritten, System.IntPtr.Zero))
                 {
                     throw new Win32Exception();
                 }
             }
             finally
             {
-                gCHandle.Free();
+                pinnedBuffer.Free();
             }
         }
     }
