@@ -102,7 +102,7 @@ namespace SOLRELIO.HART
         /// <summary>
         /// The frame's byte-count field. Pack overwrites it with Data.Length whenever Data is set.
         /// </summary>
-        private byte _CommaFDAtaLength = 0;
+        private byte _CommandDataLength = 0;
 
 
         
@@ -257,10 +257,10 @@ namespace SOLRELIO.HART
         /// <summary>
         /// Bank count
         /// </summary>
-        public byte CommaFDAtaLength
+        public byte CommandDataLength
         {
-            get { return _CommaFDAtaLength; }
-            set { _CommaFDAtaLength = value; }
+            get { return _CommandDataLength; }
+            set { _CommandDataLength = value; }
         }
 
         /// <summary>
@@ -515,7 +515,7 @@ namespace SOLRELIO.HART
             hartFrame._Address = this._Address;
             hartFrame._CheckSum = this.CheckSum;
             hartFrame._Command = this._Command;
-            hartFrame._CommaFDAtaLength = this._CommaFDAtaLength;
+            hartFrame._CommandDataLength = this._CommandDataLength;
             if (this._Data != null)
                 hartFrame._Data = (byte[])this._Data.Clone();
             hartFrame._DataSize = this._DataSize;
@@ -541,7 +541,7 @@ namespace SOLRELIO.HART
             this._Delimiter = 0;
             this._Address = 0;
             this._Command = 0;
-            this._CommaFDAtaLength = 0;
+            this._CommandDataLength = 0;
             this._DataSize = 0;
             this._Status1 = 0;
             this._Status2 = 0;
@@ -655,16 +655,16 @@ namespace SOLRELIO.HART
 
                     case HartFrameState.ByteCount:
                         // A count of 0 skips to the check byte and leaves Data as an empty array.
-                        this.CommaFDAtaLength = commandBuffer[commandBufferIndex];
+                        this.CommandDataLength = commandBuffer[commandBufferIndex];
 
                         // for allocation (to avoid alloc, dealloc)
-                        this.DataSize = this.CommaFDAtaLength;
+                        this.DataSize = this.CommandDataLength;
 
                         AllocDataBuffer();
 
                         commandBufferIndex++;
                         
-                        if (CommaFDAtaLength == 0) 
+                        if (CommandDataLength == 0) 
                             state = HartFrameState.CheckByte;  // escape data
                         else
                             state = HartFrameState.Status;
@@ -743,7 +743,7 @@ namespace SOLRELIO.HART
             int preambleLength = 0;
 
             // Fixed header and trailer sizes; the payload length is added below when Data is set.
-            // When Data is null, CommaFDAtaLength must be 0, because the buffer has no room for
+            // When Data is null, CommandDataLength must be 0, because the buffer has no room for
             // data.
             int packetSize = this._PreampleCount + 
                              HartConstant._DELIMITER_LENGTH +
@@ -757,7 +757,7 @@ namespace SOLRELIO.HART
             {
                 packetSize += (int)this.Data.Length;
 
-                this.CommaFDAtaLength = (byte) this.Data.Length;
+                this.CommandDataLength = (byte) this.Data.Length;
             }
 
 
@@ -808,7 +808,7 @@ namespace SOLRELIO.HART
             preambleLength++;
             
             // 1 Data Length packing
-            commandBuffer[preambleLength] = this.CommaFDAtaLength;
+            commandBuffer[preambleLength] = this.CommandDataLength;
             preambleLength++;
 
 
@@ -818,7 +818,7 @@ namespace SOLRELIO.HART
                              commandBuffer, preambleLength, 
                                this.Data.Length);
 
-            preambleLength += this.CommaFDAtaLength;
+            preambleLength += this.CommandDataLength;
             
 
             // 1 Check Sum
