@@ -740,7 +740,7 @@ namespace SOLRELIO.HART
             Guard.ArgumentNotNull(masterType, "masterType");
             
 
-            int preambleLength = 0;
+            int frameLength = 0;
 
             // Fixed header and trailer sizes; the payload length is added below when Data is set.
             // When Data is null, CommandDataLength must be 0, because the buffer has no room for
@@ -765,16 +765,16 @@ namespace SOLRELIO.HART
 
 
             // 5 Preamble packing, which is variabld consisted of 0xff
-            for (; preambleLength < this._PreampleCount; 
-                 preambleLength++)
+            for (; frameLength < this._PreampleCount; 
+                 frameLength++)
             {
-                commandBuffer[preambleLength] = 0xff;
+                commandBuffer[frameLength] = 0xff;
             }
 
 
             // 1 Delimiter packing
-            commandBuffer[preambleLength] = (byte)this._Delimiter;
-            preambleLength++; 
+            commandBuffer[frameLength] = (byte)this._Delimiter;
+            frameLength++; 
 
             int addressByteLength = (this.IsLongAddress == true) ? 
                 HartConstant._LONG_ADDRESS_LENGTH : HartConstant._SHORT_ADDRESS_LENGTH;
@@ -783,7 +783,7 @@ namespace SOLRELIO.HART
             // Address bytes are written from the last position backwards, so the highest byte goes
             // out first. PackAddress builds the value from FrameType, while the Delimiter sets how
             // many bytes are written, so the two must agree.
-            int addrIndex = preambleLength + addressByteLength - 1;
+            int addrIndex = frameLength + addressByteLength - 1;
 
 
             // pack address, with the requested master type
@@ -798,27 +798,27 @@ namespace SOLRELIO.HART
                 addrIndex--;
 
                 this._Address >>= 8;
-                // preambleLength serves as the running write position for the rest of the frame.
-                preambleLength++;
+                // frameLength serves as the running write position for the rest of the frame.
+                frameLength++;
             }
 
             
             // 1 Command packing
-            commandBuffer[preambleLength] = this.Command;
-            preambleLength++;
+            commandBuffer[frameLength] = this.Command;
+            frameLength++;
             
             // 1 Data Length packing
-            commandBuffer[preambleLength] = this.CommandDataLength;
-            preambleLength++;
+            commandBuffer[frameLength] = this.CommandDataLength;
+            frameLength++;
 
 
             // 0 ~ 253 DATA packing
             if (this.Data != null)
                 Array.Copy(this.Data, 0, 
-                             commandBuffer, preambleLength, 
+                             commandBuffer, frameLength, 
                                this.Data.Length);
 
-            preambleLength += this.CommandDataLength;
+            frameLength += this.CommandDataLength;
             
 
             // 1 Check Sum
@@ -826,13 +826,13 @@ namespace SOLRELIO.HART
 
             // The checksum skips the preamble and covers the delimiter through the last data byte,
             // matching what Unpack verifies.
-            for (int cnt = PreampleCount; cnt < preambleLength; cnt++)
+            for (int cnt = PreampleCount; cnt < frameLength; cnt++)
             {
                 checkSum ^= commandBuffer[cnt];
             }
 
-            commandBuffer[preambleLength] = checkSum;
-            preambleLength++;
+            commandBuffer[frameLength] = checkSum;
+            frameLength++;
             
             return commandBuffer;
 
