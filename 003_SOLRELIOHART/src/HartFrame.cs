@@ -755,7 +755,7 @@ namespace SOLRELIO.HART
 
             if (this.Data != null)
             {
-                packetSize += (int)this.Data.Length;
+                packetSize += this.Data.Length;
 
                 this.CommandDataLength = (byte) this.Data.Length;
             }
