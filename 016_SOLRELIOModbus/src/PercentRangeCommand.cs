@@ -110,7 +110,7 @@ namespace SOLRELIO.Modbus
                 if (itemToWrite.Value != null)
                 {
                     // convert the value to percentage
-                    var valueToWrite = (object)itemToWrite.Value;
+                    var valueToWrite = itemToWrite.Value;
                     // Inverse of the read scaling: 75 with range 0 to 1000 and factor 100
                     // gives 750.
                     if ((commDef.Minimum >= 0) && (commDef.Maximum > 0))
