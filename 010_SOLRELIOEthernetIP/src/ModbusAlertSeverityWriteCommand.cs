@@ -113,7 +113,7 @@ namespace SOLRELIO.EthernetIP
 			int startAddress = modbusParameter.StartAddress;
 			byte[] packet = new byte[modbusParameter.Length + headerLength];
 			System.Array.Copy(System.BitConverter.GetBytes(System.Convert.ToUInt16(startAddress - 1)), 0, packet, 0, 2);
-			System.Array.Copy(System.BitConverter.GetBytes(System.Convert.ToUInt16((modbusParameter.LocationType == LocationType.CoilOutputBit || modbusParameter.LocationType == LocationType.InputBit) ? modbusParameter.Length : ((int)System.Math.Ceiling((decimal)modbusParameter.Length / new decimal(2))))), 0, packet, 2, 2);
+			System.Array.Copy(System.BitConverter.GetBytes(System.Convert.ToUInt16((modbusParameter.LocationType == LocationType.CoilOutputBit || modbusParameter.LocationType == LocationType.InputBit) ? modbusParameter.Length : ((int)System.Math.Ceiling((decimal)modbusParameter.Length / 2m)))), 0, packet, 2, 2);
 			// Current register bytes from the first parameter serve as the base that each severity
 			// is merged into.
 			byte[] registerBytes = PackUtil.PackCIP(modbusParameter, _Log, 1);

@@ -83,7 +83,7 @@ namespace SOLRELIO.EthernetIP
 			Array.Copy(BitConverter.GetBytes(Convert.ToUInt16(startAddress - 1)), 0, packet, 0, 2);
 			// Bit locations send Length as the count; register locations send Length bytes rounded
 			// up to 16-bit words, so a Length of 5 gives 3.
-			Array.Copy(BitConverter.GetBytes(Convert.ToUInt16((modbusParameter.LocationType == LocationType.CoilOutputBit || modbusParameter.LocationType == LocationType.InputBit) ? modbusParameter.Length : ((int)Math.Ceiling((decimal)modbusParameter.Length / new decimal(2))))), 0, packet, 2, 2);
+			Array.Copy(BitConverter.GetBytes(Convert.ToUInt16((modbusParameter.LocationType == LocationType.CoilOutputBit || modbusParameter.LocationType == LocationType.InputBit) ? modbusParameter.Length : ((int)Math.Ceiling((decimal)modbusParameter.Length / 2m)))), 0, packet, 2, 2);
 			BitArray bits = new BitArray(PackUtil.PackCIP(modbusParameter, _Log, 1));
 			bool skip = false;
 			foreach (ModbusParameter request in _Request)
