@@ -830,20 +830,20 @@ namespace SOLRELIO.Modbus
             /// <summary>
             /// Initilize values
             /// </summary>
-            /// <param name="r1"></param>
-            /// <param name="r2"></param>
-            /// <param name="r3"></param>
-            /// <param name="w1"></param>
-            /// <param name="w2"></param>
-            public SerialTimeouts(uint r1, uint r2, uint r3, uint w1, uint w2)
+            /// <param name="readIntervalTimeout"></param>
+            /// <param name="readTotalTimeoutMultiplier"></param>
+            /// <param name="readTotalTimeoutConstant"></param>
+            /// <param name="writeTotalTimeoutMultiplier"></param>
+            /// <param name="writeTotalTimeoutConstant"></param>
+            public SerialTimeouts(uint readIntervalTimeout, uint readTotalTimeoutMultiplier, uint readTotalTimeoutConstant, uint writeTotalTimeoutMultiplier, uint writeTotalTimeoutConstant)
             {
                 // The argument order follows the COMMTIMEOUTS field order: three read values, then
                 // two write values.
-                this.ReadIntervalTimeout = r1;
-                this.ReadTotalTimeoutMultiplier = r2;
-                this.ReadTotalTimeoutConstant = r3;
-                this.WriteTotalTimeoutMultiplier = w1;
-                this.WriteTotalTimeoutConstant = w2;
+                this.ReadIntervalTimeout = readIntervalTimeout;
+                this.ReadTotalTimeoutMultiplier = readTotalTimeoutMultiplier;
+                this.ReadTotalTimeoutConstant = readTotalTimeoutConstant;
+                this.WriteTotalTimeoutMultiplier = writeTotalTimeoutMultiplier;
+                this.WriteTotalTimeoutConstant = writeTotalTimeoutConstant;
             }
             public override string ToString()
             {
