@@ -72,11 +72,11 @@ namespace SOLRELIO.HART
             // compares the tag object itself.
             Guard.StringNotNullOrEmpty(itemName, "ItemName");
 
-            bool flag = false;
+            bool found = false;
             HartParameterTag tag = Find(itemName);
             if (tag != null)
-                flag = true;
-            return flag;
+                found = true;
+            return found;
         }
         #endregion Public Functions
     }
