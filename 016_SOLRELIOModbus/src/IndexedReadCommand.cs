@@ -68,16 +68,16 @@ namespace SOLRELIO.Modbus
                     if (def != null)
                     {
                         //gets the write command definition with a hex supplied register..
-                        var wd = _DataSource.ModbusConfiguration.GetDataItemDefinition(def.Value);
+                        var dataItemDef = _DataSource.ModbusConfiguration.GetDataItemDefinition(def.Value);
 
-                        var readDef = wd.GetElement("ReadItem") as ElementDefinition;//dataItem:R.index(0043: {enable:true,port:512...}) 
+                        var readDef = dataItemDef.GetElement("ReadItem") as ElementDefinition;//dataItem:R.index(0043: {enable:true,port:512...}) 
 
-                        var writeDef = wd.GetElement("WriteItem") as ElementDefinition;//dataItem:W.index(0093: {enable:true,port:512...}) 
+                        var writeDef = dataItemDef.GetElement("WriteItem") as ElementDefinition;//dataItem:W.index(0093: {enable:true,port:512...}) 
 
                         // If ReadItem or WriteItem is missing, readDef or writeDef is null and the
                         // access throws a NullReferenceException. That is not a
                         // ConfigurationException, so it leaves the method.
-                        var rd = _DataSource.ModbusConfiguration.GetDataItemDefinition(readDef.Value);
+                        var readItemDef = _DataSource.ModbusConfiguration.GetDataItemDefinition(readDef.Value);
 
                         //MODBUS message command definition ---  this contains the read/write commands and will contain
                         // calls to the data converters
@@ -99,7 +99,7 @@ namespace SOLRELIO.Modbus
 
                             // The read happens only if the write succeeded. Otherwise the result
                             // keeps the write's failure status.
-                            status = _DataSource.Read( context, new ModbusItem(rd), out readResult, out diagInfo);
+                            status = _DataSource.Read( context, new ModbusItem(readItemDef), out readResult, out diagInfo);
 
 
                             resultItem.Timestamp = DateTime.Now;
@@ -117,7 +117,7 @@ namespace SOLRELIO.Modbus
 
                                 // The value is decoded with the converter named on the read
                                 // definition, not the one on the write definition.
-                                resultItem.Value = data != null ? GetHostValue(data, rd.DeviceToHostConverter) : null;
+                                resultItem.Value = data != null ? GetHostValue(data, readItemDef.DeviceToHostConverter) : null;
 
                             }
 
