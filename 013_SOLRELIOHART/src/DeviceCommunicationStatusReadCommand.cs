@@ -76,8 +76,7 @@ namespace SOLRELIO.HART
                             // A direct cast is used, so any child that is not an ItemDefinition
                             // throws InvalidCastException.
                             SOLRELIO.Common.ItemDefinition Value = (SOLRELIO.Common.ItemDefinition)Child;
-                            var H = new Item(Value.Name);
-                            ItemsToRead.Add(H);
+                            ItemsToRead.Add(new Item(Value.Name));
                         }
 
 
