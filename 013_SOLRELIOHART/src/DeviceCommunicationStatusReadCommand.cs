@@ -75,8 +75,8 @@ namespace SOLRELIO.HART
                         {
                             // A direct cast is used, so any child that is not an ItemDefinition
                             // throws InvalidCastException.
-                            SOLRELIO.Common.ItemDefinition Value = (SOLRELIO.Common.ItemDefinition)Child;
-                            ItemsToRead.Add(new Item(Value.Name));
+                            SOLRELIO.Common.ItemDefinition itemDefinition = (SOLRELIO.Common.ItemDefinition)Child;
+                            ItemsToRead.Add(new Item(itemDefinition.Name));
                         }
 
 
@@ -86,12 +86,12 @@ namespace SOLRELIO.HART
                         result = this._HartDataSource.Read(new SOLRELIO.Common.OperationContext(), ItemsToRead, out itemValues, out diagnosticInfoCollection);
                         bool BurstMode = false;
 
-                        foreach (ItemValueResult ItemValue in itemValues)
+                        foreach (ItemValueResult itemValue in itemValues)
                         {
                             // A single true value means Burst. Numbers count as true when nonzero,
                             // so values 0 and 1 give Burst. Strings other than "True" or "False"
                             // make Convert.ToBoolean throw FormatException.
-                            if (Convert.ToBoolean(ItemValue.Value))
+                            if (Convert.ToBoolean(itemValue.Value))
                             {
                                 BurstMode = true;
                                 break;
