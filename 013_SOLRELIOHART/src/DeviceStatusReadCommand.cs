@@ -183,13 +183,13 @@ namespace SOLRELIO.HART
         {
             // Stays false when no variable is present or parsable, so a missing reading never
             // raises an alert.
-            bool statusCode = false;
+            bool isActive = false;
 
-            ReadOnlyObservableConfigurationElementCollection getChildren = stateDefinition.GetChildren();
-            if (getChildren == null)
+            ReadOnlyObservableConfigurationElementCollection children = stateDefinition.GetChildren();
+            if (children == null)
             {
                 _Log.Error(string.Format("DeviceStatusReadCommand:IsAlertActive:Unable to check alert condition, Items are not present in {0} state", stateDefinition.Name));
-                return statusCode;
+                return isActive;
             }
 
             foreach (IConfigurationElement itemDefinition in stateDefinition.GetChildren())
@@ -211,17 +211,17 @@ namespace SOLRELIO.HART
 
                 // A value that does not parse as a boolean counts as false, and so does every
                 // non-boolean text such as "1".
-                Boolean.TryParse(itemToCheck.Value.ToString(), out statusCode);
+                Boolean.TryParse(itemToCheck.Value.ToString(), out isActive);
 
                 // Any single true variable makes the whole state active, so the state is an OR of
                 // its variables.
-                if (statusCode == true)
+                if (isActive == true)
                 {
                     break;
                 }
             }
 
-            return statusCode;
+            return isActive;
         }
     }
 }
