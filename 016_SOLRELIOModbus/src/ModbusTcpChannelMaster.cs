@@ -191,9 +191,9 @@ namespace SOLRELIO.Modbus
                             {
                                 // A failed write skips retries and goes straight to Completed with
                                 // error 5101.
-                                AsyncQueryResult _query = CurrentRequest.AsyncResult as AsyncQueryResult;
-                                _query.Response.DiagnosticInfo = new DiagnosticInfo(_ErrorCode);
-                                _query.Response.DiagnosticInfo.AdditionalInfo = "Error While writing to serial port";
+                                AsyncQueryResult query = CurrentRequest.AsyncResult as AsyncQueryResult;
+                                query.Response.DiagnosticInfo = new DiagnosticInfo(_ErrorCode);
+                                query.Response.DiagnosticInfo.AdditionalInfo = "Error While writing to serial port";
                                 _ErrorCode = (StatusCode)5101;
                                 _SendState = ModbusMasterRequestState.Completed;
                             }
@@ -494,8 +494,8 @@ namespace SOLRELIO.Modbus
                         // but not checked against the request.
                         var high = _DataBuffer[_ProcessCursorPosition];
                         _ProcessCursorPosition++;
-                        short low = (short)(high << 8);
-                        low |= _DataBuffer[_ProcessCursorPosition];
+                        short word = (short)(high << 8);
+                        word |= _DataBuffer[_ProcessCursorPosition];
                         _ProcessCursorPosition++;
                         _FrameEnum.MoveNext();
                         _FrameState = _FrameEnum.Current;
@@ -511,8 +511,8 @@ namespace SOLRELIO.Modbus
                     {
                         var high = _DataBuffer[_ProcessCursorPosition];
                         _ProcessCursorPosition++;
-                        short low = (short)(high << 8);
-                        low |= _DataBuffer[_ProcessCursorPosition];
+                        short word = (short)(high << 8);
+                        word |= _DataBuffer[_ProcessCursorPosition];
                         _ProcessCursorPosition++;
                         _FrameEnum.MoveNext();
                         _FrameState = _FrameEnum.Current;
@@ -528,8 +528,8 @@ namespace SOLRELIO.Modbus
                     {
                         var high = _DataBuffer[_ProcessCursorPosition];
                         _ProcessCursorPosition++;
-                        short low = (short)(high << 8);
-                        low |= _DataBuffer[_ProcessCursorPosition];
+                        short word = (short)(high << 8);
+                        word |= _DataBuffer[_ProcessCursorPosition];
                         _ProcessCursorPosition++;
                         _FrameEnum.MoveNext();
                         _FrameState = _FrameEnum.Current;
