@@ -49,10 +49,10 @@ namespace SOLRELIO.HART
                  {
                      // Each requested item must exist in the reply definition, and its tag Value
                      // gives the bit number to test.
-                     HartParameterTag tag1 = _Tag.Reply.Find(Item.Name);
+                     HartParameterTag bitTag = _Tag.Reply.Find(Item.Name);
                      SOLRELIO.Data.ItemValueResult itemValueBit = new SOLRELIO.Data.ItemValueResult();
                      itemValueBit.Name = Item.Name;
-                     itemValueBit.Value = GetBitValue(Convert.ToInt16(KDVFailureValue), Convert.ToInt16(tag1.Value));
+                     itemValueBit.Value = GetBitValue(Convert.ToInt16(KDVFailureValue), Convert.ToInt16(bitTag.Value));
                      itemValueBit.StatusCode = valueResultKDV.StatusCode;
                      values.Add(itemValueBit);
                  }

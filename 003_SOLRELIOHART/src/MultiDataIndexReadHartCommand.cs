@@ -58,19 +58,19 @@ namespace SOLRELIO.HART
                     if (tag != null)
                     {
                         SOLRELIO.Data.ItemResult valueResult = null;
-                        SOLRELIO.Common.DiagnosticInfo diagnosticInfo2 = new SOLRELIO.Common.DiagnosticInfo();
+                        SOLRELIO.Common.DiagnosticInfo itemDiagnostic = new SOLRELIO.Common.DiagnosticInfo();
                         // Each item costs a write of its curve index (tag.Index), a write of its
                         // data index (tag.Value), and a read of the item named by tag.Group. The
                         // three calls run in that order, so N items make up to 3N data-source calls.
-                        result = ((DataSource)this._HartDataSource).Write(context, new SOLRELIO.Data.ItemValue("CMMatrixCurveIndex", tag.Index), out valueResult, out diagnosticInfo2);
+                        result = ((DataSource)this._HartDataSource).Write(context, new SOLRELIO.Data.ItemValue("CMMatrixCurveIndex", tag.Index), out valueResult, out itemDiagnostic);
                         if (SOLRELIO.Common.StatusCode.IsGood(result))
-                            result = ((DataSource)this._HartDataSource).Write(context, new SOLRELIO.Data.ItemValue("CMMatrixDataIndex", tag.Value), out valueResult, out diagnosticInfo2);
+                            result = ((DataSource)this._HartDataSource).Write(context, new SOLRELIO.Data.ItemValue("CMMatrixDataIndex", tag.Value), out valueResult, out itemDiagnostic);
                         bool indexesWritten = SOLRELIO.Common.StatusCode.IsGood(result);
                         SOLRELIO.Data.ItemValueResult valueResultData = null;
                         // The read runs only when both index writes succeeded, so a failed
                         // write's status is kept for the item.
                         if (indexesWritten)
-                            result = ((DataSource)this._HartDataSource).Read(context, new SOLRELIO.Data.Item(tag.Group), out valueResultData, out diagnosticInfo2);                        
+                            result = ((DataSource)this._HartDataSource).Read(context, new SOLRELIO.Data.Item(tag.Group), out valueResultData, out itemDiagnostic);                        
                         // A repeated item name reuses the existing entry, so the later read
                         // replaces the earlier value.
                         if (!values.Contains(item.Name))

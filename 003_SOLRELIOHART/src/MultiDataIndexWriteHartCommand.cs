@@ -54,7 +54,7 @@ namespace SOLRELIO.HART
         {
             SOLRELIO.Util.Guard.ArgumentNotNull(context, "context");
             SOLRELIO.Util.Guard.ArgumentNotNull(itemToWrite, "itemToWrite");
-            SOLRELIO.Common.StatusCode m_Result = SOLRELIO.Common.StatusCode.Good;
+            SOLRELIO.Common.StatusCode status = SOLRELIO.Common.StatusCode.Good;
             // This default result, with code 0, is what the caller gets when the item is not in
             // the reply definition.
             result = new SOLRELIO.Data.ItemResult(new SOLRELIO.Data.ItemIdentifier(itemToWrite.Name), 0);
@@ -65,15 +65,15 @@ namespace SOLRELIO.HART
             HartParameterTag tag = _Tag.Reply.Find(itemToWrite.Name);
             if (tag != null)
             {
-                m_Result = ((DataSource)this._HartDataSource).Write(context, new SOLRELIO.Data.ItemValue("CMCurveIndex", tag.Index), out result, out diagnosticInfo);
-                if (SOLRELIO.Common.StatusCode.IsGood(m_Result))
-                    m_Result = ((DataSource)this._HartDataSource).Write(context, new SOLRELIO.Data.ItemValue("CMDataIndex", tag.Value), out result, out diagnosticInfo);
+                status = ((DataSource)this._HartDataSource).Write(context, new SOLRELIO.Data.ItemValue("CMCurveIndex", tag.Index), out result, out diagnosticInfo);
+                if (SOLRELIO.Common.StatusCode.IsGood(status))
+                    status = ((DataSource)this._HartDataSource).Write(context, new SOLRELIO.Data.ItemValue("CMDataIndex", tag.Value), out result, out diagnosticInfo);
                 // The value goes to the data item named by the tag's Group, at the curve and data
                 // index just set.
-                if (SOLRELIO.Common.StatusCode.IsGood(m_Result))
-                    m_Result = ((DataSource)this._HartDataSource).Write(context, new SOLRELIO.Data.ItemValue(tag.Group, itemToWrite.Value), out result, out diagnosticInfo);
+                if (SOLRELIO.Common.StatusCode.IsGood(status))
+                    status = ((DataSource)this._HartDataSource).Write(context, new SOLRELIO.Data.ItemValue(tag.Group, itemToWrite.Value), out result, out diagnosticInfo);
             }
-            return (m_Result);
+            return (status);
         }
 
         /// <summary>
@@ -89,20 +89,20 @@ namespace SOLRELIO.HART
             SOLRELIO.Util.Guard.ArgumentNotNull(context, "context");
             SOLRELIO.Util.Guard.CollectionNotNullOrEmpty(itemsToWrite, "itemsToWrite");
             
-            SOLRELIO.Common.StatusCode m_Result = SOLRELIO.Common.StatusCode.Good;
+            SOLRELIO.Common.StatusCode status = SOLRELIO.Common.StatusCode.Good;
             resultCollection = new SOLRELIO.Data.ItemResultCollection();
             SOLRELIO.Data.ItemResult itemResult = new SOLRELIO.Data.ItemResult();
-            SOLRELIO.Common.DiagnosticInfo diagnosticInfo2 = new SOLRELIO.Common.DiagnosticInfo();
+            SOLRELIO.Common.DiagnosticInfo itemDiagnostic = new SOLRELIO.Common.DiagnosticInfo();
             diagnosticInfo = new SOLRELIO.Common.DiagnosticInfoCollection();
             // Items are written one by one in collection order. Only the last item's status is
             // returned; each item's result and diagnostic are added to resultCollection and diagnosticInfo.
             foreach (SOLRELIO.Data.ItemValue itemToWrite in itemsToWrite)
             { 
-                m_Result = this.Write(context, itemToWrite, out itemResult, out diagnosticInfo2);
+                status = this.Write(context, itemToWrite, out itemResult, out itemDiagnostic);
                 resultCollection.Add(itemResult);
-                diagnosticInfo.Add(diagnosticInfo2);
+                diagnosticInfo.Add(itemDiagnostic);
             }
-            return (m_Result);
+            return (status);
         }
     }
 }

@@ -159,22 +159,22 @@ namespace SOLRELIO.HART
                             if (def != null)
                             {
                                 SOLRELIO.Data.ItemResult modbusResult = null;
-                                SOLRELIO.Common.DiagnosticInfo diagnosticInfo2 = new DiagnosticInfo(0);
+                                SOLRELIO.Common.DiagnosticInfo writeDiagnostic = new DiagnosticInfo(0);
                                 resultTemp = ((DataSource)this._HartDataSource).Write(
                                     context, 
                                     new SOLRELIO.Data.ItemValue("ModbusOverHartDataType", GetDataTypeValue(def.DataType)), 
                                     out modbusResult, 
-                                    out diagnosticInfo2);
+                                    out writeDiagnostic);
                                 if (StatusCode.IsGood(resultTemp))
                                     resultTemp = ((DataSource)this._HartDataSource).Write(
                                         context, 
                                         new SOLRELIO.Data.ItemValue("ModbusOverHartStartingAddress", def.Value), 
                                         out modbusResult, 
-                                        out diagnosticInfo2);
+                                        out writeDiagnostic);
                                 SOLRELIO.Data.ItemValueResult resultModbus = null;
-                                SOLRELIO.Common.DiagnosticInfo diagnosticInfo3 = null;
+                                SOLRELIO.Common.DiagnosticInfo readDiagnostic = null;
                                 if (StatusCode.IsGood(resultTemp))
-                                    resultTemp = ((DataSource)this._HartDataSource).Read(context, new SOLRELIO.Data.Item("ModbusDataValue"), out resultModbus, out diagnosticInfo3);
+                                    resultTemp = ((DataSource)this._HartDataSource).Read(context, new SOLRELIO.Data.Item("ModbusDataValue"), out resultModbus, out readDiagnostic);
                                 if (!StatusCode.IsGood(resultTemp) || resultModbus == null)
                                     return resultTemp;
                                 param.Value = Convert.ToInt16(resultModbus.Value);

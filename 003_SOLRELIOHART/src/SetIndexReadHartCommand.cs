@@ -111,30 +111,30 @@ namespace SOLRELIO.HART
                 }
                 else if (parameter.Name == "PVCode_C54" || parameter.Name == "SVCode_C54" || parameter.Name == "TVCode_C54" || parameter.Name == "FVCode")
                 {
-                    ItemValueResult ivrPVCode_C54 = null;
-                    DiagnosticInfo diPVCode_C54;
+                    ItemValueResult codeResult = null;
+                    DiagnosticInfo codeDiagnostic;
                     StatusCode codeStatus = StatusCode.Good;
                     if (parameter.Name == "PVCode_C54")
                     {
-                        codeStatus = this._HartDataSource.Read(context, new Item("PVCode"), out ivrPVCode_C54, out diPVCode_C54);
+                        codeStatus = this._HartDataSource.Read(context, new Item("PVCode"), out codeResult, out codeDiagnostic);
                     }
                     else if (parameter.Name == "SVCode_C54")
                     {
-                        codeStatus = this._HartDataSource.Read(context, new Item("SVCode"), out ivrPVCode_C54, out diPVCode_C54);
+                        codeStatus = this._HartDataSource.Read(context, new Item("SVCode"), out codeResult, out codeDiagnostic);
                     }
                     else if (parameter.Name == "TVCode_C54")
                     {
-                        codeStatus = this._HartDataSource.Read(context, new Item("TVCode"), out ivrPVCode_C54, out diPVCode_C54);
+                        codeStatus = this._HartDataSource.Read(context, new Item("TVCode"), out codeResult, out codeDiagnostic);
                     }
                     else if (parameter.Name == "FVCode")
                     {
-                        codeStatus = this._HartDataSource.Read(context, new Item(parameter.Name), out ivrPVCode_C54, out diPVCode_C54);
+                        codeStatus = this._HartDataSource.Read(context, new Item(parameter.Name), out codeResult, out codeDiagnostic);
                     }
-                    if (!StatusCode.IsGood(codeStatus) || ivrPVCode_C54 == null)
+                    if (!StatusCode.IsGood(codeStatus) || codeResult == null)
                     {
                         return codeStatus;
                     }
-                    parameter.Value = ivrPVCode_C54.Value;
+                    parameter.Value = codeResult.Value;
                 }
                 else if (parameter.Name == "PVTransmitterCode" || parameter.Name == "ProcessVariableCode")
                 {

@@ -63,20 +63,20 @@ namespace SOLRELIO.HART
                 if (defItem != null)
                 {
                     ItemResultCollection writeResults = new ItemResultCollection();
-                    ItemValueCollection itemsToWrite2 = new ItemValueCollection();
+                    ItemValueCollection modbusItemsToWrite = new ItemValueCollection();
                     diagnosticInfo = new DiagnosticInfoCollection();
 
                     ItemValue itemVal = new ItemValue("ModbusOverHartDataType", GetDataTypeValue(defItem.DataType));
-                    itemsToWrite2.Add(itemVal);
+                    modbusItemsToWrite.Add(itemVal);
                     itemVal = new ItemValue("ModbusOverHartStartingAddress", defItem.Value);
-                    itemsToWrite2.Add(itemVal);
+                    modbusItemsToWrite.Add(itemVal);
 
                     itemVal = new ItemValue("ModbusDataValue", item.Value);
-                    itemsToWrite2.Add(itemVal);
+                    modbusItemsToWrite.Add(itemVal);
 
                     // diagnosticInfo is replaced on each write, so after the loop it holds only
                     // the last write's diagnostics.
-                    status = _HartDataSource.Write(context, itemsToWrite2, out writeResults, out diagnosticInfo);
+                    status = _HartDataSource.Write(context, modbusItemsToWrite, out writeResults, out diagnosticInfo);
                 }
 
                 result = new ItemResult(new ItemIdentifier(item.Name));

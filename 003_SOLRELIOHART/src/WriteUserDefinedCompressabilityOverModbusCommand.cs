@@ -30,19 +30,19 @@ namespace SOLRELIO.HART
         /// </summary>
         public override StatusCode Write(OperationContext context, ItemValueCollection itemsToWrite, out ItemResultCollection results, out DiagnosticInfoCollection diagnosticInfo)
         {
-            ItemValueCollection itemsToWrite2 = new ItemValueCollection();
+            ItemValueCollection modbusItemsToWrite = new ItemValueCollection();
 
             ItemValue itemVal = new ItemValue("ModbusOverHartDataType", 4); // 4 is Float.
-            itemsToWrite2.Add(itemVal);
+            modbusItemsToWrite.Add(itemVal);
             itemVal = new ItemValue("ModbusOverHartStartingAddress", 4183);
-            itemsToWrite2.Add(itemVal);
+            modbusItemsToWrite.Add(itemVal);
 
             // The value is placed after the type and address it is meant for.
             itemVal = new ItemValue("ModbusDataValue", itemsToWrite[0].Value);
-            itemsToWrite2.Add(itemVal);
+            modbusItemsToWrite.Add(itemVal);
 
             results = new ItemResultCollection();
-            StatusCode status = _HartDataSource.Write(context, itemsToWrite2, out results, out diagnosticInfo);
+            StatusCode status = _HartDataSource.Write(context, modbusItemsToWrite, out results, out diagnosticInfo);
 
             return status;
         }
