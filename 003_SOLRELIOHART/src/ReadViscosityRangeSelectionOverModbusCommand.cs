@@ -58,7 +58,7 @@ namespace SOLRELIO.HART
             }
 
 			ItemValueResult itemValue = new ItemValueResult("MBUS_ViscRangeSelIndex_Hart");
-            ((ItemValue)itemValue).Value = ((ItemValue)potentialValue).Value;
+            itemValue.Value = potentialValue.Value;
             values.Add(itemValue);
 
 			return result;

@@ -51,7 +51,7 @@ namespace SOLRELIO.EthernetIP
 						{
 							// Device values are loaded into every parameter first so severities
 							// not being written are repacked unchanged.
-							request.Value = ((ItemValue)values[request.Name]).Value;
+							request.Value = values[request.Name].Value;
 							if (itemsToWrite.Contains(request.Name))
 							{
 								// A severity of zero sets the ignore item to 1; any other value

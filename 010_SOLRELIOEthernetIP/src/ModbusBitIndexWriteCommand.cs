@@ -51,7 +51,7 @@ namespace SOLRELIO.EthernetIP
 					{
 						if (values.Contains(request.Name))
 						{
-							request.Value = ((ItemValue)values[request.Name]).Value;
+							request.Value = values[request.Name].Value;
 						}
 						if (itemsToWrite.Contains(request.Name))
 						{

@@ -106,7 +106,7 @@ namespace SOLRELIO.EthernetIP
 					{
 						if (values.Contains(request.Name))
 						{
-							request.Value = ((ItemValue)values[request.Name]).Value;
+							request.Value = values[request.Name].Value;
 						}
 					}
 				}

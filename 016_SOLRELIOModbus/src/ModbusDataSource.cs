@@ -1028,7 +1028,7 @@ namespace SOLRELIO.Modbus
                 int iIndex = itemsToWrite.IndexOf(item);
                 if (iIndex != -1 && iIndex < results.Length && results[iIndex] == null)
                 {
-                    ItemResult res = new ItemResult(new ItemIdentifier(((ItemIdentifier)item).Name));
+                    ItemResult res = new ItemResult(new ItemIdentifier(item.Name));
                     res.StatusCode = new StatusCode(5111);
                     results[iIndex] = res;
                 }
