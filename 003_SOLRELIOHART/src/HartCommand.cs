@@ -204,14 +204,14 @@ namespace SOLRELIO.HART
                 // table cannot override them.
                 if (queryResult.Response.StatusCode.Code == 7)
                 {
-                    statCode = new StatusCode((int)queryResult.Response.StatusCode.Code);
+                    statCode = new StatusCode(queryResult.Response.StatusCode.Code);
                     statCode.Classification = "Error";
                     statCode.Message = "res_in_write_protect_mode";
                     statCode.SpecErrorCode = 7;
                 }
                 else if (queryResult.Response.StatusCode.Code == 16)
                 {
-                    statCode = new StatusCode((int)queryResult.Response.StatusCode.Code);
+                    statCode = new StatusCode(queryResult.Response.StatusCode.Code);
                     statCode.Classification = "Error";
                     statCode.Message = "res_access_restricted";
                     statCode.SpecErrorCode = 16;
@@ -230,7 +230,7 @@ namespace SOLRELIO.HART
                     }
                     else
                     {
-                        statCode = new StatusCode((int)queryResult.Response.StatusCode.Code);
+                        statCode = new StatusCode(queryResult.Response.StatusCode.Code);
                     }
                 }
 

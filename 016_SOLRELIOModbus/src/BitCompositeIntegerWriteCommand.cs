@@ -200,7 +200,7 @@ namespace SOLRELIO.Modbus
                 for (int index = 0; index < data.Count(); index++)
                 {
                     value = value << 8;
-                    value = value | (int)data[index];
+                    value = value | data[index];
                 }
 
                 return value;

@@ -40,8 +40,8 @@ namespace SOLRELIO.Modbus
             StatusCode serverStatusCode = StatusCode.Bad;
 
             // Initialize the output parameters.
-            result = new ItemResult(new SOLRELIO.Data.ItemIdentifier(itemToWrite.Name), (int)StatusCode.Bad.Code);
-            diagnosticInfo = new DiagnosticInfo((int)StatusCode.Bad.Code);
+            result = new ItemResult(new SOLRELIO.Data.ItemIdentifier(itemToWrite.Name), StatusCode.Bad.Code);
+            diagnosticInfo = new DiagnosticInfo(StatusCode.Bad.Code);
 
             ModbusItemValueResult readValue = null;
             ModbusItemResult writeResult = null;

@@ -32,8 +32,8 @@ namespace SOLRELIO.Modbus
         /// </summary>
         public static IEnumerator<ModbusFrameState> GetEnumerator(int functionCode)
         {
-            if (_StateMap.ContainsKey((int) functionCode))
-                return _StateMap[(int) functionCode].GetEnumerator();
+            if (_StateMap.ContainsKey(functionCode))
+                return _StateMap[functionCode].GetEnumerator();
             if ((functionCode & 0x80) == 0x80)
                 return _StateMap[0xFF].GetEnumerator();
             // Any other code without an entry throws, so adding a function needs a table entry

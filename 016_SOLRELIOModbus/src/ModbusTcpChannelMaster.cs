@@ -387,7 +387,7 @@ namespace SOLRELIO.Modbus
             {
                 #region Flush remaining data from the serial port
                 // clean up any garbage data from previous query
-                int length = (int)_Client.Available;
+                int length = _Client.Available;
                 if (length > 0)
                 {
                     byte[] rubbish = new byte[length];
