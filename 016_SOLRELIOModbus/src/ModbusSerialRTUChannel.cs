@@ -56,7 +56,7 @@ namespace SOLRELIO.Modbus
                 case ModbusFrameState.None:
                     this._FrameEnum = ModbusFrameStateMap.GetEnumerator(ModbusFrameStateMap.GenericRtuStartPattern);
                     _FrameEnum.MoveNext();
-                    this._FrameState = (ModbusFrameState)this._FrameEnum.Current;
+                    this._FrameState = this._FrameEnum.Current;
                     return FrameProcessStatus.More;
 
                 case ModbusFrameState.SlaveAddress:
@@ -71,7 +71,7 @@ namespace SOLRELIO.Modbus
 
                     // move to the next state.
                     this._FrameEnum.MoveNext();
-                    this._FrameState = (ModbusFrameState)this._FrameEnum.Current;
+                    this._FrameState = this._FrameEnum.Current;
                     return FrameProcessStatus.More;
 
                 case ModbusFrameState.FunctionCode:
@@ -105,7 +105,7 @@ namespace SOLRELIO.Modbus
 
                     // move to the next state.
                     this._FrameEnum.MoveNext();
-                    this._FrameState = (ModbusFrameState)this._FrameEnum.Current;
+                    this._FrameState = this._FrameEnum.Current;
                     return FrameProcessStatus.More;
 
                 case ModbusFrameState.Address:
@@ -118,7 +118,7 @@ namespace SOLRELIO.Modbus
 
                     // move to the next state.
                     this._FrameEnum.MoveNext();
-                    this._FrameState = (ModbusFrameState)this._FrameEnum.Current;
+                    this._FrameState = this._FrameEnum.Current;
                     return FrameProcessStatus.More;
 
                 case ModbusFrameState.RegisterCount:
@@ -131,7 +131,7 @@ namespace SOLRELIO.Modbus
 
                     // move to the next state.
                     this._FrameEnum.MoveNext();
-                    this._FrameState = (ModbusFrameState)this._FrameEnum.Current;
+                    this._FrameState = this._FrameEnum.Current;
                     return FrameProcessStatus.More;
 
                 case ModbusFrameState.Exception:
@@ -145,7 +145,7 @@ namespace SOLRELIO.Modbus
 
                     // move to the next state.
                     this._FrameEnum.MoveNext();
-                    this._FrameState = (ModbusFrameState)this._FrameEnum.Current;
+                    this._FrameState = this._FrameEnum.Current;
                     return FrameProcessStatus.More;
 
                 case ModbusFrameState.DataCount:
@@ -156,7 +156,7 @@ namespace SOLRELIO.Modbus
                     this._ProcessCursorPosition++;
                     // move to the next state.
                     this._FrameEnum.MoveNext();
-                    this._FrameState = (ModbusFrameState)this._FrameEnum.Current;
+                    this._FrameState = this._FrameEnum.Current;
                     return FrameProcessStatus.More;
 
                 case ModbusFrameState.ByteCount:
@@ -168,7 +168,7 @@ namespace SOLRELIO.Modbus
 
                     // move to the next state.
                     this._FrameEnum.MoveNext();
-                    this._FrameState = (ModbusFrameState)this._FrameEnum.Current;
+                    this._FrameState = this._FrameEnum.Current;
                     return FrameProcessStatus.More;
 
                 case ModbusFrameState.Data:
@@ -182,7 +182,7 @@ namespace SOLRELIO.Modbus
 
                     // move to the next state.
                     this._FrameEnum.MoveNext();
-                    this._FrameState = (ModbusFrameState)this._FrameEnum.Current;
+                    this._FrameState = this._FrameEnum.Current;
                     return FrameProcessStatus.More;
 
                 case ModbusFrameState.CheckByte:
