@@ -95,7 +95,7 @@ namespace SOLRELIO.Modbus
                     }
 
                     // special handling for invalid responses for 0x5 and 0x6.
-                    if (this._ResponseFrame.FunctionCode == 0x5 || this._ResponseFrame.FunctionCode == 0x6)
+                    if (this._ResponseFrame.FunctionCode == ModbusFunctionCode.WriteSingleCoil || this._ResponseFrame.FunctionCode == ModbusFunctionCode.WriteSingleRegister)
                     {
                         // For these single-write codes a length of 2 is preset, since their
                         // replies carry no byte-count field.
@@ -207,7 +207,7 @@ namespace SOLRELIO.Modbus
                     {
                         // For function code 1 the frame state is left unchanged on a CRC mismatch;
                         // for every other code it moves to Error.
-                        if (this._ResponseFrame.FunctionCode == 0x1)
+                        if (this._ResponseFrame.FunctionCode == ModbusFunctionCode.ReadCoils)
                         {
                             // error state
                             return FrameProcessStatus.Error;
