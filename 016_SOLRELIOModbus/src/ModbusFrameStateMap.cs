@@ -60,15 +60,15 @@ namespace SOLRELIO.Modbus
             new[] { ModbusFrameState.Address, ModbusFrameState.RegisterCount, ModbusFrameState.CheckByte }
             );
 
-            _StateMap[0x01] = singleByteSizedRespondPattern;
-            _StateMap[0x02] = singleByteSizedRespondPattern;
-            _StateMap[0x03] = singleByteSizedRespondPattern;
-            _StateMap[0x04] = singleByteSizedRespondPattern;
-            _StateMap[0x05] = returnQueryDataPattern;
-            _StateMap[0x06] = returnQueryDataPattern;
-            _StateMap[0x07] = errorResponsePattern;
-            _StateMap[0x0F] = forceMultipleCoilsPattern;
-            _StateMap[0x10] = forceMultipleCoilsPattern;
+            _StateMap[ModbusFunctionCode.ReadCoils] = singleByteSizedRespondPattern;
+            _StateMap[ModbusFunctionCode.ReadDiscreteInputs] = singleByteSizedRespondPattern;
+            _StateMap[ModbusFunctionCode.ReadHoldingRegisters] = singleByteSizedRespondPattern;
+            _StateMap[ModbusFunctionCode.ReadInputRegisters] = singleByteSizedRespondPattern;
+            _StateMap[ModbusFunctionCode.WriteSingleCoil] = returnQueryDataPattern;
+            _StateMap[ModbusFunctionCode.WriteSingleRegister] = returnQueryDataPattern;
+            _StateMap[ModbusFunctionCode.ReadExceptionStatus] = errorResponsePattern;
+            _StateMap[ModbusFunctionCode.WriteMultipleCoils] = forceMultipleCoilsPattern;
+            _StateMap[ModbusFunctionCode.WriteMultipleRegisters] = forceMultipleCoilsPattern;
             _StateMap[0xFF] = errorResponsePattern;
 
             var serialFrame = new List<ModbusFrameState>(
