@@ -84,24 +84,24 @@ namespace SOLRELIO.EthernetIP
                         Access = "ReadWrite";
                         // Holding registers and coils are the only locations that also get a write
                         // service code.
-                        _serviceCode = 78;
-                        _writeServiceCode = 80;
+                        _serviceCode = (int)ModbusServiceCode.ReadHoldingRegisters;
+                        _writeServiceCode = (int)ModbusServiceCode.WriteHoldingRegisters;
                         break;
                     case "InputRegister":
                         LocationType = LocationType.InputRegister;
                         Access = "Read";
-                        _serviceCode = 77;
+                        _serviceCode = (int)ModbusServiceCode.ReadInputRegisters;
                         break;
                     case "InputBit":
                         LocationType = LocationType.InputBit;
                         Access = "Read";
-                        _serviceCode = 75;
+                        _serviceCode = (int)ModbusServiceCode.ReadDiscreteInputs;
                         break;
                     case "Coil":
                         LocationType = LocationType.Coil;
                         Access = "ReadWrite";
-                        _serviceCode = 76;
-                        _writeServiceCode = 79;
+                        _serviceCode = (int)ModbusServiceCode.ReadCoils;
+                        _writeServiceCode = (int)ModbusServiceCode.WriteCoils;
                         break;
                 }
             }
@@ -156,7 +156,7 @@ namespace SOLRELIO.EthernetIP
         public ModbusCommandDefinition()
         {
             // These defaults apply until a location is set, which then replaces the service code.
-            _serviceCode = 14;
+            _serviceCode = (int)ModbusServiceCode.GetAttributeSingle;
             _classId = 68;
             _instanceId = 1;
             _attributeId = -1;
