@@ -123,7 +123,7 @@ namespace SOLRELIO.EthernetIP
             //[4] DataSize = 2 (Data for Reponse)
             int noResponseDataLength = 2; 
             int maximumIndex = 1;
-            bool isFirst = false;
+            bool firstHandled = false;
 
             // The buffer is sized from _Response[0], so that parameter must be the first ungrouped
             // one.
@@ -136,9 +136,9 @@ namespace SOLRELIO.EthernetIP
                     continue;
                 }
 
-                if (!isFirst)
+                if (!firstHandled)
                 {
-                    isFirst = true;
+                    firstHandled = true;
                     maximumIndex = Math.Max(maximumIndex, param.Index + noResponseDataLength + param.Length);
 
                     if (commandBuffer.Length < maximumIndex)

@@ -117,16 +117,16 @@ namespace SOLRELIO.EthernetIP
 			// Current register bytes from the first parameter serve as the base that each severity
 			// is merged into.
 			byte[] registerBytes = PackUtil.PackCIP(modbusParameter, _Log, 1);
-			bool skip = false;
+			bool firstSkipped = false;
 			byte[] packedBytes = new byte[modbusParameter.Length];
 			Array.Copy(registerBytes, packedBytes, Math.Min(registerBytes.Length, packedBytes.Length));
 			foreach (ModbusParameter request in _Request)
 			{
 				// The first parameter only describes the block and is skipped; the remaining
 				// parameters each carry one severity.
-				if (!skip)
+				if (!firstSkipped)
 				{
-					skip = true;
+					firstSkipped = true;
 					continue;
 				}
 				// MaskValue is a bit offset: its byte is MaskValue / 8 and its shift is MaskValue

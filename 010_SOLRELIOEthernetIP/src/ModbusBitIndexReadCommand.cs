@@ -31,7 +31,7 @@ namespace SOLRELIO.EthernetIP
             //[4] DataSize = 2 (Data for Reponse)
             int noResponseDataLength = 2;
             int maximumIndex = 1;
-            bool isFirst = false;
+            bool firstHandled = false;
 
             BitArray bitArray = null;
 
@@ -44,9 +44,9 @@ namespace SOLRELIO.EthernetIP
                 }
                 // Only the first ungrouped parameter carries the raw bytes; the rest read single
                 // bits from its BitArray.
-                if (!isFirst)
+                if (!firstHandled)
                 {
-                    isFirst = true;
+                    firstHandled = true;
                     maximumIndex = Math.Max(maximumIndex, param.Index + noResponseDataLength + param.Length);
 
                     byte[] buf = new byte[param.Length];

@@ -85,12 +85,12 @@ namespace SOLRELIO.EthernetIP
 			// up to 16-bit words, so a Length of 5 gives 3.
 			Array.Copy(BitConverter.GetBytes(Convert.ToUInt16((modbusParameter.LocationType == LocationType.CoilOutputBit || modbusParameter.LocationType == LocationType.InputBit) ? modbusParameter.Length : ((int)Math.Ceiling((decimal)modbusParameter.Length / 2m)))), 0, packet, 2, 2);
 			BitArray bits = new BitArray(PackUtil.PackCIP(modbusParameter, _Log, 1));
-			bool skip = false;
+			bool firstSkipped = false;
 			foreach (ModbusParameter request in _Request)
 			{
-				if (!skip)
+				if (!firstSkipped)
 				{
-					skip = true;
+					firstSkipped = true;
 					continue;
 				}
 				if (request.Value != null)
