@@ -219,7 +219,7 @@ namespace SOLRELIO.HART
                 if (_Channel.ConnectionProperties.ContainsKey("MASTER_TYPE"))
                 {
                     var tmpMasterType = Convert.ToInt32(_Channel.ConnectionProperties["MASTER_TYPE"]);
-                    if (tmpMasterType == 1)
+                    if (tmpMasterType == (int)HartMasterType.PrimaryMaster)
                     {
                         _MasterType = HartMasterType.PrimaryMaster;
                     }
