@@ -46,7 +46,7 @@ namespace SOLRELIO.DTM
         /// Instance logger named after this class. It is created before the constructor body runs,
         /// so it is already usable when InitializeLogger is called.
         /// </summary>
-        protected NLog.Logger d = NLog.LogManager.GetCurrentClassLogger();
+        protected NLog.Logger _ClassLogger = NLog.LogManager.GetCurrentClassLogger();
 
         /// <summary>
         /// The product DTM's logger, created by its InitializeLogger.
@@ -158,12 +158,12 @@ namespace SOLRELIO.DTM
         void UCOMIPersistPropertyBag.Save(UCOMIPropertyBag pPropBag, bool fClearDirty, bool fSaveAllProperties)
         {
             // Save and GetClassID do not call Initialize; they rely on an earlier InitNew or Load.
-            d.Warn("GenericDeviceDTM::UCOMIPersistPropertyBag.Save");
+            _ClassLogger.Warn("GenericDeviceDTM::UCOMIPersistPropertyBag.Save");
             _DtmBase.IDtm_UCOMIPersistPropertyBag_Save(pPropBag, fClearDirty, fSaveAllProperties);
         }
         void UCOMIPersistPropertyBag.GetClassID(out System.Guid pClassID)
         {
-            d.Warn("GenericDeviceDTM::UCOMIPersistPropertyBag.GetClassID");
+            _ClassLogger.Warn("GenericDeviceDTM::UCOMIPersistPropertyBag.GetClassID");
             _DtmBase.IDtm_UCOMIPersistPropertyBag_GetClassID(out pClassID);
         }
 
@@ -172,7 +172,7 @@ namespace SOLRELIO.DTM
         //--------------------------------------------------------------------
         void UCOMIPersist.GetClassID(out System.Guid pClassID)
         {
-            d.Warn("GenericDeviceDTM::UCOMIPersist.GetClassID");
+            _ClassLogger.Warn("GenericDeviceDTM::UCOMIPersist.GetClassID");
             // The plain IPersist class ID is answered by the property-bag variant, so both
             // interfaces report the same ID.
             _DtmBase.IDtm_UCOMIPersistPropertyBag_GetClassID(out pClassID);
@@ -263,7 +263,7 @@ namespace SOLRELIO.DTM
             }
             else
             {
-                d.Error("GenericDeviceDTM::ReadSync: Failed to Deserialize itemsToRead Data,Returning Bad StatusCode");
+                _ClassLogger.Error("GenericDeviceDTM::ReadSync: Failed to Deserialize itemsToRead Data,Returning Bad StatusCode");
                 // On input failure, both out strings stay empty and the Bad code is returned.
                 return status.Code;
             }
@@ -277,7 +277,7 @@ namespace SOLRELIO.DTM
             }
             else
             {
-                d.Error("GenericDeviceDTM::ReadSync: Failed to Deserialize context Data, returning Bad StatusCode");
+                _ClassLogger.Error("GenericDeviceDTM::ReadSync: Failed to Deserialize context Data, returning Bad StatusCode");
                 return status.Code;
             }
 
@@ -315,7 +315,7 @@ namespace SOLRELIO.DTM
             }
             else
             {
-                d.Error("GenericDeviceDTM::ReadDispatcherSync: Failed to Deserialize itemsToRead Data,Returning Bad StatusCode");
+                _ClassLogger.Error("GenericDeviceDTM::ReadDispatcherSync: Failed to Deserialize itemsToRead Data,Returning Bad StatusCode");
                 return status.Code;
             }
 
@@ -327,7 +327,7 @@ namespace SOLRELIO.DTM
             }
             else
             {
-                d.Error("GenericDeviceDTM::ReadDispatcherSync: Failed to Deserialize context Data,Returning Bad StatusCode");
+                _ClassLogger.Error("GenericDeviceDTM::ReadDispatcherSync: Failed to Deserialize context Data,Returning Bad StatusCode");
                 return status.Code;
             }
 
@@ -371,7 +371,7 @@ namespace SOLRELIO.DTM
             }
             else
             {
-                d.Error("GenericDeviceDTM::WriteSync: Failed to Deserialize itemsToWrite Data,Returning Bad StatusCode");
+                _ClassLogger.Error("GenericDeviceDTM::WriteSync: Failed to Deserialize itemsToWrite Data,Returning Bad StatusCode");
                 return status.Code;
             }
 
@@ -384,7 +384,7 @@ namespace SOLRELIO.DTM
             }
             else
             {
-                d.Error("GenericDeviceDTM::WriteSync: Failed to Deserialize context Data,Returning Bad StatusCode");
+                _ClassLogger.Error("GenericDeviceDTM::WriteSync: Failed to Deserialize context Data,Returning Bad StatusCode");
                 return status.Code;
             }
 
@@ -600,13 +600,13 @@ namespace SOLRELIO.DTM
 
             if (type == null)
             {
-                d.Error("GenericDeviceDTM::Serialize: Couldn't find the Type, type attribute is NULL, Returning an Empty String");
+                _ClassLogger.Error("GenericDeviceDTM::Serialize: Couldn't find the Type, type attribute is NULL, Returning an Empty String");
                 return rtVal;
             }
 
             if (instance == null)
             {
-                d.Error("GenericDeviceDTM::Serialize: instance Pointer is NULL, Returning an Empty String");
+                _ClassLogger.Error("GenericDeviceDTM::Serialize: instance Pointer is NULL, Returning an Empty String");
                 return rtVal;
             }
 
@@ -661,13 +661,13 @@ namespace SOLRELIO.DTM
             // Null and "" both yield null. Callers use an is-test on the result to detect this.
             if (string.IsNullOrEmpty(serializedData))
             {
-                d.Error("GenericDeviceDTM::Deserialize: serializedData is Empty, Returning NULL object");
+                _ClassLogger.Error("GenericDeviceDTM::Deserialize: serializedData is Empty, Returning NULL object");
                 return rtVal;
             }
 
             if (type == null)
             {
-                d.Error("GenericDeviceDTM::Deserialize: Culdn't find the Type, type Pointer is NULL, Returning NULL object");
+                _ClassLogger.Error("GenericDeviceDTM::Deserialize: Culdn't find the Type, type Pointer is NULL, Returning NULL object");
                 return rtVal;
             }
 
@@ -701,25 +701,25 @@ namespace SOLRELIO.DTM
             switch (logType)
             {
                 case "Debug":
-                    d.Debug(message);
+                    _ClassLogger.Debug(message);
                     break;
                 case "Info":
-                    d.Info(message);
+                    _ClassLogger.Info(message);
                     break;
                 case "Warning":
-                    d.Warn(message);
+                    _ClassLogger.Warn(message);
                     break;
                 case "Error":
-                    d.Error(message);
+                    _ClassLogger.Error(message);
                     break;
                 case "Fatal":
-                    d.Fatal(message);
+                    _ClassLogger.Fatal(message);
                     break;
                 case "EnterBlock":
-                    d.Warn(message);
+                    _ClassLogger.Warn(message);
                     break;
                 case "LeaveBlock":
-                    d.Warn(message);
+                    _ClassLogger.Warn(message);
                     break;
             }
         }
