@@ -388,16 +388,16 @@ namespace SOLRELIO.DTM
                 return status.Code;
             }
 
-            ItemResultCollection results1 = null;
+            ItemResultCollection itemResults = null;
             DiagnosticInfoCollection diag = null;
 
 
             // Same contract as ReadSync: the core's status is returned and results are serialized
             // regardless of that status.
-            status = _DtmBase.Write(opContext, items, out results1, out diag);
+            status = _DtmBase.Write(opContext, items, out itemResults, out diag);
 
 
-            results = this.Serialize( typeof(ItemResultCollection), results1);
+            results = this.Serialize( typeof(ItemResultCollection), itemResults);
             diagInfo = this.Serialize(typeof(DiagnosticInfoCollection),diag);
             
 
