@@ -18,14 +18,14 @@ namespace SOLRELIO.Controls
         {
             // A null flag stays null after inversion, so it always yields FalseEquivalent. A
             // non-bool value throws.
-            Boolean? flag = (Boolean?)value;
+            Boolean? visible = (Boolean?)value;
 
             // Only a real Boolean true parameter inverts the mapping. A XAML string "True" is not
             // a Boolean and is ignored.
             if ((parameter is Boolean) && ((Boolean)parameter))
-                flag = !flag;
+                visible = !visible;
 
-            if (flag == true)
+            if (visible == true)
                 return Visibility.Visible;
             else
                 return FalseEquivalent; 
