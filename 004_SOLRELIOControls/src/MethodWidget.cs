@@ -467,11 +467,11 @@ namespace SOLRELIO.Controls
             {
                 foreach (IConfigurationElement child in MethodWidgetDefinition.View.Children)
                 {
-                    MethodPageDefinition temp = (MethodPageDefinition)child;
+                    MethodPageDefinition pageDefinition = (MethodPageDefinition)child;
 
-                    if (temp.IsLast)
+                    if (pageDefinition.IsLast)
                     {
-                        PageNode page = createPageNode(temp.Name);
+                        PageNode page = createPageNode(pageDefinition.Name);
                         _PageList.AddLast(page);
                         _MethodCompletePage = _PageList.Find(page);
                     }
