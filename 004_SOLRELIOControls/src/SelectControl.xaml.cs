@@ -527,10 +527,10 @@ namespace SOLRELIO.Controls
                 {
                     var text = item.Name;
 
-                    ComboBoxItem obj = Combo.ItemContainerGenerator.ContainerFromItem(item) as ComboBoxItem;
+                    ComboBoxItem container = Combo.ItemContainerGenerator.ContainerFromItem(item) as ComboBoxItem;
 
                     //if device value is not null then only Find Status...
-                    if (obj != null && DataItem.DeviceValue != null)
+                    if (container != null && DataItem.DeviceValue != null)
                     {
                         // The boolean comparison applies when the definition says bool or the
                         // device value reads true or false, and it ignores case. Device "1" or
@@ -549,19 +549,19 @@ namespace SOLRELIO.Controls
 
                             if ((item.Value.ToString().ToLower() == boolvals.ToLower()) || (item.Value.ToString().ToLower() == boolshortvals.ToString().ToLower()))
                             {
-                                obj.Background = new SolidColorBrush(Colors.White);
+                                container.Background = new SolidColorBrush(Colors.White);
                                 // For dynamic definitions, finding the device's boolean value
                                 // among the items switches the icon to the manual state.
                                 if (this.Definition.IsDynamic)
                                     StatusIcon.SetStatus(IOStatus.ManualState);
                             }
                             else
-                                obj.Background = new SolidColorBrush(Colors.Yellow);
+                                container.Background = new SolidColorBrush(Colors.Yellow);
                         }
                         else if (item.Value.ToString() == DataItem.DeviceValue.ToString())
-                            obj.Background = new SolidColorBrush(Colors.White);
+                            container.Background = new SolidColorBrush(Colors.White);
                         else
-                            obj.Background = new SolidColorBrush(Colors.Yellow);
+                            container.Background = new SolidColorBrush(Colors.Yellow);
                     }
                 }
 
