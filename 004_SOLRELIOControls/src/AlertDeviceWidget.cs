@@ -251,14 +251,14 @@ namespace SOLRELIO.Controls
             SortedAlertGroup.DisplayText = alertGroup.DisplayText;
             try
             {
-                var wV_alerts = new List<Alert>();
-                var wohw_alerts = new List<Alert>();
-                var ack_alerts = new List<Alert>();
+                var activeUnacknowledged = new List<Alert>();
+                var activeAcknowledged = new List<Alert>();
+                var inactiveUnacknowledged = new List<Alert>();
                 if (alertGroup != null)
                 {
-                    wV_alerts = alertGroup.Alerts.Where(AL => AL.Active == true && AL.Acknowledged == false).OrderBy(AL => AL.Name).ToList();
-                    ack_alerts = alertGroup.Alerts.Where(AL => AL.Active == false && AL.Acknowledged == false).OrderBy(AL => AL.Name).ToList();
-                    wohw_alerts = alertGroup.Alerts.Where(AL => AL.Active == true && AL.Acknowledged == true).OrderBy(AL => AL.Name).ToList();
+                    activeUnacknowledged = alertGroup.Alerts.Where(AL => AL.Active == true && AL.Acknowledged == false).OrderBy(AL => AL.Name).ToList();
+                    inactiveUnacknowledged = alertGroup.Alerts.Where(AL => AL.Active == false && AL.Acknowledged == false).OrderBy(AL => AL.Name).ToList();
+                    activeAcknowledged = alertGroup.Alerts.Where(AL => AL.Active == true && AL.Acknowledged == true).OrderBy(AL => AL.Name).ToList();
 
                 }
 
@@ -266,7 +266,7 @@ namespace SOLRELIO.Controls
                 {
                     // Union also removes duplicates, but the three filters never overlap, so it
                     // only keeps the order of the concatenation.
-                    var finalAlertsList = wV_alerts.Union(ack_alerts).Union(wohw_alerts).ToList();
+                    var finalAlertsList = activeUnacknowledged.Union(inactiveUnacknowledged).Union(activeAcknowledged).ToList();
                     foreach (var alert in finalAlertsList)
                     {
                         SortedAlertGroup.Alerts.Add(alert);
