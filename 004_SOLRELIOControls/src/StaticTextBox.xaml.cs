@@ -105,14 +105,14 @@ namespace SOLRELIO.Controls
             if (Definition.TabIndent > 0)
             {
                 int tab = Definition.TabIndent;
-                var sbndnt = new StringBuilder();
+                var indentedLabel = new StringBuilder();
                 while (tab != 0)
                 {
-                    sbndnt.Append("    ");
+                    indentedLabel.Append("    ");
                     tab--;
                 }
-                sbndnt.Append(Device.ResourceProvider.GetString(Definition.Label));
-                Text = sbndnt.ToString();
+                indentedLabel.Append(Device.ResourceProvider.GetString(Definition.Label));
+                Text = indentedLabel.ToString();
             }
             else
             {
