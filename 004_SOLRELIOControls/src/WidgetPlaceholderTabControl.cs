@@ -247,13 +247,13 @@ namespace SOLRELIO.Controls
                 return;
             }
 
-            var tebitem = tabs.SelectedItem as TabItem;
-            if (tebitem == null)
+            var selectedTab = tabs.SelectedItem as TabItem;
+            if (selectedTab == null)
             {
                 return;
             }
 
-            var activeWidget = tebitem.Content as IWidget;
+            var activeWidget = selectedTab.Content as IWidget;
             if (activeWidget == null || String.IsNullOrEmpty(activeWidget.WidgetName))
             {
                 return;
