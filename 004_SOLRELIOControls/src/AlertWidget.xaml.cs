@@ -487,8 +487,8 @@ namespace SOLRELIO.Controls
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            Button senderr = sender as Button;
-            var alert = senderr.Tag as Alert;
+            Button button = sender as Button;
+            var alert = button.Tag as Alert;
 
             if (alert != null)
             {
@@ -504,7 +504,7 @@ namespace SOLRELIO.Controls
                             if (alertActionDefintion.ButtonType != "" && alertActionDefintion.ButtonType == Device.ResourceProvider.GetString("Acknowledge"))
                             {
                                 action = alertActionDefintion.Name;
-                                senderr.IsEnabled = false;
+                                button.IsEnabled = false;
                             }
                             else
                             {
