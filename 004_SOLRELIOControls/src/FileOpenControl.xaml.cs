@@ -125,8 +125,8 @@ namespace SOLRELIO.Controls
         }
         private void _TextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            TextBox _TEXTBOX = sender as TextBox;
-            FilePath = _TEXTBOX.Text;
+            TextBox textBox = sender as TextBox;
+            FilePath = textBox.Text;
         }
 
         public void OnCultureChanged(string culture)
