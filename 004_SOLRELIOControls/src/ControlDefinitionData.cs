@@ -212,11 +212,11 @@ namespace SOLRELIO.Controls
             {
                 if (_Children != null)
                 {
-                    System.Collections.IEnumerator tempEnum = _Children.GetEnumerator() as System.Collections.IEnumerator;
+                    System.Collections.IEnumerator tempEnum = _Children.GetEnumerator();
                     while (tempEnum.MoveNext())
                     {
                         var tempItem = tempEnum.Current as ControlDefinitionData;
-                        if ((tempItem as System.IDisposable) != null)
+                        if (tempItem != null)
                         {
                             tempItem.Dispose();
                             tempItem = null;
