@@ -212,14 +212,14 @@ namespace SOLRELIO.Controls
             {
                 if (_Children != null)
                 {
-                    System.Collections.IEnumerator tempEnum = _Children.GetEnumerator();
-                    while (tempEnum.MoveNext())
+                    System.Collections.IEnumerator enumerator = _Children.GetEnumerator();
+                    while (enumerator.MoveNext())
                     {
-                        var tempItem = tempEnum.Current as ControlDefinitionData;
-                        if (tempItem != null)
+                        var child = enumerator.Current as ControlDefinitionData;
+                        if (child != null)
                         {
-                            tempItem.Dispose();
-                            tempItem = null;
+                            child.Dispose();
+                            child = null;
                         }
                     }
                     _Children.Clear();
