@@ -278,7 +278,7 @@ namespace SOLRELIO.Controls
                             AlertActionDefinition elementAction = (AlertActionDefinition)element;
                             // An "Acknowledge" button shows the localized word for the button
                             // type; any other action shows its own label.
-                            if (((AlertActionDefinition)elementAction).ButtonType != "" && elementAction.ButtonType == "Acknowledge")
+                            if (elementAction.ButtonType != "" && elementAction.ButtonType == "Acknowledge")
                             {
                                 return Context.ResourceProvider.GetString(elementAction.ButtonType);
                             }
