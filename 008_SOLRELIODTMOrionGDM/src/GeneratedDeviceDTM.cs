@@ -126,10 +126,10 @@ namespace SOLRELIO.DTMOrionGDM
             {
                 if ((activeXInfo != null) && (activeXInfo.ActiveX != null))
                 {
-                    var rackAxtiveX = activeXInfo.ActiveX as global::SOLRELIO.DTMOrionGDM.IDTMGDMActiveXControl;
-                    if (rackAxtiveX != null)
+                    var activeXControl = activeXInfo.ActiveX as global::SOLRELIO.DTMOrionGDM.IDTMGDMActiveXControl;
+                    if (activeXControl != null)
                     {
-                        rackAxtiveX.OnOnlineStateChanged(state);
+                        activeXControl.OnOnlineStateChanged(state);
                     }
                 }
             }
@@ -144,10 +144,10 @@ namespace SOLRELIO.DTMOrionGDM
             {
                 if (activeXInfo != null)
                 {
-                    var HartAxtiveX = activeXInfo.ActiveX as global::SOLRELIO.DTMOrionGDM.IDTMGDMActiveXControl;
-                    if (HartAxtiveX != null)
+                    var activeXControl = activeXInfo.ActiveX as global::SOLRELIO.DTMOrionGDM.IDTMGDMActiveXControl;
+                    if (activeXControl != null)
                     {
-                        HartAxtiveX.OnLanguageChanged(languageID);
+                        activeXControl.OnLanguageChanged(languageID);
                     }
                 }
             }
@@ -162,10 +162,10 @@ namespace SOLRELIO.DTMOrionGDM
             {
                 if (activeXInfo != null)
                 {
-                    var rackAxtiveX = activeXInfo.ActiveX as global::SOLRELIO.DTMOrionGDM.IDTMGDMActiveXControl;
-                    if (rackAxtiveX != null)
+                    var activeXControl = activeXInfo.ActiveX as global::SOLRELIO.DTMOrionGDM.IDTMGDMActiveXControl;
+                    if (activeXControl != null)
                     {
-                        rackAxtiveX.OnUploadFinished();
+                        activeXControl.OnUploadFinished();
                     }
                 }
             }
