@@ -217,9 +217,9 @@ namespace SOLRELIO.DTMOrionELVABEX
                 if (isInitialized)
                 {
                     // Initialize the Base
-                    var ecid = typeof(GeneratedDeviceDTM).GUID.ToString();
+                    var dtmGuid = typeof(GeneratedDeviceDTM).GUID.ToString();
                     var assemblyName = @"SOLRELIO.DTMOrionELVABEX.DTMSGMActiveXControl";
-                    _DtmBase = new OrionHARTDeviceDTMBase(_Log, app, ecid, assemblyName);
+                    _DtmBase = new OrionHARTDeviceDTMBase(_Log, app, dtmGuid, assemblyName);
                     isInitialized = _DtmBase.Initialize(this);
 
                     if (!isInitialized)
