@@ -137,11 +137,11 @@ namespace SOLRELIO.Controls
                 return;
             }
             //Ask the IControlFactory to deterministically construct a IWidget for us
-            UIElement as_UIElement = Device.ControlFactory.CreateWidget(Container, Device, null, widgetDefinition) as UIElement;
+            UIElement widgetElement = Device.ControlFactory.CreateWidget(Container, Device, null, widgetDefinition) as UIElement;
             //If the construction suceeded do the showing;
-            if (as_UIElement is IWidget)
+            if (widgetElement is IWidget)
             {
-                IWidget widget = as_UIElement as IWidget;
+                IWidget widget = widgetElement as IWidget;
                 // Closing the widget pops it and shows the one below it.
                 widget.RequestCloseWidget += new RequestCloseWidgetDelegate(widget_CloseWidget);
                 widget.EnableCloseWidget = true;

@@ -106,14 +106,14 @@ namespace SOLRELIO.Controls
             }
 
             //Ask the IControlFactory to deterministically construct a IWidget for us
-            UIElement as_UIElement = Device.ControlFactory.CreateWidget(Container, Device, null, widgetDefinition) as UIElement;
+            UIElement widgetElement = Device.ControlFactory.CreateWidget(Container, Device, null, widgetDefinition) as UIElement;
             //If the construction suceeded do the showing;
-            if (as_UIElement is IWidget)
+            if (widgetElement is IWidget)
             {
                 // Tab key navigation is switched off inside the widget and its tab.
-                KeyboardNavigation.SetTabNavigation(as_UIElement, KeyboardNavigationMode.None);
+                KeyboardNavigation.SetTabNavigation(widgetElement, KeyboardNavigationMode.None);
 
-                IWidget widget = as_UIElement as IWidget;
+                IWidget widget = widgetElement as IWidget;
                 // The launch name is stored on the widget because UpdateActiveWidget compares
                 // widgets by this name.
                 widget.WidgetName = widgetName;
