@@ -69,8 +69,8 @@ namespace SOLRELIO.Controls
             if (!string.IsNullOrWhiteSpace(Definition.Margin))
             {
                 // Expects four comma-separated numbers. Other counts or text throw.
-                string[] str = Definition.Margin.Split(new Char[] { ',', });
-                this.Margin = new Thickness(Convert.ToDouble(str[0]), Convert.ToDouble(str[1]), Convert.ToDouble(str[2]), Convert.ToDouble(str[3]));
+                string[] margins = Definition.Margin.Split(new Char[] { ',', });
+                this.Margin = new Thickness(Convert.ToDouble(margins[0]), Convert.ToDouble(margins[1]), Convert.ToDouble(margins[2]), Convert.ToDouble(margins[3]));
             }
             ApplyControlState();
             // Set last so bindings in the XAML resolve against this control's properties only

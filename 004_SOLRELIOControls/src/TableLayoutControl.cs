@@ -153,8 +153,8 @@ namespace SOLRELIO.Controls
                 // Margin must be four comma-separated numbers in left, top, right, bottom order,
                 // e.g. "5,0,5,0". Fewer parts throw IndexOutOfRangeException, and non-numeric
                 // parts throw FormatException.
-                string[] str = config.Margin.Split(new Char[] { ',', });
-                this.Margin = new Thickness(Convert.ToDouble(str[0]), Convert.ToDouble(str[1]), Convert.ToDouble(str[2]), Convert.ToDouble(str[3]));
+                string[] margins = config.Margin.Split(new Char[] { ',', });
+                this.Margin = new Thickness(Convert.ToDouble(margins[0]), Convert.ToDouble(margins[1]), Convert.ToDouble(margins[2]), Convert.ToDouble(margins[3]));
             }
 
             // Values are lowercased before matching, so "Top" and "TOP" both work. Unknown values

@@ -641,12 +641,12 @@ namespace SOLRELIO.Controls
             // current culture.
             if (!String.IsNullOrWhiteSpace(Definition.Margin))
             {
-                var t = Definition.Margin.Split(',');
+                var margins = Definition.Margin.Split(',');
                 this.Margin = new Thickness
-                    (Convert.ToDouble(t[0]),
-                     Convert.ToDouble(t[1]),
-                     Convert.ToDouble(t[2]),
-                     Convert.ToDouble(t[3]));
+                    (Convert.ToDouble(margins[0]),
+                     Convert.ToDouble(margins[1]),
+                     Convert.ToDouble(margins[2]),
+                     Convert.ToDouble(margins[3]));
             }
 
             // Layout is applied only after ControlType has been resolved from the definition type
