@@ -175,8 +175,8 @@ namespace SOLRELIO.DTM1600
                                     if (StatusCode.IsGood(this._Dtm.Read(new DTMOperationContext(), offlineDownloadItems, out offlineItemValues, out diags)))
                                     {
                                           //Convert the read result ItemValueResultCollection to ItemValueCollection
-                                          ItemValueCollection iOfflineTermInfoSub = new ItemValueCollection();
-                                          ItemResultCollection IOfflineTermInfoSub = null;
+                                          ItemValueCollection valuesToWrite = new ItemValueCollection();
+                                          ItemResultCollection writeResults = null;
 
                                           foreach (ItemValueResult item in offlineItemValues)
                                           {
@@ -187,13 +187,13 @@ namespace SOLRELIO.DTM1600
                                                             Name = item.Name,
                                                             Value = item.Value
                                                       };
-                                                      iOfflineTermInfoSub.Add(itemValue);
+                                                      valuesToWrite.Add(itemValue);
                                                 }
                                           }
 
                                           //Writeoffline data
                                           DTMOperationContext operationContext = new DTMOperationContext { Priority = OperationContextPriority.High, Function = SpendingControl.PrepareForDownload };
-                                          if (StatusCode.IsError(this._Dtm.Write(operationContext, iOfflineTermInfoSub, out IOfflineTermInfoSub, out diags)))
+                                          if (StatusCode.IsError(this._Dtm.Write(operationContext, valuesToWrite, out writeResults, out diags)))
                                           {
                                                 //Skip the remaining items
                                                 writeFailed = true;
@@ -216,7 +216,7 @@ namespace SOLRELIO.DTM1600
                                                 // Lists every item of the failed group, since the
                                                 // write result does not say which single item
                                                 // failed.
-                                                foreach (ItemValue item in iOfflineTermInfoSub)
+                                                foreach (ItemValue item in valuesToWrite)
                                                 {
                                                       FDAVariableDefinition itemDev = _Dtm.GetVariableDefinition(item.Name);
                                                       failedWriteItem.AppendLine(GetLocalizedString(itemDev.Label));
