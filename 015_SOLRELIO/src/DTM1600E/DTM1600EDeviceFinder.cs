@@ -77,11 +77,11 @@ namespace SOLRELIO.DTM1600E
 
                 if (null != itemResult)
                 {
-                    int divalue = -1;
+                    int parsedValue = -1;
 
-                    if (int.TryParse(itemResult.Value.ToString(), out divalue))
+                    if (int.TryParse(itemResult.Value.ToString(), out parsedValue))
                     {
-                        identity.VendorCode = divalue;
+                        identity.VendorCode = parsedValue;
                     }
                     else
                     {
@@ -98,11 +98,11 @@ namespace SOLRELIO.DTM1600E
 
                 if (null != itemResult)
                 {
-                    int divalue = -1;
+                    int parsedValue = -1;
 
-                    if (int.TryParse(itemResult.Value.ToString(), out divalue))
+                    if (int.TryParse(itemResult.Value.ToString(), out parsedValue))
                     {
-                        identity.DeviceTypeCode = divalue;
+                        identity.DeviceTypeCode = parsedValue;
                     }
                     else
                     {
@@ -119,13 +119,13 @@ namespace SOLRELIO.DTM1600E
 
                 if (null != itemResult)
                 {
-                    int divalue = -1;
+                    int parsedValue = -1;
 
-                    if (int.TryParse(itemResult.Value.ToString(), out divalue))
+                    if (int.TryParse(itemResult.Value.ToString(), out parsedValue))
                     {
                         // DeviceType is stored as a string, but only after it parses as an int, so
                         // for example "7" is stored while "A7" is rejected.
-                        identity.DeviceType = divalue.ToString();
+                        identity.DeviceType = parsedValue.ToString();
                     }
                     else
                     {
@@ -142,11 +142,11 @@ namespace SOLRELIO.DTM1600E
 
                 if (null != itemResult)
                 {
-                    int divalue = -1;
+                    int parsedValue = -1;
 
-                    if (int.TryParse(itemResult.Value.ToString(), out divalue))
+                    if (int.TryParse(itemResult.Value.ToString(), out parsedValue))
                     {
-                        identity.MajorVersion = divalue;
+                        identity.MajorVersion = parsedValue;
                     }
                     else
                     {
@@ -163,11 +163,11 @@ namespace SOLRELIO.DTM1600E
 
                 if (null != itemResult)
                 {
-                    int divalue = -1;
+                    int parsedValue = -1;
 
-                    if (int.TryParse(itemResult.Value.ToString(), out divalue))
+                    if (int.TryParse(itemResult.Value.ToString(), out parsedValue))
                     {
-                        identity.MinorVersion = divalue;
+                        identity.MinorVersion = parsedValue;
                     }
                     else
                     {
@@ -185,11 +185,11 @@ namespace SOLRELIO.DTM1600E
 
                 if (null != itemResult)
                 {
-                    int divalue = -1;
+                    int parsedValue = -1;
 
-                    if (int.TryParse(itemResult.Value.ToString(), out divalue))
+                    if (int.TryParse(itemResult.Value.ToString(), out parsedValue))
                     {
-                        identity.SoftwareRevision = divalue;
+                        identity.SoftwareRevision = parsedValue;
                     }
                     else
                     {
