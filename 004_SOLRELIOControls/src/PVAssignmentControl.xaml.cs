@@ -290,7 +290,7 @@ namespace SOLRELIO.Controls
                                             // control as it was created.
                                             ItemValueResultCollection readValues =
                                                     Controller.Device.ReadSync(
-                                                                                   new OperationContext() { Priority = 1 },
+                                                                                   new OperationContext() { Priority = OperationPriority.Synchronous },
                                                                                    dataItemList, out diagnostics);
 
                                             if (readValues != null && readValues.Count > 0 &&
@@ -377,7 +377,7 @@ namespace SOLRELIO.Controls
                                             DiagnosticInfoCollection diagnostics2 = null;
                                             ItemValueResultCollection readValues2 =
                                                 Controller.Device.ReadSync(
-                                                                               new OperationContext() { Priority = 1 },
+                                                                               new OperationContext() { Priority = OperationPriority.Synchronous },
                                                                                dataItemList, out diagnostics2);
 
                                             if (readValues2 != null && readValues2.Count > 0 &&
