@@ -675,16 +675,16 @@ namespace SOLRELIO.DTM
             XmlReaderSettings settings = new XmlReaderSettings();
             settings.CheckCharacters = false;
 
-            using (StringReader s = new StringReader(serializedData))
+            using (StringReader stringReader = new StringReader(serializedData))
             {
 
-                using (XmlReader oXR = XmlReader.Create(s, settings))
+                using (XmlReader xmlReader = XmlReader.Create(stringReader, settings))
                 {
                     XmlSerializer serializer = new XmlSerializer(type);
                     // Malformed or mismatched XML raises InvalidOperationException, which is not
                     // caught here. Only empty input and a null type produce a null return.
-                    rtVal = serializer.Deserialize(oXR);
-                    oXR.Close();
+                    rtVal = serializer.Deserialize(xmlReader);
+                    xmlReader.Close();
                 }
 
             }
