@@ -66,7 +66,7 @@ namespace SOLRELIO.DTM
         protected IFdtContainer _FdtContainer;
         protected IFdtCommunication _Communication;
 
-        private int _LanguageID = 0x0409;
+        private int _LanguageID = Constants.ENGLISH;
         private int _UserLevel;
         private int _ConnectionStatus = CommunicationStatus.Offline;
         private volatile bool _IsPrepareToReleaseCalled;

@@ -753,7 +753,7 @@ namespace SOLRELIO.DTM
                 return _DtmBase.LanguageID;
             }
             //Default to return English used by the United States
-            return 0x00000409;
+            return Constants.ENGLISH;
         }
 
         //--------------------------------------------------------------------
