@@ -125,7 +125,7 @@ namespace SOLRELIO.DTMOrionGDM
         {
             // Online state is forwarded only when the UI was opened with FunctionID 1231. For any
             // other function the call does nothing, and the device status is left unchanged.
-            if (_DPIUIApplication != null && _DPIUIApplication.FunctionID == 1231)
+            if (_DPIUIApplication != null && _DPIUIApplication.FunctionID == DeviceDTMBase.OnlineFunctionId)
             {
                 if (_CtrlHost != null && _CtrlHost.Child != null)
                 {

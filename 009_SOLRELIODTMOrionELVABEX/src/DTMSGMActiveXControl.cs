@@ -64,7 +64,7 @@ namespace SOLRELIO.DTMOrionELVABEX
         /// </summary>
         public void OnOnlineStateChanged(bool state)
         {
-            if (this.m_OrionUIApplication == null || m_OrionUIApplication.FunctionID != 1231)
+            if (this.m_OrionUIApplication == null || m_OrionUIApplication.FunctionID != DeviceDTMBase.OnlineFunctionId)
                 return;
                 if (this._CtrlHost != null)
                 {

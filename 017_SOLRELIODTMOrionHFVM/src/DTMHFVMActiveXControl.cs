@@ -104,7 +104,7 @@ namespace SOLRELIO.DTMOrionHFVM
             // Online state is only forwarded when the UI was opened for function ID 1231. For any
             // other function the call is ignored, and the device status is not updated either.
             if (_DPIUIApplication == null ||
-                _DPIUIApplication.FunctionID != 1231)
+                _DPIUIApplication.FunctionID != DeviceDTMBase.OnlineFunctionId)
             {
                 return;
             }

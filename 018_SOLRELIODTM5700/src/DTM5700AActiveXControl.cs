@@ -175,7 +175,7 @@ namespace SOLRELIO.DTM5700
         public void OnOnlineStateChanged(bool state)
         {
             // Only controls opened with function ID 1231 react to connection changes.
-            if (_DPIUIApplication == null || _DPIUIApplication.FunctionID != 1231)
+            if (_DPIUIApplication == null || _DPIUIApplication.FunctionID != DeviceDTMBase.OnlineFunctionId)
             {
                 return;
             }
