@@ -83,24 +83,24 @@ namespace SOLRELIO.DTMOrionGDM
 
             // Registers three component categories: FDT DTM, FDT DTM Device, and the HART protocol
             // category, whose GUID is the enum's description text.
-            RegistryKey traget = Registry.ClassesRoot.OpenSubKey(builder.ToString() + "\\Implemented Categories", true);
+            RegistryKey target = Registry.ClassesRoot.OpenSubKey(builder.ToString() + "\\Implemented Categories", true);
 
             // For Creating Sub key - targetkey
-            RegistryKey skey = traget.CreateSubKey("{036D1490-387B-11D4-86E1-00E0987270B9}", RegistryKeyPermissionCheck.ReadWriteSubTree);
+            RegistryKey skey = target.CreateSubKey("{036D1490-387B-11D4-86E1-00E0987270B9}", RegistryKeyPermissionCheck.ReadWriteSubTree);
             skey.SetValue("", "FDT DTM");
             skey.Close();
 
             // For Creating Sub key - targetkey
-            skey = traget.CreateSubKey("{036D1491-387B-11D4-86E1-00E0987270B9}", RegistryKeyPermissionCheck.ReadWriteSubTree);
+            skey = target.CreateSubKey("{036D1491-387B-11D4-86E1-00E0987270B9}", RegistryKeyPermissionCheck.ReadWriteSubTree);
             skey.SetValue("", "FDT DTM Device");
             skey.Close();
 
 
             // For Creating Sub key - targetkey , protocol HART
             string keyGUID = EnumUtility.GetEnumDescription(Protocol.HART);
-            RegistryKey skey1 = traget.CreateSubKey(keyGUID, RegistryKeyPermissionCheck.ReadWriteSubTree);
-            skey1.SetValue("", Protocol.HART.ToString());
-            skey1.Close();
+            RegistryKey protocolKey = target.CreateSubKey(keyGUID, RegistryKeyPermissionCheck.ReadWriteSubTree);
+            protocolKey.SetValue("", Protocol.HART.ToString());
+            protocolKey.Close();
         }
 
         [ComUnregisterFunction]
