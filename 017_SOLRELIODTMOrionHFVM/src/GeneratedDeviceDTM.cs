@@ -75,9 +75,9 @@ namespace SOLRELIO.DTMOrionHFVM
         {
             // The registration key arrives as a full path under HKEY_CLASSES_ROOT. The hive prefix
             // is stripped so it can be opened relative to ClassesRoot.
-            StringBuilder tempStr = new StringBuilder(key);
-            tempStr.Replace(@"HKEY_CLASSES_ROOT\", "");
-            RegistryKey rk = Registry.ClassesRoot.OpenSubKey(tempStr.ToString() + @"\Implemented Categories", true);
+            StringBuilder builder = new StringBuilder(key);
+            builder.Replace(@"HKEY_CLASSES_ROOT\", "");
+            RegistryKey rk = Registry.ClassesRoot.OpenSubKey(builder.ToString() + @"\Implemented Categories", true);
             // DTM category ID
             RegistryKey subKey = rk.CreateSubKey("{036D1490-387B-11D4-86E1-00E0987270B9}", RegistryKeyPermissionCheck.ReadWriteSubTree);
             // The DTM and DTM Device component categories let FDT frames find this class as a
@@ -103,13 +103,13 @@ namespace SOLRELIO.DTMOrionHFVM
         [ComUnregisterFunction]
         public static void ComUnregister(string key)
         {
-            StringBuilder tempStr = new StringBuilder(key);
-            tempStr.Replace(@"HKEY_CLASSES_ROOT\", "");
+            StringBuilder builder = new StringBuilder(key);
+            builder.Replace(@"HKEY_CLASSES_ROOT\", "");
 
             // Unregistering removes the whole class key tree, including the categories written by
             // ComRegister.
-            RegistryKey rk = Registry.ClassesRoot.OpenSubKey(tempStr.ToString(), true);
-            Registry.ClassesRoot.DeleteSubKeyTree(tempStr.ToString());
+            RegistryKey rk = Registry.ClassesRoot.OpenSubKey(builder.ToString(), true);
+            Registry.ClassesRoot.DeleteSubKeyTree(builder.ToString());
         }
 
         #endregion
