@@ -125,23 +125,23 @@ namespace SOLRELIO.Controls
         {
             try
             {
-            string strAckTag = _alert.DataItem.Name;
+            string activeTag = _alert.DataItem.Name;
             // Only alerts whose data item name ends in "_Active" have an acknowledge tag; any
             // other name writes nothing.
-            if (strAckTag.EndsWith("_Active"))
+            if (activeTag.EndsWith("_Active"))
             {
                 // Builds the sibling tag, e.g. "Pump1_Active" becomes "Pump1" and then
                 // "Pump1_Acknowledge". Replace removes every "_Active" in the name, not only the
                 // suffix.
-                string FDAtag = strAckTag.Replace("_Active", "");
+                string FDAtag = activeTag.Replace("_Active", "");
 
                 FDAtag = FDAtag + "_Acknowledge";
-                SOLRELIO.Common.FDAVariableDefinition objFda =
+                SOLRELIO.Common.FDAVariableDefinition acknowledgeDefinition =
                     _device.FDADeviceConfiguration.GetDataItemTag(FDAtag);
                 // If the configuration has no such tag, the acknowledgement is silently skipped.
-                if (objFda != null)
+                if (acknowledgeDefinition != null)
                 {
-                    SOLRELIO.Data.ItemValue _item = new SOLRELIO.Data.ItemValue(new ItemIdentifier(objFda.Name));
+                    SOLRELIO.Data.ItemValue _item = new SOLRELIO.Data.ItemValue(new ItemIdentifier(acknowledgeDefinition.Name));
                     _item.Value = true;
                     // This collection is filled but not passed to the device; only the single item
                     // is written.
