@@ -203,9 +203,9 @@ namespace SOLRELIO.Controls
             System.TimeSpan span = new TimeSpan(0, 0, TimerCount);//hour,min,sec
             System.DateTime newTimer = dateTime.Subtract(span);
           
-            string sInitialText = string.Format(Controller.ResourceProvider.GetString("CalibrationTimer"), 
+            string timerText = string.Format(Controller.ResourceProvider.GetString("CalibrationTimer"), 
                 newTimer.Minute, newTimer.Second);
-            this.Text = sInitialText;
+            this.Text = timerText;
             System.TimeSpan ts = newTimer.TimeOfDay;
          
             
