@@ -241,8 +241,7 @@ namespace SOLRELIO.Controls
                 return null;
             }
 
-            MethodPathDefinition methodPath = methodPaths.GetElement(pathName) as MethodPathDefinition;
-            return methodPath;
+            return methodPaths.GetElement(pathName) as MethodPathDefinition;
 
         }
 

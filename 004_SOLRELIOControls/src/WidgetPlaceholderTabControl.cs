@@ -54,8 +54,7 @@ namespace SOLRELIO.Controls
         {
             if (_WidgetStack.Count > 0)
             {
-                var last = _WidgetStack.Last();
-                return last;
+                return _WidgetStack.Last();
             }
             return null;
         }
