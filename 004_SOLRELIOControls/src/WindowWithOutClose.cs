@@ -40,8 +40,7 @@ namespace SOLRELIO.Controls
 
         public static IntPtr GetWindowHandle(Window window)
         {
-            var windowHandle = new WindowInteropHelper(window);
-            return windowHandle.Handle;
+            return new WindowInteropHelper(window).Handle;
         }
         #endregion WINDOW_API
 
