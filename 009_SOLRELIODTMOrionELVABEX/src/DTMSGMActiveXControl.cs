@@ -68,10 +68,10 @@ namespace SOLRELIO.DTMOrionELVABEX
                 return;
                 if (this._CtrlHost != null)
                 {
-                    SOLRELIO.Controls.ContainerHost _ctrlHost = this._CtrlHost.Child as SOLRELIO.Controls.ContainerHost;
-                    if (_ctrlHost != null)
+                    SOLRELIO.Controls.ContainerHost containerHost = this._CtrlHost.Child as SOLRELIO.Controls.ContainerHost;
+                    if (containerHost != null)
                     {
-                        _ctrlHost.OnOnlineStateChanged(state);
+                        containerHost.OnOnlineStateChanged(state);
                     }
                 }
                 // The device status is updated even when no container is hosted yet.
@@ -106,14 +106,14 @@ namespace SOLRELIO.DTMOrionELVABEX
                     return;
                 }
 
-                SOLRELIO.Controls.ContainerHost _ctrlHost = this._CtrlHost.Child as SOLRELIO.Controls.ContainerHost;
-                if (_ctrlHost == null)
+                SOLRELIO.Controls.ContainerHost containerHost = this._CtrlHost.Child as SOLRELIO.Controls.ContainerHost;
+                if (containerHost == null)
                 {
                     this.Logger.Error("DTMSGMActiveXControl:: OnUploadFinished : Container Host is null");
                     return;
                 }
 
-                SOLRELIO.Controls.ParameterizeView parameterView = _ctrlHost.ContentView as SOLRELIO.Controls.ParameterizeView;
+                SOLRELIO.Controls.ParameterizeView parameterView = containerHost.ContentView as SOLRELIO.Controls.ParameterizeView;
                 if (parameterView == null)
                 {
                     this.Logger.Error("DTMSGMActiveXControl:: OnUploadFinished : Parameterize View is null");
@@ -135,14 +135,14 @@ namespace SOLRELIO.DTMOrionELVABEX
                         return;
                     }
 
-                    SOLRELIO.Controls.ContainerHost _ctrlHost = this._CtrlHost.Child as SOLRELIO.Controls.ContainerHost;
-                    if (_ctrlHost == null)
+                    SOLRELIO.Controls.ContainerHost containerHost = this._CtrlHost.Child as SOLRELIO.Controls.ContainerHost;
+                    if (containerHost == null)
                     {
                         this.Logger.Error("DTMSGMActiveXControl:: OnUploadFinished : Container Host is null");
                         return;
                     }
 
-                    SOLRELIO.Controls.ParameterizeView parameterView = _ctrlHost.ContentView as SOLRELIO.Controls.ParameterizeView;
+                    SOLRELIO.Controls.ParameterizeView parameterView = containerHost.ContentView as SOLRELIO.Controls.ParameterizeView;
                     if (parameterView == null)
                     {
                         this.Logger.Error("DTMSGMActiveXControl:: OnUploadFinished : Parameterize View is null");
@@ -166,14 +166,14 @@ namespace SOLRELIO.DTMOrionELVABEX
             if (dtm == null || !(dtm is ISGMDeviceDtm))
                 return false;
 
-            ISGMDeviceDtm _devDtm = dtm as ISGMDeviceDtm;
+            ISGMDeviceDtm deviceDtm = dtm as ISGMDeviceDtm;
 
             //create logger
-            Logger = new DTMSGMLogger(_devDtm);
+            Logger = new DTMSGMLogger(deviceDtm);
 
             AssemblyPackageInformation assemblyInfo = GetPackageAssemblyInfo();
             //create ui application
-            m_OrionUIApplication = new DTMSGMUIApplication(_devDtm, Logger, invokeId, assemblyInfo);
+            m_OrionUIApplication = new DTMSGMUIApplication(deviceDtm, Logger, invokeId, assemblyInfo);
 
             //create helper function
             _ActiveXHelper = new SOLRELIO.Controls.DTMActiveXHelper(invokeId, m_OrionUIApplication, Logger);
