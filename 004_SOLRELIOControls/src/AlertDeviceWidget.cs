@@ -85,10 +85,10 @@ namespace SOLRELIO.Controls
             {
                 if (!_AlertGroupCollection.Contains(alertGroup))
                 {
-                    AlertGroup _groupCollection = new AlertGroup();
-                    _groupCollection.GroupName = alertGroup;
-                    _groupCollection.DisplayText = ResourceProvider.GetString(_groupCollection.GroupName);
-                    _AlertGroupCollection.Add(_groupCollection);
+                    AlertGroup group = new AlertGroup();
+                    group.GroupName = alertGroup;
+                    group.DisplayText = ResourceProvider.GetString(group.GroupName);
+                    _AlertGroupCollection.Add(group);
                 }
             }
             //Get Alerts from Configuration and add it to respective group
@@ -211,21 +211,21 @@ namespace SOLRELIO.Controls
                     }
                 }
                 // Empty groups are left out, so the widget only receives groups that have alerts.
-                AlertGroupCollection alertgroupcollection_sorted = new AlertGroupCollection();
-                foreach (AlertGroup _alertGroup in _AlertGroupCollection)
+                AlertGroupCollection sortedGroups = new AlertGroupCollection();
+                foreach (AlertGroup alertGroup in _AlertGroupCollection)
                 {
-                    if (_alertGroup.Alerts != null && _alertGroup.Alerts.Count > 0)
+                    if (alertGroup.Alerts != null && alertGroup.Alerts.Count > 0)
                     {
-                        _alertGroup.DisplayText = ResourceProvider.GetString(_alertGroup.GroupName);
+                        alertGroup.DisplayText = ResourceProvider.GetString(alertGroup.GroupName);
                         // Sorting active alerts
-                        AlertGroup sorted_alertGroup = SortAlerts(_alertGroup);
-                        _AlertWidget.UpdateAlertCondition(sorted_alertGroup.Alerts);
-                        alertgroupcollection_sorted.Add(sorted_alertGroup);
+                        AlertGroup sortedGroup = SortAlerts(alertGroup);
+                        _AlertWidget.UpdateAlertCondition(sortedGroup.Alerts);
+                        sortedGroups.Add(sortedGroup);
                     }
                 }
 
                 // To display the default instructions after showing all the alerts
-                _AlertWidget.showAlert(alertgroupcollection_sorted);
+                _AlertWidget.showAlert(sortedGroups);
                 if (isUnack)
                 {
                     _AlertWidget.SetCheckAckAll(false);
