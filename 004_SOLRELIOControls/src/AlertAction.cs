@@ -141,15 +141,15 @@ namespace SOLRELIO.Controls
                 // If the configuration has no such tag, the acknowledgement is silently skipped.
                 if (acknowledgeDefinition != null)
                 {
-                    SOLRELIO.Data.ItemValue _item = new SOLRELIO.Data.ItemValue(new ItemIdentifier(acknowledgeDefinition.Name));
-                    _item.Value = true;
+                    SOLRELIO.Data.ItemValue item = new SOLRELIO.Data.ItemValue(new ItemIdentifier(acknowledgeDefinition.Name));
+                    item.Value = true;
                     // This collection is filled but not passed to the device; only the single item
                     // is written.
-                    SOLRELIO.Data.ItemValueCollection _writeItems = new SOLRELIO.Data.ItemValueCollection();
-                    _writeItems.Add(_item);
+                    SOLRELIO.Data.ItemValueCollection writeItems = new SOLRELIO.Data.ItemValueCollection();
+                    writeItems.Add(item);
                     SOLRELIO.Common.DiagnosticInfo di = null;
                     SOLRELIO.Data.ItemResult itemResult = null;
-                    _device.Write(new SOLRELIO.Common.OperationContext(), _item, out itemResult, out di);
+                    _device.Write(new SOLRELIO.Common.OperationContext(), item, out itemResult, out di);
                 }
             }
             }
