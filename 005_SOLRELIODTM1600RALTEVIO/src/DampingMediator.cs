@@ -56,35 +56,32 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 case "PrimaryMAOVariableCode":
                     {
                         IControl controlValue = _DeviceWidget.GetControl("AddedDampingOnPrimaryMaOutput");
-                        EnumDataItem item2 = item;
                         // An unset enum value returns quietly, leaving the control in whatever
                         // state it already had.
-                        if (item2 == null || item2.CurrentEnumDataValue == null || item2.CurrentEnumDataValue.Value == null)
+                        if (item == null || item.CurrentEnumDataValue == null || item.CurrentEnumDataValue.Value == null)
                             return;
 
                         // ToInt16 limits codes to the short range; larger values throw instead of
                         // falling to the default branch.
-                        int type = System.Convert.ToInt16(item2.CurrentEnumDataValue.Value);
+                        int type = System.Convert.ToInt16(item.CurrentEnumDataValue.Value);
                         EnableDisableControl(type, controlValue);
                         break;
                     }
                 case "SecondaryVariableCodeHART":
                     {
                         IControl controlValue = _DeviceWidget.GetControl("AddedDampingOnSecondaryMaOutput");
-                        EnumDataItem item2 = item;
-                        if (item2 == null || item2.CurrentEnumDataValue == null || item2.CurrentEnumDataValue.Value == null)
+                        if (item == null || item.CurrentEnumDataValue == null || item.CurrentEnumDataValue.Value == null)
                             return;
-                        int type = System.Convert.ToInt16(item2.CurrentEnumDataValue.Value);
+                        int type = System.Convert.ToInt16(item.CurrentEnumDataValue.Value);
                         EnableDisableControl(type, controlValue);
                         break;
                     }
                 case "TertiaryMAOSource":
                     {
                         IControl controlValue = _DeviceWidget.GetControl("TertiaryMAODamping");
-                        EnumDataItem item2 = item;
-                        if (item2 == null || item2.CurrentEnumDataValue == null || item2.CurrentEnumDataValue.Value == null)
+                        if (item == null || item.CurrentEnumDataValue == null || item.CurrentEnumDataValue.Value == null)
                             return;
-                        int type = System.Convert.ToInt16(item2.CurrentEnumDataValue.Value);
+                        int type = System.Convert.ToInt16(item.CurrentEnumDataValue.Value);
                         EnableDisableControl(type, controlValue);
                         break;
                     }

@@ -56,32 +56,29 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 case "PrimaryMAOVariableCode":
                     {
                         IControl controlValue = _DeviceWidget.GetControl("FlowCutoffForPrimaryMaOutput");
-                        EnumDataItem item2 = item;
                         // An unset value returns without touching visibility.
-                        if (item2 == null || item2.CurrentEnumDataValue == null || item2.CurrentEnumDataValue.Value == null)
+                        if (item == null || item.CurrentEnumDataValue == null || item.CurrentEnumDataValue.Value == null)
                             return;
                         // Codes outside the short range make ToInt16 throw.
-                        int type = System.Convert.ToInt16(item2.CurrentEnumDataValue.Value);
+                        int type = System.Convert.ToInt16(item.CurrentEnumDataValue.Value);
                         EnableDisableControl(type, controlValue);
                         break;
                     }
                 case "SecondaryVariableCodeHART":
                     {
                         IControl controlValue = _DeviceWidget.GetControl("FlowCutoffForSecondaryMaOutput");
-                        EnumDataItem item2 = item;
-                        if (item2 == null || item2.CurrentEnumDataValue == null || item2.CurrentEnumDataValue.Value == null)
+                        if (item == null || item.CurrentEnumDataValue == null || item.CurrentEnumDataValue.Value == null)
                             return;
-                        int type = System.Convert.ToInt16(item2.CurrentEnumDataValue.Value);
+                        int type = System.Convert.ToInt16(item.CurrentEnumDataValue.Value);
                         EnableDisableControl(type, controlValue);
                         break;
                     }
                 case "TertiaryMAOSource":
                     {
                         IControl controlValue = _DeviceWidget.GetControl("TertiaryMAOCutoff");
-                        EnumDataItem item2 = item;
-                        if (item2 == null || item2.CurrentEnumDataValue == null || item2.CurrentEnumDataValue.Value == null)
+                        if (item == null || item.CurrentEnumDataValue == null || item.CurrentEnumDataValue.Value == null)
                             return;
-                        int type = System.Convert.ToInt16(item2.CurrentEnumDataValue.Value);
+                        int type = System.Convert.ToInt16(item.CurrentEnumDataValue.Value);
                         EnableDisableControl(type, controlValue);
                         break;
                     }

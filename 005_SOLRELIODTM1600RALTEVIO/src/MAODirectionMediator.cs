@@ -58,35 +58,32 @@ namespace SOLRELIO.DTM1600RALTEVIO
                         // The looked-up control is passed along but the handler acts on the group
                         // by name and never uses it.
                         IControl controlValue = _DeviceWidget.GetControl("PrimaryMAODirection");
-                        EnumDataItem item2 = item;
                         // An unset value returns without touching the group.
-                        if (item2 == null || item2.CurrentEnumDataValue == null || item2.CurrentEnumDataValue.Value == null)
+                        if (item == null || item.CurrentEnumDataValue == null || item.CurrentEnumDataValue.Value == null)
                             return;
 
                         // Codes outside the short range make ToInt16 throw.
-                        int type = System.Convert.ToInt16(item2.CurrentEnumDataValue.Value);
+                        int type = System.Convert.ToInt16(item.CurrentEnumDataValue.Value);
                         EnableDisableControl(type, controlValue);
                         break;
                     }
                 case "SecondaryVariableCodeHART":
                     {
                         IControl controlValue = _DeviceWidget.GetControl("SecondaryMAODirection");
-                        EnumDataItem item2 = item;
-                        if (item2 == null || item2.CurrentEnumDataValue == null || item2.CurrentEnumDataValue.Value == null)
+                        if (item == null || item.CurrentEnumDataValue == null || item.CurrentEnumDataValue.Value == null)
                             return;
 
-                        int type = System.Convert.ToInt16(item2.CurrentEnumDataValue.Value);
+                        int type = System.Convert.ToInt16(item.CurrentEnumDataValue.Value);
                         EnableDisableControl(type, controlValue);
                         break;
                     }
                 case "TertiaryMAOSource":
                     {
                         IControl controlValue = _DeviceWidget.GetControl("TertiaryMAODirection");
-                        EnumDataItem item2 = item;
-                        if (item2 == null || item2.CurrentEnumDataValue == null || item2.CurrentEnumDataValue.Value == null)
+                        if (item == null || item.CurrentEnumDataValue == null || item.CurrentEnumDataValue.Value == null)
                             return;
 
-                        int type = System.Convert.ToInt16(item2.CurrentEnumDataValue.Value);
+                        int type = System.Convert.ToInt16(item.CurrentEnumDataValue.Value);
                         EnableDisableControl(type, controlValue);
                         break;
                     }
