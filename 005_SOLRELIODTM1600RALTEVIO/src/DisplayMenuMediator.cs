@@ -285,8 +285,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
             {
                 // The flag may come in as a bool or as an integer, so both "True" and "1" count as
                 // set; anything else counts as cleared.
-                bool enableDispTotalResetB = ((((object)enableDispTotalReset.Value).ToString() == "True") || (((object)enableDispTotalReset.Value).ToString() == "1")) ? true : false;
-                bool enableDispViaDigitalB = ((((object)enableDispViaDigital.Value).ToString() == "True") || (((object)enableDispViaDigital.Value).ToString() == "1")) ? true : false;
+                bool enableDispTotalResetB = ((enableDispTotalReset.Value.ToString() == "True") || (enableDispTotalReset.Value.ToString() == "1")) ? true : false;
+                bool enableDispViaDigitalB = ((enableDispViaDigital.Value.ToString() == "True") || (enableDispViaDigital.Value.ToString() == "1")) ? true : false;
 
 
                 // The four cases compose the code as CT + 2 * digital: (0,0)=0, (1,0)=1, (0,1)=2,
