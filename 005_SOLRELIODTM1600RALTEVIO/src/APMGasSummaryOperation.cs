@@ -221,7 +221,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 {
                     int type = Convert.ToInt32(gasTypeValue);
 
-                    float densityStd = (float)Convert.ToDouble(Convert.ToDouble(this.GetFieldValue("GasType", "densityEnglish")));
+                    float densityStd = (float)Convert.ToDouble(this.GetFieldValue("GasType", "densityEnglish"));
 
                     // The check guards against dividing by zero Rankine. It compares floats
                     // exactly, so only an input of exactly absolute zero is skipped, and Tr then
