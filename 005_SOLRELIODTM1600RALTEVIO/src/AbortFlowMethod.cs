@@ -106,7 +106,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 _Results = eventArgs.Response.ResultCollection;
                 if (_Results.Contains("MeterVerificationEnabled"))
                 {
-                    var connectionStatus = Convert.ToInt16(((ItemValue)_Results["MeterVerificationEnabled"]).Value);
+                    var connectionStatus = Convert.ToInt16(_Results["MeterVerificationEnabled"].Value);
                     // A value of 1 means verification is still enabled, so the buttons stay
                     // locked; any other value enables Cancel and stops polling.
                     if (connectionStatus == 1)

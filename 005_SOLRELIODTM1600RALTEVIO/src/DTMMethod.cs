@@ -74,22 +74,22 @@ namespace SOLRELIO.DTM1600RALTEVIO
 											// Runs only when every guard passes; if the read fails
 											// or the status value is missing, the abort flow is
 											// routed.
-											if (StatusCode.IsGood(readResponse.Status) && readResponse.ResultCollection != null && readResponse.ResultCollection.Contains("ConfigFileStatus") && ((ItemValue)readResponse.ResultCollection["ConfigFileStatus"]).Value != null)
+											if (StatusCode.IsGood(readResponse.Status) && readResponse.ResultCollection != null && readResponse.ResultCollection.Contains("ConfigFileStatus") && readResponse.ResultCollection["ConfigFileStatus"].Value != null)
 											{
 												// ConfigFileStatus 0, 1 and 2 each route to their
 												// own flow. Any other value routes to the abort
 												// flow.
-												if (Convert.ToInt16(((ItemValue)readResponse.ResultCollection["ConfigFileStatus"]).Value) == 0) //Write Sucess
+												if (Convert.ToInt16(readResponse.ResultCollection["ConfigFileStatus"].Value) == 0) //Write Sucess
 												{
 													Wizard.RemoveAllPages();
 													Wizard.AddMethodPath("WriteSucessflow");
 												}
-												else if (Convert.ToInt16(((ItemValue)readResponse.ResultCollection["ConfigFileStatus"]).Value) == 1) //File Not Found Error
+												else if (Convert.ToInt16(readResponse.ResultCollection["ConfigFileStatus"].Value) == 1) //File Not Found Error
 												{
 													Wizard.RemoveAllPages();
 													Wizard.AddMethodPath("FileNotFoundErrorFlow");
 												}
-												else if (Convert.ToInt16(((ItemValue)readResponse.ResultCollection["ConfigFileStatus"]).Value) == 2) // Device is Busy
+												else if (Convert.ToInt16(readResponse.ResultCollection["ConfigFileStatus"].Value) == 2) // Device is Busy
 												{
 													Wizard.RemoveAllPages();
 													Wizard.AddMethodPath("BusyFlow");
@@ -183,19 +183,19 @@ namespace SOLRELIO.DTM1600RALTEVIO
 								Controller.AsyncIO.ReadAsync(new OperationContext { Priority = 1 }, itemCollection, delegate(ReadResponse readResponse)
 								{
 									if (Controller == null || Controller.Device == null || Wizard == null || readResponse == null) { return; }
-									if (StatusCode.IsGood(readResponse.Status) && readResponse.ResultCollection != null && readResponse.ResultCollection.Contains("ConfigFileStatus") && ((ItemValue)readResponse.ResultCollection["ConfigFileStatus"]).Value != null)
+									if (StatusCode.IsGood(readResponse.Status) && readResponse.ResultCollection != null && readResponse.ResultCollection.Contains("ConfigFileStatus") && readResponse.ResultCollection["ConfigFileStatus"].Value != null)
 									{
-										if (Convert.ToInt16(((ItemValue)readResponse.ResultCollection["ConfigFileStatus"]).Value) == 0) //Write Sucess
+										if (Convert.ToInt16(readResponse.ResultCollection["ConfigFileStatus"].Value) == 0) //Write Sucess
 										{
 											Wizard.RemoveAllPages();
 											Wizard.AddMethodPath("WriteSucessflow");
 										}
-										else if (Convert.ToInt16(((ItemValue)readResponse.ResultCollection["ConfigFileStatus"]).Value) == 1) //File Not Found Error
+										else if (Convert.ToInt16(readResponse.ResultCollection["ConfigFileStatus"].Value) == 1) //File Not Found Error
 										{
 											Wizard.RemoveAllPages();
 											Wizard.AddMethodPath("FileNotFoundErrorFlow");
 										}
-										else if (Convert.ToInt16(((ItemValue)readResponse.ResultCollection["ConfigFileStatus"]).Value) == 2) // Device is Busy
+										else if (Convert.ToInt16(readResponse.ResultCollection["ConfigFileStatus"].Value) == 2) // Device is Busy
 										{
 											Wizard.RemoveAllPages();
 											Wizard.AddMethodPath("BusyFlow");
@@ -282,15 +282,15 @@ namespace SOLRELIO.DTM1600RALTEVIO
 							{
 								if (readResponse != null && readResponse.ResultCollection != null && StatusCode.IsGood(readResponse.Status))
 								{
-									if (readResponse.ResultCollection.Contains("ConfigFileStatus") && Convert.ToInt16(((ItemValue)readResponse.ResultCollection["ConfigFileStatus"]).Value) == 0) //Write Sucess
+									if (readResponse.ResultCollection.Contains("ConfigFileStatus") && Convert.ToInt16(readResponse.ResultCollection["ConfigFileStatus"].Value) == 0) //Write Sucess
 									{
 										Wizard.AddMethodPath("WriteSucessflow");
 									}
-									else if (readResponse.ResultCollection.Contains("ConfigFileStatus") && Convert.ToInt16(((ItemValue)readResponse.ResultCollection["ConfigFileStatus"]).Value) == 1) //File Not Found Error
+									else if (readResponse.ResultCollection.Contains("ConfigFileStatus") && Convert.ToInt16(readResponse.ResultCollection["ConfigFileStatus"].Value) == 1) //File Not Found Error
 									{
 										Wizard.AddMethodPath("FileNotFoundErrorFlow");
 									}
-									else if (readResponse.ResultCollection.Contains("ConfigFileStatus") && Convert.ToInt16(((ItemValue)readResponse.ResultCollection["ConfigFileStatus"]).Value) == 2) // Device is Busy
+									else if (readResponse.ResultCollection.Contains("ConfigFileStatus") && Convert.ToInt16(readResponse.ResultCollection["ConfigFileStatus"].Value) == 2) // Device is Busy
 									{
 										Wizard.AddMethodPath("BusyFlow");
 									}
@@ -397,7 +397,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
 						// The index currently being configured is copied into
 						// ActiveCalculationCurve unchanged. For example, index 3 makes curve 3
 						// active.
-						int readData = Convert.ToInt16(((ItemValue)readResponse.ResultCollection["ConfigFileMatrixBeingConfiguredIndex"]).Value);
+						int readData = Convert.ToInt16(readResponse.ResultCollection["ConfigFileMatrixBeingConfiguredIndex"].Value);
 						if (Controller == null || Controller.Device == null)
 						{
 							_Log.Error("LoadMatrixFilefromInternalMemoryOption :: OnNext : Verification is failed.");

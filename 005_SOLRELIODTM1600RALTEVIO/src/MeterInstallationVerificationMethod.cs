@@ -105,12 +105,12 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 // an error and never calls the callback.
                 if (readResponse != null && readResponse.ResultCollection != null &&
                 readResponse.ResultCollection.Contains("SMVLPOMeterFactor") &&
-                    ((SOLRELIO.Data.ItemValue)readResponse.ResultCollection["SMVLPOMeterFactor"]).Value != null &&
+                    readResponse.ResultCollection["SMVLPOMeterFactor"].Value != null &&
                 readResponse.ResultCollection.Contains("SMVRPOMeterFactor") &&
-                ((SOLRELIO.Data.ItemValue)readResponse.ResultCollection["SMVRPOMeterFactor"]).Value != null)
+                readResponse.ResultCollection["SMVRPOMeterFactor"].Value != null)
                 {
-                    bool isflag1 = float.TryParse(((SOLRELIO.Data.ItemValue)readResponse.ResultCollection["SMVLPOMeterFactor"]).Value.ToString(), out smvLPOMeterFactor);
-                    bool isflag2 = float.TryParse(((SOLRELIO.Data.ItemValue)readResponse.ResultCollection["SMVRPOMeterFactor"]).Value.ToString(), out smvRPOMeterFactor);
+                    bool isflag1 = float.TryParse(readResponse.ResultCollection["SMVLPOMeterFactor"].Value.ToString(), out smvLPOMeterFactor);
+                    bool isflag2 = float.TryParse(readResponse.ResultCollection["SMVRPOMeterFactor"].Value.ToString(), out smvRPOMeterFactor);
 
                     if (!isflag1 || !isflag2)
                     {
