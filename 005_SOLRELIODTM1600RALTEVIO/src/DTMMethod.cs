@@ -50,7 +50,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
 						// The file type is written before RestoreConfigFile is set. The restore
 						// request is sent only after the type write succeeds, so the device never
 						// restores with a type that was rejected.
-						itemValueCollection.Add(new ItemValue("ConfigFileType", 5));
+						itemValueCollection.Add(new ItemValue("ConfigFileType", (int)ConfigFileTypeCode.InputFile));
 						Controller.AsyncIO.WriteAsync(new OperationContext { Priority = 1 }, itemValueCollection, delegate(WriteResponse writeResponse)
 						{
 							if (Controller == null || Controller.Device == null || Wizard == null || writeResponse == null) { return; }
@@ -164,7 +164,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
 			else
 			{
 				var itemValueCollection = new ItemValueCollection();
-				itemValueCollection.Add(new ItemValue("ConfigFileType", 5));
+				itemValueCollection.Add(new ItemValue("ConfigFileType", (int)ConfigFileTypeCode.InputFile));
 				Controller.AsyncIO.WriteAsync(new OperationContext { Priority = 1 }, itemValueCollection, delegate(WriteResponse writeResponse)
 				{
 					if (Controller == null || Controller.Device == null || Wizard == null || writeResponse == null) { return; }
@@ -263,7 +263,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
 		private void HandleLoadMatrixMethod(LoadNextCallback callback)
 		{
 			var itemValueCollection = new ItemValueCollection();
-			itemValueCollection.Add(new ItemValue("ConfigFileType", 5));
+			itemValueCollection.Add(new ItemValue("ConfigFileType", (int)ConfigFileTypeCode.InputFile));
 			itemValueCollection.Add(new ItemValue("RestoreConfigFile", true));
 			
 			Controller.AsyncIO.WriteAsync(new OperationContext { Priority = 1 }, itemValueCollection,
