@@ -54,7 +54,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
             // The callback runs once the read finishes, which can be after the widget has been
             // released.
-            _DeviceWidget.AsyncIO.ReadAsync(new SOLRELIO.Common.OperationContext { Priority = default(int) }, items, delegate(ReadResponse readResponse)
+            _DeviceWidget.AsyncIO.ReadAsync(new SOLRELIO.Common.OperationContext { Priority = 0 }, items, delegate(ReadResponse readResponse)
             {
                 // The check is repeated here because _DeviceWidget may have changed while the read
                 // was pending.
@@ -176,7 +176,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
             // Uses the same default priority and the same seven tags as the read in
             // AfterSubscribe.
-            _DeviceWidget.AsyncIO.ReadAsync(new SOLRELIO.Common.OperationContext { Priority = default(int) }, items, delegate(ReadResponse readResponse)
+            _DeviceWidget.AsyncIO.ReadAsync(new SOLRELIO.Common.OperationContext { Priority = 0 }, items, delegate(ReadResponse readResponse)
             {
                 // The device can go away while the read is in flight, so it is checked again
                 // before use.

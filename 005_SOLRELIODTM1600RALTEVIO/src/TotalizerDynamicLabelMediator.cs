@@ -55,7 +55,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
             // The callback runs later, after the read finishes, and may run on a thread other than
             // the caller's.
-            _DeviceWidget.AsyncIO.ReadAsync(new SOLRELIO.Common.OperationContext { Priority = default(int) }, items, delegate(ReadResponse readResponse)
+            _DeviceWidget.AsyncIO.ReadAsync(new SOLRELIO.Common.OperationContext { Priority = 0 }, items, delegate(ReadResponse readResponse)
             {
                 // The widget or its device may be released while the read is pending, so the check
                 // is repeated inside the callback before SetDynamicLabel uses _DeviceWidget.
@@ -179,7 +179,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
             // Uses the same default priority and the same seven tags as the read in
             // AfterSubscribe.
-            _DeviceWidget.AsyncIO.ReadAsync(new SOLRELIO.Common.OperationContext { Priority = default(int) }, items, delegate(ReadResponse readResponse)
+            _DeviceWidget.AsyncIO.ReadAsync(new SOLRELIO.Common.OperationContext { Priority = 0 }, items, delegate(ReadResponse readResponse)
             {
 
                 // The device can go away while the read is in flight, so it is checked again here.
