@@ -109,10 +109,10 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 readResponse.ResultCollection.Contains("SMVRPOMeterFactor") &&
                 readResponse.ResultCollection["SMVRPOMeterFactor"].Value != null)
                 {
-                    bool isflag1 = float.TryParse(readResponse.ResultCollection["SMVLPOMeterFactor"].Value.ToString(), out smvLPOMeterFactor);
-                    bool isflag2 = float.TryParse(readResponse.ResultCollection["SMVRPOMeterFactor"].Value.ToString(), out smvRPOMeterFactor);
+                    bool lpoFactorParsed = float.TryParse(readResponse.ResultCollection["SMVLPOMeterFactor"].Value.ToString(), out smvLPOMeterFactor);
+                    bool rpoFactorParsed = float.TryParse(readResponse.ResultCollection["SMVRPOMeterFactor"].Value.ToString(), out smvRPOMeterFactor);
 
-                    if (!isflag1 || !isflag2)
+                    if (!lpoFactorParsed || !rpoFactorParsed)
                     {
                         _Log.Error("MeterInstalVerifyFlowPresent :: OnNext : Failed to convert the values");
                         return;
