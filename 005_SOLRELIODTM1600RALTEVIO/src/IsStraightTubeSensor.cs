@@ -58,8 +58,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
         private static bool IsStraightTubeCode(object code)
         {
             string text = code.ToString();
-            bool flag = false;
-            return bool.TryParse(text, out flag) ? flag : text == "1";
+            bool parsedFlag = false;
+            return bool.TryParse(text, out parsedFlag) ? parsedFlag : text == "1";
         }
 
         private void OnValueChanged(object sender, ValueChangedEventArgs args)
