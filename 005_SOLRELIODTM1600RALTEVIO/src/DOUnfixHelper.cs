@@ -103,8 +103,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
                         // window is brought back to the front.
                         if (Controller.ParentWindow != null)
                         {
-                            IntPtr proper = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
-                            DTMPopupWindow.SetForegroundWindow(proper);
+                            IntPtr parentHandle = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
+                            DTMPopupWindow.SetForegroundWindow(parentHandle);
                         }
                     }
                     // Every non-good status ends here, whether or not a dialog was shown.

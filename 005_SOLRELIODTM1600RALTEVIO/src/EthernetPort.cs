@@ -99,8 +99,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
                                 bool isHandledWarning = Controller.HandleErrorWarningMessages(writeCompleted);
                                 if (isHandledWarning && Controller.ParentWindow != null)
                                 {
-                                    IntPtr proper = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
-                                    DTMPopupWindow.SetForegroundWindow(proper);
+                                    IntPtr parentHandle = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
+                                    DTMPopupWindow.SetForegroundWindow(parentHandle);
                                 }
                             }
                         }

@@ -110,8 +110,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
                         bool isHandledWarning = Controller.HandleErrorWarningMessages(writeCompleted);
                         if (isHandledWarning && Controller.ParentWindow != null)
                         {
-                            IntPtr proper = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
-                            DTMPopupWindow.SetForegroundWindow(proper);
+                            IntPtr parentHandle = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
+                            DTMPopupWindow.SetForegroundWindow(parentHandle);
                         }
                     }
                     // After a failed write the page is left and only the abort path remains

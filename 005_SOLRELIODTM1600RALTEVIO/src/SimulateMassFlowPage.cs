@@ -116,8 +116,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
                         bool isHandledWarning = Controller.HandleErrorWarningMessages(writeCompleted);
                         if (isHandledWarning && Controller.ParentWindow != null)
                         {
-                            IntPtr proper = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
-                            DTMPopupWindow.SetForegroundWindow(proper);
+                            IntPtr parentHandle = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
+                            DTMPopupWindow.SetForegroundWindow(parentHandle);
                         }
                     }
                     // On failure the remaining pages are replaced by the abort path before the
