@@ -274,10 +274,10 @@ namespace SOLRELIO.DTM1600RALTEVIO
 									}
 									else
 									{
-										VariableDefinition vbl = this._DeviceWidget.Device.GetVariableDefinition(TheCommandItem.ToString());
-										if (vbl != null && !string.IsNullOrEmpty(vbl.Label))
+										VariableDefinition variableDefinition = this._DeviceWidget.Device.GetVariableDefinition(TheCommandItem.ToString());
+										if (variableDefinition != null && !string.IsNullOrEmpty(variableDefinition.Label))
 										{
-											strDeviceValue = this.Device.ResourceProvider.GetString(vbl.Label);
+											strDeviceValue = this.Device.ResourceProvider.GetString(variableDefinition.Label);
 										}
 										else
 										{
@@ -290,13 +290,13 @@ namespace SOLRELIO.DTM1600RALTEVIO
 								}
 								else
 								{
-									DataItem dapss = this._DeviceWidget.GetItem(di.Name);
+									DataItem dataItem = this._DeviceWidget.GetItem(di.Name);
 									control.Combotext(intMsgNumber.ToString());
 									// No command exists at this address, so the raw number is
 									// shown and the item is marked hot and out of service as
 									// faulty.
-									dapss.IsHot = true;
-									dapss.Status = IOStatus.BadOutOfService;
+									dataItem.IsHot = true;
+									dataItem.Status = IOStatus.BadOutOfService;
 								}
 							}
 						}
@@ -324,7 +324,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
 						if (control != null)
 						{
 							string strComboValue = string.Empty;
-							DataItem dapss = this._DeviceWidget.GetItem(di.Name);
+							DataItem dataItem = this._DeviceWidget.GetItem(di.Name);
 
 							// The device value is valid only if it appears in PVEnumeration; a
 							// match shows "value - label", for example "3 - Density".
@@ -332,11 +332,11 @@ namespace SOLRELIO.DTM1600RALTEVIO
 							{
 								EnumItemDefinition enumItemText = (EnumItemDefinition)enumItemConfig;
 
-								EnumDataItem PvVar = dapss as EnumDataItem;
+								EnumDataItem PvVar = dataItem as EnumDataItem;
 
 								if (strDeviceValue.ToString() == enumItemText.Value)
 								{
-									if (PvVar.CurrentEnumDataValue != null && PvVar.Value == dapss.Value)
+									if (PvVar.CurrentEnumDataValue != null && PvVar.Value == dataItem.Value)
 									{
 										strComboValue = PvVar.CurrentEnumDataValue.Text;
 									}
@@ -348,7 +348,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
 									control.Combotext(strComboValue);
 									IsAvailabe = true;
-									dapss.IsHot = false;
+									dataItem.IsHot = false;
 									break;
 								}
 							}
@@ -358,8 +358,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
 							if (!IsAvailabe)
 							{
 								control.Combotext(strDeviceValue.ToString());
-								dapss.IsHot = true;
-								dapss.Status = IOStatus.BadOutOfService;
+								dataItem.IsHot = true;
+								dataItem.Status = IOStatus.BadOutOfService;
 							}
 						}
 					}
@@ -399,10 +399,10 @@ namespace SOLRELIO.DTM1600RALTEVIO
 									{
 										string strDeviceValue = string.Empty;
 
-										VariableDefinition vbl = this.Device.GetVariableDefinition(TheCommandItem.ToString());
-										if (vbl != null && !string.IsNullOrEmpty(vbl.Label))
+										VariableDefinition variableDefinition = this.Device.GetVariableDefinition(TheCommandItem.ToString());
+										if (variableDefinition != null && !string.IsNullOrEmpty(variableDefinition.Label))
 										{
-											strDeviceValue = this.Device.ResourceProvider.GetString(vbl.Label);
+											strDeviceValue = this.Device.ResourceProvider.GetString(variableDefinition.Label);
 										}
 										else
 										{
@@ -419,9 +419,9 @@ namespace SOLRELIO.DTM1600RALTEVIO
 									}
 									else
 									{
-										DataItem dapss = this._DeviceWidget.GetItem(itemValue.Name);
-										dapss.IsHot = true;
-										dapss.Status = IOStatus.BadOutOfService;
+										DataItem dataItem = this._DeviceWidget.GetItem(itemValue.Name);
+										dataItem.IsHot = true;
+										dataItem.Status = IOStatus.BadOutOfService;
 									}
 								}
 							}
@@ -459,7 +459,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
 							if (expr.IsMatch(strComboValue))
 							{
-								DataItem dapss = this._DeviceWidget.GetItem(itemValue.Name);
+								DataItem dataItem = this._DeviceWidget.GetItem(itemValue.Name);
 								if (int.TryParse(strComboValue, out idxvalue))
 								{
 									foreach (IConfigurationElement enumItemConfig in ((ConfigurationElement)this.Device.FDADeviceConfiguration.GetEnumeration("PVEnumeration")).Children)
@@ -481,8 +481,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
 									if (!IsAvailabe)
 									{
 										control.Combotext(strComboValue);
-										dapss.IsHot = true;
-										dapss.Status = IOStatus.BadOutOfService;
+										dataItem.IsHot = true;
+										dataItem.Status = IOStatus.BadOutOfService;
 										itemValue.Value = idxvalue;
 										// DataItemStatus records that at least one value was
 										// rejected, which later triggers the rejection dialog.
@@ -491,8 +491,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
 								}
 								else
 								{
-									dapss.IsHot = true;
-									dapss.Status = IOStatus.BadOutOfService;
+									dataItem.IsHot = true;
+									dataItem.Status = IOStatus.BadOutOfService;
 									itemValue.Value = idxvalue;
 									this.DataItemStatus = true;
 								}
@@ -561,22 +561,22 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
 			inputAssemblyType = this._DeviceWidget.Name == "ProcessVariableSlotType2PropertyGridWidget" ? "ProcessVariableAssemblyType" : "ConfigureInputAssemblyType";
 
-			DataItem dps = this._DeviceWidget.GetItem(inputAssemblyType);
+			DataItem inputAssemblyItem = this._DeviceWidget.GetItem(inputAssemblyType);
 			// The user's assembly type is applied as the device value before the hot items are
 			// handled, so the layouts update even if nothing else is written.
-			dps.SetDeviceValue(new ItemValueResult { Name = dps.Name, Value = dps.UserValue });
+			inputAssemblyItem.SetDeviceValue(new ItemValueResult { Name = inputAssemblyItem.Name, Value = inputAssemblyItem.UserValue });
 
-			if (dps != null)
+			if (inputAssemblyItem != null)
 			{
-				EnableDisableValue(dps.Value.ToString());
+				EnableDisableValue(inputAssemblyItem.Value.ToString());
 			}
 
-			ItemValueCollection iheCollection = this._DeviceWidget.GetHotItems();
+			ItemValueCollection hotItems = this._DeviceWidget.GetHotItems();
 			ItemValueCollection itemValueCollection = new ItemValueCollection();
 			ItemCollection itemTotalCollection = new ItemCollection();
 			StatusCode status = StatusCode.Good;
 
-			if (iheCollection.Count == 0)
+			if (hotItems.Count == 0)
 			{
 				return;
 			}
@@ -587,14 +587,14 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
 			if (this._DeviceWidget.Name == "ProcessVariableSlotType2PropertyGridWidget")
 			{
-				this.UpdatePVComboBoxText(iheCollection);
+				this.UpdatePVComboBoxText(hotItems);
 			}
 			else if (this._DeviceWidget.Name == "ConfigurationSlot1Widget")
 			{
-				this.UpdateComboBoxText(iheCollection);
+				this.UpdateComboBoxText(hotItems);
 			}
 
-			foreach (ItemValue itemValue in iheCollection)
+			foreach (ItemValue itemValue in hotItems)
 			{
 				if (itemValue.Value != null && itemValue.Name != "ConfigureInputAssemblyType" && itemValue.Name != "ProcessVariableAssemblyType")
 				{
@@ -646,7 +646,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
 			// Entries that are still bare numbers are treated as unresolved and re-marked faulty
 			// after the write.
-			this.ChangeToHotState(iheCollection);
+			this.ChangeToHotState(hotItems);
 			// The rejection dialog appears only when the write succeeded but some entry was
 			// rejected; otherwise the widget refreshes from the device.
 			if (StatusCode.IsGood(status) && DataItemStatus)
@@ -697,9 +697,9 @@ namespace SOLRELIO.DTM1600RALTEVIO
 				{
 					if (System.Text.RegularExpressions.Regex.IsMatch(strDeviceValue, "^\\d+$"))
 					{
-						DataItem dapss = this._DeviceWidget.GetItem(itemValue.Name);
-						dapss.IsHot = true;
-						dapss.Status = IOStatus.BadOutOfService;
+						DataItem dataItem = this._DeviceWidget.GetItem(itemValue.Name);
+						dataItem.IsHot = true;
+						dataItem.Status = IOStatus.BadOutOfService;
 						DataItemStatus = true;
 					}
 				}
