@@ -30,15 +30,15 @@ namespace SOLRELIO.DTM1600RALTEVIO
             this.Wizard.SetButtonState(MethodPageButtonState.Cancel | MethodPageButtonState.Previous);
             // A controller that is not a WidgetController gives null here, which is logged and
             // stops the page.
-            var SewerChoice = (this.Controller as WidgetController).BindableItemCollection;
-            if(SewerChoice == null)
+            var userChoices = (this.Controller as WidgetController).BindableItemCollection;
+            if(userChoices == null)
             {
                 _Log.Error("RestoreFactoryConfig :: OnNext : dataItem value is Null");
                 return;
             }
             // This indexes "Yes" without checking that it exists, unlike the Contains checks
             // further down.
-            var Yes = Convert.ToBoolean(SewerChoice["Yes"].UserValue);
+            var Yes = Convert.ToBoolean(userChoices["Yes"].UserValue);
 
             if( Yes == true)
             {
@@ -115,13 +115,13 @@ namespace SOLRELIO.DTM1600RALTEVIO
             // This runs straight after the write is started, not when it completes, so both
             // choices are reset on every path. A repeated visit therefore starts with nothing
             // selected.
-            if (SewerChoice.Contains("Yes"))
+            if (userChoices.Contains("Yes"))
             {
-                SewerChoice["Yes"].UserValue = false;
+                userChoices["Yes"].UserValue = false;
             }
-            if (SewerChoice.Contains("No"))
+            if (userChoices.Contains("No"))
             {
-                SewerChoice["No"].UserValue = false;
+                userChoices["No"].UserValue = false;
             }
             if (this.Controller != null)
             {
