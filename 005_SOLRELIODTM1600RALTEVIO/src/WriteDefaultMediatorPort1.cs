@@ -38,8 +38,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 return;
             }
             base.Initialize();
-            string ingaAP1 = Device.ResourceProvider.GetString("res_EThernetChannelAPort1");
-            _DeviceWidget.SetUserValue("ChannelAPort1", ingaAP1);
+            _DeviceWidget.SetUserValue("ChannelAPort1", Device.ResourceProvider.GetString("res_EThernetChannelAPort1"));
             // Clearing the hot mark keeps the filled-in default from counting as an edit the user
             // made.
             _DeviceWidget.ClearHotItem("ChannelAPort1");

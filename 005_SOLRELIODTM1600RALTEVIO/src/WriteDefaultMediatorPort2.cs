@@ -38,8 +38,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 return;
             }
             base.Initialize();
-            string ingaBP2 = Device.ResourceProvider.GetString("res_EThernetChannelBPort2");
-            _DeviceWidget.SetUserValue("ChannelBPort2", ingaBP2);
+            _DeviceWidget.SetUserValue("ChannelBPort2", Device.ResourceProvider.GetString("res_EThernetChannelBPort2"));
             // Clearing the hot mark keeps the filled-in default from counting as an edit the user
             // made.
             _DeviceWidget.ClearHotItem("ChannelBPort2");
