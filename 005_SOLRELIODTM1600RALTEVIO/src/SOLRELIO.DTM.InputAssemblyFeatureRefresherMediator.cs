@@ -155,60 +155,60 @@ namespace SOLRELIO.DTM1600RALTEVIO
         /// </summary>
         private string GetPrefixLabel(string itemName)
         {
-            string _GetPrefixLabel = string.Empty;
+            string prefixLabel = string.Empty;
 
             if (Device == null || Device.ResourceProvider == null || string.IsNullOrEmpty(itemName))
             {
-                return _GetPrefixLabel;
+                return prefixLabel;
             }
 
             switch (itemName)
             {
                 case ("ConfigTotalizer1"):
-                    _GetPrefixLabel = Device.ResourceProvider.GetString("res_configtotalizer1");
+                    prefixLabel = Device.ResourceProvider.GetString("res_configtotalizer1");
                     break;
                 case ("ConfigTotalizer2"):
-                    _GetPrefixLabel = Device.ResourceProvider.GetString("res_configtotalizer2");
+                    prefixLabel = Device.ResourceProvider.GetString("res_configtotalizer2");
                     break;
                 case ("ConfigTotalizer3"):
-                    _GetPrefixLabel = Device.ResourceProvider.GetString("res_configtotalizer3");
+                    prefixLabel = Device.ResourceProvider.GetString("res_configtotalizer3");
                     break;
                 case ("ConfigTotalizer4"):
-                    _GetPrefixLabel = Device.ResourceProvider.GetString("res_configtotalizer4");
+                    prefixLabel = Device.ResourceProvider.GetString("res_configtotalizer4");
                     break;
                 case ("ConfigTotalizer5"):
-                    _GetPrefixLabel = Device.ResourceProvider.GetString("res_configtotalizer5");
+                    prefixLabel = Device.ResourceProvider.GetString("res_configtotalizer5");
                     break;
                 case ("ConfigTotalizer6"):
-                    _GetPrefixLabel = Device.ResourceProvider.GetString("res_configtotalizer6");
+                    prefixLabel = Device.ResourceProvider.GetString("res_configtotalizer6");
                     break;
                 case ("ConfigTotalizer7"):
-                    _GetPrefixLabel = Device.ResourceProvider.GetString("res_configtotalizer7");
+                    prefixLabel = Device.ResourceProvider.GetString("res_configtotalizer7");
                     break;
                 case ("ConfigInventry1"):
-                    _GetPrefixLabel = Device.ResourceProvider.GetString("res_configinventory1");
+                    prefixLabel = Device.ResourceProvider.GetString("res_configinventory1");
                     break;
                 case ("ConfigInventry2"):
-                    _GetPrefixLabel = Device.ResourceProvider.GetString("res_configinventory2");
+                    prefixLabel = Device.ResourceProvider.GetString("res_configinventory2");
                     break;
                 case ("ConfigInventry3"):
-                    _GetPrefixLabel = Device.ResourceProvider.GetString("res_configinventory3");
+                    prefixLabel = Device.ResourceProvider.GetString("res_configinventory3");
                     break;
                 case ("ConfigInventry4"):
-                    _GetPrefixLabel = Device.ResourceProvider.GetString("res_configinventory4");
+                    prefixLabel = Device.ResourceProvider.GetString("res_configinventory4");
                     break;
                 case ("ConfigInventry5"):
-                    _GetPrefixLabel = Device.ResourceProvider.GetString("res_configinventory5");
+                    prefixLabel = Device.ResourceProvider.GetString("res_configinventory5");
                     break;
                 case ("ConfigInventry6"):
-                    _GetPrefixLabel = Device.ResourceProvider.GetString("res_configinventory6");
+                    prefixLabel = Device.ResourceProvider.GetString("res_configinventory6");
                     break;
                 case ("ConfigInventry7"):
-                    _GetPrefixLabel = Device.ResourceProvider.GetString("res_configinventory7");
+                    prefixLabel = Device.ResourceProvider.GetString("res_configinventory7");
                     break;
 
             }
-            return _GetPrefixLabel;
+            return prefixLabel;
         }
 
         /// <summary>
