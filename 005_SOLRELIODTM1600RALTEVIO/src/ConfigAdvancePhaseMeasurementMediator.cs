@@ -103,7 +103,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
         /// Maps an inventory item name to its localized label. Any name not listed, or a missing
         /// resource provider, returns an empty string.
         /// </summary>
-        private string GetPrefixLabel1(string itemName)
+        private string GetPrefixLabel(string itemName)
         {
             string label = string.Empty;
             if (Device == null || Device.ResourceProvider == null || string.IsNullOrEmpty(itemName))
