@@ -67,7 +67,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
         public override void AfterSubscribe(object sender, SubscriptionEvent eventArgs)
         {
             base.AfterSubscribe(sender, eventArgs);
-            bool IsSuccessVerification = false;
+            bool isAborted = false;
             // The cast assumes every subscription event here is a ResultValueItemsEventArgs; any
             // other type throws InvalidCastException.
             if (((ResultValueItemsEventArgs)(eventArgs)).Response.ResultCollection != null)
@@ -100,21 +100,21 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 {
                     if (((ResultValueItemsEventArgs)(eventArgs)).Response.ResultCollection["AbortCode"].Value != null)
                     {
-                        // A non-zero abort code sets IsSuccessVerification to true, which forces
-                        // the aborted panel below despite the flag's name. A null or zero code
+                        // A non-zero abort code sets isAborted to true, which forces the aborted
+                        // panel below. A null or zero code
                         // keeps it false.
                         if (Convert.ToInt16(((ResultValueItemsEventArgs)(eventArgs)).Response.ResultCollection["AbortCode"].Value) == 0)
                         {
-                            IsSuccessVerification = false;
+                            isAborted = false;
                         }
                         else
                         {
-                            IsSuccessVerification = true;
+                            isAborted = true;
                         }
                     }
                     else
                     {
-                        IsSuccessVerification = false;
+                        isAborted = false;
                     }
                 }
                 // The state is parsed before the stiffness check, so the switch below uses the
@@ -146,7 +146,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                             }
                         }
 
-                        if (IsSuccessVerification == false)
+                        if (isAborted == false)
                         {
                             // State 16 shows passed; 1, 4, 7 and 15 show aborted; any other state,
                             // including 0, shows failed. The switch compares the value's string
