@@ -231,17 +231,16 @@ namespace SOLRELIO.DTM1600RALTEVIO
         {
             try
             {
-                // The variable name suggests an address type, but this reads ModbusDataType. The
-                // length follows the data type.
-                var dataItemAddressType = _DeviceWidget.GetItem("ModbusDataType");
-                if (dataItemAddressType != null && dataItemAddressType.Value != null)
+                // This reads ModbusDataType. The length follows the data type.
+                var dataItemDataType = _DeviceWidget.GetItem("ModbusDataType");
+                if (dataItemDataType != null && dataItemDataType.Value != null)
                 {
                     var dataItemSetlength = _DeviceWidget.GetItem("DataLength");
                     if (dataItemSetlength != null)
                     {
                         // Only String has a variable length. Every other type gets a fixed length
                         // from lengthMap and is locked.
-                        if (dataItemAddressType.Value.ToString() == "String")
+                        if (dataItemDataType.Value.ToString() == "String")
                         {
                             dataItemSetlength.Enabled = true;
                         }
@@ -251,7 +250,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                         }
                         // Any value set here overwrites a length the user entered, so changing the
                         // type resets a String length to 1.
-                        dataItemSetlength.SetUserValue(lengthMap[dataItemAddressType.Value.ToString()]);
+                        dataItemSetlength.SetUserValue(lengthMap[dataItemDataType.Value.ToString()]);
                     }
                 }
             }
