@@ -178,11 +178,11 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
             // Floor and ceiling include points that are only partly inside the viewport.
             int viewPortStartIndex = (int)Math.Floor(viewer.getValueAtViewPort("x", viewer.ViewPortLeft));
-            // Despite the name, this value is a sample count and not an index. For example, x
+            // This value is a sample count and not an index. For example, x
             // values 100.3 to 700.2 give a start of 100 and a count of 602.
-            int viewPortEndIndex = (int)Math.Ceiling(viewer.getValueAtViewPort("x", viewer.ViewPortLeft + viewer.ViewPortWidth)) - viewPortStartIndex + 1;
-            _ViewPortTimeStamps = (DateTime[])Chart.arraySlice(_TimeStamps, viewPortStartIndex, viewPortEndIndex);
-            _ViewPortDataSeriesA = (double[])Chart.arraySlice(_DataSeriesA, viewPortStartIndex, viewPortEndIndex);
+            int viewPortSampleCount = (int)Math.Ceiling(viewer.getValueAtViewPort("x", viewer.ViewPortLeft + viewer.ViewPortWidth)) - viewPortStartIndex + 1;
+            _ViewPortTimeStamps = (DateTime[])Chart.arraySlice(_TimeStamps, viewPortStartIndex, viewPortSampleCount);
+            _ViewPortDataSeriesA = (double[])Chart.arraySlice(_DataSeriesA, viewPortStartIndex, viewPortSampleCount);
 
             _XYChart = null;
             _XYChart = new XYChart(740, 310, 0xF4F4F4, 0, 1);
@@ -587,9 +587,9 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 // width.
                 chartViewer.ViewPortLeft = 1 - chartViewer.ViewPortWidth;
                 var viewPortStartIndex = (int)Math.Floor(chartViewer.getValueAtViewPort("x", chartViewer.ViewPortLeft));
-                var viewPortEndIndex = (int)Math.Ceiling(chartViewer.getValueAtViewPort("x", chartViewer.ViewPortLeft + chartViewer.ViewPortWidth)) - viewPortStartIndex + 1;
-                var viewPortTimeStamps = (DateTime[])Chart.arraySlice(_TimeStamps, viewPortStartIndex, viewPortEndIndex);
-                var dataPortDataSeriesA = (double[])Chart.arraySlice(_DataSeriesA, viewPortStartIndex, viewPortEndIndex);
+                var viewPortSampleCount = (int)Math.Ceiling(chartViewer.getValueAtViewPort("x", chartViewer.ViewPortLeft + chartViewer.ViewPortWidth)) - viewPortStartIndex + 1;
+                var viewPortTimeStamps = (DateTime[])Chart.arraySlice(_TimeStamps, viewPortStartIndex, viewPortSampleCount);
+                var dataPortDataSeriesA = (double[])Chart.arraySlice(_DataSeriesA, viewPortStartIndex, viewPortSampleCount);
                 _StartTime = viewPortTimeStamps[0];
                 // This uses the same end-time rule as DrawChart, so the axis matches the next
                 // redraw.
