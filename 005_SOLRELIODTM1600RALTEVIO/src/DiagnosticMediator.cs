@@ -96,13 +96,11 @@ namespace SOLRELIO.DTM1600RALTEVIO
 				return;
 			}
 
-			// The local name mentions a third sensor type, but the control that is looked up and
-			// toggled is CaseTempValue.
-			IControl controlThirdSensorType = this._DeviceWidget.GetControl("CaseTempValue");
+			IControl caseTempControl = this._DeviceWidget.GetControl("CaseTempValue");
 
-			if (controlThirdSensorType != null)
+			if (caseTempControl != null)
 			{
-				controlThirdSensorType.Visible = condition;
+				caseTempControl.Visible = condition;
 			}
 			else
 			{
