@@ -122,8 +122,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
             }
             // Converted from °F to the device unit, e.g. 68 °F in °C gives "20.00000"; the "#"
             // format drops a leading zero below 1.
-            double  tempCode = MmiUtility.ConvertFahrenheit2Temp(temp, _tempUnitCode);
-            return tempCode.ToString("#.00000");
+            return MmiUtility.ConvertFahrenheit2Temp(temp, _tempUnitCode).ToString("#.00000");
         }
 
         /// <summary>
