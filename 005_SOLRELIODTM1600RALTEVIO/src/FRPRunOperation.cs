@@ -482,12 +482,12 @@ namespace SOLRELIO.DTM1600RALTEVIO
         /// <summary>
         /// Method for updating report values with latest LPO & RPO values
         /// </summary>
-        /// <param name="item1"></param>
-        /// <param name="item2"></param>
-        public void SetLPORPOValues(string item1, string item2)
+        /// <param name="lpoItemName"></param>
+        /// <param name="rpoItemName"></param>
+        public void SetLPORPOValues(string lpoItemName, string rpoItemName)
         {
-            _AsfoundLPO = _DeviceWidget.GetItem(item1);
-            _AsfoundRPO = _DeviceWidget.GetItem(item2);
+            _AsfoundLPO = _DeviceWidget.GetItem(lpoItemName);
+            _AsfoundRPO = _DeviceWidget.GetItem(rpoItemName);
             if (_AsfoundLPO != null && _AsfoundRPO != null)
             {
                 float LPOValue = _DeviceWidget.Device.ReadValue<float>("SMVLPOMeterFactor");
