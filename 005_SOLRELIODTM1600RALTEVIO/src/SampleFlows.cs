@@ -221,23 +221,23 @@ namespace SOLRELIO.DTM1600RALTEVIO
         /// </summary>
         private string GetAPILetterSelection()
         {
-            string isSelected = String.Empty;
-            string[] list = { "LetterA", "LetterB", "LetterC", "LetterD", "LetterE" };
-            foreach (string strOperation in list)
+            string selectedLetter = String.Empty;
+            string[] letters = { "LetterA", "LetterB", "LetterC", "LetterD", "LetterE" };
+            foreach (string letter in letters)
             {
                 if(Controller==null)
                 {
                     _Log.Error("ReftempEnetrValuePage :: GetAPILetterSelection : Controller is null");
                     return String.Empty;
                 }
-                SOLRELIORadioButton radioButton = Controller.GetControl(strOperation) as SOLRELIORadioButton;
+                SOLRELIORadioButton radioButton = Controller.GetControl(letter) as SOLRELIORadioButton;
                 if(radioButton!=null && radioButton.IsChecked())
                 {
-                    isSelected = strOperation;
+                    selectedLetter = letter;
                     break;
                 }
             }
-            return isSelected;
+            return selectedLetter;
         }
         public override void Enter()
         {            
@@ -350,23 +350,23 @@ namespace SOLRELIO.DTM1600RALTEVIO
         }
         private string GetAPILetterSelection()
         {
-            string isSelected = String.Empty;
-            string[] list = { "LetterA", "LetterB", "LetterC", "LetterD", "LetterE" };
-            foreach (string strOperation in list)
+            string selectedLetter = String.Empty;
+            string[] letters = { "LetterA", "LetterB", "LetterC", "LetterD", "LetterE" };
+            foreach (string letter in letters)
             {
                 if (Controller == null)
                 {
                     _Log.Error("PressureEnetrValuePage :: GetAPILetterSelection : Controller is null");
                     return String.Empty;
                 }
-                SOLRELIORadioButton radioButton = Controller.GetControl(strOperation) as SOLRELIORadioButton;
+                SOLRELIORadioButton radioButton = Controller.GetControl(letter) as SOLRELIORadioButton;
                 if (radioButton != null && radioButton.IsChecked())
                 {
-                    isSelected = strOperation;
+                    selectedLetter = letter;
                     break;
                 }
             }
-            return isSelected;
+            return selectedLetter;
         }
         /// <summary>
         /// Only StackLayout controls are toggled; a missing control or one of another type is
