@@ -45,16 +45,16 @@ namespace SOLRELIO.DTM1600RALTEVIO
             if (setDefaultRadioButton != null && System.Convert.ToBoolean(setDefault.Value)
                 && setDefaultRadioButton.IsChecked())
             {
-                ItemValueCollection isWritten = new ItemValueCollection();
+                ItemValueCollection severityItems = new ItemValueCollection();
                 // Fixed default severities written to the device, one per alert.
-                isWritten.Add(new ItemValue("DataLossPossible_Severity", 1));
-                isWritten.Add(new ItemValue("FunctionalCheckInProgress_Severity", 5));
-                isWritten.Add(new ItemValue("DriveOverRange_Severity", 1));
-                isWritten.Add(new ItemValue("ProcessAberration_Severity", 4));
-                isWritten.Add(new ItemValue("TubeNotFull_Severity", 3));
-                isWritten.Add(new ItemValue("DiscreteEventXActive_Severity", 4));
-                isWritten.Add(new ItemValue("OutputFixed_Severity", 5));
-                isWritten.Add(new ItemValue("OutputSaturated_Severity", 4));
+                severityItems.Add(new ItemValue("DataLossPossible_Severity", 1));
+                severityItems.Add(new ItemValue("FunctionalCheckInProgress_Severity", 5));
+                severityItems.Add(new ItemValue("DriveOverRange_Severity", 1));
+                severityItems.Add(new ItemValue("ProcessAberration_Severity", 4));
+                severityItems.Add(new ItemValue("TubeNotFull_Severity", 3));
+                severityItems.Add(new ItemValue("DiscreteEventXActive_Severity", 4));
+                severityItems.Add(new ItemValue("OutputFixed_Severity", 5));
+                severityItems.Add(new ItemValue("OutputSaturated_Severity", 4));
 
                 if (this.Controller == null || this.Controller.Device == null)
                 {
@@ -64,9 +64,9 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
                 // The write goes through Device.WriteAsync, not AsyncIO, and its result is not
                 // waited for, so callback below runs before the device answers.
-                this.Controller.Device.WriteAsync(new OperationContext(), isWritten, (WriteResponse writeResponse) =>
+                this.Controller.Device.WriteAsync(new OperationContext(), severityItems, (WriteResponse writeResponse) =>
                 {
-                    if (writeResponse == null || isWritten == null)
+                    if (writeResponse == null || severityItems == null)
                     {
                         return;
                     }

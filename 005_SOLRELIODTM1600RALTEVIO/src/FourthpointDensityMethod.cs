@@ -22,8 +22,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
        
         public override void OnNext(LoadNextCallback callback)
         {
-            ItemValueCollection isChanged = new ItemValueCollection();
-            isChanged.Add(new ItemValue("PerformTSeriesD4K4Cal", 1));
+            ItemValueCollection itemsToWrite = new ItemValueCollection();
+            itemsToWrite.Add(new ItemValue("PerformTSeriesD4K4Cal", 1));
 
             if (this.Controller == null)
             {
@@ -33,7 +33,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
             // Controller and Wizard may be gone by the time this callback runs, so they are
             // checked again here.
-            Controller.AsyncIO.WriteAsync(new OperationContext() { Priority = 1 }, isChanged, delegate(WriteResponse writeResponse)
+            Controller.AsyncIO.WriteAsync(new OperationContext() { Priority = 1 }, itemsToWrite, delegate(WriteResponse writeResponse)
             {
 
                 if (Controller == null || Controller.Device == null || Wizard == null)

@@ -21,8 +21,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
         public override void OnNext(LoadNextCallback callback)
         {
-            ItemValueCollection isChanged = new ItemValueCollection();
-            isChanged.Add(new ItemValue("PerformTSeriesD3K3Cal", 1));
+            ItemValueCollection itemsToWrite = new ItemValueCollection();
+            itemsToWrite.Add(new ItemValue("PerformTSeriesD3K3Cal", 1));
 
             if (this.Controller == null)
             {
@@ -32,7 +32,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
             // The callback runs after the write completes, so Controller and Wizard are checked
             // again inside it rather than trusted from the check above.
-            Controller.AsyncIO.WriteAsync(new OperationContext() { Priority = 1 }, isChanged, delegate(WriteResponse writeResponse)
+            Controller.AsyncIO.WriteAsync(new OperationContext() { Priority = 1 }, itemsToWrite, delegate(WriteResponse writeResponse)
             {
 
                 if (Controller == null || Controller.Device == null || Wizard == null)
