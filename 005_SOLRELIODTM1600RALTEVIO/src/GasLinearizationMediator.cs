@@ -286,12 +286,12 @@ namespace SOLRELIO.DTM1600RALTEVIO
             }
         }
 
-        private ItemValueCollection IsErrorCollection;
+        private ItemValueCollection _ErrorCollection;
         public void WriteCollectedDeviceItems(ItemValueCollection itemsCollection, ItemValueCollection errorCollection)
         {
             // The error collection is kept in a field so that the async write callback can still
             // reach it after this method returns.
-            IsErrorCollection = errorCollection;
+            _ErrorCollection = errorCollection;
             if (itemsCollection != null && itemsCollection.Count > 0)
             {
                 _DeviceWidget.Device.WriteAsync(new OperationContext(), itemsCollection, WriteResponse =>
@@ -308,7 +308,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     // same "transmitter rejected" message.
                     _DeviceWidget.ClearHotItems(WriteResponse.ResultCollection);
 
-                    bool isErrorFound = SetErrorItems(IsErrorCollection);
+                    bool isErrorFound = SetErrorItems(_ErrorCollection);
 
                     if (!StatusCode.IsGood(WriteResponse.Status) || isErrorFound)
                     {
@@ -344,8 +344,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
             }
         }
 
-        private ItemValueCollection IsResetPoints;
-        private ItemValueCollection IsErrorCollectionWhenZero;
+        private ItemValueCollection _ResetPoints;
+        private ItemValueCollection _ErrorCollectionWhenZero;
         SOLRELIOMessageBoxResults _MsgboxResult;
         /// <summary>
         /// The order of steps is: confirm with the user (default No), write the valid flow points
@@ -357,8 +357,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
         {
             StatusCode statusCode;
             ItemResultCollection itemResults = null;
-            IsResetPoints = resetPoints;
-            IsErrorCollectionWhenZero = errorCollection;
+            _ResetPoints = resetPoints;
+            _ErrorCollectionWhenZero = errorCollection;
 
             string CalibrationPointsErrorMessage = _DeviceWidget.Device.ResourceProvider.GetString("PWLResetWarningMessage");
             _MsgboxResult = _DeviceWidget.Device.ShowUserDialog(string.Format("{0}", CalibrationPointsErrorMessage), "res_ApplicationTitle", SOLRELIOMessageBoxButtons.YesNo, MessageBoxImage.Warning, SOLRELIOMessageBoxDefaultButton.Button2);
@@ -384,13 +384,13 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
                         // The reset of later points happens only if the ordered flow-point write
                         // succeeded. statusCode stays Good when there is nothing to reset.
-                        if (StatusCode.IsGood(WriteResponse.Status) && IsResetPoints.Count > 0)
+                        if (StatusCode.IsGood(WriteResponse.Status) && _ResetPoints.Count > 0)
                         {
                             DiagnosticInfoCollection diagnostics = null;
-                            statusCode = _Device.Write(new OperationContext(), IsResetPoints, out itemResults, out diagnostics);
+                            statusCode = _Device.Write(new OperationContext(), _ResetPoints, out itemResults, out diagnostics);
                         }
 
-                        bool isErrorFound = SetErrorItems(IsErrorCollectionWhenZero);
+                        bool isErrorFound = SetErrorItems(_ErrorCollectionWhenZero);
                         _ResetFlowPoints.Clear();
                         if (!StatusCode.IsGood(WriteResponse.Status) || !StatusCode.IsGood(statusCode) || isErrorFound)
                         {
