@@ -45,11 +45,11 @@ namespace SOLRELIO.DTM5700BL
             {
                 _IsInitialized = true;
                 OnFeatureInitialized(_Name);
-                if (readResponse != null && readResponse.ResultCollection != null && ((ItemValue)readResponse.ResultCollection["BatcherFlowSource"]).Value != null)
+                if (readResponse != null && readResponse.ResultCollection != null && readResponse.ResultCollection["BatcherFlowSource"].Value != null)
                 {
                     // The comparison is on the string form, so a numeric 0 and the string "0" both
                     // count as mass.
-                    if (((Object)((ItemValue)readResponse.ResultCollection["BatcherFlowSource"]).Value).ToString() == "0")
+                    if (readResponse.ResultCollection["BatcherFlowSource"].Value.ToString() == "0")
                     {
                         _IsBatchSourceMass = true;
                     }
@@ -62,7 +62,7 @@ namespace SOLRELIO.DTM5700BL
                 if (variable != null)
                 {
                     // A null variable value leaves the flag as the response set it.
-                    if (variable.Value != null && ((Object)variable.Value).ToString() == "0")
+                    if (variable.Value != null && variable.Value.ToString() == "0")
                     {
                         _IsBatchSourceMass = true;
                     }
@@ -78,7 +78,7 @@ namespace SOLRELIO.DTM5700BL
         {
             if ((args != null) && (args.Value != null))
             {
-                if (((Object)args.Value).ToString() == "0")
+                if (args.Value.ToString() == "0")
                 {
                     _IsBatchSourceMass = true;
                 }

@@ -44,9 +44,9 @@ namespace SOLRELIO.DTM5700BL
             {
                 _IsInitialized = true;
                 OnFeatureInitialized(_Name);
-                if (readResponse != null && readResponse.ResultCollection != null && ((ItemValue)readResponse.ResultCollection["CM_enable"]).Value != null)
+                if (readResponse != null && readResponse.ResultCollection != null && readResponse.ResultCollection["CM_enable"].Value != null)
                 {
-                    _IsCMEnabled = Convert.ToBoolean(((ItemValue)readResponse.ResultCollection["CM_enable"]).Value);
+                    _IsCMEnabled = Convert.ToBoolean(readResponse.ResultCollection["CM_enable"].Value);
                 }
                 IVariable variable = _Device.GetOrCreateVariable("CM_enable");
                 if (variable != null)
@@ -65,7 +65,7 @@ namespace SOLRELIO.DTM5700BL
             {
                 // Change events count the text "1" as on; other non-text values are read with
                 // Convert.ToBoolean, as the initial read does.
-                _IsCMEnabled = (((Object)args.Value).ToString() == "1") || (!(args.Value is string) && Convert.ToBoolean(args.Value));
+                _IsCMEnabled = (args.Value.ToString() == "1") || (!(args.Value is string) && Convert.ToBoolean(args.Value));
             }
         }
         public override bool IsFeatureEnabled(string name)

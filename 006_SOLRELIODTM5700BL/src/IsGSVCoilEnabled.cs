@@ -46,9 +46,9 @@ namespace SOLRELIO.DTM5700BL
                 OnFeatureInitialized(_Name);
                 // The response must contain the requested item. The indexer result is cast and
                 // dereferenced without a separate presence check.
-                if (readResponse != null && readResponse.ResultCollection != null && ((ItemValue)readResponse.ResultCollection["EnableGasStdVolCalcs"]).Value != null)
+                if (readResponse != null && readResponse.ResultCollection != null && readResponse.ResultCollection["EnableGasStdVolCalcs"].Value != null)
                 {
-                    _IsGSVEnabled = Convert.ToBoolean(((ItemValue)readResponse.ResultCollection["EnableGasStdVolCalcs"]).Value);
+                    _IsGSVEnabled = Convert.ToBoolean(readResponse.ResultCollection["EnableGasStdVolCalcs"].Value);
                 }
                 // A non-null variable value overrides the response value. Each Read call also adds
                 // another change subscription.

@@ -47,11 +47,11 @@ namespace SOLRELIO.DTM5700BL
 				return;
 			}
 
-			if(LastRunNumber == 0 && responses.Contains("LastMVRunIndexNumber") && ((ItemValue)responses["LastMVRunIndexNumber"]).Value != null)
+			if(LastRunNumber == 0 && responses.Contains("LastMVRunIndexNumber") && responses["LastMVRunIndexNumber"].Value != null)
 			{
                 // Slot index of the newest run. Its run number is read synchronously so the
                 // starting row is known before any data callbacks are handled.
-                LastRunNumberIndex = Convert.ToInt32(((ItemValue)responses["LastMVRunIndexNumber"]).Value);
+                LastRunNumberIndex = Convert.ToInt32(responses["LastMVRunIndexNumber"].Value);
                 DiagnosticInfoCollection d = null;
                 ItemCollection items =new ItemCollection();
                 string ItemStr = "FCFVDatalog_RunNumber_Bit" + LastRunNumberIndex;
@@ -60,7 +60,7 @@ namespace SOLRELIO.DTM5700BL
 
                 if (icol != null && icol.Contains(ItemStr))
                 {
-                    LastRunNumber = Convert.ToInt32(((ItemValue)icol[ItemStr]).Value);
+                    LastRunNumber = Convert.ToInt32(icol[ItemStr].Value);
                 }
                 // While the log holds 20 runs or fewer, it has not wrapped, so slot N goes
                 // straight to row N.
@@ -86,25 +86,25 @@ namespace SOLRELIO.DTM5700BL
                     return;
 
                 string key = string.Format("{0}{1}", "FCFVDatalog_RunNumber_Bit", lastIndex.ToString());
-                if (responses.Contains(key) && ((ItemValue)responses[key]).Value != null)
+                if (responses.Contains(key) && responses[key].Value != null)
                 {
                     setValue("FCFVDatalog_RunNumber_BitX" + currentIndex.ToString(), responses[key]);
                 }
 
                 key = string.Format("{0}{1}", "FCFVDatalog_LPONormalizedData_Bit", lastIndex.ToString());
-                if (responses.Contains(key) && ((ItemValue)responses[key]).Value != null)
+                if (responses.Contains(key) && responses[key].Value != null)
                 {
                     setValue("FCFVDatalog_LPONormalizedData_BitX" + currentIndex.ToString(), responses[key]);
                 }
 
                 key = string.Format("{0}{1}", "FCFVDatalog_RPONormalizedData_Bit", lastIndex.ToString());
-                if (responses.Contains(key) && ((ItemValue)responses[key]).Value != null)
+                if (responses.Contains(key) && responses[key].Value != null)
                 {
                     setValue("FCFVDatalog_RPONormalizedData_BitX" + currentIndex.ToString(), responses[key]);
                 }
 
                 key = string.Format("{0}{1}", "FCFVDatalog_AbortCode_Bit", lastIndex.ToString());
-                if (responses.Contains(key) && ((ItemValue)responses[key]).Value != null)
+                if (responses.Contains(key) && responses[key].Value != null)
                 {
                     setValue("FCFVDatalog_AbortCode_BitX" + currentIndex.ToString(), responses[key]);
                 }
@@ -128,7 +128,7 @@ namespace SOLRELIO.DTM5700BL
                 }
                 key = string.Format("{0}{1}", "FCFVDatalog_StateAtAbort_Bit", lastIndex.ToString());
 
-                if (responses.Contains(key) && ((ItemValue)responses[key]).Value != null)
+                if (responses.Contains(key) && responses[key].Value != null)
                 {
                     ItemValueResult Resultvalue = responses[key];
                     if (!isAbortDataDatalog)
@@ -161,11 +161,11 @@ namespace SOLRELIO.DTM5700BL
                                             if (readResponsse.ResultCollection.Contains("FCFVDatalog_StiffnessOutOfLimitsLPO")
                                                 && readResponsse.ResultCollection.Contains("FCFVDatalog_StiffnessOutOfLimitsRPO"))
                                             {
-                                                if (((ItemValue)readResponsse.ResultCollection["FCFVDatalog_StiffnessOutOfLimitsLPO"]).Value != null
-                                                    && ((ItemValue)readResponsse.ResultCollection["FCFVDatalog_StiffnessOutOfLimitsRPO"]).Value != null)
+                                                if (readResponsse.ResultCollection["FCFVDatalog_StiffnessOutOfLimitsLPO"].Value != null
+                                                    && readResponsse.ResultCollection["FCFVDatalog_StiffnessOutOfLimitsRPO"].Value != null)
                                                 {
-                                                    Int16 LeftOutOfLimits = Convert.ToInt16(((ItemValue)readResponsse.ResultCollection["FCFVDatalog_StiffnessOutOfLimitsLPO"]).Value);
-                                                    Int16 RightOutOfLimits = Convert.ToInt16(((ItemValue)readResponsse.ResultCollection["FCFVDatalog_StiffnessOutOfLimitsRPO"]).Value);
+                                                    Int16 LeftOutOfLimits = Convert.ToInt16(readResponsse.ResultCollection["FCFVDatalog_StiffnessOutOfLimitsLPO"].Value);
+                                                    Int16 RightOutOfLimits = Convert.ToInt16(readResponsse.ResultCollection["FCFVDatalog_StiffnessOutOfLimitsRPO"].Value);
 
                                                     // When either stiffness flag is nonzero, the state
                                                     // is replaced with 0 before display. Otherwise the
@@ -210,7 +210,7 @@ namespace SOLRELIO.DTM5700BL
                 }
 
                 key = string.Format("{0}{1}", "FCFVDatalog_TimeInitiated_Bit", lastIndex.ToString());
-                if (responses.Contains(key) && ((ItemValue)responses[key]).Value != null)
+                if (responses.Contains(key) && responses[key].Value != null)
                 {
                     // True whenever this callback carries any TimeInitiated slot. Because the key
                     // above is already present, the else branch cannot run.
@@ -222,7 +222,7 @@ namespace SOLRELIO.DTM5700BL
                         
                         long ll;
                         // A value that fails to parse leaves ll at 0 and shows the 1970 epoch.
-                        long.TryParse(((ItemValue)responses[key]).Value.ToString(), out ll);
+                        long.TryParse(responses[key].Value.ToString(), out ll);
                         DateTime dt = FromUnixTime(ll);
                         setDate("FCFVDatalog_TimeInitiated_BitX" + currentIndex.ToString(), dt);
                     }
