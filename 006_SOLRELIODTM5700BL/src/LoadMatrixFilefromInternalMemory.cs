@@ -68,7 +68,7 @@ namespace SOLRELIO.DTM5700BL
                         if (StatusCode.IsGood(DeviceWriteResponse.Status))
                         {
                             ItemValueCollection itemValueCollection = new ItemValueCollection();
-                            itemValueCollection.Add(new ItemValue("ConfigFileType", (int)5));
+                            itemValueCollection.Add(new ItemValue("ConfigFileType", 5));
 
                             Controller.AsyncIO.WriteAsync(new OperationContext { Priority = 1 }, itemValueCollection, (writeResponse) =>
                                 {
@@ -80,7 +80,7 @@ namespace SOLRELIO.DTM5700BL
                                     {
 
                                         ItemValueCollection itemValueCollection1 = new ItemValueCollection();
-                                        itemValueCollection1.Add(new ItemValue("DiagnosticCode", (int)13));
+                                        itemValueCollection1.Add(new ItemValue("DiagnosticCode", 13));
 
                                         Controller.AsyncIO.WriteAsync(new OperationContext { Priority = 1 }, itemValueCollection1, (writeResponseDiagnostic) =>
                                         {
@@ -201,7 +201,7 @@ namespace SOLRELIO.DTM5700BL
                 // With no pending edits the same file-type, diagnostic-code and status-read chain
                 // runs directly, with the same status mapping as the branch above.
                 ItemValueCollection highPriorityItems = new ItemValueCollection();
-                highPriorityItems.Add(new ItemValue("ConfigFileType", (int)5));
+                highPriorityItems.Add(new ItemValue("ConfigFileType", 5));
 
                 Controller.AsyncIO.WriteAsync(new OperationContext { Priority = 1 }, highPriorityItems, (writeResponse) =>
                     {
@@ -213,7 +213,7 @@ namespace SOLRELIO.DTM5700BL
                         {
 
                             ItemValueCollection itemValueCollection = new ItemValueCollection();
-                            itemValueCollection.Add(new ItemValue("DiagnosticCode", (int)13));
+                            itemValueCollection.Add(new ItemValue("DiagnosticCode", 13));
 
                             Controller.AsyncIO.WriteAsync(new OperationContext { Priority = 1 }, itemValueCollection, (writeResponseDiagnostic) =>
                                 {
@@ -327,8 +327,8 @@ namespace SOLRELIO.DTM5700BL
             // Unlike OnNext, this sends both items in one write and does not clear the pages
             // first. A status outside 0 to 2, or a failed read, still calls the callback without
             // adding any path.
-            itemValue.Add(new ItemValue("ConfigFileType", (int)5));
-            itemValue.Add(new ItemValue("DiagnosticCode", (int)13));            
+            itemValue.Add(new ItemValue("ConfigFileType", 5));
+            itemValue.Add(new ItemValue("DiagnosticCode", 13));            
 
             // UI write request to write highpriority device data 
             Controller.AsyncIO.WriteAsync(new OperationContext { Priority = 1 }, itemValue, (writeResponse) =>

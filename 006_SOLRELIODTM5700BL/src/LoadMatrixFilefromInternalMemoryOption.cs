@@ -65,7 +65,7 @@ namespace SOLRELIO.DTM5700BL
                             _Log.Error("LoadMatrixFilefromInternalMemoryOption :: OnNext : Verification value is Null");
                             return;
                         }
-                        itemValueCollection.Add(new ItemValue("ActiveCalculationCurve", (int)index));
+                        itemValueCollection.Add(new ItemValue("ActiveCalculationCurve", index));
 
                         Controller.AsyncIO.WriteAsync(new OperationContext { Priority = 1 }, itemValueCollection, delegate (WriteResponse writeResponse)
                         {
