@@ -17,7 +17,7 @@ namespace SOLRELIO.DTM5700BL
         /// <summary>
         /// Holds the attached core's device type code, which is 0 until one is read.
         /// </summary>
-        int isEcoreConnected;
+        int attachedCoreTypeCode;
 
         /// <summary>
         /// Constructor
@@ -62,7 +62,7 @@ namespace SOLRELIO.DTM5700BL
                {
                    // The cached value is applied immediately. If the async read completes later,
                    // it overwrites this value.
-                   isEcoreConnected = Convert.ToInt32(DevTypeCoreDetailsContainer.Value);
+                   attachedCoreTypeCode = Convert.ToInt32(DevTypeCoreDetailsContainer.Value);
                }
 
                DevTypeCoreDetailsContainer.ValueChanged += new ValueChangedDelegate(OnValueChanged);
@@ -76,7 +76,7 @@ namespace SOLRELIO.DTM5700BL
         {
             if (args != null && args.Value != null)
             {
-                isEcoreConnected =  Convert.ToInt32(args.Value);
+                attachedCoreTypeCode =  Convert.ToInt32(args.Value);
             }
         }
 
@@ -94,7 +94,7 @@ namespace SOLRELIO.DTM5700BL
 
                     if (result != null && result.Value != null)
                     {
-                        isEcoreConnected = Convert.ToInt32(result.Value);
+                        attachedCoreTypeCode = Convert.ToInt32(result.Value);
                     }
                 }
             }
@@ -113,19 +113,19 @@ namespace SOLRELIO.DTM5700BL
             {
                 //conditon for finding CP core processor and ECP core processor.
                 //CP(40) and ECP(50).
-                if (isEcoreConnected == 40)
+                if (attachedCoreTypeCode == 40)
                     return true;
-                else  if (isEcoreConnected == 50)
+                else  if (attachedCoreTypeCode == 50)
                     return true;
                 else
                     return false;  
             }
             else if (name == "IsEnhancedCoreProcessorConnected" && 
-                isEcoreConnected == 50)
+                attachedCoreTypeCode == 50)
             {
                 return true; 
             }
-            else if (name == "IsCPConnected" && isEcoreConnected == 40)
+            else if (name == "IsCPConnected" && attachedCoreTypeCode == 40)
             {
                 return true;
             }
