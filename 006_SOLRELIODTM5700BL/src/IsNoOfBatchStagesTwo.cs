@@ -52,12 +52,12 @@ namespace SOLRELIO.DTM5700BL
 
                     // A handler is added every time Read runs, so repeated reads stack duplicate
                     // handlers.
-                    variable.ValueChanged += new DL.ValueChangedDelegate(isCoreContainerValueChanged);
+                    variable.ValueChanged += new DL.ValueChangedDelegate(OnNoOfBatchStagesValueChanged);
                 }
             });
         }
        
-        void isCoreContainerValueChanged(object sender, DL.ValueChangedEventArgs args)
+        void OnNoOfBatchStagesValueChanged(object sender, DL.ValueChangedEventArgs args)
         {
             if (args != null && args.Value != null)
             {
