@@ -220,10 +220,10 @@ namespace SOLRELIO.DTM5700BL
                     || responses.Contains("FCFVDatalog_TimeInitiated_Bit15") || responses.Contains("FCFVDatalog_TimeInitiated_Bit16") || responses.Contains("FCFVDatalog_TimeInitiated_Bit17") || responses.Contains("FCFVDatalog_TimeInitiated_Bit18") || responses.Contains("FCFVDatalog_TimeInitiated_Bit19"))
                     { 
                         
-                        long ll;
-                        // A value that fails to parse leaves ll at 0 and shows the 1970 epoch.
-                        long.TryParse(responses[key].Value.ToString(), out ll);
-                        DateTime dt = FromUnixTime(ll);
+                        long unixTime;
+                        // A value that fails to parse leaves unixTime at 0 and shows the 1970 epoch.
+                        long.TryParse(responses[key].Value.ToString(), out unixTime);
+                        DateTime dt = FromUnixTime(unixTime);
                         setDate("FCFVDatalog_TimeInitiated_BitX" + currentIndex.ToString(), dt);
                     }
                     else
