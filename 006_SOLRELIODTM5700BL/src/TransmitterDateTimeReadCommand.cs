@@ -38,7 +38,7 @@ namespace SOLRELIO.DTM5700BL
       int day = -1;
       int month = -1;
       int year = -1;
-      double tr = -1;
+      double currentTime = -1;
       foreach (HartParameter prm in _Response.Parameters)
       {
         if (prm != null)
@@ -60,7 +60,7 @@ namespace SOLRELIO.DTM5700BL
           }
           else if (prm.Name == "current_time")
           {
-            tr = Convert.ToDouble(prm.Value);
+            currentTime = Convert.ToDouble(prm.Value);
           }
           else
           {
@@ -74,10 +74,10 @@ namespace SOLRELIO.DTM5700BL
       {
         // Built for every value, so a missing or out-of-range day, month or year (still -1) throws
         // here and ends the read.
-        DateTime temp = new DateTime(year, month, day);
+        DateTime date = new DateTime(year, month, day);
         if (val.Name == "current_date")
         {
-          val.Value = temp;
+          val.Value = date;
         }
 
         try
@@ -86,8 +86,8 @@ namespace SOLRELIO.DTM5700BL
           {
             // The counter ticks 32000 times a second, so 1,600,000 gives 50 seconds past midnight,
             // 00:00:50.
-            tr = tr / 32000;
-            DateTime temp2 = temp.AddSeconds(tr);
+            currentTime = currentTime / 32000;
+            DateTime temp2 = date.AddSeconds(currentTime);
             val.Value = temp2;
           }
         }
