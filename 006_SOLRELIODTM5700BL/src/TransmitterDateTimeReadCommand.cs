@@ -87,8 +87,7 @@ namespace SOLRELIO.DTM5700BL
             // The counter ticks 32000 times a second, so 1,600,000 gives 50 seconds past midnight,
             // 00:00:50.
             currentTime = currentTime / 32000;
-            DateTime temp2 = date.AddSeconds(currentTime);
-            val.Value = temp2;
+            val.Value = date.AddSeconds(currentTime);
           }
         }
         catch (Exception)
