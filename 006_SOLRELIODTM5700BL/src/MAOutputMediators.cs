@@ -342,10 +342,10 @@ namespace SOLRELIO.DTM5700BL
                 _Log.Error("MAOutputMediators :: SetUnitDataItemForItem :verification value is Null");
                 return;
             }
-            IControl control1 = _DeviceWidget.GetControl(itemName);
-            if ((control1 != null) && (control1 is TextControl))
+            IControl control = _DeviceWidget.GetControl(itemName);
+            if ((control != null) && (control is TextControl))
             {
-                TextControl numericControl = control1 as TextControl;
+                TextControl numericControl = control as TextControl;
                 if (numericControl != null)
                 {
                     // A null or empty unit is passed on as an empty string, which replaces any
@@ -362,27 +362,27 @@ namespace SOLRELIO.DTM5700BL
         /// </summary>
         private void SetMethodButtonState(string controlName)
         {
-            string trackVolUnit = String.Empty;
+            string unitName = String.Empty;
             EnumDataItem item = _DeviceWidget.GetItem(controlName) as EnumDataItem;
             if (item != null && item.CurrentEnumDataValue != null)
             {
-                var tracGasVol = _DeviceWidget.Device.GetVariableDefinition(item.CurrentEnumDataValue.Name);
-                if (tracGasVol != null && tracGasVol.Unit != null)
+                var variableDefinition = _DeviceWidget.Device.GetVariableDefinition(item.CurrentEnumDataValue.Name);
+                if (variableDefinition != null && variableDefinition.Unit != null)
                 {
                     // The unit text is used as a name to look up among the hot items.
-                    trackVolUnit = tracGasVol.Unit.ToString();
+                    unitName = variableDefinition.Unit.ToString();
                 }
             }
-            ItemValueCollection val = _DeviceWidget.GetHotItems();
-            if (val != null && !(String.IsNullOrEmpty(trackVolUnit)))
+            ItemValueCollection hotItems = _DeviceWidget.GetHotItems();
+            if (hotItems != null && !(String.IsNullOrEmpty(unitName)))
             {
                 // This condition is true only when every listed name is absent.
-                if (!(val.Contains("PrimaryOutputFaultCode")
-                    || val.Contains("SecondaryOutputFaultCode")
-                    || val.Contains("TertiaryMAOFaultIndication")
-                    || val.Contains("FrequencyOutputFaultCode")
-                    || val.Contains("FO2FaultIndication")
-                    || val.Contains(trackVolUnit)))
+                if (!(hotItems.Contains("PrimaryOutputFaultCode")
+                    || hotItems.Contains("SecondaryOutputFaultCode")
+                    || hotItems.Contains("TertiaryMAOFaultIndication")
+                    || hotItems.Contains("FrequencyOutputFaultCode")
+                    || hotItems.Contains("FO2FaultIndication")
+                    || hotItems.Contains(unitName)))
                 {
                     (_DeviceWidget.Widget as MethodWidget).SetButtonState(MethodPageButtonState.Disable);
                 }
