@@ -410,10 +410,7 @@ namespace SOLRELIO.DTM5700BL
                 _Log.Error(string.Format("MAOutputMediators :: EnableDisableControl : Failed to get the control {0}", controlName));
                 return;
             }
-            // The value is widened to a 64-bit integer before the switch. This does not change
-            // which case matches.
-            Int64 value = enumType;
-            switch (value)
+            switch (enumType)
             {
                 case 0:
                 case 5:
