@@ -63,7 +63,7 @@ namespace SOLRELIO.DTM5700BL
                 // whichever output it is.
                 case "PrimaryMAOVariableCode":
                     IControl primary = _DeviceWidget.GetControl("PrimaryMAODirection");
-                    EnumDataItem primaryControl = item as EnumDataItem;
+                    EnumDataItem primaryControl = item;
                     if (primaryControl == null || primaryControl.CurrentEnumDataValue == null || primaryControl.CurrentEnumDataValue.Value == null)
                         return;
 
@@ -72,7 +72,7 @@ namespace SOLRELIO.DTM5700BL
                     break;
                 case "SecondaryVariableCodeHART":
                     IControl secondary = _DeviceWidget.GetControl("SecondaryMAODirection");
-                    EnumDataItem secondaryControl = item as EnumDataItem;
+                    EnumDataItem secondaryControl = item;
                     if (secondaryControl == null || secondaryControl.CurrentEnumDataValue == null || secondaryControl.CurrentEnumDataValue.Value == null)
                         return;
 
@@ -81,7 +81,7 @@ namespace SOLRELIO.DTM5700BL
                     break;
                 case "TertiaryMAOSource":
                     IControl Tertiary = _DeviceWidget.GetControl("TertiaryMAODirection");
-                    EnumDataItem TertiaryControl = item as EnumDataItem;
+                    EnumDataItem TertiaryControl = item;
                     if (TertiaryControl == null || TertiaryControl.CurrentEnumDataValue == null || TertiaryControl.CurrentEnumDataValue.Value == null)
                         return;
 
