@@ -83,30 +83,30 @@ namespace SOLRELIO.DTM5700BL
                 HandleFaultAction(item as Data.EnumDataItem);
             }
 
-            Data.DataItem item1 = _DeviceWidget.GetItem("SecondaryOutputFaultCode");
-            if (item1 != null)
+            Data.DataItem secondaryItem = _DeviceWidget.GetItem("SecondaryOutputFaultCode");
+            if (secondaryItem != null)
             {
-                HandleFaultAction(item1 as Data.EnumDataItem);
+                HandleFaultAction(secondaryItem as Data.EnumDataItem);
             }
-            Data.DataItem item2 = _DeviceWidget.GetItem("TertiaryMAOFaultIndication");
-            if (item2 != null)
+            Data.DataItem tertiaryItem = _DeviceWidget.GetItem("TertiaryMAOFaultIndication");
+            if (tertiaryItem != null)
             {
-                HandleFaultAction(item2 as Data.EnumDataItem);
+                HandleFaultAction(tertiaryItem as Data.EnumDataItem);
             }
             Data.DataItem fo2item = _DeviceWidget.GetItem("FO2FaultIndication");
             if (fo2item != null)
             {
                 HandleFaultAction(fo2item as Data.EnumDataItem);
             }
-            Data.DataItem item4 = _DeviceWidget.GetItem("FrequencyOutputFaultCode");
-            if (item4 != null)
+            Data.DataItem frequencyOutputItem = _DeviceWidget.GetItem("FrequencyOutputFaultCode");
+            if (frequencyOutputItem != null)
             {
-                HandleFaultAction(item4 as Data.EnumDataItem);
+                HandleFaultAction(frequencyOutputItem as Data.EnumDataItem);
             }
-            Data.DataItem item5 = _DeviceWidget.GetItem("FO2FaultIndication_Dummy");
-            if (item5 != null)
+            Data.DataItem fo2DummyItem = _DeviceWidget.GetItem("FO2FaultIndication_Dummy");
+            if (fo2DummyItem != null)
             {
-                HandleFaultAction(item5 as Data.EnumDataItem);
+                HandleFaultAction(fo2DummyItem as Data.EnumDataItem);
             }
         }
 
@@ -135,15 +135,15 @@ namespace SOLRELIO.DTM5700BL
                     {
                         UI.IControl primryFaultsettingsControl = _DeviceWidget.GetControl("PrimaryMaOutputFaultSetting");
                         
-                        Data.EnumDataItem evType = item;
+                        Data.EnumDataItem faultItem = item;
                         
                         // A missing control or an unset enum value leaves the control state
                         // unchanged.
-                        if (primryFaultsettingsControl != null && evType != null && evType.CurrentEnumDataValue != null && evType.CurrentEnumDataValue.Value != null)
+                        if (primryFaultsettingsControl != null && faultItem != null && faultItem.CurrentEnumDataValue != null && faultItem.CurrentEnumDataValue.Value != null)
                         {
                             // The enum value is converted to a 16-bit integer, so a value outside
                             // the Int16 range throws here instead of reaching the switch.
-                            int eventType = Convert.ToInt16(evType.CurrentEnumDataValue.Value);
+                            int eventType = Convert.ToInt16(faultItem.CurrentEnumDataValue.Value);
                             // The mA outputs use the rule where 0, 1 and 239 enable the setting.
                             EnableDisableControl(eventType, primryFaultsettingsControl);
                         }
@@ -153,11 +153,11 @@ namespace SOLRELIO.DTM5700BL
                     {
                         UI.IControl secFaultsettingsControl = _DeviceWidget.GetControl("SecondaryMaOutputFaultSetting");
                         
-                        Data.EnumDataItem evType1 = item;
+                        Data.EnumDataItem faultItem = item;
                         
-                        if (secFaultsettingsControl != null && evType1 != null && evType1.CurrentEnumDataValue != null && evType1.CurrentEnumDataValue.Value != null)
+                        if (secFaultsettingsControl != null && faultItem != null && faultItem.CurrentEnumDataValue != null && faultItem.CurrentEnumDataValue.Value != null)
                         {
-                            int eventType = Convert.ToInt16(evType1.CurrentEnumDataValue.Value);
+                            int eventType = Convert.ToInt16(faultItem.CurrentEnumDataValue.Value);
                             EnableDisableControl(eventType, secFaultsettingsControl);
                         }
                     }
@@ -167,11 +167,11 @@ namespace SOLRELIO.DTM5700BL
                     {
                         UI.IControl terFaultsettingsControl = _DeviceWidget.GetControl("TertiaryMAOFaultSetting");
                         
-                        Data.EnumDataItem evType2 = item;
+                        Data.EnumDataItem faultItem = item;
                         
-                        if (terFaultsettingsControl != null && evType2 != null && evType2.CurrentEnumDataValue != null && evType2.CurrentEnumDataValue.Value != null)
+                        if (terFaultsettingsControl != null && faultItem != null && faultItem.CurrentEnumDataValue != null && faultItem.CurrentEnumDataValue.Value != null)
                         {
-                            int eventType = Convert.ToInt16(evType2.CurrentEnumDataValue.Value);
+                            int eventType = Convert.ToInt16(faultItem.CurrentEnumDataValue.Value);
                             EnableDisableControl(eventType, terFaultsettingsControl);
                         }
                     }
@@ -180,11 +180,11 @@ namespace SOLRELIO.DTM5700BL
                     {
                         UI.IControl terFaultsettingsControl = _DeviceWidget.GetControl("FO2FaultSetting");
                         
-                        Data.EnumDataItem evType2 = item;
+                        Data.EnumDataItem faultItem = item;
                         
-                        if (terFaultsettingsControl != null && evType2 != null && evType2.CurrentEnumDataValue != null && evType2.CurrentEnumDataValue.Value != null)
+                        if (terFaultsettingsControl != null && faultItem != null && faultItem.CurrentEnumDataValue != null && faultItem.CurrentEnumDataValue.Value != null)
                         {
-                            int eventType = Convert.ToInt16(evType2.CurrentEnumDataValue.Value);
+                            int eventType = Convert.ToInt16(faultItem.CurrentEnumDataValue.Value);
                             // FO2 uses the frequency output rule, where 1 disables the setting.
                             EnableDisableFOControl(eventType, terFaultsettingsControl);
                         }
@@ -194,11 +194,11 @@ namespace SOLRELIO.DTM5700BL
                     {
                         UI.IControl faultsettingsControl = _DeviceWidget.GetControl("FrequencyOutputFault");
                         
-                        Data.EnumDataItem evType2 = item;
+                        Data.EnumDataItem faultItem = item;
                         
-                        if (faultsettingsControl != null && evType2 != null && evType2.CurrentEnumDataValue != null && evType2.CurrentEnumDataValue.Value != null)
+                        if (faultsettingsControl != null && faultItem != null && faultItem.CurrentEnumDataValue != null && faultItem.CurrentEnumDataValue.Value != null)
                         {
-                            int eventType = Convert.ToInt16(evType2.CurrentEnumDataValue.Value);
+                            int eventType = Convert.ToInt16(faultItem.CurrentEnumDataValue.Value);
                             EnableDisableFOControl(eventType, faultsettingsControl);
                         }
                     }
@@ -206,18 +206,18 @@ namespace SOLRELIO.DTM5700BL
                 // No braces here, so the local names in this case share the switch scope with the
                 // other cases.
                 case "FO2FaultIndication_Dummy":
-                    UI.IControl _dummy = _DeviceWidget.GetControl("FO2FaultSetting_Dummy");
-                    if (_dummy != null)
+                    UI.IControl fo2DummyControl = _DeviceWidget.GetControl("FO2FaultSetting_Dummy");
+                    if (fo2DummyControl != null)
                     {
 
-                        Data.EnumDataItem evType2 = item;
+                        Data.EnumDataItem faultItem = item;
 
                         // Unlike the other cases, the control is checked before the item, with the
                         // same result.
-                        if (evType2 != null && evType2.CurrentEnumDataValue != null && evType2.CurrentEnumDataValue.Value != null)
+                        if (faultItem != null && faultItem.CurrentEnumDataValue != null && faultItem.CurrentEnumDataValue.Value != null)
                         {
-                            int eventType = Convert.ToInt16(evType2.CurrentEnumDataValue.Value);
-                            EnableDisableFOControl(eventType, _dummy);
+                            int eventType = Convert.ToInt16(faultItem.CurrentEnumDataValue.Value);
+                            EnableDisableFOControl(eventType, fo2DummyControl);
                         }
                     }
                     break;
