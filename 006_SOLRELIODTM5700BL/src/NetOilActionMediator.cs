@@ -51,14 +51,14 @@ namespace SOLRELIO.DTM5700BL
             // parse as a ushort is logged.
             if (eventArgs.Response.ResultCollection.Contains("OutputType") && eventArgs.Response.ResultCollection["OutputType"].Value != null)
             {
-                ushort val;
-                if (ushort.TryParse(eventArgs.Response.ResultCollection["OutputType"].Value.ToString(), out val))
+                ushort outputType;
+                if (ushort.TryParse(eventArgs.Response.ResultCollection["OutputType"].Value.ToString(), out outputType))
                 {
                     EnumDataItem action = _DeviceWidget.GetItem("pvr_action") as EnumDataItem;
                     if (action != null)
                     {
                         //if  SS output Type =>  2nd action(GOOD)
-                        if (val == 2)
+                        if (outputType == 2)
                         {
                             EnumerationDefinition enumItem = _DeviceWidget.Device.FDADeviceConfiguration.GetEnumeration("NetActionEnumeration1");
                             if (enumItem != null)
