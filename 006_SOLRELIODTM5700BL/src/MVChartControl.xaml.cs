@@ -204,9 +204,9 @@ namespace SOLRELIO.DTM5700BL
             xyChart.setClipping(3);
 
            
-            LegendBox l = xyChart.addLegend(55, 5, false, "Arial Bold", 8);
-            l.setBackground(ChartDirector.Chart.Transparent);
-            l.setRoundedCorners();
+            LegendBox legend = xyChart.addLegend(55, 5, false, "Arial Bold", 8);
+            legend.setBackground(ChartDirector.Chart.Transparent);
+            legend.setRoundedCorners();
 
             LineLayer layer1 = xyChart.addLineLayer2();
             layer1.setLineWidth(2);
