@@ -83,11 +83,11 @@ namespace SOLRELIO.DTM5700BL
             if (control != null)
             {
                 control.Visible = false;
-                IControl controller = Controller.GetControl("ZeroVerification");
+                IControl zeroVerificationControl = Controller.GetControl("ZeroVerification");
 
-                if (controller != null)
+                if (zeroVerificationControl != null)
                 {
-                    controller.Visible = true;
+                    zeroVerificationControl.Visible = true;
                 }
                 else
                 {
