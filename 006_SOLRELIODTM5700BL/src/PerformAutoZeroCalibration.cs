@@ -52,8 +52,8 @@ namespace SOLRELIO.DTM5700BL
                 // After User Dialog Box is closed, set focus on DTM5700DTM
                 if (Controller.ParentWindow != null)
                 {
-                    IntPtr ParentWindow = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
-                    DTMPopupWindow.SetForegroundWindow(ParentWindow);
+                    IntPtr windowHandle = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
+                    DTMPopupWindow.SetForegroundWindow(windowHandle);
                 }
                 Wizard.SetButtonState(MethodPageButtonState.DisablePreviousAndNext);
             }
@@ -100,8 +100,8 @@ namespace SOLRELIO.DTM5700BL
                                     //After User Dialog Box is closed, set focus on DTM5700DTM
                                     if (Controller.ParentWindow != null)
                                     {
-                                        IntPtr ParentWindow = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
-                                        DTMPopupWindow.SetForegroundWindow(ParentWindow);
+                                        IntPtr windowHandle = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
+                                        DTMPopupWindow.SetForegroundWindow(windowHandle);
                                     }
                                 }
                                 // IsMethodAborted is cleared and the path is replaced with
@@ -147,8 +147,8 @@ namespace SOLRELIO.DTM5700BL
                                                 //After User Dialog Box is closed, set focus on DTM5700DTM
                                                 if (Controller.ParentWindow != null)
                                                 {
-                                                    IntPtr ParentWindow = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
-                                                    DTMPopupWindow.SetForegroundWindow(ParentWindow);
+                                                    IntPtr windowHandle = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
+                                                    DTMPopupWindow.SetForegroundWindow(windowHandle);
                                                 }
                                             }
                                             Wizard.IsMethodAborted = false;
