@@ -282,13 +282,13 @@ namespace SOLRELIO.DTM5700BL
                                                             && readResponse.ResultCollection[unitDataItemDef.Name].Value !=
                                                             null)
                                                         {
-                                                            object gainIndex =
+                                                            object unitValue =
                                                                 readResponse.ResultCollection[unitDataItemDef.Name].Value;
 
-                                                            if (gainIndex != null)
+                                                            if (unitValue != null)
                                                             {
                                                                 (uiElement as DataControl).Controller
-                                                                    .SetValue(unitDataItemDef.Name, gainIndex);
+                                                                    .SetValue(unitDataItemDef.Name, unitValue);
                                                             }
                                                         }
                                                     });
@@ -297,55 +297,55 @@ namespace SOLRELIO.DTM5700BL
                                             break;
                                         case "SpecialViscosityUnitDataItem":
                                             {
-                                                WaveSelectDefinition WaveSelectDefinition1 = new WaveSelectDefinition();
-                                                WaveSelectDefinition1.Name = unitDataItemDef.Name;
+                                                WaveSelectDefinition unitSelectDefinition = new WaveSelectDefinition();
+                                                unitSelectDefinition.Name = unitDataItemDef.Name;
 
-                                                WaveSelectDefinition1.Label = dataItem.CurrentEnumDataValue.Text + " " +
+                                                unitSelectDefinition.Label = dataItem.CurrentEnumDataValue.Text + " " +
                                                                               Controller.ResourceProvider.GetString("Unit");
-                                                WaveSelectDefinition1.TypeOf = "LineSelect";
-                                                WaveSelectDefinition1.Description =
+                                                unitSelectDefinition.TypeOf = "LineSelect";
+                                                unitSelectDefinition.Description =
                                                     Controller.ResourceProvider.GetString(unitDataItemDef.Description);
 
                                                 if (Controller.Name == "ConfigIOMA1ScreenWidget" ||
                                                     Controller.Name == "ConfigIOMA2ScreenWidget" ||
                                                     Controller.Name == "ConfigIOFOScreenWidget")
                                                 {
-                                                    WaveSelectDefinition1.AutoWrite = true;
-                                                    WaveSelectDefinition1.Label = "SelectTheMeasurementUnit";
+                                                    unitSelectDefinition.AutoWrite = true;
+                                                    unitSelectDefinition.Label = "SelectTheMeasurementUnit";
                                                 }
 
                                                 _OldPV = dataItem._CurrentEnumDataValue.Name;
 
                                                 IControl control =
-                                                    Device.ControlFactory.CreateControl(Controller, null, WaveSelectDefinition1);
+                                                    Device.ControlFactory.CreateControl(Controller, null, unitSelectDefinition);
 
-                                                _ControlList[WaveSelectDefinition1.Name] = control;
+                                                _ControlList[unitSelectDefinition.Name] = control;
                                                 UnitAssignmentContainer.Content = control as UIElement;
                                             }
                                             break;
                                         default:
                                             {
-                                                WaveSelectDefinition WaveSelectDefinition1 = new WaveSelectDefinition();
-                                                WaveSelectDefinition1.Name = unitDataItemDef.Name;
+                                                WaveSelectDefinition unitSelectDefinition = new WaveSelectDefinition();
+                                                unitSelectDefinition.Name = unitDataItemDef.Name;
 
-                                                WaveSelectDefinition1.Label = dataItem.CurrentEnumDataValue.Text + " " +
+                                                unitSelectDefinition.Label = dataItem.CurrentEnumDataValue.Text + " " +
                                                                               Controller.ResourceProvider.GetString("Unit");
-                                                WaveSelectDefinition1.TypeOf = "LineSelect";
-                                                WaveSelectDefinition1.Description =
+                                                unitSelectDefinition.TypeOf = "LineSelect";
+                                                unitSelectDefinition.Description =
                                                     Controller.ResourceProvider.GetString(unitDataItemDef.Description);
 
                                                 if (Controller.Name == "ConfigIOMA1ScreenWidget" ||
                                                     Controller.Name == "ConfigIOMA2ScreenWidget" ||
                                                     Controller.Name == "ConfigIOFOScreenWidget")
                                                 {
-                                                    WaveSelectDefinition1.AutoWrite = true;
-                                                    WaveSelectDefinition1.Label = "SelectTheMeasurementUnit";
+                                                    unitSelectDefinition.AutoWrite = true;
+                                                    unitSelectDefinition.Label = "SelectTheMeasurementUnit";
                                                 }
 
                                                 _OldPV = dataItem._CurrentEnumDataValue.Name;
 
-                                                IControl uiElement = Device.ControlFactory.CreateControl(Controller, null, WaveSelectDefinition1);
-                                                _ControlList[WaveSelectDefinition1.Name] = uiElement;
+                                                IControl uiElement = Device.ControlFactory.CreateControl(Controller, null, unitSelectDefinition);
+                                                _ControlList[unitSelectDefinition.Name] = uiElement;
                                                 UnitAssignmentContainer.Content = uiElement as UIElement;
 
                                                 // If Total selected, disable unit selection control
@@ -360,41 +360,41 @@ namespace SOLRELIO.DTM5700BL
                                                 // makes the same DisableItem call, so adding a new
                                                 // locked unit only means adding its name to one of
                                                 // these lists.
-                                                if (WaveSelectDefinition1.Name == "DriveGainUnitCode" || WaveSelectDefinition1.Name == "InputVoltageUnitCode")
+                                                if (unitSelectDefinition.Name == "DriveGainUnitCode" || unitSelectDefinition.Name == "InputVoltageUnitCode")
                                                 {
                                                     Controller.DisableItem(unitDataItemDef.Name);
                                                 }
 
-                                                if (WaveSelectDefinition1.Name == "VolumeTotalUnitCode" ||
-                                                    WaveSelectDefinition1.Name == "VolumeInvUnitCode" ||
-                                                    WaveSelectDefinition1.Name == "APIVolTotalUnitCode" ||
-                                                    WaveSelectDefinition1.Name == "APIVolInvUnitCode" ||
-                                                    WaveSelectDefinition1.Name == "CMStdVolTotCodeUnitCode" ||
-                                                    WaveSelectDefinition1.Name == "CMStdVolInvCodeUnitCode")
+                                                if (unitSelectDefinition.Name == "VolumeTotalUnitCode" ||
+                                                    unitSelectDefinition.Name == "VolumeInvUnitCode" ||
+                                                    unitSelectDefinition.Name == "APIVolTotalUnitCode" ||
+                                                    unitSelectDefinition.Name == "APIVolInvUnitCode" ||
+                                                    unitSelectDefinition.Name == "CMStdVolTotCodeUnitCode" ||
+                                                    unitSelectDefinition.Name == "CMStdVolInvCodeUnitCode")
                                                 {
                                                     Controller.DisableItem(unitDataItemDef.Name);
                                                 }
 
-                                                if (WaveSelectDefinition1.Name == "CMNetMassTotalUnitsCode" ||
-                                                    WaveSelectDefinition1.Name == "CMNetMassInvUnitsCode")
+                                                if (unitSelectDefinition.Name == "CMNetMassTotalUnitsCode" ||
+                                                    unitSelectDefinition.Name == "CMNetMassInvUnitsCode")
                                                 {
                                                     Controller.DisableItem(unitDataItemDef.Name);
                                                 }
 
-                                                if (WaveSelectDefinition1.Name == "CMNetVolumeTotUnitsCode" ||
-                                                    WaveSelectDefinition1.Name == "CMNetVolumeInvUnitsCode")
+                                                if (unitSelectDefinition.Name == "CMNetVolumeTotUnitsCode" ||
+                                                    unitSelectDefinition.Name == "CMNetVolumeInvUnitsCode")
                                                 {
                                                     Controller.DisableItem(unitDataItemDef.Name);
                                                 }
 
-                                                if (WaveSelectDefinition1.Name == "GasStdVolTotUnitCode" ||
-                                                    WaveSelectDefinition1.Name == "GasStdVolInvUnitCode")
+                                                if (unitSelectDefinition.Name == "GasStdVolTotUnitCode" ||
+                                                    unitSelectDefinition.Name == "GasStdVolInvUnitCode")
                                                 {
                                                     Controller.DisableItem(unitDataItemDef.Name);
                                                 }
 
-                                                if (WaveSelectDefinition1.Name == "MassTotalUnitCode" ||
-                                                    WaveSelectDefinition1.Name == "MassInvUnitCode")
+                                                if (unitSelectDefinition.Name == "MassTotalUnitCode" ||
+                                                    unitSelectDefinition.Name == "MassInvUnitCode")
                                                 {
                                                     Controller.DisableItem(unitDataItemDef.Name);
                                                 }
