@@ -164,14 +164,14 @@ namespace SOLRELIO.DTM5700BL
 
             // Only a PVWaveTextDefinition carries the width; with any other definition the base
             // setup above is all that applies.
-            PVWaveTextDefinition ComboBoxDefinition = this.Definition as PVWaveTextDefinition;
+            PVWaveTextDefinition textDefinition = this.Definition as PVWaveTextDefinition;
 
-            if (ComboBoxDefinition == null)
+            if (textDefinition == null)
                 return;
 
             // -1 means no width is set, and the text box keeps its own sizing.
-            if (ComboBoxDefinition.Width != -1)
-                Text.Width = ComboBoxDefinition.Width;
+            if (textDefinition.Width != -1)
+                Text.Width = textDefinition.Width;
         }
 
         protected override void Dispose(bool disposable)
