@@ -88,13 +88,13 @@ namespace SOLRELIO.DTM5700BL
                                 // The unit name is looked up as a variable: a fixed unit is shown
                                 // straight from its resource label, while any other unit variable
                                 // must be read from the device with the PV.
-                                VariableDefinition vd = Device.GetVariableDefinition(_LabelDataItem.Definition.Unit);
-                                if (vd != null)
+                                VariableDefinition unitDefinition = Device.GetVariableDefinition(_LabelDataItem.Definition.Unit);
+                                if (unitDefinition != null)
                                 {
-                                    if (vd.TypeOf == "FixedUnitVariable")
+                                    if (unitDefinition.TypeOf == "FixedUnitVariable")
                                     {
                                         // we've got a fixed unit definition, so we can just append it to our text
-                                        UnitText = Device.ResourceProvider.GetString(vd.Label);
+                                        UnitText = Device.ResourceProvider.GetString(unitDefinition.Label);
                                     }
                                     else
                                     {
