@@ -102,10 +102,10 @@ namespace SOLRELIO.DTM5700BL
                 Device.WriteAsync(
                     new OperationContext { Priority = 1 },
                     pairs,
-                    writeCallback =>
+                    writeResponse =>
                     {
                         // A null callback result counts as failure.
-                        boolRes = writeCallback != null && !StatusCode.IsError(writeCallback.Status.Code);
+                        boolRes = writeResponse != null && !StatusCode.IsError(writeResponse.Status.Code);
                     });
             }
             return boolRes;
