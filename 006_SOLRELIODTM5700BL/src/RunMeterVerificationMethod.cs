@@ -372,12 +372,12 @@ namespace SOLRELIO.DTM5700BL
                         {
                             // The abort code is looked up in the device enumeration; when no label
                             // matches, the previous text stays unchanged.
-                            var reson = enumDefinition.GetItemMatchingValue(Convert.ToInt16(_Results["AbortCode"].Value));
+                            var reason = enumDefinition.GetItemMatchingValue(Convert.ToInt16(_Results["AbortCode"].Value));
 
-                            if (reson != null)
+                            if (reason != null)
                             {
-                                string ab = string.Format(Controller.Device.ResourceProvider.GetString("smart_meter_ver_aborted_label"), Controller.Device.ResourceProvider.GetString(reson.Label));
-                                _Statictxtblk.SetLabelText(ab);
+                                string abortedText = string.Format(Controller.Device.ResourceProvider.GetString("smart_meter_ver_aborted_label"), Controller.Device.ResourceProvider.GetString(reason.Label));
+                                _Statictxtblk.SetLabelText(abortedText);
                             }
                         }
                     }
