@@ -443,10 +443,10 @@ namespace SOLRELIO.DTM5700BL
                     // A nonzero abort code is looked up in ReasonForAbortEnumeration. If the code
                     // or the enumeration is not found, polling still stops but the label is left
                     // as it was.
-                    EnumerationDefinition scaleMethodEnumDef = Controller.Device.FDADeviceConfiguration.GetEnumeration("ReasonForAbortEnumeration");
-                    if(scaleMethodEnumDef != null)
+                    EnumerationDefinition abortReasonEnumDef = Controller.Device.FDADeviceConfiguration.GetEnumeration("ReasonForAbortEnumeration");
+                    if(abortReasonEnumDef != null)
                     {
-                        EnumItemDefinition enumKey = scaleMethodEnumDef.GetItemMatchingValue(Convert.ToInt16(_Results["AbortCode"].Value));
+                        EnumItemDefinition enumKey = abortReasonEnumDef.GetItemMatchingValue(Convert.ToInt16(_Results["AbortCode"].Value));
                         if (enumKey != null)
                         {
                             string text = string.Format(Controller.Device.ResourceProvider.GetString("smart_meter_ver_aborted_label"), Controller.Device.ResourceProvider.GetString(enumKey.Label));
