@@ -450,13 +450,13 @@ namespace SOLRELIO.DTM5700BL
                         _MVAtLastValueInProgressSubscription.Unsubscribe();
                         Controller.Device.RemoveSubscription(_MVAtLastValueInProgressSubscription);
                         Wizard.SetButtonState(MethodPageButtonState.Done);
-                        EnumerationDefinition enumItem = Controller.Device.FDADeviceConfiguration.GetEnumeration("ReasonForAbortEnumeration");
-                        if (enumItem != null)
+                        EnumerationDefinition abortReasonEnumDef = Controller.Device.FDADeviceConfiguration.GetEnumeration("ReasonForAbortEnumeration");
+                        if (abortReasonEnumDef != null)
                         {
-                            EnumItemDefinition abortCode = enumItem.GetItemMatchingValue(Convert.ToInt16(_Results["AbortCode"].Value));
-                            if (abortCode != null)
+                            EnumItemDefinition abortReason = abortReasonEnumDef.GetItemMatchingValue(Convert.ToInt16(_Results["AbortCode"].Value));
+                            if (abortReason != null)
                             {
-                                string text = string.Format(Controller.Device.ResourceProvider.GetString("smart_meter_ver_aborted_label"), Controller.Device.ResourceProvider.GetString(abortCode.Label));
+                                string text = string.Format(Controller.Device.ResourceProvider.GetString("smart_meter_ver_aborted_label"), Controller.Device.ResourceProvider.GetString(abortReason.Label));
                                 _Statictxtblk.SetLabelText(text);
                             }
                         }
