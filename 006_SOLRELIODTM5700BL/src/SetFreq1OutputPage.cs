@@ -76,10 +76,10 @@ namespace SOLRELIO.DTM5700BL
                         if ((writeCompleted != null) && (Controller != null) && (SOLRELIO.Common.StatusCode.IsGood(writeCompleted.Status)))
                         {
                             Controller.ClearAllHotItems();
-                            DataItem item3 = Controller.GetItem("SetFrequencyOutputScaling");
+                            DataItem scalingItem = Controller.GetItem("SetFrequencyOutputScaling");
                              // True means the scaling is kept and the safe method flow follows;
                              // false leads to the FO3 scaling method options.
-                             if ((item3 != null) && (Convert.ToBoolean(item3.Value)))
+                             if ((scalingItem != null) && (Convert.ToBoolean(scalingItem.Value)))
                             {
                                 Wizard.AddMethodPath("SafeMethodFlow");
                                 Controller.ClearAllHotItems();
@@ -116,8 +116,8 @@ namespace SOLRELIO.DTM5700BL
                 }
                 else
                 {
-                    DataItem item3 = Controller.GetItem("SetFrequencyOutputScaling");
-                    if ((item3 != null) && (Convert.ToBoolean(item3.Value)))
+                    DataItem scalingItem = Controller.GetItem("SetFrequencyOutputScaling");
+                    if ((scalingItem != null) && (Convert.ToBoolean(scalingItem.Value)))
                     {
                         Wizard.AddMethodPath("SafeMethodFlow");
                         Controller.ClearAllHotItems();
