@@ -155,10 +155,10 @@ namespace SOLRELIO.DTM5700BL
                 // The setup layout is hidden and the progress text shown; without the layout no
                 // timer starts, so the page never advances.
                 control.Visible = false;
-                var control1 = Controller.GetControl("ProgressText");
-                if (control1 != null)
+                var progressTextControl = Controller.GetControl("ProgressText");
+                if (progressTextControl != null)
                 {
-                    control1.Visible = true;
+                    progressTextControl.Visible = true;
                 }
             }
             else
