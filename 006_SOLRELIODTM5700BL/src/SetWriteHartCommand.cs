@@ -178,7 +178,7 @@ namespace SOLRELIO.DTM5700BL
                     }
                 }
                 {
-                    ItemValueResultCollection writeCollection = null;
+                    ItemValueResultCollection readValues = null;
                     DiagnosticInfoCollection readDiagnosticInfo = null;
                     StatusCode readStatus = StatusCode.Good;
 
@@ -193,7 +193,7 @@ namespace SOLRELIO.DTM5700BL
                             itemsToReadFromHart.Add(new Item(missingItemAlreadyRead));
                         }
 
-                        readStatus = _HartDataSource.Read(new OperationContext(), itemsToReadFromHart, out writeCollection, out readDiagnosticInfo);
+                        readStatus = _HartDataSource.Read(new OperationContext(), itemsToReadFromHart, out readValues, out readDiagnosticInfo);
                     }
 
                     // Request fields are filled, when the read (if one is needed) succeeds, in this
@@ -218,9 +218,9 @@ namespace SOLRELIO.DTM5700BL
                             {
                                 param.Value = itemsToWrite[itemCheck].Value;
                             }
-                            else if (writeCollection != null && writeCollection.Contains(itemCheck))
+                            else if (readValues != null && readValues.Contains(itemCheck))
                             {
-                                param.Value = writeCollection[itemCheck].Value;
+                                param.Value = readValues[itemCheck].Value;
                             }
                             else if (param.Value == null)
                             {
