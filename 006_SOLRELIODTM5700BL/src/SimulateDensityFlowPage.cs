@@ -65,10 +65,10 @@ namespace SOLRELIO.DTM5700BL
                 return;
             }
 
-            SOLRELIO.Data.DataItem mflowDataItem = Controller.GetItem("DensityWaveformCode");
+            SOLRELIO.Data.DataItem densityDataItem = Controller.GetItem("DensityWaveformCode");
             // On a missing item or value the method returns with the buttons as they are and
             // without invoking the callback.
-            if (mflowDataItem == null || mflowDataItem.UserValue == null)
+            if (densityDataItem == null || densityDataItem.UserValue == null)
             {
                 _Log.Error("SimulateDensityFlowPage :: OnNext : DataItem value is Null");
                 return;
@@ -78,22 +78,22 @@ namespace SOLRELIO.DTM5700BL
                 // Codes 1 to 3 choose a path, and codes 2 and 3 share the same path. Any other
                 // code adds no path. Convert.ToUInt16 throws on values it cannot convert or that
                 // fall outside 0 to 65535.
-                if (Convert.ToUInt16(mflowDataItem.UserValue) == 1)
+                if (Convert.ToUInt16(densityDataItem.UserValue) == 1)
                 {
                     Wizard.AddMethodPath("FixedValueFlow");
                 }
-                else if (Convert.ToUInt16(mflowDataItem.UserValue) == 2)
+                else if (Convert.ToUInt16(densityDataItem.UserValue) == 2)
                 {
                     Wizard.AddMethodPath("TriangularSineFlow");
                 }
-                else if (Convert.ToUInt16(mflowDataItem.UserValue) == 3)
+                else if (Convert.ToUInt16(densityDataItem.UserValue) == 3)
                 {
                     Wizard.AddMethodPath("TriangularSineFlow");
                 }
 
 
             SOLRELIO.Data.ItemValueCollection itemValues = new SOLRELIO.Data.ItemValueCollection();
-            itemValues.Add(new SOLRELIO.Data.ItemValue(mflowDataItem.Name, mflowDataItem.UserValue));
+            itemValues.Add(new SOLRELIO.Data.ItemValue(densityDataItem.Name, densityDataItem.UserValue));
 
             // A new OperationContext is used here, without the session ID that the read passes.
             Controller.AsyncIO.WriteAsync(new SOLRELIO.Common.OperationContext(), itemValues, delegate(SOLRELIO.Client.WriteResponse writeCompleted)
