@@ -40,12 +40,9 @@ namespace SOLRELIO.DTM5700BL
             {
                 _IsPVUnitUpdated = true;
                 // Each variable-code item labels two controls, the plain one and its "12" twin.
-                string[] controlNames1 = new string[] { "PrimaryMAOVariableCode", "PrimaryMAOVariableCode12" };
-                HandlePVUnit("PrimaryMAOVariableCode", controlNames1);
-                string[] controlNames2 = new string[] { "SecondaryVariableCodeHART", "SecondaryVariableCodeHART12" };
-                HandlePVUnit("SecondaryVariableCodeHART", controlNames2);
-                string[] controlNames3 = new string[] { "TertiaryMAOSource", "TertiaryMAOSource12" };
-                HandlePVUnit("TertiaryMAOSource", controlNames3);
+                HandlePVUnit("PrimaryMAOVariableCode", new string[] { "PrimaryMAOVariableCode", "PrimaryMAOVariableCode12" });
+                HandlePVUnit("SecondaryVariableCodeHART", new string[] { "SecondaryVariableCodeHART", "SecondaryVariableCodeHART12" });
+                HandlePVUnit("TertiaryMAOSource", new string[] { "TertiaryMAOSource", "TertiaryMAOSource12" });
             }
         }
 
