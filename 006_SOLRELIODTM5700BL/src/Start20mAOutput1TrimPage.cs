@@ -136,9 +136,9 @@ namespace SOLRELIO.DTM5700BL
             }
             else
             {
-                _TrimHelper.IsLoopCurrentEnabled(loopCallback =>
+                _TrimHelper.IsLoopCurrentEnabled(loopCurrentEnabled =>
                 {
-                    EnableLoopCurrentModeValue = Convert.ToBoolean(loopCallback);
+                    EnableLoopCurrentModeValue = Convert.ToBoolean(loopCurrentEnabled);
                     Trim20MA1(userOutputvalue, EnableLoopCurrentModeValue);
                 });
             }

@@ -119,9 +119,9 @@ namespace SOLRELIO.DTM5700BL
            }
            else
            {
-               _TrimHelper.IsLoopCurrentEnabled(loopCallback =>
+               _TrimHelper.IsLoopCurrentEnabled(loopCurrentEnabled =>
                {
-                   EnableLoopCurrentModeValue = Convert.ToBoolean(loopCallback);
+                   EnableLoopCurrentModeValue = Convert.ToBoolean(loopCurrentEnabled);
 
 
                    TrimMA1(measuredOutput, EnableLoopCurrentModeValue);
