@@ -154,17 +154,17 @@ namespace SOLRELIO.DTM5700BL
             else
             {
                 _Log.Debug("Start_4_MaTrim : TrimMAOPrimary_4mA WILL be written with value " + measuredOutput.ToString());
-                ItemValueCollection writeItemCollection1 = new ItemValueCollection();
+                ItemValueCollection writeItemCollection = new ItemValueCollection();
                 ItemValue measuredOutputItem = new ItemValue()
                 {
                     Name = "TrimMAOPrimary_4mA",
                     Value = measuredOutput
                 };
-                writeItemCollection1.Add(measuredOutputItem);
+                writeItemCollection.Add(measuredOutputItem);
 
                 OperationContext optionsContext = new OperationContext();
                 optionsContext.Priority = 0;
-                Controller.AsyncIO.WriteAsync(optionsContext, writeItemCollection1, delegate(WriteResponse writeTrimResponse)
+                Controller.AsyncIO.WriteAsync(optionsContext, writeItemCollection, delegate(WriteResponse writeTrimResponse)
                 {
                     if (Controller == null || Controller.Device == null) 
                     {
