@@ -59,10 +59,10 @@ namespace SOLRELIO.DTM5700BL
                 Device.WriteAsync(
                    new OperationContext() { Priority = OperationPriority.High },
                    requestObjects,
-                   writeCallback =>
+                   writeResponse =>
                    {
                        // Success requires a callback whose status code is not an error.
-                       result = writeCallback != null && !StatusCode.IsError(writeCallback.Status.Code);
+                       result = writeResponse != null && !StatusCode.IsError(writeResponse.Status.Code);
                    });
             }
             return result;
