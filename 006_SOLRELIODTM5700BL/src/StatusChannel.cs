@@ -90,17 +90,17 @@ namespace SOLRELIO.DTM5700BL
             {
               // Only the low 16 bits are kept. For example, Index 3 with a value of 0x000C gives
               // 0x0008, so a Bool item reads true and any other type gets the masked number 8.
-              int values1 = Convert.ToInt32(parameterValue);
-              values1 = 0xFFFF & values1;
+              int statusBits = Convert.ToInt32(parameterValue);
+              statusBits = 0xFFFF & statusBits;
               int bitValue = 1 << extendedReply.Index;
-              values1 = values1 & bitValue;
+              statusBits = statusBits & bitValue;
               if (extendedReply.DataType == "Bool")
               {
-                value.Value = values1 != 0 ? true : false;
+                value.Value = statusBits != 0 ? true : false;
               }
               else
               {
-                value.Value = values1;
+                value.Value = statusBits;
               }
             }
           }
@@ -195,11 +195,11 @@ namespace SOLRELIO.DTM5700BL
 
             if (parameterValue != null)
             {
-              int values1 = Convert.ToInt32(parameterValue);
-              values1 = 0xFFFF & values1;
+              int statusBits = Convert.ToInt32(parameterValue);
+              statusBits = 0xFFFF & statusBits;
               int bitValue = 1 << extendedReply.Index;
-              values1 = values1 & bitValue;
-              value.Value = values1 != 0 ? true : false;
+              statusBits = statusBits & bitValue;
+              value.Value = statusBits != 0 ? true : false;
             }
           }
         }
