@@ -47,8 +47,8 @@ namespace SOLRELIO.DTM5700BL
                 // Keeps the date part of the device value and replaces only its time of day with
                 // the picker's time, for example a device value on some day at 08:00 plus a picked
                 // 14:30 gives that same day at 14:30.
-                DateTime c = ((Convert.ToDateTime(DataItem.DeviceValue)).Date) + ((sender as TimePickerControl).SelectedTime);
-                DataItem.SetUserValue(c);
+                DateTime selectedDateTime = ((Convert.ToDateTime(DataItem.DeviceValue)).Date) + ((sender as TimePickerControl).SelectedTime);
+                DataItem.SetUserValue(selectedDateTime);
             }
         }
 
