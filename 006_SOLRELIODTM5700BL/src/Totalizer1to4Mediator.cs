@@ -198,20 +198,16 @@ namespace SOLRELIO.DTM5700BL
                         {
                             case "Totalizer1Devicelabel":
                                 // A result whose Value is null is skipped before this switch.
-                                string label = readResponse.ResultCollection[item].Value.ToString().Trim();
-                                SetDynamicLabel(label, "ConfigTotalizer1");
+                                SetDynamicLabel(readResponse.ResultCollection[item].Value.ToString().Trim(), "ConfigTotalizer1");
                                 break;
                             case "Totalizer2Devicelabel":
-                                string label1 = readResponse.ResultCollection[item].Value.ToString().Trim();
-                                SetDynamicLabel(label1, "ConfigTotalizer2");
+                                SetDynamicLabel(readResponse.ResultCollection[item].Value.ToString().Trim(), "ConfigTotalizer2");
                                 break;
                             case "Totalizer3Devicelabel":
-                                string label2 = readResponse.ResultCollection[item].Value.ToString().Trim();
-                                SetDynamicLabel(label2, "ConfigTotalizer3");
+                                SetDynamicLabel(readResponse.ResultCollection[item].Value.ToString().Trim(), "ConfigTotalizer3");
                                 break;
                             case "Totalizer4Devicelabel":
-                                string label3 = readResponse.ResultCollection[item].Value.ToString().Trim();
-                                SetDynamicLabel(label3, "ConfigTotalizer4");
+                                SetDynamicLabel(readResponse.ResultCollection[item].Value.ToString().Trim(), "ConfigTotalizer4");
                                 break;
                             default:
                                 break;

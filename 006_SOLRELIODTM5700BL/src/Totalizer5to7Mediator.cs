@@ -186,16 +186,13 @@ namespace SOLRELIO.DTM5700BL
                         {
                             case "Totalizer5Devicelabel":
                                 // A result whose Value is null is skipped before this switch.
-                                string label = readResponse.ResultCollection[item].Value.ToString().Trim();
-                                SetDynamicLabel(label, "ConfigTotalizer5");
+                                SetDynamicLabel(readResponse.ResultCollection[item].Value.ToString().Trim(), "ConfigTotalizer5");
                                 break;
                             case "Totalizer6Devicelabel":
-                                string label1 = readResponse.ResultCollection[item].Value.ToString().Trim();
-                                SetDynamicLabel(label1, "ConfigTotalizer6");
+                                SetDynamicLabel(readResponse.ResultCollection[item].Value.ToString().Trim(), "ConfigTotalizer6");
                                 break;
                             case "Totalizer7Devicelabel":
-                                string label2 = readResponse.ResultCollection[item].Value.ToString().Trim();
-                                SetDynamicLabel(label2, "ConfigTotalizer7");
+                                SetDynamicLabel(readResponse.ResultCollection[item].Value.ToString().Trim(), "ConfigTotalizer7");
                                 break;
                             default:
                                 break;

@@ -73,16 +73,13 @@ namespace SOLRELIO.DTM5700BL
                                     case "Totalizer5Devicelabel":
                                         // The value is trimmed because device strings can carry
                                         // padding; a null Value here would throw.
-                                        string str5 = readResponse.ResultCollection[item].Value.ToString().Trim();
-                                        SetDynamicLabel(str5, "ConfigTotalizer5");
+                                        SetDynamicLabel(readResponse.ResultCollection[item].Value.ToString().Trim(), "ConfigTotalizer5");
                                         break;
                                     case "Totalizer6Devicelabel":
-                                        string str6 = readResponse.ResultCollection[item].Value.ToString().Trim();
-                                        SetDynamicLabel(str6, "ConfigTotalizer6");
+                                        SetDynamicLabel(readResponse.ResultCollection[item].Value.ToString().Trim(), "ConfigTotalizer6");
                                         break;
                                     case "Totalizer7Devicelabel":
-                                        string str7 = readResponse.ResultCollection[item].Value.ToString().Trim();
-                                        SetDynamicLabel(str7, "ConfigTotalizer7");
+                                        SetDynamicLabel(readResponse.ResultCollection[item].Value.ToString().Trim(), "ConfigTotalizer7");
                                         break;
                                 }
                             }
@@ -135,16 +132,13 @@ namespace SOLRELIO.DTM5700BL
                                 switch (item)
                                 {
                                     case "Totalizer5Devicelabel":
-                                        string str5 = readResponse.ResultCollection[item].Value.ToString().Trim();
-                                        SetDynamicLabel(str5, "ConfigTotalizer5");
+                                        SetDynamicLabel(readResponse.ResultCollection[item].Value.ToString().Trim(), "ConfigTotalizer5");
                                         break;
                                     case "Totalizer6Devicelabel":
-                                        string str6 = readResponse.ResultCollection[item].Value.ToString().Trim();
-                                        SetDynamicLabel(str6, "ConfigTotalizer6");
+                                        SetDynamicLabel(readResponse.ResultCollection[item].Value.ToString().Trim(), "ConfigTotalizer6");
                                         break;
                                     case "Totalizer7Devicelabel":
-                                        string str7 = readResponse.ResultCollection[item].Value.ToString().Trim();
-                                        SetDynamicLabel(str7, "ConfigTotalizer7");
+                                        SetDynamicLabel(readResponse.ResultCollection[item].Value.ToString().Trim(), "ConfigTotalizer7");
                                         break;
                                 }
                             }
