@@ -152,22 +152,22 @@ namespace SOLRELIO.DTM5700BL
         /// </summary>
         private void LoadControl(TotalizerAssignmentDefinition definition, EnumDataItem DataItem)
         {
-            WaveTextDefinition definition_ = new WaveTextDefinition();
-            definition_.Name = DataItem.CurrentEnumDataValue.EnumItemDefinition.AlternateName;
-            definition_.Label = this.Definition.Label;
-            definition_.Description = this.Definition.Description;
-            definition_.TypeOf = "WaveTextControl";
-            definition_.Width = Definition.Width;
-            definition_.ShowUnit = Definition.ShowUnit;
-            definition_.Enabled = Definition.Enabled;
+            WaveTextDefinition textDefinition = new WaveTextDefinition();
+            textDefinition.Name = DataItem.CurrentEnumDataValue.EnumItemDefinition.AlternateName;
+            textDefinition.Label = this.Definition.Label;
+            textDefinition.Description = this.Definition.Description;
+            textDefinition.TypeOf = "WaveTextControl";
+            textDefinition.Width = Definition.Width;
+            textDefinition.ShowUnit = Definition.ShowUnit;
+            textDefinition.Enabled = Definition.Enabled;
             if (!string.IsNullOrEmpty(Definition.TextAlignment))
             {
-                definition_.TextAlignment = Definition.TextAlignment;
+                textDefinition.TextAlignment = Definition.TextAlignment;
             }
             // The value is recorded before the content is replaced. The change handler compares
             // against it to skip notifications that carry the value already shown.
             currentvalue = DataItem.Value;
-            TotalizerAssignmentContainer.Content = this.Device.ControlFactory.CreateControl(this.Controller, null, definition_) as UIElement;
+            TotalizerAssignmentContainer.Content = this.Device.ControlFactory.CreateControl(this.Controller, null, textDefinition) as UIElement;
             if (this.TotalizerAssignmentContainer != null && this.TotalizerAssignmentContainer.Content != null)
             {
                 TextControl _textControl = this.TotalizerAssignmentContainer.Content as TextControl;
