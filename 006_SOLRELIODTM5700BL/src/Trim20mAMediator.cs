@@ -41,7 +41,7 @@ namespace SOLRELIO.DTM5700BL
                 object userValue = eventArgs.Item.UserValue;
                 if (userValue != null)
                 {
-                    DataItem item = _DeviceWidget.GetItem("mASetOutputTo2") as DataItem;
+                    DataItem item = _DeviceWidget.GetItem("mASetOutputTo2");
                     // Unlike the 4 mA check, only a missing item stops here; a null current value
                     // still goes on to validation.
                     if (item == null )

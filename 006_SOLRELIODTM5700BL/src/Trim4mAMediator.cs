@@ -44,7 +44,7 @@ namespace SOLRELIO.DTM5700BL
                 {
                     // Checks the widget's own copy of the item; if that item or its current value
                     // is missing, the entry is left unvalidated.
-                    DataItem item = _DeviceWidget.GetItem("mASetOutputTo1") as DataItem;
+                    DataItem item = _DeviceWidget.GetItem("mASetOutputTo1");
                     if (item == null || item.Value == null)
                     {
                         _Log.Error("Trim4mAMediator :: UserValueChanged : mASetOutputTo1 value is NULL");
