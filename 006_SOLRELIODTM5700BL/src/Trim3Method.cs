@@ -30,7 +30,7 @@ namespace SOLRELIO.DTM5700BL
             _TrimHelper = new TrimHelper(Controller, _Log);
             // The output is fixed at 4 mA before the technician measures it. The empty callback
             // means the page does not wait for the device to confirm.
-            _TrimHelper.FixUnfixTertiaryMA(4f, (bool callback) => { return; });
+            _TrimHelper.FixUnfixTertiaryMA(4f, (bool fixResult) => { return; });
             // The entry field is preloaded with the nominal 4 mA value.
             Controller.SetValue("mASetOutputTo1", 4.0);
         }
@@ -41,7 +41,7 @@ namespace SOLRELIO.DTM5700BL
             // On return, only Previous is enabled, unlike Enter. The output is fixed at 4 mA again
             // because a later page may have moved it.
             Wizard.SetButtonState(MethodPageButtonState.EnabledPrevious);
-            _TrimHelper.FixUnfixTertiaryMA(4.0f, (bool callback) => { return; });
+            _TrimHelper.FixUnfixTertiaryMA(4.0f, (bool fixResult) => { return; });
         }
 
         public override void OnNext(LoadNextCallback callback)
