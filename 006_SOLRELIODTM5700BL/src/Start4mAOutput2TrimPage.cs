@@ -40,7 +40,7 @@ namespace SOLRELIO.DTM5700BL
             _TrimHelper = new TrimHelper(Controller, _Log);
             // The fix is requested before the field is seeded with 4, and neither waits for the
             // device.
-            _TrimHelper.FixUnfixSecondaryMA(4f, callback => { });
+            _TrimHelper.FixUnfixSecondaryMA(4f, fixResult => { });
             Controller.SetValue("mASetOutputTo1", 4d);
         }
 
@@ -49,7 +49,7 @@ namespace SOLRELIO.DTM5700BL
             base.ReEnter();
             // On re-entry Next is enabled at once, whereas Enter leaves all buttons off.
             Wizard.SetButtonState(MethodPageButtonState.Next);
-            _TrimHelper.FixUnfixSecondaryMA(4f, (callback) => { });
+            _TrimHelper.FixUnfixSecondaryMA(4f, (fixResult) => { });
             
         }
 
