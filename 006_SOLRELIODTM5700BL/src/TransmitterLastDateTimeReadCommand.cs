@@ -120,8 +120,7 @@ namespace SOLRELIO.DTM5700BL
                         // Clock counts are in 1/32000 of a second, so 3,200,000 counts become 100
                         // seconds after midnight of the recorded day.
                         last_timecode = last_timecode / 32000;
-                        DateTime dt1 = (new DateTime(yearcode, monthcode, daycode)).AddSeconds(last_timecode); //(1--->32000)/(32000)
-                        valueResult.Value = dt1;
+                        valueResult.Value = (new DateTime(yearcode, monthcode, daycode)).AddSeconds(last_timecode); //(1--->32000)/(32000)
                     }
                 }
                 catch (Exception)
