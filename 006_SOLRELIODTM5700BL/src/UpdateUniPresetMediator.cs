@@ -39,17 +39,17 @@ namespace SOLRELIO.DTM5700BL
             }
 
             EnumDataItem eData = _DeviceWidget.GetItem("PercentTarget") as EnumDataItem;
-            IControl control1 = _DeviceWidget.GetControl("PreWarn4");
-            IControl control2 = _DeviceWidget.GetControl("PreWarn5");
-            IControl control3 = _DeviceWidget.GetControl("PreWarn6");
-            if (control1 == null || control2 == null || control3 == null || eData == null)
+            IControl preWarningRange4 = _DeviceWidget.GetControl("PreWarn4");
+            IControl preWarningRange5 = _DeviceWidget.GetControl("PreWarn5");
+            IControl preWarningRange6 = _DeviceWidget.GetControl("PreWarn6");
+            if (preWarningRange4 == null || preWarningRange5 == null || preWarningRange6 == null || eData == null)
             {
                 _Log.Error("MAOutputMediators :: UpdateUnits :Control is Null");
                 return;
             }
-            SetUnitDataItemForItem(control1);
-            SetUnitDataItemForItem(control2);
-            SetUnitDataItemForItem(control3);
+            SetUnitDataItemForItem(preWarningRange4);
+            SetUnitDataItemForItem(preWarningRange5);
+            SetUnitDataItemForItem(preWarningRange6);
         }
         private void SetUnitDataItemForItem(IControl control)
         {
