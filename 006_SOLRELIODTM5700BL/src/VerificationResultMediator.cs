@@ -194,7 +194,7 @@ namespace SOLRELIO.DTM5700BL
         {
             // The setpoint is read only when the screen item exists. The cast throws if the item
             // exists but is not a DataItem.
-            DataItem item = (DataItem)_DeviceWidget.GetItem("StiffnessLimitSetpoint_Screen");
+            DataItem item = _DeviceWidget.GetItem("StiffnessLimitSetpoint_Screen");
 
             if (item != null)
             {
