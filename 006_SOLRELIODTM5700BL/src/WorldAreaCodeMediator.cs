@@ -50,20 +50,20 @@ namespace SOLRELIO.DTM5700BL
             if ((eventArgs.Response.ResultCollection.Contains("WorldAreaCode") && eventArgs.Response.ResultCollection["WorldAreaCode"].Value != null)
                 && (eventArgs.Response.ResultCollection.Contains("printer_type") && eventArgs.Response.ResultCollection["printer_type"].Value != null))
             {
-                ushort inVal;
-                bool isSucceeded = ushort.TryParse(eventArgs.Response.ResultCollection["WorldAreaCode"].Value.ToString(), out inVal);
-                ushort outVal;
-                bool isSucceeded1 = ushort.TryParse(eventArgs.Response.ResultCollection["printer_type"].Value.ToString(), out outVal);
+                ushort worldAreaCode;
+                bool isWorldAreaCodeParsed = ushort.TryParse(eventArgs.Response.ResultCollection["WorldAreaCode"].Value.ToString(), out worldAreaCode);
+                ushort printerType;
+                bool isPrinterTypeParsed = ushort.TryParse(eventArgs.Response.ResultCollection["printer_type"].Value.ToString(), out printerType);
                 // The list is changed only when both values parse as ushort; any parse failure is
                 // logged.
-                if (isSucceeded && isSucceeded1 )
+                if (isWorldAreaCodeParsed && isPrinterTypeParsed )
                 {
                     EnumDataItem action = _DeviceWidget.GetItem("DiscreteInputActionCode") as EnumDataItem;
                     // Printer type 6 keeps the existing action list unchanged.
-                    if (action != null && outVal != 6)
+                    if (action != null && printerType != 6)
                     {
                         //if country code = ROW =>  RESET
-                        if (inVal == 1)
+                        if (worldAreaCode == 1)
                         {
                             // World area code 1 selects the print action list.
                             EnumerationDefinition enumItem = _DeviceWidget.Device.FDADeviceConfiguration.GetEnumeration("DiscreteInputActionCodeEnumerationPrint");
@@ -85,7 +85,7 @@ namespace SOLRELIO.DTM5700BL
                             }
                         }
                         //if country code = NA =>  Reset;Reprint Last Ticket;Print Last Custody Transfer Ticket
-                        else if (inVal == 0)
+                        else if (worldAreaCode == 0)
                         {
                             // World area code 0 selects the list with ticket actions; any other
                             // code keeps the existing list.
