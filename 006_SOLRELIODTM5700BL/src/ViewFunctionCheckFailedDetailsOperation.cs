@@ -45,10 +45,10 @@ namespace SOLRELIO.DTM5700BL
 
             if (itemValues != null && itemValues.Count > 0)
             {
-                int AValue;
-                // A failed parse leaves AValue at 0. The code is then read as 0 and matches only a
+                int abortCode;
+                // A failed parse leaves abortCode at 0. The code is then read as 0 and matches only a
                 // group whose key ends in "0", such as "FunctionCheckFailedz0".
-                Int32.TryParse(itemValues["AbortCode"].Value.ToString(), out AValue);
+                Int32.TryParse(itemValues["AbortCode"].Value.ToString(), out abortCode);
 
                 var alertDetailsSection = ((SOLRELIO.Configuration.Configuration)Device.DeviceConfiguration).GetSection("dtmAlertSection") as Section;
                 // Without a "dtmAlertSection" no screen opens, but the method still reactivates
@@ -61,7 +61,7 @@ namespace SOLRELIO.DTM5700BL
                         // code, e.g. Name "FunctionCheckFailedc" with code 5 gives
                         // "FunctionCheckFailedc5". Every group whose key matches launches its own
                         // screen.
-                        switch (name + AValue)
+                        switch (name + abortCode)
                         {
                             case "FunctionCheckFaileda1":
                                 Device.LaunchUseCase("AlertConditionFunctionCheckFailedWidgeta", PopupType.LoadingScreen);
