@@ -115,7 +115,7 @@ namespace SOLRELIO.DTM5700BL
             TimeSpan partTimeTest = new DateTime(1900, 1, 1, time_hour, time_minutes, time_seconds).TimeOfDay;
             // Seconds since midnight times 32000, e.g. 12:00:00 gives 43200 * 32000 =
             // 1,382,400,000; the largest, 23:59:59, gives 2,764,768,000, which still fits a uint.
-            uint partTime = Convert.ToUInt32(Convert.ToDouble(partTimeTest.TotalSeconds) * 32000.0);               
+            uint partTime = Convert.ToUInt32(partTimeTest.TotalSeconds * 32000.0);               
 
             //Build set of parameters to send to the meter.
             _Request.Parameters    = new HartParameterCollection();
