@@ -52,11 +52,11 @@ namespace SOLRELIO.DTM5700BL
                 // Slot index of the newest run. Its run number is read synchronously so the
                 // starting row is known before any data callbacks are handled.
                 LastRunNumberIndex = Convert.ToInt32(responses["LastMVRunIndexNumber"].Value);
-                DiagnosticInfoCollection d = null;
+                DiagnosticInfoCollection diagnostics = null;
                 ItemCollection items =new ItemCollection();
                 string ItemStr = "FCFVDatalog_RunNumber_Bit" + LastRunNumberIndex;
                 items.Add(new Item { Name = ItemStr });
-                ItemValueResultCollection icol = base.Device.ReadSync(new OperationContext { Priority = OperationPriority.High }, items, out d);
+                ItemValueResultCollection icol = base.Device.ReadSync(new OperationContext { Priority = OperationPriority.High }, items, out diagnostics);
 
                 if (icol != null && icol.Contains(ItemStr))
                 {
@@ -114,10 +114,10 @@ namespace SOLRELIO.DTM5700BL
                 // whatever the row held before.
                 bool isAbortDataDatalog = false;
 
-                var AbortItem1 = _DeviceWidget.GetItem("FCFVDatalog_AbortCode_BitX" + currentIndex.ToString());
-                if (AbortItem1 != null && AbortItem1.Value != null)
+                var abortCodeItem = _DeviceWidget.GetItem("FCFVDatalog_AbortCode_BitX" + currentIndex.ToString());
+                if (abortCodeItem != null && abortCodeItem.Value != null)
                 {
-                    if (Convert.ToInt16(AbortItem1.Value) == 0)
+                    if (Convert.ToInt16(abortCodeItem.Value) == 0)
                     {
                         isAbortDataDatalog = false;
                     }
