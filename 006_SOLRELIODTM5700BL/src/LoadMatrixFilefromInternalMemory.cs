@@ -79,10 +79,10 @@ namespace SOLRELIO.DTM5700BL
                                     if (StatusCode.IsGood(writeResponse.Status))
                                     {
 
-                                        ItemValueCollection itemValueCollection1 = new ItemValueCollection();
-                                        itemValueCollection1.Add(new ItemValue("DiagnosticCode", 13));
+                                        ItemValueCollection diagnosticCodeItems = new ItemValueCollection();
+                                        diagnosticCodeItems.Add(new ItemValue("DiagnosticCode", 13));
 
-                                        Controller.AsyncIO.WriteAsync(new OperationContext { Priority = 1 }, itemValueCollection1, (writeResponseDiagnostic) =>
+                                        Controller.AsyncIO.WriteAsync(new OperationContext { Priority = 1 }, diagnosticCodeItems, (writeResponseDiagnostic) =>
                                         {
                                             //If the control/controller/devicewidget for the write operation is not established/null, then It returns
                                             if (Controller == null || Controller.Device == null || Wizard == null || writeResponseDiagnostic == null)
