@@ -70,7 +70,7 @@ namespace SOLRELIO.DTMOrion
                 DiagnosticInfoCollection info = null;
                 // The write runs at high priority so it is handled before the normal-priority read
                 // queued below.
-                Device.Write(new OperationContext { Priority = (int)OperationPriority.High }, valueCol, out result, out info);
+                Device.Write(new OperationContext { Priority = OperationPriority.High }, valueCol, out result, out info);
             }
 
             ItemCollection itemCol = new ItemCollection();
@@ -80,7 +80,7 @@ namespace SOLRELIO.DTMOrion
             ItemValueResultCollection readResults = new ItemValueResultCollection();
             IAsyncIO asyncReader = Controller.AsyncIO;
 
-            asyncReader.ReadAsync(new OperationContext { Priority = (int)OperationPriority.Normal }, itemCol,
+            asyncReader.ReadAsync(new OperationContext { Priority = OperationPriority.Normal }, itemCol,
                 (SOLRELIO.Client.ReadResponse readResponse) =>
                 {
                     // The callback can run after the page has gone, so the controller is checked

@@ -55,7 +55,7 @@ namespace SOLRELIO.DTMOrion
             }
             if (valueCol != null && valueCol.Count > 0)          
             {
-                Controller.AsyncIO.WriteAsync(new OperationContext { Priority = (int)OperationPriority.Normal }, valueCol, deviceWriteCallback = new DeviceWriteCallback((WriteResponse writeResponse) =>
+                Controller.AsyncIO.WriteAsync(new OperationContext { Priority = OperationPriority.Normal }, valueCol, deviceWriteCallback = new DeviceWriteCallback((WriteResponse writeResponse) =>
                 {
                     if (Controller == null || Controller.Device == null)
                         return;
