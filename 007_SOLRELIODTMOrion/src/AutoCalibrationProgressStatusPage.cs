@@ -99,16 +99,16 @@ namespace SOLRELIO.DTMOrion
                 return;
 
             //update the class properties with the incoming values from device
-            if (eventArgs == null || ((ResultValueItemsEventArgs) eventArgs).Response == null ||
-                ((ResultValueItemsEventArgs) eventArgs).Response.ResultCollection == null)
+            if (eventArgs == null || eventArgs.Response == null ||
+                eventArgs.Response.ResultCollection == null)
                 return;
 
-            if (((ResultValueItemsEventArgs) eventArgs).Response.ResultCollection.Contains(
+            if (eventArgs.Response.ResultCollection.Contains(
                 "14_CalibrationInProgress"))
             {
                 bool caliFailedFlag =
-                    System.Convert.ToBoolean(((ItemValue) ((ResultValueItemsEventArgs) eventArgs).Response
-                        .ResultCollection["14_CalibrationInProgress"]).Value);
+                    System.Convert.ToBoolean(eventArgs.Response
+                        .ResultCollection["14_CalibrationInProgress"].Value);
                 // The local is named as a failure flag, but it holds the in progress value; false
                 // here means the calibration has ended, not that it failed.
                 if (!caliFailedFlag)
@@ -152,8 +152,8 @@ namespace SOLRELIO.DTMOrion
                     _Log.Debug(
                         "AutoCalibrationProgressStatusPage :: HandleCalibrationResultPage : calibration Failed.");
                     bool caliFailedFlag =
-                        System.Convert.ToBoolean(((ItemValue) readResponse.ResultCollection[
-                            "StatusCalibrationFailure"]).Value);
+                        System.Convert.ToBoolean(readResponse.ResultCollection[
+                            "StatusCalibrationFailure"].Value);
                     if (caliFailedFlag)
                     {
                         // Each fault bit that is set adds one alert line, so several faults can
@@ -163,7 +163,7 @@ namespace SOLRELIO.DTMOrion
                             readResponse.ResultCollection["StatusZeroTooLow"].Value != null)
                         {
                             bool flagset = System.Convert.ToBoolean(
-                                ((ItemValue) readResponse.ResultCollection["StatusZeroTooLow"]).Value);
+                                readResponse.ResultCollection["StatusZeroTooLow"].Value);
                             if (flagset)
                             {
                                 sb.AppendLine(Controller.ResourceProvider.GetString("Alert11"));
@@ -174,7 +174,7 @@ namespace SOLRELIO.DTMOrion
                             readResponse.ResultCollection["StatusZeroTooHigh"].Value != null)
                         {
                             bool flagset = System.Convert.ToBoolean(
-                                ((ItemValue) readResponse.ResultCollection["StatusZeroTooHigh"]).Value);
+                                readResponse.ResultCollection["StatusZeroTooHigh"].Value);
                             if (flagset)
                             {
                                 sb.AppendLine(Controller.ResourceProvider.GetString("Alert12"));
@@ -185,7 +185,7 @@ namespace SOLRELIO.DTMOrion
                             readResponse.ResultCollection["StatusZeroTooNoisy"].Value != null)
                         {
                             bool flagset = System.Convert.ToBoolean(
-                                ((ItemValue) readResponse.ResultCollection["StatusZeroTooNoisy"]).Value);
+                                readResponse.ResultCollection["StatusZeroTooNoisy"].Value);
                             if (flagset)
                             {
                                 sb.AppendLine(Controller.ResourceProvider.GetString("Alert13"));

@@ -147,7 +147,7 @@ namespace SOLRELIO.DTMOrion
             {
                 // While the flag reads true the handler keeps waiting; the first false reading
                 // ends the calibration.
-                bool calbStatus = System.Convert.ToBoolean(((ItemValue)(eventArgs.Response.ResultCollection["14_CalibrationInProgress"])).Value);
+                bool calbStatus = System.Convert.ToBoolean(eventArgs.Response.ResultCollection["14_CalibrationInProgress"].Value);
                 if (calbStatus == true)
                 {
                     return;

@@ -54,14 +54,14 @@ namespace SOLRELIO.DTMOrion
                     }
                     return;
                 }
-                ItemValue viscOption = (ItemValue)(readResponse.ResultCollection["MBUS_ViscRangeSelIndex_Hart"]);
+                ItemValue viscOption = readResponse.ResultCollection["MBUS_ViscRangeSelIndex_Hart"];
                 if (readResponse.ResultCollection != null )
                 {
                     var selectOptnVisAdj = this.Controller.GetControl("SelectOptionVision") as StaticTextBlock;
                     if (selectOptnVisAdj != null)
                     {
                         string viscRange = string.Empty;
-                        int viscCurr = Convert.ToInt32(((ItemValue)(readResponse.ResultCollection["MBUS_ViscRangeSelIndex_Hart"])).Value);
+                        int viscCurr = Convert.ToInt32(readResponse.ResultCollection["MBUS_ViscRangeSelIndex_Hart"].Value);
                         // An index outside 0 to 3 leaves viscRange empty, and an empty resource
                         // key is then looked up.
                         switch (viscCurr)

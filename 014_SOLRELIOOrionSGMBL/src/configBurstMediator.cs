@@ -39,7 +39,7 @@ namespace SOLRELIO.OrionSGMBL
                     {
                         return;
                     }
-                    string bcIndex = ((ItemValue)readResponse.ResultCollection["BurstCommandIndex0"]).Value.ToString();
+                    string bcIndex = readResponse.ResultCollection["BurstCommandIndex0"].Value.ToString();
                     // Any command other than 9 or 33 leaves the visibility unchanged.
                     if (bcIndex == "33")
                     {
