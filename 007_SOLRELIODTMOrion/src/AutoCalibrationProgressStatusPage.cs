@@ -106,15 +106,14 @@ namespace SOLRELIO.DTMOrion
             if (eventArgs.Response.ResultCollection.Contains(
                 "14_CalibrationInProgress"))
             {
-                bool caliFailedFlag =
+                bool calInProgress =
                     System.Convert.ToBoolean(eventArgs.Response
                         .ResultCollection["14_CalibrationInProgress"].Value);
-                // The local is named as a failure flag, but it holds the in progress value; false
-                // here means the calibration has ended, not that it failed.
-                if (!caliFailedFlag)
+                // False here means the calibration has ended, not that it failed.
+                if (!calInProgress)
                 {
                     _Log.Debug("AutoCalibrationProgressStatusPage :: CalInProgress_SubscriptionEvent : 14_CalibrationInProgress" +
-                               caliFailedFlag);
+                               calInProgress);
                     // Polling stops before the results are read so the handler does not run twice.
                     _CalInProgressSubscription.Unsubscribe();
                     Controller.Device.RemoveSubscription(_CalInProgressSubscription);
