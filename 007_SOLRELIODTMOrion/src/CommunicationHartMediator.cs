@@ -327,26 +327,26 @@ namespace SOLRELIO.DTMOrion
             if (_DeviceWidget == null || _DeviceWidget.Device == null)
                 return;
 
-            var item1 = _DeviceWidget.GetItem("BurstCommandIndex0");
-            var item2 = _DeviceWidget.GetItem("BurstMessageTriggerModeIndex0");
-            var item3 = _DeviceWidget.GetItem("BurstControlIndex0");
+            var burstCommand = _DeviceWidget.GetItem("BurstCommandIndex0");
+            var triggerMode = _DeviceWidget.GetItem("BurstMessageTriggerModeIndex0");
+            var burstControl = _DeviceWidget.GetItem("BurstControlIndex0");
 
-            if ((item3 != null && item3.Value != null && System.Convert.ToInt16(item3.Value) == 1))
+            if ((burstControl != null && burstControl.Value != null && System.Convert.ToInt16(burstControl.Value) == 1))
             {
                 _DeviceWidget.EnableItem("BurstCommandIndex0");
                 // Every field is enabled first, and the command checks below then narrow that.
                 // When the command value is null, everything stays enabled.
                 _DeviceWidget.EnableOrDisableItems(true, new string[] { "BurstMessageVariable0Index0", "BurstMessageVariable1Index0", "BurstMessageVariable2Index0", "BurstMessageVariable3Index0", "BurstMessageVariable4Index0", "BurstMessageVariable5Index0", "BurstMessageVariable6Index0", "BurstMessageVariable7Index0" });
                 _DeviceWidget.EnableOrDisableItems(true, new string[] { "BurstMessageTriggerModeIndex0", "BurstMessageTriggerValueIndex0", "BurstMessageUpdateTimeIndex0", "BurstMessageMaxUpdateTimeIndex0" });
-                if (item1 != null && item1.Value != null)
+                if (burstCommand != null && burstCommand.Value != null)
                 {
                     // Command 9 allows all eight variable slots, and command 33 allows only slots
                     // 0 to 3. Any other command disables all eight slots.
-                    if (System.Convert.ToInt16(item1.Value) == 9)
+                    if (System.Convert.ToInt16(burstCommand.Value) == 9)
                     {
                         _DeviceWidget.EnableOrDisableItems(true, new string[] { "BurstMessageVariable0Index0", "BurstMessageVariable1Index0", "BurstMessageVariable2Index0", "BurstMessageVariable3Index0", "BurstMessageVariable4Index0", "BurstMessageVariable5Index0", "BurstMessageVariable6Index0", "BurstMessageVariable7Index0" });
                     }
-                    else if (System.Convert.ToInt16(item1.Value) == 33)
+                    else if (System.Convert.ToInt16(burstCommand.Value) == 33)
                     {
                         _DeviceWidget.EnableOrDisableItems(true, new string[] { "BurstMessageVariable0Index0", "BurstMessageVariable1Index0", "BurstMessageVariable2Index0", "BurstMessageVariable3Index0" });
                         _DeviceWidget.EnableOrDisableItems(false, new string[] { "BurstMessageVariable4Index0", "BurstMessageVariable5Index0", "BurstMessageVariable6Index0", "BurstMessageVariable7Index0" });
@@ -357,7 +357,7 @@ namespace SOLRELIO.DTMOrion
                     }
                     // Command 48 disables trigger mode, update time, maximum update time and
                     // trigger value, whatever the trigger mode is.
-                    if (System.Convert.ToInt16(item1.Value) == 48)
+                    if (System.Convert.ToInt16(burstCommand.Value) == 48)
                     {
                         _DeviceWidget.EnableOrDisableItems(false, new string[] { "BurstMessageTriggerModeIndex0", "BurstMessageUpdateTimeIndex0", "BurstMessageMaxUpdateTimeIndex0", "BurstMessageTriggerValueIndex0" });
                     }
@@ -366,7 +366,7 @@ namespace SOLRELIO.DTMOrion
                         _DeviceWidget.EnableOrDisableItems(true, new string[] { "BurstMessageTriggerModeIndex0", "BurstMessageUpdateTimeIndex0" });
                         // Trigger mode 0 disables the maximum update time and the trigger value.
                         // Any other mode, or a missing one, enables them.
-                        if (item2 != null && item2.Value != null && System.Convert.ToInt16(item2.Value) == 0)
+                        if (triggerMode != null && triggerMode.Value != null && System.Convert.ToInt16(triggerMode.Value) == 0)
                         {
                             _DeviceWidget.EnableOrDisableItems(false, new string[] { "BurstMessageMaxUpdateTimeIndex0", "BurstMessageTriggerValueIndex0" });
                         }
@@ -394,21 +394,21 @@ namespace SOLRELIO.DTMOrion
             if (_DeviceWidget == null || _DeviceWidget.Device == null)
                 return;
 
-            var item1 = _DeviceWidget.GetItem("BurstCommandIndex1");
-            var item2 = _DeviceWidget.GetItem("BurstMessageTriggerModeIndex1");
-            var item3 = _DeviceWidget.GetItem("BurstControlIndex1");
-            if (item3 != null && item3.Value != null && System.Convert.ToInt16(item3.Value) == 1)
+            var burstCommand = _DeviceWidget.GetItem("BurstCommandIndex1");
+            var triggerMode = _DeviceWidget.GetItem("BurstMessageTriggerModeIndex1");
+            var burstControl = _DeviceWidget.GetItem("BurstControlIndex1");
+            if (burstControl != null && burstControl.Value != null && System.Convert.ToInt16(burstControl.Value) == 1)
             {
                 _DeviceWidget.EnableItem("BurstCommandIndex1");
                 _DeviceWidget.EnableOrDisableItems(true, new string[] { "BurstMessageVariable0Index1", "BurstMessageVariable1Index1", "BurstMessageVariable2Index1", "BurstMessageVariable3Index1", "BurstMessageVariable4Index1", "BurstMessageVariable5Index1", "BurstMessageVariable6Index1", "BurstMessageVariable7Index1" });
                 _DeviceWidget.EnableOrDisableItems(true, new string[] { "BurstMessageTriggerModeIndex1", "BurstMessageTriggerValueIndex1", "BurstMessageUpdateTimeIndex1", "BurstMessageMaxUpdateTimeIndex1" });
-                if (item1 != null && item1.Value != null)
+                if (burstCommand != null && burstCommand.Value != null)
                 {
-                    if (System.Convert.ToInt16(item1.Value) == 9)
+                    if (System.Convert.ToInt16(burstCommand.Value) == 9)
                     {
                         _DeviceWidget.EnableOrDisableItems(true, new string[] { "BurstMessageVariable0Index1", "BurstMessageVariable1Index1", "BurstMessageVariable2Index1", "BurstMessageVariable3Index1", "BurstMessageVariable4Index1", "BurstMessageVariable5Index1", "BurstMessageVariable6Index1", "BurstMessageVariable7Index1" });
                     }
-                    else if (System.Convert.ToInt16(item1.Value) == 33)
+                    else if (System.Convert.ToInt16(burstCommand.Value) == 33)
                     {
                         _DeviceWidget.EnableOrDisableItems(true, new string[] { "BurstMessageVariable0Index1", "BurstMessageVariable1Index1", "BurstMessageVariable2Index1", "BurstMessageVariable3Index1" });
                         _DeviceWidget.EnableOrDisableItems(false, new string[] { "BurstMessageVariable4Index1", "BurstMessageVariable5Index1", "BurstMessageVariable6Index1", "BurstMessageVariable7Index1" });
@@ -417,14 +417,14 @@ namespace SOLRELIO.DTMOrion
                     {
                         _DeviceWidget.EnableOrDisableItems(false, new string[] { "BurstMessageVariable0Index1", "BurstMessageVariable1Index1", "BurstMessageVariable2Index1", "BurstMessageVariable3Index1", "BurstMessageVariable4Index1", "BurstMessageVariable5Index1", "BurstMessageVariable6Index1", "BurstMessageVariable7Index1" });
                     }
-                    if (System.Convert.ToInt16(item1.Value) == 48)
+                    if (System.Convert.ToInt16(burstCommand.Value) == 48)
                     {
                         _DeviceWidget.EnableOrDisableItems(false, new string[] { "BurstMessageTriggerModeIndex1", "BurstMessageUpdateTimeIndex1", "BurstMessageMaxUpdateTimeIndex1", "BurstMessageTriggerValueIndex1" });
                     }
                     else
                     {
                         _DeviceWidget.EnableOrDisableItems(true, new string[] { "BurstMessageTriggerModeIndex1", "BurstMessageUpdateTimeIndex1" });
-                        if (item2 != null && item2.Value != null && System.Convert.ToInt16(item2.Value) == 0)
+                        if (triggerMode != null && triggerMode.Value != null && System.Convert.ToInt16(triggerMode.Value) == 0)
                         {
                             _DeviceWidget.EnableOrDisableItems(false, new string[] { "BurstMessageMaxUpdateTimeIndex1", "BurstMessageTriggerValueIndex1" });
                         }
@@ -451,21 +451,21 @@ namespace SOLRELIO.DTMOrion
             if (_DeviceWidget == null || _DeviceWidget.Device == null)
                 return;
 
-            var item1 = _DeviceWidget.GetItem("BurstCommandIndex2");
-            var item2 = _DeviceWidget.GetItem("BurstMessageTriggerModeIndex2");
-            var item3 = _DeviceWidget.GetItem("BurstControlIndex2");
-            if (item3 != null && item3.Value != null && System.Convert.ToInt16(item3.Value) == 1)
+            var burstCommand = _DeviceWidget.GetItem("BurstCommandIndex2");
+            var triggerMode = _DeviceWidget.GetItem("BurstMessageTriggerModeIndex2");
+            var burstControl = _DeviceWidget.GetItem("BurstControlIndex2");
+            if (burstControl != null && burstControl.Value != null && System.Convert.ToInt16(burstControl.Value) == 1)
             {
                 _DeviceWidget.EnableItem("BurstCommandIndex2");
                 _DeviceWidget.EnableOrDisableItems(true, new string[] { "BurstMessageVariable0Index2", "BurstMessageVariable1Index2", "BurstMessageVariable2Index2", "BurstMessageVariable3Index2", "BurstMessageVariable4Index2", "BurstMessageVariable5Index2", "BurstMessageVariable6Index2", "BurstMessageVariable7Index2" });
                 _DeviceWidget.EnableOrDisableItems(true, new string[] { "BurstMessageTriggerModeIndex2", "BurstMessageTriggerValueIndex2", "BurstMessageUpdateTimeIndex2", "BurstMessageMaxUpdateTimeIndex2" });
-                if (item1 != null && item1.Value != null)
+                if (burstCommand != null && burstCommand.Value != null)
                 {
-                    if (System.Convert.ToInt16(item1.Value) == 9)
+                    if (System.Convert.ToInt16(burstCommand.Value) == 9)
                     {
                         _DeviceWidget.EnableOrDisableItems(true, new string[] { "BurstMessageVariable0Index2", "BurstMessageVariable1Index2", "BurstMessageVariable2Index2", "BurstMessageVariable3Index2", "BurstMessageVariable4Index2", "BurstMessageVariable5Index2", "BurstMessageVariable6Index2", "BurstMessageVariable7Index2" });
                     }
-                    else if (System.Convert.ToInt16(item1.Value) == 33)
+                    else if (System.Convert.ToInt16(burstCommand.Value) == 33)
                     {
                         _DeviceWidget.EnableOrDisableItems(true, new string[] { "BurstMessageVariable0Index2", "BurstMessageVariable1Index2", "BurstMessageVariable2Index2", "BurstMessageVariable3Index2" });
                         _DeviceWidget.EnableOrDisableItems(false, new string[] { "BurstMessageVariable4Index2", "BurstMessageVariable5Index2", "BurstMessageVariable6Index2", "BurstMessageVariable7Index2" });
@@ -474,14 +474,14 @@ namespace SOLRELIO.DTMOrion
                     {
                         _DeviceWidget.EnableOrDisableItems(false, new string[] { "BurstMessageVariable0Index2", "BurstMessageVariable1Index2", "BurstMessageVariable2Index2", "BurstMessageVariable3Index2", "BurstMessageVariable4Index2", "BurstMessageVariable5Index2", "BurstMessageVariable6Index2", "BurstMessageVariable7Index2" });
                     }
-                    if (System.Convert.ToInt16(item1.Value) == 48)
+                    if (System.Convert.ToInt16(burstCommand.Value) == 48)
                     {
                         _DeviceWidget.EnableOrDisableItems(false, new string[] { "BurstMessageTriggerModeIndex2", "BurstMessageUpdateTimeIndex2", "BurstMessageMaxUpdateTimeIndex2", "BurstMessageTriggerValueIndex2" });
                     }
                     else
                     {
                         _DeviceWidget.EnableOrDisableItems(true, new string[] { "BurstMessageTriggerModeIndex2", "BurstMessageUpdateTimeIndex2" });
-                        if (item2 != null && item2.Value != null && System.Convert.ToInt16(item2.Value) == 0)
+                        if (triggerMode != null && triggerMode.Value != null && System.Convert.ToInt16(triggerMode.Value) == 0)
                         {
                             _DeviceWidget.EnableOrDisableItems(false, new string[] { "BurstMessageMaxUpdateTimeIndex2", "BurstMessageTriggerValueIndex2" });
                         }
@@ -510,14 +510,14 @@ namespace SOLRELIO.DTMOrion
             if (_DeviceWidget == null || _DeviceWidget.Device == null)
                 return;
 
-            var item1 = _DeviceWidget.GetItem("BurstCommandIndex0");
-            var item2 = _DeviceWidget.GetItem("BurstCommandIndex1");
-            var item3 = _DeviceWidget.GetItem("BurstCommandIndex2");
-            var item4 = _DeviceWidget.GetItem("BurstControlIndex0");
-            var item5 = _DeviceWidget.GetItem("BurstControlIndex1");
-            var item6 = _DeviceWidget.GetItem("BurstControlIndex2");
+            var burstCommand0 = _DeviceWidget.GetItem("BurstCommandIndex0");
+            var burstCommand1 = _DeviceWidget.GetItem("BurstCommandIndex1");
+            var burstCommand2 = _DeviceWidget.GetItem("BurstCommandIndex2");
+            var burstControl0 = _DeviceWidget.GetItem("BurstControlIndex0");
+            var burstControl1 = _DeviceWidget.GetItem("BurstControlIndex1");
+            var burstControl2 = _DeviceWidget.GetItem("BurstControlIndex2");
 
-            if ((item4 != null && item4.Value != null && System.Convert.ToInt16(item4.Value) == 1) || (item5 != null && item5.Value != null && System.Convert.ToInt16(item5.Value) == 1) || (item6 != null && item6.Value != null && System.Convert.ToInt16(item6.Value) == 1))
+            if ((burstControl0 != null && burstControl0.Value != null && System.Convert.ToInt16(burstControl0.Value) == 1) || (burstControl1 != null && burstControl1.Value != null && System.Convert.ToInt16(burstControl1.Value) == 1) || (burstControl2 != null && burstControl2.Value != null && System.Convert.ToInt16(burstControl2.Value) == 1))
             {
                 _DeviceWidget.EnableItem("PrimaryMAOVariableCode");
                 _DeviceWidget.EnableItem("SecondaryVariableCodeHART");
@@ -528,13 +528,13 @@ namespace SOLRELIO.DTMOrion
                 // The more specific checks below run only when all three command values are
                 // present. They enable the same five fields that the lines above have already
                 // enabled.
-                if (item1 != null && item1.Value != null && item2 != null && item2.Value != null && item3 != null && item3.Value != null)
+                if (burstCommand0 != null && burstCommand0.Value != null && burstCommand1 != null && burstCommand1.Value != null && burstCommand2 != null && burstCommand2.Value != null)
                 {
-                    var cmd = System.Convert.ToInt16(item1.Value);
-                    var cmd1 = System.Convert.ToInt16(item2.Value);
-                    var cmd2 = System.Convert.ToInt16(item3.Value);
+                    var cmd = System.Convert.ToInt16(burstCommand0.Value);
+                    var cmd1 = System.Convert.ToInt16(burstCommand1.Value);
+                    var cmd2 = System.Convert.ToInt16(burstCommand2.Value);
 
-                    if (System.Convert.ToInt16(item1.Value) == 3 || System.Convert.ToInt16(item2.Value) == 3 || System.Convert.ToInt16(item3.Value) == 3)
+                    if (System.Convert.ToInt16(burstCommand0.Value) == 3 || System.Convert.ToInt16(burstCommand1.Value) == 3 || System.Convert.ToInt16(burstCommand2.Value) == 3)
                     {
                         _DeviceWidget.EnableOrDisableItems(true, new string[] { "PrimaryMAOVariableCode", "SecondaryVariableCodeHART", "TertiaryMAOSource", "FreqPulseOutputVariableCode", "QuaternaryVariableCodeHART" });
                     }
@@ -569,41 +569,41 @@ namespace SOLRELIO.DTMOrion
             if (_DeviceWidget == null || _DeviceWidget.Device == null)
                 return;
 
-            var item1 = _DeviceWidget.GetItem("BurstCommandIndex0");
-            var item2 = _DeviceWidget.GetItem("BurstCommandIndex1");
-            var item3 = _DeviceWidget.GetItem("BurstCommandIndex2");
+            var burstCommand0 = _DeviceWidget.GetItem("BurstCommandIndex0");
+            var burstCommand1 = _DeviceWidget.GetItem("BurstCommandIndex1");
+            var burstCommand2 = _DeviceWidget.GetItem("BurstCommandIndex2");
             // The LowerTable control is fetched but not otherwise used in this method.
-            var item4 = _DeviceWidget.GetControl("LowerTable");
-            var item5 = _DeviceWidget.GetControl("UpdateRateGroupTable");
-            var item6 = _DeviceWidget.GetItem("BurstMessageTriggerModeIndex0");
-            var item7 = _DeviceWidget.GetItem("BurstMessageTriggerModeIndex1");
-            var item8 = _DeviceWidget.GetItem("BurstMessageTriggerModeIndex2");
+            var lowerTable = _DeviceWidget.GetControl("LowerTable");
+            var updateRateGroupTable = _DeviceWidget.GetControl("UpdateRateGroupTable");
+            var triggerMode0 = _DeviceWidget.GetItem("BurstMessageTriggerModeIndex0");
+            var triggerMode1 = _DeviceWidget.GetItem("BurstMessageTriggerModeIndex1");
+            var triggerMode2 = _DeviceWidget.GetItem("BurstMessageTriggerModeIndex2");
 
-            if ((item1 != null && item1.Value != null && item2 != null && item2.Value != null && item3 != null && item3.Value != null))
+            if ((burstCommand0 != null && burstCommand0.Value != null && burstCommand1 != null && burstCommand1.Value != null && burstCommand2 != null && burstCommand2.Value != null))
             {
-                if (System.Convert.ToInt16(item1.Value) == 1 || System.Convert.ToInt16(item1.Value) == 2 || System.Convert.ToInt16(item1.Value) == 48)
+                if (System.Convert.ToInt16(burstCommand0.Value) == 1 || System.Convert.ToInt16(burstCommand0.Value) == 2 || System.Convert.ToInt16(burstCommand0.Value) == 48)
                 {
                     _DeviceWidget.EnableOrDisableItems(true, new string[] { "PrimaryMAOVariableCode", "SecondaryVariableCodeHART", "TertiaryMAOSource", "FreqPulseOutputVariableCode", "QuaternaryVariableCodeHART" });
                     _DeviceWidget.EnableOrDisableItems(false, new string[] { "BurstMessageVariable0Index0", "BurstMessageVariable1Index0", "BurstMessageVariable2Index0", "BurstMessageVariable3Index0", "BurstMessageVariable4Index0", "BurstMessageVariable5Index0", "BurstMessageVariable6Index0", "BurstMessageVariable7Index0" });
-                    _DeviceWidget.EnableControl(item5);
+                    _DeviceWidget.EnableControl(updateRateGroupTable);
                 }
-                else if (System.Convert.ToInt16(item2.Value) == 1 || System.Convert.ToInt16(item2.Value) == 2 || System.Convert.ToInt16(item2.Value) == 48)
+                else if (System.Convert.ToInt16(burstCommand1.Value) == 1 || System.Convert.ToInt16(burstCommand1.Value) == 2 || System.Convert.ToInt16(burstCommand1.Value) == 48)
                 {
                     _DeviceWidget.EnableOrDisableItems(true, new string[] { "PrimaryMAOVariableCode", "SecondaryVariableCodeHART", "TertiaryMAOSource", "FreqPulseOutputVariableCode", "QuaternaryVariableCodeHART" });
                     _DeviceWidget.EnableOrDisableItems(false, new string[] { "BurstMessageVariable0Index1", "BurstMessageVariable1Index1", "BurstMessageVariable2Index1", "BurstMessageVariable3Index1", "BurstMessageVariable4Index1", "BurstMessageVariable5Index1", "BurstMessageVariable6Index1", "BurstMessageVariable7Index1" });
-                    _DeviceWidget.EnableControl(item5);
+                    _DeviceWidget.EnableControl(updateRateGroupTable);
                 }
-                else if (System.Convert.ToInt16(item3.Value) == 1 || System.Convert.ToInt16(item3.Value) == 2 || System.Convert.ToInt16(item3.Value) == 48)
+                else if (System.Convert.ToInt16(burstCommand2.Value) == 1 || System.Convert.ToInt16(burstCommand2.Value) == 2 || System.Convert.ToInt16(burstCommand2.Value) == 48)
                 {
                     _DeviceWidget.EnableOrDisableItems(true, new string[] { "PrimaryMAOVariableCode", "SecondaryVariableCodeHART", "TertiaryMAOSource", "FreqPulseOutputVariableCode", "QuaternaryVariableCodeHART" });
                     _DeviceWidget.EnableOrDisableItems(false, new string[] { "BurstMessageVariable0Index2", "BurstMessageVariable1Index2", "BurstMessageVariable2Index2", "BurstMessageVariable3Index2", "BurstMessageVariable4Index2", "BurstMessageVariable5Index2", "BurstMessageVariable6Index2", "BurstMessageVariable7Index2" });
-                    _DeviceWidget.EnableControl(item5);
+                    _DeviceWidget.EnableControl(updateRateGroupTable);
                 }
 
                 // These trigger-mode checks repeat the ones in the per-index sets, which run
                 // afterwards and overwrite these results for any index whose command value is
                 // present.
-                if (item6 != null && item6.Value != null && System.Convert.ToInt16(item6.Value) == 0)
+                if (triggerMode0 != null && triggerMode0.Value != null && System.Convert.ToInt16(triggerMode0.Value) == 0)
                 {
                     _DeviceWidget.DisableItem("BurstMessageMaxUpdateTimeIndex0");
                     _DeviceWidget.DisableItem("BurstMessageTriggerValueIndex0");
@@ -614,7 +614,7 @@ namespace SOLRELIO.DTMOrion
                     _DeviceWidget.EnableItem("BurstMessageTriggerValueIndex0");
                 }
 
-                if (item7 != null && item7.Value != null && System.Convert.ToInt16(item7.Value) == 0)
+                if (triggerMode1 != null && triggerMode1.Value != null && System.Convert.ToInt16(triggerMode1.Value) == 0)
                 {
                     _DeviceWidget.DisableItem("BurstMessageMaxUpdateTimeIndex1");
                     _DeviceWidget.DisableItem("BurstMessageTriggerValueIndex1");
@@ -625,7 +625,7 @@ namespace SOLRELIO.DTMOrion
                     _DeviceWidget.EnableItem("BurstMessageTriggerValueIndex1");
                 }
 
-                if (item8 != null && item8.Value != null && System.Convert.ToInt16(item8.Value) == 0)
+                if (triggerMode2 != null && triggerMode2.Value != null && System.Convert.ToInt16(triggerMode2.Value) == 0)
                 {
                     _DeviceWidget.DisableItem("BurstMessageMaxUpdateTimeIndex2");
                     _DeviceWidget.DisableItem("BurstMessageTriggerValueIndex2");
