@@ -213,8 +213,8 @@ namespace SOLRELIO.DTMOrion {
             }
             try {
                 DataItem dataItem = _DeviceWidget.GetItem(ItemName);
-                double defaultValue = Convert.ToDouble(dataItem.Value);
-                return Convert.ToUInt32(defaultValue * 32000);
+                double seconds = Convert.ToDouble(dataItem.Value);
+                return Convert.ToUInt32(seconds * 32000);
             } catch(Exception ex) {
                 _Log.Exception(" Error while executing Event notification's Methods", ex);
 
@@ -228,17 +228,17 @@ namespace SOLRELIO.DTMOrion {
         /// throws, which is logged.
         /// </summary>
         private string GetConvertedValueToDisplay(object value) {
-            string doreview = string.Empty;
+            string output = string.Empty;
             try {
                 uint number;
                 bool success = UInt32.TryParse(value.ToString(), out number);
                 if(success) {
-                    doreview = (number * 3.125e-05).ToString();
+                    output = (number * 3.125e-05).ToString();
                 }
             } catch(Exception ex) {
                 _Log.Exception("EventNotificationMediator :: GetConvertedValueToDisplay: Exception Captured", ex);
             }
-            return doreview;
+            return output;
         }
     }
 }
