@@ -29,10 +29,9 @@ namespace SOLRELIO.DTMOrion
             if (Controller == null || Controller.Device == null)
                 return;
 
-            // The local name reads as the opposite of its meaning: true means at least one edit
-            // fails its input mask, so nothing is written.
-            bool isHotItemValid = Controller.IsInValidHotItemsExist();
-            if (isHotItemValid)
+            // True means at least one edit fails its input mask, so nothing is written.
+            bool invalidHotItemsExist = Controller.IsInValidHotItemsExist();
+            if (invalidHotItemsExist)
             {
                 Controller.Device.ShowUserDialog("res_CharacterDoesNotMatchInputMask", "res_ApplicationTitle", SOLRELIO.Common.SOLRELIOMessageBoxButtons.OK, System.Windows.MessageBoxImage.Warning, SOLRELIOMessageBoxDefaultButton.Button1, false);
 
