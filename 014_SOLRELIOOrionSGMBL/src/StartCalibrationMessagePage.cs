@@ -153,12 +153,11 @@ namespace SOLRELIO.OrionSGMBL
                 return;
             }
 
-            // Although named for writing, this collection is only used for the read request.
-            ItemCollection itemsToWrite = new ItemCollection();
-            itemsToWrite.Add(new Item("14_CalibrationInProgress"));            
+            ItemCollection itemsToRead = new ItemCollection();
+            itemsToRead.Add(new Item("14_CalibrationInProgress"));            
             ItemValueResultCollection result = null;
             DiagnosticInfoCollection diagnosticInfoCollection;
-            result = Controller.Device.ReadSync(new OperationContext { Priority = OperationPriority.Normal, SessionID = Controller.SessionID }, itemsToWrite, out diagnosticInfoCollection);
+            result = Controller.Device.ReadSync(new OperationContext { Priority = OperationPriority.Normal, SessionID = Controller.SessionID }, itemsToRead, out diagnosticInfoCollection);
                         
             // If the read fails or returns no value, the callback is never invoked and the page
             // stays where it is.
