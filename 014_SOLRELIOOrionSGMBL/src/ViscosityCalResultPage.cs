@@ -50,16 +50,14 @@ namespace SOLRELIO.OrionSGMBL
                                             if ((readResponse != null) && (readResponse.ResultCollection != null))
                                             {
 
-                                                StaticTextBlock accuracyLabel = Controller.GetControl("FitAccuracy") as StaticTextBlock;
-                                                if (accuracyLabel != null)
+                                                StaticTextBlock fitLabel = Controller.GetControl("FitAccuracy") as StaticTextBlock;
+                                                if (fitLabel != null)
                                                 {
                                                     if (readResponse.ResultCollection.Contains("DEN_RefVisc_Mat_FitAccuracy") && readResponse.ResultCollection["DEN_RefVisc_Mat_FitAccuracy"].Value != null)
-                                                        accuracyLabel.SetLabelText(string.Format("{0} : {1}", Controller.ResourceProvider.GetString("res_FitAccuracy"), readResponse.ResultCollection["DEN_RefVisc_Mat_FitAccuracy"].Value.ToString()));
+                                                        fitLabel.SetLabelText(string.Format("{0} : {1}", Controller.ResourceProvider.GetString("res_FitAccuracy"), readResponse.ResultCollection["DEN_RefVisc_Mat_FitAccuracy"].Value.ToString()));
                                                 }
-                                                // This variable is reused for the FitResult label.
-                                                // Its name does not match this second use.
-                                                accuracyLabel = Controller.GetControl("FitResult") as StaticTextBlock;
-                                                if (accuracyLabel != null)
+                                                fitLabel = Controller.GetControl("FitResult") as StaticTextBlock;
+                                                if (fitLabel != null)
                                                 {
                                                     if (readResponse.ResultCollection.Contains("DEN_RefVisc_Mat_FitResults") && readResponse.ResultCollection["DEN_RefVisc_Mat_FitResults"].Value != null)
                                                     {
@@ -76,7 +74,7 @@ namespace SOLRELIO.OrionSGMBL
                                                                 result = Controller.ResourceProvider.GetString(enumLabel);
                                                             }
                                                         }
-                                                        accuracyLabel.SetLabelText(string.Format("{0} : {1}",Controller.ResourceProvider.GetString("res_FitResult"), result));
+                                                        fitLabel.SetLabelText(string.Format("{0} : {1}",Controller.ResourceProvider.GetString("res_FitResult"), result));
                                                     }
 
                                                 }
