@@ -44,7 +44,7 @@ namespace SOLRELIO.DTMOrion
                 return;
             }
             DataItem dItem = eventArgs.Item;
-            if (dItem != null && ((DataItemBase)eventArgs.Item).Name == "PrimaryMAOVariableCode")
+            if (dItem != null && eventArgs.Item.Name == "PrimaryMAOVariableCode")
             {
                 // Button2 as the default means pressing Enter answers No.
                 SOLRELIOMessageBoxResults res = _DeviceWidget.Device.ShowUserDialog("res_ParameterWriteConfirmation", "res_ApplicationTitle", SOLRELIOMessageBoxButtons.YesNo, System.Windows.MessageBoxImage.Warning, SOLRELIOMessageBoxDefaultButton.Button2, false);
@@ -57,7 +57,7 @@ namespace SOLRELIO.DTMOrion
                 {
                     ItemValueCollection dataToWrite = new ItemValueCollection();
                     // The item's current value is written, not its device value.
-                    dataToWrite.Add(new ItemValue(((DataItemBase)eventArgs.Item).Name, ((DataItemBase)eventArgs.Item).Value));
+                    dataToWrite.Add(new ItemValue(eventArgs.Item.Name, eventArgs.Item.Value));
                     base.Device.WriteAsync(new SOLRELIO.Common.OperationContext() { Priority = 1 }, dataToWrite, new DeviceWriteCallback((writeCallback) =>
                         {
                             if (_DeviceWidget == null || _DeviceWidget.Device == null)
@@ -99,7 +99,7 @@ namespace SOLRELIO.DTMOrion
             {
                 return;
             }
-            if (((DataItemBase)eventArgs.Item).Name == "PrimaryMAOVariableCode")
+            if (eventArgs.Item.Name == "PrimaryMAOVariableCode")
             {
                 // The three trigger values take their meaning from the primary variable, so they
                 // are read again after it changes.
@@ -118,7 +118,7 @@ namespace SOLRELIO.DTMOrion
             {
                 return;
             }
-            if (eventArgs != null && eventArgs.Item != null && ((DataItemBase)eventArgs.Item).Name == "PrimaryMAOVariableCode")
+            if (eventArgs != null && eventArgs.Item != null && eventArgs.Item.Name == "PrimaryMAOVariableCode")
             {
                 // Assumes the item is an EnumDataItem; any other type would give a null here.
                 EnumDataItem currItem = eventArgs.Item as EnumDataItem;

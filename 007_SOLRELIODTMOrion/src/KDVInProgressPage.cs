@@ -124,7 +124,7 @@ namespace SOLRELIO.DTMOrion
             if (eventArgs.Response.ResultCollection.Contains(DTMConstants.KDV_HEALTHCHECK))
             {
                 // The value is narrowed to Int16 before it is compared with the CalStatus values.
-                int healthCheckResult = System.Convert.ToInt16(((SOLRELIO.Data.ItemValue)(eventArgs.Response.ResultCollection[DTMConstants.KDV_HEALTHCHECK])).Value);
+                int healthCheckResult = System.Convert.ToInt16(eventArgs.Response.ResultCollection[DTMConstants.KDV_HEALTHCHECK].Value);
                 _Log.Debug("KDVInProgressPage :: KDVHealthCheck : StartKDV Method Subscription: " + DTMConstants.KDV_HEALTHCHECK + " value is " + healthCheckResult.ToString());
                 if (healthCheckResult == (int)CalStatus.InProgress)
                 {

@@ -41,13 +41,13 @@ using SOLRELIO.DTM;
             if (readData != null && readData.Contains("OutputChannelBTypeAssignment"))
             {
                 // A null assignment falls back to the general mA outputs flow.
-                if (((SOLRELIO.Data.ItemValue)readData["OutputChannelBTypeAssignment"]).Value == null)
+                if (readData["OutputChannelBTypeAssignment"].Value == null)
                 {
                     _Log.Debug("VerifyChannelPage :: GetFlow : OutputChannelBTypeAssignment is NULL. callback mAOutputsFlow.");
                     callback.Invoke("mAOutputsFlow");
                     return;
                 }
-                string outputChannelTransferB = ((SOLRELIO.Data.ItemValue)readData["OutputChannelBTypeAssignment"]).Value.ToString();
+                string outputChannelTransferB = readData["OutputChannelBTypeAssignment"].Value.ToString();
 
                 // For any value other than 3, 4 or 8, and for a failed read, the callback is never
                 // invoked.

@@ -144,8 +144,7 @@ using SOLRELIO.DTM;
 
             if (eventArgs.Response.ResultCollection.Contains("DEN_HealthCheckResult"))
             {
-                // Direct cast assumes the result entry is an ItemValue.
-                short calResult = Convert.ToInt16(((SOLRELIO.Data.ItemValue)eventArgs.Response.ResultCollection["DEN_HealthCheckResult"]).Value);
+                short calResult = Convert.ToInt16(eventArgs.Response.ResultCollection["DEN_HealthCheckResult"].Value);
                 _Log.Debug(
                     "KDVInProgressPage :: KDVHealthCheck : StartKDV Method Subscription: DEN_HealthCheckResult value is " + calResult);
                 if (calResult == 4)
