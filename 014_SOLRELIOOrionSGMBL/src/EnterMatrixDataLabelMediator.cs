@@ -39,10 +39,10 @@ namespace SOLRELIO.OrionSGMBL
 
         private void SetUnits(string primaryName,string secondaryName,string gasPurity)
         {
-            TextControl tx = _DeviceWidget.GetControl(primaryName) as TextControl;
-            TextControl tx1 = _DeviceWidget.GetControl(secondaryName) as TextControl;
+            TextControl primaryControl = _DeviceWidget.GetControl(primaryName) as TextControl;
+            TextControl secondaryControl = _DeviceWidget.GetControl(secondaryName) as TextControl;
             EnumDataItem item = _DeviceWidget.GetItem(gasPurity) as EnumDataItem;
-            if (tx == null || tx1 == null || gasPurity == null || item == null || item.Value == null)
+            if (primaryControl == null || secondaryControl == null || gasPurity == null || item == null || item.Value == null)
             {
                 return;
             }
@@ -50,13 +50,13 @@ namespace SOLRELIO.OrionSGMBL
             // any other value clears both units.
             if (item.Value.ToString() == "1")
             {
-                tx.SetUnitText(this.Device.ResourceProvider.GetString("gPermol"));
-                tx1.SetUnitText(this.Device.ResourceProvider.GetString("gPermol"));
+                primaryControl.SetUnitText(this.Device.ResourceProvider.GetString("gPermol"));
+                secondaryControl.SetUnitText(this.Device.ResourceProvider.GetString("gPermol"));
             }
             else
             {
-                tx.SetUnitText(string.Empty);
-                tx1.SetUnitText(string.Empty);
+                primaryControl.SetUnitText(string.Empty);
+                secondaryControl.SetUnitText(string.Empty);
             }
         }
 
