@@ -44,10 +44,10 @@ namespace SOLRELIO.OrionGDMBL
                 // so a failed write leaves them matching the old code.
                 if (result == SOLRELIOMessageBoxResults.Yes)
                 {
-                    ItemValueCollection tbwitemvalue1 = new ItemValueCollection();
-                    tbwitemvalue1.Add(new ItemValue(eventArgs.Item.Name, eventArgs.Item.Value));
+                    ItemValueCollection dataToWrite = new ItemValueCollection();
+                    dataToWrite.Add(new ItemValue(eventArgs.Item.Name, eventArgs.Item.Value));
                     // Only the changed code is written; the other pending items are not touched.
-                    this.Device.WriteAsync(new OperationContext() { Priority = 1}, tbwitemvalue1,(writeCallback) =>
+                    this.Device.WriteAsync(new OperationContext() { Priority = 1}, dataToWrite,(writeCallback) =>
                         {
                             if (_DeviceWidget == null || _DeviceWidget.Device == null)
                                 return;
