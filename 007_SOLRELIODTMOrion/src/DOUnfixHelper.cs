@@ -44,10 +44,8 @@ namespace SOLRELIO.DTMOrion
             // Both items go in one write request, so the fixed value and the fix state reach the
             // device together and are judged by one overall status.
             ItemValueCollection ItemValues = new ItemValueCollection();
-            ItemValue ItemValue1 = new ItemValue { Name = "DO1FixedValue", Value = DOValue };
-            ItemValues.Add(ItemValue1);
-            ItemValue ItemValue = new ItemValue { Name = "FixDiscreteOutput1", Value = DOState };
-            ItemValues.Add(ItemValue);
+            ItemValues.Add(new ItemValue { Name = "DO1FixedValue", Value = DOValue });
+            ItemValues.Add(new ItemValue { Name = "FixDiscreteOutput1", Value = DOState });
 
             // The callback runs after the write completes, so the controller or its device may
             // already be gone; the first check covers that.

@@ -73,8 +73,7 @@ namespace SOLRELIO.DTMOrion
             Wizard.SetButtonState(MethodPageButtonState.Cancel);
             ItemValueCollection itemlist = new ItemValueCollection();
             itemlist.Add(new ItemValue("PerformTempSlopeCal", 1));
-            ItemValue ItemValue1 = new ItemValue { Name = "AltusCompatibleTempCalSlope", Value = TempOutput };
-            itemlist.Add(ItemValue1);
+            itemlist.Add(new ItemValue { Name = "AltusCompatibleTempCalSlope", Value = TempOutput });
             // This write uses a default OperationContext, while the offset page sets Priority 1.
             Controller.AsyncIO.WriteAsync(new OperationContext(), itemlist, delegate(SOLRELIO.Client.WriteResponse writeResponse)
             {

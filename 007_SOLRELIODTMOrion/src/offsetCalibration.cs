@@ -77,8 +77,7 @@ namespace SOLRELIO.DTMOrion
             // The perform command and the offset go in one request, so the offset is applied
             // together with the calibration command.
             itemlist.Add(new ItemValue("PerformTempOffsetCal", 1));
-            ItemValue ItemValue1 = new ItemValue { Name = "AltusCompatibleTempCalOffset", Value = TempOutput  };
-            itemlist.Add(ItemValue1);
+            itemlist.Add(new ItemValue { Name = "AltusCompatibleTempCalOffset", Value = TempOutput  });
             Controller.AsyncIO.WriteAsync(new OperationContext { Priority = 1 }, itemlist, delegate(SOLRELIO.Client.WriteResponse writeResponse)
             {
                 if (Controller == null || Controller.Device == null)
