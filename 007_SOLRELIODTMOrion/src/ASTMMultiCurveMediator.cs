@@ -29,12 +29,12 @@ namespace SOLRELIO.DTMOrion
             // Only a change of the matrix data unit affects which viscosity unit field is shown.
             if (eventArgs.Item.Name == "MatrixDataUnit")
             {
-                var viscosityKinematic = _DeviceWidget.GetControl("DEN_DynamicViscosityUnits");
-                var viscosityDynamic = _DeviceWidget.GetControl("DEN_KinematicViscosityUnits");
+                var viscosityDynamic = _DeviceWidget.GetControl("DEN_DynamicViscosityUnits");
+                var viscosityKinematic = _DeviceWidget.GetControl("DEN_KinematicViscosityUnits");
 
                 // The unit fields change only when both controls exist, so one is never shown
                 // without the other being hidden.
-                if (viscosityKinematic is not null && viscosityDynamic is not null)
+                if (viscosityDynamic is not null && viscosityKinematic is not null)
                 {
                     // Unit code 162 shows the DEN_DynamicViscosityUnits control and hides
                     // DEN_KinematicViscosityUnits; every other code does the opposite.
@@ -42,13 +42,13 @@ namespace SOLRELIO.DTMOrion
 
                     if (cellValue == 162)
                     {
-                        _DeviceWidget.ShowControl(viscosityKinematic);
-                        _DeviceWidget.HideControl(viscosityDynamic);
+                        _DeviceWidget.ShowControl(viscosityDynamic);
+                        _DeviceWidget.HideControl(viscosityKinematic);
                     }
                     else
                     {
-                        _DeviceWidget.HideControl(viscosityKinematic);
-                        _DeviceWidget.ShowControl(viscosityDynamic);
+                        _DeviceWidget.HideControl(viscosityDynamic);
+                        _DeviceWidget.ShowControl(viscosityKinematic);
                     }
                 }
             }
