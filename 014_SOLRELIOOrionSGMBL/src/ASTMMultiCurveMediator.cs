@@ -42,22 +42,22 @@ namespace SOLRELIO.OrionSGMBL
             }
             if (eventArgs.Item.Name == "MatrixDataUnit")
             {
-                IControl cStVisControl = _DeviceWidget.GetControl("DEN_DynamicViscosityUnits");
-                IControl snuVisControl = _DeviceWidget.GetControl("DEN_KinematicViscosityUnits");
+                IControl viscosityDynamic = _DeviceWidget.GetControl("DEN_DynamicViscosityUnits");
+                IControl viscosityKinematic = _DeviceWidget.GetControl("DEN_KinematicViscosityUnits");
 
-                if (cStVisControl != null && snuVisControl != null)
+                if (viscosityDynamic != null && viscosityKinematic != null)
                 {
                     // Data unit 162 shows the dynamic unit control; every other value shows the
                     // kinematic one.
                     if (Convert.ToInt32(eventArgs.Item.Value) == 162)
                     {
-                        _DeviceWidget.ShowControl(cStVisControl);
-                        _DeviceWidget.HideControl(snuVisControl);
+                        _DeviceWidget.ShowControl(viscosityDynamic);
+                        _DeviceWidget.HideControl(viscosityKinematic);
                     }
                     else
                     {
-                        _DeviceWidget.HideControl(cStVisControl);
-                        _DeviceWidget.ShowControl(snuVisControl);
+                        _DeviceWidget.HideControl(viscosityDynamic);
+                        _DeviceWidget.ShowControl(viscosityKinematic);
                     }
                 }
             }
