@@ -82,10 +82,10 @@ namespace SOLRELIO.OrionSGMBL
 
                 // The medium gas group of every calibration set is switched, including sets that
                 // are not active, so they stay consistent if the active set changes.
-                GroupBoxLayout tableCalGasLow = _Controller.GetControl("CalGasMedium") as GroupBoxLayout;
-                GroupBoxLayout tableCalGasLow2 = _Controller.GetControl("CalGasMediumCal2") as GroupBoxLayout;
-                GroupBoxLayout tableCalGasLow3 = _Controller.GetControl("CalGasMediumCal3") as GroupBoxLayout;
-                GroupBoxLayout tableCalGasLow4 = _Controller.GetControl("CalGasMediumCal4") as GroupBoxLayout;
+                GroupBoxLayout tableCalGasMedium = _Controller.GetControl("CalGasMedium") as GroupBoxLayout;
+                GroupBoxLayout tableCalGasMedium2 = _Controller.GetControl("CalGasMediumCal2") as GroupBoxLayout;
+                GroupBoxLayout tableCalGasMedium3 = _Controller.GetControl("CalGasMediumCal3") as GroupBoxLayout;
+                GroupBoxLayout tableCalGasMedium4 = _Controller.GetControl("CalGasMediumCal4") as GroupBoxLayout;
 
                 object newCalTypeValue = _Controller.GetValue("CalibrationType");
                 // The check on newValue is always true here, because this block sits inside the
@@ -94,50 +94,50 @@ namespace SOLRELIO.OrionSGMBL
                 {
                     short calibType = Convert.ToInt16(newCalTypeValue);
 
-                    if (tableCalGasLow != null)
+                    if (tableCalGasMedium != null)
                     {
                         // Calibration type 2 has no medium gas, so its group is hidden. Every
                         // other value, including unexpected ones, shows it.
                         if (calibType == 2)
                         {
-                            tableCalGasLow.Visible = false;
+                            tableCalGasMedium.Visible = false;
                         }
                         else
                         {
-                            tableCalGasLow.Visible = true;
+                            tableCalGasMedium.Visible = true;
                         }
                     }
-                    if (tableCalGasLow2 != null)
+                    if (tableCalGasMedium2 != null)
                     {
                         if (calibType == 2)
                         {
-                            tableCalGasLow2.Visible = false;
+                            tableCalGasMedium2.Visible = false;
                         }
                         else
                         {
-                            tableCalGasLow2.Visible = true;
+                            tableCalGasMedium2.Visible = true;
                         }
                     }
-                    if (tableCalGasLow3 != null)
+                    if (tableCalGasMedium3 != null)
                     {
                         if (calibType == 2)
                         {
-                            tableCalGasLow3.Visible = false;
+                            tableCalGasMedium3.Visible = false;
                         }
                         else
                         {
-                            tableCalGasLow3.Visible = true;
+                            tableCalGasMedium3.Visible = true;
                         }
                     }
-                    if (tableCalGasLow4 != null)
+                    if (tableCalGasMedium4 != null)
                     {
                         if (calibType == 2)
                         {
-                            tableCalGasLow4.Visible = false;
+                            tableCalGasMedium4.Visible = false;
                         }
                         else
                         {
-                            tableCalGasLow4.Visible = true;
+                            tableCalGasMedium4.Visible = true;
                         }
                     }
                 }
