@@ -56,15 +56,15 @@ namespace SOLRELIO.DTMOrion
                     }
                     // Reapplies the same check against the cached variable value, then subscribes
                     // to later changes.
-                    IVariable volContainer = _Device.GetOrCreateVariable("CalibrationType");
-                    if (volContainer != null)
+                    IVariable calTypeContainer = _Device.GetOrCreateVariable("CalibrationType");
+                    if (calTypeContainer != null)
                     {
                         try
                         {
-                            if (volContainer.Value != null &&
-                                 volContainer.Value.ToString() == "3")
+                            if (calTypeContainer.Value != null &&
+                                 calTypeContainer.Value.ToString() == "3")
                             {
-                                IsTypeEnabled = Convert.ToBoolean(volContainer.Value);
+                                IsTypeEnabled = Convert.ToBoolean(calTypeContainer.Value);
                             }
 
                         }
@@ -72,7 +72,7 @@ namespace SOLRELIO.DTMOrion
                         {
                             _Log.Error("IsCalTypeEnabled :: Initialize : Exception Captured" + ex);
                         }
-                        volContainer.ValueChanged += new ValueChangedDelegate(enableCalTypeFrmHART_ValueChanged);
+                        calTypeContainer.ValueChanged += new ValueChangedDelegate(enableCalTypeFrmHART_ValueChanged);
                     }
                     _IsInitialized = true;
                     this.OnFeatureChanged(_FeatureName);
