@@ -55,17 +55,17 @@ namespace SOLRELIO.DTMOrion
                 {
                     // Each label is filled only when its own value came back, so one missing value
                     // does not hide the other.
-                    StaticTextBlock fitAccuracyWrite = Controller.GetControl("FitAccuracy") as StaticTextBlock;
-                    if (fitAccuracyWrite != null)
+                    StaticTextBlock fitLabel = Controller.GetControl("FitAccuracy") as StaticTextBlock;
+                    if (fitLabel != null)
                     {
                         if (readResponse.ResultCollection.Contains("DEN_RefVisc_Mat_FitAccuracy") &&
                             readResponse.ResultCollection["DEN_RefVisc_Mat_FitAccuracy"].Value != null)
                         {
-                            fitAccuracyWrite.SetLabelText(String.Format("{0} : {1}", Controller.ResourceProvider.GetString("res_FitAccuracy"), readResponse.ResultCollection["DEN_RefVisc_Mat_FitAccuracy"].Value.ToString()));
+                            fitLabel.SetLabelText(String.Format("{0} : {1}", Controller.ResourceProvider.GetString("res_FitAccuracy"), readResponse.ResultCollection["DEN_RefVisc_Mat_FitAccuracy"].Value.ToString()));
                         }
                     }
-                    fitAccuracyWrite = Controller.GetControl("FitResult") as StaticTextBlock;
-                    if (fitAccuracyWrite != null)
+                    fitLabel = Controller.GetControl("FitResult") as StaticTextBlock;
+                    if (fitLabel != null)
                     {
                         if (readResponse.ResultCollection.Contains("DEN_RefVisc_Mat_FitResults") &&
                             readResponse.ResultCollection["DEN_RefVisc_Mat_FitResults"].Value != null)
@@ -83,7 +83,7 @@ namespace SOLRELIO.DTMOrion
                                     strValue = Controller.ResourceProvider.GetString(localLabel);
                                 }
                             }
-                            fitAccuracyWrite.SetLabelText(String.Format("{0} : {1}", Controller.ResourceProvider.GetString("res_FitResult"), strValue));
+                            fitLabel.SetLabelText(String.Format("{0} : {1}", Controller.ResourceProvider.GetString("res_FitResult"), strValue));
                         }
                     }
 
