@@ -34,15 +34,15 @@ namespace SOLRELIO.DTMOrion
             {
                 return false;
             }
-            TextControl slaveAddress = this._DeviceWidget.GetControl("ModbusStartingAddress") as TextControl;
-            if (slaveAddress == null)
+            TextControl startingAddressControl = this._DeviceWidget.GetControl("ModbusStartingAddress") as TextControl;
+            if (startingAddressControl == null)
             {
                 _Log.Debug("WriteModbusOverHartDataOperation :: Execute : ModbusStartingAddress is NULL. Returning false.");
                 return false;
             }
 
             int modbusStartingAddress = -1;
-            string modbusStartingAddressTxt = slaveAddress.Text.Text;
+            string modbusStartingAddressTxt = startingAddressControl.Text.Text;
             // The entry is only checked to be an integer here; the values written are read from
             // the bound data items below.
             if (!int.TryParse(modbusStartingAddressTxt, out modbusStartingAddress))
