@@ -35,8 +35,7 @@ namespace SOLRELIO.OrionGDMBL
                 // Convert.ToInt16 throws if the value is not numeric; a null value converts to 0.
                 if (Convert.ToInt16((widget.BindableItemCollection["OutputChannelBTypeAssignment"] as EnumDataItem).Value) == 8)
                 {
-                    IControl prTheme = _DeviceWidget.GetControl("OutputChannelBTypeAssignment");
-                    SelectControl selectItem = prTheme as SelectControl;
+                    SelectControl selectItem = _DeviceWidget.GetControl("OutputChannelBTypeAssignment") as SelectControl;
                     if (selectItem != null)
                     {
                         widget.DisableControl(selectItem);
