@@ -43,12 +43,12 @@ namespace SOLRELIO.OrionSGMBL
             bool lblCMFeature = false;
             bool lblCMNone = false;
 
-            var elementPrimNone = Controller.GetObject("CM");
-            if (elementPrimNone != null)
+            var elementCM = Controller.GetObject("CM");
+            if (elementCM != null)
             {
                 // The object is read as a "none" flag and negated: a value of true leads to false
                 // being written.
-                lblCMNone = Convert.ToBoolean(elementPrimNone);
+                lblCMNone = Convert.ToBoolean(elementCM);
                 lblCMFeature = !lblCMNone;
             }
 
