@@ -37,8 +37,8 @@ namespace SOLRELIO.OrionSGMBL
                 return;
             }
 
-            StaticTextBlock calibrationStartMessage = Controller.GetControl("SaveCalibrationMessage") as StaticTextBlock;
-            if (calibrationStartMessage != null)
+            StaticTextBlock calibrationSaveMessage = Controller.GetControl("SaveCalibrationMessage") as StaticTextBlock;
+            if (calibrationSaveMessage != null)
             {
                 object calOptionValue = WizardContainer.GetValue("CalibrationOptionSelected");
                 if (calOptionValue != null)
@@ -47,15 +47,15 @@ namespace SOLRELIO.OrionSGMBL
                     switch(CalibrationOption)
                     {
                         case "Low":
-                            calibrationStartMessage.SetLabelText(Controller.ResourceProvider.GetString("res_low_gascal_complete_label"));
+                            calibrationSaveMessage.SetLabelText(Controller.ResourceProvider.GetString("res_low_gascal_complete_label"));
                             break;
 
                         case "Medium":
-                            calibrationStartMessage.SetLabelText(Controller.ResourceProvider.GetString("res_medium_gascal_complete_label"));
+                            calibrationSaveMessage.SetLabelText(Controller.ResourceProvider.GetString("res_medium_gascal_complete_label"));
                             break;
 
                         case "High":
-                            calibrationStartMessage.SetLabelText(Controller.ResourceProvider.GetString("res_high_gascal_complete_label"));
+                            calibrationSaveMessage.SetLabelText(Controller.ResourceProvider.GetString("res_high_gascal_complete_label"));
                             break;
                     }
                 }
