@@ -111,16 +111,16 @@ namespace SOLRELIO.DTMOrion
                 return;
             if (dataConfig.BindableItemCollection.Count > 0)
             {
-                EnumDataItem severity = dataConfig.BindableItemCollection["AlarmIndexCode"] as EnumDataItem;
-                EnumDataItem processConstantCode = dataConfig.BindableItemCollection["AlarmSeverityCode"] as EnumDataItem;
+                EnumDataItem alarmIndexItem = dataConfig.BindableItemCollection["AlarmIndexCode"] as EnumDataItem;
+                EnumDataItem alarmSeverityItem = dataConfig.BindableItemCollection["AlarmSeverityCode"] as EnumDataItem;
 
-                if (severity != null && processConstantCode != null)
+                if (alarmIndexItem != null && alarmSeverityItem != null)
                 {
                     // An empty alert text means no alert is selected yet, so no message is logged
                     // or shown.
-                    if (!(string.IsNullOrEmpty(severity.Text)))
+                    if (!(string.IsNullOrEmpty(alarmIndexItem.Text)))
                     {
-                        string message = severity.Text + " Severity is set to " + processConstantCode.Text;
+                        string message = alarmIndexItem.Text + " Severity is set to " + alarmSeverityItem.Text;
                         _DeviceWidget.Device.Logger.Info("ChangeAlertSeverityMediator :: " + message);
                         StaticTextBlock textblock1 = _DeviceWidget.GetControl("currentSeverity") as StaticTextBlock;
                         if (textblock1 != null)
