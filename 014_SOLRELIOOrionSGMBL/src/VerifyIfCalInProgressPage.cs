@@ -40,10 +40,10 @@ namespace SOLRELIO.OrionSGMBL
             
             if (resultCollection != null && resultCollection.Contains("14_CalibrationInProgress") && resultCollection["14_CalibrationInProgress"].Value != null)
             {
-                bool flag = Convert.ToBoolean(resultCollection["14_CalibrationInProgress"].Value);               
-                if (flag == true)
+                bool calInProgress = Convert.ToBoolean(resultCollection["14_CalibrationInProgress"].Value);               
+                if (calInProgress == true)
                 {
-                    _Log.Debug("VerifyIfCalInProgressPage :: Calibration in progress " + flag.ToString());
+                    _Log.Debug("VerifyIfCalInProgressPage :: Calibration in progress " + calInProgress.ToString());
                     callback("CalInProgressFlow");
                 }
                 else
