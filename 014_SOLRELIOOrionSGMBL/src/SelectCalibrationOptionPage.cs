@@ -97,15 +97,15 @@ namespace SOLRELIO.OrionSGMBL
             }
             // A value cached on the controller, such as one set by SelectCalibrationTypePage, is
             // used first, so the instrument read is skipped.
-            object obj = Controller.GetValue("CalibrationType");
-            if (obj != null)
+            object cachedCalibrationType = Controller.GetValue("CalibrationType");
+            if (cachedCalibrationType != null)
             {
-                int val = System.Convert.ToInt16(obj);
+                int calibrationType = System.Convert.ToInt16(cachedCalibrationType);
                 SOLRELIORadioButton radio = Controller.GetControl("CalGasMed") as SOLRELIORadioButton;
                 if (radio != null)
                 {
                     // Type 2 means two points, so the medium gas point is hidden.
-                    if (val == 2)
+                    if (calibrationType == 2)
                     {
                         radio.Visible = false;
                     }
@@ -135,11 +135,11 @@ namespace SOLRELIO.OrionSGMBL
 
                     if (StatusCode.IsGood(readResponse.Status) && readResponse.ResultCollection.Contains("CalibrationType") && readResponse.ResultCollection["CalibrationType"].Value != null)
                     {
-                        int val = System.Convert.ToInt32(readResponse.ResultCollection["CalibrationType"].Value);
+                        int calibrationType = System.Convert.ToInt32(readResponse.ResultCollection["CalibrationType"].Value);
                         SOLRELIORadioButton radio = Controller.GetControl("CalGasMed") as SOLRELIORadioButton;
                         if (radio != null)
                         {
-                            if (val == 2)
+                            if (calibrationType == 2)
                             {
                                 radio.Visible = false;
                             }
