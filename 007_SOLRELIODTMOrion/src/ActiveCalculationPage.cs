@@ -53,8 +53,8 @@ namespace SOLRELIO.DTMOrion {
 
                     // Device values map to buttons as 0 to Type1, 1 to Type2, 2 to Quartic and 99
                     // to SpecialNone. Any other value leaves every button unchanged.
-                    int val = Convert.ToUInt16(value.Value);
-                    switch(val) {
+                    int equationType = Convert.ToUInt16(value.Value);
+                    switch(equationType) {
                         case 0:
                             if (items.Contains("Type2")) {
                                 SetControlValue("Type2", false);
