@@ -22,7 +22,7 @@ namespace SOLRELIO.DTMOrion
         /// -1 means no slot has been read yet. Since it matches none of the names below, every slot
         /// reports false until a value arrives.
         /// </summary>
-        private int IsTypeEnabled = -1;
+        private int _ActiveCalibration = -1;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="ActiveCalibrationType"/> class
@@ -64,7 +64,7 @@ namespace SOLRELIO.DTMOrion
                             {
                                 // Convert.ToInt16 throws on a non-numeric or out-of-range value,
                                 // and this read is not guarded by a try.
-                                IsTypeEnabled = Convert.ToInt16(readResponse.ResultCollection["ActiveCalibration"].Value);
+                                _ActiveCalibration = Convert.ToInt16(readResponse.ResultCollection["ActiveCalibration"].Value);
                                 
                             }
                         }
@@ -89,7 +89,7 @@ namespace SOLRELIO.DTMOrion
                         // exist it replaces the value just read.
                         if (v.Value != null)
                         {
-                            IsTypeEnabled = Convert.ToInt16(v.Value);
+                            _ActiveCalibration = Convert.ToInt16(v.Value);
                         }
                     }
 
@@ -115,7 +115,7 @@ namespace SOLRELIO.DTMOrion
             {
                 try
                 {
-                    IsTypeEnabled = Convert.ToInt16(args.Value);
+                    _ActiveCalibration = Convert.ToInt16(args.Value);
                 }
                 catch (Exception)
                 {
@@ -132,21 +132,21 @@ namespace SOLRELIO.DTMOrion
         /// <returns>true if the give feature is enabled</returns>
         public new bool IsFeatureEnabled(string name)
         {
-			// Each name maps to one slot. For example, IsTypeEnabled 2 makes only
+			// Each name maps to one slot. For example, _ActiveCalibration 2 makes only
 			// "IsActiveCalibrationTypeThree" true, and any other name or value returns false.
-			if (name == "IsActiveCalibrationTypeOne" && IsTypeEnabled == 0)
+			if (name == "IsActiveCalibrationTypeOne" && _ActiveCalibration == 0)
             {
                 return true;
             }
-			else if(name == "IsActiveCalibrationTypeTwo" && IsTypeEnabled == 1)
+			else if(name == "IsActiveCalibrationTypeTwo" && _ActiveCalibration == 1)
             {
                 return true;
             }
-			else if (name == "IsActiveCalibrationTypeThree" && IsTypeEnabled == 2)
+			else if (name == "IsActiveCalibrationTypeThree" && _ActiveCalibration == 2)
             {
                 return true;
             }
-			else if (name == "IsActiveCalibrationTypeFour" && IsTypeEnabled == 3)
+			else if (name == "IsActiveCalibrationTypeFour" && _ActiveCalibration == 3)
             {
                 return true;
             }
