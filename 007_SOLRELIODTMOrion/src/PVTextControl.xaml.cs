@@ -171,12 +171,12 @@ namespace SOLRELIO.DTMOrion
                             if (unitVarDef.TypeOf == "SpecialUnitVariable"
                                 && ((unit.ToString() == "253") || (unit.ToString() == "255")))
                             {
-                                ItemCollection items1 = new ItemCollection();
-                                items1.Add(new Item(unitVarDef.SpecialUnit));
+                                ItemCollection specialUnitItems = new ItemCollection();
+                                specialUnitItems.Add(new Item(unitVarDef.SpecialUnit));
 
                                 DiagnosticInfoCollection diagnosticInfo = null;
 
-                                ItemValueResultCollection readValues = this.Device.ReadSync(new OperationContext { Priority = 1 }, items1, out diagnosticInfo);
+                                ItemValueResultCollection readValues = this.Device.ReadSync(new OperationContext { Priority = 1 }, specialUnitItems, out diagnosticInfo);
 
                                 if (readValues != null && readValues[unitVarDef.SpecialUnit].Value != null)
                                 {
