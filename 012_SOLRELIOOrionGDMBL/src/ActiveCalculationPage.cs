@@ -68,14 +68,14 @@ namespace SOLRELIO.OrionGDMBL
 
                 if (iResult != null && iResult.Value != null)
                 {
-                    DataItemCollection items1 = (Controller as WidgetController).BindableItemCollection;
+                    DataItemCollection bindableItems = (Controller as WidgetController).BindableItemCollection;
 
-                    if (null == items1)
+                    if (null == bindableItems)
                         return;
 
                     // Only an entry that is a DataItem is treated as a bindable equation type;
                     // anything else leaves the radio buttons untouched.
-                    if (!(items1["DEN_SpecialEquationType"] is DataItem))
+                    if (!(bindableItems["DEN_SpecialEquationType"] is DataItem))
                         return;
 
                     // Convert.ToUInt16 throws if the device value is negative or above 65535, so
@@ -86,62 +86,62 @@ namespace SOLRELIO.OrionGDMBL
                     switch (MethodNameparam)
                     {
                         case 0:
-                            if (items1.Contains("Type2"))
+                            if (bindableItems.Contains("Type2"))
                             {
                                 // The other buttons are cleared first so that only one option is
                                 // checked once the matching button is set.
                                 SetControlValue("Type2", false);
                             }
-                            if (items1.Contains("Quartic"))
+                            if (bindableItems.Contains("Quartic"))
                             {
                                 SetControlValue("Quartic", false);
                             }
-                            if (items1.Contains("SpecialNone"))
+                            if (bindableItems.Contains("SpecialNone"))
                             {
                                 SetControlValue("SpecialNone", false);
                             }
                             SetControlValue("Type1", true);
                             break;
                         case 1:
-                            if (items1.Contains("Type1"))
+                            if (bindableItems.Contains("Type1"))
                             {
                                 SetControlValue("Type1", false);
                             }
-                            if (items1.Contains("Quartic"))
+                            if (bindableItems.Contains("Quartic"))
                             {
                                 SetControlValue("Quartic", false);
                             }
-                            if (items1.Contains("SpecialNone"))
+                            if (bindableItems.Contains("SpecialNone"))
                             {
                                 SetControlValue("SpecialNone", false);
                             }
                             SetControlValue("Type2", true);
                             break;
                         case 2:
-                            if (items1.Contains("Type1"))
+                            if (bindableItems.Contains("Type1"))
                             {
                                 SetControlValue("Type1", false);
                             }
-                            if (items1.Contains("Type2"))
+                            if (bindableItems.Contains("Type2"))
                             {
                                 SetControlValue("Type2", false);
                             }
-                            if (items1.Contains("SpecialNone"))
+                            if (bindableItems.Contains("SpecialNone"))
                             {
                                 SetControlValue("SpecialNone", false);
                             }
                             SetControlValue("Quartic", true);
                             break;
                         case 99:
-                            if (items1.Contains("Type1"))
+                            if (bindableItems.Contains("Type1"))
                             {
                                 SetControlValue("Type1", false);
                             }
-                            if (items1.Contains("Type2"))
+                            if (bindableItems.Contains("Type2"))
                             {
                                 SetControlValue("Type2", false);
                             }
-                            if (items1.Contains("Quartic"))
+                            if (bindableItems.Contains("Quartic"))
                             {
                                 SetControlValue("Quartic", false);
                             }
