@@ -122,9 +122,9 @@ namespace SOLRELIO.DTMOrion
                     {
                         string message = alarmIndexItem.Text + " Severity is set to " + alarmSeverityItem.Text;
                         _DeviceWidget.Device.Logger.Info("ChangeAlertSeverityMediator :: " + message);
-                        StaticTextBlock textblock1 = _DeviceWidget.GetControl("currentSeverity") as StaticTextBlock;
-                        if (textblock1 != null)
-                            textblock1.Dispatcher.BeginInvoke(new updateCallback(this.SetTextBlockText), textblock1, message);
+                        StaticTextBlock textblock = _DeviceWidget.GetControl("currentSeverity") as StaticTextBlock;
+                        if (textblock != null)
+                            textblock.Dispatcher.BeginInvoke(new updateCallback(this.SetTextBlockText), textblock, message);
                     }
                 }
             }
@@ -232,9 +232,9 @@ namespace SOLRELIO.DTMOrion
                                     // definition that matches the read value.
                                     string message = enumItem.Text + " Severity is set to " + enumItemDef.Name;
                                     _Log.Info("ChangeAlertSeverityMediator :: " + message);
-                                    StaticTextBlock textblock1 = _DeviceWidget.GetControl("currentSeverity") as StaticTextBlock;
-                                    if (textblock1 != null)
-                                        textblock1.Dispatcher.BeginInvoke(new updateCallback(this.SetTextBlockText), textblock1, message);
+                                    StaticTextBlock textblock = _DeviceWidget.GetControl("currentSeverity") as StaticTextBlock;
+                                    if (textblock != null)
+                                        textblock.Dispatcher.BeginInvoke(new updateCallback(this.SetTextBlockText), textblock, message);
                                 }
                             }
                         });

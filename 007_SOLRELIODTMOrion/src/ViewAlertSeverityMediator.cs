@@ -79,10 +79,10 @@ namespace SOLRELIO.DTMOrion
                             // enumeration.
                             string message = selectedItem.Text + " Severity is set to " + enumItemDef.Name;
 
-                            StaticTextBlock textblock1 = _DeviceWidget.GetControl("currentSeverity") as StaticTextBlock;
-                            if (textblock1 != null)
+                            StaticTextBlock textblock = _DeviceWidget.GetControl("currentSeverity") as StaticTextBlock;
+                            if (textblock != null)
                             {
-                                textblock1.Dispatcher.BeginInvoke(new updateCallback(this.SetTextBlockText), textblock1, message);
+                                textblock.Dispatcher.BeginInvoke(new updateCallback(this.SetTextBlockText), textblock, message);
 
                             }
                         }
@@ -136,10 +136,10 @@ namespace SOLRELIO.DTMOrion
                                 // language.
                                 string message = (base.Device.ResourceProvider.GetString(alaIndEnumItemDef.Label)) + " Severity is set to " + base.Device.ResourceProvider.GetString(severityEnumItemDef.Name);
 
-                                StaticTextBlock textblock1 = _DeviceWidget.GetControl("currentSeverity") as StaticTextBlock;
-                                if (textblock1 != null)
+                                StaticTextBlock textblock = _DeviceWidget.GetControl("currentSeverity") as StaticTextBlock;
+                                if (textblock != null)
                                 {
-                                    textblock1.Dispatcher.BeginInvoke(new updateCallback(this.SetTextBlockText), textblock1, message);
+                                    textblock.Dispatcher.BeginInvoke(new updateCallback(this.SetTextBlockText), textblock, message);
 
                                 }
                             }
