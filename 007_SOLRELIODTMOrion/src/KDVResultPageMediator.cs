@@ -48,10 +48,10 @@ namespace SOLRELIO.DTMOrion
                     bool faultStatus = Convert.ToBoolean(result["0_CorrectedTimePeriodAverageOutofRange"].Value);
                     if (faultStatus)
                     {
-                        var outputControl1 = _DeviceWidget.GetControl("KDV_bit0Failed");
-                        if (outputControl1 != null)
+                        var failedIndicator = _DeviceWidget.GetControl("KDV_bit0Failed");
+                        if (failedIndicator != null)
                         {
-                            _DeviceWidget.ShowControl(outputControl1);
+                            _DeviceWidget.ShowControl(failedIndicator);
                         }
                         else
                         {
@@ -62,12 +62,12 @@ namespace SOLRELIO.DTMOrion
                         }
                     }
 
-                    var outputControl2 = _DeviceWidget.GetControl("CorrectedTimePeriodAverageOutofRange");
-                    if (outputControl2 != null)
+                    var resultLabel = _DeviceWidget.GetControl("CorrectedTimePeriodAverageOutofRange");
+                    if (resultLabel != null)
                     {
                         // Assumes the label is a StaticTextBlock; another control type makes
                         // labelControl null and SetLabelText throws.
-                        StaticTextBlock labelControl = outputControl2 as StaticTextBlock;
+                        StaticTextBlock labelControl = resultLabel as StaticTextBlock;
                         if (!faultStatus)
                         {
                             labelControl.SetLabelText(Device.ResourceProvider.GetString("res_PASS"));
@@ -85,10 +85,10 @@ namespace SOLRELIO.DTMOrion
                     bool faultStatus = Convert.ToBoolean(result["1_CorrectedTimeStabilityAverageOutofRange"].Value);
                     if (faultStatus)
                     {
-                        var outputControl1 = _DeviceWidget.GetControl("KDV_bit1Failed");
-                        if (outputControl1 != null)
+                        var failedIndicator = _DeviceWidget.GetControl("KDV_bit1Failed");
+                        if (failedIndicator != null)
                         {
-                            _DeviceWidget.ShowControl(outputControl1);
+                            _DeviceWidget.ShowControl(failedIndicator);
                         }
                         else
                         {
@@ -97,10 +97,10 @@ namespace SOLRELIO.DTMOrion
                         }
                     }
 
-                    var outputControl2 = _DeviceWidget.GetControl("CorrectedTimeStabilityAverageOutofRange");
-                    if (outputControl2 != null)
+                    var resultLabel = _DeviceWidget.GetControl("CorrectedTimeStabilityAverageOutofRange");
+                    if (resultLabel != null)
                     {
-                        StaticTextBlock labelControl = outputControl2 as StaticTextBlock;
+                        StaticTextBlock labelControl = resultLabel as StaticTextBlock;
                         if (!faultStatus)
                         {
                             labelControl.SetLabelText(Device.ResourceProvider.GetString("res_PASS"));
@@ -118,10 +118,10 @@ namespace SOLRELIO.DTMOrion
                     bool faultStatus = Convert.ToBoolean(result["2_TemperatureStabilityAverageOutofRange"].Value);
                     if (faultStatus)
                     {
-                        var outputControl1 = _DeviceWidget.GetControl("KDV_bit2Failed");
-                        if (outputControl1 != null)
+                        var failedIndicator = _DeviceWidget.GetControl("KDV_bit2Failed");
+                        if (failedIndicator != null)
                         {
-                            _DeviceWidget.ShowControl(outputControl1);
+                            _DeviceWidget.ShowControl(failedIndicator);
                         }
                         else
                         {
@@ -130,10 +130,10 @@ namespace SOLRELIO.DTMOrion
                         }
                     }
 
-                    var outputControl2 = _DeviceWidget.GetControl("TemperatureStabilityAverageOutofRange");
-                    if (outputControl2 != null)
+                    var resultLabel = _DeviceWidget.GetControl("TemperatureStabilityAverageOutofRange");
+                    if (resultLabel != null)
                     {
-                        StaticTextBlock labelControl = outputControl2 as StaticTextBlock;
+                        StaticTextBlock labelControl = resultLabel as StaticTextBlock;
                         if (!faultStatus)
                         {
                             labelControl.SetLabelText(Device.ResourceProvider.GetString("res_PASS"));
@@ -151,10 +151,10 @@ namespace SOLRELIO.DTMOrion
                   bool faultStatus = Convert.ToBoolean(result["3_DriveGainStabilityAverageOutofRange"].Value);
                   if (faultStatus)
                   {
-                      var outputControl1 = _DeviceWidget.GetControl("KDV_bit3Failed");
-                      if (outputControl1 != null)
+                      var failedIndicator = _DeviceWidget.GetControl("KDV_bit3Failed");
+                      if (failedIndicator != null)
                       {
-                          _DeviceWidget.ShowControl(outputControl1);
+                          _DeviceWidget.ShowControl(failedIndicator);
                       }
                       else
                       {
@@ -163,10 +163,10 @@ namespace SOLRELIO.DTMOrion
                       }
                   }
 
-                  var outputControl2 = _DeviceWidget.GetControl("DriveGainStabilityAverageOutofRange");
-                  if (outputControl2 != null)
+                  var resultLabel = _DeviceWidget.GetControl("DriveGainStabilityAverageOutofRange");
+                  if (resultLabel != null)
                   {
-                      StaticTextBlock labelControl = outputControl2 as StaticTextBlock;
+                      StaticTextBlock labelControl = resultLabel as StaticTextBlock;
                       if (!faultStatus)
                       {
                           labelControl.SetLabelText(Device.ResourceProvider.GetString("res_PASS"));
@@ -185,10 +185,10 @@ namespace SOLRELIO.DTMOrion
                   bool faultStatus = Convert.ToBoolean(result["4_CaseTempStabilityAverageOutofRange"].Value);
                   if (faultStatus)
                   {
-                      var outputControl1 = _DeviceWidget.GetControl("KDV_bit4Failed");
-                      if (outputControl1 != null)
+                      var failedIndicator = _DeviceWidget.GetControl("KDV_bit4Failed");
+                      if (failedIndicator != null)
                       {
-                          _DeviceWidget.ShowControl(outputControl1);
+                          _DeviceWidget.ShowControl(failedIndicator);
                       }
                       else
                       {
@@ -197,10 +197,10 @@ namespace SOLRELIO.DTMOrion
                       }
                   }
 
-                  var outputControl2 = _DeviceWidget.GetControl("CaseTempStabilityAverageOutofRange");
-                  if (outputControl2 != null)
+                  var resultLabel = _DeviceWidget.GetControl("CaseTempStabilityAverageOutofRange");
+                  if (resultLabel != null)
                   {
-                      StaticTextBlock labelControl = outputControl2 as StaticTextBlock;
+                      StaticTextBlock labelControl = resultLabel as StaticTextBlock;
                       if (!faultStatus)
                       {
                           labelControl.SetLabelText(Device.ResourceProvider.GetString("res_PASS"));
