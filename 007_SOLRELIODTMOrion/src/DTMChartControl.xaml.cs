@@ -862,8 +862,8 @@ namespace SOLRELIO.DTMOrion
 					ChartControlDefinition definition = this.Definition as ChartControlDefinition;
 					// This assumes a ChartControlDefinition. With any other definition the cast
 					// gives null and this line throws.
-					double initialTimeRange1 = definition.MinutesToShow * 60;
-					chartViewer.ViewPortWidth = initialTimeRange1 / (_SampleSize - 1);
+					double initialTimeRange = definition.MinutesToShow * 60;
+					chartViewer.ViewPortWidth = initialTimeRange / (_SampleSize - 1);
 					// Home shows the last MinutesToShow window of the full 10001-sample range.
 					chartViewer.ViewPortLeft = 1 - chartViewer.ViewPortWidth;
 					// Get the start date and end date that are visible on the chart.
