@@ -85,9 +85,9 @@ namespace SOLRELIO.DTMOrion
 
                 base.InitializeStatusBar();
 
-                foreach (List<string> itemValue in downloadItemsMap)
+                foreach (List<string> itemNames in downloadItemsMap)
                 {
-                    if (itemValue == null)
+                    if (itemNames == null)
                     {
                         _Log.Error("DownloadManager::Start: downloadItems Pointer is null, doesn't Contain any items to Download.");
                         continue;
@@ -109,14 +109,14 @@ namespace SOLRELIO.DTMOrion
                         break;
                     }
 
-                    if (itemValue != null)
+                    if (itemNames != null)
                     {
                         StringBuilder descBuilder = new StringBuilder();
                         descBuilder.AppendLine("Downloading");
 
                         SOLRELIO.Data.ItemCollection downItems = new SOLRELIO.Data.ItemCollection();
 
-                        foreach (var uploadItemName in itemValue)
+                        foreach (var uploadItemName in itemNames)
                         {
                             // Empty names and names without a definition are skipped, so a group
                             // can end up with no items.
@@ -170,13 +170,13 @@ namespace SOLRELIO.DTMOrion
                                 {
                                     if (itemValueRes != null)
                                     {
-                                        ItemValue itemValue1 = new ItemValue()
+                                        ItemValue itemValue = new ItemValue()
                                         {
                                             Name = itemValueRes.Name,
                                             Value = itemValueRes.Value
                                         };
 
-                                        downItemValues.Add(itemValue1);
+                                        downItemValues.Add(itemValue);
                                     }
                                 }
 
