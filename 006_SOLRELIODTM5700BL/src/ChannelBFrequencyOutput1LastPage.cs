@@ -35,8 +35,8 @@ namespace SOLRELIO.DTM5700BL
           Controller.Device.ShowUserDialog("res_CharacterDoesNotMatchInputMask", "res_ApplicationTitle", Common.SOLRELIOMessageBoxButtons.OK, MessageBoxImage.Exclamation, Common.SOLRELIOMessageBoxDefaultButton.Button3, false);
           if (Controller.ParentWindow != null)
           {
-            IntPtr intPtr = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
-            DTMPopupWindow.SetForegroundWindow(intPtr);
+            IntPtr windowHandle = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
+            DTMPopupWindow.SetForegroundWindow(windowHandle);
           }
           Wizard.SetButtonState(MethodPageButtonState.Next);
         }
@@ -67,8 +67,8 @@ namespace SOLRELIO.DTM5700BL
                 // "FrequencyOutput1Flow".
                 if (writeCompleted != null && StatusCode.IsError(writeCompleted.Status) && (Controller.HandleErrorWarningMessages(writeCompleted) && Controller.ParentWindow != null))
                 {
-                  IntPtr intPtr = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
-                  DTMPopupWindow.SetForegroundWindow(intPtr);
+                  IntPtr windowHandle = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
+                  DTMPopupWindow.SetForegroundWindow(windowHandle);
                 }
                 if (Wizard == null)
                   return;

@@ -116,8 +116,8 @@ namespace SOLRELIO.DTM5700BL
                         // reports that it handled the error message.
                         if ((Controller.HandleErrorWarningMessages(writeCompleted) == true) && (Controller.ParentWindow != null))
                         {
-                            IntPtr mes = SOLRELIO.DTM.DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
-                            SOLRELIO.DTM.DTMPopupWindow.SetForegroundWindow(mes);
+                            IntPtr windowHandle = SOLRELIO.DTM.DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
+                            SOLRELIO.DTM.DTMPopupWindow.SetForegroundWindow(windowHandle);
                         }
                     }
 
@@ -150,8 +150,8 @@ namespace SOLRELIO.DTM5700BL
                         {
                             if ((Controller.HandleErrorWarningMessages(writeCompleted) == true) && (Controller.ParentWindow != null))
                             {
-                                IntPtr mes = SOLRELIO.DTM.DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
-                                SOLRELIO.DTM.DTMPopupWindow.SetForegroundWindow(mes);
+                                IntPtr windowHandle = SOLRELIO.DTM.DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
+                                SOLRELIO.DTM.DTMPopupWindow.SetForegroundWindow(windowHandle);
                             }
                         }
                         if (Wizard != null)

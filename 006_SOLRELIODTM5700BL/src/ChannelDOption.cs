@@ -113,8 +113,8 @@ namespace SOLRELIO.DTM5700BL
                             {
                                 if ((Controller.HandleErrorWarningMessages(writeCompleted) == true) && (Controller.ParentWindow != null))
                                 {
-                                    IntPtr mes = SOLRELIO.DTM.DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
-                                    SOLRELIO.DTM.DTMPopupWindow.SetForegroundWindow(mes);
+                                    IntPtr windowHandle = SOLRELIO.DTM.DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
+                                    SOLRELIO.DTM.DTMPopupWindow.SetForegroundWindow(windowHandle);
                                 }
                             }
                             Leave();
@@ -148,8 +148,8 @@ namespace SOLRELIO.DTM5700BL
                         {
                             if ((Controller.HandleErrorWarningMessages(writeCompleted) == true) && (Controller.ParentWindow != null))
                             {
-                                IntPtr mes = SOLRELIO.DTM.DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
-                                SOLRELIO.DTM.DTMPopupWindow.SetForegroundWindow(mes);
+                                IntPtr windowHandle = SOLRELIO.DTM.DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
+                                SOLRELIO.DTM.DTMPopupWindow.SetForegroundWindow(windowHandle);
                             }
                         }
                         if ((Wizard != null) && (System.Threading.Interlocked.Exchange(ref abortQueued, 1) == 0))

@@ -49,8 +49,8 @@ namespace SOLRELIO.DTM5700BL
                 // After User Dialog Box is closed, set focus on DTM5700DTM
                 if (Controller.ParentWindow != null)
                 {
-                    IntPtr ParentWindow = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
-                    DTMPopupWindow.SetForegroundWindow(ParentWindow);
+                    IntPtr windowHandle = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
+                    DTMPopupWindow.SetForegroundWindow(windowHandle);
                 }
                 Wizard.SetButtonState(MethodPageButtonState.DisablePreviousAndNext);
             }
@@ -82,8 +82,8 @@ namespace SOLRELIO.DTM5700BL
                             Controller.HandleErrorWarningMessages(writeCompleted);
                             if (Controller.ParentWindow != null)
                             {
-                                IntPtr ParentWindow = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
-                                DTMPopupWindow.SetForegroundWindow(ParentWindow);
+                                IntPtr windowHandle = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
+                                DTMPopupWindow.SetForegroundWindow(windowHandle);
                             }
                             // On a write error, all pages are cleared so "Process_Abort_Flow" is
                             // the only path left.

@@ -52,8 +52,8 @@ namespace SOLRELIO.DTM5700BL
         Controller.Device.ShowUserDialog("res_CharacterDoesNotMatchInputMask", "res_ApplicationTitle", Common.SOLRELIOMessageBoxButtons.OK, MessageBoxImage.Exclamation, Common.SOLRELIOMessageBoxDefaultButton.Button3, false);
         if (Controller.ParentWindow != null)
         {
-          IntPtr intPtr = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
-          DTMPopupWindow.SetForegroundWindow(intPtr);
+          IntPtr windowHandle = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
+          DTMPopupWindow.SetForegroundWindow(windowHandle);
         }
 
         Wizard.SetButtonState(MethodPageButtonState.Next);
@@ -88,8 +88,8 @@ namespace SOLRELIO.DTM5700BL
           // reports as handled; a failed write does not change the route here.
           if (writeResponse == null || !StatusCode.IsError(writeResponse.Status) || (!Controller.HandleErrorWarningMessages(writeResponse) || Controller.ParentWindow == null))
             return;
-          IntPtr intPtr = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
-          DTMPopupWindow.SetForegroundWindow(intPtr);
+          IntPtr windowHandle = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
+          DTMPopupWindow.SetForegroundWindow(windowHandle);
         }));
       }
       // This collection is filled but never passed on.

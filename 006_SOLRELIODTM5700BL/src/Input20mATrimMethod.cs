@@ -99,8 +99,8 @@ namespace SOLRELIO.DTM5700BL
                     {
                         if (Controller.ParentWindow != null)
                         {
-                            System.IntPtr intPtr = SOLRELIO.DTM.DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
-                            SOLRELIO.DTM.DTMPopupWindow.SetForegroundWindow(intPtr);
+                            System.IntPtr windowHandle = SOLRELIO.DTM.DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
+                            SOLRELIO.DTM.DTMPopupWindow.SetForegroundWindow(windowHandle);
                         }
                     }
 
