@@ -149,7 +149,7 @@ namespace SOLRELIO.DTM5700BL
         public override void OnCancel(LoadCancelCallback callback)
         {
             base.OnCancel(callback);
-            //EU6A:WI 25696 - Set the flag to indiate whether the user had aborted or not
+            //Set the flag to indiate whether the user had aborted or not
             Wizard.IsMethodAborted = false;
             Wizard.RemoveCurrentMethodPath();
             Wizard.AddMethodPath("CancelFlow");
