@@ -45,7 +45,7 @@ namespace SOLRELIO.DTM5700BL
           Wizard.SetButtonState(MethodPageButtonState.WaitingForIO);
           if (Controller.IsDirty)
           {
-            Controller.AsyncIO.WriteHotItemsAsync(1, (DeviceWriteCallback) (writeCompleted =>
+            Controller.AsyncIO.WriteHotItemsAsync(1, writeCompleted =>
             {
               if (writeCompleted != null && StatusCode.IsGood(writeCompleted.Status))
               {
@@ -76,7 +76,7 @@ namespace SOLRELIO.DTM5700BL
                 Wizard.AddMethodPath("Process_Abort_Flow");
                 callback();
               }
-            }));
+            });
           }
           else
           {

@@ -45,7 +45,7 @@ namespace SOLRELIO.DTM5700BL
           Wizard.SetButtonState(MethodPageButtonState.WaitingForIO);
           if (Controller.IsDirty)
           {
-            Controller.AsyncIO.WriteHotItemsAsync(1, (DeviceWriteCallback) (writeCompleted =>
+            Controller.AsyncIO.WriteHotItemsAsync(1, writeCompleted =>
             {
               // Hot items are cleared before the wizard check, so they are gone even if the wizard
               // is null and the callback never runs.
@@ -76,7 +76,7 @@ namespace SOLRELIO.DTM5700BL
                 Wizard.AddMethodPath("Process_Abort_Flow");
                 callback();
               }
-            }));
+            });
           }
           else
           {

@@ -66,7 +66,7 @@ namespace SOLRELIO.DTM5700BL
 
                     // The restore is triggered by reading the item; the callback runs later, so
                     // the page must not assume the wizard state is unchanged.
-                    Controller.AsyncIO.ReadAsync(opsctx, items, (DeviceReadCallback)delegate(ReadResponse readResponse)
+                    Controller.AsyncIO.ReadAsync(opsctx, items, delegate(ReadResponse readResponse)
                     {
                         if (readResponse == null || Controller == null || Controller.Device == null || Controller.Device.ResourceProvider == null)
                         {

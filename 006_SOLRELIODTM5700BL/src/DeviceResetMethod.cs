@@ -55,7 +55,7 @@ namespace SOLRELIO.DTM5700BL
 
             // The reset is triggered by reading the DeviceReset item.
             Controller.AsyncIO.ReadAsync(new OperationContext() { SessionID = Controller.SessionID },
-                                            devResetItems, (DeviceReadCallback)delegate(ReadResponse readResponse)
+                                            devResetItems, delegate(ReadResponse readResponse)
                 {
                     //Provide 6 Seconds delay for the slave to complete the Device Reset and successfully reboot
                     System.Threading.Thread.Sleep(6000);

@@ -58,7 +58,7 @@ namespace SOLRELIO.DTM5700BL
             opsCtx.SessionID = Controller.SessionID;
 
             // The flag is cleared by reading ResetConfigChangedFlag.
-            Controller.AsyncIO.ReadAsync(opsCtx, devResetItems, (DeviceReadCallback)delegate(ReadResponse readResponse)
+            Controller.AsyncIO.ReadAsync(opsCtx, devResetItems, delegate(ReadResponse readResponse)
             {
                 if (Controller == null || Controller.Device == null || readResponse == null)
                 {

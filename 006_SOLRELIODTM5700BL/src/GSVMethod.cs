@@ -82,7 +82,7 @@ namespace SOLRELIO.DTM5700BL
         itemValueCollection.Add(new ItemValue("GSVDensityForCalculation", densityItem.Value));
         itemValueCollection.Add(new ItemValue("GSVFlowCutOff", flowCutOffItem.Value));
         itemValueCollection.Add(new ItemValue("DensityUnitCode", densityUnitItem.Value));
-        Controller.Device.WriteAsync(new OperationContext(), itemValueCollection, (DeviceWriteCallback) (writeResponse =>
+        Controller.Device.WriteAsync(new OperationContext(), itemValueCollection, writeResponse =>
         {
           // The parent window is raised only for an error status that HandleErrorWarningMessages
           // reports as handled; a failed write does not change the route here.
@@ -90,7 +90,7 @@ namespace SOLRELIO.DTM5700BL
             return;
           IntPtr windowHandle = DTMPopupWindow.GetWindowHandle(Controller.ParentWindow);
           DTMPopupWindow.SetForegroundWindow(windowHandle);
-        }));
+        });
       }
       // This collection is filled but never passed on.
       System.Collections.ObjectModel.Collection<SOLRELIO.Data.Item> collection = new ItemCollection();
