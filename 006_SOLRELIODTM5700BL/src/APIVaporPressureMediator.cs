@@ -47,8 +47,8 @@ namespace SOLRELIO.DTM5700BL
             }
             // The control named "api_ref_pressure" is held in apiRefTemperature. It is the field
             // shown whenever vapor pressure is not.
-            UI.IControl apiRefTemperature = (UI.IControl)_DeviceWidget.GetControl("api_ref_pressure");
-            UI.IControl vaporPressure = (UI.IControl)_DeviceWidget.GetControl("VaporPressure");
+            UI.IControl apiRefTemperature = _DeviceWidget.GetControl("api_ref_pressure");
+            UI.IControl vaporPressure = _DeviceWidget.GetControl("VaporPressure");
 
             if (vaporPressure == null || apiRefTemperature == null)
                 return;

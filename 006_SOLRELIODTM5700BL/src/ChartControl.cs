@@ -415,7 +415,7 @@ namespace SOLRELIO.DTM5700BL
             }
             else
             {
-                chartViewer.setFullRange("y", lowerLimit - ((double)_DataA + 500), upperLimit + ((double)_DataA + 500));
+                chartViewer.setFullRange("y", lowerLimit - (_DataA + 500), upperLimit + (_DataA + 500));
             }
             // The view port is then set to show exactly lower..upper within that wider full range.
             // Viewport y is measured from the top, hence 1 - ….

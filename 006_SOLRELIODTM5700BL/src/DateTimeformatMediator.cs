@@ -47,9 +47,9 @@ namespace SOLRELIO.DTM5700BL
                 return;
             }
 
-            if (LastRunNumber == 0 && responses.Contains("LastMVRunIndexNumber") && ((ItemValue)responses["LastMVRunIndexNumber"]).Value != null)
+            if (LastRunNumber == 0 && responses.Contains("LastMVRunIndexNumber") && responses["LastMVRunIndexNumber"].Value != null)
             {
-                LastRunNumberIndex = Convert.ToInt32(((ItemValue)responses["LastMVRunIndexNumber"]).Value);
+                LastRunNumberIndex = Convert.ToInt32(responses["LastMVRunIndexNumber"].Value);
                 DiagnosticInfoCollection d = null;
                 ItemCollection items = new ItemCollection();
                 string ItemStr = "FCFVDatalog_RunNumber_Bit" + LastRunNumberIndex;
@@ -58,7 +58,7 @@ namespace SOLRELIO.DTM5700BL
 
                 if (icol != null && icol.Contains(ItemStr))
                 {
-                    LastRunNumber = Convert.ToInt32(((ItemValue)icol[ItemStr]).Value);
+                    LastRunNumber = Convert.ToInt32(icol[ItemStr].Value);
                     LastRunIndex = LastRunNumberIndex;
                 }
                 if (LastRunNumber <= 20)
@@ -79,19 +79,19 @@ namespace SOLRELIO.DTM5700BL
                 
                 string key = string.Format("{0}{1}", "FCFVDatalog_RunNumber_Bit", lastIndex.ToString());
 
-                if (responses.Contains(key) && ((ItemValue)responses[key]).Value != null)
+                if (responses.Contains(key) && responses[key].Value != null)
                 {
                     setValue("FCFVDatalog_RunNumber_BitX" + currentIndex.ToString(), responses[key]);
                 }
 
                 key = string.Format("{0}{1}", "FCFVDatalog_AbortCode_Bit", lastIndex.ToString());
-                if (responses.Contains(key) && ((ItemValue)responses[key]).Value != null)
+                if (responses.Contains(key) && responses[key].Value != null)
                 {
                     setValue("FCFVDatalog_AbortCode_BitX" + currentIndex.ToString(), responses[key]);
                 }
 
                 key = string.Format("{0}{1}", "FCFVDatalog_TimeInitiated_Bit", lastIndex.ToString());
-                if (responses.Contains(key) && ((ItemValue)responses[key]).Value != null)
+                if (responses.Contains(key) && responses[key].Value != null)
                 {
                     if (responses.Contains("FCFVDatalog_TimeInitiated_Bit0") || responses.Contains("FCFVDatalog_TimeInitiated_Bit1") || responses.Contains("FCFVDatalog_TimeInitiated_Bit2") || responses.Contains("FCFVDatalog_TimeInitiated_Bit3") || responses.Contains("FCFVDatalog_TimeInitiated_Bit4")
                     || responses.Contains("FCFVDatalog_TimeInitiated_Bit5") || responses.Contains("FCFVDatalog_TimeInitiated_Bit6") || responses.Contains("FCFVDatalog_TimeInitiated_Bit7") || responses.Contains("FCFVDatalog_TimeInitiated_Bit8") || responses.Contains("FCFVDatalog_TimeInitiated_Bit9")
@@ -128,7 +128,7 @@ namespace SOLRELIO.DTM5700BL
                             return;
                         }
                         long ll;
-                        long.TryParse(((ItemValue)responses[key]).Value.ToString(), out ll);
+                        long.TryParse(responses[key].Value.ToString(), out ll);
                         DateTime dt = FromUnixTime(ll);
 
                         // Keeps the newest run's time so it can be written again after slot 19 is

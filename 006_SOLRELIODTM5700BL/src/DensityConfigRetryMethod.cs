@@ -30,7 +30,7 @@ namespace SOLRELIO.DTM5700BL
             }
             // The choice between aborting and retrying is read from the "Abort" radio button on
             // this page.
-            var absortControl = (SOLRELIO.UI.IControl)Controller.GetControl("Abort");
+            var absortControl = Controller.GetControl("Abort");
             // A missing control or one of another type logs and returns without calling the
             // callback, leaving the wizard on this page.
             if (null == absortControl || !(absortControl is SOLRELIORadioButton))
