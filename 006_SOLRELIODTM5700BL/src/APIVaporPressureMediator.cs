@@ -45,12 +45,12 @@ namespace SOLRELIO.DTM5700BL
                 _Log.Error("APIVaporPressureMediator :: DeviceValueChanged : Item value is NULL");
                 return;
             }
-            // The control named "api_ref_pressure" is held in apiRefTemperature. It is the field
+            // The control named "api_ref_pressure" is held in apiRefPressure. It is the field
             // shown whenever vapor pressure is not.
-            UI.IControl apiRefTemperature = _DeviceWidget.GetControl("api_ref_pressure");
+            UI.IControl apiRefPressure = _DeviceWidget.GetControl("api_ref_pressure");
             UI.IControl vaporPressure = _DeviceWidget.GetControl("VaporPressure");
 
-            if (vaporPressure == null || apiRefTemperature == null)
+            if (vaporPressure == null || apiRefPressure == null)
                 return;
 
             int apiTableType = Convert.ToInt16(apiTableTypeItem.Value);
@@ -76,28 +76,28 @@ namespace SOLRELIO.DTM5700BL
                             if (pressureCompentationValue == 1)//1 is enabled
                             {
                                 vaporPressure.Visible = true;
-                                apiRefTemperature.Visible = false;
+                                apiRefPressure.Visible = false;
                             }
                             else
                             {
                                 vaporPressure.Visible = false;
-                                apiRefTemperature.Visible = false;
+                                apiRefPressure.Visible = false;
                             }
                             break;
                         default:
                             vaporPressure.Visible = false;
-                            apiRefTemperature.Visible = true; break;
+                            apiRefPressure.Visible = true; break;
                     }
                 }
                 else
                 {
-                    apiRefTemperature.Visible = true;
+                    apiRefPressure.Visible = true;
                     vaporPressure.Visible = false; 
                 }
             }
             else
             {
-                apiRefTemperature.Visible = true;
+                apiRefPressure.Visible = true;
                 vaporPressure.Visible = false;
             }
 
