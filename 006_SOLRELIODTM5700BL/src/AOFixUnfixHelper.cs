@@ -113,7 +113,7 @@ namespace SOLRELIO.DTM5700BL
             // A control that is not an IStatusControl gives null here, and that fails when a good
             // read is applied.
             IControl control = Controller.GetControl(name);
-            IStatusControl _statusControl = control as IStatusControl;
+            IStatusControl statusControl = control as IStatusControl;
 
             ItemCollection readItems = new ItemCollection();
             readItems.Add(new Item(name));
@@ -134,12 +134,12 @@ namespace SOLRELIO.DTM5700BL
                     if (!val)
                     {
                         _Log.Debug("Setting Analog Output to " + val.ToString());
-                        _statusControl.SetStatus("False");
+                        statusControl.SetStatus("False");
                     }
                     else
                     {
                         _Log.Debug("Setting Analog Output to " + val.ToString());
-                        _statusControl.SetStatus("True");
+                        statusControl.SetStatus("True");
                     }
                 }
             });

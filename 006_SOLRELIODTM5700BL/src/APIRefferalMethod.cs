@@ -21,9 +21,9 @@ namespace SOLRELIO.DTM5700BL
                 return;
             }
 
-            DataItemCollection _VerificationClassItemCollection = ((this.Controller) as WidgetController).BindableItemCollection;
+            DataItemCollection verificationClassItemCollection = ((this.Controller) as WidgetController).BindableItemCollection;
 
-            if (_VerificationClassItemCollection == null)
+            if (verificationClassItemCollection == null)
             {
                 _Log.Error("APIRefferalmethod :: OnNext : Verification value is NULL");
                 return;
@@ -31,30 +31,30 @@ namespace SOLRELIO.DTM5700BL
 
             // Order sets priority: when several flags are true only the first matching branch adds
             // a path.
-            if (_VerificationClassItemCollection.Contains("Five") && Convert.ToBoolean(_VerificationClassItemCollection["Five"].UserValue))
+            if (verificationClassItemCollection.Contains("Five") && Convert.ToBoolean(verificationClassItemCollection["Five"].UserValue))
             {
                 Wizard.AddMethodPath("FifthPage");
             }
-            else if (_VerificationClassItemCollection.Contains("Six") && Convert.ToBoolean(_VerificationClassItemCollection["Six"].UserValue))
+            else if (verificationClassItemCollection.Contains("Six") && Convert.ToBoolean(verificationClassItemCollection["Six"].UserValue))
             {
                 Wizard.AddMethodPath("SixthPage");
 
             }
-            else if ((_VerificationClassItemCollection.Contains("TwentyThree") && Convert.ToBoolean(_VerificationClassItemCollection["TwentyThree"].UserValue)) ||
-                    (_VerificationClassItemCollection.Contains("FifityThree") && Convert.ToBoolean(_VerificationClassItemCollection["FifityThree"].UserValue)))
+            else if ((verificationClassItemCollection.Contains("TwentyThree") && Convert.ToBoolean(verificationClassItemCollection["TwentyThree"].UserValue)) ||
+                    (verificationClassItemCollection.Contains("FifityThree") && Convert.ToBoolean(verificationClassItemCollection["FifityThree"].UserValue)))
             {
                 Wizard.AddMethodPath("TwentyThreeAndFifityThree");
             }
 
-            else if ((_VerificationClassItemCollection.Contains("TwentyFour") && Convert.ToBoolean(_VerificationClassItemCollection["TwentyFour"].UserValue)) ||
-                (_VerificationClassItemCollection.Contains("FifityFour") && Convert.ToBoolean(_VerificationClassItemCollection["FifityFour"].UserValue)))
+            else if ((verificationClassItemCollection.Contains("TwentyFour") && Convert.ToBoolean(verificationClassItemCollection["TwentyFour"].UserValue)) ||
+                (verificationClassItemCollection.Contains("FifityFour") && Convert.ToBoolean(verificationClassItemCollection["FifityFour"].UserValue)))
             {
                 Wizard.AddMethodPath("TwentyFourAndFifityFour");
             }
 
 
-            else if ((_VerificationClassItemCollection.Contains("FifityNine") && Convert.ToBoolean(_VerificationClassItemCollection["FifityNine"].UserValue)) ||
-                (_VerificationClassItemCollection.Contains("Sixty") && Convert.ToBoolean(_VerificationClassItemCollection["Sixty"].UserValue)))
+            else if ((verificationClassItemCollection.Contains("FifityNine") && Convert.ToBoolean(verificationClassItemCollection["FifityNine"].UserValue)) ||
+                (verificationClassItemCollection.Contains("Sixty") && Convert.ToBoolean(verificationClassItemCollection["Sixty"].UserValue)))
             {
                 Wizard.AddMethodPath("FifityNineAndSixty");
             }

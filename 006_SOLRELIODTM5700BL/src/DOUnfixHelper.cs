@@ -140,7 +140,7 @@ namespace SOLRELIO.DTM5700BL
             IControl control = Controller.GetControl(Name);
             // The status control is looked up here before the read; it is used later without a
             // null check.
-            IStatusControl _statusControl = control as IStatusControl;
+            IStatusControl statusControl = control as IStatusControl;
 
             ItemCollection hotitems = new ItemCollection();
             hotitems.Add(new Item(Name));
@@ -162,12 +162,12 @@ namespace SOLRELIO.DTM5700BL
                         if (!ItemvalueSelected)
                         {
                             _Log.Debug("Setting the Discrete Output to " + ItemvalueSelected.ToString());
-                            _statusControl.SetStatus("False");
+                            statusControl.SetStatus("False");
                         }
                         else
                         {
                             _Log.Debug("Setting the Discrete Output to " + ItemvalueSelected.ToString());
-                            _statusControl.SetStatus("True");
+                            statusControl.SetStatus("True");
                         }
                     }
                 }

@@ -110,11 +110,11 @@ namespace SOLRELIO.DTM5700BL
             }
            // Subscribe for all DataItes , if any one of them changes , we will refer Next (NextCallback)
            _InProgressSubscription = new DeviceDataIntervalSubscription(Guid.NewGuid().ToString(), Controller.Device);
-           var _dispInProgress = new SOLRELIO.DTM.UIDispatcher(_InProgressSubscription);
+           var dispInProgress = new SOLRELIO.DTM.UIDispatcher(_InProgressSubscription);
            _InProgressSubscription.AddItem(new Item("14_CalibrationInProgress"));
            _InProgressSubscription.AddItem(new Item("8_CalibrationFailure"));
            _InProgressSubscription.AddItem(new Item("SensorFailed"));
-           _dispInProgress.DeviceSubscriptionEvent += OnInProgressDeviceSubscriptionEvent;
+           dispInProgress.DeviceSubscriptionEvent += OnInProgressDeviceSubscriptionEvent;
            // A publishing interval of 1 together with priority 0 asks for the fastest available
            // update of these status items.
            _InProgressSubscription.PublishingInterval = 1;

@@ -69,11 +69,11 @@ namespace SOLRELIO.DTM5700BL
                     // Stack2 is made visible only when the write protect code reads 1.
                     if (codeWriteProtectCode == 1)
                     {
-                        IControl m_Stack2 = Controller.GetControl("Stack2");
-                        if (m_Stack2 != null)
+                        IControl stack2 = Controller.GetControl("Stack2");
+                        if (stack2 != null)
                         {
                             _Log.Error("DisableSimulationPage :: SubscribeWidgetParameters : Inputmeter value is Null");
-                            m_Stack2.Visible = true;
+                            stack2.Visible = true;
                         }
                     }
 
@@ -82,10 +82,10 @@ namespace SOLRELIO.DTM5700BL
                     // Stack1 is made visible only when simulation mode reads 1.
                     if (codeEnableSimulationMode == 1)
                     {
-                        IControl m_Stack1 = Controller.GetControl("Stack1");
-                        if (m_Stack1 != null)
+                        IControl stack1 = Controller.GetControl("Stack1");
+                        if (stack1 != null)
                         {
-                            m_Stack1.Visible = true;
+                            stack1.Visible = true;
                         }
                     }
 

@@ -162,7 +162,7 @@ namespace SOLRELIO.DTM5700BL
             IControl control = Controller.GetControl(Name);
             // If the control is missing or is not an IStatusControl, this is null, and a good read
             // then fails inside the callback.
-            IStatusControl _statusControl = control as IStatusControl;
+            IStatusControl statusControl = control as IStatusControl;
 
             ItemCollection readItems = new ItemCollection();
             readItems.Add(new Item(Name));
@@ -179,9 +179,9 @@ namespace SOLRELIO.DTM5700BL
                 {
                     bool val = Convert.ToBoolean(readResponse.ResultCollection[Name].Value);
                     if (val == false)
-                        _statusControl.SetStatus("False");
+                        statusControl.SetStatus("False");
                     else
-                        _statusControl.SetStatus("True");
+                        statusControl.SetStatus("True");
                 }
             });
         }

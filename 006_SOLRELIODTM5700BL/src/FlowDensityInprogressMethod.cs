@@ -105,11 +105,11 @@ namespace SOLRELIO.DTM5700BL
             }
             // Subscribe for all DataItes , if any one of them changes , we will refer Next (NextCallback)
             _InProgressSubscription = new DeviceDataIntervalSubscription(Guid.NewGuid().ToString(), Controller.Device);
-            var _dispInProgress = new SOLRELIO.DTM.UIDispatcher(_InProgressSubscription);
+            var dispInProgress = new SOLRELIO.DTM.UIDispatcher(_InProgressSubscription);
             _InProgressSubscription.AddItem(new Item("FunctionCheckFailed"));
             _InProgressSubscription.AddItem(new Item("SensorFailed"));
             _InProgressSubscription.AddItem(new Item("FunctionalCheckInProgress"));
-            _dispInProgress.DeviceSubscriptionEvent += OnInProgressDeviceSubscriptionEvent;
+            dispInProgress.DeviceSubscriptionEvent += OnInProgressDeviceSubscriptionEvent;
             // A publishing interval of 1 together with priority 0 asks for the fastest available
             // update of these status items.
             _InProgressSubscription.PublishingInterval = 1;

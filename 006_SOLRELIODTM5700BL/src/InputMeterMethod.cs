@@ -82,18 +82,18 @@ namespace SOLRELIO.DTM5700BL
                     // mA".
                     string text = string.Format(content, Current);
 
-                    IControl m_InputmeterStax = Controller.GetControl("Inputmeter");
-                    if (m_InputmeterStax == null)
+                    IControl inputMeterControl = Controller.GetControl("Inputmeter");
+                    if (inputMeterControl == null)
                     {
                         _Log.Error("InputMeterMethod :: SubscribeWidgetParameters : Inputmeter value is Null");
                         return;
                     }
                     else
                     {
-                        StaticTextBlock m_textBlockItem3 = m_InputmeterStax as StaticTextBlock;
-                        if (m_textBlockItem3 != null && !string.IsNullOrEmpty(text))
+                        StaticTextBlock inputMeterText = inputMeterControl as StaticTextBlock;
+                        if (inputMeterText != null && !string.IsNullOrEmpty(text))
                         {
-                            m_textBlockItem3.SetLabelText(text);
+                            inputMeterText.SetLabelText(text);
                         }
                     }
                 }

@@ -87,18 +87,18 @@ namespace SOLRELIO.DTM5700BL
                     // mA" with 4.02 gives "Measured 4.02 mA".
                     string text = string.Format(content, Current);
 
-                    IControl m_InputmeterStax = Controller.GetControl("Inputmeter");
-                    if (m_InputmeterStax == null)
+                    IControl inputMeterControl = Controller.GetControl("Inputmeter");
+                    if (inputMeterControl == null)
                     {
                         _Log.Error("InputMeterMethod2 :: SubscribeWidgetParameters : Inputmeter value is Null");
                         return;
                     }
                     else
                     {
-                        StaticTextBlock m_textBlockItem3 = m_InputmeterStax as StaticTextBlock;
-                        if (m_textBlockItem3 != null && !string.IsNullOrEmpty(text))
+                        StaticTextBlock inputMeterText = inputMeterControl as StaticTextBlock;
+                        if (inputMeterText != null && !string.IsNullOrEmpty(text))
                         {
-                            m_textBlockItem3.SetLabelText(text);
+                            inputMeterText.SetLabelText(text);
                         }
                     }
                 }
