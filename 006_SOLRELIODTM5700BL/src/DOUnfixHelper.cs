@@ -114,16 +114,16 @@ namespace SOLRELIO.DTM5700BL
             }    
             // The item values are changed locally only: the fix target is set to 0 and the present
             // output to false, and nothing is written to the device.
-            DataItem tmpVar1 = Controller.GetItem(FixOutputTo);
-            if (tmpVar1 != null)
+            DataItem fixOutputToItem = Controller.GetItem(FixOutputTo);
+            if (fixOutputToItem != null)
             {
-                tmpVar1.SetValue(0);
+                fixOutputToItem.SetValue(0);
             }
 
-            DataItem tmpVar2 = Controller.GetItem(PresentOutput);
-            if (tmpVar2 != null)
+            DataItem presentOutputItem = Controller.GetItem(PresentOutput);
+            if (presentOutputItem != null)
             {
-                tmpVar2.SetValue(false);
+                presentOutputItem.SetValue(false);
             }
         }
 

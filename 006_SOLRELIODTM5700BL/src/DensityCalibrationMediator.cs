@@ -126,11 +126,11 @@ namespace SOLRELIO.DTM5700BL
             }
             else
             {
-                UI.IControl lay1 = _DeviceWidget.GetControl("ThirdFourthLayout");
+                UI.IControl thirdFourthLayout = _DeviceWidget.GetControl("ThirdFourthLayout");
 
-                if (lay1 != null)
+                if (thirdFourthLayout != null)
                 {
-                    lay1.Visible = condition;
+                    thirdFourthLayout.Visible = condition;
                 }
             }
         }

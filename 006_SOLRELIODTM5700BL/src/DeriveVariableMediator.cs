@@ -63,12 +63,12 @@ namespace SOLRELIO.DTM5700BL
                 {
                     if (readResponse.ResultCollection.Contains("EnhancedDensityMode") || readResponse.ResultCollection.Contains("EnhancedDensityMode"))
                     {
-                        object dataItem = readResponse.ResultCollection["EnhancedDensityMode"].Value;
-                        if (dataItem != null)
+                        object densityMode = readResponse.ResultCollection["EnhancedDensityMode"].Value;
+                        if (densityMode != null)
                         {
                             // Odd density modes 1, 3, 5 and 7 make the water reference temperature
                             // and density read only. Other modes leave them as they are.
-                            if (Convert.ToInt16(dataItem) == 1 || Convert.ToInt16(dataItem) == 3 || Convert.ToInt16(dataItem) == 5 || Convert.ToInt16(dataItem) == 7 )
+                            if (Convert.ToInt16(densityMode) == 1 || Convert.ToInt16(densityMode) == 3 || Convert.ToInt16(densityMode) == 5 || Convert.ToInt16(densityMode) == 7 )
                             {
                                 UI.IControl waterRefTemp = _DeviceWidget.GetControl("WATERREFTEMP");
                                 UI.IControl waterRefDens = _DeviceWidget.GetControl("WATERREFDENS");

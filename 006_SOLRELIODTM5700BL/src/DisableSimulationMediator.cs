@@ -63,21 +63,21 @@ namespace SOLRELIO.DTM5700BL
                 return;
             }
 
-            bool state, state1= false;
+            bool simulationMode, alertSimulationMode= false;
             // A value that is not a boolean string, for example "1", stops the handler and leaves
             // visibility unchanged.
-            if (!bool.TryParse(eventArgs.Response.ResultCollection["EnableSimulationMode"].Value.ToString(), out state))
+            if (!bool.TryParse(eventArgs.Response.ResultCollection["EnableSimulationMode"].Value.ToString(), out simulationMode))
             {
                 return;
             }
-            if (!bool.TryParse(eventArgs.Response.ResultCollection["EnableAlertSimulationMode"].Value.ToString(), out state1))
+            if (!bool.TryParse(eventArgs.Response.ResultCollection["EnableAlertSimulationMode"].Value.ToString(), out alertSimulationMode))
             {
                 return;
             }
 
             // The "EnableSimulationMode" control is shown while either simulation flag is on and
             // hidden only when both are off.
-            if (state || state1)
+            if (simulationMode || alertSimulationMode)
             {
                 HideOrShowControl("EnableSimulationMode", true);
             }

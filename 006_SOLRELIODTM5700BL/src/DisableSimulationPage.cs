@@ -121,11 +121,11 @@ namespace SOLRELIO.DTM5700BL
             // reset.
             if (Convert.ToBoolean(dataItems["Yes"].UserValue))
             {
-                ItemValueCollection WritemValue = new ItemValueCollection();
+                ItemValueCollection writeValues = new ItemValueCollection();
                 // Both the simulation flag and the alert simulation flag are written as 0 in one
                 // request.
-                WritemValue.Add(new ItemValue("EnableSimulationMode", 0));
-                WritemValue.Add(new ItemValue("EnableAlertSimulationMode", 0));
+                writeValues.Add(new ItemValue("EnableSimulationMode", 0));
+                writeValues.Add(new ItemValue("EnableAlertSimulationMode", 0));
 
                 if (Controller.AsyncIO == null)
                 {
@@ -133,7 +133,7 @@ namespace SOLRELIO.DTM5700BL
                     return;
                 }
 
-                Controller.AsyncIO.WriteAsync(new OperationContext { Priority = SOLRELIO.Common.OperationPriority.High }, WritemValue, delegate (WriteResponse writeResponse)
+                Controller.AsyncIO.WriteAsync(new OperationContext { Priority = SOLRELIO.Common.OperationPriority.High }, writeValues, delegate (WriteResponse writeResponse)
                 {
                     if (Controller == null || Controller.Device == null)
                     {

@@ -66,28 +66,28 @@ namespace SOLRELIO.DTM5700BL
                 {
                     if (readResponse.ResultCollection.Contains("EnableLockedEDCurves") || readResponse.ResultCollection.Contains("EnhancedDensityMode"))
                     {
-                        object dataItem1 = readResponse.ResultCollection.Contains("EnableLockedEDCurves") ? readResponse.ResultCollection["EnableLockedEDCurves"].Value : null;
-                        object dataItem2 = readResponse.ResultCollection.Contains("EnhancedDensityMode") ? readResponse.ResultCollection["EnhancedDensityMode"].Value : null;
+                        object lockedCurves = readResponse.ResultCollection.Contains("EnableLockedEDCurves") ? readResponse.ResultCollection["EnableLockedEDCurves"].Value : null;
+                        object densityMode = readResponse.ResultCollection.Contains("EnhancedDensityMode") ? readResponse.ResultCollection["EnhancedDensityMode"].Value : null;
                         // Locked curves (1) or density mode 2 makes at least one layout read only.
-                        if ((dataItem1 != null && Convert.ToInt16(dataItem1) == 1) || (dataItem2 != null && Convert.ToInt16(dataItem2) == 2))
+                        if ((lockedCurves != null && Convert.ToInt16(lockedCurves) == 1) || (densityMode != null && Convert.ToInt16(densityMode) == 2))
                         {
-                            UI.IControl lay = _DeviceWidget.GetControl("EnterMatrixDataWidgetConfigureLayout");
-                            UI.IControl lay2 = _DeviceWidget.GetControl("EnterMatrixLayout2Layout");
+                            UI.IControl configureLayout = _DeviceWidget.GetControl("EnterMatrixDataWidgetConfigureLayout");
+                            UI.IControl layout2Layout = _DeviceWidget.GetControl("EnterMatrixLayout2Layout");
 
                             // Each layout is tied to its own condition. A null value converts to 0
                             // here, so it never matches.
-                            if (lay != null && (Convert.ToInt16(dataItem1) == 1))
+                            if (configureLayout != null && (Convert.ToInt16(lockedCurves) == 1))
                             {
                                 // Locked curves make the density at specified temperature and
                                 // concentration table read only.
-                                lay.Enabled = false;
+                                configureLayout.Enabled = false;
                                 _Log.Debug("Fluid Density at Specified Temperature and Concentration Table is Read Only");
                             }
-                            if (lay2 != null && (Convert.ToInt16(dataItem2) == 2))
+                            if (layout2Layout != null && (Convert.ToInt16(densityMode) == 2))
                             {
                                 // Density mode 2 makes the density at reference temperature table
                                 // read only.
-                                lay2.Enabled = false;
+                                layout2Layout.Enabled = false;
                                 _Log.Debug("Fluid Density at Reference Temperature and Specified Concentration");
                             }
                             

@@ -54,9 +54,9 @@ namespace SOLRELIO.DTM5700BL
             if (item != null)
                 HandleFreqFaultAction(item as EnumDataItem);
 
-             DataItem item1 = _DeviceWidget.GetItem("FrequencyOutputFaultCode");
-            if (item1 != null)
-                HandleFreqFaultAction(item1 as EnumDataItem);
+             DataItem faultCodeItem = _DeviceWidget.GetItem("FrequencyOutputFaultCode");
+            if (faultCodeItem != null)
+                HandleFreqFaultAction(faultCodeItem as EnumDataItem);
         }
         #endregion Mediator Methods
 

@@ -73,8 +73,8 @@ namespace SOLRELIO.DTM5700BL
             }
 
             // The assignments are read from the device cache as ints; the only value tested is 1.
-            int dwVal1 = Device.ReadValue<int>(CHBASGMNT);
-            int dwVal2 = Device.ReadValue<int>(CHCASGMNT);
+            int channelBAssignment = Device.ReadValue<int>(CHBASGMNT);
+            int channelCAssignment = Device.ReadValue<int>(CHCASGMNT);
 
             EnumDataItem enumDataItem = _DeviceWidget.GetItem(FREQOPMODE) as EnumDataItem;
             if (enumDataItem == null)
@@ -87,7 +87,7 @@ namespace SOLRELIO.DTM5700BL
             EnumItem enumItem = enumDataItem.GetEnumItem(SINGLE);
             if (enumItem != null)
             {
-                if (dwVal2 == 1 && dwVal1 == 1)
+                if (channelCAssignment == 1 && channelBAssignment == 1)
                 {
                     _DeviceWidget.EnableItem(FREQOPMODE);
                     // The Contains checks keep repeated calls from adding or removing "Single"

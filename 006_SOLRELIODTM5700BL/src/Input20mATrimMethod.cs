@@ -60,9 +60,9 @@ namespace SOLRELIO.DTM5700BL
                 return;
             }
 
-            ItemValueCollection WritemValue = new ItemValueCollection();
+            ItemValueCollection writeValues = new ItemValueCollection();
             // Writing 1 to this item is the trigger that starts the trim.
-            WritemValue.Add(new ItemValue("Start20mATrim", 1));
+            writeValues.Add(new ItemValue("Start20mATrim", 1));
 
             if (Controller.AsyncIO == null)
             {
@@ -70,7 +70,7 @@ namespace SOLRELIO.DTM5700BL
                 return;
             }
 
-            Controller.AsyncIO.WriteAsync(new OperationContext { Priority = SOLRELIO.Common.OperationPriority.High }, WritemValue, delegate (WriteResponse writeResponse)
+            Controller.AsyncIO.WriteAsync(new OperationContext { Priority = SOLRELIO.Common.OperationPriority.High }, writeValues, delegate (WriteResponse writeResponse)
             {
                 if (Controller == null || Controller.Device == null)
                 {
