@@ -181,17 +181,17 @@ namespace SOLRELIO.DTM5700BL
                         // through EnableDisableControls.
                         if (_DeviceWidget != null && value != null && Convert.ToDouble(value) == 1)
                         {
-                            UI.IControl tref = _DeviceWidget.GetControl("REF_TEMP");
-                            UI.IControl refTemp = _DeviceWidget.GetControl("WATERREFTEMP");
-                            UI.IControl dens = _DeviceWidget.GetControl("WATERREFDENS");
-                            UI.IControl tUnit = _DeviceWidget.GetControl("CONCUNITCODE");
-                            UI.IControl tunitString = _DeviceWidget.GetControl("CONCUNITSTRING");
-                            UI.IControl alert1 = _DeviceWidget.GetControl("EXTRAPALARMLIMIT");
-                            UI.IControl curvName = _DeviceWidget.GetControl("CURVENAME");
+                            UI.IControl refTemp = _DeviceWidget.GetControl("REF_TEMP");
+                            UI.IControl waterRefTemp = _DeviceWidget.GetControl("WATERREFTEMP");
+                            UI.IControl waterRefDens = _DeviceWidget.GetControl("WATERREFDENS");
+                            UI.IControl concUnitCode = _DeviceWidget.GetControl("CONCUNITCODE");
+                            UI.IControl concUnitString = _DeviceWidget.GetControl("CONCUNITSTRING");
+                            UI.IControl extrapAlarmLimit = _DeviceWidget.GetControl("EXTRAPALARMLIMIT");
+                            UI.IControl curveName = _DeviceWidget.GetControl("CURVENAME");
                             // The listed controls must all exist, or none of them are disabled.
-                            if (tref != null && refTemp != null && dens != null && tUnit != null && tunitString != null && alert1 != null && curvName != null)
+                            if (refTemp != null && waterRefTemp != null && waterRefDens != null && concUnitCode != null && concUnitString != null && extrapAlarmLimit != null && curveName != null)
                             {
-                                tref.Enabled = refTemp.Enabled = dens.Enabled = tUnit.Enabled = tunitString.Enabled = alert1.Enabled = curvName.Enabled = false;
+                                refTemp.Enabled = waterRefTemp.Enabled = waterRefDens.Enabled = concUnitCode.Enabled = concUnitString.Enabled = extrapAlarmLimit.Enabled = curveName.Enabled = false;
                             }
                         }
                     }
