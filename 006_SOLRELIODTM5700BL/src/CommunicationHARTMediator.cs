@@ -321,13 +321,13 @@ namespace SOLRELIO.DTM5700BL
             string returnValue = string.Empty;
             try
             {
-                float intValue;
-                if (float.TryParse(value.ToString(), out intValue))
+                float floatValue;
+                if (float.TryParse(value.ToString(), out floatValue))
                 {
                     // The division is done in float, so large raw values can lose precision in the
                     // third decimal.
-                    intValue = intValue / 32 * 1 / 1000;
-                    returnValue = string.Format("{0:0.000}", intValue);
+                    floatValue = floatValue / 32 * 1 / 1000;
+                    returnValue = string.Format("{0:0.000}", floatValue);
                 }
 
                 return returnValue;
