@@ -108,10 +108,9 @@ namespace SOLRELIO.DTM5700BL
 
                 if (writeCompleted != null && StatusCode.IsGood(writeCompleted.Status))
                 {
-                    IWidgetController controller = this.Controller;
                     // Pending hot items are cleared only after a good write, so a failed write
                     // keeps the user's edits.
-                    controller.ClearAllHotItems();
+                    this.Controller.ClearAllHotItems();
                 }
                 else
                 {
@@ -149,8 +148,7 @@ namespace SOLRELIO.DTM5700BL
                 {
                     if (writeCompleted != null && this.Controller != null && StatusCode.IsGood(writeCompleted.Status))
                     {
-                        IWidgetController controller = this.Controller;
-                        controller.ClearAllHotItems();
+                        this.Controller.ClearAllHotItems();
                         // On success this handler returns without invoking the callback and leaves
                         // that to the first write.
                         return;
