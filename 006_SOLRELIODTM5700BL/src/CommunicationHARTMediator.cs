@@ -669,9 +669,9 @@ namespace SOLRELIO.DTM5700BL
                     var command2 = Convert.ToInt16(burstCommand2.Value);
                     // Command three on any message enables the variable codes again. Otherwise the
                     // enable depends on universal mode fiveMode.
-                    if ((Convert.ToInt16(burstCommand0.Value) == ((int)SetBurstCommandIndex.three)) ||
-                    (Convert.ToInt16(burstCommand1.Value) == ((int)SetBurstCommandIndex.three)) ||
-                    (Convert.ToInt16(burstCommand2.Value) == ((int)SetBurstCommandIndex.three)))
+                    if ((command0 == ((int)SetBurstCommandIndex.three)) ||
+                    (command1 == ((int)SetBurstCommandIndex.three)) ||
+                    (command2 == ((int)SetBurstCommandIndex.three)))
                     {
                         _DeviceWidget.EnableOrDisableItems(true, "PrimaryMAOVariableCode", "SecondaryVariableCodeHART", "TertiaryMAOSource", "FreqPulseOutputVariableCode", "QuaternaryVariableCodeHART");                       
                     }
