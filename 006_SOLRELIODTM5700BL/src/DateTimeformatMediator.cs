@@ -50,15 +50,15 @@ namespace SOLRELIO.DTM5700BL
             if (LastRunNumber == 0 && responses.Contains("LastMVRunIndexNumber") && responses["LastMVRunIndexNumber"].Value != null)
             {
                 LastRunNumberIndex = Convert.ToInt32(responses["LastMVRunIndexNumber"].Value);
-                DiagnosticInfoCollection d = null;
+                DiagnosticInfoCollection diagnostics = null;
                 ItemCollection items = new ItemCollection();
                 string ItemStr = "FCFVDatalog_RunNumber_Bit" + LastRunNumberIndex;
                 items.Add(new Item { Name = ItemStr });
-                ItemValueResultCollection icol = base.Device.ReadSync(new OperationContext { Priority = OperationPriority.High }, items, out d);
+                ItemValueResultCollection readResults = base.Device.ReadSync(new OperationContext { Priority = OperationPriority.High }, items, out diagnostics);
 
-                if (icol != null && icol.Contains(ItemStr))
+                if (readResults != null && readResults.Contains(ItemStr))
                 {
-                    LastRunNumber = Convert.ToInt32(icol[ItemStr].Value);
+                    LastRunNumber = Convert.ToInt32(readResults[ItemStr].Value);
                     LastRunIndex = LastRunNumberIndex;
                 }
                 if (LastRunNumber <= 20)
@@ -100,65 +100,65 @@ namespace SOLRELIO.DTM5700BL
                     {
                         // All twenty source items must exist before any is written. If one is
                         // missing, the whole slot is abandoned without advancing lastIndex.
-                        DataItem TestItem1 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit0");
-                        DataItem TestItem2 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit1");
-                        DataItem TestItem3 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit2");
-                        DataItem TestItem4 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit3");
-                        DataItem TestItem5 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit4");
-                        DataItem TestItem6 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit5");
-                        DataItem TestItem7 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit6");
-                        DataItem TestItem8 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit7");
-                        DataItem TestItem9 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit8");
-                        DataItem TestItem10 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit9");
-                        DataItem TestItem11 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit10");
-                        DataItem TestItem12 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit11");
-                        DataItem TestItem13 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit12");
-                        DataItem TestItem14 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit13");
-                        DataItem TestItem15 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit14");
-                        DataItem TestItem16 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit15");
-                        DataItem TestItem17 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit16");
-                        DataItem TestItem18 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit17");
-                        DataItem TestItem19 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit18");
-                        DataItem TestItem20 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit19");
+                        DataItem timeInitiatedItem1 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit0");
+                        DataItem timeInitiatedItem2 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit1");
+                        DataItem timeInitiatedItem3 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit2");
+                        DataItem timeInitiatedItem4 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit3");
+                        DataItem timeInitiatedItem5 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit4");
+                        DataItem timeInitiatedItem6 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit5");
+                        DataItem timeInitiatedItem7 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit6");
+                        DataItem timeInitiatedItem8 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit7");
+                        DataItem timeInitiatedItem9 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit8");
+                        DataItem timeInitiatedItem10 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit9");
+                        DataItem timeInitiatedItem11 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit10");
+                        DataItem timeInitiatedItem12 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit11");
+                        DataItem timeInitiatedItem13 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit12");
+                        DataItem timeInitiatedItem14 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit13");
+                        DataItem timeInitiatedItem15 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit14");
+                        DataItem timeInitiatedItem16 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit15");
+                        DataItem timeInitiatedItem17 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit16");
+                        DataItem timeInitiatedItem18 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit17");
+                        DataItem timeInitiatedItem19 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit18");
+                        DataItem timeInitiatedItem20 = _DeviceWidget.GetItem("FCFVDatalog_TimeInitiated_Bit19");
 
-                        if (TestItem1 == null || TestItem2 == null || TestItem3 == null || TestItem4 == null || TestItem5 == null || TestItem6 == null || TestItem7 == null || TestItem8 == null || TestItem9 == null || TestItem10 == null
-                            ||TestItem11 == null || TestItem12 == null || TestItem13 == null || TestItem14 == null || TestItem15 == null || TestItem16 == null || TestItem17 == null || TestItem18 == null || TestItem19 == null || TestItem20 == null)
+                        if (timeInitiatedItem1 == null || timeInitiatedItem2 == null || timeInitiatedItem3 == null || timeInitiatedItem4 == null || timeInitiatedItem5 == null || timeInitiatedItem6 == null || timeInitiatedItem7 == null || timeInitiatedItem8 == null || timeInitiatedItem9 == null || timeInitiatedItem10 == null
+                            ||timeInitiatedItem11 == null || timeInitiatedItem12 == null || timeInitiatedItem13 == null || timeInitiatedItem14 == null || timeInitiatedItem15 == null || timeInitiatedItem16 == null || timeInitiatedItem17 == null || timeInitiatedItem18 == null || timeInitiatedItem19 == null || timeInitiatedItem20 == null)
                         {
                             _Log.Error("DateTimeformatMediator :: AfterSubscribe : Verification value is null.");
                             return;
                         }
-                        long ll;
-                        long.TryParse(responses[key].Value.ToString(), out ll);
-                        DateTime dt = FromUnixTime(ll);
+                        long unixTime;
+                        long.TryParse(responses[key].Value.ToString(), out unixTime);
+                        DateTime dt = FromUnixTime(unixTime);
 
                         // Keeps the newest run's time so it can be written again after slot 19 is
                         // reached.
                         if (LastRunIndex == lastIndex)
                         {
-                            _DateTimelast = FromUnixTime(ll);
+                            _DateTimelast = FromUnixTime(unixTime);
                         }
                         // Every source Bit item gets this slot's date, so after each callback all
                         // twenty hold the most recently processed time.
-                        TestItem1.Value = dt;
-                        TestItem2.Value = dt;
-                        TestItem3.Value = dt;
-                        TestItem4.Value = dt;
-                        TestItem5.Value = dt;
-                        TestItem6.Value = dt;
-                        TestItem7.Value = dt;
-                        TestItem8.Value = dt;
-                        TestItem9.Value = dt;
-                        TestItem10.Value = dt;
-                        TestItem11.Value = dt;
-                        TestItem12.Value = dt;
-                        TestItem13.Value = dt;
-                        TestItem14.Value = dt;
-                        TestItem15.Value = dt;
-                        TestItem16.Value = dt;
-                        TestItem17.Value = dt;
-                        TestItem18.Value = dt;
-                        TestItem19.Value = dt;
-                        TestItem20.Value = dt;
+                        timeInitiatedItem1.Value = dt;
+                        timeInitiatedItem2.Value = dt;
+                        timeInitiatedItem3.Value = dt;
+                        timeInitiatedItem4.Value = dt;
+                        timeInitiatedItem5.Value = dt;
+                        timeInitiatedItem6.Value = dt;
+                        timeInitiatedItem7.Value = dt;
+                        timeInitiatedItem8.Value = dt;
+                        timeInitiatedItem9.Value = dt;
+                        timeInitiatedItem10.Value = dt;
+                        timeInitiatedItem11.Value = dt;
+                        timeInitiatedItem12.Value = dt;
+                        timeInitiatedItem13.Value = dt;
+                        timeInitiatedItem14.Value = dt;
+                        timeInitiatedItem15.Value = dt;
+                        timeInitiatedItem16.Value = dt;
+                        timeInitiatedItem17.Value = dt;
+                        timeInitiatedItem18.Value = dt;
+                        timeInitiatedItem19.Value = dt;
+                        timeInitiatedItem20.Value = dt;
 
                         // Like the other fields, the time row is indexed by currentIndex, so it
                         // follows the wrap offset.
