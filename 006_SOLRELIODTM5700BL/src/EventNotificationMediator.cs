@@ -254,8 +254,8 @@ namespace SOLRELIO.DTM5700BL
             }
 
             //Checks if the controls are not NULL and shows or Hides them
-            string[] icon = {"Failed", "MaintenanceReuired",   "FunctionCheck", "OutOfSpec"};
-            foreach (string val in icon)
+            string[] alertGroupControls = {"Failed", "MaintenanceReuired",   "FunctionCheck", "OutOfSpec"};
+            foreach (string val in alertGroupControls)
             {
                 IControl control = _DeviceWidget.GetControl(val);
                 if (control != null)

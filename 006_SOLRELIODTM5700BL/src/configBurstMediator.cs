@@ -78,8 +78,8 @@ namespace SOLRELIO.DTM5700BL
         /// <param name="condition"></param>
         private void ShoworHideControl(bool condition)
         {
-            string[] icon = { "BurstMessageVariable4Index0", "BurstMessageVariable5Index0", "BurstMessageVariable6Index0", "BurstMessageVariable7Index0" };
-            foreach (string val in icon)
+            string[] variableControls = { "BurstMessageVariable4Index0", "BurstMessageVariable5Index0", "BurstMessageVariable6Index0", "BurstMessageVariable7Index0" };
+            foreach (string val in variableControls)
             {
                 if (_DeviceWidget == null || _DeviceWidget.Device == null)
                 {
