@@ -55,11 +55,11 @@ namespace SOLRELIO.DTM5700BL
                 eventArgs.Response.ResultCollection[Commands.FrequencyOutputProps.FrequencyOutputMode].Value != null &&
                 eventArgs.Response.ResultCollection[Commands.FrequencyOutputProps.FrequencyOutputScalingMethod].Value != null)
             {
-                SOLRELIO.Data.ItemValueResult FoSi = eventArgs.Response.ResultCollection[Commands.FrequencyOutputProps.FrequencyOutputScalingMethod];
-                SOLRELIO.Data.ItemValueResult FoMi = eventArgs.Response.ResultCollection[Commands.FrequencyOutputProps.FrequencyOutputMode];
+                SOLRELIO.Data.ItemValueResult scalingMethodResult = eventArgs.Response.ResultCollection[Commands.FrequencyOutputProps.FrequencyOutputScalingMethod];
+                SOLRELIO.Data.ItemValueResult modeResult = eventArgs.Response.ResultCollection[Commands.FrequencyOutputProps.FrequencyOutputMode];
 
 
-                if (FoSi != null && FoSi.Value != null)
+                if (scalingMethodResult != null && scalingMethodResult.Value != null)
                 {
                     // This cast assumes the widget is a WidgetController. Any other type gives
                     // null and a NullReferenceException here.
@@ -71,8 +71,8 @@ namespace SOLRELIO.DTM5700BL
 
                     // Both values are converted again below through strings, so these numeric
                     // results are not used.
-                    var scalingIndex = Convert.ToUInt16(FoSi.Value);
-                    var mode = Convert.ToUInt16(FoMi.Value);
+                    var scalingIndex = Convert.ToUInt16(scalingMethodResult.Value);
+                    var mode = Convert.ToUInt16(modeResult.Value);
 
                     SOLRELIO.Data.ItemValueResultCollection itemValueResultCollection = eventArgs.Response.ResultCollection;
 
@@ -83,12 +83,12 @@ namespace SOLRELIO.DTM5700BL
                     }
 
                     var scalingmethod = itemValueResultCollection[Commands.FrequencyOutputProps.FrequencyOutputScalingMethod].Value.ToString();
-                    var mode1 = itemValueResultCollection[Commands.FrequencyOutputProps.FrequencyOutputMode].Value.ToString();
+                    var modeText = itemValueResultCollection[Commands.FrequencyOutputProps.FrequencyOutputMode].Value.ToString();
 
 
                     var index = Convert.ToInt16(scalingmethod);
 
-                    var modeState = Convert.ToInt16(mode1);
+                    var modeState = Convert.ToInt16(modeText);
                     // Each scaling layout is chosen only while the output mode equals Disabled.
                     if (modeState==(int)Commands.FrequencyOutputProps.FrequencyOutputModeEnum.Disabled)
                     {
