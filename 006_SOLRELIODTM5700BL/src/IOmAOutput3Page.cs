@@ -58,11 +58,11 @@ namespace SOLRELIO.DTM5700BL
 
             // Holds -1 when the source item is missing or not numeric. -1 is outside the list
             // below, so the cutoff edit is dropped in that case.
-            short secondaryMAOSourceValue = -1;
-            EnumDataItem secondaryMAOSourceItem = Controller.GetItem("TertiaryMAOSource") as EnumDataItem;
-            if (secondaryMAOSourceItem != null && secondaryMAOSourceItem.Value != null)
+            short tertiaryMAOSourceValue = -1;
+            EnumDataItem tertiaryMAOSourceItem = Controller.GetItem("TertiaryMAOSource") as EnumDataItem;
+            if (tertiaryMAOSourceItem != null && tertiaryMAOSourceItem.Value != null)
             {
-                short.TryParse(secondaryMAOSourceItem.Value.ToString(), out secondaryMAOSourceValue);
+                short.TryParse(tertiaryMAOSourceItem.Value.ToString(), out tertiaryMAOSourceValue);
             }
 
             ItemValueCollection collection = Controller.GetHotItems();
@@ -71,14 +71,14 @@ namespace SOLRELIO.DTM5700BL
                 // A pending cutoff edit is written only for the source values listed here. For any
                 // other source it is discarded, so the device does not receive a cutoff.
                 if (
-                     (secondaryMAOSourceValue != 0 &&
-                     secondaryMAOSourceValue != 5 &&
-                     secondaryMAOSourceValue != 16 &&
-                     secondaryMAOSourceValue != 23 &&
-                     secondaryMAOSourceValue != 26 &&
-                     secondaryMAOSourceValue != 29 &&
-                     secondaryMAOSourceValue != 62 &&
-                     secondaryMAOSourceValue != 91)
+                     (tertiaryMAOSourceValue != 0 &&
+                     tertiaryMAOSourceValue != 5 &&
+                     tertiaryMAOSourceValue != 16 &&
+                     tertiaryMAOSourceValue != 23 &&
+                     tertiaryMAOSourceValue != 26 &&
+                     tertiaryMAOSourceValue != 29 &&
+                     tertiaryMAOSourceValue != 62 &&
+                     tertiaryMAOSourceValue != 91)
                    )
                 {
                     Controller.ClearHotItem("TertiaryMAOCutoff");
