@@ -52,8 +52,8 @@ namespace SOLRELIO.DTM5700BL
 
             // The selection is written under this item's name, so the item must exist in the
             // bindable collection or Next does nothing.
-            DataItem enableDataItem = dataCollection["FrequencyOutputScalingMethod"] as DataItem;
-            if (enableDataItem == null)
+            DataItem scalingMethodItem = dataCollection["FrequencyOutputScalingMethod"] as DataItem;
+            if (scalingMethodItem == null)
             {
                 _Log.Error("FO2ScalingOptionMethod :: OnNext : FrequencyOutputScalingMethod value is Null");
                 return;
@@ -76,7 +76,7 @@ namespace SOLRELIO.DTM5700BL
             }
 
             ItemValueCollection outputItems = new ItemValueCollection();
-            outputItems.Add(new ItemValue(enableDataItem.Name, selectedIndex));
+            outputItems.Add(new ItemValue(scalingMethodItem.Name, selectedIndex));
 
             Controller.AsyncIO.WriteAsync(new OperationContext(), outputItems, delegate(WriteResponse writeCompleted)
             {

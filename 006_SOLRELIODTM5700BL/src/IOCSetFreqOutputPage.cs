@@ -62,9 +62,9 @@ namespace SOLRELIO.DTM5700BL
                 return;
             }
 
-            DataItem outputRate = dataCollection["FrequencyOutputScalingMethod"] as DataItem;
+            DataItem scalingMethodItem = dataCollection["FrequencyOutputScalingMethod"] as DataItem;
 
-            if (outputRate == null)
+            if (scalingMethodItem == null)
             {
                 _Log.Error("IOCSetFreqOutputPage :: OnNext : FrequencyOutputScalingMethod value is Null");
                 return;
@@ -91,7 +91,7 @@ namespace SOLRELIO.DTM5700BL
             }
 
             ItemValueCollection itemValues = new ItemValueCollection();
-            itemValues.Add(new ItemValue(outputRate.Name, SelectedValue));
+            itemValues.Add(new ItemValue(scalingMethodItem.Name, SelectedValue));
 
             Controller.AsyncIO.WriteAsync(new OperationContext(), itemValues, delegate(WriteResponse writeCompleted)
             {

@@ -44,8 +44,8 @@ namespace SOLRELIO.DTM5700BL {
             if (dataCollection == null) {
                 return;
             }
-            DataItem methodName = dataCollection["FrequencyOutputScalingMethod"] as DataItem;
-            if (methodName == null) {
+            DataItem scalingMethodItem = dataCollection["FrequencyOutputScalingMethod"] as DataItem;
+            if (scalingMethodItem == null) {
                 _Log.Error("IOFO2ScalingMethodOptionPage :: OnNext : FrequencyOutputScalingMethod value is Null");
                 return;
             }
@@ -63,7 +63,7 @@ namespace SOLRELIO.DTM5700BL {
                 Wizard.AddMethodPath("IOFO2ScalingUnitPulseFlow");
             }
             ItemValueCollection writeCollection = new ItemValueCollection();
-            writeCollection.Add(new ItemValue(methodName.Name, method));
+            writeCollection.Add(new ItemValue(scalingMethodItem.Name, method));
             // The option flags are only reset inside the completion handler, after callback has
             // run, so the next page is loaded before they are cleared.
             Controller.AsyncIO.WriteAsync(new OperationContext(), writeCollection, writeCompleted => {
