@@ -51,7 +51,7 @@ namespace SOLRELIO.DTM5700BL {
             // Writing one to the condition variable of CLEAR_DE method
             SOLRELIO.Data.ItemValueCollection cols = new SOLRELIO.Data.ItemValueCollection();
             cols.Add(new SOLRELIO.Data.ItemValue("ClearDifferentialAutoZero", 1));
-            _DeviceWidget.AsyncIO.WriteAsync(new SOLRELIO.Common.OperationContext() { Priority = 1 }, cols, new SOLRELIO.Client.DeviceWriteCallback(writeResponse =>
+            _DeviceWidget.AsyncIO.WriteAsync(new SOLRELIO.Common.OperationContext() { Priority = 1 }, cols, writeResponse =>
             {
                 if (writeResponse != null && SOLRELIO.Common.StatusCode.IsGood(writeResponse.Status))
                 {
@@ -86,7 +86,7 @@ namespace SOLRELIO.DTM5700BL {
                     }
                 }
             }
-            }));
+            });
             return retval;
         }
 

@@ -61,7 +61,7 @@ namespace SOLRELIO.DTM5700BL
             // The callback runs after the device answers, so the widget is checked again there
             // instead of relying on the check in Execute.
             _loopHelper.FixUnFixDO(fixedOutput, DOValue, 255,
-                                                new ResultCallback(isFix =>
+                                                isFix =>
                                                 {
                                                     if (this._DeviceWidget == null)
                                                     {
@@ -78,7 +78,7 @@ namespace SOLRELIO.DTM5700BL
                                                         this.
                                                             _DeviceWidget.SetValue(PresentOutput, false);
                                                     }
-                                                }));
+                                                });
         }
         #endregion
     }

@@ -66,7 +66,7 @@ namespace SOLRELIO.DTM5700BL
                 return;
             }
             Controller.AsyncIO.WriteAsync(new SOLRELIO.Common.OperationContext() { Priority = 1 }, itemValues,
-               new DeviceWriteCallback(delegate(WriteResponse writeResponse)
+               delegate(WriteResponse writeResponse)
                {
                    if (Controller == null || Controller.Device == null)
                    {
@@ -96,7 +96,7 @@ namespace SOLRELIO.DTM5700BL
                        Wizard.AddMethodPath("Process_Abort_Flow");
                        _Callback();
                    }
-               }));
+               });
         }
         #endregion
     }
