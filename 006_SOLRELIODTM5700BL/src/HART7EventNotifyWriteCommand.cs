@@ -36,7 +36,7 @@ namespace SOLRELIO.DTM5700BL
                 return status;
             }
 
-            int changeToHex = 0x01;
+            int bit0Mask = 0x01;
 
             ItemValueCollection writeItem = new ItemValueCollection();
 
@@ -46,11 +46,11 @@ namespace SOLRELIO.DTM5700BL
             // example, status 0x06 with value 1 gives 0x07, and 0x07 with value 0 gives 0x06.
             if (Convert.ToInt16(itemsToWrite[0].Value) == 0)
             {
-                addItem.Value = Convert.ToInt32(readResult[0].Value) & ~changeToHex;
+                addItem.Value = Convert.ToInt32(readResult[0].Value) & ~bit0Mask;
             }
             else
             {
-                addItem.Value = Convert.ToInt32(readResult[0].Value) | changeToHex;
+                addItem.Value = Convert.ToInt32(readResult[0].Value) | bit0Mask;
             }
             writeItem.Add(addItem);
 
