@@ -66,7 +66,7 @@ namespace SOLRELIO.OrionSGMBL
                     ItemValueCollection itemsToWrite = new ItemValueCollection();                   
                     // Writing 0 stops the calibration that the start page began by writing 1.
                     itemsToWrite.Add(new ItemValue("StartCalibrationOnCalGas", 0));
-                    Controller.AsyncIO.WriteAsync(context1: new OperationContext { Priority = (ushort)OperationPriority.Low },
+                    Controller.AsyncIO.WriteAsync(context: new OperationContext { Priority = (ushort)OperationPriority.Low },
                         items: itemsToWrite,
                         callback: new DeviceWriteCallback((writeCallback) =>
                         {
@@ -132,7 +132,7 @@ namespace SOLRELIO.OrionSGMBL
                 }
                 ItemCollection itemCollection = new ItemCollection();
                 itemCollection.Add(new Item("CalibrationType"));
-                Controller.AsyncIO.ReadAsync(context1: new OperationContext { Priority = OperationPriority.Normal },
+                Controller.AsyncIO.ReadAsync(context: new OperationContext { Priority = OperationPriority.Normal },
                     items: itemCollection,
                     callback: new DeviceReadCallback((readResponse) =>
                     {

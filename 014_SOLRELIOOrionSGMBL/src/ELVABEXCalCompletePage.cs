@@ -63,7 +63,7 @@ namespace SOLRELIO.OrionSGMBL
                 }
                 ItemCollection itemCollection = new ItemCollection();
                 itemCollection.Add(new Item("CalibrationType"));
-                Controller.AsyncIO.ReadAsync(context1: new OperationContext { Priority = OperationPriority.Normal },
+                Controller.AsyncIO.ReadAsync(context: new OperationContext { Priority = OperationPriority.Normal },
                     items: itemCollection,
                     callback: new DeviceReadCallback((readResponse) =>
                     {

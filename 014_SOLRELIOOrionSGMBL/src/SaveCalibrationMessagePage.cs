@@ -100,7 +100,7 @@ namespace SOLRELIO.OrionSGMBL
             // invoked, so the wizard stays on this page.
             if (itemsToWrite.Count > 0)
             {
-                Controller.AsyncIO.WriteAsync(context1: new OperationContext { Priority = (ushort)OperationPriority.Low },
+                Controller.AsyncIO.WriteAsync(context: new OperationContext { Priority = (ushort)OperationPriority.Low },
                                     items: itemsToWrite,
                                     callback: new DeviceWriteCallback((writeResponse) =>
                                     {

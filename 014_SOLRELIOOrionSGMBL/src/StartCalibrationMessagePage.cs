@@ -110,7 +110,7 @@ namespace SOLRELIO.OrionSGMBL
             itemsToWrite.Add(new ItemValue("StartCalibrationOnCalGas", 1));
             // The callback runs asynchronously; the page flow only advances once the device
             // answers.
-            Controller.AsyncIO.WriteAsync(context1: new OperationContext { Priority = (ushort)OperationPriority.Low },
+            Controller.AsyncIO.WriteAsync(context: new OperationContext { Priority = (ushort)OperationPriority.Low },
                         items: itemsToWrite,
                         callback: new DeviceWriteCallback((writeCallback) =>
                         {

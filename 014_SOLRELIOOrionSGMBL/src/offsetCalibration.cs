@@ -74,7 +74,7 @@ namespace SOLRELIO.OrionSGMBL
             itemsToWrite.Add(new ItemValue("PerformTempOffsetCal", 1));
             itemsToWrite.Add(new ItemValue { Name = "AltusCompatibleTempCalOffset", Value = TempOutput });           
 
-            Controller.AsyncIO.WriteAsync(context1: new OperationContext { Priority = OperationPriority.Normal },
+            Controller.AsyncIO.WriteAsync(context: new OperationContext { Priority = OperationPriority.Normal },
                                         items: itemsToWrite,
                                         callback: new DeviceWriteCallback((writeResponse) =>
                                         {
@@ -91,7 +91,7 @@ namespace SOLRELIO.OrionSGMBL
                                                 // The result check runs without waiting: the
                                                 // callback below moves the wizard on before this
                                                 // read reports back.
-                                                Controller.AsyncIO.ReadAsync(context1: new OperationContext { }, items: itemResponse, callback: new DeviceReadCallback((readResponse) =>
+                                                Controller.AsyncIO.ReadAsync(context: new OperationContext { }, items: itemResponse, callback: new DeviceReadCallback((readResponse) =>
                                                 {
                                                     if (Controller == null || Controller.Device == null || readResponse == null)
                                                     {

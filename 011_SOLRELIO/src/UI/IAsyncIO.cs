@@ -11,9 +11,9 @@ namespace SOLRELIO.UI
     /// </summary>
     public interface IAsyncIO
     {
-        IAsyncResult ReadAsync(OperationContext context1, ItemCollection items, DeviceReadCallback callback);
+        IAsyncResult ReadAsync(OperationContext context, ItemCollection items, DeviceReadCallback callback);
 
-        IAsyncResult WriteAsync(OperationContext context1, ItemValueCollection items, DeviceWriteCallback callback);
+        IAsyncResult WriteAsync(OperationContext context, ItemValueCollection items, DeviceWriteCallback callback);
 
         /// <summary>
         /// Writes the widget's hot items with the given request priority.
