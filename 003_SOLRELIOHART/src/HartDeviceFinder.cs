@@ -117,7 +117,7 @@ namespace SOLRELIO.HART
          
             this.ConnectionProperties.TryGetValue("ADDRESS_SET", out addrSetString);
             
-            this._DeviceAddressList = ParseToStringList(Convert.ToString(addrSetString));
+            this._DeviceAddressList = ParseAddressList(Convert.ToString(addrSetString));
                         
             // BAUDRATE and STOP_BITS must be numeric; Convert.ToInt32 throws otherwise.
             int baudrate = Convert.ToInt32(this.ConnectionProperties["BAUDRATE"]);

@@ -136,7 +136,7 @@ namespace SOLRELIO.Modbus
             ConnectionProperties.TryGetValue("ADDRESS_SET", out addressSet);
             // Without ADDRESS_SET the list is built from an empty string; its count sets the total
             // scan time below.
-            _DeviceAddressList = ParseToStringList(System.Convert.ToString(addressSet));
+            _DeviceAddressList = ParseAddressList(System.Convert.ToString(addressSet));
 
             // TCP and other non-serial connection types keep this default of 1000 ms per device.
             int timOutDeltaInMs = 1000;

@@ -187,7 +187,7 @@ namespace SOLRELIO.Network
         /// Parses a comma list of numbers and inclusive ranges, e.g. "1,3-5" gives 1,3,4,5.
         /// Unparseable parts become 0, so "a-2" gives 0,1,2.
         /// </summary>
-        public List<int> ParseToStringList(string address)
+        public List<int> ParseAddressList(string address)
         {
             List<int> intValues = new List<int>();
 

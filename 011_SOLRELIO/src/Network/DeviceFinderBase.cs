@@ -135,7 +135,7 @@ namespace SOLRELIO.Network
         /// Expands a comma-separated list of single addresses and ranges. For example, "1,3-5"
         /// gives [1,3,4,5].
         /// </summary>
-        public List<int> ParseToStringList(string address)
+        public List<int> ParseAddressList(string address)
         {
             List<int> addressList = new List<int>();
             if (string.IsNullOrEmpty(address))
