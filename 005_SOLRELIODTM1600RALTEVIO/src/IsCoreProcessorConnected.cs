@@ -17,7 +17,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
         /// <summary>
         /// Starts at 0, so every name reports false until a code is read.
         /// </summary>
-        private int coreTypeCode;
+        private int attachedCoreTypeCode;
         protected Logger _Log = LogManager.GetCurrentClassLogger();
 
         public IsCoreProcessorConnected(string value, IDevice device, Logger logger)
@@ -52,7 +52,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
             {
                 if (variable.Value != null)
                 {
-                    this.coreTypeCode = Convert.ToInt32(variable.Value);
+                    this.attachedCoreTypeCode = Convert.ToInt32(variable.Value);
                 }
                 variable.ValueChanged += new ValueChangedDelegate(OnValueChanged);
             }
@@ -64,7 +64,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
             {
                 // Unlike the read path, a value that cannot be converted throws out of the event
                 // handler here.
-                this.coreTypeCode = Convert.ToInt32(args.Value);
+                this.attachedCoreTypeCode = Convert.ToInt32(args.Value);
             }
         }
 
@@ -77,7 +77,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     var varresult = itemValueResultCollection["DeviceTypeCodeForAttachedCore"];
                     if (varresult != null && varresult.Value != null)
                     {
-                        this.coreTypeCode = Convert.ToInt32(varresult.Value);
+                        this.attachedCoreTypeCode = Convert.ToInt32(varresult.Value);
                     }
                 }
             }
@@ -93,22 +93,22 @@ namespace SOLRELIO.DTM1600RALTEVIO
             {
                 // Codes 40 and 50 both count as connected; any other code, including 0 before a
                 // read, does not.
-                if (this.coreTypeCode == 40)
+                if (this.attachedCoreTypeCode == 40)
                 {
                     return true;
                 }
-                if (this.coreTypeCode == 50)
+                if (this.attachedCoreTypeCode == 50)
                 {
                     return true;
                 }
                 return false;
             }
             // Only code 50 matches the enhanced check, and only code 40 matches IsCPConnected.
-            if (name == "IsEnhancedCoreProcessorConnected" && this.coreTypeCode == 50)
+            if (name == "IsEnhancedCoreProcessorConnected" && this.attachedCoreTypeCode == 50)
             {
                 return true;
             }
-            if (name == "IsCPConnected" && this.coreTypeCode == 40)
+            if (name == "IsCPConnected" && this.attachedCoreTypeCode == 40)
             {
                 return true;
             }
