@@ -24,7 +24,7 @@ namespace StandIns.Hart
 
         public bool IsLongAddress
         {
-            get { return (Delimiter & 0x80) != 0; }
+            get { return (Delimiter & HartWire.LongAddressFlag) != 0; }
         }
 
         /// <summary>
