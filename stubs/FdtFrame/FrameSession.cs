@@ -112,7 +112,7 @@ namespace StandIns.FdtFrame
                 if (type == null)
                     throw new InvalidOperationException("No DTM of ProgId " + progId + " beside the frame");
                 Dtm = Activator.CreateInstance(type);
-                return (object)type.FullName;
+                return type.FullName;
             });
         }
 
