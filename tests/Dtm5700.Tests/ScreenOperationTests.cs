@@ -9,7 +9,7 @@ namespace Dtm5700.Tests
 {
     /// <summary>
     /// Operations of the 5700 screens on the DTM's client device, online with the HART device stand-in: run by their
-    /// widget's own controller (the 004 WidgetController) as a button of the screen runs them.
+    /// widget's own controller (the SOLRELIO.Controls WidgetController) as a button of the screen runs them.
     /// </summary>
     public class ScreenOperationTests
     {

@@ -77,7 +77,7 @@ namespace DtmUI.Tests
                     object value = null;
                     ManualResetEvent delivered = new ManualResetEvent(false);
 
-                    // A screen's thread subscribes as the 005-014 screens do (UIDispatcher, WidgetController).
+                    // A screen's thread subscribes as the DTMs' screens do (UIDispatcher, WidgetController).
                     Thread screen = new Thread(() =>
                     {
                         Dispatcher dispatcher = Dispatcher.CurrentDispatcher;

@@ -270,7 +270,7 @@ namespace Orion.Tests
 
         /// <summary>
         /// A screen's entry that is no number, then corrected, as typed into the damping of a screen on its own
-        /// controller (the 004 WidgetController): the corrected entry shows no error and the screen's save writes it.
+        /// controller (the SOLRELIO.Controls WidgetController): the corrected entry shows no error and the screen's save writes it.
         /// </summary>
         [Fact]
         public void ACorrectedEntryOfAScreenIsWritten()

@@ -12,7 +12,7 @@ namespace Orion.Tests
 {
     /// <summary>
     /// The ELVABEX variable setup screen on the ELVABEX DTM's client device, online with the HART device stand-in: its
-    /// widget's own controller (the 004 WidgetController) with the PVUnitUpdateMediators of its configuration and the
+    /// widget's own controller (the SOLRELIO.Controls WidgetController) with the PVUnitUpdateMediators of its configuration and the
     /// items of its controls.
     /// </summary>
     public class VariableSetupTests : IDisposable

@@ -32,7 +32,7 @@ namespace OrionScreens.Tests
         internal static readonly ILogger Log = new Logger(NLog.LogManager.GetLogger("OrionScreens.Tests"));
 
         /// <summary>
-        /// (package, assembly of its screens, or null when only 007's are used).
+        /// (package, assembly of its screens, or null when only SOLRELIO.DTMOrion's are used).
         /// </summary>
         public static readonly string[][] Packages =
         {

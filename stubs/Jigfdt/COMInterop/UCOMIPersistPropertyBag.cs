@@ -5,7 +5,7 @@ using System;
 namespace Jigfdt.COMInterop
 {
     /// <summary>
-    /// Persistence through a property bag (015 GenericDeviceDTM). GetClassID is declared here, not
+    /// Persistence through a property bag (GenericDeviceDTM). GetClassID is declared here, not
     /// inherited from UCOMIPersist, because the DTM implements it explicitly for this interface.
     /// </summary>
     public interface UCOMIPersistPropertyBag

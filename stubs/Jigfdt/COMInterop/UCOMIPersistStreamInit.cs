@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 namespace Jigfdt.COMInterop
 {
     /// <summary>
-    /// Persistence through a COM stream (015 GenericDeviceDTM). GetClassID is declared here for the
+    /// Persistence through a COM stream (GenericDeviceDTM). GetClassID is declared here for the
     /// same reason as in UCOMIPersistPropertyBag.
     /// </summary>
     public interface UCOMIPersistStreamInit

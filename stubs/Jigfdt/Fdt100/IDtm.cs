@@ -3,7 +3,7 @@
 namespace Jigfdt.Fdt100
 {
     /// <summary>
-    /// The DTM's main interface, called by the frame (015 GenericDeviceDTM); the ActiveX controls get
+    /// The DTM's main interface, called by the frame (GenericDeviceDTM); the ActiveX controls get
     /// the DTM as this type in Init.
     /// </summary>
     public interface IDtm

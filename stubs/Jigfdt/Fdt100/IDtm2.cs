@@ -3,7 +3,7 @@
 namespace Jigfdt.Fdt100
 {
     /// <summary>
-    /// Second-version DTM interface (015 GenericDeviceDTM2).
+    /// Second-version DTM interface (GenericDeviceDTM2).
     /// </summary>
     public interface IDtm2
     {

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Jigfdt.Fdt100
 {
     /// <summary>
-    /// Export and import of the DTM's data set through a COM stream (015 GenericDeviceDTM).
+    /// Export and import of the DTM's data set through a COM stream (GenericDeviceDTM).
     /// </summary>
     public interface IDtmImportExport
     {

@@ -4,7 +4,7 @@ namespace Jigfdt.Fdt100
 {
     /// <summary>
     /// Asynchronous item access: the requests take an invoke id and return nothing
-    /// (015 GenericDeviceDTM2).
+    /// (GenericDeviceDTM2).
     /// </summary>
     public interface IDtmSingleDeviceDataAccess
     {

@@ -4,7 +4,7 @@ namespace Jigfdt.Fdt100
 {
     /// <summary>
     /// Synchronous item access on the DTM's own data set; results come back as XML strings
-    /// (015 GenericDeviceDTM2).
+    /// (GenericDeviceDTM2).
     /// </summary>
     public interface IDtmSingleInstanceDataAccess
     {

@@ -3,7 +3,7 @@
 namespace Jigfdt.Fdt100
 {
     /// <summary>
-    /// The DTM's side of a communication channel: the channel's answers (015 GenericDeviceDTM).
+    /// The DTM's side of a communication channel: the channel's answers (GenericDeviceDTM).
     /// </summary>
     public interface IFdtCommunicationEvents
     {

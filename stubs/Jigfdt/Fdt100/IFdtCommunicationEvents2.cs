@@ -3,7 +3,7 @@
 namespace Jigfdt.Fdt100
 {
     /// <summary>
-    /// Connect response that also carries the parent channel's information (015 GenericDeviceDTM2).
+    /// Connect response that also carries the parent channel's information (GenericDeviceDTM2).
     /// </summary>
     public interface IFdtCommunicationEvents2
     {
