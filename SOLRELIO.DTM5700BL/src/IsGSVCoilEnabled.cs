@@ -44,8 +44,8 @@ namespace SOLRELIO.DTM5700BL
             {
                 _IsInitialized = true;
                 OnFeatureInitialized(_Name);
-                // The response must contain the requested item. The indexer result is cast and
-                // dereferenced without a separate presence check.
+                // The response must contain the requested item. The indexer result is dereferenced
+                // without a separate presence check.
                 if (readResponse != null && readResponse.ResultCollection != null && readResponse.ResultCollection["EnableGasStdVolCalcs"].Value != null)
                 {
                     _IsGSVEnabled = Convert.ToBoolean(readResponse.ResultCollection["EnableGasStdVolCalcs"].Value);

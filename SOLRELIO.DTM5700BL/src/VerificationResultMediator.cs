@@ -192,8 +192,7 @@ namespace SOLRELIO.DTM5700BL
         /// </summary>
         private void SetPointLimitValue()
         {
-            // The setpoint is read only when the screen item exists. The cast throws if the item
-            // exists but is not a DataItem.
+            // The setpoint is read only when the screen item exists.
             DataItem item = _DeviceWidget.GetItem("StiffnessLimitSetpoint_Screen");
 
             if (item != null)
