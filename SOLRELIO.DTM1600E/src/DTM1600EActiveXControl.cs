@@ -31,7 +31,7 @@ namespace SOLRELIO.DTM1600E
         /// Function ids compared against IDTMUIApplication.FunctionID to decide which screen this
         /// control hosts and how it reacts to events.
         /// </summary>
-        private const int FunctionIdOnlineStatus = 1231;
+        private const int FunctionIdOnlineStatus = DeviceDTMBase.OnlineFunctionId;
         private const int FunctionIdConfiguration = 2;
 
         private SOLRELIOElementHost _CtrlHost;

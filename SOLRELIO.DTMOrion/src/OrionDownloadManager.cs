@@ -184,7 +184,7 @@ namespace SOLRELIO.DTMOrion
                                 DTMOperationContext opContext = new DTMOperationContext()
                                 {
                                     Priority = 1,
-                                    Function = 1231,
+                                    Function = DeviceDTMBase.OnlineFunctionId,
                                 };
 
                                 // A failed write marks the whole download failed but the loop goes
