@@ -534,7 +534,7 @@ namespace SOLRELIO.DTMOrion
                     var cmd1 = System.Convert.ToInt16(burstCommand1.Value);
                     var cmd2 = System.Convert.ToInt16(burstCommand2.Value);
 
-                    if (System.Convert.ToInt16(burstCommand0.Value) == 3 || System.Convert.ToInt16(burstCommand1.Value) == 3 || System.Convert.ToInt16(burstCommand2.Value) == 3)
+                    if (cmd == 3 || cmd1 == 3 || cmd2 == 3)
                     {
                         _DeviceWidget.EnableOrDisableItems(true, new string[] { "PrimaryMAOVariableCode", "SecondaryVariableCodeHART", "TertiaryMAOSource", "FreqPulseOutputVariableCode", "QuaternaryVariableCodeHART" });
                     }
