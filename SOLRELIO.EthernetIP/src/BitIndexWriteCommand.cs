@@ -219,10 +219,9 @@ namespace SOLRELIO.EthernetIP
             ItemResultCollection resultCollection = new ItemResultCollection();
             DiagnosticInfoCollection diagnosticInfoCollection = new DiagnosticInfoCollection();
             statusCode = Write(context, itemsToWrite, out resultCollection, out diagnosticInfoCollection);
-            foreach (ItemResult itemResult in resultCollection)
-            {
-                result = itemResult;
-            }
+            // The collection write adds one result per item, so the single item's result is the
+            // first.
+            result = resultCollection[0];
 
             return statusCode;
         }
