@@ -177,64 +177,59 @@ namespace SOLRELIO.DTM5700BL
                         itemsToReadFromHart.Add(new Item(param.Name));
                     }
                 }
+                ItemValueResultCollection readValues = null;
+                DiagnosticInfoCollection readDiagnosticInfo = null;
+                StatusCode readStatus = StatusCode.Good;
+
+                if (itemsToReadFromHart.Count > 0)
                 {
-                    ItemValueResultCollection readValues = null;
-                    DiagnosticInfoCollection readDiagnosticInfo = null;
-                    StatusCode readStatus = StatusCode.Good;
-
-                    if (itemsToReadFromHart.Count > 0)
+                    // When only plain request fields are missing, one already-supplied item is
+                    // added so that the read list holds at least one grouped item.
+                    if (!forceRead)
                     {
-                        // When only plain request fields are missing, one already-supplied item is
-                        // added so that the read list holds at least one grouped item.
-                        if (!forceRead)
-                        {
-                            // add at least 1 value to the itemsToReadFromHart collection
-                            // so that the command doesnt throw false exception
-                            itemsToReadFromHart.Add(new Item(missingItemAlreadyRead));
-                        }
-
-                        readStatus = _HartDataSource.Read(new OperationContext(), itemsToReadFromHart, out readValues, out readDiagnosticInfo);
+                        // add at least 1 value to the itemsToReadFromHart collection
+                        // so that the command doesnt throw false exception
+                        itemsToReadFromHart.Add(new Item(missingItemAlreadyRead));
                     }
 
-                    // Request fields are filled, when the read (if one is needed) succeeds, in this
-                    // order: the group index, then the caller's values, then the values read from
-                    // the device, then 0 for any field still empty. A failed read sends no Set for
-                    // this group.
-                    if (StatusCode.IsGood(readStatus))
-                    {
-                        foreach (HartParameter param in _Request.Parameters)
-                        {
-                            string itemCheck = param.Name;
-                            if (groupForSelectedItems.ContainsKey(itemCheck))
-                            {
-                                itemCheck = groupForSelectedItems[itemCheck];
-                            }
+                    readStatus = _HartDataSource.Read(new OperationContext(), itemsToReadFromHart, out readValues, out readDiagnosticInfo);
+                }
 
-                            if (itemCheck == Index_Code_To_Read)
-                            {
-                                param.Value = index;
-                            }
-                            else if (itemsToWrite.Contains(itemCheck))
-                            {
-                                param.Value = itemsToWrite[itemCheck].Value;
-                            }
-                            else if (readValues != null && readValues.Contains(itemCheck))
-                            {
-                                param.Value = readValues[itemCheck].Value;
-                            }
-                            else if (param.Value == null)
-                            {
-                                param.Value = 0;
-                            }
-                        }
-                    }
-                    else
+                // A failed read sends no Set for this group; the first failing status is kept.
+                if (!StatusCode.IsGood(readStatus))
+                {
+                    if (StatusCode.IsGood(status))
                     {
-                        if (StatusCode.IsGood(status))
-                        {
-                            status = readStatus;
-                        }
-                        continue;
+                        status = readStatus;
+                    }
+                    continue;
+                }
+
+                // Request fields are filled in this order: the group index, then the caller's
+                // values, then the values read from the device, then 0 for any field still empty.
+                foreach (HartParameter param in _Request.Parameters)
+                {
+                    string itemCheck = param.Name;
+                    if (groupForSelectedItems.ContainsKey(itemCheck))
+                    {
+                        itemCheck = groupForSelectedItems[itemCheck];
+                    }
+
+                    if (itemCheck == Index_Code_To_Read)
+                    {
+                        param.Value = index;
+                    }
+                    else if (itemsToWrite.Contains(itemCheck))
+                    {
+                        param.Value = itemsToWrite[itemCheck].Value;
+                    }
+                    else if (readValues != null && readValues.Contains(itemCheck))
+                    {
+                        param.Value = readValues[itemCheck].Value;
+                    }
+                    else if (param.Value == null)
+                    {
+                        param.Value = 0;
                     }
                 }
                 // Send Set.
