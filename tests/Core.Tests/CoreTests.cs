@@ -5,7 +5,10 @@ using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Core;
 using SOLRELIO.Feature;
+using SOLRELIO.Infrastructure;
 using SOLRELIO.Localization;
+using SOLRELIO.Network;
+using SOLRELIO.UI;
 using SOLRELIO.Util;
 using SOLRELIO.Validators;
 using Xunit;
@@ -142,6 +145,25 @@ namespace Core.Tests
         {
             Parameter flag = new Parameter { DataType = "Bool", Length = 4, Position = -1, Value = true };
             Assert.Equal(true, PackUtil.UnpackCIP(PackUtil.PackCIP(flag, Log), flag, Log));
+        }
+
+        class Host : IDPIApplication
+        {
+            public IDPIContainer Container { get { return null; } }
+            public ITypeLoader TypeLoader { get; } = new TypeLoader(null, Log);
+            public DeviceRegistry DeviceRegistry { get; } = new DeviceRegistry(new TypeLoader(null, Log), Log);
+            public IDevice Device { get { return null; } }
+            public bool ExpireAllCachedData() { return true; }
+            public string GetApplicationData(string key) { return null; }
+            public void SetApplicationData(string key, string value) { }
+        }
+
+        [Fact]
+        public void ConnectionService_PollOfUnregisteredConnectionTypeGivesNoFinder()
+        {
+            IDeviceFinder finder;
+            new ConnectionService(new Host()).Poll("local", "CONNECTION_TYPE=unregistered", out finder);
+            Assert.Null(finder);
         }
     }
 }

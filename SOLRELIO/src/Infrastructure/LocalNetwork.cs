@@ -29,11 +29,10 @@ namespace SOLRELIO.Infrastructure
             // The connection string is split into named properties twice: once to pick the finder
             // and once to initialize it.
             deviceFinder = ChannelFactory.GetDeviceFinder(NamedProperties.Split(connectionString), solrelioApplication);
-            deviceFinder.Initialize(NamedProperties.Split(connectionString));
                         
-            // This check comes after Initialize has already been called on the finder.
             if (deviceFinder != null)
             {
+                deviceFinder.Initialize(NamedProperties.Split(connectionString));
                 var thread=new Thread(new ParameterizedThreadStart(RunPoll));
                 thread.Start(deviceFinder);                   
             }

@@ -31,11 +31,11 @@ namespace SOLRELIO.Infrastructure
             deviceFinder = ChannelFactory.GetDeviceFinder(NamedProperties.Split(connectionString), solrelioApplication);
             // Both the factory and Initialize receive the same split properties, parsed separately
             // from the connection string.
-            deviceFinder.Initialize(NamedProperties.Split(connectionString));
 
 
             if (deviceFinder != null)
             {
+                deviceFinder.Initialize(NamedProperties.Split(connectionString));
                 Thread pollingThread = new Thread(new ParameterizedThreadStart(RunPoll));
                 pollingThread.Start(deviceFinder);
             }
