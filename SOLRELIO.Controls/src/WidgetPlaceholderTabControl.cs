@@ -118,6 +118,7 @@ namespace SOLRELIO.Controls
                 widget.WidgetName = widgetName;
                 widget.RequestCloseWidget += Widget_CloseWidget;
                 widget.EnableCloseWidget = true;
+                Push(widget);
                 ShowWidget(widget);
 
                 if (Items.Count >= 1)
@@ -202,7 +203,8 @@ namespace SOLRELIO.Controls
                 Log.Error("Exception Captured", ex);
             }
 
-            // Tabs are never pushed onto the stack by Launch, so Pop normally finds nothing here.
+            // Pop takes the widget that requested the close (Widget_CloseWidget moves it to the
+            // top), closes it and removes its tab; the tab of the widget below it is selected.
             found = Pop();
             if (found != null)
             {
@@ -211,11 +213,12 @@ namespace SOLRELIO.Controls
                     IControl control = found as IControl;
                     control.Close();
                 }
+                Items.Remove(Items.OfType<TabItem>().FirstOrDefault(tab => tab.Content == found));
             }
             try
             {
                 IWidget widget = Peek();
-                ShowWidget(widget);
+                SelectedItem = Items.OfType<TabItem>().FirstOrDefault(tab => tab.Content == widget);
             }
             catch (Exception ex)
             {
@@ -225,6 +228,9 @@ namespace SOLRELIO.Controls
 
         void Widget_CloseWidget(object source, EventArgs ev)
         {
+            // Any tab's widget can ask to close, not only the last launched one.
+            Remove(source as IWidget);
+            Push(source as IWidget);
             CloseAndShowPreviousWidget();
         }
 
