@@ -59,16 +59,16 @@ namespace SOLRELIO.DTM5700BL {
                                 DTMPopupWindow.SetForegroundWindow(handle);
                             }
                         }
-                        // Changing the pages here takes effect only if the next page has not
-                        // loaded yet, because callback has already run.
+                        // The pages are changed before callback runs, so the wizard goes on to the
+                        // abort flow.
                         if (Wizard != null) {
                             Wizard.RemoveAllPages();
                             Wizard.AddMethodPath("Process_Abort_Flow");
                         }
                     }
+                    // callback runs once the read has answered.
+                    callback();
                 });
-            // callback runs right after the read is started, without waiting for its result.
-            callback();
         }
 
         /// <summary>

@@ -15,8 +15,8 @@ namespace SOLRELIO.DTMOrion
         { }
 
         /// <summary>
-        /// The read is started and the callback is invoked at once, without waiting for the result;
-        /// a failed read later replaces the remaining pages with the abort flow.
+        /// The callback is invoked once the read has answered; a failed read first replaces the
+        /// remaining pages with the abort flow.
         /// </summary>
         public override void OnNext(SOLRELIO.UI.LoadNextCallback callback)
         {
@@ -62,8 +62,8 @@ namespace SOLRELIO.DTMOrion
                         Wizard.AddMethodPath("Process_Abort_Flow");
                     }
                 }
+                callback.Invoke();
             });
-            callback.Invoke();
         }
 
         public override void OnCancel(LoadCancelCallback callback)

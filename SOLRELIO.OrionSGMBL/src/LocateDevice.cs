@@ -71,11 +71,11 @@ using SOLRELIO.DTM;
                             this.Wizard.AddMethodPath("Process_Abort_Flow");
                         }
                     }
-                });
 
-            // The wizard advances immediately without waiting for the read; a later failure swaps
-            // in the abort path.
-            callback.Invoke();
+                    // The wizard advances once the read has answered; a failure has swapped in the
+                    // abort path by then.
+                    callback.Invoke();
+                });
         }
 
         public override void OnCancel(LoadCancelCallback callback)

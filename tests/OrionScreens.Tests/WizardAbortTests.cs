@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
@@ -57,6 +59,62 @@ namespace OrionScreens.Tests
                 }
                 return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
             }
+        }
+
+        /// <summary>
+        /// The page's controller and its IO, whose reads answer only when the test answers them.
+        /// </summary>
+        private class LateRead : RealProxy
+        {
+            private readonly IDevice _Device = new RecordingDevice().Device;
+            private readonly List<DeviceReadCallback> _Pending;
+
+            public LateRead(Type proxied, List<DeviceReadCallback> pending) : base(proxied)
+            {
+                _Pending = pending;
+            }
+
+            public override IMessage Invoke(IMessage message)
+            {
+                IMethodCallMessage call = (IMethodCallMessage)message;
+                MethodInfo method = (MethodInfo)call.MethodBase;
+                object result = method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+                switch (method.Name)
+                {
+                    case "get_Device":
+                        result = _Device;
+                        break;
+                    case "get_AsyncIO":
+                        result = new LateRead(typeof(IAsyncIO), _Pending).GetTransparentProxy();
+                        break;
+                    case "ReadAsync":
+                        _Pending.Add((DeviceReadCallback)call.Args[2]);
+                        break;
+                }
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        /// <summary>
+        /// Next on the locate page (the HFVM's, of SOLRELIO.DTMOrion, and the ELVABEX's own) goes on only once its read
+        /// answers, and a failed read goes on to the abort path.
+        /// </summary>
+        [Theory]
+        [InlineData("SOLRELIO.OrionHFVMPackage")]
+        [InlineData("SOLRELIO.OrionELVABEXPackage")]
+        public void AFailedLocateReadGoesOnToTheAbortPathOnceItAnswers(string package)
+        {
+            MethodWidgetDefinition wizard = (MethodWidgetDefinition)UIConfigurationTests.Load(package, "UIConfiguration.xml").GetWidgetDefinition("LocateDeviceMethod");
+            Type type = Type.GetType(((MethodPageDefinition)wizard.View.GetElement("LocateDevice")).Type);
+            IMethodPage page = (IMethodPage)Activator.CreateInstance(type, UIConfigurationTests.Log);
+            WizardCancelTests.Steps steps = new WizardCancelTests.Steps();
+            List<DeviceReadCallback> reads = new List<DeviceReadCallback>();
+            page.Wizard = steps;
+            page.Controller = (IWidgetController)new LateRead(typeof(IWidgetController), reads).GetTransparentProxy();
+            page.OnNext(() => steps.Add("go on"));
+            Assert.Empty(steps);
+            reads.Single()(new ReadResponse(StatusCode.Bad, new ItemValueResultCollection(), new DiagnosticInfoCollection()));
+            Assert.Equal(new[] { "Process_Abort_Flow", "go on" }, steps.ToArray());
         }
 
         [Fact]
