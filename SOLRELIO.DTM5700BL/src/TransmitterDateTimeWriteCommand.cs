@@ -135,7 +135,7 @@ namespace SOLRELIO.DTM5700BL
                 _Request.Parameters.Add(param);
             }
 
-            ExecuteCommand(context);
+            returnStatus = ExecuteCommand(context);
 
             // Every requested item gets a result carrying the same status.
             foreach (ItemValue item in itemsToWrite)
