@@ -45,7 +45,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     flChangeValue = (sfpValue - 273.1499938964844) * 1.7999999523162842 + 32.0;
                     break;
                 case Unit_Code.TU_RANKINE:
-                    flChangeValue = sfpValue + 459.69000244140625;
+                    flChangeValue = sfpValue - 459.69000244140625;
                     break;
                 default:
                     throw new NotImplementedException();
@@ -73,7 +73,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     flChangeValue = sfpValue * 0.5554999709129333 + 255.3721923828125;
                     break;
                 case Unit_Code.TU_RANKINE:
-                    flChangeValue = sfpValue - 459.69000244140625;
+                    flChangeValue = sfpValue + 459.69000244140625;
                     break;
                 default:
                     throw new NotImplementedException();

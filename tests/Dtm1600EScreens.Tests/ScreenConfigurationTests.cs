@@ -8,6 +8,7 @@ using Shared;
 using SOLRELIO.Common;
 using SOLRELIO.Configuration;
 using SOLRELIO.Core;
+using SOLRELIO.DTM1600RALTEVIO;
 using SOLRELIO.Util;
 using Xunit;
 
@@ -397,6 +398,17 @@ namespace Dtm1600EScreens.Tests
                 Assert.Contains(flow.ReadAsBool, b => b[1] == "WebServerAccess");
                 Assert.True(problems.Count == 0, string.Join("\n", problems));
             }
+        }
+
+        /// <summary>
+        /// Temperature conversion of the APM gas screens: Rankine is Fahrenheit moved by 459.69 degrees, so 500 degR is
+        /// about 40 degF and back.
+        /// </summary>
+        [Fact]
+        public void RankineTemperaturesConvertToAndFromFahrenheit()
+        {
+            Assert.Equal(40.31, MmiUtility.ConvertTemp2Fahrenheit(500, (int)Unit_Code.TU_RANKINE), 2);
+            Assert.Equal(500, MmiUtility.ConvertFahrenheit2Temp(40.31, (int)Unit_Code.TU_RANKINE), 2);
         }
 
         /// <summary>
