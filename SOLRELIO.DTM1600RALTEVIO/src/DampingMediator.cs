@@ -9,8 +9,8 @@ using SOLRELIO.Data;
 namespace SOLRELIO.DTM1600RALTEVIO
 {
     /// <summary>
-    /// Shows the added-damping control for each milliamp output whenever the variable assigned to
-    /// that output is in the listed codes.
+    /// Shows or hides the added-damping control for each milliamp output by the variable assigned
+    /// to that output.
     /// </summary>
     internal class DampingMediator : WidgetMediatorBase, IWidgetMediator
     {
@@ -102,8 +102,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
             {
                 return;
             }
-            // This table only ever shows the control and never hides it; once shown it stays
-            // visible until something else hides it, and unlisted codes change nothing.
+            // Listed codes show or hide the control; unlisted codes change nothing.
             switch (enumType)
             {
                 case 0:
@@ -113,11 +112,13 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     _DeviceWidget.ShowControl(control);
                     break;
                 case 2:
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 3:
                     _DeviceWidget.ShowControl(control);
                     break;
                 case 4:
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 5:
                     _DeviceWidget.ShowControl(control);
@@ -129,8 +130,10 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     _DeviceWidget.ShowControl(control);
                     break;
                 case 17:
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 18:
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 19:
                     _DeviceWidget.ShowControl(control);
@@ -148,15 +151,19 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     _DeviceWidget.ShowControl(control);
                     break;
                 case 24:
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 25:
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 26:
                     _DeviceWidget.ShowControl(control);
                     break;
                 case 27:
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 28:
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 29:
                     _DeviceWidget.ShowControl(control);
@@ -168,11 +175,13 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     _DeviceWidget.ShowControl(control);
                     break;
                 case 54:
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 55:
                     _DeviceWidget.ShowControl(control);
                     break;
                 case 56:
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 57:
                     _DeviceWidget.ShowControl(control);

@@ -11,8 +11,7 @@ using SOLRELIO.DTM;
 namespace SOLRELIO.DTM5700BL
 {
     /// <summary>
-    /// Shows the added damping control of an output when the output's variable code is one of the
-    /// listed codes.
+    /// Shows or hides the added damping control of an output by the output's variable code.
     /// </summary>
     class DampingMediator:WidgetMediatorBase, IWidgetMediator
     {
@@ -96,8 +95,8 @@ namespace SOLRELIO.DTM5700BL
         }
 
         /// <summary>
-        /// This method only shows controls and never hides them. Once shown, a damping control
-        /// stays visible after a change to any other code.
+        /// Shows the control for the listed codes that offer damping and hides it for the listed
+        /// codes that do not; unlisted codes leave it as it is.
         /// </summary>
         private void EnableDisableControl(int enumType, IControl control)
         {
@@ -134,8 +133,7 @@ namespace SOLRELIO.DTM5700BL
                     _DeviceWidget.ShowControl(control);
                     break;
 
-                // These codes are listed on purpose but change nothing, the same as unlisted
-                // codes.
+                // These codes hide the control.
                 case 2:
                 case 4:
                 case 17:
@@ -146,6 +144,7 @@ namespace SOLRELIO.DTM5700BL
                 case 28:
                 case 54:
                 case 56  :  // SGU 
+                    _DeviceWidget.HideControl(control);
                     break;
                    
                 default:

@@ -9,6 +9,7 @@ using SOLRELIO.Common;
 using SOLRELIO.Configuration;
 using SOLRELIO.Core;
 using SOLRELIO.DTM1600RALTEVIO;
+using SOLRELIO.UI;
 using SOLRELIO.Util;
 using Xunit;
 
@@ -29,6 +30,11 @@ namespace Dtm1600EScreens.Tests
         private static readonly string[] ControlLookups = { "GetControl", "ShowLayout", "HideLayout", "ShowGroup", "HideGroup" };
         private static readonly string[] ItemUses = { "GetItem", "get_Item", "Contains", "ReadValue", "Write", "GetOrCreateVariable", ".ctor", "set_Name" };
         private static readonly string[] NamedItems = { "GetItem", "ReadValue", "Write", "GetOrCreateVariable", "set_Name", ".ctor" };
+
+        static ScreenConfigurationTests()
+        {
+            WpfStandIns.Install();
+        }
 
         private static string ScreensFile()
         {
@@ -409,6 +415,45 @@ namespace Dtm1600EScreens.Tests
         {
             Assert.Equal(40.31, MmiUtility.ConvertTemp2Fahrenheit(500, (int)Unit_Code.TU_RANKINE), 2);
             Assert.Equal(500, MmiUtility.ConvertFahrenheit2Temp(40.31, (int)Unit_Code.TU_RANKINE), 2);
+        }
+
+        /// <summary>
+        /// Added damping of the mA outputs (the main widget's DampingMediator, on its controller): a variable that offers
+        /// damping (0, mass flow rate) shows the output's damping control, one that does not (2, mass total) hides it.
+        /// </summary>
+        [Fact]
+        public void TheDampingControlIsHiddenForAVariableWithoutDamping()
+        {
+            IDPIPackage package;
+            WidgetDefinition widget = LoadUIConfiguration(out package).GetWidgetDefinition("DTM1600EMain");
+            PlainControl damping = new PlainControl { Definition = Descendants(widget).OfType<ControlDefinition>().First(c => c.Name == "AddedDampingOnPrimaryMaOutput") };
+            using (ScreenDevice device = new ScreenDevice())
+            using (WidgetController controller = new WidgetController(device.ClientDevice) { Definition = widget })
+            {
+                controller.AddControl(damping);
+                controller.GetOrCreateBindableDataItem("PrimaryMAOVariableCode");
+                Assert.NotNull(controller.RegisterMediator(widget.GetElement("Mediators").GetElement("DampingMediator") as WidgetMediatorDefinition));
+
+                controller.SetUserValue("PrimaryMAOVariableCode", 0);
+                Assert.True(damping.Visible);
+                controller.SetUserValue("PrimaryMAOVariableCode", 2);
+                Assert.False(damping.Visible);
+            }
+        }
+
+        /// <summary>
+        /// A control that only holds what the controller sets on it.
+        /// </summary>
+        private sealed class PlainControl : IControl
+        {
+            public ControlDefinition Definition { get; set; }
+            public IWidgetController Controller { get; set; }
+            public SOLRELIO.Network.IDevice Device { get; set; }
+            public bool Enabled { get; set; }
+            public bool Visible { get; set; }
+            public void Initialize() { }
+            public void Close() { }
+            public void Dispose() { }
         }
 
         /// <summary>
