@@ -458,7 +458,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
             _FRPStartedMessageCntrl.Visible = false;
             _Btn.Enabled = true;
             _ContControl.Enabled = _LastControl.Enabled = _FaultControl.Enabled = true;
-            (_DeviceWidget.Widget as MethodWidget).SetButtonState(MethodPageButtonState.FRPInProgress);
+            (_DeviceWidget.Widget as MethodWidget).SetButtonState(MethodPageButtonState.Next);
         }
         /// <summary>
         /// Method For Meter Verification Toggle-Text 'AlgorithmState'
