@@ -97,16 +97,10 @@ namespace SOLRELIO.DTM5700BL
             // Any answer but Yes writes nothing and returns false.
             if (decision == SOLRELIOMessageBoxResults.Yes)
             {
-                // Execute returns whatever boolRes holds at this point. It is true only if the
-                // write callback has already run with a non-error status.
-                Device.WriteAsync(
-                    new OperationContext { Priority = 1 },
-                    pairs,
-                    writeResponse =>
-                    {
-                        // A null callback result counts as failure.
-                        boolRes = writeResponse != null && !StatusCode.IsError(writeResponse.Status.Code);
-                    });
+                // True only when the write status code is not an error.
+                ItemResultCollection results;
+                DiagnosticInfoCollection diagnostics;
+                boolRes = !StatusCode.IsError(Device.Write(new OperationContext { Priority = 1 }, pairs, out results, out diagnostics));
             }
             return boolRes;
         }

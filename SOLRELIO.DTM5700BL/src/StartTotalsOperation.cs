@@ -56,14 +56,10 @@ namespace SOLRELIO.DTM5700BL
                 ItemValueCollection requestObjects = new ItemValueCollection();
                 requestObjects.Add(new ItemValue("StartTotalization", true));
 
-                Device.WriteAsync(
-                   new OperationContext() { Priority = OperationPriority.High },
-                   requestObjects,
-                   writeResponse =>
-                   {
-                       // Success requires a callback whose status code is not an error.
-                       result = writeResponse != null && !StatusCode.IsError(writeResponse.Status.Code);
-                   });
+                // Success requires a write status code that is not an error.
+                ItemResultCollection results;
+                DiagnosticInfoCollection diagnostics;
+                result = !StatusCode.IsError(Device.Write(new OperationContext() { Priority = OperationPriority.High }, requestObjects, out results, out diagnostics));
             }
             return result;
         }
