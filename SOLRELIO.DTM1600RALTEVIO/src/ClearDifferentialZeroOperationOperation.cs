@@ -22,8 +22,6 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
         public override bool Execute()
         {
-            // The callback may change this, but only the value it holds when WriteAsync returns is
-            // sent back to the caller.
             bool isExecutionInProgress = true;
             StatusCode responseStatus = StatusCode.Good;
             if (this.Device == null || this._DeviceWidget == null || this._DeviceWidget.Device == null)
@@ -35,47 +33,43 @@ namespace SOLRELIO.DTM1600RALTEVIO
             ItemValueCollection writeValues = new ItemValueCollection();
             writeValues.Add(new ItemValue("ClearDifferentialAutoZero", 1));
             // Writing 1 to "ClearDifferentialAutoZero" issues the command, at immediate priority.
-            this._DeviceWidget.AsyncIO.WriteAsync(new OperationContext { Priority = ClientPriority.Immediate }
-            , writeValues, new DeviceWriteCallback(
-
-            delegate (WriteResponse writeResponse)
+            ItemResultCollection results;
+            DiagnosticInfoCollection diagnostics;
+            responseStatus = this.Device.Write(new OperationContext { Priority = ClientPriority.Immediate }, writeValues, out results, out diagnostics);
+            if (StatusCode.IsGood(responseStatus))
             {
-                if (writeResponse != null && StatusCode.IsGood(writeResponse.Status))
+                isExecutionInProgress = true;
+            }
+            else if (StatusCode.IsError(responseStatus))
+            {
+                // The resource provider is needed to build the rejection text; without it the
+                // error is only logged.
+                if (this._DeviceWidget == null || this._DeviceWidget.Device == null || this._DeviceWidget.Device.ResourceProvider == null)
                 {
-                    isExecutionInProgress = true;
+                    _Log.Error("ClearDifferentialZeroOperationOperation :: Execute : Verification value is Null");
+                    return false;
                 }
-                else if (writeResponse != null && StatusCode.IsError(writeResponse.Status))
+                foreach (ItemResult iResult in results)
                 {
-                    // The resource provider is needed to build the rejection text; without it the
-                    // error is only logged.
-                    if (this._DeviceWidget == null || this._DeviceWidget.Device == null || this._DeviceWidget.Device.ResourceProvider == null)
-                    {
-                        _Log.Error("ClearDifferentialZeroOperationOperation :: Execute : Verification value is Null");
-                        return;
-                    }
-                    foreach (ItemResult iResult in writeResponse.ResultCollection)
-                    {
 
-                        // One dialog per rejected item, naming the parameter and the localized
-                        // status message.
-                        if (StatusCode.IsError(iResult.StatusCode))
+                    // One dialog per rejected item, naming the parameter and the localized
+                    // status message.
+                    if (StatusCode.IsError(iResult.StatusCode))
+                    {
+                        string msg = this._DeviceWidget.Device.ResourceProvider.GetString("res_TransmitterRejected")+ " \n" + this._DeviceWidget.Device.ResourceProvider.GetString("res_Parameter") + " : " + iResult.Name + " \n" + this._DeviceWidget.Device.ResourceProvider.GetString("res_Response") + " : " + this._DeviceWidget.Device.ResourceProvider.GetString(iResult.StatusCode.Message);
+                        this._DeviceWidget.Device.ShowUserDialog(msg, "res_ApplicationTitle", SOLRELIOMessageBoxButtons.Ok, System.Windows.MessageBoxImage.Hand, Common.SOLRELIOMessageBoxDefaultButton.Button3, true);
+                        // Returns focus to the parent popup after the modal dialog closes.
+                        if (this._DeviceWidget.ParentWindow != null)
                         {
-                            string msg = this._DeviceWidget.Device.ResourceProvider.GetString("res_TransmitterRejected")+ " \n" + this._DeviceWidget.Device.ResourceProvider.GetString("res_Parameter") + " : " + iResult.Name + " \n" + this._DeviceWidget.Device.ResourceProvider.GetString("res_Response") + " : " + this._DeviceWidget.Device.ResourceProvider.GetString(iResult.StatusCode.Message);
-                            this._DeviceWidget.Device.ShowUserDialog(msg, "res_ApplicationTitle", SOLRELIOMessageBoxButtons.Ok, System.Windows.MessageBoxImage.Hand, Common.SOLRELIOMessageBoxDefaultButton.Button3, true);
-                            // Returns focus to the parent popup after the modal dialog closes.
-                            if (this._DeviceWidget.ParentWindow != null)
-                            {
-                                var windowhandle = DTMPopupWindow.GetWindowHandle(this._DeviceWidget.ParentWindow);
-                                DTMPopupWindow.SetForegroundWindow(windowhandle);
-                                isExecutionInProgress = false;
-                            }
-
+                            var windowhandle = DTMPopupWindow.GetWindowHandle(this._DeviceWidget.ParentWindow);
+                            DTMPopupWindow.SetForegroundWindow(windowhandle);
                         }
+                        isExecutionInProgress = false;
 
                     }
-                }
 
-            }));
+                }
+            }
 
             return isExecutionInProgress;
         }

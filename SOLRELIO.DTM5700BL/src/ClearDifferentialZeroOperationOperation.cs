@@ -51,42 +51,42 @@ namespace SOLRELIO.DTM5700BL {
             // Writing one to the condition variable of CLEAR_DE method
             SOLRELIO.Data.ItemValueCollection cols = new SOLRELIO.Data.ItemValueCollection();
             cols.Add(new SOLRELIO.Data.ItemValue("ClearDifferentialAutoZero", 1));
-            _DeviceWidget.AsyncIO.WriteAsync(new SOLRELIO.Common.OperationContext() { Priority = 1 }, cols, writeResponse =>
+            SOLRELIO.Data.ItemResultCollection results;
+            SOLRELIO.Common.DiagnosticInfoCollection diagnostics;
+            SOLRELIO.Common.StatusCode status = Device.Write(new SOLRELIO.Common.OperationContext() { Priority = 1 }, cols, out results, out diagnostics);
+            if (SOLRELIO.Common.StatusCode.IsGood(status))
             {
-                if (writeResponse != null && SOLRELIO.Common.StatusCode.IsGood(writeResponse.Status))
+                retval = true;
+            }
+            // If device rejects the connection with Error response, report the same to user
+            else if (SOLRELIO.Common.StatusCode.IsError(status))
+            {
+                if (_DeviceWidget == null || _DeviceWidget.Device == null || _DeviceWidget.Device.ResourceProvider == null)
                 {
-                    retval = true;
+                    _Log.Error("ClearDifferentialZeroOperationOperation :: Execute : Verification value is Null");
+                    return false;
                 }
-                // If device rejects the connection with Error response, report the same to user
-                else if (writeResponse != null && SOLRELIO.Common.StatusCode.IsError(writeResponse.Status))
+                foreach (SOLRELIO.Data.ItemResult resultItem in results)
                 {
-                    if (_DeviceWidget == null || _DeviceWidget.Device == null || _DeviceWidget.Device.ResourceProvider == null)
+                    if (SOLRELIO.Common.StatusCode.IsError(resultItem.StatusCode))
                     {
-                        _Log.Error("ClearDifferentialZeroOperationOperation :: Execute : Verification value is Null");
-                        return;
-                    }
-                    foreach (SOLRELIO.Data.ItemResult resultItem in writeResponse.ResultCollection)
-                    {
-                        if (SOLRELIO.Common.StatusCode.IsError(resultItem.StatusCode))
+                        string errPrompt = _DeviceWidget.Device.ResourceProvider.GetString("res_TransmitterRejected")
+                          + " \n" +
+                          _DeviceWidget.Device.ResourceProvider.GetString("res_Parameter") + " : " + resultItem.Name + " \n" +
+                          _DeviceWidget.Device.ResourceProvider.GetString("res_Response") + " : " + _DeviceWidget.Device.ResourceProvider.GetString(resultItem.StatusCode.Message);
+
+                        _DeviceWidget.Device.ShowUserDialog(errPrompt, "res_ApplicationTitle", SOLRELIOMessageBoxButtons.OK, MessageBoxImage.Error,
+                                                            SOLRELIOMessageBoxDefaultButton.Button1, true);
+
+                        if (_DeviceWidget.ParentWindow != null)
                         {
-                            string errPrompt = _DeviceWidget.Device.ResourceProvider.GetString("res_TransmitterRejected")
-                              + " \n" +
-                              _DeviceWidget.Device.ResourceProvider.GetString("res_Parameter") + " : " + resultItem.Name + " \n" +
-                              _DeviceWidget.Device.ResourceProvider.GetString("res_Response") + " : " + _DeviceWidget.Device.ResourceProvider.GetString(resultItem.StatusCode.Message);
-
-                              _DeviceWidget.Device.ShowUserDialog(errPrompt, "res_ApplicationTitle", SOLRELIOMessageBoxButtons.OK, MessageBoxImage.Error,
-                                                                  SOLRELIOMessageBoxDefaultButton.Button1, true);
-
-                              if (_DeviceWidget.ParentWindow != null)
-                              {
-                                IntPtr activeWindow = DTMPopupWindow.GetWindowHandle(_DeviceWidget.ParentWindow);
-                                DTMPopupWindow.SetForegroundWindow(activeWindow);
-                                retval = false;
-                              }
+                            IntPtr activeWindow = DTMPopupWindow.GetWindowHandle(_DeviceWidget.ParentWindow);
+                            DTMPopupWindow.SetForegroundWindow(activeWindow);
+                        }
+                        retval = false;
                     }
                 }
             }
-            });
             return retval;
         }
 

@@ -146,5 +146,23 @@ namespace Dtm5700.Tests
                 Assert.Equal(3, screens.Dialogs.Count);
             }
         }
+
+        /// <summary>
+        /// Clear differential zero: the operation reports the device's answer, true when it takes the command and
+        /// false, after telling the user, when it rejects it (write protected).
+        /// </summary>
+        [Fact]
+        public void ClearingTheDifferentialZeroReportsARejection()
+        {
+            using (OnlineScreens screens = new OnlineScreens())
+            {
+                Assert.True(screens.Execute("FuelEndisWidgetSet", "ClearDifferentialZeroOperationOperation"));
+                Assert.Empty(screens.Dialogs);
+
+                screens.Frame.Session.Device.SetResponseCode(1095, 7);
+                Assert.False(screens.Execute("FuelEndisWidgetSet", "ClearDifferentialZeroOperationOperation"));
+                Assert.Single(screens.Dialogs);
+            }
+        }
     }
 }
