@@ -40,8 +40,6 @@ namespace SOLRELIO.DTM5700BL
             _Device.ReadAsync(new SOLRELIO.Common.OperationContext() { Priority = SOLRELIO.Common.OperationPriority.HighPriority },
             items, (readResponse) =>
             {
-                _IsInitialized = true;              
-                OnFeatureInitialized(_Name); 
                 // Unlike the other features, this checks Contains before indexing. A TryParse
                 // failure leaves 0, which disables every APM query.
                 if (readResponse != null && readResponse.ResultCollection != null &&
@@ -64,6 +62,8 @@ namespace SOLRELIO.DTM5700BL
 
                     outputTypeContainer.ValueChanged += new SOLRELIO.Data.ValueChangedDelegate(OnValueChanged);
                 }
+                _IsInitialized = true;
+                OnFeatureInitialized(_Name);
             });
 
         }

@@ -427,6 +427,140 @@ namespace Dtm5700Screens.Tests
         }
 
         /// <summary>
+        /// A feature of the screens, built as the feature manager builds it over a device that answers its read (a
+        /// licence for single-liquid APM, output type 1), tells its listeners it is initialized (FeatureChanged, on which
+        /// the feature manager refreshes the controls) once it answers from the value read.
+        /// </summary>
+        [Fact]
+        public void AFeatureAnswersFromTheReadValueWhenItTellsItIsInitialized()
+        {
+            DTMContainer container = new DTMContainer();
+            container.RegisterInstance<IDPIPackage>(Package());
+            Dictionary<string, object> values = new Dictionary<string, object>
+            {
+                { "FeatureKeyCodePermanentLicense", 0x100u }, { "OutputType", (byte)1 }
+            };
+            ClientFDADevice device = new ClientFDADevice(container, new AnsweringDataSource(values), Logger) { ResourceProvider = new ResourceProvider(Logger) };
+            device.FDADeviceConfigurationPath = PackageName + "/FDADevice_V0.xml";
+            device.InitializeDeviceConfiguration();
+            device.InitializeFeatures();
+            Section features = device.FDADeviceConfiguration.GetSection("featureSection");
+            foreach (string name in new[] { "IsAPMSingleLiquidEnabled" })
+            {
+                Type type = device.TypeLoader.LoadType(((FeatureDefinition)features.GetElement(name)).Type);
+                SOLRELIO.Feature.IFeature feature = (SOLRELIO.Feature.IFeature)Activator.CreateInstance(type, name, string.Empty, device, Logger);
+                bool? enabledWhenTold = null;
+                feature.FeatureChanged += (sender, args) => enabledWhenTold = feature.IsFeatureEnabled(name);
+                feature.InitializeFeature();
+                Assert.True(enabledWhenTold == true, name);
+            }
+        }
+
+        /// <summary>
+        /// A data source whose reads complete at once with the values given (null for any other item).
+        /// </summary>
+        private sealed class AnsweringDataSource : SOLRELIO.Network.IDataSource
+        {
+            private readonly Dictionary<string, object> _Values;
+
+            public AnsweringDataSource(Dictionary<string, object> values)
+            {
+                _Values = values;
+            }
+
+            public string DeviceID { get { return "answering"; } }
+
+            public DeviceIdentity Identity { get; set; }
+
+            public SOLRELIO.Network.IChannel Channel { get { return null; } }
+
+            public StatusCode Read(OperationContext context, ItemCollection itemsToRead, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfoCollection)
+            {
+                values = new ItemValueResultCollection();
+                foreach (Item item in itemsToRead)
+                    values.Add(new ItemValueResult(item.Name) { Value = _Values.ContainsKey(item.Name) ? _Values[item.Name] : null, StatusCode = StatusCode.Good });
+                diagnosticInfoCollection = new DiagnosticInfoCollection();
+                return StatusCode.Good;
+            }
+
+            public StatusCode Read(OperationContext context, ItemCollection itemsToRead, out ItemValueResult[] values, out DiagnosticInfo[] diagnosticInfos)
+            {
+                ItemValueResultCollection collection;
+                DiagnosticInfoCollection infos;
+                StatusCode status = Read(context, itemsToRead, out collection, out infos);
+                values = collection.ToArray();
+                diagnosticInfos = infos.ToArray();
+                return status;
+            }
+
+            public StatusCode Read(OperationContext context, Item itemToRead, out ItemValueResult resultValue, out DiagnosticInfo diagnosticInfo)
+            {
+                ItemValueResult[] values;
+                DiagnosticInfo[] infos;
+                StatusCode status = Read(context, new ItemCollection { itemToRead }, out values, out infos);
+                resultValue = values[0];
+                diagnosticInfo = null;
+                return status;
+            }
+
+            public IAsyncResult ReadAsync(OperationContext context, ItemCollection itemsToRead, DeviceReadCallback deviceReadcallback)
+            {
+                ItemValueResultCollection values;
+                DiagnosticInfoCollection infos;
+                deviceReadcallback(new ReadResponse(Read(context, itemsToRead, out values, out infos), values, infos));
+                return null;
+            }
+
+            public StatusCode Write(OperationContext context, ItemValueCollection itemsToWrite, ref ItemResult[] results, ref DiagnosticInfo[] diagnosticInfos)
+            {
+                return StatusCode.Bad;
+            }
+
+            public StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo)
+            {
+                result = null;
+                diagnosticInfo = null;
+                return StatusCode.Bad;
+            }
+
+            public IAsyncResult WriteAsync(OperationContext context, ItemValueCollection itemsToWrite, DeviceWriteCallback deviceWritecallback)
+            {
+                return null;
+            }
+
+            public void CancelRequests(string sessionID)
+            {
+            }
+
+            public void Disconnect()
+            {
+            }
+
+            public void ExpireAllCachedData()
+            {
+            }
+
+            public int GetCommunicationStatus()
+            {
+                return 0;
+            }
+
+            public List<SOLRELIO.DataAccess.IOBuffer> GetChannelTrafficData(int position, int count)
+            {
+                return null;
+            }
+
+            public List<SOLRELIO.DataAccess.IOBuffer> GetChannelTrafficData(long startTicks, long endTicks)
+            {
+                return null;
+            }
+
+            public void Dispose()
+            {
+            }
+        }
+
+        /// <summary>
         /// The DTM's client configuration with the screens' items: each feature and formatter class it names is a
         /// class of its assembly of the right kind.
         /// </summary>
