@@ -50,9 +50,6 @@ namespace SOLRELIO.DTM5700BL
             _Device.ReadAsync(new OperationContext { Priority = 0 }, itemList,
             delegate(ReadResponse readResponse)
             {
-                _IsInitialized = true;
-                OnFeatureInitialized(_Name);
-
                 // The flags are updated only if all five values are non-null, so one missing
                 // preset leaves all five unchanged from this response.
                 if (readResponse != null &&
@@ -126,6 +123,9 @@ namespace SOLRELIO.DTM5700BL
 
                     Preset6Container.ValueChanged += new ValueChangedDelegate(preset6Container_ValueChanged);
                 }
+
+                _IsInitialized = true;
+                OnFeatureInitialized(_Name);
             });
         }
 

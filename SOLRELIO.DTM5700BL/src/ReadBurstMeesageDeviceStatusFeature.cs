@@ -37,8 +37,6 @@ namespace SOLRELIO.DTM5700BL
             _Device.ReadAsync(new SOLRELIO.Common.OperationContext() { Priority = SOLRELIO.Common.OperationPriority.HighPriority },
             items, (readResponse) =>
             {
-                _IsInitialized = true;
-                OnFeatureInitialized(_Name);
                 // The response is applied only when all three values are present. If any one is
                 // null, none of the three is taken from the response.
                 if (readResponse != null && readResponse.ResultCollection != null && readResponse.ResultCollection["BurstCommandIndex0"].Value != null
@@ -85,6 +83,8 @@ namespace SOLRELIO.DTM5700BL
 
                     burstOptionThreeContainer.ValueChanged += new SOLRELIO.Data.ValueChangedDelegate(BurstOptionThreeContainer_ValueChanged);
                 }
+                _IsInitialized = true;
+                OnFeatureInitialized(_Name);
             });
         }
 

@@ -428,8 +428,9 @@ namespace Dtm5700Screens.Tests
 
         /// <summary>
         /// A feature of the screens, built as the feature manager builds it over a device that answers its read (a
-        /// licence for single-liquid APM, output type 1), tells its listeners it is initialized (FeatureChanged, on which
-        /// the feature manager refreshes the controls) once it answers from the value read.
+        /// licence for single-liquid APM, output type 1, preset 2 on, burst message 1 on command 48), tells its listeners
+        /// it is initialized (FeatureChanged, on which the feature manager refreshes the controls) once it answers from
+        /// the value read.
         /// </summary>
         [Fact]
         public void AFeatureAnswersFromTheReadValueWhenItTellsItIsInitialized()
@@ -438,14 +439,16 @@ namespace Dtm5700Screens.Tests
             container.RegisterInstance<IDPIPackage>(Package());
             Dictionary<string, object> values = new Dictionary<string, object>
             {
-                { "FeatureKeyCodePermanentLicense", 0x100u }, { "OutputType", (byte)1 }
+                { "FeatureKeyCodePermanentLicense", 0x100u }, { "OutputType", (byte)1 },
+                { "Preset2", true }, { "Preset3", false }, { "Preset4", false }, { "Preset5", false }, { "Preset6", false },
+                { "BurstCommandIndex0", (short)48 }, { "BurstCommandIndex1", (short)3 }, { "BurstCommandIndex2", (short)9 }
             };
             ClientFDADevice device = new ClientFDADevice(container, new AnsweringDataSource(values), Logger) { ResourceProvider = new ResourceProvider(Logger) };
             device.FDADeviceConfigurationPath = PackageName + "/FDADevice_V0.xml";
             device.InitializeDeviceConfiguration();
             device.InitializeFeatures();
             Section features = device.FDADeviceConfiguration.GetSection("featureSection");
-            foreach (string name in new[] { "IsAPMSingleLiquidEnabled" })
+            foreach (string name in new[] { "IsAPMSingleLiquidEnabled", "IsPreset2Enabled", "IsBurstMessageOneDeviceStatus" })
             {
                 Type type = device.TypeLoader.LoadType(((FeatureDefinition)features.GetElement(name)).Type);
                 SOLRELIO.Feature.IFeature feature = (SOLRELIO.Feature.IFeature)Activator.CreateInstance(type, name, string.Empty, device, Logger);
