@@ -113,15 +113,15 @@ namespace SOLRELIO.DTM5700BL
             _Device.ReadAsync(new OperationContext { Priority = 1 }, itemCollection,
                 delegate(ReadResponse readResposne)
                 {
-                    // Initialization is reported even when the read fails, and in that case the
-                    // channels keep no value until a change event arrives.
-                    _IsInitialized = true;
-                    OnFeatureInitialized(_Name);
                     if (StatusCode.IsGood(readResposne.Status))
                     {
                         if (readResposne.ResultCollection != null)
                             UpdateChannelValues(readResposne.ResultCollection);	
                     }
+                    // Initialization is reported even when the read fails, and in that case the
+                    // channels keep no value until a change event arrives.
+                    _IsInitialized = true;
+                    OnFeatureInitialized(_Name);
 
                     foreach (string  channel in _Channels)
                     {

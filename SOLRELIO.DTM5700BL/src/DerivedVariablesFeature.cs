@@ -34,12 +34,8 @@ namespace SOLRELIO.DTM5700BL
             var items = new DL.ItemCollection();
             items.Add(new DL.Item("EnhancedDensityMode"));
 
-            // Initialization is raised before parsing, so early queries see the previous mode
-            // value.
             _Device.ReadAsync(new SOLRELIO.Common.OperationContext() { Priority = SOLRELIO.Common.OperationPriority.HighPriority }, items, (readResponse) =>
             {
-                _IsInitialized = true;
-                OnFeatureInitialized(_Name);
                 // The error is logged only when the value exists and fails to parse. Text such as
                 // "70000" or "-1" is outside UInt16 and counts as a failure.
                 if (readResponse != null && readResponse.ResultCollection != null &&
@@ -64,6 +60,8 @@ namespace SOLRELIO.DTM5700BL
                     }
                     cmValueContainer.ValueChanged += new DL.ValueChangedDelegate(cmValueContainer_ValueChanged);
                 }
+                _IsInitialized = true;
+                OnFeatureInitialized(_Name);
             });
         }
         
