@@ -43,15 +43,15 @@ namespace SOLRELIO.DTM5700BL
             _Device.ReadAsync(new OperationContext { Priority = 0 }, itemList,
                 delegate(ReadResponse readResponse)
                     {
-                        _IsInitialized = true;
-                        OnFeatureInitialized(_Name);
-
                         if (readResponse != null && 
                             readResponse.ResultCollection != null &&
                             readResponse.ResultCollection["SensorTypeCode"].Value != null)
                         {
                             _IsstrightTube = readResponse.ResultCollection["SensorTypeCode"].Value.ToString() == "1";
                         } 
+
+                        _IsInitialized = true;
+                        OnFeatureInitialized(_Name);
                     });
 
             IVariable SensorTypeCodeDetailsContainer = _Device.GetOrCreateVariable("SensorTypeCode");

@@ -429,8 +429,8 @@ namespace Dtm5700Screens.Tests
         /// <summary>
         /// A feature of the screens, built as the feature manager builds it over a device that answers its read (a
         /// licence for single-liquid APM, output type 1, preset 2 on, burst message 1 on command 48, specific
-        /// gravity, frequency output on channel B), tells its listeners it is initialized (FeatureChanged, on which the
-        /// feature manager refreshes the controls) once it answers from the value read.
+        /// gravity, frequency output on channel B, a straight tube sensor), tells its listeners it is initialized (FeatureChanged,
+        /// on which the feature manager refreshes the controls) once it answers from the value read.
         /// </summary>
         [Fact]
         public void AFeatureAnswersFromTheReadValueWhenItTellsItIsInitialized()
@@ -442,14 +442,14 @@ namespace Dtm5700Screens.Tests
                 { "FeatureKeyCodePermanentLicense", 0x100u }, { "OutputType", (byte)1 },
                 { "Preset2", true }, { "Preset3", false }, { "Preset4", false }, { "Preset5", false }, { "Preset6", false },
                 { "BurstCommandIndex0", (short)48 }, { "BurstCommandIndex1", (short)3 }, { "BurstCommandIndex2", (short)9 },
-                { "EnhancedDensityMode", (byte)2 }, { "OutputChannelBTypeAssignment", (byte)10 }
+                { "EnhancedDensityMode", (byte)2 }, { "OutputChannelBTypeAssignment", (byte)10 }, { "SensorTypeCode", (byte)1 }
             };
             ClientFDADevice device = new ClientFDADevice(container, new AnsweringDataSource(values), Logger) { ResourceProvider = new ResourceProvider(Logger) };
             device.FDADeviceConfigurationPath = PackageName + "/FDADevice_V0.xml";
             device.InitializeDeviceConfiguration();
             device.InitializeFeatures();
             Section features = device.FDADeviceConfiguration.GetSection("featureSection");
-            foreach (string name in new[] { "IsAPMSingleLiquidEnabled", "IsPreset2Enabled", "IsBurstMessageOneDeviceStatus", "IsCMValSpecificGravity", "IsChannelBFrequencyOutput" })
+            foreach (string name in new[] { "IsAPMSingleLiquidEnabled", "IsPreset2Enabled", "IsBurstMessageOneDeviceStatus", "IsCMValSpecificGravity", "IsChannelBFrequencyOutput", "IsStraightTubeSensor" })
             {
                 Type type = device.TypeLoader.LoadType(((FeatureDefinition)features.GetElement(name)).Type);
                 SOLRELIO.Feature.IFeature feature = (SOLRELIO.Feature.IFeature)Activator.CreateInstance(type, name, string.Empty, device, Logger);
