@@ -47,15 +47,14 @@ namespace SOLRELIO.HART
                 resultCollection.Add(result);
             }
             // Request parameters follow _Tag.Request order, each taking the value of the written
-            // item with the same name.
+            // item with the same name; one with no such item is sent as 0.
             foreach (HartParameterTag paramTag in _Tag.Request)
             {
                 ItemValue readItem = null;
-                HartParameter p = null;
+                HartParameter p = new HartParameter(paramTag.Name, paramTag.Length, paramTag.DataType);
                 if (itemsToWrite.Contains(paramTag.Name))
                 {
                     readItem = itemsToWrite[paramTag.Name];
-                    p = new HartParameter(paramTag.Name, paramTag.Length, paramTag.DataType);
                 }
                 if (readItem != null)
                 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using Jigfdt.Fdt100;
 using SOLRELIO.Client;
 using SOLRELIO.Common;
@@ -22,6 +23,7 @@ namespace Hart.Tests
     {
         private readonly HartTestHost _Host = new HartTestHost();
         private readonly HartDevice _Device;
+        private HartDevice _RegisterDevice;
         private readonly List<IDataSource> _DataSources = new List<IDataSource>();
 
         public HartDeviceTests()
@@ -57,12 +59,16 @@ namespace Hart.Tests
                 dataSource.Disconnect();
             }
             _Device.Dispose();
+            if (_RegisterDevice != null)
+            {
+                _RegisterDevice.Dispose();
+            }
         }
 
-        private NamedProperties SerialProperties()
+        private NamedProperties SerialProperties(HartDevice device = null)
         {
             string port = "LINE-" + Guid.NewGuid();
-            LineHartChannel.Attach(port, _Device.Connect);
+            LineHartChannel.Attach(port, (device ?? _Device).Connect);
             NamedProperties properties = new NamedProperties();
             properties["CONNECTION_TYPE"] = SOLRELIO.Common.ConnectionType.BEL202;
             properties["PORT"] = port;
@@ -88,6 +94,30 @@ namespace Hart.Tests
         private HartDataSource ConnectAtAddress2()
         {
             NamedProperties properties = SerialProperties();
+            properties["ADDRESS"] = "2";
+            IDataSourceConnector connector = Connect(properties);
+            Assert.True(connector.IsConnected);
+            return (HartDataSource)connector.DataSource;
+        }
+
+        /// <summary>
+        /// Connects the register stand-in transmitter (HartTestModbusCommands.xml), which holds its coils and
+        /// float registers by starting address.
+        /// </summary>
+        private HartDataSource ConnectRegisterTransmitter()
+        {
+            HartDeviceSettings settings = new HartDeviceSettings
+            {
+                PollingAddress = 2,
+                ManufacturerId = 0x26,
+                DeviceType = 82,
+                DeviceId = 0x0A0B0D,
+                CommandConfigPath = Path.Combine(HartTestHost.BinFolder, "HartTestModbusCommands.xml")
+            };
+            settings.IndexedBy["ModbusCoilValue"] = new[] { "ModbusStartingAddress" };
+            settings.IndexedBy["ModbusFloatValue"] = new[] { "ModbusStartingAddress" };
+            _RegisterDevice = new HartDevice(settings);
+            NamedProperties properties = SerialProperties(_RegisterDevice);
             properties["ADDRESS"] = "2";
             IDataSourceConnector connector = Connect(properties);
             Assert.True(connector.IsConnected);
@@ -215,6 +245,17 @@ namespace Hart.Tests
 
             Assert.Equal(1.25f, _Device.GetVariable("ModbusDataValue", new Dictionary<string, object> { { "ModbusOverHartStartingAddress", 2001 } }));
             Assert.Equal(1.25f, Read(dataSource, "DensityOffset"));
+        }
+
+        [Fact]
+        public void RegisterSelectionIsSentWhenOnlyItsAddressIsWritten()
+        {
+            HartDataSource dataSource = ConnectRegisterTransmitter();
+            int transactions = _RegisterDevice.Transactions;
+
+            Assert.True(StatusCode.IsGood(Write(dataSource, "ModbusStartingAddress", 441)));
+
+            Assert.Equal(transactions + 1, _RegisterDevice.Transactions);
         }
 
         [Fact]
