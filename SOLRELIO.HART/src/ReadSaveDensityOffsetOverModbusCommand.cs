@@ -26,8 +26,7 @@ namespace SOLRELIO.HART
 
         /// <summary>
         /// Two exchanges: write type code 1 and starting address 441, then read ModbusDataValue.
-        /// The incoming item names are only checked for being non-empty, and exactly one result is
-        /// returned, under the fixed name set below.
+        /// Exactly one result is returned, under the name of the first item asked for.
         /// </summary>
         public override StatusCode Read(OperationContext context, ItemCollection itemsToRead, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfo)
         {
@@ -55,7 +54,7 @@ namespace SOLRELIO.HART
             // status; else only this read does.
             status = StatusCode.IsError(status) ? status : _HartDataSource.Read(context, new Item("ModbusDataValue"), out itemValue, out diagInfo);
 
-            ItemValueResult resultItem = new ItemValueResult("UserDefinedCompressibility");
+            ItemValueResult resultItem = new ItemValueResult(itemsToRead[0].Name);
 
             resultItem.Value = itemValue.Value;
             resultItem.StatusCode = status;

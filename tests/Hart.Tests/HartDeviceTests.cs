@@ -259,6 +259,15 @@ namespace Hart.Tests
         }
 
         [Fact]
+        public void SaveDensityOffsetIsReadUnderItsOwnName()
+        {
+            HartDataSource dataSource = ConnectRegisterTransmitter();
+            _RegisterDevice.SetVariable("ModbusCoilValue", true, new Dictionary<string, object> { { "ModbusStartingAddress", 441 } });
+
+            Assert.Equal(true, Read(dataSource, "SaveDensityOffset"));
+        }
+
+        [Fact]
         public void ResponseCodeTheTableMarksAsErrorGivesBadStatus()
         {
             HartDataSource dataSource = ConnectAtAddress2();
