@@ -98,14 +98,14 @@ namespace SOLRELIO.HART
                 if (p != null)
                 {
                     // The value is a property string. Its DataType and ModbusAddress entries are
-                    // also stored into the ModbusHartDataType and ModbusStartingAddress
+                    // also stored into the ModbusOverHartDataType and ModbusOverHartStartingAddress
                     // configuration items.
                     NamedProperties nps = NamedProperties.Split((string)p.Value);
 
                     ItemValueCollection itemsToWrite = new ItemValueCollection();
-                    VariableDefinition modbusHartDataType = _Configuration.GetDataItemDefinition("ModbusHartDataType");
+                    VariableDefinition modbusHartDataType = _Configuration.GetDataItemDefinition("ModbusOverHartDataType");
                     modbusHartDataType.Value = nps.GetValueAsString("DataType");
-                    VariableDefinition modbusStartingAddress = _Configuration.GetDataItemDefinition("ModbusStartingAddress");
+                    VariableDefinition modbusStartingAddress = _Configuration.GetDataItemDefinition("ModbusOverHartStartingAddress");
                     modbusStartingAddress.Value = nps.GetValueAsString("ModbusAddress");
                                        
                     ItemValue item = new ItemValue(new ItemIdentifier("ModbusHartDataType"));

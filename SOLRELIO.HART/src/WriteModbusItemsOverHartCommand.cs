@@ -59,11 +59,11 @@ namespace SOLRELIO.HART
                     // and "ModbusAddress" keys are used.
                     NamedProperties recordsValues = NamedProperties.Split((string)parameter.Value);
                     ItemValueCollection toItemValues = new ItemValueCollection();
-                    VariableDefinition dataType = this._Configuration.GetDataItemDefinition("ModbusHartDataType");
+                    VariableDefinition dataType = this._Configuration.GetDataItemDefinition("ModbusOverHartDataType");
                     // The data type and address are stored on the configuration definitions before
                     // the value write below.
                     dataType.Value = recordsValues.GetValueAsString("DataType");
-                    VariableDefinition address = this._Configuration.GetDataItemDefinition("ModbusStartingAddress");
+                    VariableDefinition address = this._Configuration.GetDataItemDefinition("ModbusOverHartStartingAddress");
                     address.Value = recordsValues.GetValueAsString("ModbusAddress");
                     ItemResult ir = null;
                     DiagnosticInfo di = null;
@@ -108,9 +108,9 @@ namespace SOLRELIO.HART
                 {
                     NamedProperties recordsValues = NamedProperties.Split((string)parameter.Value);
                     ItemValueCollection toItemValues = new ItemValueCollection();
-                    VariableDefinition dataType = this._Configuration.GetDataItemDefinition("ModbusHartDataType");
+                    VariableDefinition dataType = this._Configuration.GetDataItemDefinition("ModbusOverHartDataType");
                     dataType.Value = recordsValues.GetValueAsString("DataType");
-                    VariableDefinition address = this._Configuration.GetDataItemDefinition("ModbusStartingAddress");
+                    VariableDefinition address = this._Configuration.GetDataItemDefinition("ModbusOverHartStartingAddress");
                     address.Value = recordsValues.GetValueAsString("ModbusAddress");
                     ItemValue itemValue = new ItemValue(new ItemIdentifier("ModbusHartDataType"));
                     itemValue.Value = dataType.Value;

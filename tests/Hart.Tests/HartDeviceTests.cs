@@ -268,6 +268,20 @@ namespace Hart.Tests
         }
 
         [Fact]
+        public void RegisterItemIsWrittenAndReadAtItsOwnAddress()
+        {
+            HartDataSource dataSource = ConnectRegisterTransmitter();
+
+            Assert.True(StatusCode.IsGood(Write(dataSource, "MBUS_DensityOffset", 1.5f)));
+
+            Assert.Equal(1.5f, _RegisterDevice.GetVariable("ModbusFloatValue", new Dictionary<string, object> { { "ModbusStartingAddress", 2001 } }));
+            Assert.Equal(1.5f, Read(dataSource, "MBUS_DensityOffset"));
+
+            _RegisterDevice.SetVariable("ModbusFloatValue", 2.5f, new Dictionary<string, object> { { "ModbusStartingAddress", 2002 } });
+            Assert.Equal(2.5f, Read(dataSource, "MBUS_ViscosityOffset"));
+        }
+
+        [Fact]
         public void ResponseCodeTheTableMarksAsErrorGivesBadStatus()
         {
             HartDataSource dataSource = ConnectAtAddress2();
