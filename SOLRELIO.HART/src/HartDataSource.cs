@@ -730,6 +730,10 @@ namespace SOLRELIO.HART
                             resultStatusCode = tmpState;
                         }
                     }
+                    else
+                    {
+                        resultStatusCode = StatusCode.Bad;
+                    }
                 }
             }
             catch (Exception ex)
@@ -850,6 +854,10 @@ namespace SOLRELIO.HART
                         {
                             resultStatusCode = tmpState;
                         }
+                    }
+                    else
+                    {
+                        resultStatusCode = StatusCode.Bad;
                     }
                 }
             }

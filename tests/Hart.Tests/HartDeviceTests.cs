@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using Jigfdt.Fdt100;
 using SOLRELIO.Client;
 using SOLRELIO.Common;
@@ -279,6 +280,23 @@ namespace Hart.Tests
 
             _RegisterDevice.SetVariable("ModbusFloatValue", 2.5f, new Dictionary<string, object> { { "ModbusStartingAddress", 2002 } });
             Assert.Equal(2.5f, Read(dataSource, "MBUS_ViscosityOffset"));
+        }
+
+        [Fact]
+        public void WriteIsBadWhenTheItemsCommandIsGone()
+        {
+            HartDataSource dataSource = ConnectAtAddress2();
+            HartConfiguration configuration = (HartConfiguration)typeof(HartDataSource)
+                .GetField("_Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dataSource);
+            configuration.RemoveCommandTag("WriteTagDescriptorDate");
+            ItemValueCollection items = new ItemValueCollection();
+            items.Add(new ItemValue("DeviceTag") { Value = "FT-106" });
+            ItemResult[] results = new ItemResult[1];
+            DiagnosticInfo[] infos = new DiagnosticInfo[1];
+
+            Assert.True(StatusCode.IsError(Write(dataSource, "DeviceTag", "FT-106")));
+            Assert.True(StatusCode.IsError(dataSource.Write(new OperationContext(), items, ref results, ref infos)));
+            Assert.Equal("STANDIN", _Device.GetVariable("DeviceTag"));
         }
 
         [Fact]
