@@ -357,6 +357,10 @@ namespace SOLRELIO.EthernetIP
                             status = commandStatus;
                         }
                     }
+                    else
+                    {
+                        status = StatusCode.Bad;
+                    }
                 }
             }
             catch (Exception ex)
@@ -454,6 +458,10 @@ namespace SOLRELIO.EthernetIP
                         {
                             status = commandStatus;
                         }
+                    }
+                    else
+                    {
+                        status = StatusCode.Bad;
                     }
                 }
             }

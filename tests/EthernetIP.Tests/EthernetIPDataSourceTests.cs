@@ -190,6 +190,24 @@ namespace EthernetIP.Tests
         }
 
         [Fact]
+        public void AWriteWithNoChannelToSendItOnIsBad()
+        {
+            // The factory-app start accepts a null channel; no command is built, so nothing is sent.
+            EthernetIPDataSource dataSource = new EthernetIPDataSource(NamedProperties.Split("CONNECTION_TYPE=solrelio.dtm.ethernetip"), _Host, NLog.LogManager.GetLogger("EthernetIP.Tests"))
+            {
+                ConfigurationPath = EthernetIPTestHost.CommandConfigPath
+            };
+            dataSource.Initialize(null);
+            ItemValueCollection items = new ItemValueCollection();
+            items.Add(new ItemValue("FlowDamping", 7));
+            ItemResultCollection results;
+            DiagnosticInfoCollection diagnostics;
+
+            Assert.Equal(StatusCode.Bad.Code, dataSource.Write(new OperationContext(), items, out results, out diagnostics).Code);
+            Assert.Equal(StatusCode.Bad.Code, results["FlowDamping"].StatusCode.Code);
+        }
+
+        [Fact]
         public void CipErrorStatusComesBackBad()
         {
             // The device has no configuration assembly: it answers "object does not exist".
