@@ -42,8 +42,6 @@ namespace SOLRELIO.DTM5700BL
 
             _Device.ReadAsync(new OperationContext() { Priority = OperationPriority.Synchronous }, items, delegate(ReadResponse readResponse)
             {
-                _IsInitialized = true;
-                OnFeatureInitialized(_Name);
                 if (readResponse != null && readResponse.ResultCollection != null && ((ItemValue)readResponse.ResultCollection["enable_api"]).Value != null)
                 {
                     // Convert.ToBoolean treats any nonzero number as on.
@@ -58,6 +56,8 @@ namespace SOLRELIO.DTM5700BL
                     }
                     variable.ValueChanged += new ValueChangedDelegate(OnValueChanged);
                 }
+                _IsInitialized = true;
+                OnFeatureInitialized(_Name);
             });
         }
         void OnValueChanged(object sender, ValueChangedEventArgs args)

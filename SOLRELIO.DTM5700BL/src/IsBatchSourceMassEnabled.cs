@@ -43,8 +43,6 @@ namespace SOLRELIO.DTM5700BL
 
             _Device.ReadAsync(new OperationContext() { Priority = OperationPriority.Synchronous }, items, delegate(ReadResponse readResponse)
             {
-                _IsInitialized = true;
-                OnFeatureInitialized(_Name);
                 if (readResponse != null && readResponse.ResultCollection != null && readResponse.ResultCollection["BatcherFlowSource"].Value != null)
                 {
                     // The comparison is on the string form, so a numeric 0 and the string "0" both
@@ -72,6 +70,8 @@ namespace SOLRELIO.DTM5700BL
                     }
                     variable.ValueChanged += new ValueChangedDelegate(OnBatcherFlowSourceValueChanged);
                 }
+                _IsInitialized = true;
+                OnFeatureInitialized(_Name);
             });
         }
         void OnBatcherFlowSourceValueChanged(object sender, ValueChangedEventArgs args)

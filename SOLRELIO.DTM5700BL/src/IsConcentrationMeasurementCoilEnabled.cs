@@ -42,8 +42,6 @@ namespace SOLRELIO.DTM5700BL
 
             _Device.ReadAsync(new OperationContext() { Priority = OperationPriority.Synchronous }, items, delegate(ReadResponse readResponse)
             {
-                _IsInitialized = true;
-                OnFeatureInitialized(_Name);
                 if (readResponse != null && readResponse.ResultCollection != null && readResponse.ResultCollection["CM_enable"].Value != null)
                 {
                     _IsCMEnabled = Convert.ToBoolean(readResponse.ResultCollection["CM_enable"].Value);
@@ -57,6 +55,8 @@ namespace SOLRELIO.DTM5700BL
                     }
                     variable.ValueChanged += new ValueChangedDelegate(EnableCMFrmHART_ValueChanged);
                 }
+                _IsInitialized = true;
+                OnFeatureInitialized(_Name);
             });
         }
         void EnableCMFrmHART_ValueChanged(object sender, ValueChangedEventArgs args)

@@ -42,9 +42,6 @@ namespace SOLRELIO.DTM5700BL
             _Device.ReadAsync(new OperationContext { Priority = 0 }, itemList,
            delegate(ReadResponse readResponse)
            {
-               _IsInitialized = true;
-               OnFeatureInitialized(_Name);
-
                if (readResponse != null &&
                    readResponse.ResultCollection != null &&
                    readResponse.ResultCollection["DeviceTypeCodeForAttachedCore"].Value != null)
@@ -53,6 +50,9 @@ namespace SOLRELIO.DTM5700BL
                    // change-event paths below do not, so a non-numeric value there throws.
                    UpdateResult(readResponse.ResultCollection);                   
                } 
+
+               _IsInitialized = true;
+               OnFeatureInitialized(_Name);
            });
 
            IVariable DevTypeCoreDetailsContainer = _Device.GetOrCreateVariable("DeviceTypeCodeForAttachedCore");

@@ -43,9 +43,6 @@ namespace SOLRELIO.DTM5700BL
             _Device.ReadAsync(new OperationContext { Priority = 0 }, itemList,
              delegate(ReadResponse readResponse)
              {
-                 _IsInitialized = true;
-                 OnFeatureInitialized(_Name);
-
                  // The indexer on the result collection is dereferenced directly, so the item is
                  // assumed to be present in the response.
                  if (readResponse != null &&
@@ -54,6 +51,9 @@ namespace SOLRELIO.DTM5700BL
                  {
                      FrequencyOutputModeValue = Convert.ToUInt16(readResponse.ResultCollection["FrequencyOutputMode"].Value);
                  }
+
+                 _IsInitialized = true;
+                 OnFeatureInitialized(_Name);
              });
 
             // The cached variable value is used right away, so the check has a value before the

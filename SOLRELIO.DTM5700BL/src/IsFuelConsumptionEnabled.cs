@@ -40,9 +40,6 @@ namespace SOLRELIO.DTM5700BL
             _Device.ReadAsync(new OperationContext { Priority = 0 }, itemList,
             delegate(ReadResponse readResponse)
             {         
-                _IsInitialized = true;
-                OnFeatureInitialized(_Name);
-
                 if (readResponse != null &&
                    readResponse.ResultCollection != null &&
                    readResponse.ResultCollection["EnableFuelConsumption"].Value != null)
@@ -51,6 +48,9 @@ namespace SOLRELIO.DTM5700BL
                     // strings "True" and "False", but it throws on a string such as "1".
                     isFuelConsumptionEnabled = Convert.ToBoolean(readResponse.ResultCollection["EnableFuelConsumption"].Value);
                 }
+
+                _IsInitialized = true;
+                OnFeatureInitialized(_Name);
             });
 
             // The cached value gives a result before the async read completes, and the change

@@ -42,8 +42,6 @@ namespace SOLRELIO.DTM5700BL
 
             _Device.ReadAsync(new OperationContext() { Priority = OperationPriority.Synchronous }, items, delegate(ReadResponse readResponse)
             {
-                _IsInitialized = true;
-                OnFeatureInitialized(_Name);
                 // The response must contain the requested item. The indexer result is dereferenced
                 // without a separate presence check.
                 if (readResponse != null && readResponse.ResultCollection != null && readResponse.ResultCollection["EnableGasStdVolCalcs"].Value != null)
@@ -53,6 +51,8 @@ namespace SOLRELIO.DTM5700BL
                 // A non-null variable value overrides the response value. Each Read call also adds
                 // another change subscription.
                 InitializeFeatureVariables();
+                _IsInitialized = true;
+                OnFeatureInitialized(_Name);
             });
         }
         private void InitializeFeatureVariables()

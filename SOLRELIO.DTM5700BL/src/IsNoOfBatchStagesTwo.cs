@@ -28,13 +28,9 @@ namespace SOLRELIO.DTM5700BL
             var items = new DL.ItemCollection();
             items.Add(new DL.Item("NoOfBatchStages"));
 
-            // Initialization is signalled before the result is inspected, so listeners can ask
-            // IsFeatureEnabled while the flag still holds false.
             _Device.ReadAsync(new SOLRELIO.Common.OperationContext() { Priority = SOLRELIO.Common.OperationPriority.HighPriority },
             items, (readResponse) =>
             {
-                _IsInitialized = true;
-                OnFeatureInitialized(_Name);
                 if (readResponse != null && readResponse.ResultCollection != null && readResponse.ResultCollection["NoOfBatchStages"].Value != null)
                 {
                         _IsNoOfBatchStagesTwoEnabled = readResponse.ResultCollection["NoOfBatchStages"].Value.ToString() == "2";
@@ -54,6 +50,8 @@ namespace SOLRELIO.DTM5700BL
                     // handlers.
                     variable.ValueChanged += new DL.ValueChangedDelegate(OnNoOfBatchStagesValueChanged);
                 }
+                _IsInitialized = true;
+                OnFeatureInitialized(_Name);
             });
         }
        

@@ -428,9 +428,11 @@ namespace Dtm5700Screens.Tests
 
         /// <summary>
         /// A feature of the screens, built as the feature manager builds it over a device that answers its read (a
-        /// licence for single-liquid APM, output type 1, preset 2 on, burst message 1 on command 48, specific
-        /// gravity, frequency output on channel B, a straight tube sensor), tells its listeners it is initialized (FeatureChanged,
-        /// on which the feature manager refreshes the controls) once it answers from the value read.
+        /// licence for single-liquid APM, API, concentration measurement and fuel consumption, output type 1, preset 2
+        /// on, burst message 1 on command 48, specific gravity, frequency output on channel B, a straight tube sensor, the
+        /// API, concentration measurement, gas standard volume and fuel consumption switches on, a CP core attached, two
+        /// batch stages, mass as batch source), tells its listeners it is initialized (FeatureChanged, on which the
+        /// feature manager refreshes the controls) once it answers from the value read.
         /// </summary>
         [Fact]
         public void AFeatureAnswersFromTheReadValueWhenItTellsItIsInitialized()
@@ -439,17 +441,20 @@ namespace Dtm5700Screens.Tests
             container.RegisterInstance<IDPIPackage>(Package());
             Dictionary<string, object> values = new Dictionary<string, object>
             {
-                { "FeatureKeyCodePermanentLicense", 0x100u }, { "OutputType", (byte)1 },
+                { "FeatureKeyCodePermanentLicense", 0x8118u }, { "OutputType", (byte)1 },
                 { "Preset2", true }, { "Preset3", false }, { "Preset4", false }, { "Preset5", false }, { "Preset6", false },
                 { "BurstCommandIndex0", (short)48 }, { "BurstCommandIndex1", (short)3 }, { "BurstCommandIndex2", (short)9 },
-                { "EnhancedDensityMode", (byte)2 }, { "OutputChannelBTypeAssignment", (byte)10 }, { "SensorTypeCode", (byte)1 }
+                { "EnhancedDensityMode", (byte)2 }, { "OutputChannelBTypeAssignment", (byte)10 }, { "SensorTypeCode", (byte)1 },
+                { "enable_api", (byte)1 }, { "CM_enable", (byte)1 }, { "EnableGasStdVolCalcs", true }, { "EnableFuelConsumption", (byte)1 },
+                { "DeviceTypeCodeForAttachedCore", (byte)40 }, { "NoOfBatchStages", (byte)2 }, { "BatcherFlowSource", (byte)0 }
             };
             ClientFDADevice device = new ClientFDADevice(container, new AnsweringDataSource(values), Logger) { ResourceProvider = new ResourceProvider(Logger) };
             device.FDADeviceConfigurationPath = PackageName + "/FDADevice_V0.xml";
             device.InitializeDeviceConfiguration();
             device.InitializeFeatures();
             Section features = device.FDADeviceConfiguration.GetSection("featureSection");
-            foreach (string name in new[] { "IsAPMSingleLiquidEnabled", "IsPreset2Enabled", "IsBurstMessageOneDeviceStatus", "IsCMValSpecificGravity", "IsChannelBFrequencyOutput", "IsStraightTubeSensor" })
+            foreach (string name in new[] { "IsAPMSingleLiquidEnabled", "IsPreset2Enabled", "IsBurstMessageOneDeviceStatus", "IsCMValSpecificGravity", "IsChannelBFrequencyOutput", "IsStraightTubeSensor",
+                "IsAPICoilEnabled", "IsConcentrationMeasurementCoilEnabled", "IsGSVCoilEnabled", "IsFuelConsumptionEnabled", "IsCoreProcessorConnected", "IsNoOfBatchStagesTwo", "IsBatchSourceMassEnabled" })
             {
                 Type type = device.TypeLoader.LoadType(((FeatureDefinition)features.GetElement(name)).Type);
                 SOLRELIO.Feature.IFeature feature = (SOLRELIO.Feature.IFeature)Activator.CreateInstance(type, name, string.Empty, device, Logger);
@@ -458,6 +463,34 @@ namespace Dtm5700Screens.Tests
                 feature.InitializeFeature();
                 Assert.True(enabledWhenTold == true, name);
             }
+        }
+
+        /// <summary>
+        /// As above for the frequency outputs feature, whose read value turns the single-mode check off: with frequency
+        /// output on channels B and C and frequency output mode 1 read, it tells its listeners it is initialized once the
+        /// single-mode check no longer passes.
+        /// </summary>
+        [Fact]
+        public void TheFrequencyOutputsFeatureAnswersFromTheReadModeWhenItTellsItIsInitialized()
+        {
+            DTMContainer container = new DTMContainer();
+            container.RegisterInstance<IDPIPackage>(Package());
+            Dictionary<string, object> values = new Dictionary<string, object>
+            {
+                { "OutputChannelBTypeAssignment", (byte)10 }, { "OutputChannelCTypeAssignment", (byte)1 }, { "FrequencyOutputMode", (ushort)1 }
+            };
+            ClientFDADevice device = new ClientFDADevice(container, new AnsweringDataSource(values), Logger) { ResourceProvider = new ResourceProvider(Logger) };
+            device.FDADeviceConfigurationPath = PackageName + "/FDADevice_V0.xml";
+            device.InitializeDeviceConfiguration();
+            device.InitializeFeatures();
+            const string name = "IsFrequencyOutputSingleModeAssigned";
+            Type type = device.TypeLoader.LoadType(((FeatureDefinition)device.FDADeviceConfiguration.GetSection("featureSection").GetElement(name)).Type);
+            SOLRELIO.Feature.IFeature feature = (SOLRELIO.Feature.IFeature)Activator.CreateInstance(type, name, string.Empty, device, Logger);
+            bool? enabledWhenTold = null;
+            feature.FeatureChanged += (sender, args) => enabledWhenTold = feature.IsFeatureEnabled(name);
+            feature.InitializeFeature();
+            Assert.True(device.IsFeatureSetMatch("IsChannelBFrequencyOutput And IsChannelCFrequencyOutput"));
+            Assert.True(enabledWhenTold == false);
         }
 
         /// <summary>
