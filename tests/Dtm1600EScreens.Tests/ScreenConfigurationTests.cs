@@ -442,21 +442,6 @@ namespace Dtm1600EScreens.Tests
         }
 
         /// <summary>
-        /// A control that only holds what the controller sets on it.
-        /// </summary>
-        private sealed class PlainControl : IControl
-        {
-            public ControlDefinition Definition { get; set; }
-            public IWidgetController Controller { get; set; }
-            public SOLRELIO.Network.IDevice Device { get; set; }
-            public bool Enabled { get; set; }
-            public bool Visible { get; set; }
-            public void Initialize() { }
-            public void Close() { }
-            public void Dispose() { }
-        }
-
-        /// <summary>
         /// A widget, a page of a wizard or the wizard itself, with the classes it names (its page class, mediators,
         /// operations) and the controls they find (a wizard's and a page's: those of every page of the wizard, whose
         /// controller they share).

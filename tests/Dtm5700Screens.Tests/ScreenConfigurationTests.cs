@@ -47,6 +47,19 @@ namespace Dtm5700Screens.Tests
             return configuration;
         }
 
+        /// <summary>
+        /// The screens' client device (ClientFDADevice with the package's client configuration) over the data source given.
+        /// </summary>
+        internal static ClientFDADevice ClientDevice(SOLRELIO.Network.IDataSource dataSource)
+        {
+            DTMContainer container = new DTMContainer();
+            container.RegisterInstance<IDPIPackage>(Package());
+            ClientFDADevice device = new ClientFDADevice(container, dataSource, Logger) { ResourceProvider = new ResourceProvider(Logger) };
+            device.FDADeviceConfigurationPath = PackageName + "/FDADevice_V0.xml";
+            device.InitializeDeviceConfiguration();
+            return device;
+        }
+
         private static Configuration LoadClientConfiguration(DTMPackage package)
         {
             Configuration configuration = new Configuration(new TypeLoader(package, Logger), Logger);
@@ -437,31 +450,25 @@ namespace Dtm5700Screens.Tests
         [Fact]
         public void AFeatureAnswersFromTheReadValueWhenItTellsItIsInitialized()
         {
-            DTMContainer container = new DTMContainer();
-            container.RegisterInstance<IDPIPackage>(Package());
-            Dictionary<string, object> values = new Dictionary<string, object>
+            RecordingDevice dataSource = new RecordingDevice(typeof(SOLRELIO.Network.IDataSource))
             {
-                { "FeatureKeyCodePermanentLicense", 0x8118u }, { "OutputType", (byte)1 },
-                { "Preset2", true }, { "Preset3", false }, { "Preset4", false }, { "Preset5", false }, { "Preset6", false },
-                { "BurstCommandIndex0", (short)48 }, { "BurstCommandIndex1", (short)3 }, { "BurstCommandIndex2", (short)9 },
-                { "EnhancedDensityMode", (byte)2 }, { "OutputChannelBTypeAssignment", (byte)10 }, { "SensorTypeCode", (byte)1 },
-                { "enable_api", (byte)1 }, { "CM_enable", (byte)1 }, { "EnableGasStdVolCalcs", true }, { "EnableFuelConsumption", (byte)1 },
-                { "DeviceTypeCodeForAttachedCore", (byte)40 }, { "NoOfBatchStages", (byte)2 }, { "BatcherFlowSource", (byte)0 }
+                Values =
+                {
+                    { "FeatureKeyCodePermanentLicense", 0x8118u }, { "OutputType", (byte)1 },
+                    { "Preset2", true }, { "Preset3", false }, { "Preset4", false }, { "Preset5", false }, { "Preset6", false },
+                    { "BurstCommandIndex0", (short)48 }, { "BurstCommandIndex1", (short)3 }, { "BurstCommandIndex2", (short)9 },
+                    { "EnhancedDensityMode", (byte)2 }, { "SensorTypeCode", (byte)1 },
+                    { "OutputChannelATypeAssignment", (byte)0 }, { "OutputChannelBTypeAssignment", (byte)10 }, { "OutputChannelCTypeAssignment", (byte)0 }, { "OutputChannelDTypeAssignment", (byte)0 },
+                    { "enable_api", (byte)1 }, { "CM_enable", (byte)1 }, { "EnableGasStdVolCalcs", true }, { "EnableFuelConsumption", (byte)1 },
+                    { "DeviceTypeCodeForAttachedCore", (byte)40 }, { "NoOfBatchStages", (byte)2 }, { "BatcherFlowSource", (byte)0 }
+                }
             };
-            ClientFDADevice device = new ClientFDADevice(container, new AnsweringDataSource(values), Logger) { ResourceProvider = new ResourceProvider(Logger) };
-            device.FDADeviceConfigurationPath = PackageName + "/FDADevice_V0.xml";
-            device.InitializeDeviceConfiguration();
+            ClientFDADevice device = ClientDevice((SOLRELIO.Network.IDataSource)dataSource.GetTransparentProxy());
             device.InitializeFeatures();
-            Section features = device.FDADeviceConfiguration.GetSection("featureSection");
             foreach (string name in new[] { "IsAPMSingleLiquidEnabled", "IsPreset2Enabled", "IsBurstMessageOneDeviceStatus", "IsCMValSpecificGravity", "IsChannelBFrequencyOutput", "IsStraightTubeSensor",
                 "IsAPICoilEnabled", "IsConcentrationMeasurementCoilEnabled", "IsGSVCoilEnabled", "IsFuelConsumptionEnabled", "IsCoreProcessorConnected", "IsNoOfBatchStagesTwo", "IsBatchSourceMassEnabled" })
             {
-                Type type = device.TypeLoader.LoadType(((FeatureDefinition)features.GetElement(name)).Type);
-                SOLRELIO.Feature.IFeature feature = (SOLRELIO.Feature.IFeature)Activator.CreateInstance(type, name, string.Empty, device, Logger);
-                bool? enabledWhenTold = null;
-                feature.FeatureChanged += (sender, args) => enabledWhenTold = feature.IsFeatureEnabled(name);
-                feature.InitializeFeature();
-                Assert.True(enabledWhenTold == true, name);
+                Assert.True(EnabledWhenInitialized(device, name) == true, name);
             }
         }
 
@@ -473,128 +480,33 @@ namespace Dtm5700Screens.Tests
         [Fact]
         public void TheFrequencyOutputsFeatureAnswersFromTheReadModeWhenItTellsItIsInitialized()
         {
-            DTMContainer container = new DTMContainer();
-            container.RegisterInstance<IDPIPackage>(Package());
-            Dictionary<string, object> values = new Dictionary<string, object>
+            RecordingDevice dataSource = new RecordingDevice(typeof(SOLRELIO.Network.IDataSource))
             {
-                { "OutputChannelBTypeAssignment", (byte)10 }, { "OutputChannelCTypeAssignment", (byte)1 }, { "FrequencyOutputMode", (ushort)1 }
+                Values =
+                {
+                    { "OutputChannelATypeAssignment", (byte)0 }, { "OutputChannelBTypeAssignment", (byte)10 }, { "OutputChannelCTypeAssignment", (byte)1 },
+                    { "OutputChannelDTypeAssignment", (byte)0 }, { "FrequencyOutputMode", (ushort)1 }
+                }
             };
-            ClientFDADevice device = new ClientFDADevice(container, new AnsweringDataSource(values), Logger) { ResourceProvider = new ResourceProvider(Logger) };
-            device.FDADeviceConfigurationPath = PackageName + "/FDADevice_V0.xml";
-            device.InitializeDeviceConfiguration();
+            ClientFDADevice device = ClientDevice((SOLRELIO.Network.IDataSource)dataSource.GetTransparentProxy());
             device.InitializeFeatures();
-            const string name = "IsFrequencyOutputSingleModeAssigned";
-            Type type = device.TypeLoader.LoadType(((FeatureDefinition)device.FDADeviceConfiguration.GetSection("featureSection").GetElement(name)).Type);
-            SOLRELIO.Feature.IFeature feature = (SOLRELIO.Feature.IFeature)Activator.CreateInstance(type, name, string.Empty, device, Logger);
-            bool? enabledWhenTold = null;
-            feature.FeatureChanged += (sender, args) => enabledWhenTold = feature.IsFeatureEnabled(name);
-            feature.InitializeFeature();
+            bool? enabledWhenTold = EnabledWhenInitialized(device, "IsFrequencyOutputSingleModeAssigned");
             Assert.True(device.IsFeatureSetMatch("IsChannelBFrequencyOutput And IsChannelCFrequencyOutput"));
             Assert.True(enabledWhenTold == false);
         }
 
         /// <summary>
-        /// A data source whose reads complete at once with the values given (null for any other item).
+        /// Builds the named feature of the device's configuration as the feature manager builds it, initializes it, and
+        /// gives what it answered for its name when it told its listeners it was initialized (null if it did not tell).
         /// </summary>
-        private sealed class AnsweringDataSource : SOLRELIO.Network.IDataSource
+        private static bool? EnabledWhenInitialized(ClientFDADevice device, string name)
         {
-            private readonly Dictionary<string, object> _Values;
-
-            public AnsweringDataSource(Dictionary<string, object> values)
-            {
-                _Values = values;
-            }
-
-            public string DeviceID { get { return "answering"; } }
-
-            public DeviceIdentity Identity { get; set; }
-
-            public SOLRELIO.Network.IChannel Channel { get { return null; } }
-
-            public StatusCode Read(OperationContext context, ItemCollection itemsToRead, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfoCollection)
-            {
-                values = new ItemValueResultCollection();
-                foreach (Item item in itemsToRead)
-                    values.Add(new ItemValueResult(item.Name) { Value = _Values.ContainsKey(item.Name) ? _Values[item.Name] : null, StatusCode = StatusCode.Good });
-                diagnosticInfoCollection = new DiagnosticInfoCollection();
-                return StatusCode.Good;
-            }
-
-            public StatusCode Read(OperationContext context, ItemCollection itemsToRead, out ItemValueResult[] values, out DiagnosticInfo[] diagnosticInfos)
-            {
-                ItemValueResultCollection collection;
-                DiagnosticInfoCollection infos;
-                StatusCode status = Read(context, itemsToRead, out collection, out infos);
-                values = collection.ToArray();
-                diagnosticInfos = infos.ToArray();
-                return status;
-            }
-
-            public StatusCode Read(OperationContext context, Item itemToRead, out ItemValueResult resultValue, out DiagnosticInfo diagnosticInfo)
-            {
-                ItemValueResult[] values;
-                DiagnosticInfo[] infos;
-                StatusCode status = Read(context, new ItemCollection { itemToRead }, out values, out infos);
-                resultValue = values[0];
-                diagnosticInfo = null;
-                return status;
-            }
-
-            public IAsyncResult ReadAsync(OperationContext context, ItemCollection itemsToRead, DeviceReadCallback deviceReadcallback)
-            {
-                ItemValueResultCollection values;
-                DiagnosticInfoCollection infos;
-                deviceReadcallback(new ReadResponse(Read(context, itemsToRead, out values, out infos), values, infos));
-                return null;
-            }
-
-            public StatusCode Write(OperationContext context, ItemValueCollection itemsToWrite, ref ItemResult[] results, ref DiagnosticInfo[] diagnosticInfos)
-            {
-                return StatusCode.Bad;
-            }
-
-            public StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo)
-            {
-                result = null;
-                diagnosticInfo = null;
-                return StatusCode.Bad;
-            }
-
-            public IAsyncResult WriteAsync(OperationContext context, ItemValueCollection itemsToWrite, DeviceWriteCallback deviceWritecallback)
-            {
-                return null;
-            }
-
-            public void CancelRequests(string sessionID)
-            {
-            }
-
-            public void Disconnect()
-            {
-            }
-
-            public void ExpireAllCachedData()
-            {
-            }
-
-            public int GetCommunicationStatus()
-            {
-                return 0;
-            }
-
-            public List<SOLRELIO.DataAccess.IOBuffer> GetChannelTrafficData(int position, int count)
-            {
-                return null;
-            }
-
-            public List<SOLRELIO.DataAccess.IOBuffer> GetChannelTrafficData(long startTicks, long endTicks)
-            {
-                return null;
-            }
-
-            public void Dispose()
-            {
-            }
+            Type type = device.TypeLoader.LoadType(((FeatureDefinition)device.FDADeviceConfiguration.GetSection("featureSection").GetElement(name)).Type);
+            SOLRELIO.Feature.IFeature feature = (SOLRELIO.Feature.IFeature)Activator.CreateInstance(type, name, string.Empty, device, Logger);
+            bool? enabledWhenTold = null;
+            feature.FeatureChanged += (sender, args) => enabledWhenTold = feature.IsFeatureEnabled(name);
+            feature.InitializeFeature();
+            return enabledWhenTold;
         }
 
         /// <summary>

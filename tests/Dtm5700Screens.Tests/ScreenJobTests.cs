@@ -4,9 +4,6 @@ using Shared;
 using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Configuration;
-using SOLRELIO.Core;
-using SOLRELIO.DTM;
-using SOLRELIO.Localization;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 using Xunit;
@@ -31,13 +28,8 @@ namespace Dtm5700Screens.Tests
         [Fact]
         public void AnEditWhileGasStandardVolumeIsOffLeavesItsItemsDisabled()
         {
-            DTMPackage package = ScreenConfigurationTests.Package();
-            DTMContainer container = new DTMContainer();
-            container.RegisterInstance<IDPIPackage>(package);
-            ClientFDADevice device = new ClientFDADevice(container, null, ScreenConfigurationTests.Logger) { ResourceProvider = new ResourceProvider(ScreenConfigurationTests.Logger) };
-            device.FDADeviceConfigurationPath = ScreenConfigurationTests.PackageName + "/FDADevice_V0.xml";
-            device.InitializeDeviceConfiguration();
-            DeviceConfiguration configuration = ScreenConfigurationTests.LoadUIConfiguration(package);
+            ClientFDADevice device = ScreenConfigurationTests.ClientDevice(null);
+            DeviceConfiguration configuration = ScreenConfigurationTests.LoadUIConfiguration(ScreenConfigurationTests.Package());
             WidgetDefinition widget = configuration.GetWidgetDefinition("GSVRefVolumeFlowRateWidgetSet");
             string[] items = { "GSVDensityForCalculation", "GSVFlowCutOff", "GSVFlowRateUnitCode", "DensityUnitCode" };
 
@@ -51,6 +43,30 @@ namespace Dtm5700Screens.Tests
                 controller.SetUserValue("GSVFlowCutOff", "0.5");
 
                 Assert.All(items, name => Assert.False(controller.GetItem(name).Enabled, name));
+            }
+        }
+
+        /// <summary>
+        /// Added damping of the mA outputs (DampingMediator): a variable code that offers damping (1, PV) shows the
+        /// output's damping control, one that does not (2) hides it.
+        /// </summary>
+        [Fact]
+        public void TheDampingControlIsHiddenForAVariableWithoutDamping()
+        {
+            ClientFDADevice device = ScreenConfigurationTests.ClientDevice(null);
+            WidgetDefinition widget = ScreenConfigurationTests.LoadUIConfiguration(ScreenConfigurationTests.Package()).GetWidgetDefinition("DTM5700Main");
+            PlainControl damping = new PlainControl { Definition = widget.GetElement("View").Children.Single().Children.OfType<ControlDefinition>().First(c => c.Name == "AddedDampingOnPrimaryMaOutput") };
+
+            using (WidgetController controller = new WidgetController(device) { Definition = widget })
+            {
+                controller.AddControl(damping);
+                controller.GetOrCreateBindableDataItem("PrimaryMAOVariableCode");
+                Assert.NotNull(controller.RegisterMediator(widget.GetElement("Mediators").GetElement("DampingMediator") as WidgetMediatorDefinition));
+
+                controller.SetUserValue("PrimaryMAOVariableCode", 1);
+                Assert.True(damping.Visible);
+                controller.SetUserValue("PrimaryMAOVariableCode", 2);
+                Assert.False(damping.Visible);
             }
         }
     }

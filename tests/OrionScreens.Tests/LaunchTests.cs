@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using Shared;
 using SOLRELIO.Common;
 using SOLRELIO.Configuration;
 using SOLRELIO.DeviceUI;

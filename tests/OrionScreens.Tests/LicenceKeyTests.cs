@@ -1,3 +1,4 @@
+using Shared;
 using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.DTM;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
+using Shared;
 using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Controls;
@@ -62,40 +63,6 @@ namespace OrionScreens.Tests
         }
 
         /// <summary>
-        /// The page's controller and its IO, whose reads answer only when the test answers them.
-        /// </summary>
-        private class LateRead : RealProxy
-        {
-            private readonly IDevice _Device = new RecordingDevice().Device;
-            private readonly List<DeviceReadCallback> _Pending;
-
-            public LateRead(Type proxied, List<DeviceReadCallback> pending) : base(proxied)
-            {
-                _Pending = pending;
-            }
-
-            public override IMessage Invoke(IMessage message)
-            {
-                IMethodCallMessage call = (IMethodCallMessage)message;
-                MethodInfo method = (MethodInfo)call.MethodBase;
-                object result = method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
-                switch (method.Name)
-                {
-                    case "get_Device":
-                        result = _Device;
-                        break;
-                    case "get_AsyncIO":
-                        result = new LateRead(typeof(IAsyncIO), _Pending).GetTransparentProxy();
-                        break;
-                    case "ReadAsync":
-                        _Pending.Add((DeviceReadCallback)call.Args[2]);
-                        break;
-                }
-                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
-            }
-        }
-
-        /// <summary>
         /// Next on the locate page (the HFVM's, of SOLRELIO.DTMOrion, and the ELVABEX's own) goes on only once its read
         /// answers, and a failed read goes on to the abort path.
         /// </summary>
@@ -107,7 +74,7 @@ namespace OrionScreens.Tests
             MethodWidgetDefinition wizard = (MethodWidgetDefinition)UIConfigurationTests.Load(package, "UIConfiguration.xml").GetWidgetDefinition("LocateDeviceMethod");
             Type type = Type.GetType(((MethodPageDefinition)wizard.View.GetElement("LocateDevice")).Type);
             IMethodPage page = (IMethodPage)Activator.CreateInstance(type, UIConfigurationTests.Log);
-            WizardCancelTests.Steps steps = new WizardCancelTests.Steps();
+            WizardSteps steps = new WizardSteps();
             List<DeviceReadCallback> reads = new List<DeviceReadCallback>();
             page.Wizard = steps;
             page.Controller = (IWidgetController)new LateRead(typeof(IWidgetController), reads).GetTransparentProxy();
@@ -123,7 +90,7 @@ namespace OrionScreens.Tests
             MethodWidgetDefinition wizard = (MethodWidgetDefinition)UIConfigurationTests.Load("SOLRELIO.OrionHFVMPackage", "UIConfiguration.xml").GetWidgetDefinition("UDCalculationMethod");
             Type type = Type.GetType(((MethodPageDefinition)wizard.View.GetElement("GeneralPurposeEquationPage")).Type);
             IMethodPage page = (IMethodPage)Activator.CreateInstance(type, UIConfigurationTests.Log);
-            WizardCancelTests.Steps steps = new WizardCancelTests.Steps();
+            WizardSteps steps = new WizardSteps();
             page.Wizard = steps;
             page.Controller = (IWidgetController)new FailingWrite(typeof(IWidgetController)).GetTransparentProxy();
             page.OnNext(() => steps.Add("go on"));

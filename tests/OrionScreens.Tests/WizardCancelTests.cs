@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Shared;
 using SOLRELIO.Common;
 using SOLRELIO.Controls;
 using SOLRELIO.UI;
@@ -15,25 +16,13 @@ namespace OrionScreens.Tests
     /// </summary>
     public class WizardCancelTests
     {
-        internal class Steps : List<string>, IWizard
-        {
-            public bool IsMethodAborted { get; set; }
-            public bool IsCustomMethodAbort { get; set; }
-            public void AddMethodPath(string pathName) { Add(pathName); }
-            public void RemoveCurrentMethodPath() { }
-            public void RemoveMethodPath(string name) { }
-            public void RemovePage(string name) { }
-            public void RemoveAllPages() { }
-            public void SetButtonState(MethodPageButtonState state) { }
-        }
-
         [Fact]
         public void CancelGoesOnOnceAfterThePageSetsItsCancelPath()
         {
             MethodWidgetDefinition wizard = (MethodWidgetDefinition)UIConfigurationTests.Load("SOLRELIO.OrionGDMPackage", "UIConfiguration.xml").GetWidgetDefinition("VariableMapping");
             Type type = Type.GetType(((MethodPageDefinition)wizard.View.GetElement("VariableMapping")).Type);
             IMethodPage page = (IMethodPage)Activator.CreateInstance(type, UIConfigurationTests.Log);
-            Steps steps = new Steps();
+            WizardSteps steps = new WizardSteps();
             page.Wizard = steps;
             page.OnCancel(() => steps.Add("go on"));
             new MethodPage { Wizard = steps }.OnCancel(() => steps.Add("go on"));

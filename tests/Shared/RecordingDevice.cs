@@ -9,7 +9,7 @@ using SOLRELIO.Data;
 using SOLRELIO.Network;
 using SOLRELIO.Util;
 
-namespace OrionScreens.Tests
+namespace Shared
 {
     /// <summary>
     /// The device the screens talk to (IDevice), as a transparent proxy: it records the use cases launched on it and
