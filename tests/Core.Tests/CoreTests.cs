@@ -145,6 +145,9 @@ namespace Core.Tests
         {
             Parameter flag = new Parameter { DataType = "Bool", Length = 4, Position = -1, Value = true };
             Assert.Equal(true, PackUtil.UnpackCIP(PackUtil.PackCIP(flag, Log), flag, Log));
+
+            Parameter oneByteFlag = new Parameter { DataType = "Bool", Length = 1, Position = -1, Value = true };
+            Assert.Equal(true, PackUtil.UnpackCIP(PackUtil.PackCIP(oneByteFlag, Log), oneByteFlag, Log));
         }
 
         class Host : IDPIApplication

@@ -186,9 +186,10 @@ namespace SOLRELIO.Util
             switch (dataType)
             {
                 case "Bool":
-                    // Position -1 means a whole-value Bool, which is written as the float bytes of
-                    // the value. Otherwise one byte of 0 or 1 is written.
-                    if (param.Position == -1)
+                    // Position -1 with four or more bytes means a whole-value Bool, which is written
+                    // as the float bytes of the value, as UnpackCIP reads it. Otherwise one byte of 0
+                    // or 1 is written.
+                    if (param.Position == -1 && param.Length >= 4)
                     {
                         Byte[] messageStreamFloat = BitConverter.GetBytes(Convert.ToSingle(param.Value));
                         Array.Copy(messageStreamFloat, 0, messageStream, 0, param.Length);

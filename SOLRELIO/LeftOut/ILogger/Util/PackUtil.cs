@@ -203,9 +203,9 @@ namespace SOLRELIO.Util
                 switch (dataType)
                 {
                     case "Bool":
-                        // Position -1 marks a Bool stored as a four-byte float rather than a
-                        // single byte.
-                        if (param.Position == -1)
+                        // Position -1 with four or more bytes marks a Bool stored as a four-byte
+                        // float rather than a single byte, as UnpackCIP reads it.
+                        if (param.Position == -1 && param.Length >= 4)
                         {
                             byte[] boolBytes = BitConverter.GetBytes(Convert.ToSingle(param.Value));
                             Array.Copy(boolBytes, 0, dataBuffer, 0, param.Length);
