@@ -4,6 +4,7 @@ using System.Linq;
 using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Core;
+using SOLRELIO.Data;
 using SOLRELIO.Feature;
 using SOLRELIO.Infrastructure;
 using SOLRELIO.Localization;
@@ -81,6 +82,28 @@ namespace Core.Tests
             Assert.False(manager.IsFeatureSetMatch("B Or Not A"));
             Assert.True(manager.IsFeatureSetMatch("C Or A"));
             Assert.False(manager.IsFeatureSetMatch("Unknown"));
+        }
+
+        class Container : IDPIContainer
+        {
+            public T Resolve<T>() { return default(T); }
+            public void RegisterInstance<T>(T instance) { }
+            public void RegisterInstance<T>(string name, T instance) { }
+            public void RegisterTypeWithLifetimeManager(Type from, Type to) { }
+        }
+
+        [Fact]
+        public void FeatureManager_RefreshItemAnnouncesTheStoredNewValue()
+        {
+            ClientFDADevice device = new ClientFDADevice(new Container(), null, Log);
+            FeatureManager manager = new FeatureManager(device, Log);
+            IVariable variable = device.GetOrCreateVariable("DampingValue");
+            object seen = null;
+            variable.ValueChanged += (sender, args) => seen = variable.Value;
+
+            manager.RefreshItem("DampingValue", 2.5);
+
+            Assert.Equal(2.5, seen);
         }
 
         [Fact]

@@ -86,10 +86,10 @@ namespace SOLRELIO.Client
             if (variable != null)
             {
                 _Log.Debug("Feature Manager :: ChangeCounter : Feature Item to Refresh : " + name);
-                // The change event fires before the new value is stored, so listeners on it still
-                // read the old value.
-                variable.FireValueChanged();
+                // The new value is stored before the change event fires, so listeners on it read
+                // the new value.
                 variable.UpdateValue(value);
+                variable.FireValueChanged();
             }
         }
 
