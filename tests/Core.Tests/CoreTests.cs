@@ -84,6 +84,18 @@ namespace Core.Tests
             Assert.False(manager.IsFeatureSetMatch("Unknown"));
         }
 
+        [Fact]
+        public void FeatureManager_IsNotRefreshedWhileAnyReadFeatureIsNotInitialized()
+        {
+            FeatureManager manager = new FeatureManager(null, Log);
+            manager._FeatureDictionary["A"] = new Feature(true);
+            manager._FeatureDictionary["B"] = new Feature(true) { IsInitialized = true };
+            manager.ReadFeature("A");
+            manager.ReadFeature("B");
+
+            Assert.False(manager.IsFeatureRefreshed());
+        }
+
         class Container : IDPIContainer
         {
             public T Resolve<T>() { return default(T); }

@@ -386,10 +386,9 @@ namespace SOLRELIO.Client
                     var feature = GetFeature(item);
                     if (feature != null)
                     {
-                        // Each listed feature overwrites the result, so only the last one found
-                        // decides it; features missing from the dictionary leave the result
-                        // unchanged, and an empty list yields true.
-                        ret = feature.IsInitialized;
+                        // Every listed feature must be initialized; features missing from the
+                        // dictionary leave the result unchanged, and an empty list yields true.
+                        ret = ret && feature.IsInitialized;
                     }
                 }
             }
