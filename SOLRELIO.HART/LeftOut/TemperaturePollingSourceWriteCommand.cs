@@ -118,12 +118,14 @@ namespace SOLRELIO.HART
             DiagnosticInfo info = new DiagnosticInfo();
             diagnosticInfo = new DiagnosticInfoCollection();
 
-            // Each item's result is added to resultCollection; only the last item's status code
-            // is returned, and a failed item does not stop the loop.
+            // Each item's result is added to resultCollection; the status of the last item that
+            // failed is returned, else Good, and a failed item does not stop the loop.
             foreach (ItemValue itemToWrite in itemsToWrite)
             {
-                resultCode = this.Write(context, itemToWrite, out result, out info);
+                this.Write(context, itemToWrite, out result, out info);
                 resultCollection.Add(result);
+                if (result.StatusCode != null && StatusCode.IsError(result.StatusCode))
+                    resultCode = result.StatusCode;
             }
 
             return resultCode;            

@@ -94,11 +94,13 @@ namespace SOLRELIO.HART
             SOLRELIO.Data.ItemResult itemResult = new SOLRELIO.Data.ItemResult();
             SOLRELIO.Common.DiagnosticInfo itemDiagnostic = new SOLRELIO.Common.DiagnosticInfo();
             diagnosticInfo = new SOLRELIO.Common.DiagnosticInfoCollection();
-            // Items are written one by one in collection order. Only the last item's status is
-            // returned; each item's result and diagnostic are added to resultCollection and diagnosticInfo.
+            // Items are written one by one in collection order. The first failed item's status is
+            // returned, else Good; each item's result and diagnostic are added to resultCollection and diagnosticInfo.
             foreach (SOLRELIO.Data.ItemValue itemToWrite in itemsToWrite)
             { 
-                status = this.Write(context, itemToWrite, out itemResult, out itemDiagnostic);
+                SOLRELIO.Common.StatusCode itemStatus = this.Write(context, itemToWrite, out itemResult, out itemDiagnostic);
+                if (SOLRELIO.Common.StatusCode.IsGood(status))
+                    status = itemStatus;
                 resultCollection.Add(itemResult);
                 diagnosticInfo.Add(itemDiagnostic);
             }

@@ -283,6 +283,21 @@ namespace Hart.Tests
         }
 
         [Fact]
+        public void CurveWriteIsBadWhenAnEarlierPointFails()
+        {
+            HartDataSource dataSource = ConnectRegisterTransmitter();
+            _RegisterDevice.SetResponseCode(1193, 7);
+            ItemValueCollection items = new ItemValueCollection();
+            items.Add(new ItemValue("CurveDensity") { Value = 998.5f });
+            items.Add(new ItemValue("CurveDataType") { Value = 4 });
+            ItemResultCollection results;
+            DiagnosticInfoCollection diagnostics;
+
+            // The density point goes to the refused register write; the data type point is kept.
+            Assert.True(StatusCode.IsError(dataSource.Write(new OperationContext(), items, out results, out diagnostics)));
+        }
+
+        [Fact]
         public void WriteIsBadWhenTheItemsCommandIsGone()
         {
             HartDataSource dataSource = ConnectAtAddress2();
