@@ -66,10 +66,9 @@ namespace SOLRELIO.HART
                     if (hartParameter.DataType == "Bool")
                     {
                         bool externalTemperatureASource = true;
-                        // Only these four source items consult the device enable flags; any other
-                        // Bool item, including TemparatureSourceExt, goes straight to the slot
-                        // check.
-                        if (item.Name == "TemparatureSource" || item.Name == "TemparatureSource_BaseDen" || item.Name == "LineTemparatureSource" || item.Name == "RefViscosityTempSource")
+                        // Only these five source items consult the device enable flags; any other
+                        // Bool item goes straight to the slot check.
+                        if (item.Name == "TemparatureSource" || item.Name == "TemparatureSource_BaseDen" || item.Name == "LineTemparatureSource" || item.Name == "RefViscosityTempSource" || item.Name == "TemparatureSourceExt")
                         {
                             diagnosticInfo = new DiagnosticInfoCollection();
                             ItemCollection itemCollection = new ItemCollection();
@@ -122,8 +121,8 @@ namespace SOLRELIO.HART
                                         externalTemperatureASource = false;
                                     }
 
-                                    // TemparatureSourceExt never enters the enclosing branch, so
-                                    // this condition cannot hold for it here.
+                                    // TemparatureSourceExt is forced only when all four flags are
+                                    // off.
                                     if (!enableUseExternalTempForCalcs && !enableExternalTempModulusComp && !enableExternalTemperatureforGasCalc && !enableExternalTempVisc &&
                                         item.Name == "TemparatureSourceExt")
                                     {
