@@ -227,16 +227,15 @@ namespace SOLRELIO.Modbus
             {
                 return expression;
             }
-            // A chain of more than two children compares a bool result with the next double, and
-            // Expression.GreaterThan throws for that. RunExpression's catch then turns it into a
-            // Bad status.
+            // More than two children are chained: with children a, b, c this builds
+            // (a > b) & (b > c).
             expression = Expression.GreaterThan(BuildExpression((greaterThanExprn.Children.ElementAtOrDefault(0) as ExpressionDefinition)), BuildExpression((greaterThanExprn.Children.ElementAtOrDefault(1) as ExpressionDefinition)));
 
             if (greaterThanExprn.Children.Count > 2)
             {
                 for (int exprNumber = 2; exprNumber < greaterThanExprn.Children.Count; exprNumber++)
                 {
-                    expression = Expression.GreaterThan(expression, BuildExpression((greaterThanExprn.Children.ElementAtOrDefault(exprNumber) as ExpressionDefinition)));
+                    expression = Expression.And(expression, Expression.GreaterThan(BuildExpression((greaterThanExprn.Children.ElementAtOrDefault(exprNumber - 1) as ExpressionDefinition)), BuildExpression((greaterThanExprn.Children.ElementAtOrDefault(exprNumber) as ExpressionDefinition))));
                 }
             }
             return expression;
@@ -256,7 +255,7 @@ namespace SOLRELIO.Modbus
             {
                 for (int exprNumber = 2; exprNumber < greaterThanorEqualtoExprn.Children.Count; exprNumber++)
                 {
-                    expression = Expression.GreaterThanOrEqual(expression, BuildExpression((greaterThanorEqualtoExprn.Children.ElementAtOrDefault(exprNumber) as ExpressionDefinition)));
+                    expression = Expression.And(expression, Expression.GreaterThanOrEqual(BuildExpression((greaterThanorEqualtoExprn.Children.ElementAtOrDefault(exprNumber - 1) as ExpressionDefinition)), BuildExpression((greaterThanorEqualtoExprn.Children.ElementAtOrDefault(exprNumber) as ExpressionDefinition))));
                 }
             }
             return expression;

@@ -221,7 +221,7 @@ namespace SOLRELIO.Modbus
                 return greaterThanExpression;
 
             // Three or more children are chained left to right: with children a, b, c this builds
-            // (a > b) > c.
+            // (a > b) & (b > c).
             greaterThanExpression = Expression.GreaterThan(BuildExpression(greaterThanExprn.Children.ElementAtOrDefault(0) as ExpressionDefinition), BuildExpression(greaterThanExprn.Children.ElementAtOrDefault(1) as ExpressionDefinition));
 
             // if expression has more than two parameters
@@ -229,7 +229,7 @@ namespace SOLRELIO.Modbus
             {
                 for (int index = 2; index < greaterThanExprn.Children.Count; index++)
                 {
-                    greaterThanExpression = Expression.GreaterThan(greaterThanExpression, BuildExpression(greaterThanExprn.Children.ElementAtOrDefault(index) as ExpressionDefinition));
+                    greaterThanExpression = Expression.And(greaterThanExpression, Expression.GreaterThan(BuildExpression(greaterThanExprn.Children.ElementAtOrDefault(index - 1) as ExpressionDefinition), BuildExpression(greaterThanExprn.Children.ElementAtOrDefault(index) as ExpressionDefinition)));
                 }
             }
 
@@ -247,7 +247,7 @@ namespace SOLRELIO.Modbus
             {
                 for (int index = 2; index < greaterThanorEqualtoExprn.Children.Count; index++)
                 {
-                    greaterThanorEqualtoExpression = Expression.GreaterThanOrEqual(greaterThanorEqualtoExpression, BuildExpression(greaterThanorEqualtoExprn.Children.ElementAtOrDefault(index) as ExpressionDefinition));
+                    greaterThanorEqualtoExpression = Expression.And(greaterThanorEqualtoExpression, Expression.GreaterThanOrEqual(BuildExpression(greaterThanorEqualtoExprn.Children.ElementAtOrDefault(index - 1) as ExpressionDefinition), BuildExpression(greaterThanorEqualtoExprn.Children.ElementAtOrDefault(index) as ExpressionDefinition)));
                 }
             }
 

@@ -326,6 +326,9 @@ namespace Modbus.Tests
     <add name=""states"" type=""SOLRELIO.Modbus.VariableReadStateCommandDefinition, SOLRELIO.Modbus"" />
     <add name=""state"" type=""SOLRELIO.Common.StateItemDefinition, SOLRELIO.Modbus"" />
     <add name=""bit"" type=""SOLRELIO.Modbus.BitEqualExpressionDefinition, SOLRELIO.Modbus"" />
+    <add name=""greater"" type=""SOLRELIO.Modbus.GreaterThanExprDefinition, SOLRELIO.Modbus"" />
+    <add name=""constant"" type=""SOLRELIO.Modbus.ConstantExprDefinition, SOLRELIO.Modbus"" />
+    <add name=""operand"" type=""SOLRELIO.Modbus.OperandExpressionDefinition, SOLRELIO.Modbus"" />
     <add name=""handler"" type=""SOLRELIO.Configuration.ElementTypeDefinition, SOLRELIO"" />
   </configurationElementTypeSection>
   <variableSection>
@@ -342,6 +345,15 @@ namespace Modbus.Tests
       <add name=""Unset"" typeof=""state"" value=""none"" />
       <add name=""Odd"" typeof=""state"" value=""odd"">
         <add name=""Bit0"" typeof=""bit"" register=""LevelRaw"" index=""0"" />
+      </add>
+    </add>
+    <add name=""LevelBand"" typeof=""states"">
+      <add name=""InBand"" typeof=""state"" value=""in band"">
+        <add name=""Between"" typeof=""greater"">
+          <add name=""Top"" typeof=""constant"" constantValue=""1000"" />
+          <add name=""Raw"" typeof=""operand"" register=""LevelRaw"" index=""0"" length=""2"" type=""Int16"" />
+          <add name=""Bottom"" typeof=""constant"" constantValue=""200"" />
+        </add>
       </add>
     </add>
   </variableSection>
@@ -403,6 +415,20 @@ namespace Modbus.Tests
             Assert.Equal(true, values["LevelOdd"].Value);
             Assert.Equal("odd", values["LevelState"].Value);
             Assert.True(StatusCode.IsGood(Read(new OperationContext(), out values, out diagnosticInfos, "LevelOdd")));
+        }
+
+        [Fact]
+        public void AStateComparesAValueWithBothBoundsOfAChain()
+        {
+            _Slave.SetHoldingRegisters(100, 601);
+            ConnectScaledDevice();
+            ItemValueResultCollection values;
+            DiagnosticInfoCollection diagnosticInfos;
+
+            // 1000 > 601 > 200.
+            Read(new OperationContext(), out values, out diagnosticInfos, "LevelBand");
+
+            Assert.Equal("in band", values["LevelBand"].Value);
         }
 
         [Fact]
