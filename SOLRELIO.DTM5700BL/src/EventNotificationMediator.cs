@@ -318,6 +318,14 @@ namespace SOLRELIO.DTM5700BL
             {
                 eventArgs.ItemValueCollection["MaximumUpdatedTime"].Value = GetConvertedValue("MaximumUpdatedTime");
             }
+            // A time with no device count is not written.
+            foreach (string name in new[] { "EventNotificationretryTime", "EventDebounceInterval", "MaximumUpdatedTime" })
+            {
+                if (eventArgs.ItemValueCollection.Contains(name) && eventArgs.ItemValueCollection[name].Value == null)
+                {
+                    eventArgs.ItemValueCollection.Remove(name);
+                }
+            }
         }
 
         /// <summary>
@@ -326,7 +334,7 @@ namespace SOLRELIO.DTM5700BL
         /// </summary>
         /// <param name="ItemName"></param>
         /// <returns></returns>
-        public uint GetConvertedValue(string ItemName)
+        public uint? GetConvertedValue(string ItemName)
         {
             if (_DeviceWidget == null || _DeviceWidget.Device == null)
             {
@@ -338,16 +346,16 @@ namespace SOLRELIO.DTM5700BL
                 {
                     // This reverses the display conversion: seconds times 32000 gives device
                     // counts, so 2.5 s becomes 80000. The cast truncates any fraction toward zero.
-                    // A missing item or a non-numeric text lands in the catch, and the method then
-                    // returns 0.
-                    return (UInt32)(Convert.ToDouble(_DeviceWidget.GetItem(ItemName).Value) * 32000);
+                    // A missing item, a non-numeric text or a time out of the count's range
+                    // (negative or too large) lands in the catch, and the method then returns null.
+                    return checked((UInt32)(Convert.ToDouble(_DeviceWidget.GetItem(ItemName).Value) * 32000));
                 }
                 catch (Exception)
                 {
                     _Log.Error(" Error while executing Event notification's Methods");
                 }
             }
-            return 0;
+            return null;
         }
     }
 }

@@ -199,15 +199,21 @@ namespace SOLRELIO.DTMOrion {
                 ItemValue retryTimeItem = eventArgs.ItemValueCollection["MaximumUpdatedTime"];
                 retryTimeItem.Value = GetConvertedValue("MaximumUpdatedTime");
             }
+            // A time with no device count is not written.
+            foreach (string name in new[] { "EventNotificationretryTime", "EventDebounceInterval", "MaximumUpdatedTime" }) {
+                if (eventArgs.ItemValueCollection.Contains(name) && eventArgs.ItemValueCollection[name].Value == null) {
+                    eventArgs.ItemValueCollection.Remove(name);
+                }
+            }
         }
 
         /// <summary>
         /// Converts the seconds held in the item to device counts, for example 1.5 s gives 1.5 *
-        /// 32000 = 48000. It returns 0 when there is no device, and also when the value is not
+        /// 32000 = 48000. It returns 0 when there is no device, and null when the value is not
         /// numeric, is negative or exceeds uint range, because those cases throw and are logged.
         /// Convert.ToUInt32 rounds to the nearest count, so 0.00001 s gives 0.32, which becomes 0.
         /// </summary>
-        public uint GetConvertedValue(string ItemName) {
+        public uint? GetConvertedValue(string ItemName) {
             if(this._DeviceWidget == null || this._DeviceWidget.Device == null) {
                 return 0;
             }
@@ -219,7 +225,7 @@ namespace SOLRELIO.DTMOrion {
                 _Log.Exception(" Error while executing Event notification's Methods", ex);
 
             }
-            return 0;
+            return null;
         }
 
         /// <summary>

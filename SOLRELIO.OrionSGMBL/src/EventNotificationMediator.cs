@@ -252,14 +252,21 @@ namespace SOLRELIO.OrionSGMBL
 
             if ((eventArgs.ItemValueCollection).Contains("MaximumUpdatedTime"))
                 eventArgs.ItemValueCollection["MaximumUpdatedTime"].Value = GetConvertedValue("MaximumUpdatedTime");
+
+            // A time with no device count is not written.
+            foreach (string name in new string[] { "EventNotificationretryTime", "EventDebounceInterval", "MaximumUpdatedTime" })
+            {
+                if ((eventArgs.ItemValueCollection).Contains(name) && null == eventArgs.ItemValueCollection[name].Value)
+                    eventArgs.ItemValueCollection.Remove(name);
+            }
         }
 
         /// <summary>
         /// Get Converted Value based on Item Name
         /// </summary>
         /// <param name="ItemName">Name of the Item</param>
-        /// <returns>Converted Value</returns>
-        public uint GetConvertedValue(string ItemName)
+        /// <returns>Converted Value, null when the value has no device count</returns>
+        public uint? GetConvertedValue(string ItemName)
         {
             if (null == this._DeviceWidget || null == this._DeviceWidget.Device)
             {
@@ -269,16 +276,16 @@ namespace SOLRELIO.OrionSGMBL
             try
             {
                 double value = Convert.ToDouble(_DeviceWidget.GetItem(ItemName).Value);
-                // Negative or very large results are outside the range of uint; the unchecked cast
-                // does not raise an error for them.
-                return (uint)(value * 32000);
+                // Negative or very large results are outside the range of uint; the checked cast
+                // raises an error for them.
+                return checked((uint)(value * 32000));
             }
             catch (Exception ex)
             {
                 _Log.Exception(" Error while executing Event notification's Methods", ex);
             }
 
-            return 0;
+            return null;
         }
 
 

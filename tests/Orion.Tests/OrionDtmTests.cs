@@ -285,6 +285,40 @@ namespace Orion.Tests
             }
         }
 
+        /// <summary>
+        /// A negative event debounce time (seconds) typed into the event notification screen has no device count: the
+        /// screen's write leaves the device's count as it was instead of writing another (GDM: the mediator of
+        /// SOLRELIO.DTMOrion, ELVABEX: its own).
+        /// </summary>
+        [Theory]
+        [InlineData(OrionFrame.GdmProgId, "SOLRELIO.OrionGDMPackage")]
+        [InlineData(OrionFrame.ElvabexProgId, "SOLRELIO.OrionELVABEXPackage")]
+        public void ANegativeEventTimeIsNotWritten(string progId, string package)
+        {
+            using (var frame = progId == OrionFrame.GdmProgId ? OrionFrame.Gdm("var.EventDebounceInterval=32000") : OrionFrame.Elvabex("var.EventDebounceInterval=32000"))
+            {
+                frame.Start();
+                Assert.True(frame.Session.Connect());
+                TypeTheDebounceTime(frame, package, "-1");
+                Assert.Equal(32000L, Convert.ToInt64(frame.Session.Device.GetVariable("EventDebounceInterval")));
+            }
+        }
+
+        private static void TypeTheDebounceTime(OrionFrame frame, string package, string seconds)
+        {
+            SOLRELIO.Network.IDevice device = ((SOLRELIO.DTM.GenericDeviceDTM)frame.Session.Dtm).DtmBase.SOLRELIOApp.Device;
+            var configuration = new SOLRELIO.Common.DeviceConfiguration(device.TypeLoader, device.Logger);
+            Assert.True(configuration.Load(package + "/UIConfiguration.xml"));
+            var widget = configuration.GetWidgetDefinition("EventNotificationWidgetSet");
+            using (var controller = new SOLRELIO.UI.WidgetController(device) { Definition = widget })
+            {
+                Assert.NotNull(controller.RegisterMediator(widget.GetElement("Mediators").GetElement("EventNotificationMediator") as SOLRELIO.Common.WidgetMediatorDefinition));
+                controller.GetOrCreateBindableDataItem("EventDebounceInterval");
+                controller.SetUserValue("EventDebounceInterval", seconds);
+                controller.WriteHotItems();
+            }
+        }
+
         private static void TypeAndCorrectTheDamping(OrionFrame frame)
         {
             using (var controller = new SOLRELIO.UI.WidgetController(((SOLRELIO.DTM.GenericDeviceDTM)frame.Session.Dtm).DtmBase.SOLRELIOApp.Device))
