@@ -130,8 +130,8 @@ namespace SOLRELIO.DTMOrion
             UIDispatcher helper = new UIDispatcher(_CalInProgressSubscription);
             _CalInProgressSubscription.AddItem(new Item("14_CalibrationInProgress"));
             helper.DeviceSubscriptionEvent += CalibrationProgress_SubscriptionEvent;
-            // The item is polled every 3 units of the subscription's publishing interval until the
-            // first result arrives.
+            // The item is polled every 3 units of the subscription's publishing interval until it
+            // reads false.
             _CalInProgressSubscription.PublishingInterval = 3;
             _CalInProgressSubscription.Priority = 0;
             Controller.Device.AddSubscription(_CalInProgressSubscription);
@@ -153,15 +153,11 @@ namespace SOLRELIO.DTMOrion
             if (eventArgs.Response.ResultCollection.Contains("14_CalibrationInProgress"))
             {
                 bool isCalInProgress = Convert.ToBoolean(eventArgs.Response.ResultCollection["14_CalibrationInProgress"].Value);
-                // Both branches unsubscribe and advance. The first reported value ends the
-                // monitoring whether or not calibration is running.
+                // While calibration is running the page keeps waiting; the first value that
+                // reads it finished ends the monitoring and advances.
                 if (isCalInProgress)
                 {
-                    _CalInProgressSubscription.Unsubscribe();
-                    Controller.Device.RemoveSubscription(_CalInProgressSubscription);
-                    Wizard.SetButtonState(MethodPageButtonState.CANCEL);
                     _Log.Debug("StartViscosityCalibrationPage :: CalibrationProgress_SubscriptionEvent : calibration progress " + isCalInProgress);
-                    _Callback();
                 }
                 else
                 {

@@ -21,7 +21,7 @@ namespace SOLRELIO.OrionSGMBL
         private IDeviceDataSubscription _CalInProgressSubscription;
         /// <summary>
         /// Kept so the subscription event can continue the wizard, because Next does not finish
-        /// until the flag is seen.
+        /// until the flag is seen clear.
         /// </summary>
         private LoadNextCallback _Callback;
         #endregion
@@ -65,7 +65,7 @@ namespace SOLRELIO.OrionSGMBL
                                                                 }
                                                                 // Polling starts only after a good write. The
                                                                 // callback is held back until the subscription
-                                                                // fires.
+                                                                // reads the flag clear.
                                                                 MonitorCalibrationInProgress();
                                                                 return;
                                                             }
@@ -136,8 +136,8 @@ namespace SOLRELIO.OrionSGMBL
             {
                 return;
             }
-            // Both branches do the same thing. The first poll that has the flag ends the
-            // subscription and moves on, whether or not the calibration is still running.
+            // While the flag reads true the calibration is still running and the page keeps
+            // waiting; the first poll that reads it false ends the subscription and moves on.
             if (eventArgs.Response.ResultCollection.Contains("14_CalibrationInProgress"))
             {
                 var calInProgress = Convert.ToBoolean(eventArgs.Response.ResultCollection["14_CalibrationInProgress"].Value);
@@ -152,11 +152,7 @@ namespace SOLRELIO.OrionSGMBL
                 }
                 else
                 {
-                    _CalInProgressSubscription.Unsubscribe();
-                    Controller.Device.RemoveSubscription(_CalInProgressSubscription);
-                    Wizard.SetButtonState(MethodPageButtonState.Reserved);
                     _Log.Debug("StartViscosityCalibrationPage :: CalibrationProgress_SubscriptionEvent : calibration progress " + calInProgress.ToString());
-                    _Callback();
                 }
             }
         }
