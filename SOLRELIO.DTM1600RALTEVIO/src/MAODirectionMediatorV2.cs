@@ -48,9 +48,8 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 return;
             }
 
-            // The item name chooses which direction control is passed on, but showing or hiding
-            // acts on the shared MAODirectionGroup, so the last output to change decides the
-            // group's visibility for all three.
+            // The item name chooses which direction control is passed on; a hide code hides only
+            // that output's direction control, so the other outputs keep theirs.
             switch (item.Name)
             {
                 case "PrimaryMAOVariableCode":// Access the widget control name PrimaryMAODirection 
@@ -92,14 +91,13 @@ namespace SOLRELIO.DTM1600RALTEVIO
         }
 
         /// <summary>
-        /// Method to show or hide the direction group or disable the control based on the event value
+        /// Method to show (with the direction group), hide or disable the control based on the event value
         /// </summary>
         /// <param name="eventType">event value</param>
-        /// <param name="control">control to disable</param>
+        /// <param name="control">control to show, hide or disable</param>
         private void EnableDisableControl(int eventType, IControl control)
         {
-            // The control is not null-checked here; a null control only matters for the disable
-            // codes.
+            // The control is not null-checked here; the widget skips a null control.
             if (_DeviceWidget == null || _DeviceWidget.Device == null)
             {
                 _Log.Error("MAODirectionMediatorV2 :: EnableDisableControl : Verification value is NULL");
@@ -123,6 +121,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 case 81:
                 case 91:
                     _DeviceWidget.ShowGroup("MAODirectionGroup");
+                    _DeviceWidget.ShowControl(control);
                     _DeviceWidget.EnableControl(control);
                     break;
                 case 3:
@@ -140,7 +139,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 case 208:
                 case 219:
                 case 228:
-                    _DeviceWidget.HideGroup("MAODirectionGroup");
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 1:
                 case 210:

@@ -442,6 +442,37 @@ namespace Dtm1600EScreens.Tests
         }
 
         /// <summary>
+        /// Direction of the mA outputs (the main widget's MAODirectionMediatorV2, on its controller, its controls shown): a
+        /// variable without a direction on the primary output (3, density) hides the primary direction only, the secondary
+        /// output's (0, mass flow rate) and the shared direction group stay shown; one with a direction (0) shows it again.
+        /// </summary>
+        [Fact]
+        public void APrimaryVariableWithoutDirectionLeavesTheSecondaryDirectionShown()
+        {
+            IDPIPackage package;
+            WidgetDefinition widget = LoadUIConfiguration(out package).GetWidgetDefinition("DTM1600EMain");
+            Func<string, PlainControl> control = name => new PlainControl { Definition = Descendants(widget).OfType<ControlDefinition>().First(c => c.Name == name), Visible = true };
+            PlainControl group = control("MAODirectionGroup"), primary = control("PrimaryMAODirection"), secondary = control("SecondaryMAODirection");
+            using (ScreenDevice device = new ScreenDevice())
+            using (WidgetController controller = new WidgetController(device.ClientDevice) { Definition = widget })
+            {
+                foreach (PlainControl each in new[] { group, primary, secondary })
+                    controller.AddControl(each);
+                controller.GetOrCreateBindableDataItem("PrimaryMAOVariableCode");
+                controller.GetOrCreateBindableDataItem("SecondaryVariableCodeHART");
+                Assert.NotNull(controller.RegisterMediator(widget.GetElement("Mediators").GetElement("MAODirectionMediatorV2") as WidgetMediatorDefinition));
+
+                controller.SetUserValue("SecondaryVariableCodeHART", 0);
+                controller.SetUserValue("PrimaryMAOVariableCode", 3);
+                Assert.True(group.Visible);
+                Assert.True(secondary.Visible);
+                Assert.False(primary.Visible);
+                controller.SetUserValue("PrimaryMAOVariableCode", 0);
+                Assert.True(primary.Visible);
+            }
+        }
+
+        /// <summary>
         /// A widget, a page of a wizard or the wizard itself, with the classes it names (its page class, mediators,
         /// operations) and the controls they find (a wizard's and a page's: those of every page of the wizard, whose
         /// controller they share).
