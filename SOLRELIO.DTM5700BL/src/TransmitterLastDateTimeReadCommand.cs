@@ -107,14 +107,14 @@ namespace SOLRELIO.DTM5700BL
             // date; all other results keep what was set above.
             foreach (SOLRELIO.Data.ItemValueResult valueResult in values)
             {
-                DateTime tempDate = new DateTime(yearcode, monthcode, daycode);
-
-                if (valueResult.Name == "last_clock_date")
-                {
-                    valueResult.Value = tempDate;
-                }
                 try
                 {
+                    DateTime tempDate = new DateTime(yearcode, monthcode, daycode);
+
+                    if (valueResult.Name == "last_clock_date")
+                    {
+                        valueResult.Value = tempDate;
+                    }
                     if (valueResult.Name == "last_clock_time")
                     {
                         // Clock counts are in 1/32000 of a second, so 3,200,000 counts become 100
@@ -125,9 +125,10 @@ namespace SOLRELIO.DTM5700BL
                 }
                 catch (Exception)
                 {
-                    // A conversion or date-building failure for the time item is only logged, so
-                    // the command status from the device is still returned.
+                    // A reply without a valid day, month or year (or a failed command's zeros)
+                    // builds no date, so the read is reported Bad.
                     this._Log.Error("Invalid Command Defination");
+                    status = StatusCode.Bad;
                 }
             }
             return status;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Xml.Linq;
 using Jigfdt.Fdt100;
@@ -9,6 +10,8 @@ using SOLRELIO.Common;
 using SOLRELIO.Data;
 using SOLRELIO.DTM;
 using SOLRELIO.DTM5700;
+using SOLRELIO.HART;
+using SOLRELIO.HARTDTM;
 using SOLRELIO.Network;
 using StandIns.FdtFrame;
 using Xunit;
@@ -224,6 +227,31 @@ namespace Dtm5700.Tests
 
                 Assert.Equal("4 247 12.5", ReadModbusData(device, 4, 247));
                 Assert.Equal("2 120 40000", ReadModbusData(device, 2, 120));
+            }
+        }
+
+        /// <summary>
+        /// The last clock read (TransmitterLastDateTimeReadCommand, here on the 5700's date and time reply, 1868) of a device
+        /// whose clock was never set answers day, month and year 0: no date is built and the read is Bad, not an exception.
+        /// </summary>
+        [Fact]
+        public void ALastClockReadOfAnUnsetClockIsBad()
+        {
+            using (var frame = new Dtm5700Frame())
+            {
+                frame.Start();
+                Assert.True(frame.Session.Connect());
+                IDPIDTMApplication application = ((GenericDeviceDTM)frame.Session.Dtm).DtmBase.SOLRELIOApp;
+                BindingFlags field = BindingFlags.NonPublic | BindingFlags.Instance;
+                HartDataSource dataSource = (HartDataSource)typeof(HartDTMApplication).GetField("_HartDataSource", field).GetValue(application);
+                HartConfiguration configuration = (HartConfiguration)typeof(HartDataSource).GetField("_Configuration", field).GetValue(dataSource);
+                Type type = application.Device.TypeLoader.LoadType("SOLRELIO.DTM5700BL.TransmitterLastDateTimeReadCommand, SOLRELIO.DTM5700BL");
+                HartCommand command = (HartCommand)Activator.CreateInstance(type, dataSource, configuration.CommandTagCollection["ReadTransmitterDateTime"], configuration,
+                    dataSource.Channel, new SOLRELIO.Util.Logger(NLog.LogManager.GetLogger("Dtm5700.Tests")));
+
+                ItemValueResultCollection values;
+                DiagnosticInfoCollection infos;
+                Assert.False(StatusCode.IsGood(command.Read(new OperationContext(), new ItemCollection { new Item("last_clock_date") }, out values, out infos)));
             }
         }
 
