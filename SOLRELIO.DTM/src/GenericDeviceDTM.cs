@@ -335,10 +335,8 @@ namespace SOLRELIO.DTM
             DiagnosticInfoCollection diag = null;
 
 
-            // Only values and diagnostics come back from this path. status is never reassigned, so
-            // this method returns the Bad code even when the read succeeds, and callers must judge
-            // the outcome from result and diagInfo.
-            values = _DtmBase.ReadSync(opContext, items, out diag);
+            // The status from the core replaces the Bad default, as in ReadSync.
+            status = _DtmBase.Read(opContext, items, out values, out diag);
 
 
             result = this.Serialize(typeof(ItemValueResultCollection), values);

@@ -17,8 +17,8 @@ namespace SOLRELIO.DTM
     /// request to the DTM as XML (the items and a DTMOperationContext naming the function the user
     /// interface was opened for), through the UI application, and reads the DTM's XML answer back:
     /// the online function reads and writes the device, any other the DTM's data set. A read asked on
-    /// the user interface's thread goes through ReadDispatcherSync, whose answer carries no status:
-    /// it is good when every item came back good. An answer that can't be read is bad. The product
+    /// the user interface's thread goes through ReadDispatcherSync, and its answer is taken as good
+    /// when every item came back good. An answer that can't be read is bad. The product
     /// data sources pass the three calls to their application; this class does the same when they
     /// don't.
     /// </summary>

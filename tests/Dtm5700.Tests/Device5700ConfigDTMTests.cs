@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Xml.Linq;
+using System.Xml.Serialization;
 using Jigfdt.Fdt100;
 using SOLRELIO.Common;
 using SOLRELIO.Data;
@@ -157,6 +158,33 @@ namespace Dtm5700.Tests
                 Assert.Equal("Good", result["enable_api"]);
                 Assert.True(SpinWait.SpinUntil(() => dtm.IsFeatureEnabled(0, "IsAPICoilEnabled"), 5000));
             }
+        }
+
+        /// <summary>
+        /// The read the 5700's screens ask on their dispatcher (DTMDataSource through the UI application).
+        /// </summary>
+        [Fact]
+        public void AGoodReadOnTheScreensDispatcherIsGood()
+        {
+            using (var frame = new Dtm5700Frame())
+            {
+                frame.Start();
+                Assert.True(frame.Session.Connect());
+                string result, diagInfo;
+
+                int status = ((I5700DeviceDtm)frame.Session.Dtm).ReadDispatcherSync(ToXml(new DTMOperationContext { Function = DeviceDTMBase.OnlineFunctionId }),
+                    ToXml(new ItemCollection { new Item("DampingValue") }), out result, out diagInfo);
+
+                Assert.True(StatusCode.IsGood(status));
+                Assert.Contains("2.5", result);
+            }
+        }
+
+        private static string ToXml(object value)
+        {
+            var text = new StringWriter();
+            new XmlSerializer(value.GetType()).Serialize(text, value);
+            return text.ToString();
         }
 
         [Fact]
