@@ -205,7 +205,7 @@ namespace SOLRELIO.DTM5700
             {
                 _DPIUIApplication.OnLanguageChanged(languageID);
             }
-            else
+            else if (_Log != null)
             {
                 _Log.Error("DTM5700AActiveXControl::OnLanguageChanged: DPIUIApplication pointer is NULL.");
             }
@@ -295,7 +295,8 @@ namespace SOLRELIO.DTM5700
                 releaseStatus = _ActiveXHelper.PrepareToRelease(containerHost);
             }
 
-            _Log.LeaveBlockMessage("DTM5700ActiveXControl::PrepareToRelease" + releaseStatus.ToString());
+            if (_Log != null)
+                _Log.LeaveBlockMessage("DTM5700ActiveXControl::PrepareToRelease" + releaseStatus.ToString());
             return releaseStatus;
         }
 
