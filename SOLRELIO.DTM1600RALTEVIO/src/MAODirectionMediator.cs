@@ -9,8 +9,8 @@ using SOLRELIO.Data;
 namespace SOLRELIO.DTM1600RALTEVIO
 {
     /// <summary>
-    /// Shows or hides the shared direction group according to the variable assigned to any of the
-    /// three milliamp outputs.
+    /// Shows or hides each milliamp output's direction control (showing it with the shared direction
+    /// group) according to the variable assigned to that output.
     /// </summary>
     internal class MAODirectionMediator : WidgetMediatorBase, IWidgetMediator
     {
@@ -49,16 +49,14 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 _Log.Error("MAODirectionMediator :: HandleDirection : Verification value  is NULL");
                 return;
             }
-            // All three outputs end up toggling one group, so the last output to change decides
-            // visibility for all.
+            // A hide code hides only that output's direction control, so the other outputs keep theirs.
             switch (item.Name)
             {
                 case "PrimaryMAOVariableCode":
                     {
-                        // The looked-up control is passed along but the handler acts on the group
-                        // by name and never uses it.
+                        // The looked-up control is the one shown or hidden.
                         IControl controlValue = _DeviceWidget.GetControl("PrimaryMAODirection");
-                        // An unset value returns without touching the group.
+                        // An unset value returns without touching the control.
                         if (item == null || item.CurrentEnumDataValue == null || item.CurrentEnumDataValue.Value == null)
                             return;
 
@@ -92,7 +90,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
             }
         }
         /// <summary>
-        /// Main Method to show or hide the direction group. Based on the event type do corresponding action
+        /// Main Method to show (with the direction group) or hide the control. Based on the event type do corresponding action
         /// </summary>
         /// <param name="eventType">Event Type</param>
         /// <param name="control">Control</param>
@@ -104,49 +102,53 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 return;
             }
             // Same show/hide codes as the flow-cutoff table; empty cases and unlisted codes leave
-            // the group as it is.
+            // the control as it is.
             switch (eventType)
             {
                 case 0:
                     _DeviceWidget.ShowGroup("MAODirectionGroup");
+                    _DeviceWidget.ShowControl(control);
                     break;
                 case 1:
-                    _DeviceWidget.HideGroup("MAODirectionGroup");
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 2:
                     break;
                 case 3:
-                    _DeviceWidget.HideGroup("MAODirectionGroup");
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 4:
                     break;
                 case 5:
                     _DeviceWidget.ShowGroup("MAODirectionGroup");
+                    _DeviceWidget.ShowControl(control);
                     break;
                 case 15:
-                    _DeviceWidget.HideGroup("MAODirectionGroup");
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 16:
                     _DeviceWidget.ShowGroup("MAODirectionGroup");
+                    _DeviceWidget.ShowControl(control);
                     break;
                 case 17:
                     break;
                 case 18:
                     break;
                 case 19:
-                    _DeviceWidget.HideGroup("MAODirectionGroup");
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 20:
-                    _DeviceWidget.HideGroup("MAODirectionGroup");
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 21:
-                    _DeviceWidget.HideGroup("MAODirectionGroup");
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 22:
-                    _DeviceWidget.HideGroup("MAODirectionGroup");
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 23:
                     _DeviceWidget.ShowGroup("MAODirectionGroup");
+                    _DeviceWidget.ShowControl(control);
                     break;
                 case 24:
                     break;
@@ -154,6 +156,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     break;
                 case 26:
                     _DeviceWidget.ShowGroup("MAODirectionGroup");
+                    _DeviceWidget.ShowControl(control);
                     break;
                 case 27:
                     break;
@@ -161,55 +164,62 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     break;
                 case 29:
                     _DeviceWidget.ShowGroup("MAODirectionGroup");
+                    _DeviceWidget.ShowControl(control);
                     break;
                 case 30:
                     break;
                 case 31:
                     break;
                 case 32:
-                    _DeviceWidget.HideGroup("MAODirectionGroup");
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 47:
-                    _DeviceWidget.HideGroup("MAODirectionGroup");
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 53:
-                    _DeviceWidget.HideGroup("MAODirectionGroup");
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 55:
-                    _DeviceWidget.HideGroup("MAODirectionGroup");
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 56:
-                    _DeviceWidget.HideGroup("MAODirectionGroup");
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 62:
                     _DeviceWidget.ShowGroup("MAODirectionGroup");
+                    _DeviceWidget.ShowControl(control);
                     break;
                 case 73:
                     _DeviceWidget.ShowGroup("MAODirectionGroup");
+                    _DeviceWidget.ShowControl(control);
                     break;
                 case 75:
                     _DeviceWidget.ShowGroup("MAODirectionGroup");
+                    _DeviceWidget.ShowControl(control);
                     break;
                 case 78:
                     _DeviceWidget.ShowGroup("MAODirectionGroup");
+                    _DeviceWidget.ShowControl(control);
                     break;
                 case 81:
                     _DeviceWidget.ShowGroup("MAODirectionGroup");
+                    _DeviceWidget.ShowControl(control);
                     break;
                 case 91:
                     _DeviceWidget.ShowGroup("MAODirectionGroup");
+                    _DeviceWidget.ShowControl(control);
                     break;
                 case 207:
-                    _DeviceWidget.HideGroup("MAODirectionGroup");
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 208:
-                    _DeviceWidget.HideGroup("MAODirectionGroup");
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 219:
-                    _DeviceWidget.HideGroup("MAODirectionGroup");
+                    _DeviceWidget.HideControl(control);
                     break;
                 case 228:
-                    _DeviceWidget.HideGroup("MAODirectionGroup");
+                    _DeviceWidget.HideControl(control);
                     break;
                 default:
                     break;

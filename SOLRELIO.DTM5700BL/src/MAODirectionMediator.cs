@@ -9,8 +9,8 @@ using SOLRELIO.Util;
 namespace SOLRELIO.DTM5700BL
 {
   /// <summary>
-  /// Shows or hides the shared MAODirectionGroup from the variable code of the primary, secondary
-  /// or tertiary output.
+  /// Shows or hides the primary, secondary or tertiary output's direction control (in the shared
+  /// MAODirectionGroup) from that output's variable code.
   /// </summary>
   class MAODirectionMediator:WidgetMediatorBase, IWidgetMediator
   {
@@ -46,8 +46,7 @@ namespace SOLRELIO.DTM5700BL
         #region Private Methods
 
         /// <summary>
-        /// Looks up a per-output direction control, but the shown handling acts on one group for
-        /// all three outputs.
+        /// Looks up the per-output direction control that the code shows or hides.
         /// </summary>
         private void HandleDirection(EnumDataItem item)
         {
@@ -59,8 +58,8 @@ namespace SOLRELIO.DTM5700BL
 
             switch (item.Name)
             {
-                // The last output to report a code decides the visibility of the whole group,
-                // whichever output it is.
+                // A hide code hides only that output's direction control, so the other outputs
+                // keep theirs.
                 case "PrimaryMAOVariableCode":
                     IControl primary = _DeviceWidget.GetControl("PrimaryMAODirection");
                     EnumDataItem primaryControl = item;
@@ -99,7 +98,7 @@ namespace SOLRELIO.DTM5700BL
         /// </summary>
         private void EnableDisableControl(int eventType, IControl control)
         {
-            // control is neither checked nor used, because visibility is set on the group by name.
+            // control is not checked here; the widget skips a null control.
             if (_DeviceWidget == null || _DeviceWidget.Device == null)
             {
                 _Log.Error("MAODirectionMediator :: EnableDisableControl : Verification value  is NULL");
@@ -121,9 +120,9 @@ namespace SOLRELIO.DTM5700BL
                 case 78:  // ABS_VALUE_IV_IP 
                 case 81:  // ABS_VALUE_IV_ET 
                 case 91:  // ABS_VALUE_IV_PRESS 
-                    // Showing the group by name affects every output's direction control in it at
-                    // once.
+                    // The group is shown with the control, as a hidden group would hide it.
                     _DeviceWidget.ShowGroup("MAODirectionGroup");
+                    _DeviceWidget.ShowControl(control);
                     break;
                 
 
@@ -146,9 +145,9 @@ namespace SOLRELIO.DTM5700BL
                 case 208:	      // USER_SPECIFIC 
                 case 219:	      // Base_Volume 
                 case 228:	    // Instantaneous_Corrected_Volume 
-                    _DeviceWidget.HideGroup("MAODirectionGroup");
+                    _DeviceWidget.HideControl(control);
                     break;
-                // These codes leave the group as it is, so its visibility depends on the previous
+                // These codes leave the control as it is, so its visibility depends on the previous
                 // code.
                 case 2:
                 case 4:

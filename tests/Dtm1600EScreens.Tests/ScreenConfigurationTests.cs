@@ -442,9 +442,10 @@ namespace Dtm1600EScreens.Tests
         }
 
         /// <summary>
-        /// Direction of the mA outputs (the main widget's MAODirectionMediatorV2, on its controller, its controls shown): a
-        /// variable without a direction on the primary output (3, density) hides the primary direction only, the secondary
-        /// output's (0, mass flow rate) and the shared direction group stay shown; one with a direction (0) shows it again.
+        /// Direction of the mA outputs (the main widget's MAODirectionMediator and MAODirectionMediatorV2, both registered
+        /// there, on its controller, its controls shown): a variable without a direction on the primary output (3, density)
+        /// hides the primary direction only, the secondary output's (0, mass flow rate) and the shared direction group stay
+        /// shown; one with a direction (0) shows it again.
         /// </summary>
         [Fact]
         public void APrimaryVariableWithoutDirectionLeavesTheSecondaryDirectionShown()
@@ -460,7 +461,8 @@ namespace Dtm1600EScreens.Tests
                     controller.AddControl(each);
                 controller.GetOrCreateBindableDataItem("PrimaryMAOVariableCode");
                 controller.GetOrCreateBindableDataItem("SecondaryVariableCodeHART");
-                Assert.NotNull(controller.RegisterMediator(widget.GetElement("Mediators").GetElement("MAODirectionMediatorV2") as WidgetMediatorDefinition));
+                foreach (string mediator in new[] { "MAODirectionMediator", "MAODirectionMediatorV2" })
+                    Assert.NotNull(controller.RegisterMediator(widget.GetElement("Mediators").GetElement(mediator) as WidgetMediatorDefinition));
 
                 controller.SetUserValue("SecondaryVariableCodeHART", 0);
                 controller.SetUserValue("PrimaryMAOVariableCode", 3);

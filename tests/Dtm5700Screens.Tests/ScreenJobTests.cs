@@ -69,5 +69,35 @@ namespace Dtm5700Screens.Tests
                 Assert.False(damping.Visible);
             }
         }
+
+        /// <summary>
+        /// Direction of the mA outputs (MAODirectionMediator, the controls in its shared group shown): a variable without a
+        /// direction on the primary output (3, loop current) hides the primary direction only, the secondary output's (0)
+        /// and the group stay shown.
+        /// </summary>
+        [Fact]
+        public void APrimaryVariableWithoutDirectionLeavesTheSecondaryDirectionShown()
+        {
+            ClientFDADevice device = ScreenConfigurationTests.ClientDevice(null);
+            WidgetDefinition widget = ScreenConfigurationTests.LoadUIConfiguration(ScreenConfigurationTests.Package()).GetWidgetDefinition("DTM5700Main");
+            ControlDefinition groupDefinition = widget.GetElement("View").Children.Single().Children.OfType<ControlDefinition>().First(c => c.Name == "MAODirectionGroup");
+            Func<string, PlainControl> control = name => new PlainControl { Definition = new[] { groupDefinition }.Concat(groupDefinition.Children.OfType<ControlDefinition>()).First(c => c.Name == name), Visible = true };
+            PlainControl group = control("MAODirectionGroup"), primary = control("PrimaryMAODirection"), secondary = control("SecondaryMAODirection");
+
+            using (WidgetController controller = new WidgetController(device) { Definition = widget })
+            {
+                foreach (PlainControl each in new[] { group, primary, secondary })
+                    controller.AddControl(each);
+                controller.GetOrCreateBindableDataItem("PrimaryMAOVariableCode");
+                controller.GetOrCreateBindableDataItem("SecondaryVariableCodeHART");
+                Assert.NotNull(controller.RegisterMediator(widget.GetElement("Mediators").GetElement("MAODirectionMediator") as WidgetMediatorDefinition));
+
+                controller.SetUserValue("SecondaryVariableCodeHART", 0);
+                controller.SetUserValue("PrimaryMAOVariableCode", 3);
+                Assert.True(group.Visible);
+                Assert.True(secondary.Visible);
+                Assert.False(primary.Visible);
+            }
+        }
     }
 }
