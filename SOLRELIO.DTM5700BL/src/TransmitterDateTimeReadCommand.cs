@@ -72,16 +72,14 @@ namespace SOLRELIO.DTM5700BL
 
       foreach (var val in values)
       {
-        // Built for every value, so a missing or out-of-range day, month or year (still -1) throws
-        // here and ends the read.
-        DateTime date = new DateTime(year, month, day);
-        if (val.Name == "current_date")
-        {
-          val.Value = date;
-        }
-
         try
         {
+          DateTime date = new DateTime(year, month, day);
+          if (val.Name == "current_date")
+          {
+            val.Value = date;
+          }
+
           if (val.Name == "current_time")
           {
             // The counter ticks 32000 times a second, so 1,600,000 gives 50 seconds past midnight,
@@ -92,7 +90,10 @@ namespace SOLRELIO.DTM5700BL
         }
         catch (Exception)
         {
+          // A reply without a valid day, month or year (still -1, or a failed command's zeros)
+          // builds no date, so the read is reported Bad.
           _Log.Error("Invalid Command Defination");
+          rv = StatusCode.Bad;
         }
       }
       return rv;

@@ -283,6 +283,28 @@ namespace Dtm5700.Tests
             }
         }
 
+        /// <summary>
+        /// The clock read the 5700 configures for its date and time (ReadTransmitterDateTime, 1868,
+        /// TransmitterDateTimeReadCommand) of a device whose clock was never set answers day, month and year 0: no date is
+        /// built and the current date is Bad, not an exception, so the damping read with it still comes back.
+        /// </summary>
+        [Fact]
+        public void AClockReadOfAnUnsetClockIsBadAndTheRestOfTheReadComesBack()
+        {
+            using (var frame = new Dtm5700Frame())
+            {
+                frame.Start();
+                Assert.True(frame.Session.Connect());
+                IDevice device = ((GenericDeviceDTM)frame.Session.Dtm).DtmBase.SOLRELIOApp.Device;
+
+                ItemValueResultCollection values;
+                DiagnosticInfoCollection infos;
+                device.Read(new OperationContext(), new ItemCollection { new Item("current_date"), new Item("DampingValue") }, out values, out infos);
+                Assert.False(StatusCode.IsGood(values["current_date"].StatusCode));
+                Assert.Equal(2.5f, values["DampingValue"].Value);
+            }
+        }
+
         private static string ReadModbusData(IDevice device, int dataType, int address)
         {
             ItemResultCollection results;
