@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
-using System.Threading.Tasks;
 using Shared;
 using SOLRELIO.Client;
 using SOLRELIO.Common;
@@ -26,46 +23,6 @@ namespace OrionScreens.Tests
         static WizardCancelTests()
         {
             Shared.WpfStandIns.Install();
-        }
-
-        /// <summary>
-        /// A calibration page's controller, its device and IO: a write does not answer; the device keeps the subscription
-        /// the page adds and answers its reads with the calibration-in-progress flag.
-        /// </summary>
-        private class Calibrating : RealProxy
-        {
-            public bool InProgress = true;
-            public DeviceDataIntervalSubscription Polling;
-            private readonly Calibrating _Root;
-
-            public Calibrating(Type proxied, Calibrating root = null) : base(proxied)
-            {
-                _Root = root ?? this;
-            }
-
-            public override IMessage Invoke(IMessage message)
-            {
-                IMethodCallMessage call = (IMethodCallMessage)message;
-                MethodInfo method = (MethodInfo)call.MethodBase;
-                object result = method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
-                switch (method.Name)
-                {
-                    case "get_Device":
-                    case "get_AsyncIO":
-                        result = new Calibrating(method.ReturnType, _Root).GetTransparentProxy();
-                        break;
-                    case "AddSubscription":
-                        _Root.Polling = (DeviceDataIntervalSubscription)call.Args[0];
-                        break;
-                    case "ReadAsync":
-                        ItemValueResultCollection results = new ItemValueResultCollection();
-                        results.Add(new ItemValueResult("14_CalibrationInProgress") { Value = _Root.InProgress });
-                        ((DeviceReadCallback)call.Args[2])(new ReadResponse(StatusCode.Good, results, new DiagnosticInfoCollection()));
-                        result = Task.FromResult(0);
-                        break;
-                }
-                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
-            }
         }
 
         [Fact]
@@ -94,17 +51,22 @@ namespace OrionScreens.Tests
             Type type = Type.GetType(((MethodPageDefinition)wizard.View.GetElement("StartViscosityCalibrationPage")).Type);
             IMethodPage page = (IMethodPage)Activator.CreateInstance(type, UIConfigurationTests.Log);
             WizardSteps steps = new WizardSteps();
-            Calibrating device = new Calibrating(typeof(IWidgetController));
+            List<DeviceReadCallback> reads = new List<DeviceReadCallback>();
             page.Wizard = steps;
-            page.Controller = (IWidgetController)device.GetTransparentProxy();
+            page.Controller = (IWidgetController)new LateRead(typeof(IWidgetController), reads).GetTransparentProxy();
             page.OnNext(() => steps.Add("go on"));
             // What the good answer of the start write runs (the answer itself shows its text on a WPF control).
             type.GetMethod("MonitorCalibrationInProgress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null);
-            device.Polling.Execute();
+            DeviceDataIntervalSubscription polling = (DeviceDataIntervalSubscription)type.GetField("_CalInProgressSubscription", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+            Func<bool, ReadResponse> inProgress = flag => new ReadResponse(StatusCode.Good,
+                new ItemValueResultCollection { new ItemValueResult("14_CalibrationInProgress") { Value = flag } }, new DiagnosticInfoCollection());
+            polling.Execute();
+            reads.Last()(inProgress(true));
             Assert.Empty(steps);
-            device.InProgress = false;
-            device.Polling.Execute();
-            device.Polling.Execute();
+            polling.Execute();
+            reads.Last()(inProgress(false));
+            polling.Execute();
+            reads.Last()(inProgress(false));
             Assert.Equal(new[] { "go on" }, steps.ToArray());
         }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
+using System.Threading.Tasks;
 using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Configuration;
@@ -30,8 +31,8 @@ namespace Shared
 
     /// <summary>
     /// A page's controller, its device and its IO (IWidgetController, IDevice, IAsyncIO) as a transparent proxy, whose
-    /// reads answer only when the test answers them (the callbacks are kept in the list given); other members give their
-    /// default.
+    /// reads return at once, done, and answer only when the test answers them (the callbacks are kept in the list given);
+    /// other members give their default.
     /// </summary>
     internal class LateRead : RealProxy
     {
@@ -57,6 +58,7 @@ namespace Shared
                     break;
                 case "ReadAsync":
                     _Pending.Add((DeviceReadCallback)call.Args[2]);
+                    result = Task.FromResult(0);
                     break;
             }
             return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
