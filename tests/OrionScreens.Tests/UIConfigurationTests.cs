@@ -51,6 +51,15 @@ namespace OrionScreens.Tests
         }
 
         /// <summary>
+        /// A page of a wizard of the package's UI configuration, built by its type name as MethodWidget builds it.
+        /// </summary>
+        internal static IMethodPage Page(string package, string wizard, string page)
+        {
+            MethodWidgetDefinition definition = (MethodWidgetDefinition)Load(package, "UIConfiguration.xml").GetWidgetDefinition(wizard);
+            return (IMethodPage)Activator.CreateInstance(Type.GetType(((MethodPageDefinition)definition.View.GetElement(page)).Type), Log);
+        }
+
+        /// <summary>
         /// The class each type name of the configuration names, as its type loader finds it (null where it finds none).
         /// </summary>
         private static Func<string, Mono.Cecil.TypeDefinition> ClassesOf(DeviceConfiguration configuration)

@@ -71,9 +71,7 @@ namespace OrionScreens.Tests
         [InlineData("SOLRELIO.OrionELVABEXPackage")]
         public void AFailedLocateReadGoesOnToTheAbortPathOnceItAnswers(string package)
         {
-            MethodWidgetDefinition wizard = (MethodWidgetDefinition)UIConfigurationTests.Load(package, "UIConfiguration.xml").GetWidgetDefinition("LocateDeviceMethod");
-            Type type = Type.GetType(((MethodPageDefinition)wizard.View.GetElement("LocateDevice")).Type);
-            IMethodPage page = (IMethodPage)Activator.CreateInstance(type, UIConfigurationTests.Log);
+            IMethodPage page = UIConfigurationTests.Page(package, "LocateDeviceMethod", "LocateDevice");
             WizardSteps steps = new WizardSteps();
             List<DeviceReadCallback> reads = new List<DeviceReadCallback>();
             page.Wizard = steps;
@@ -87,9 +85,7 @@ namespace OrionScreens.Tests
         [Fact]
         public void AFailedEquationWriteGoesOnToTheAbortPath()
         {
-            MethodWidgetDefinition wizard = (MethodWidgetDefinition)UIConfigurationTests.Load("SOLRELIO.OrionHFVMPackage", "UIConfiguration.xml").GetWidgetDefinition("UDCalculationMethod");
-            Type type = Type.GetType(((MethodPageDefinition)wizard.View.GetElement("GeneralPurposeEquationPage")).Type);
-            IMethodPage page = (IMethodPage)Activator.CreateInstance(type, UIConfigurationTests.Log);
+            IMethodPage page = UIConfigurationTests.Page("SOLRELIO.OrionHFVMPackage", "UDCalculationMethod", "GeneralPurposeEquationPage");
             WizardSteps steps = new WizardSteps();
             page.Wizard = steps;
             page.Controller = (IWidgetController)new FailingWrite(typeof(IWidgetController)).GetTransparentProxy();

@@ -28,9 +28,7 @@ namespace OrionScreens.Tests
         [Fact]
         public void CancelGoesOnOnceAfterThePageSetsItsCancelPath()
         {
-            MethodWidgetDefinition wizard = (MethodWidgetDefinition)UIConfigurationTests.Load("SOLRELIO.OrionGDMPackage", "UIConfiguration.xml").GetWidgetDefinition("VariableMapping");
-            Type type = Type.GetType(((MethodPageDefinition)wizard.View.GetElement("VariableMapping")).Type);
-            IMethodPage page = (IMethodPage)Activator.CreateInstance(type, UIConfigurationTests.Log);
+            IMethodPage page = UIConfigurationTests.Page("SOLRELIO.OrionGDMPackage", "VariableMapping", "VariableMapping");
             WizardSteps steps = new WizardSteps();
             page.Wizard = steps;
             page.OnCancel(() => steps.Add("go on"));
@@ -47,17 +45,15 @@ namespace OrionScreens.Tests
         [InlineData("SOLRELIO.OrionHFVMPackage")]
         public void ViscosityCalibrationGoesOnOnceItIsNoLongerInProgress(string package)
         {
-            MethodWidgetDefinition wizard = (MethodWidgetDefinition)UIConfigurationTests.Load(package, "UIConfiguration.xml").GetWidgetDefinition("ViscosityCalibrationMethod");
-            Type type = Type.GetType(((MethodPageDefinition)wizard.View.GetElement("StartViscosityCalibrationPage")).Type);
-            IMethodPage page = (IMethodPage)Activator.CreateInstance(type, UIConfigurationTests.Log);
+            IMethodPage page = UIConfigurationTests.Page(package, "ViscosityCalibrationMethod", "StartViscosityCalibrationPage");
             WizardSteps steps = new WizardSteps();
             List<DeviceReadCallback> reads = new List<DeviceReadCallback>();
             page.Wizard = steps;
             page.Controller = (IWidgetController)new LateRead(typeof(IWidgetController), reads).GetTransparentProxy();
             page.OnNext(() => steps.Add("go on"));
             // What the good answer of the start write runs (the answer itself shows its text on a WPF control).
-            type.GetMethod("MonitorCalibrationInProgress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null);
-            DeviceDataIntervalSubscription polling = (DeviceDataIntervalSubscription)type.GetField("_CalInProgressSubscription", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+            page.GetType().GetMethod("MonitorCalibrationInProgress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null);
+            DeviceDataIntervalSubscription polling = (DeviceDataIntervalSubscription)page.GetType().GetField("_CalInProgressSubscription", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
             Func<bool, ReadResponse> inProgress = flag => new ReadResponse(StatusCode.Good,
                 new ItemValueResultCollection { new ItemValueResult("14_CalibrationInProgress") { Value = flag } }, new DiagnosticInfoCollection());
             polling.Execute();
