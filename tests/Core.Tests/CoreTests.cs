@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using SOLRELIO.Client;
 using SOLRELIO.Common;
+using SOLRELIO.Connection;
 using SOLRELIO.Core;
 using SOLRELIO.Data;
 using SOLRELIO.Feature;
@@ -98,7 +101,8 @@ namespace Core.Tests
 
         class Container : IDPIContainer
         {
-            public T Resolve<T>() { return default(T); }
+            public object Instance;
+            public T Resolve<T>() { return Instance is T ? (T)Instance : default(T); }
             public void RegisterInstance<T>(T instance) { }
             public void RegisterInstance<T>(string name, T instance) { }
             public void RegisterTypeWithLifetimeManager(Type from, Type to) { }
@@ -202,6 +206,45 @@ namespace Core.Tests
             IDeviceFinder finder;
             new ConnectionService(new Host()).Poll("local", "CONNECTION_TYPE=unregistered", out finder);
             Assert.Null(finder);
+        }
+
+        /// <summary>
+        /// A connection whose poll has ended and found the one device at the address its connection string gives.
+        /// </summary>
+        class Finder : IDeviceFinder
+        {
+            readonly DeviceIdentifierList _Devices = new DeviceIdentifierList();
+            public Finder(string address) { _Devices.Add(new DeviceIdentity { Address = int.Parse(address) }); }
+            public NamedProperties ConnectionProperties { get; set; }
+            public void Initialize(NamedProperties connectionProperties) { }
+            public void Find() { }
+            public bool IsInProgress() { return false; }
+            public void Stop() { }
+            public int GetTimeRemaining() { return 0; }
+            public string GetCurrentPollDevice() { return null; }
+            public DeviceIdentifierList GetDeviceList() { return _Devices; }
+            public DiagnosticInfoCollection GetErrors() { return null; }
+        }
+
+        class Connections : IConnectionService
+        {
+            public StatusCode ConnectDevice(string serverUrl, string deviceConnectionString, out IDataSourceConnector deviceConnection) { deviceConnection = null; return StatusCode.Good; }
+            public StatusCode Poll(string serverUrl, string deviceConnectionString, out IDeviceFinder finder) { finder = new Finder(deviceConnectionString); return StatusCode.Good; }
+            public IDevice SetupDevice(IDataSource dataSource) { return null; }
+        }
+
+        [Fact]
+        public void DeviceFinder_PollOfTwoConnectionsReportsTheDevicesOfBoth()
+        {
+            DeviceFinder finder = new DeviceFinder(new Container { Instance = new Connections() });
+            DeviceIdentifierList found = null;
+            ManualResetEvent completed = new ManualResetEvent(false);
+            finder.DevicePollCompleted += (sender, args) => { found = args.DeviceList; completed.Set(); };
+
+            finder.PollDevices("local", new List<string> { "1", "2" });
+
+            Assert.True(completed.WaitOne(10000));
+            Assert.Equal(new[] { 1, 2 }, found.Select(device => device.Address).ToArray());
         }
     }
 }

@@ -126,6 +126,7 @@ namespace SOLRELIO.Infrastructure
 
                 int progressIncrement = 0;
                 DeviceIdentifierList deviceList=null;
+                DeviceIdentifierList foundDevices = new DeviceIdentifierList();
                 foreach(PollPair pair in DeviceFinderList)
                 {
                     var deviceFinder = pair.DeviceFinder;
@@ -155,9 +156,9 @@ namespace SOLRELIO.Infrastructure
                         {
                             deviceFinder.Stop();
                         }
-                        // deviceList is overwritten by each finder, so only the last finder's
-                        // devices reach the result.
-                        deviceList = deviceFinder.GetDeviceList();                        
+                        // Each finder's devices are added to those of the finders before it.
+                        foundDevices.AddRange(deviceFinder.GetDeviceList());
+                        deviceList = foundDevices;
                     }
                 }
                 progressIncrement = 100;
