@@ -164,6 +164,7 @@ namespace SOLRELIO.Infrastructure
 
                 int progress = 0;
                 DeviceIdentifierList deviceList = null;
+                DeviceIdentifierList foundDevices = new DeviceIdentifierList();
 
                 foreach (var dataFinderPair in DeviceFinderList)
                 {
@@ -203,9 +204,9 @@ namespace SOLRELIO.Infrastructure
                         dataFinder.Stop();
                     }
 
-                    // Only the last finder's list is kept, so with several connections the final
-                    // result holds that finder's devices only.
-                    deviceList = dataFinder.GetDeviceList();
+                    // Each finder's devices are added to those of the finders before it.
+                    foundDevices.AddRange(dataFinder.GetDeviceList());
+                    deviceList = foundDevices;
                 }
 
                 // A final 100 percent report is sent before completion, so listeners see the
