@@ -177,8 +177,9 @@ namespace SOLRELIO.Data
                     }
                 }
             }
-            // Only the synchronously added items are in the list at this point.
-            if (CurrentEnumDataValue != null && !Enumeration.Contains(CurrentEnumDataValue))
+            // Only the synchronously added items are in the list at this point; a selection of
+            // an item still awaiting its special read is kept, as its callback adds it.
+            if (CurrentEnumDataValue != null && !Enumeration.Contains(CurrentEnumDataValue) && !specialNames.Contains(CurrentEnumDataValue.Name))
             {
                 CurrentEnumDataValue = null;
             }
