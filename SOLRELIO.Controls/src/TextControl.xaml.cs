@@ -452,8 +452,8 @@ namespace SOLRELIO.Controls
         #region L A Y O U T 
 
         /// <summary>
-        /// Throws NullReferenceException for ControlStyle.TextUnit or any other style that has no
-        /// case here, because control stays null.
+        /// Throws NullReferenceException for any other style that has no case here, because control
+        /// stays null. TextUnit gets a plain ControlDefinition, which Initialize maps back to TextUnit.
         /// </summary>
         public override ControlDefinition CreateControlDefinition()
         {
@@ -468,6 +468,9 @@ namespace SOLRELIO.Controls
                     break;
                 case ControlStyle.Plain:
                     control = new TextDefinition();
+                    break;
+                case ControlStyle.TextUnit:
+                    control = new ControlDefinition();
                     break;
             }             
 
