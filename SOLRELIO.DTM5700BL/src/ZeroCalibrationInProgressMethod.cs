@@ -64,7 +64,7 @@ namespace SOLRELIO.DTM5700BL
         public override void Enter()
         {
             // Next stays enabled while the calibration runs; the result handler narrows this to
-            // Previous and Cancel once a final state arrives.
+            // Previous and Cancel once a failure arrives.
             Wizard.SetButtonState(MethodPageButtonState.PreviousNextAndCancel);
             // The subscription starts 2000 ms after the page is entered, not at once, so the
             // page's controls exist before they are looked up.
@@ -285,7 +285,7 @@ namespace SOLRELIO.DTM5700BL
                                 _TextControl.SetLabelText(Controller.Device.ResourceProvider.GetString("zero_comp_label"));
                                 _InProgressSubscription.Unsubscribe();
                                 Controller.Device.RemoveSubscription(_InProgressSubscription);
-                                Wizard.SetButtonState(MethodPageButtonState.PreviousAndCancel);
+                                Wizard.SetButtonState(MethodPageButtonState.PreviousNextAndCancel);
                             }
                             else
                             {

@@ -63,7 +63,7 @@ namespace SOLRELIO.DTM5700BL
         /// </summary>
         public override void Enter()
         {
-            // Next stays enabled during calibration; a final result narrows the buttons to
+            // Next stays enabled during calibration; a failure narrows the buttons to
             // Previous and Cancel.
             Wizard.SetButtonState(MethodPageButtonState.PreviousNextAndCancel);
             // The subscription is started 2000 ms after entry, so the controls exist before they
@@ -271,7 +271,7 @@ namespace SOLRELIO.DTM5700BL
                                 // the subscription alive.
                                 _TextControl.SetLabelText(Controller.Device.ResourceProvider.GetString("method_perform_auto_zero_4_label"));
                                 StopInProgressSubscription();
-                                Wizard.SetButtonState(MethodPageButtonState.PreviousAndCancel);
+                                Wizard.SetButtonState(MethodPageButtonState.PreviousNextAndCancel);
                             }
                             else
                             {
