@@ -36,9 +36,16 @@ namespace SOLRELIO.OrionSGMBL
 
             if (Controller.IsDirty)
             {
-                // The callback is invoked regardless of the write status.
+                // A write that is not good goes on to the abort path, as on the next page.
                 Controller.AsyncIO.WriteHotItemsAsync(0, delegate(WriteResponse writeCallback)
                 {
+                    if (writeCallback == null || !StatusCode.IsGood(writeCallback.Status))
+                    {
+                        this.Leave();
+                        Wizard.RemoveAllPages();
+                        Wizard.IsCustomMethodAbort = true;
+                        Wizard.AddMethodPath("Process_Abort_Flow");
+                    }
                     callback();
                 });
             }

@@ -16,8 +16,8 @@ using Xunit;
 namespace OrionScreens.Tests
 {
     /// <summary>
-    /// Next on the HFVM's general-purpose equation page (built by its type name as MethodWidget builds it) whose write of
-    /// the edited values fails: the page sets the abort path and goes on to it (the wizard moves on only through the
+    /// Next on an Orion wizard page (built by its type name as MethodWidget builds it) whose write of the edited values
+    /// fails: the page sets the abort path and goes on to it (the wizard moves on only through the
     /// page's go-on; MethodWidget.btnNext_Click turns Next off until then).
     /// </summary>
     public class WizardAbortTests
@@ -82,10 +82,16 @@ namespace OrionScreens.Tests
             Assert.Equal(new[] { "Process_Abort_Flow", "go on" }, steps.ToArray());
         }
 
-        [Fact]
-        public void AFailedEquationWriteGoesOnToTheAbortPath()
+        /// <summary>
+        /// Next on a page whose write of the edited values fails (the HFVM's general-purpose equation, the ELVABEX gas
+        /// calibration's calibration number) sets the abort path and goes on to it.
+        /// </summary>
+        [Theory]
+        [InlineData("SOLRELIO.OrionHFVMPackage", "UDCalculationMethod", "GeneralPurposeEquationPage")]
+        [InlineData("SOLRELIO.OrionELVABEXPackage", "GasCalibrationMethod", "SelectCalibrationNumberPage")]
+        public void AFailedWriteGoesOnToTheAbortPath(string package, string wizard, string name)
         {
-            IMethodPage page = UIConfigurationTests.Page("SOLRELIO.OrionHFVMPackage", "UDCalculationMethod", "GeneralPurposeEquationPage");
+            IMethodPage page = UIConfigurationTests.Page(package, wizard, name);
             WizardSteps steps = new WizardSteps();
             page.Wizard = steps;
             page.Controller = (IWidgetController)new FailingWrite(typeof(IWidgetController)).GetTransparentProxy();
