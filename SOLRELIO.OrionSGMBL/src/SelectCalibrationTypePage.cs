@@ -3,6 +3,7 @@ using SOLRELIO.UI;
 using SOLRELIO.Util;
 using SOLRELIO.Client;
 using SOLRELIO.Data;
+using SOLRELIO.Common;
 
 namespace SOLRELIO.OrionSGMBL
 {
@@ -34,9 +35,16 @@ namespace SOLRELIO.OrionSGMBL
             //Write Section.
             if (Controller.IsDirty)
             {
-                // The write result is ignored; the wizard advances even if the write failed.
+                // A write that is not good goes on to the abort path, as on the calibration data page.
                 Controller.AsyncIO.WriteHotItemsAsync(0, delegate(WriteResponse writeCallback)
                 {
+                    if (writeCallback == null || !StatusCode.IsGood(writeCallback.Status))
+                    {
+                        this.Leave();
+                        Wizard.RemoveAllPages();
+                        Wizard.IsCustomMethodAbort = true;
+                        Wizard.AddMethodPath("Process_Abort_Flow");
+                    }
                     callback();
                 });
             }

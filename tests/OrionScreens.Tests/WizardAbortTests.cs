@@ -84,17 +84,20 @@ namespace OrionScreens.Tests
 
         /// <summary>
         /// Next on a page whose write of the edited values fails (the HFVM's general-purpose equation, the ELVABEX gas
-        /// calibration's calibration number) sets the abort path and goes on to it.
+        /// calibration's device, calibration type and calibration number) sets the abort path and goes on to it.
         /// </summary>
         [Theory]
         [InlineData("SOLRELIO.OrionHFVMPackage", "UDCalculationMethod", "GeneralPurposeEquationPage")]
         [InlineData("SOLRELIO.OrionELVABEXPackage", "GasCalibrationMethod", "SelectCalibrationNumberPage")]
+        [InlineData("SOLRELIO.OrionELVABEXPackage", "GasCalibrationMethod", "SelectDeviceMeasurementPage")]
+        [InlineData("SOLRELIO.OrionELVABEXPackage", "GasCalibrationMethod", "SelectCalibrationTypePage")]
         public void AFailedWriteGoesOnToTheAbortPath(string package, string wizard, string name)
         {
             IMethodPage page = UIConfigurationTests.Page(package, wizard, name);
             WizardSteps steps = new WizardSteps();
             page.Wizard = steps;
             page.Controller = (IWidgetController)new FailingWrite(typeof(IWidgetController)).GetTransparentProxy();
+            page.WizardContainer = (IWizardContainer)new FailingWrite(typeof(IWizardContainer)).GetTransparentProxy();
             page.OnNext(() => steps.Add("go on"));
             Assert.Equal(new[] { "Process_Abort_Flow", "go on" }, steps.ToArray());
         }
