@@ -86,7 +86,7 @@ namespace SOLRELIO.HART
                         HartParameterTag tag = _ExtentedReplyMap[item.Name];
                         int index = Convert.ToInt32(tag.Value);
                         // An extended item whose Group is not a grouped reply parameter throws
-                        // KeyNotFoundException. The catch below then ends the read with no values.
+                        // KeyNotFoundException. The catch below then ends the read Bad with no values.
                         string indexKey = _RequestParamToIndexMap[tag.Group];
                         if (!paramIndexs.ContainsKey(indexKey))
                         {
@@ -236,8 +236,9 @@ namespace SOLRELIO.HART
             catch (Exception ex)
             {
                 // Exceptions are logged and not rethrown. values keeps whatever was gathered, and
-                // the last command status is returned.
+                // the read is reported BadUnexpectedError.
                 _Log.Exception("Exception while reading data", ex);
+                result = SOLRELIO.Common.StatusCode.BadUnexpectedError;
             }
             return result;
         }

@@ -145,6 +145,18 @@ namespace Hart.Tests
             return dataSource.Write(new OperationContext(), items, out results, out diagnostics);
         }
 
+        private static StatusCode ReadStatus(HartDataSource dataSource, params string[] names)
+        {
+            ItemCollection items = new ItemCollection();
+            foreach (string name in names)
+            {
+                items.Add(new Item(name));
+            }
+            ItemValueResultCollection values;
+            DiagnosticInfoCollection diagnostics;
+            return dataSource.Read(new OperationContext(), items, out values, out diagnostics);
+        }
+
         private static IAsyncResult QueueRead(HartDataSource dataSource, int priority, string sessionID, string name, BlockingCollection<string> answers)
         {
             return dataSource.ReadAsync(new OperationContext { Priority = priority, SessionID = sessionID }, new Item(name),
@@ -437,6 +449,14 @@ namespace Hart.Tests
 
             Assert.True(StatusCode.IsError(status));
             Assert.NotEqual(7.5f, values["DensityOffset"].Value);
+        }
+
+        [Fact]
+        public void SetpointReadIsBadWhenItsIndexHasNoMapping()
+        {
+            HartDataSource dataSource = ConnectRegisterTransmitter();
+
+            Assert.True(StatusCode.IsError(ReadStatus(dataSource, "SetpointLow")));
         }
     }
 }
