@@ -189,10 +189,12 @@ namespace SOLRELIO.HART
                         _Request.Parameters.Add(param);
                     }
                     
-                    // The status is overwritten every pass, so the returned status is that of the
-                    // last command. A failed pass reports nothing, and the loop still continues.
-                    result = ExecuteCommand(context);
+                    // The first failed pass's status is kept as the read's status. A failed pass
+                    // reports nothing, and the loop still continues.
+                    SOLRELIO.Common.StatusCode passResult = ExecuteCommand(context);
                     if (StatusCode.IsGood(result))
+                        result = passResult;
+                    if (StatusCode.IsGood(passResult))
                     {
                         foreach (HartParameter paramT in _Response.Parameters)
                         {
@@ -205,14 +207,14 @@ namespace SOLRELIO.HART
                                 itemValue = new SOLRELIO.Data.ItemValueResult();
                                 itemValue.Name = groupToTagNameMap[paramT.Name];
                                 itemValue.Value = paramT.Value;
-                                itemValue.StatusCode = result;
+                                itemValue.StatusCode = passResult;
                             }
                             else if(includeUnmappedParams)
                             {
                                 itemValue = new SOLRELIO.Data.ItemValueResult();
                                 itemValue.Name = paramT.Name;
                                 itemValue.Value = paramT.Value;
-                                itemValue.StatusCode = result;                            
+                                itemValue.StatusCode = passResult;                            
                             }
 
                             // Only requested names are returned, and the first value found for a
