@@ -88,9 +88,11 @@ namespace SOLRELIO.HART
             catch (Exception ex)
             {
                 _Log.Exception("Exception while reading data", ex);
+                result = SOLRELIO.Common.StatusCode.BadUnexpectedError;
             }
             // Returns the status of the last processed item. Earlier failures show only in each
-            // item's own StatusCode, and an exception leaves values partly filled.
+            // item's own StatusCode, and an exception leaves values partly filled and returns
+            // BadUnexpectedError.
             return result;
         }
         /// <summary>
