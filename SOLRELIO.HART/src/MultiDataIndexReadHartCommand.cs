@@ -46,6 +46,7 @@ namespace SOLRELIO.HART
             SOLRELIO.Util.Guard.CollectionNotNullOrEmpty(itemsToRead, "itemsToRead");
             
             SOLRELIO.Common.StatusCode result = SOLRELIO.Common.StatusCode.Good;
+            SOLRELIO.Common.StatusCode status = SOLRELIO.Common.StatusCode.Good;
             values = new SOLRELIO.Data.ItemValueResultCollection();
             diagnosticInfo = null;
             try
@@ -82,18 +83,19 @@ namespace SOLRELIO.HART
                         if (indexesWritten)
                             values[item.Name].Value = valueResultData.Value;
                         values[item.Name].StatusCode = (SOLRELIO.Common.StatusCode)result.Code;
+                        if (SOLRELIO.Common.StatusCode.IsGood(status))
+                            status = result;
                     }
                 }
             }
             catch (Exception ex)
             {
                 _Log.Exception("Exception while reading data", ex);
-                result = SOLRELIO.Common.StatusCode.BadUnexpectedError;
+                status = SOLRELIO.Common.StatusCode.BadUnexpectedError;
             }
-            // Returns the status of the last processed item. Earlier failures show only in each
-            // item's own StatusCode, and an exception leaves values partly filled and returns
-            // BadUnexpectedError.
-            return result;
+            // Returns the first item status that is not Good, else Good. An exception leaves values
+            // partly filled and returns BadUnexpectedError.
+            return status;
         }
         /// <summary>
         /// This is not being used.

@@ -458,5 +458,15 @@ namespace Hart.Tests
 
             Assert.True(StatusCode.IsError(ReadStatus(dataSource, "SetpointLow")));
         }
+
+        [Fact]
+        public void MatrixReadIsBadWhenAnEarlierPointFails()
+        {
+            HartDataSource dataSource = ConnectRegisterTransmitter();
+            _RegisterDevice.SetResponseCode(13, 16);
+
+            // The first point's item is read by the refused command; the second point's is read.
+            Assert.True(StatusCode.IsError(ReadStatus(dataSource, "MatrixPointTag", "MatrixPointType")));
+        }
     }
 }
