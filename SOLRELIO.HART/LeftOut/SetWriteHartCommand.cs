@@ -221,6 +221,9 @@ namespace SOLRELIO.HART
                     result = commandResult;
             }
 
+            // Every written item gets the same status, the first failure of any group or Good.
+            foreach (ItemResult res in results)
+                res.StatusCode = result;
             return result;
         }
     }

@@ -224,6 +224,9 @@ namespace SOLRELIO.HART
                 if (StatusCode.IsGood(result.Code))
                     result = commandResult;
             }
+            // Every written item gets the same status, the first failure of any group or Good.
+            foreach (ItemResult itemResult in results)
+                itemResult.StatusCode = result;
             return result;
         }
 

@@ -468,5 +468,21 @@ namespace Hart.Tests
             // The first point's item is read by the refused command; the second point's is read.
             Assert.True(StatusCode.IsError(ReadStatus(dataSource, "MatrixPointTag", "MatrixPointType")));
         }
+
+        [Fact]
+        public void EveryItemOfARefusedSetWriteIsBad()
+        {
+            HartDataSource dataSource = ConnectRegisterTransmitter();
+            _RegisterDevice.SetResponseCode(141, 7);
+            HartConfiguration configuration = (HartConfiguration)typeof(HartDataSource)
+                .GetField("_Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dataSource);
+            ItemValueCollection items = new ItemValueCollection();
+            items.Add(new ItemValue("SetpointHigh") { Value = 4.5f });
+            ItemResultCollection results;
+            DiagnosticInfoCollection diagnostics;
+
+            Assert.True(StatusCode.IsError(configuration.GetCommandByName("WriteSetpoints").Write(new OperationContext(), items, out results, out diagnostics)));
+            Assert.True(StatusCode.IsError(results["SetpointHigh"].StatusCode));
+        }
     }
 }
