@@ -282,8 +282,7 @@ namespace SOLRELIO.HART
                 _Response.Parameters.Add(p);
             }
 
-            // If ExecuteCommand throws, the exception is logged and the status set before the call
-            // is returned.
+            // If ExecuteCommand throws, the exception is logged and Bad is returned.
             try
             {
                 status = ExecuteCommand(context);
@@ -291,6 +290,7 @@ namespace SOLRELIO.HART
             catch (Exception err)
             {
                 _Log.Exception("Exception Captured", err);
+                status = StatusCode.Bad;
             }
             return status;
         }

@@ -1,5 +1,11 @@
+using System.IO;
 using System.Linq;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using SOLRELIO.Common;
+using SOLRELIO.Data;
 using SOLRELIO.HART;
+using SOLRELIO.Network;
 using Xunit;
 
 namespace Hart.Tests
@@ -47,6 +53,33 @@ namespace Hart.Tests
             read.Unpack(bytes);
 
             Assert.True(read.CheckSumError);
+        }
+
+        /// <summary>
+        /// A channel whose line fails: every call throws.
+        /// </summary>
+        private sealed class FailingLine : RealProxy
+        {
+            public FailingLine() : base(typeof(IChannel)) { }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                return new ReturnMessage(new IOException("HART line lost"), (IMethodCallMessage)msg);
+            }
+        }
+
+        [Fact]
+        public void RegisterSelectionWriteIsBadWhenTheLineFails()
+        {
+            HartTestHost host = new HartTestHost();
+            HartConfiguration configuration = new HartConfiguration(Path.Combine(HartTestHost.BinFolder, "HartTestModbusCommands.xml"), host.TypeLoader, host.Log);
+            configuration.Initialize();
+            ReadModbusOverHartCommand command = new ReadModbusOverHartCommand(new HartDataSource(host.Log), configuration.CommandTagCollection["ReadModbusDataValue"],
+                                                                              configuration, (IChannel)new FailingLine().GetTransparentProxy(), host.Log);
+            ItemResult result;
+            DiagnosticInfo diagnosticInfo;
+
+            Assert.True(StatusCode.IsError(command.Write(new OperationContext(), new ItemValue("ModbusStartingAddress") { Value = 441 }, out result, out diagnosticInfo)));
         }
     }
 }
