@@ -179,12 +179,12 @@ namespace SOLRELIO.DTM1600RALTEVIO
             if (ipAddressDisplay.Checked == true)
             {
                 _controller.DisableItems(new string[] { ItemName.Ipaddress11, ItemName.NetMask, ItemName.Default_gateway });
-                obtainIPDHCP.Enabled = true;
+                obtainIPDHCP.Enabled = false;
             }
             else
             {
                 _controller.EnableItems(new string[] { ItemName.Ipaddress11, ItemName.NetMask, ItemName.Default_gateway });
-                obtainIPDHCP.Enabled = false;
+                obtainIPDHCP.Enabled = true;
             }
 
         }

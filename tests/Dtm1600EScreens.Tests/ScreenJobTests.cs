@@ -370,5 +370,30 @@ namespace Dtm1600EScreens.Tests
             unfix(mA3, "UnFixmA3Operation", "TertiaryMAO3FixedMode");
             unfix(configuration.GetWidgetDefinition("FixFrequencyOutput1WidgetSet"), "UnFixFO1Operation", "FixFrequencyOutput");
         }
+
+        /// <summary>
+        /// Ethernet port page: with the address display checked the manual address fields and the DHCP switch are locked,
+        /// as the port and EtherNet settings mediators lock them; unchecked, all of them are open again.
+        /// </summary>
+        [Fact]
+        public void TheAddressDisplayLocksTheDhcpSwitchWithTheManualAddress()
+        {
+            using (WidgetController controller = new WidgetController(_Device.ClientDevice))
+            {
+                foreach (string name in new[] { "EnableAutoNegotiate", "EnableAutoNegotiate1", "IPaddressDisplay", "ObtainIPDHCP", "Ipaddress11" })
+                    controller.GetOrCreateBindableDataItem(name).Value = (ushort)0;
+                EthernetPort page = new EthernetPort(NLog.LogManager.GetLogger("EthernetPort")) { Controller = controller };
+
+                controller.GetItem("IPaddressDisplay").Checked = true;
+                page.EnableDisableValue();
+                Assert.False(controller.GetItem("ObtainIPDHCP").Enabled);
+                Assert.False(controller.GetItem("Ipaddress11").Enabled);
+
+                controller.GetItem("IPaddressDisplay").Checked = false;
+                page.EnableDisableValue();
+                Assert.True(controller.GetItem("ObtainIPDHCP").Enabled);
+                Assert.True(controller.GetItem("Ipaddress11").Enabled);
+            }
+        }
     }
 }
