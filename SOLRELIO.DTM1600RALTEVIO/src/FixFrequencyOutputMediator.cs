@@ -63,7 +63,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
             _loopHelper.FixUnFixFO(0d, (bool callback) => 
             {
                 return; 
-            });
+            }, false);
         }
     }
 }

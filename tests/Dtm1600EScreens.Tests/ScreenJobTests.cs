@@ -372,6 +372,25 @@ namespace Dtm1600EScreens.Tests
         }
 
         /// <summary>
+        /// Closing the frequency output 1 fix screen (its controller's BeforeCloseWidget, as the widget control calls it)
+        /// releases the fixed output, as its unfix button does: its fixed mode is written false.
+        /// </summary>
+        [Fact]
+        public void ClosingTheFixFrequencyOutputScreenReleasesTheOutput()
+        {
+            DeviceConfiguration configuration = new DeviceConfiguration(_Device.TypeLoader, ScreenDevice.Log);
+            Assert.True(configuration.Load(_Device.Package.GetFileAbsoultePath("DTM1600EUI.xml")));
+            _Device.SetRegisters("FixFrequencyOutput", 1);
+            using (WidgetController controller = new WidgetController(_Device.ClientDevice) { Definition = configuration.GetWidgetDefinition("FixFrequencyOutput1WidgetSet") })
+            {
+                controller.Initialize();
+                controller.BeforeCloseWidget();
+
+                Assert.True(Eventually(() => _Device.Registers("FixFrequencyOutput", 1)[0] == 0), "closing left FixFrequencyOutput set");
+            }
+        }
+
+        /// <summary>
         /// Ethernet port page: with the address display checked the manual address fields and the DHCP switch are locked,
         /// as the port and EtherNet settings mediators lock them; unchecked, all of them are open again.
         /// </summary>
