@@ -406,7 +406,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 case Unit_Code.DU_DEGRESS_API:
 
                     if (sfpValue != (-131.50))
-                        dValue = 2.2643699645996094 / (sfpValue + 131.50);
+                        dValue = 8824.8291015625 / (sfpValue + 131.50);
                     break;
 
                 default:

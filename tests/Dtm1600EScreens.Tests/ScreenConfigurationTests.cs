@@ -418,6 +418,18 @@ namespace Dtm1600EScreens.Tests
         }
 
         /// <summary>
+        /// API gravity density of the APM gas screens: 10 degAPI is water (SG 1 = 141.5 / (API + 131.5)), about 62.37
+        /// lb/ft3.
+        /// </summary>
+        [Fact]
+        public void ApiGravityDensitiesConvertToAndFromLbPerCuFt()
+        {
+            double lbPerCuFt;
+            Assert.True(MmiUtility.ConvertDensity2LbPerCuFt(10, (int)Unit_Code.DU_DEGRESS_API, out lbPerCuFt));
+            Assert.Equal(62.37, lbPerCuFt, 2);
+        }
+
+        /// <summary>
         /// Added damping of the mA outputs (the main widget's DampingMediator, on its controller): a variable that offers
         /// damping (0, mass flow rate) shows the output's damping control, one that does not (2, mass total) hides it.
         /// </summary>
