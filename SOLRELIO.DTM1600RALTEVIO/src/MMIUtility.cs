@@ -472,7 +472,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 case Unit_Code.DU_DEGRESS_API:
 
                     if (sfpValue != 0)
-                        density = 2.2643699645996094 / sfpValue - 131.50;
+                        density = 8824.8291015625 / sfpValue - 131.50;
                     break;
 
                 default:

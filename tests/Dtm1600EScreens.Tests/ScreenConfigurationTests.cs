@@ -419,7 +419,7 @@ namespace Dtm1600EScreens.Tests
 
         /// <summary>
         /// API gravity density of the APM gas screens: 10 degAPI is water (SG 1 = 141.5 / (API + 131.5)), about 62.37
-        /// lb/ft3.
+        /// lb/ft3, and that density is 10 degAPI back.
         /// </summary>
         [Fact]
         public void ApiGravityDensitiesConvertToAndFromLbPerCuFt()
@@ -427,6 +427,7 @@ namespace Dtm1600EScreens.Tests
             double lbPerCuFt;
             Assert.True(MmiUtility.ConvertDensity2LbPerCuFt(10, (int)Unit_Code.DU_DEGRESS_API, out lbPerCuFt));
             Assert.Equal(62.37, lbPerCuFt, 2);
+            Assert.Equal(10, MmiUtility.ConvertLbPerCuFt2Density(lbPerCuFt, (int)Unit_Code.DU_DEGRESS_API), 3);
         }
 
         /// <summary>
