@@ -62,11 +62,11 @@ namespace SOLRELIO.DTM1600RALTEVIO
 
             if (_DeviceWidget.Name == "mAOutput3LoopTestWidget")
             {
-                // On close, the helper is called with 0, and its result is ignored.
+                // On close, the output is released (0 and fixed mode false), and the result is ignored.
                 _loopHelper.FixAnalogOutput(0d, (bool callback) => 
                 {
                     return; 
-                });
+                }, false);
             }
         }
     }

@@ -372,22 +372,28 @@ namespace Dtm1600EScreens.Tests
         }
 
         /// <summary>
-        /// Closing the frequency output 1 fix screen (its controller's BeforeCloseWidget, as the widget control calls it)
-        /// releases the fixed output, as its unfix button does: its fixed mode is written false.
+        /// Closing the mA output 3 and frequency output 1 fix screens (their controller's BeforeCloseWidget, as the widget
+        /// control calls it) releases the fixed output, as their unfix buttons do: its fixed mode is written false.
         /// </summary>
         [Fact]
-        public void ClosingTheFixFrequencyOutputScreenReleasesTheOutput()
+        public void ClosingTheFixScreensReleasesTheOutput()
         {
             DeviceConfiguration configuration = new DeviceConfiguration(_Device.TypeLoader, ScreenDevice.Log);
             Assert.True(configuration.Load(_Device.Package.GetFileAbsoultePath("DTM1600EUI.xml")));
-            _Device.SetRegisters("FixFrequencyOutput", 1);
-            using (WidgetController controller = new WidgetController(_Device.ClientDevice) { Definition = configuration.GetWidgetDefinition("FixFrequencyOutput1WidgetSet") })
+            WidgetDefinition mA3 = configuration.GetWidgetDefinition("mAOutput3LoopTestWidgetSet").GetElement("View").Children.Single().GetElement("mAOutput3LoopTestWidget") as WidgetDefinition;
+            Action<WidgetDefinition, string> close = (widget, mode) =>
             {
-                controller.Initialize();
-                controller.BeforeCloseWidget();
+                _Device.SetRegisters(mode, 1);
+                using (WidgetController controller = new WidgetController(_Device.ClientDevice) { Definition = widget })
+                {
+                    controller.Initialize();
+                    controller.BeforeCloseWidget();
 
-                Assert.True(Eventually(() => _Device.Registers("FixFrequencyOutput", 1)[0] == 0), "closing left FixFrequencyOutput set");
-            }
+                    Assert.True(Eventually(() => _Device.Registers(mode, 1)[0] == 0), "closing left " + mode + " set");
+                }
+            };
+            close(mA3, "TertiaryMAO3FixedMode");
+            close(configuration.GetWidgetDefinition("FixFrequencyOutput1WidgetSet"), "FixFrequencyOutput");
         }
 
         /// <summary>
