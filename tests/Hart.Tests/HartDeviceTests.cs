@@ -127,11 +127,8 @@ namespace Hart.Tests
 
         private static object Read(HartDataSource dataSource, string name)
         {
-            ItemCollection items = new ItemCollection();
-            items.Add(new Item(name));
             ItemValueResultCollection values;
-            DiagnosticInfoCollection diagnostics;
-            StatusCode status = dataSource.Read(new OperationContext(), items, out values, out diagnostics);
+            StatusCode status = ReadStatus(dataSource, out values, name);
             Assert.True(StatusCode.IsGood(status), "read " + name + ": " + status);
             return values[name].Value;
         }
@@ -145,14 +142,13 @@ namespace Hart.Tests
             return dataSource.Write(new OperationContext(), items, out results, out diagnostics);
         }
 
-        private static StatusCode ReadStatus(HartDataSource dataSource, params string[] names)
+        private static StatusCode ReadStatus(HartDataSource dataSource, out ItemValueResultCollection values, params string[] names)
         {
             ItemCollection items = new ItemCollection();
             foreach (string name in names)
             {
                 items.Add(new Item(name));
             }
-            ItemValueResultCollection values;
             DiagnosticInfoCollection diagnostics;
             return dataSource.Read(new OperationContext(), items, out values, out diagnostics);
         }
@@ -441,11 +437,8 @@ namespace Hart.Tests
             _Device.SetVariable("ModbusDataValue", 7.5f, new Dictionary<string, object> { { "ModbusOverHartStartingAddress", 3000 } });
             _Device.SetResponseCode(160, 7);
 
-            ItemCollection items = new ItemCollection();
-            items.Add(new Item("DensityOffset"));
             ItemValueResultCollection values;
-            DiagnosticInfoCollection diagnostics;
-            StatusCode status = dataSource.Read(new OperationContext(), items, out values, out diagnostics);
+            StatusCode status = ReadStatus(dataSource, out values, "DensityOffset");
 
             Assert.True(StatusCode.IsError(status));
             Assert.NotEqual(7.5f, values["DensityOffset"].Value);
@@ -455,8 +448,9 @@ namespace Hart.Tests
         public void SetpointReadIsBadWhenItsIndexHasNoMapping()
         {
             HartDataSource dataSource = ConnectRegisterTransmitter();
+            ItemValueResultCollection values;
 
-            Assert.True(StatusCode.IsError(ReadStatus(dataSource, "SetpointLow")));
+            Assert.True(StatusCode.IsError(ReadStatus(dataSource, out values, "SetpointLow")));
         }
 
         [Fact]
@@ -464,9 +458,10 @@ namespace Hart.Tests
         {
             HartDataSource dataSource = ConnectRegisterTransmitter();
             _RegisterDevice.SetResponseCode(13, 16);
+            ItemValueResultCollection values;
 
             // The first point's item is read by the refused command; the second point's is read.
-            Assert.True(StatusCode.IsError(ReadStatus(dataSource, "MatrixPointTag", "MatrixPointType")));
+            Assert.True(StatusCode.IsError(ReadStatus(dataSource, out values, "MatrixPointTag", "MatrixPointType")));
         }
 
         [Fact]
