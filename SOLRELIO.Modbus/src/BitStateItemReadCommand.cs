@@ -83,9 +83,18 @@ namespace SOLRELIO.Modbus
                                 }
                             }
                         }
-                        // If no state matches, itemValResult holds the last expression's result
-                        // with its raw value, and its status stays Bad in info.
                         itemValResult.Name = item.Name;
+                        // If no state matches (info is still Bad), the configured default state is
+                        // the value; with none configured the item has no value and is Bad.
+                        if (!StatusCode.IsGood(info.StatusCode))
+                        {
+                            itemValResult.Value = null;
+                            if (String.IsNullOrEmpty(bitStateCommandDefinition.DefaultState))
+                                itemValResult.StatusCode = StatusCode.Bad.Code;
+                            else if (StatusCode.IsGood(itemValResult.StatusCode))
+                                itemValResult.Value = bitStateCommandDefinition.DefaultState;
+                            info.StatusCode = itemValResult.StatusCode;
+                        }
                     }
                     else
                     {

@@ -120,6 +120,18 @@ namespace SOLRELIO.Modbus
                         // NullReferenceException is caught by the general handler and the item
                         // gets a Bad result.
                         result.Name = item.Name;
+
+                        // If no state matches (diagnosticInfo is still Bad), the configured default
+                        // state is the value; with none configured the item has no value and is Bad.
+                        if (!StatusCode.IsGood(diagnosticInfo.StatusCode))
+                        {
+                            result.Value = null;
+                            if (String.IsNullOrEmpty(variableReadStateCommandDefinition.DefaultState))
+                                result.StatusCode = StatusCode.Bad;
+                            else if (StatusCode.IsGood(result.StatusCode))
+                                result.Value = variableReadStateCommandDefinition.DefaultState;
+                            diagnosticInfo.StatusCode = result.StatusCode;
+                        }
                     }
                     else
                     {

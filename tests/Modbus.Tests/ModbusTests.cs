@@ -311,8 +311,8 @@ namespace Modbus.Tests
 
         /// <summary>
         /// A data source on its own device configuration: the register LevelRaw (holding 100) read
-        /// as a percentage of 200 to 1000, as bit 0 and as a state, and Far (holding 20000) past the
-        /// slave's table.
+        /// as a percentage of 200 to 1000, as bit 0 and as states (some with a default state), and
+        /// Far (holding 20000) past the slave's table.
         /// </summary>
         private void ConnectScaledDevice()
         {
@@ -324,6 +324,7 @@ namespace Modbus.Tests
     <add name=""bits"" type=""SOLRELIO.Common.BitItemDefinition, SOLRELIO.Modbus"" />
     <add name=""logical"" type=""SOLRELIO.Modbus.LogicalExpressionCommandDefinition, SOLRELIO.Modbus"" />
     <add name=""states"" type=""SOLRELIO.Modbus.VariableReadStateCommandDefinition, SOLRELIO.Modbus"" />
+    <add name=""bitStates"" type=""SOLRELIO.Modbus.BitStateCommandDefinition, SOLRELIO.Modbus"" />
     <add name=""state"" type=""SOLRELIO.Common.StateItemDefinition, SOLRELIO.Modbus"" />
     <add name=""bit"" type=""SOLRELIO.Modbus.BitEqualExpressionDefinition, SOLRELIO.Modbus"" />
     <add name=""greater"" type=""SOLRELIO.Modbus.GreaterThanExprDefinition, SOLRELIO.Modbus"" />
@@ -356,12 +357,23 @@ namespace Modbus.Tests
         </add>
       </add>
     </add>
+    <add name=""LevelParity"" typeof=""bitStates"" defaultState=""even"">
+      <add name=""Odd"" typeof=""state"" value=""odd"">
+        <add name=""Bit0"" typeof=""bit"" register=""LevelRaw"" index=""0"" />
+      </add>
+    </add>
+    <add name=""LevelOddOrEven"" typeof=""states"" defaultState=""even"">
+      <add name=""Odd"" typeof=""state"" value=""odd"">
+        <add name=""Bit0"" typeof=""bit"" register=""LevelRaw"" index=""0"" />
+      </add>
+    </add>
   </variableSection>
   <readCommandSection>
     <add name=""ReadCommand"" typeof=""handler"" type=""SOLRELIO.Modbus.ReadCommand, SOLRELIO.Modbus"" />
     <add name=""PercentRangeReadCommand"" typeof=""handler"" type=""SOLRELIO.Modbus.PercentRangeReadCommand, SOLRELIO.Modbus"" />
     <add name=""LogicalExpressionReadCommand"" typeof=""handler"" type=""SOLRELIO.Modbus.LogicalExpressionReadCommand, SOLRELIO.Modbus"" />
     <add name=""VariableReadStateCommand"" typeof=""handler"" type=""SOLRELIO.Modbus.VariableReadStateCommand, SOLRELIO.Modbus"" />
+    <add name=""BitStateItemReadCommand"" typeof=""handler"" type=""SOLRELIO.Modbus.BitStateItemReadCommand, SOLRELIO.Modbus"" />
   </readCommandSection>
   <writeCommandSection>
     <add name=""WriteCommand"" typeof=""handler"" type=""SOLRELIO.Modbus.WriteCommand, SOLRELIO.Modbus"" />
@@ -415,6 +427,26 @@ namespace Modbus.Tests
             Assert.Equal(true, values["LevelOdd"].Value);
             Assert.Equal("odd", values["LevelState"].Value);
             Assert.True(StatusCode.IsGood(Read(new OperationContext(), out values, out diagnosticInfos, "LevelOdd")));
+        }
+
+        [Fact]
+        public void AStateItemWithNoTrueStateReadsItsDefaultStateOrBad()
+        {
+            // Bit 0 clear: no state's expression is true.
+            _Slave.SetHoldingRegisters(100, 600);
+            ConnectScaledDevice();
+            ItemValueResultCollection values;
+            DiagnosticInfoCollection diagnosticInfos;
+
+            Read(new OperationContext(), out values, out diagnosticInfos, "LevelParity", "LevelOddOrEven", "LevelState");
+
+            Assert.Equal("even", values["LevelParity"].Value);
+            Assert.True(StatusCode.IsGood(values["LevelParity"].StatusCode));
+            Assert.Equal("even", values["LevelOddOrEven"].Value);
+            Assert.True(StatusCode.IsGood(values["LevelOddOrEven"].StatusCode));
+            // LevelState configures no default state.
+            Assert.Null(values["LevelState"].Value);
+            Assert.False(StatusCode.IsGood(values["LevelState"].StatusCode));
         }
 
         [Fact]
