@@ -9,7 +9,7 @@ using SOLRELIO.Util;
 namespace SOLRELIO.DTM5700BL
 {
     /// <summary>
-    /// Custom HART7 implementation for the event notify write command. Sets or clears the notification bit of the event status.
+    /// Custom HART7 implementation for the event notify write command. Sets the notification bit (bit 0) of the event status, or clears the low four bits that HART7EventNotifyReadCommand reports as notification on.
     /// </summary>
     public class HART7EventNotifyWriteCommand : HartCommand
     {
@@ -28,8 +28,8 @@ namespace SOLRELIO.DTM5700BL
 
             readItem.Add(new Item("EventStatus"));
 
-            // Read the current event status first, so the write below changes only bit 0 and keeps
-            // the other bits as the device reports them.
+            // Read the current event status first, so the write below changes only the low four bits and
+            // keeps the other bits as the device reports them.
             status = base._HartDataSource.Read(context, readItem, out readResult, out diagnosticInfo);
             if (!StatusCode.IsGood(status))
             {
@@ -37,16 +37,17 @@ namespace SOLRELIO.DTM5700BL
             }
 
             int bit0Mask = 0x01;
+            int notifyMask = 0x0F;
 
             ItemValueCollection writeItem = new ItemValueCollection();
 
             ItemValue addItem = new ItemValue();
             addItem.Name = "EventStatus";
-            // Only the first item's value is used: zero clears bit 0, any other value sets it. For
-            // example, status 0x06 with value 1 gives 0x07, and 0x07 with value 0 gives 0x06.
+            // Only the first item's value is used: zero clears bits 0 to 3, any other value sets bit 0.
+            // For example, status 0x26 with value 1 gives 0x27, and 0x27 with value 0 gives 0x20.
             if (Convert.ToInt16(itemsToWrite[0].Value) == 0)
             {
-                addItem.Value = Convert.ToInt32(readResult[0].Value) & ~bit0Mask;
+                addItem.Value = Convert.ToInt32(readResult[0].Value) & ~notifyMask;
             }
             else
             {

@@ -4,6 +4,8 @@ using Shared;
 using SOLRELIO.Client;
 using SOLRELIO.Common;
 using SOLRELIO.Configuration;
+using SOLRELIO.Data;
+using SOLRELIO.HART;
 using SOLRELIO.UI;
 using SOLRELIO.Util;
 using Xunit;
@@ -97,6 +99,58 @@ namespace Dtm5700Screens.Tests
                 Assert.True(group.Visible);
                 Assert.True(secondary.Visible);
                 Assert.False(primary.Visible);
+            }
+        }
+
+        /// <summary>
+        /// Event notification (HART7EventNotifyControl, read as on while any of the low four bits of EventStatus is set):
+        /// switching it off with bits 1 and 2 also set reads back off, and the high bits stay as they were.
+        /// </summary>
+        [Fact]
+        public void EventNotificationSwitchedOffReadsBackOff()
+        {
+            EventStatusSource source = new EventStatusSource { EventStatus = 0x27 };
+            HartConfiguration configuration = new HartConfiguration(null, null, ScreenConfigurationTests.Logger);
+            HartSerialChannel channel = new HartSerialChannel(ScreenConfigurationTests.Logger);
+            HartCommandDefinition definition = new HartCommandDefinition { FrameType = "Long", Number = "0" };
+            ItemResult result;
+            DiagnosticInfo info;
+            ItemValueResultCollection values;
+            DiagnosticInfoCollection infos;
+
+            new SOLRELIO.DTM5700BL.HART7EventNotifyWriteCommand(source, definition, configuration, channel, ScreenConfigurationTests.Logger)
+                .Write(new OperationContext(), new ItemValue("HART7EventNotifyControl", 0), out result, out info);
+            new SOLRELIO.DTM5700BL.HART7EventNotifyReadCommand(source, definition, configuration, channel, ScreenConfigurationTests.Logger)
+                .Read(new OperationContext(), new ItemCollection { new Item("HART7EventNotifyControl") }, out values, out infos);
+
+            Assert.Equal(0, Convert.ToInt32(values["HART7EventNotifyControl"].Value));
+            Assert.Equal(0x20, source.EventStatus);
+        }
+
+        /// <summary>
+        /// A HART data source holding only the EventStatus byte.
+        /// </summary>
+        private sealed class EventStatusSource : HartDataSource
+        {
+            public int EventStatus;
+
+            public EventStatusSource() : base(ScreenConfigurationTests.Logger)
+            {
+            }
+
+            public override StatusCode Read(OperationContext context, ItemCollection itemsToRead, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfo)
+            {
+                values = new ItemValueResultCollection { new ItemValueResult { Name = "EventStatus", Value = (byte)EventStatus } };
+                diagnosticInfo = null;
+                return StatusCode.Good;
+            }
+
+            public override StatusCode Write(OperationContext context, ItemValueCollection itemsToWrite, out ItemResultCollection results, out DiagnosticInfoCollection diagnosticInfo)
+            {
+                EventStatus = Convert.ToInt32(itemsToWrite[0].Value);
+                results = new ItemResultCollection();
+                diagnosticInfo = null;
+                return StatusCode.Good;
             }
         }
     }
