@@ -414,11 +414,18 @@ namespace SOLRELIO.DTM5700BL
         }
 
         /// <summary>
-        /// Re-registers the limit and unit items with a publishing interval of 10 and priority 0,
-        /// only after a previous Unloaded. The subscription object from before is reused.
+        /// Attaches again the property change handler that Unloaded removes, on every load (detached
+        /// first, so a second Loaded does not attach it twice). Re-registers the limit and unit items
+        /// with a publishing interval of 10 and priority 0, only after a previous Unloaded. The
+        /// subscription object from before is reused.
         /// </summary>
         private void GuageControl_Loaded(object sender, RoutedEventArgs e)
         {
+            if (this.DataItem != null)
+            {
+                (this.DataItem as DataItem).PropertyChanged -= dataItem_PropertyChanged;
+                (this.DataItem as DataItem).PropertyChanged += dataItem_PropertyChanged;
+            }
             if (_isControlUnloaded)
             {
                 SetOptimalRanges();
