@@ -643,7 +643,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     break;
                 case Unit_Code.PU_IN_H20_60_DEG_F:
 
-                    changeValue = (sfpValue * 0.06894999742507935);
+                    changeValue = (sfpValue * 0.03609199821949005);
                     break;
                 case Unit_Code.PU_MPA:
 
@@ -734,7 +734,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     break;
                 case Unit_Code.PU_IN_H20_60_DEG_F:
 
-                    dValue = (sfpValue * 14.503780364990234);
+                    dValue = (sfpValue * 27.70697021484375);
                     break;
                 case Unit_Code.PU_MPA:
 

@@ -431,6 +431,29 @@ namespace Dtm1600EScreens.Tests
         }
 
         /// <summary>
+        /// One of the given unit converted by the MMI utility, against its true value from the unit definitions
+        /// (1 inH2O at 60 F = 0.036092 psi, 1 US gal = 3.785411784 L, 1 day = 86400 s): the expected value is what
+        /// 1 of the source unit comes out as.
+        /// </summary>
+        [Theory]
+        [InlineData("Pressure2Psi", Unit_Code.PU_IN_H20_60_DEG_F, 0.036092)]
+        [InlineData("Psi2Pressure", Unit_Code.PU_IN_H20_60_DEG_F, 1 / 0.036092)]
+        public void UnitConversionsGiveTheTrueValue(string conversion, Unit_Code unit, double expected)
+        {
+            double value = 1;
+            switch (conversion)
+            {
+                case "Pressure2Psi":
+                    value = MmiUtility.ConvertPressure2Psi(value, (int)unit);
+                    break;
+                case "Psi2Pressure":
+                    Assert.True(MmiUtility.ConvertPsi2Pressure(ref value, (int)unit));
+                    break;
+            }
+            Assert.Equal(1, value / expected, 4);
+        }
+
+        /// <summary>
         /// Added damping of the mA outputs (the main widget's DampingMediator, on its controller): a variable that offers
         /// damping (0, mass flow rate) shows the output's damping control, one that does not (2, mass total) hides it.
         /// </summary>
