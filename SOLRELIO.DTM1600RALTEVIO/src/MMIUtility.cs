@@ -988,7 +988,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                 //Million Liters per day
                 case Unit_Code.VU_MilL_PER_Day:
 
-                    changeValue = sfpValue * 0.000000011574099900713009;
+                    changeValue = sfpValue * 11.574073791503906;
                     break;
 
                 default:

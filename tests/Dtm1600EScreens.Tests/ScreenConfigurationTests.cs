@@ -438,6 +438,7 @@ namespace Dtm1600EScreens.Tests
         [Theory]
         [InlineData("Pressure2Psi", Unit_Code.PU_IN_H20_60_DEG_F, 0.036092)]
         [InlineData("Psi2Pressure", Unit_Code.PU_IN_H20_60_DEG_F, 1 / 0.036092)]
+        [InlineData("Volume2LiterPerSec", Unit_Code.VU_MilL_PER_Day, 1e6 / 86400)]
         public void UnitConversionsGiveTheTrueValue(string conversion, Unit_Code unit, double expected)
         {
             double value = 1;
@@ -448,6 +449,9 @@ namespace Dtm1600EScreens.Tests
                     break;
                 case "Psi2Pressure":
                     Assert.True(MmiUtility.ConvertPsi2Pressure(ref value, (int)unit));
+                    break;
+                case "Volume2LiterPerSec":
+                    value = MmiUtility.ConvertVolume2LiterPerSec(value, (int)unit);
                     break;
             }
             Assert.Equal(1, value / expected, 4);
