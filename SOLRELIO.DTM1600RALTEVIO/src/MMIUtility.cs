@@ -1335,7 +1335,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     break;
                 case Unit_Code.MU_GM_PER_HR:
 
-                    changeValue = sfpValue * 0.0000019999999949504854;
+                    changeValue = sfpValue * 0.00000027777778655035945;
                     break;
                 case Unit_Code.MU_KG_PER_SEC:
 

@@ -439,6 +439,7 @@ namespace Dtm1600EScreens.Tests
         [InlineData("Pressure2Psi", Unit_Code.PU_IN_H20_60_DEG_F, 0.036092)]
         [InlineData("Psi2Pressure", Unit_Code.PU_IN_H20_60_DEG_F, 1 / 0.036092)]
         [InlineData("Volume2LiterPerSec", Unit_Code.VU_MilL_PER_Day, 1e6 / 86400)]
+        [InlineData("Mass2KGPerSec", Unit_Code.MU_GM_PER_HR, 1e-3 / 3600)]
         public void UnitConversionsGiveTheTrueValue(string conversion, Unit_Code unit, double expected)
         {
             double value = 1;
@@ -452,6 +453,9 @@ namespace Dtm1600EScreens.Tests
                     break;
                 case "Volume2LiterPerSec":
                     value = MmiUtility.ConvertVolume2LiterPerSec(value, (int)unit);
+                    break;
+                case "Mass2KGPerSec":
+                    value = MmiUtility.ConvertMass2KGPerSec(value, (int)unit);
                     break;
             }
             Assert.Equal(1, value / expected, 4);
