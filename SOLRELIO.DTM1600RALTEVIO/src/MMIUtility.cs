@@ -1331,7 +1331,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     break;
                 case Unit_Code.MU_GM_PER_MIN:
 
-                    changeValue = sfpValue * 0.000019999999494757503;
+                    changeValue = sfpValue * 0.000016666666851961054;
                     break;
                 case Unit_Code.MU_GM_PER_HR:
 
