@@ -1351,7 +1351,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     break;
                 case Unit_Code.MU_KG_PER_DAY:
 
-                    changeValue = sfpValue * 0.000009999999747378752;
+                    changeValue = sfpValue * 0.000011574074051168282;
                     break;
                 case Unit_Code.MU_MT_PER_MIN:
 

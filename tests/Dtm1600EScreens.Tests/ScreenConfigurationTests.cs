@@ -441,6 +441,7 @@ namespace Dtm1600EScreens.Tests
         [InlineData("Volume2LiterPerSec", Unit_Code.VU_MilL_PER_Day, 1e6 / 86400)]
         [InlineData("Mass2KGPerSec", Unit_Code.MU_GM_PER_HR, 1e-3 / 3600)]
         [InlineData("Mass2KGPerSec", Unit_Code.MU_GM_PER_MIN, 1e-3 / 60)]
+        [InlineData("Mass2KGPerSec", Unit_Code.MU_KG_PER_DAY, 1.0 / 86400)]
         public void UnitConversionsGiveTheTrueValue(string conversion, Unit_Code unit, double expected)
         {
             double value = 1;
