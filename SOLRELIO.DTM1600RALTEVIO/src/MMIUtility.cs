@@ -1673,7 +1673,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     {86, new Tuple<float,UnitConversionMethod>(0.010499824f, UnitConversionMethod.Scalar)},
                     {87, new Tuple<float,UnitConversionMethod>(0.28223526f, UnitConversionMethod.Scalar)},
                     {88, new Tuple<float,UnitConversionMethod>(0.011759803f, UnitConversionMethod.Scalar)},
-                    {7000, new Tuple<float,UnitConversionMethod>(1.15741e+08f, UnitConversionMethod.Scalar)},
+                    {7000, new Tuple<float,UnitConversionMethod>(1.1574074e-08f, UnitConversionMethod.Scalar)},
                     {7700, new Tuple<float,UnitConversionMethod>(1000f, UnitConversionMethod.Scalar)},
                     {8400, new Tuple<float,UnitConversionMethod>(907.185f, UnitConversionMethod.Scalar)},
                     {8700, new Tuple<float,UnitConversionMethod>(16.93412f, UnitConversionMethod.Scalar)},

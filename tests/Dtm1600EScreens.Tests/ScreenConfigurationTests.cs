@@ -442,6 +442,7 @@ namespace Dtm1600EScreens.Tests
         [InlineData("Mass2KGPerSec", Unit_Code.MU_GM_PER_HR, 1e-3 / 3600)]
         [InlineData("Mass2KGPerSec", Unit_Code.MU_GM_PER_MIN, 1e-3 / 60)]
         [InlineData("Mass2KGPerSec", Unit_Code.MU_KG_PER_DAY, 1.0 / 86400)]
+        [InlineData("MassFlowConversion", Unit_Code.MU_GM_PER_DAY, 1e3 * 86400)]
         public void UnitConversionsGiveTheTrueValue(string conversion, Unit_Code unit, double expected)
         {
             double value = 1;
@@ -458,6 +459,9 @@ namespace Dtm1600EScreens.Tests
                     break;
                 case "Mass2KGPerSec":
                     value = MmiUtility.ConvertMass2KGPerSec(value, (int)unit);
+                    break;
+                case "MassFlowConversion":
+                    value = MmiUtility.ConvertToCommon(UnitConversionType.User, (int)unit, value, conversion);
                     break;
             }
             Assert.Equal(1, value / expected, 4);
