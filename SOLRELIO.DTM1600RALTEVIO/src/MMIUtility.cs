@@ -978,7 +978,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     break;
                 case Unit_Code.VU_USGal_PER_DAY:
 
-                    changeValue = sfpValue * .00003999999898951500;
+                    changeValue = sfpValue * 0.00004381263715913519;
                     break;
                 //Million Gal US per day
                 case Unit_Code.VU_MilUSGal_PER_DAY:

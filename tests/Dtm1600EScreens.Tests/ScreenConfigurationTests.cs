@@ -443,6 +443,7 @@ namespace Dtm1600EScreens.Tests
         [InlineData("Mass2KGPerSec", Unit_Code.MU_GM_PER_MIN, 1e-3 / 60)]
         [InlineData("Mass2KGPerSec", Unit_Code.MU_KG_PER_DAY, 1.0 / 86400)]
         [InlineData("MassFlowConversion", Unit_Code.MU_GM_PER_DAY, 1e3 * 86400)]
+        [InlineData("Volume2LiterPerSec", Unit_Code.VU_USGal_PER_DAY, 3.785411784 / 86400)]
         public void UnitConversionsGiveTheTrueValue(string conversion, Unit_Code unit, double expected)
         {
             double value = 1;
