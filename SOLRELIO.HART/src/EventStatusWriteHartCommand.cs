@@ -66,8 +66,9 @@ namespace SOLRELIO.HART
                             ItemCollection temp = new ItemCollection();
                             temp.Add(new Item(tagReply.Name));
                             statusCode = _HartDataSource.Read(context, temp, out values, out diagnosticInfos);
-                            // On a failed read or a missing value no entry is made, and the next
-                            // flag of the same group tries the read again.
+                            // A failed read ends the write with its status, as the read of the
+                            // other parameters below does. On a missing value no entry is made, and
+                            // the next flag of the same group tries the read again.
                             if (StatusCode.IsGood(statusCode))
                             {
                                 if (values.Contains(tagReply.Name))
@@ -83,6 +84,11 @@ namespace SOLRELIO.HART
                                         extendedReplyData.Add(tagReply.Name, Convert.ToInt32(values[tagReply.Name].Value) | bitPos);
                                     }
                                 }
+                            }
+                            else
+                            {
+                                diagnosticInfo = diagnosticInfos;
+                                return statusCode;
                             }
                         }
                         else

@@ -66,10 +66,14 @@ namespace Hart.Tests
             }
         }
 
-        private NamedProperties SerialProperties(HartDevice device = null)
+        /// <summary>
+        /// beforeEachFrame, when given, is called before each frame the master sends to the device.
+        /// </summary>
+        private NamedProperties SerialProperties(HartDevice device = null, Action beforeEachFrame = null)
         {
             string port = "LINE-" + Guid.NewGuid();
-            LineHartChannel.Attach(port, (device ?? _Device).Connect);
+            Func<Stream> openLine = (device ?? _Device).Connect;
+            LineHartChannel.Attach(port, beforeEachFrame == null ? openLine : () => new WatchedLine(openLine(), beforeEachFrame));
             NamedProperties properties = new NamedProperties();
             properties["CONNECTION_TYPE"] = SOLRELIO.Common.ConnectionType.BEL202;
             properties["PORT"] = port;
@@ -105,7 +109,7 @@ namespace Hart.Tests
         /// Connects the register stand-in transmitter (HartTestModbusCommands.xml), which holds its coils and
         /// float registers by starting address.
         /// </summary>
-        private HartDataSource ConnectRegisterTransmitter()
+        private HartDataSource ConnectRegisterTransmitter(Action beforeEachFrame = null)
         {
             HartDeviceSettings settings = new HartDeviceSettings
             {
@@ -118,11 +122,18 @@ namespace Hart.Tests
             settings.IndexedBy["ModbusCoilValue"] = new[] { "ModbusStartingAddress" };
             settings.IndexedBy["ModbusFloatValue"] = new[] { "ModbusStartingAddress" };
             _RegisterDevice = new HartDevice(settings);
-            NamedProperties properties = SerialProperties(_RegisterDevice);
+            NamedProperties properties = SerialProperties(_RegisterDevice, beforeEachFrame);
             properties["ADDRESS"] = "2";
             IDataSourceConnector connector = Connect(properties);
             Assert.True(connector.IsConnected);
             return (HartDataSource)connector.DataSource;
+        }
+
+        private static HartCommand CommandNamed(HartDataSource dataSource, string name)
+        {
+            HartConfiguration configuration = (HartConfiguration)typeof(HartDataSource)
+                .GetField("_Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dataSource);
+            return configuration.GetCommandByName(name);
         }
 
         private static object Read(HartDataSource dataSource, string name)
@@ -478,6 +489,67 @@ namespace Hart.Tests
 
             Assert.True(StatusCode.IsError(configuration.GetCommandByName("WriteSetpoints").Write(new OperationContext(), items, out results, out diagnostics)));
             Assert.True(StatusCode.IsError(results["SetpointHigh"].StatusCode));
+        }
+
+        [Fact]
+        public void FlagWriteIsBadWhenItsGroupCannotBeRead()
+        {
+            bool refuseNextFrame = false;
+            HartDataSource dataSource = ConnectRegisterTransmitter(() =>
+            {
+                // Only the first frame after arming is refused (response code 7).
+                if (refuseNextFrame) _RegisterDevice.SetResponseCode(1870, 7); else _RegisterDevice.ClearResponseCode(1870);
+                refuseNextFrame = false;
+            });
+            ItemValueCollection items = new ItemValueCollection();
+            items.Add(new ItemValue("EventFlag4") { Value = 1 });
+            ItemResultCollection results;
+            DiagnosticInfoCollection diagnostics;
+            refuseNextFrame = true;
+
+            // The refused read of EventStatus leaves no value to set bit 4 in; a later read of it must not be
+            // written back without the bit.
+            Assert.True(StatusCode.IsError(CommandNamed(dataSource, "WriteEventFlags").Write(new OperationContext(), items, out results, out diagnostics)));
+        }
+
+        /// <summary>
+        /// The line to a device, calling beforeFrame before each frame the master writes (the serial channel
+        /// writes a frame at a time).
+        /// </summary>
+        private sealed class WatchedLine : Stream
+        {
+            private readonly Stream _Line;
+            private readonly Action _BeforeFrame;
+
+            public WatchedLine(Stream line, Action beforeFrame)
+            {
+                _Line = line;
+                _BeforeFrame = beforeFrame;
+            }
+
+            public override bool CanRead { get { return true; } }
+            public override bool CanSeek { get { return false; } }
+            public override bool CanWrite { get { return true; } }
+            public override bool CanTimeout { get { return true; } }
+            public override int ReadTimeout { get { return _Line.ReadTimeout; } set { _Line.ReadTimeout = value; } }
+            public override long Length { get { throw new NotSupportedException(); } }
+            public override long Position { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
+            public override void Flush() { _Line.Flush(); }
+            public override int Read(byte[] buffer, int offset, int count) { return _Line.Read(buffer, offset, count); }
+            public override long Seek(long offset, SeekOrigin origin) { throw new NotSupportedException(); }
+            public override void SetLength(long value) { throw new NotSupportedException(); }
+
+            public override void Write(byte[] buffer, int offset, int count)
+            {
+                _BeforeFrame();
+                _Line.Write(buffer, offset, count);
+            }
+
+            protected override void Dispose(bool disposing)
+            {
+                if (disposing) _Line.Dispose();
+                base.Dispose(disposing);
+            }
         }
     }
 }
