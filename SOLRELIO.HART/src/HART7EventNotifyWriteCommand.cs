@@ -66,8 +66,8 @@ namespace SOLRELIO.HART
         }
 
         /// <summary>
-        /// Wraps the single item in a collection and delegates. result and diagnosticInfo stay
-        /// empty, and the inner write's status is returned.
+        /// Wraps the single item in a collection and delegates, returning the inner write's
+        /// status together with its first result and diagnostic when present.
         /// </summary>
         public override StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo)
         {
@@ -79,6 +79,14 @@ namespace SOLRELIO.HART
             ItemResultCollection collectionresult = new ItemResultCollection();
             DiagnosticInfoCollection diagnosticInfoCollection = new DiagnosticInfoCollection();
             statusCode = Write(context, value, out collectionresult, out diagnosticInfoCollection);
+            if (collectionresult != null && collectionresult.Count > 0)
+            {
+                result = collectionresult[0];
+            }
+            if (diagnosticInfoCollection != null && diagnosticInfoCollection.Count > 0)
+            {
+                diagnosticInfo = diagnosticInfoCollection[0];
+            }
             return statusCode;
         }
     }

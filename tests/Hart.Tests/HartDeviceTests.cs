@@ -512,6 +512,19 @@ namespace Hart.Tests
             Assert.True(StatusCode.IsError(CommandNamed(dataSource, "WriteEventFlags").Write(new OperationContext(), items, out results, out diagnostics)));
         }
 
+        [Fact]
+        public void EventNotifyWriteOfOneItemGivesTheRefusedWritesResult()
+        {
+            HartDataSource dataSource = ConnectRegisterTransmitter();
+            _RegisterDevice.SetResponseCode(1871, 7);
+            ItemResult result;
+            DiagnosticInfo diagnostic;
+
+            Assert.True(StatusCode.IsError(CommandNamed(dataSource, "WriteEventNotify").Write(new OperationContext(), new ItemValue("HART7EventNotifyControl") { Value = 1 }, out result, out diagnostic)));
+            Assert.NotNull(result.StatusCode);
+            Assert.True(StatusCode.IsError(result.StatusCode));
+        }
+
         /// <summary>
         /// The line to a device, calling beforeFrame before each frame the master writes (the serial channel
         /// writes a frame at a time).
