@@ -7,8 +7,8 @@ using SOLRELIO.Network;
 namespace SOLRELIO.HART
 {
    /// <summary>
-   /// Switches event notification with a read-modify-write of bit 0 of the EventStatus item in the
-   /// data source.
+   /// Switches event notification with a read-modify-write of the EventStatus item in the data
+   /// source: on sets bit 0, off clears the low four bits.
    /// </summary>
    public class HART7EventNotifyWriteCommand : HartCommand
     {
@@ -41,18 +41,20 @@ namespace SOLRELIO.HART
             {
                 return statusCode;
             }
-            // Only bit 0 changes; the other bits are written back as read. With 0x06 read, a
-            // nonzero request writes 0x07 and a zero request writes 0x06.
+            // Only the low four bits change; the other bits are written back as read. With 0x26 read, a
+            // nonzero request writes 0x27 (bit 0 set) and a zero request writes 0x20 (the four bits that
+            // HART7EventNotifyReadCommand reports as on are cleared).
             int bitPos = 1;
+            int notifyMask = 0x0F;
 
             ItemValueCollection value = new ItemValueCollection();
             ItemValue itemValue = new ItemValue();
             itemValue.Name = "EventStatus";
             
-            // Only the first item's value is used. Zero clears the bit; any other value sets it.
+            // Only the first item's value is used. Zero clears the four bits; any other value sets bit 0.
             if(Convert.ToInt16(itemsToWrite[0].Value) == 0)
             {
-                itemValue.Value = (Convert.ToInt32(eventStatus[0].Value) & ~(bitPos));
+                itemValue.Value = (Convert.ToInt32(eventStatus[0].Value) & ~(notifyMask));
             }
             else
             {

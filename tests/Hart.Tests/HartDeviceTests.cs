@@ -525,6 +525,18 @@ namespace Hart.Tests
             Assert.True(StatusCode.IsError(result.StatusCode));
         }
 
+        [Fact]
+        public void EventNotifySwitchedOffClearsEveryBitTheReadCounts()
+        {
+            HartDataSource dataSource = ConnectRegisterTransmitter();
+            _RegisterDevice.SetVariable("EventStatus", (byte)0x27);
+            ItemResult result;
+            DiagnosticInfo diagnostic;
+
+            Assert.True(StatusCode.IsGood(CommandNamed(dataSource, "WriteEventNotify").Write(new OperationContext(), new ItemValue("HART7EventNotifyControl") { Value = 0 }, out result, out diagnostic)));
+            Assert.Equal(0x20, Convert.ToInt32(_RegisterDevice.GetVariable("EventStatus")));
+        }
+
         /// <summary>
         /// The line to a device, calling beforeFrame before each frame the master writes (the serial channel
         /// writes a frame at a time).
