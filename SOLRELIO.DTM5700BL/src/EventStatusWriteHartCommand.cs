@@ -58,8 +58,8 @@ namespace SOLRELIO.DTM5700BL
                             itemToRead.Add(new Item(group.Name));
                             result = _HartDataSource.Read(context, itemToRead, out toReadResult, out toReadDiag);
 
-                            // If the read fails or misses the group, nothing is cached, and the
-                            // failed status is given to this and the following items.
+                            // A failed read ends the write with its status, as the bulk read below
+                            // does. If the read misses the group, nothing is cached.
                             if (StatusCode.IsGood(result) == true &&
                                 toReadResult.Contains(group.Name) == true)
                             {
@@ -78,6 +78,12 @@ namespace SOLRELIO.DTM5700BL
                                     //set bit for event
                                     valueDictionairy.Add(group.Name, (Convert.ToInt32(toReadResult[group.Name].Value) | mask));
                                 }
+                            }
+                            else if (!StatusCode.IsGood(result))
+                            {
+                                r.StatusCode = result;
+                                diagnosticInfo = toReadDiag;
+                                return result;
                             }
                         }
                         //Value for Group-Parameter allready calculated or read and sored in ValueDictionary
