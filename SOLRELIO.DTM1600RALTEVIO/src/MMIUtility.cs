@@ -627,7 +627,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     break;
                 case Unit_Code.PU_PA:
 
-                    changeValue = (sfpValue * 0.0001500000071246177);
+                    changeValue = (sfpValue * 0.00014503774582408369);
                     break;
                 case Unit_Code.PU_KPA:
 
@@ -910,7 +910,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     break;
                 case Unit_Code.VU_IMPGAL_PER_DAY:
 
-                    changeValue = sfpValue * 0.00004999999873689376;
+                    changeValue = sfpValue * 0.0000526167823409196;
                     break;
                 //Litre
                 case Unit_Code.VU_L_PER_SEC:
@@ -1375,7 +1375,7 @@ namespace SOLRELIO.DTM1600RALTEVIO
                     break;
                 case Unit_Code.MU_LB_PER_HR:
 
-                    changeValue = (sfpValue * 0.00013000000035390258);
+                    changeValue = (sfpValue * 0.00012599788897205144);
                     break;
                 case Unit_Code.MU_LB_PER_DAY:
 

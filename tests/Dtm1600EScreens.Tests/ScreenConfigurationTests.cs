@@ -444,6 +444,9 @@ namespace Dtm1600EScreens.Tests
         [InlineData("Mass2KGPerSec", Unit_Code.MU_KG_PER_DAY, 1.0 / 86400)]
         [InlineData("MassFlowConversion", Unit_Code.MU_GM_PER_DAY, 1e3 * 86400)]
         [InlineData("Volume2LiterPerSec", Unit_Code.VU_USGal_PER_DAY, 3.785411784 / 86400)]
+        [InlineData("Pressure2Psi", Unit_Code.PU_PA, 1 / 6894.757)]
+        [InlineData("Volume2LiterPerSec", Unit_Code.VU_IMPGAL_PER_DAY, 4.54609 / 86400)]
+        [InlineData("Mass2KGPerSec", Unit_Code.MU_LB_PER_HR, 0.45359237 / 3600)]
         public void UnitConversionsGiveTheTrueValue(string conversion, Unit_Code unit, double expected)
         {
             double value = 1;
