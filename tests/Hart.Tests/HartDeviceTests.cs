@@ -129,11 +129,10 @@ namespace Hart.Tests
             return (HartDataSource)connector.DataSource;
         }
 
-        private static HartCommand CommandNamed(HartDataSource dataSource, string name)
+        private static HartConfiguration ConfigurationOf(HartDataSource dataSource)
         {
-            HartConfiguration configuration = (HartConfiguration)typeof(HartDataSource)
+            return (HartConfiguration)typeof(HartDataSource)
                 .GetField("_Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dataSource);
-            return configuration.GetCommandByName(name);
         }
 
         private static object Read(HartDataSource dataSource, string name)
@@ -320,9 +319,7 @@ namespace Hart.Tests
         public void WriteIsBadWhenTheItemsCommandIsGone()
         {
             HartDataSource dataSource = ConnectAtAddress2();
-            HartConfiguration configuration = (HartConfiguration)typeof(HartDataSource)
-                .GetField("_Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dataSource);
-            configuration.RemoveCommandTag("WriteTagDescriptorDate");
+            ConfigurationOf(dataSource).RemoveCommandTag("WriteTagDescriptorDate");
             ItemValueCollection items = new ItemValueCollection();
             items.Add(new ItemValue("DeviceTag") { Value = "FT-106" });
             ItemResult[] results = new ItemResult[1];
@@ -480,14 +477,12 @@ namespace Hart.Tests
         {
             HartDataSource dataSource = ConnectRegisterTransmitter();
             _RegisterDevice.SetResponseCode(141, 7);
-            HartConfiguration configuration = (HartConfiguration)typeof(HartDataSource)
-                .GetField("_Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dataSource);
             ItemValueCollection items = new ItemValueCollection();
             items.Add(new ItemValue("SetpointHigh") { Value = 4.5f });
             ItemResultCollection results;
             DiagnosticInfoCollection diagnostics;
 
-            Assert.True(StatusCode.IsError(configuration.GetCommandByName("WriteSetpoints").Write(new OperationContext(), items, out results, out diagnostics)));
+            Assert.True(StatusCode.IsError(ConfigurationOf(dataSource).GetCommandByName("WriteSetpoints").Write(new OperationContext(), items, out results, out diagnostics)));
             Assert.True(StatusCode.IsError(results["SetpointHigh"].StatusCode));
         }
 
@@ -509,7 +504,7 @@ namespace Hart.Tests
 
             // The refused read of EventStatus leaves no value to set bit 4 in; a later read of it must not be
             // written back without the bit.
-            Assert.True(StatusCode.IsError(CommandNamed(dataSource, "WriteEventFlags").Write(new OperationContext(), items, out results, out diagnostics)));
+            Assert.True(StatusCode.IsError(ConfigurationOf(dataSource).GetCommandByName("WriteEventFlags").Write(new OperationContext(), items, out results, out diagnostics)));
         }
 
         [Fact]
@@ -520,7 +515,7 @@ namespace Hart.Tests
             ItemResult result;
             DiagnosticInfo diagnostic;
 
-            Assert.True(StatusCode.IsError(CommandNamed(dataSource, "WriteEventNotify").Write(new OperationContext(), new ItemValue("HART7EventNotifyControl") { Value = 1 }, out result, out diagnostic)));
+            Assert.True(StatusCode.IsError(ConfigurationOf(dataSource).GetCommandByName("WriteEventNotify").Write(new OperationContext(), new ItemValue("HART7EventNotifyControl") { Value = 1 }, out result, out diagnostic)));
             Assert.NotNull(result.StatusCode);
             Assert.True(StatusCode.IsError(result.StatusCode));
         }
@@ -533,7 +528,7 @@ namespace Hart.Tests
             ItemResult result;
             DiagnosticInfo diagnostic;
 
-            Assert.True(StatusCode.IsGood(CommandNamed(dataSource, "WriteEventNotify").Write(new OperationContext(), new ItemValue("HART7EventNotifyControl") { Value = 0 }, out result, out diagnostic)));
+            Assert.True(StatusCode.IsGood(ConfigurationOf(dataSource).GetCommandByName("WriteEventNotify").Write(new OperationContext(), new ItemValue("HART7EventNotifyControl") { Value = 0 }, out result, out diagnostic)));
             Assert.Equal(0x20, Convert.ToInt32(_RegisterDevice.GetVariable("EventStatus")));
         }
 
